@@ -1,0 +1,51 @@
+using WELVAVEX.Client.Basket.ViewModel;
+using WELVAVEX.Client.Commom.Framework;
+using WELVAVEX.Client.Commom.Input;
+using WELVAVEX.Client.Commom.Util.DialogPolicy;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.Basket.LoadNb;
+using WELVAVEX.Client.Commom.Controls;
+using WELVAVEX.Client.PluginUtilHelper;
+using WELVAVEX.Client.Trader.UHelper;
+using WELVAVEX.Client.TradingInfo.FileLoad;
+using WELVAVEX.Client.TradingInfo.FileLoad.Config;
+using LDsdkDefineEx.Bridge2;
+using WELVAVEX.Client.Commom.Struct;
+using Telerik.Windows;
+using Telerik.Windows.Controls;
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using WELVAVEX.Client.Commom;
+using WELVAVEX.ClientPlugin;
+using WELVAVEX.Client.Commom.CommonConverter;
+using WELVAVEX.Client.Contract.DependencyInterface;
+using Microsoft.Practices.Prism.PubSubEvents;
+using WELVAVEX.Client.Commom.Events.EventsPubSub;
+
+namespace WELVAVEX.Client.Basket.View
+{
+    public partial class FileImportBasketCommandAffirmDlgView : LDWindowView
+    {
+        /// <summary>
+        /// Confirmation dialog for file-import basket orders; the default button focus comes from
+        /// the file config section.
+        /// </summary>
+        public FileImportBasketCommandAffirmDlgView()
+        {
+            InitializeComponent();
+            // Each dialog reads focus_type from its own section, so this setting is independent of
+            // the batch and single-account dialogs.
+            int nFocus = ConfigCenter.Instance.GetConfigInt(ConfigType.conf_pi_basket_file, "focus_type", 1);
+            // 1 or a missing setting gives OK the focus; any other value gives Cancel the focus.
+            if (nFocus == 1)
+            {
+                this.okbutton.Focus();
+            }
+            else
+            {
+                this.cancelbutton.Focus();
+            }
+        }
+    }
+}

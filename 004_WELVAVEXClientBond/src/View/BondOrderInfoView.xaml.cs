@@ -1,0 +1,46 @@
+using System.ComponentModel.Composition;
+
+using WELVAVEX.Client.Bond.ViewModel;
+using WELVAVEX.ClientPlugin;
+
+namespace WELVAVEX.Client.Bond.View
+{
+    /// <summary>
+    /// 订单回报
+    /// </summary>
+    [Export(typeof (PluginBase))]
+    [ExportMetadata("PluginName", "BondOrderInfoView")]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [ExportMetadata("MenuNo", 0)]
+    public partial class BondOrderInfoView
+    {
+        private readonly BondOrderInfoViewModel viewmodel = new BondOrderInfoViewModel();
+
+        public BondOrderInfoView()
+        {
+            InitializeComponent();
+            // InitializeComponent must run first, because dataGrid is null until the XAML has
+            // loaded.
+            viewmodel.SetRadGridView(dataGrid);
+            DataContext = viewmodel;
+            Title = "订单信息";
+            // Init runs synchronously on the UI thread, so the panel is not returned until loading
+            // finishes.
+            viewmodel.Init();
+        }
+
+        public override void F5Refresh()
+        {
+            viewmodel.RefreshInfo();
+        }
+
+        public override bool UnInit()
+        {
+            // The view model is released first, then the base result is returned unchanged to the
+            // host.
+            viewmodel.UnInit();
+
+            return base.UnInit();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using WELVAVEX.ClientPlugin;
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+
+namespace WELVAVEX.Client.CommandOrder
+{
+    [Export(typeof(PluginBase)), ExportMetadata("PluginName", "FutuAndStockSumOrderView"), ExportMetadata("MenuNo", 0), PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class FutuAndStockSumOrderView : PluginBase
+    {
+        FutuAndStockSumOrderViewModel viewModel = new FutuAndStockSumOrderViewModel();
+
+        public FutuAndStockSumOrderView()
+        {
+            InitializeComponent();
+            // The grid must be passed before DataContext is set so the view model can apply column
+            // settings at first binding.
+            this.viewModel.SetRadGridView(this.orderSumDataGrid);
+            this.DataContext = this.viewModel;
+
+            Title = "订单汇总";
+        }
+
+        /// <summary>
+        /// Lets the view model release its resources before the plugin base tears down.
+        /// </summary>
+        public override bool UnInit()
+        {
+            viewModel.UnInit();
+            return base.UnInit();
+        }
+    }
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.EventArgs;
+using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.SetParamDlg;
+using WELVAVEX.ClientPlugin;
+using WELVAVEX.Client.Util.Controls;
+using Telerik.Windows.Controls.GridView;
+
+namespace WELVAVEX.Client.ComposeTrade
+{
+    public partial class ComposeStrikeQueryViewModel : LDViewModelBase
+    {
+        //账号列表
+        private ObservableCollection<TraderEntity> _AccountList = new ObservableCollection<TraderEntity>();
+
+        /// <summary>
+        /// Both dates are nullable, so an unset range stays null.
+        /// </summary>
+        private DateTime? _BeginDate;
+
+        private DateTime? _EndDate;
+
+        //选择账号
+        private string _SelectAccount;
+
+        /// <summary>
+        /// Combined trades are keyed by the trader id as a string, for example trader 7 under "7".
+        /// </summary>
+        private ConcurrentDictionary<string, ComposeStrikeEntity> _ComposeStrikeList
+            = new ConcurrentDictionary<string, ComposeStrikeEntity>();
+
+        public ObservableCollection<TraderEntity> AccountList
+        {
+            get { return _AccountList; }
+            set { SetProperty(ref _AccountList, value); }
+        }
+
+        public DateTime? BeginDate
+        {
+            get { return _BeginDate; }
+            set { SetProperty(ref _BeginDate, value); }
+        }
+
+        public DateTime? EndDate
+        {
+            get { return _EndDate; }
+            set { SetProperty(ref _EndDate, value); }
+        }
+
+        public string SelectAccount
+        {
+            get { return _SelectAccount; }
+            set
+            {
+                SetProperty(ref _SelectAccount, value);
+                // Every assignment, even of the same account, runs Query again.
+                Query();
+            }
+        }
+
+        public ComposeStrikeQueryViewModel()
+        {
+            EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<SelectTraderEventArg>>()
+                .Subscribe(DoSelectTraderEvent);
+        }
+
+        ~ComposeStrikeQueryViewModel()
+        {
+            try
+            {
+                EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<SelectTraderEventArg>>()
+                    .Unsubscribe(DoSelectTraderEvent);
+            }
+            catch
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Hides the base Init, so only a call through this type reaches the trader refresh.
+        /// </summary>
+        public new void Init()
+        {
+            AddAndRemoveTrader();
+        }
+
+        public override void UnInit()
+        {
+            if (AccountList != null)
+            {
+                AccountList.Clear();
+            }
+            if (ComposeStrikeList != null)
+            {
+                ComposeStrikeList.Clear();
+            }
+            base.UnInit();
+        }
+        /// <summary>
+        /// 重置账户列表
+        /// </summary>
+        public void AddAndRemoveTrader()
+        {
+            // Brings AccountList in line with the available traders: new ones are added, ones no
+            // longer available are removed.
+            var availableTraders = DataCenter.DcManager.GetInstance().GetAvailableTrader();
+            availableTraders.ForEach(traderInfo =>
+            {
+                // A trader already listed is skipped, so repeated calls never add duplicates.
+                if (AccountList.Any(t => t.TraderId == traderInfo.Id))
+                {
+                    return;
+                }
+                var entity = new TraderEntity()
+                {
+                    TraderAbbr = traderInfo.Name,
+                    TraderId = traderInfo.Id,
+                    ExId = traderInfo.ExId
+                };
+                AccountList.Add(entity);
+            });
+            // Removals are gathered first because AccountList cannot change while it is being
+            // enumerated.
+            var removeTraders = new List<TraderEntity>();
+            foreach (var traderInfo in AccountList)
+            {
+                if (availableTraders.Any(t => t.Id == traderInfo.TraderId))
+                {
+                    continue;
+                }
+                removeTraders.Add(traderInfo);
+            }
+            removeTraders.ForEach(traderInfo => AccountList.Remove(traderInfo));
+        }
+
+        //选择账号
+        private void DoSelectTraderEvent(SelectTraderEventArg obj)
+        {
+            var traderId = obj.TraderId.ParseToInt();
+            // When no listed trader matches the id, the account becomes null and Query then
+            // returns without changing the grid.
+            SelectAccount = AccountList.FirstOrDefault(t => t.TraderId == traderId)?.TraderAccount;
+        }
+
+        /// <summary>
+        /// 查询
+        /// </summary>
+        public void Query()
+        {
+            // With no account selected the previous result stays on screen.
+            if (string.IsNullOrEmpty(SelectAccount))
+            {
+                return;
+            }
+
+            // Matching is by account string, so two traders sharing an account resolve to the
+            // first one.
+            int traderId = AccountList.FirstOrDefault(it=>it.TraderAccount == SelectAccount).TraderId;
+            ComposeStrikeList.TryGetValue(traderId.ToString(), out ComposeStrikeEntity composeStrikeEntity);
+
+            // A trader with no combined trades sets the list to null, which empties the grid.
+            ComposeStrikeModelList = composeStrikeEntity?.ComposeStrikeModelList;
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls;
+using WELVAVEX.Client.Commom.EventArgs;
+using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.DataCenter.PubSubAggregator;
+using WELVAVEX.Client.Commom.Enums;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.CommomConfigManager;
+using WELVAVEX.ClientPlugin;
+
+namespace WELVAVEX.Client.GridViewPlugin
+{
+    /// <summary>
+    /// 订单信息
+    /// </summary>
+    [Export(typeof(PluginBase))]
+    [ExportMetadata(Consts.PluginName, "BondStockOrderInfoView")]
+    [ExportMetadata(Consts.MenuNo, 0)]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class ReverseRepoOrderInfoView : PluginBase
+    {
+        /// <summary>
+        /// The export name differs from the class name, so the plugin is located by that name.
+        /// </summary>
+        public ReverseRepoOrderInfoView()
+        {
+            InitializeComponent();
+            // Subscribed here rather than in Init, so ChangeTab messages can reach the pane before
+            // Init runs.
+            EventAggregatorHelper.EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<ChangeTab>>().Subscribe(Getfocus);
+            Title = "回购订单信息";
+        }
+
+        private LDStockOrderInfoViewModel _newViewModel;
+
+        /// <summary>
+        /// 插件初始化
+        /// </summary>
+        /// <returns></returns>
+        public override bool Init()
+        {
+            // Init must run before F5Refresh or UnInit, because both dereference this view model.
+            _newViewModel = new LDStockOrderInfoViewModel(new BaseGridViewModelInitParam()
+            {
+                ClientType = ClientType.BondStockOrderInfoView,
+                ConfigType = ConfigType.BondStockOrderInfoView,
+                FatherConfigType = ConfigType.SingleStockOrderInfoView,
+                GridParentName = "BondStockOrderInfoView",
+                OperWayList = new[] { "18" },
+                FilterType = FilterData.FilterStockCompact,
+            });
+
+            this.DataContext = _newViewModel;
+            // This grid is named bondOrderDataGrid in the XAML, unlike the other panels.
+            _newViewModel.SetRadGridView(bondOrderDataGrid);
+            _newViewModel.Init();
+            return base.Init();
+        }
+
+        public override void F5Refresh()
+        {
+            _newViewModel.Refresh();
+        }
+
+        public override bool UnInit()
+        {
+            _newViewModel.UnInit();
+            return base.UnInit();
+        }
+
+        private void Getfocus(ChangeTab obj)
+        {
+            // Only messages for this panel's client type move the pane; other panels ignore them.
+            if (obj.ClieneType == this.ClientType)
+            {
+                var radPane = ParentRadPaneContainer;
+                if (obj.IsOrder)
+                {
+                    radPane.IsActive = false;
+                }
+                else
+                {
+                    radPane.IsActive = true;
+
+                }
+            }
+        }
+    }
+}

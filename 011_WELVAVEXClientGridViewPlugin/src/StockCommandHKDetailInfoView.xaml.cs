@@ -1,0 +1,73 @@
+using WELVAVEX.Client.Commom.Enums;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.PubSubAggregator;
+using WELVAVEX.ClientPlugin;
+using System.ComponentModel.Composition;
+using Telerik.Windows.Controls;
+
+namespace WELVAVEX.Client.GridViewPlugin
+{
+    /// <summary>
+    /// StockCommandHKDetailInfoView.xaml 的交互逻辑 港股
+    /// </summary>
+    [Export(typeof(PluginBase))]
+    [ExportMetadata("PluginName", "StockCommandHKDetailInfoView")]
+    [ExportMetadata("MenuNo", 0)]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class StockCommandHKDetailInfoView : PluginBase
+    {
+        #region 字段
+        /// <summary>
+        /// This view reuses the stock detail view model and relies on the HK client type to change
+        /// its behaviour.
+        /// </summary>
+        private LDStockCommandDetailInfoViewModel _newViewModel;
+        #endregion
+        #region 构造函数
+        public StockCommandHKDetailInfoView()
+        {
+            InitializeComponent();
+
+            this.Title = "新指令明细";
+        }
+        #endregion
+        #region 实现插件接口
+        public override bool Init()
+        {
+            // GridParentName is the same as in StockCommandDetailInfoView, while the client and
+            // config types are the HK ones.
+            BaseGridViewModelInitParam param = new BaseGridViewModelInitParam();
+            param.ClientType = ClientType.StockCommandHKInfo;
+            param.ConfigType = Client.DataCenter.ConfigType.StockCommandHKInfoView;
+            param.FatherConfigType = ConfigType.StockCommandHKInfoView;
+            param.GridParentName = "StockCommandDetailInfoView";
+            param.OperWayList = new string[] { "71" } ;
+            param.FilterType = FilterData.One;
+
+            // DataContext must be set before SetRadGridView so the grid binds to this view model,
+            // and Init runs last, once the grid is attached.
+            this._newViewModel = new LDStockCommandDetailInfoViewModel(param);
+            this.DataContext = this._newViewModel;
+            this._newViewModel.SetRadGridView(this.stockCommandDataGrid);
+
+            this._newViewModel.Init();
+            return base.Init();
+        }
+    
+        /// <summary>
+        /// F5Refresh and UnInit assume Init has already run, because _newViewModel is only assigned
+        /// there.
+        /// </summary>
+        public override void F5Refresh()
+        {
+            _newViewModel.Refresh();
+        }
+
+        public override bool UnInit()
+        {
+            this._newViewModel.UnInit();
+            return base.UnInit();
+        }
+        #endregion
+    }
+}

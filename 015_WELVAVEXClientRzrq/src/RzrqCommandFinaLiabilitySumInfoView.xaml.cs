@@ -1,0 +1,36 @@
+using WELVAVEX.ClientPlugin;
+using WELVAVEX.Client.Rzrq.Viewmodel;
+using System.ComponentModel.Composition;
+
+namespace WELVAVEX.Client.Rzrq
+{
+    /// <summary>
+    /// MultiRzrqCommandFinaLiabilitySumInfoView.xaml 的交互逻辑
+    /// </summary>
+    [Export(typeof(PluginBase))]
+    [ExportMetadata("PluginName", "MultiRzrqCommandFinaLiabilitySumInfoView")]
+    [ExportMetadata("MenuNo", 0)]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class MultiRzrqCommandFinaLiabilitySumInfoView : PluginBase
+    {
+        /// <summary>
+        /// This view overrides no UnInit, so the base version runs and the view model is not told
+        /// to release anything.
+        /// </summary>
+        MultiRzrqCommandFinaLiabilitySumInfoViewModel viewModel = new MultiRzrqCommandFinaLiabilitySumInfoViewModel();
+        public MultiRzrqCommandFinaLiabilitySumInfoView()
+        {
+            InitializeComponent();
+            this.Title = "融资负债汇总";
+            this.DataContext = viewModel;
+            viewModel.SetRadGridView(rzrqCommandDataGrid);
+        }
+        /// <summary>
+        /// F5 calls RefreshInfos and not the base F5Refresh.
+        /// </summary>
+        public override void F5Refresh()
+        {
+            viewModel.RefreshInfos();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace WELVAVEX.Client.SwitchCommand
+{
+    /// <summary>
+    /// Ways a command list can be built.
+    /// </summary>
+    public enum CommandListTypeEnum
+    {
+        FileImptType,
+        BasketTmpType,
+        PosiTrancType,
+    }
+}

@@ -1,0 +1,37 @@
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.ClientPlugin;
+using Microsoft.Practices.Prism.Mvvm;
+using Telerik.Windows.Controls;
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls.DataVisualization.Charting;
+using System.ComponentModel.Composition;
+using Telerik.Windows.Data;
+using Microsoft.Practices.Prism.Commands;
+using Telerik.Windows.Controls.Legend;
+
+namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
+{
+    /// <summary>
+    /// TargetAccountInfoView.xaml 的交互逻辑
+    /// </summary>
+    [Export(typeof(PluginBase))]
+    [ExportMetadata("PluginName", "TargetAccountInfoView")]
+    [ExportMetadata("MenuNo", 0)]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class TargetAccountInfoView : PluginBase
+    {
+        /// <summary>
+        /// NonShared export gives each opened view its own view model.
+        /// </summary>
+        private TargetAccountInfoViewModel viewModel = new TargetAccountInfoViewModel();
+        public TargetAccountInfoView()
+        {
+            InitializeComponent();
+            // The binding in the XAML resolves against this view model, so the DataContext must be
+            // set after InitializeComponent.
+            this.DataContext = viewModel;
+            this.Title = "目标账户列表";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices.Expando;
+using System.Runtime.Versioning;
+using NativeEx;
+namespace LDsdkDefineEx;
+
+/// <summary>
+/// Takes no arguments; it only signals that registration happened.
+/// </summary>
+public delegate void RspOnRegister();

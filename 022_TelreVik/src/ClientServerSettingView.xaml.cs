@@ -1,0 +1,19 @@
+using System.Windows;
+using LD.ClientPlugin;
+
+namespace TelreVik
+{
+    /// <summary>
+    /// ClientServerSettingView.xaml 的交互逻辑
+    /// </summary>
+    public partial class ClientServerSettingView : LDWindowView
+    {
+        /// <summary>
+        /// The view has no code-behind logic; all behaviour comes from its view model.
+        /// </summary>
+        public ClientServerSettingView()
+        {
+            InitializeComponent();
+        }
+    }
+}
