@@ -11,7 +11,7 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util.AsynQuotationUpdate;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

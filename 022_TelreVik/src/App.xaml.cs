@@ -15,7 +15,7 @@ using WELVAVEX.Client.Contract.DataContract;
 using WELVAVEX.Client.Contract.Functions;
 using System.Windows.Threading;
 using WELVAVEX.Client.Contract.DataContract.BaseModel;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 namespace TelreVik
 {

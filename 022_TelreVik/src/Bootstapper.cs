@@ -17,7 +17,7 @@ using System.Windows.Controls.Primitives;
 using WELVAVEX.Client.Contract;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.EventArgs;
 using System.Linq;
@@ -65,7 +65,7 @@ namespace TelreVik
             base.InitializeShell();
 
             //初始化窗口管理器
-            LD.ClientPlugin.WindowShower.Instance.Init();
+            WELVAVEX.ClientPlugin.WindowShower.Instance.Init();
 
             // Captured on the UI thread so Lock and Connect_DisEnabled can marshal their window
             // work back here.

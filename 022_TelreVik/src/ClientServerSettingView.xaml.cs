@@ -1,5 +1,5 @@
 using System.Windows;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 namespace TelreVik
 {

@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
 using log4net;
 using WELVAVEX.Client.Commom;

@@ -1,6 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Helper;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -8,7 +8,7 @@ using WELVAVEX.Client.Connection;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.MessageManager;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;

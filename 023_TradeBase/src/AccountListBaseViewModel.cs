@@ -17,7 +17,7 @@ using WELVAVEX.Client.PanKou;
 using Telerik.Windows.Controls.GridView;
 using System.Windows.Input;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 namespace TradeBase
 {

@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;

@@ -24,7 +24,7 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 namespace TradeBase
 {

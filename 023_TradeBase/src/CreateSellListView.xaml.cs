@@ -1,5 +1,5 @@
 using WELVAVEX.Client.Contract.Model;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.Windows;
 
 namespace TradeBase

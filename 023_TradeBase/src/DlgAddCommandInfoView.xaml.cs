@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 
 namespace TradeBase

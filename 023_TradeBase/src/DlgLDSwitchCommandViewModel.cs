@@ -1,5 +1,5 @@
 using WELVAVEX.Client.DataCenter;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows;
 using System.Windows.Input;

@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.Windows;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom;

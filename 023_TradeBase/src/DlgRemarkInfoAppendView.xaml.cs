@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,7 @@
 namespace TradeBase
 {
     using System.Windows.Input;
-    using LD.ClientPlugin;
+    using WELVAVEX.ClientPlugin;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.Mvvm;
 

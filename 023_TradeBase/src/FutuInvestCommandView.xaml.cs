@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.Windows.Controls.Primitives;
 using Spire.Xls;
 using WELVAVEX.Client.DataCenter;
@@ -24,7 +24,7 @@ namespace TradeBase
     /// <summary>
     /// 指令下达视图
     /// </summary>
-    [Export(typeof(LD.ClientPlugin.PluginBase))]
+    [Export(typeof(WELVAVEX.ClientPlugin.PluginBase))]
     [ExportMetadata("PluginName", "FutuInvestCommandView")]
     [ExportMetadata("MenuNo", 0)]
     [PartCreationPolicy(CreationPolicy.NonShared)]

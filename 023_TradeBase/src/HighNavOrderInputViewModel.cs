@@ -19,7 +19,7 @@ using WELVAVEX.Client.GroupTrade.DefGrid;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;

@@ -5,7 +5,7 @@ using System.Text;
 using WELVAVEX.Client.Contract.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin.Core;
+using WELVAVEX.ClientPlugin.Core;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.DC;
 using System.Collections.ObjectModel;
@@ -15,7 +15,7 @@ using System.Windows;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client;
 using WELVAVEX.Client.DataCenter.Data;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter.Contracts.RealtimeBigData.Model;
@@ -812,7 +812,7 @@ namespace TradeBase
                 AccountViewModel.SetViewQty();
                 Model.MultiTradeCalculateParam(AccountViewModel.Accounts, _calcParam);
 
-                LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
+                WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
 
                 IsBusy = false;
             }));

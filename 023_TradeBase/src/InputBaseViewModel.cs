@@ -8,7 +8,7 @@ using WELVAVEX.Client.Commom.Mvvm;
 using WELVAVEX.Client.Contract.Modlue.DataBase;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo.Model;
 using Microsoft.Practices.Prism.Commands;
@@ -25,7 +25,7 @@ using WELVAVEX.Client.Commom.Model;
 
 namespace TradeBase
 {
-    public class InputBaseViewModel : LD.ClientPlugin.ViewModelBase, IQuotaCallBack
+    public class InputBaseViewModel : WELVAVEX.ClientPlugin.ViewModelBase, IQuotaCallBack
     {
         /// <summary>
         /// 数量测算命令

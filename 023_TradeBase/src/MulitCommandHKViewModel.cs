@@ -18,7 +18,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter.Data;
 using Telerik.Windows.Controls.GridView;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;

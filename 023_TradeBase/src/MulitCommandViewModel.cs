@@ -708,7 +708,7 @@ namespace TradeBase
 
                 Model.MultiTradeCalculateParam(AccountViewModel.Accounts, _calcParam);
 
-                LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
+                WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
 
                 IsBusy = false;
             });

@@ -1480,7 +1480,7 @@ namespace TradeBase
                 // Parameters are recomputed from the final quantities, after any trimming, so the
                 // displayed ratios match what will be sent.
                 Model.MultiTradeCalculateParam(AccountViewModel.Accounts, _calcParam);
-                LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, this.PluginID, this.AccountViewModel);
+                WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, this.PluginID, this.AccountViewModel);
             }));
             base.DoCalcQty();
         }

@@ -1523,7 +1523,7 @@ namespace TradeBase
                 this.AccountViewModel.SetViewQty();
                 Model.MultiTradeCalculateParam(this.AccountViewModel.Accounts, _calcParam);
 
-                LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, this.AccountViewModel);
+                WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, this.AccountViewModel);
             });
         }
         private void DoCalcQtyInSqr()

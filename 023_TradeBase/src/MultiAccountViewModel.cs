@@ -8,7 +8,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.Print;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
@@ -819,12 +819,12 @@ namespace TradeBase
         {
             OnPosiOrCapitalChanged?.Invoke();
             //数据显示刷新
-            LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, this.PluginID, this);
+            WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, this.PluginID, this);
         }
 
         public override void OnAccountChanged()
         {
-            LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, this.PluginID, this);
+            WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, this.PluginID, this);
         }
 
         public override void OnAccountGroupsChanged()

@@ -1,6 +1,6 @@
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows.Input;

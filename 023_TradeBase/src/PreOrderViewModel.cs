@@ -14,7 +14,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util.Converters;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 
 #endregion

@@ -4,7 +4,7 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

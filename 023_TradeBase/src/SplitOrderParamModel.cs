@@ -12,7 +12,7 @@ using WELVAVEX.Client.Commom.PubEvents;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -32,7 +32,7 @@ using System.Windows.Forms;
 
 namespace TradeBase
 {
-    public class SplitOrderParamModel : LD.ClientPlugin.LDViewModelBase
+    public class SplitOrderParamModel : WELVAVEX.ClientPlugin.LDViewModelBase
     {
         private WELVAVEX.Client.DataCenter.SetupTemplateModel LocalConfig;
         private WELVAVEX.Client.DataCenter.Data.CodeInfo StockCode;

@@ -6,7 +6,7 @@ using WELVAVEX.Client.Commom.ViewModel;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.Publish;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using LD.LDsdkDefineEx;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.ObjectModel;

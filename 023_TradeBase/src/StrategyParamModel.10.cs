@@ -19,7 +19,7 @@ using System.Data;
 using WELVAVEX.Client.Contract.Model;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter.DC;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using DateUtil = WELVAVEX.Client.DataCenter.DateUtil;
 
 namespace TradeBase

@@ -17,7 +17,7 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo.AccountCommandHandle.TradeData;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Util.Converters;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

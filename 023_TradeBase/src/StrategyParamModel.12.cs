@@ -6,7 +6,7 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Models;
 using WELVAVEX.Client.PanKou.BaseClass.Plan;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Contract.Enum;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;

@@ -30,7 +30,7 @@ using WELVAVEX.Client.TradingUserControl;
 using KBEstimate.Estimate;
 using WELVAVEX.Client.Util.Localization.Language;
 using WELVAVEX.Client.PlugInInterface;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.Service;
 using System.Security.AccessControl;
 using System.Collections.Concurrent;

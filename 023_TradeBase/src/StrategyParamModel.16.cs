@@ -11,7 +11,7 @@ using System.Text;
 
 namespace TradeBase
 {
-    public partial class StrategyParamModel : LD.ClientPlugin.LDViewModelBase
+    public partial class StrategyParamModel : WELVAVEX.ClientPlugin.LDViewModelBase
     {
         private bool GetDiffParticipationRateStock(IEnumerable<OrderInfo> orderList, ref bool tipsShow, ref string stockNameStr, ref bool? result)
         {

@@ -20,7 +20,7 @@ using WELVAVEX.Client.Etrade.ViewModel;
 using WELVAVEX.Client.Etrade.HKSzse;
 using WELVAVEX.Client.Etrade.OrderQueryUI;
 using WELVAVEX.Client.SetParamDlg;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Input;
 using WELVAVEX.Client.PanKou;

@@ -10,7 +10,7 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism.Mvvm;
 

@@ -11,7 +11,7 @@ using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System;
 using System.Linq;
 using WELVAVEX.Client.GroupTrade;

@@ -6,7 +6,7 @@ using System.Windows;
 
 using WELVAVEX.Client.DataCenter.LocalConfig;
 using Microsoft.Practices.Prism.PubSubEvents;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Common;

@@ -5,7 +5,7 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.SetParamDlg;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.Windows.Threading;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.Commom.Event;

@@ -9,7 +9,7 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Util.Converters;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

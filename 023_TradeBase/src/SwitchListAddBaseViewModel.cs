@@ -16,7 +16,7 @@ using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Data.Request;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Commom;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Controls.MultiComboBox;
 using WELVAVEX.Client.Commom.Extensions;
 namespace TradeBase

@@ -1,7 +1,7 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using LD.Compatible.Client.Trade.Account;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;

@@ -21,11 +21,11 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.Controls;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 namespace TradeBase
 {
-    public class SwitchOrderBaseViewModel : LD.ClientPlugin.ViewModelBase
+    public class SwitchOrderBaseViewModel : WELVAVEX.ClientPlugin.ViewModelBase
     {
         protected int _dir = 0;
         protected WELVAVEX.Client.DataCenter.ConfigType _configType;

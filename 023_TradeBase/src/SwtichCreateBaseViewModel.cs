@@ -25,7 +25,7 @@ using WELVAVEX.Client.IndexExecute.Context;
 using WELVAVEX.Client.Parameter;
 using WELVAVEX.Client.PortfolioTrading.Common;
 using WELVAVEX.Client.SetParamDlg;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;
 using Spire.Xls;

@@ -12,7 +12,7 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.Microscope.Util;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using LD.Components;
 using Microsoft.Practices.Prism.Commands;
 using System;

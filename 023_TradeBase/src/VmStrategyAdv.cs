@@ -9,7 +9,7 @@ using WELVAVEX.Client.DataCenter.Collector;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;

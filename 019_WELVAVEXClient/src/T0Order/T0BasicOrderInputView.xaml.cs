@@ -4,7 +4,7 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.SetParamDlg;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Resources;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Input;
 using WELVAVEX.Client.Contract.Interface;
 using WELVAVEX.Client.Commom.Enums;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
@@ -168,7 +168,7 @@ namespace TradeBase.BaseInfo
                     }
                     addList.Add(item);
                     item.AddEventHandler(AccountEventType.IsSelectEvent, OnAccountSelected);
-                    LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, this);
+                    WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, this);
                 }
                 else
                 {

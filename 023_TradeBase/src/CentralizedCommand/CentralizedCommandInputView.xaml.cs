@@ -8,7 +8,7 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.Util;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

@@ -26,7 +26,7 @@ namespace TradeBase.CentralizedOrder
     using TradeBase.StrategyStopPrice;
     using WELVAVEX.Client.Plugin.StrategyStop;
     using WELVAVEX.Client.PanKou;
-    using LD.ClientPlugin;
+    using WELVAVEX.ClientPlugin;
     using System.ComponentModel.Composition;
     using WELVAVEX.Client.MessageManager;
     using Telerik.Windows.Controls.GridView;
@@ -37,7 +37,7 @@ namespace TradeBase.CentralizedOrder
     /// <summary>
     /// CentralizedOrderInputView.xaml 的交互逻辑
     /// </summary>
-    [Export(typeof(LD.ClientPlugin.PluginBase))]
+    [Export(typeof(WELVAVEX.ClientPlugin.PluginBase))]
     [ExportMetadata("PluginName", "CentralizedOrderInputView")]
     [ExportMetadata("MenuNo", 0)]
     [PartCreationPolicy(CreationPolicy.NonShared)]
@@ -1248,7 +1248,7 @@ namespace TradeBase.CentralizedOrder
             PluginBase.SelectStockCode(
                 sender,
                 e,
-                (int)LD.ClientPlugin.SelectStockType.All);
+                (int)WELVAVEX.ClientPlugin.SelectStockType.All);
 
             if (e.Key == Key.Return)
             {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 namespace TradeBase.CommandExe
 {

@@ -8,7 +8,7 @@ using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.BaseInfo;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.MessageManager;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.Threading;
 using Telerik.Windows.Controls.Navigation;
 

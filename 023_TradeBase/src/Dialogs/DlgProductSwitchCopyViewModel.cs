@@ -1,6 +1,6 @@
 using WELVAVEX.Client.Commom.Controls.MultiComboBox;
 using WELVAVEX.Client.DataCenter;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows;

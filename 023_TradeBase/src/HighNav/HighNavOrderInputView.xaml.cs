@@ -14,7 +14,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;

@@ -2,7 +2,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.GridViewPlugin;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using System.ComponentModel.Composition;
 using System.Windows;

@@ -3,7 +3,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.PubSubAggregator.DataType;
 using WELVAVEX.Client.GridViewPlugin;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.WPF;

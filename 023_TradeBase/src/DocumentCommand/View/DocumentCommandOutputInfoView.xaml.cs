@@ -1,5 +1,5 @@
 using WELVAVEX.Client.Commom;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter;

@@ -1,5 +1,5 @@
 using WELVAVEX.Client.Commom;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 
 namespace TradeBase.DocumentCommand.View

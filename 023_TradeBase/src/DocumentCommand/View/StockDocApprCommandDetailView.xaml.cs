@@ -3,7 +3,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.GridViewPlugin;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 
 namespace TradeBase.DocumentCommand.View

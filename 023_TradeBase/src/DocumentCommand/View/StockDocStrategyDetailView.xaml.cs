@@ -2,7 +2,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Plugin.Controls;
 using WELVAVEX.Client.GridViewPlugin;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using TradeBase.DocumentCommand.ViewModel;
 

@@ -21,7 +21,7 @@ using WELVAVEX.Client.DataCenter.TimerTick;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using TradeBase.DocumentCommand.EventArg;
 using TradeBase.DocumentCommand.Model;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.Client.CommonView.AccountsGrid;
 using WELVAVEX.Client.PanKou;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using TradeBase.Basic;
 using System.Windows.Input;
 using WELVAVEX.Client.Contract;

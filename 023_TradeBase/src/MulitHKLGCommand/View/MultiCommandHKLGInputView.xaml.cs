@@ -6,7 +6,7 @@ using Telerik.Windows.Controls;
 using TradeBase.MulitHKLGCommand.ViewModel;
 using Telerik.Windows.Data;
 using System.ComponentModel.Composition;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 

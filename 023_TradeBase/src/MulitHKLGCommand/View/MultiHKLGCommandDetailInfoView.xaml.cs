@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.GridViewPlugin;

@@ -760,7 +760,7 @@ namespace TradeBase.MulitHKLGCommand.ViewModel
                 //平仓数量处理
                 Model.MultiTradeCalculateParam(AccountViewModel.Accounts, _calcParam);
 
-                LD.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
+                WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
             });
         }
 

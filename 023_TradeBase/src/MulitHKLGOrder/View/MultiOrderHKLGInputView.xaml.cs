@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.MetaDataName;
 using WELVAVEX.Client.Commom.EntityEnum;

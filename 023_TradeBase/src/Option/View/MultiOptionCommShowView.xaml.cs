@@ -1,6 +1,6 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,7 @@
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.GridViewPlugin;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,7 +6,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom;
 using System.ComponentModel.Composition;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.Contract;
 

@@ -10,7 +10,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using System.ComponentModel.Composition;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.Contract;
 using Microsoft.Practices.Prism.PubSubEvents;

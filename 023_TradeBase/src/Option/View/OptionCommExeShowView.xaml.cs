@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.GridViewPlugin;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls.GridView;
 using TradeBase.Option.Model;
 #endregion

@@ -6,7 +6,7 @@ namespace TradeBase.ProductSwitchNewTrade.View
     using WELVAVEX.Client.DataCenter;
     using WELVAVEX.Client.DataCenter.PubSubAggregator;
     using WELVAVEX.Client.GridViewPlugin;
-    using LD.ClientPlugin;
+    using WELVAVEX.ClientPlugin;
     using System.Windows.Controls;
     using TradeBase.ProductSwitchNewTrade.ViewModel;
 

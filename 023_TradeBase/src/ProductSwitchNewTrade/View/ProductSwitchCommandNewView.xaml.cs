@@ -12,7 +12,7 @@ namespace TradeBase.ProductSwitchNewTrade.View
     using WELVAVEX.Client.DataCenter.PubSubAggregator;
     using WELVAVEX.Client.MessageManager;
     using WELVAVEX.Client.Util.Common;
-    using LD.ClientPlugin;
+    using WELVAVEX.ClientPlugin;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Telerik.Windows.Controls;
     using TradeBase.ProductSwitchNewTrade.ViewModel;

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Common;
 using TradeBase.ProductSwitchNewTrade.ViewModel;

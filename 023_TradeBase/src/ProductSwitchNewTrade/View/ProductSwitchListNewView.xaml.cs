@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.Client.Contract.Trade;
 using WELVAVEX.Client.DataCenter.Common.Models;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using TradeBase.ProductSwitchNewTrade.ViewModel;
 

@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using TradeBase.ProductSwitchNewTrade.ViewModel;
 
 namespace TradeBase.ProductSwitchNewTrade.View

@@ -25,7 +25,7 @@ using Telerik.Windows.Controls;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {
-    public class ProductSwitchCommandPreViewModel : LD.ClientPlugin.LDWindowViewModel
+    public class ProductSwitchCommandPreViewModel : WELVAVEX.ClientPlugin.LDWindowViewModel
     {
         private ProductSwitchNewParam param;
 

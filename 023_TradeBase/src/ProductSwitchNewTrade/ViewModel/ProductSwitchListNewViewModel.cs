@@ -3,7 +3,7 @@ using WELVAVEX.Client.Commom.Domain;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using TradeBase.BaseInfo;
 using TradeBase.Dialogs;
 using TradeBase.Event;

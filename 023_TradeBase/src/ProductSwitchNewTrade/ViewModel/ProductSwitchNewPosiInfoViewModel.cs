@@ -25,7 +25,7 @@ using TradeBase.ProductSwitchNewTrade.Model;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {
-	public class ProductSwitchNewPosiInfoViewModel : LD.ClientPlugin.ViewModelBase
+	public class ProductSwitchNewPosiInfoViewModel : WELVAVEX.ClientPlugin.ViewModelBase
 	{
 		private ProductSwitchNewModel Model = new ProductSwitchNewModel();
 

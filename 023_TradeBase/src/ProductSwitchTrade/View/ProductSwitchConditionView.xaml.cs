@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 
 
 namespace TradeBase.ProductSwitchTrade.View

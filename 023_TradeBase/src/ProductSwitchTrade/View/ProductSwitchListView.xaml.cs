@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using TradeBase.ProductSwitchTrade.ViewModel;
 
 namespace TradeBase.ProductSwitchTrade.View

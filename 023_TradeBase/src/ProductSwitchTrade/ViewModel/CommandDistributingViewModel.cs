@@ -5,7 +5,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.MessageManager;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

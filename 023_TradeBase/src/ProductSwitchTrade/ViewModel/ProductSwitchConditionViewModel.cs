@@ -2,7 +2,7 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data.Basket;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

@@ -1,4 +1,4 @@
-using LD.ClientPlugin;
+using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,7 +20,7 @@ namespace TradeBase.StockGroupTrade.View
     [Export(typeof(PluginBase))]
     [ExportMetadata("PluginName", "StockGroupTradeView")]
     [ExportMetadata("MenuNo", 0)]
-    public partial class StockGroupTradeView : LD.ClientPlugin.PluginBase
+    public partial class StockGroupTradeView : WELVAVEX.ClientPlugin.PluginBase
     {
         public StockGroupTradeView()
         {
