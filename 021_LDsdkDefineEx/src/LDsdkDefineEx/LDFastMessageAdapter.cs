@@ -7,7 +7,7 @@ namespace LDsdkDefineEx;
 /// Because it inherits LDRecordAdapter, it carries both a Record pointer and this FastMessage
 /// pointer.
 /// </summary>
-public class LDFastMessageAdapter : LDRecordAdapter
+public partial class LDFastMessageAdapter : LDRecordAdapter
 {
 	public unsafe IFastMessage* FastMessage;
 }

@@ -6,7 +6,7 @@ namespace LDsdkDefineEx
 	/// <summary>
 	/// It wraps a raw IGroup pointer; the adapter only holds the pointer and does not free it.
 	/// </summary>
-	public class LDGroupAdapter : LDUnKnownAdapter
+	public partial class LDGroupAdapter : LDUnKnownAdapter
 	{
 		public unsafe IGroup* ld;
 	}

@@ -6,7 +6,7 @@ namespace LDsdkDefineEx;
 /// <summary>
 /// It holds a raw IRecord pointer, which the adapter itself never frees.
 /// </summary>
-public class LDRecordAdapter : LDUnKnownAdapter
+public partial class LDRecordAdapter : LDUnKnownAdapter
 {
 	public unsafe IRecord* Record;
 }

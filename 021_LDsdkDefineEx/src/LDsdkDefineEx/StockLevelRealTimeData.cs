@@ -1,0 +1,34 @@
+namespace LDsdkDefineEx;
+
+/// <summary>
+/// One stock quote of the market feed. Prices are integers scaled by PriceUnit (100500 with a
+/// PriceUnit of 1000 is 100.5); Decimal is the number of price decimals to show.
+/// </summary>
+public class StockLevelRealTimeData
+{
+    public int PriceUnit;
+    public int Decimal;
+    public int PrevClose;
+    public int NewPrice;
+    public int AvgPrice;
+    public int UpPrice;
+    public int DownPrice;
+    public int BuyPrice1;
+    public int BuyPrice2;
+    public int BuyPrice3;
+    public int BuyPrice4;
+    public int BuyPrice5;
+    public int SellPrice1;
+    public int SellPrice2;
+    public int SellPrice3;
+    public int SellPrice4;
+    public int SellPrice5;
+    /// <summary>
+    /// Traded volume so far; unchanged between two quotes means nothing was traded.
+    /// </summary>
+    public uint Total;
+    /// <summary>
+    /// Quote time; a smaller value than the last one is an older quote.
+    /// </summary>
+    public uint TimeTick;
+}
