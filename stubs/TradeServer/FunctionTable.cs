@@ -1,0 +1,109 @@
+// Stand-in for the trading server (not available here): answers TelreVik's requests, written from its callers.
+// The handler table (functions.txt) and the operators (operators.txt).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace TradeServer
+{
+    internal sealed class FunctionEntry
+    {
+        public string FunctionId;
+        public string Kind;
+        public string Store;
+        /// <summary>
+        /// login: operator tag, password tag; create: id tag (optional); modify/delete: key tag.
+        /// </summary>
+        public int[] Tags;
+    }
+
+    internal sealed class FunctionTable
+    {
+        private readonly Dictionary<string, FunctionEntry> entries = new Dictionary<string, FunctionEntry>(StringComparer.OrdinalIgnoreCase);
+
+        public readonly HashSet<int> CommonTags = new HashSet<int>();
+
+        public static FunctionTable Load(string path)
+        {
+            FunctionTable table = new FunctionTable();
+            foreach (string[] words in ReadLines(path))
+            {
+                if (words[0] == "common")
+                {
+                    foreach (string word in words.Skip(1))
+                    {
+                        table.CommonTags.Add(ParseTag(word, path));
+                    }
+                    continue;
+                }
+                if (words.Length < 2)
+                {
+                    throw new InvalidDataException(path + ": no kind for " + words[0]);
+                }
+                FunctionEntry entry = new FunctionEntry { FunctionId = words[0], Kind = words[1].ToLowerInvariant() };
+                switch (entry.Kind)
+                {
+                    case "login":
+                        entry.Tags = words.Skip(2).Select(w => ParseTag(w, path)).ToArray();
+                        Require(entry, entry.Tags.Length == 2, path);
+                        break;
+                    case "query":
+                    case "create":
+                    case "modify":
+                    case "delete":
+                        Require(entry, words.Length >= 3, path);
+                        entry.Store = words[2];
+                        entry.Tags = words.Skip(3).Select(w => ParseTag(w, path)).ToArray();
+                        Require(entry, entry.Kind == "query" ? entry.Tags.Length == 0
+                            : entry.Kind == "create" ? entry.Tags.Length <= 1 : entry.Tags.Length == 1, path);
+                        break;
+                    default:
+                        throw new InvalidDataException(path + ": unknown kind " + words[1]);
+                }
+                table.entries[entry.FunctionId] = entry;
+            }
+            return table;
+        }
+
+        public FunctionEntry Find(string functionId)
+        {
+            FunctionEntry entry;
+            return functionId != null && entries.TryGetValue(functionId, out entry) ? entry : null;
+        }
+
+        /// <summary>
+        /// The non-empty, non-comment lines of a data file, split at white space.
+        /// </summary>
+        public static IEnumerable<string[]> ReadLines(string path)
+        {
+            foreach (string raw in File.ReadAllLines(path))
+            {
+                string line = raw.Trim();
+                if (line.Length > 0 && !line.StartsWith("#"))
+                {
+                    yield return line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                }
+            }
+        }
+
+        private static int ParseTag(string word, string path)
+        {
+            int tag;
+            if (!int.TryParse(word, NumberStyles.Integer, CultureInfo.InvariantCulture, out tag))
+            {
+                throw new InvalidDataException(path + ": not a tag: " + word);
+            }
+            return tag;
+        }
+
+        private static void Require(FunctionEntry entry, bool ok, string path)
+        {
+            if (!ok)
+            {
+                throw new InvalidDataException(path + ": wrong arguments for " + entry.FunctionId + " " + entry.Kind);
+            }
+        }
+    }
+}

@@ -1,0 +1,124 @@
+// Stand-in for the trading server (not available here): answers TelreVik's requests, written from its callers.
+// What the requests create, kept in memory by store name, and the queries over it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LDsdk;
+using MelviZo;
+
+namespace TradeServer
+{
+    internal sealed class RowStore
+    {
+        private readonly object sync = new object();
+        private readonly Dictionary<string, List<Record>> stores = new Dictionary<string, List<Record>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, long> lastIds = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Keeps the request fields (less the common ones) as a new row; a new id goes into idTag.
+        /// Returns a copy of the row.
+        /// </summary>
+        public Record Create(string store, Record request, ISet<int> common, int idTag)
+        {
+            Record row = Copy(request, common);
+            lock (sync)
+            {
+                if (idTag > 0)
+                {
+                    long id;
+                    lastIds.TryGetValue(store, out id);
+                    lastIds[store] = ++id;
+                    row.Set(idTag, LDSdkTag.TypeInt64, id);
+                }
+                Rows(store).Add(row);
+                return row.Clone();
+            }
+        }
+
+        /// <summary>
+        /// Copies of the rows that every filtering field of the request matches.
+        /// </summary>
+        public List<Record> Query(string store, Record request, ISet<int> common)
+        {
+            lock (sync)
+            {
+                return Rows(store).Where(row => Matches(row, request, common)).Select(row => row.Clone()).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Writes the request fields into the rows whose keyTag equals the request's; returns
+        /// copies of the changed rows.
+        /// </summary>
+        public List<Record> Modify(string store, Record request, ISet<int> common, int keyTag)
+        {
+            string key = request.ToText(keyTag);
+            lock (sync)
+            {
+                List<Record> changed = Rows(store).Where(row => row.ToText(keyTag) == key).ToList();
+                foreach (Record row in changed)
+                {
+                    foreach (KeyValuePair<int, Field> field in Copy(request, common).Fields)
+                    {
+                        row.Fields[field.Key] = field.Value;
+                    }
+                }
+                return changed.Select(row => row.Clone()).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Drops the rows whose keyTag equals the request's; returns how many.
+        /// </summary>
+        public int Delete(string store, Record request, int keyTag)
+        {
+            string key = request.ToText(keyTag);
+            lock (sync)
+            {
+                return Rows(store).RemoveAll(row => row.ToText(keyTag) == key);
+            }
+        }
+
+        private List<Record> Rows(string store)
+        {
+            List<Record> rows;
+            if (!stores.TryGetValue(store, out rows))
+            {
+                rows = new List<Record>();
+                stores[store] = rows;
+            }
+            return rows;
+        }
+
+        private static Record Copy(Record request, ISet<int> common)
+        {
+            Record copy = request.Clone();
+            foreach (int tag in common)
+            {
+                copy.Fields.Remove(tag);
+            }
+            return copy;
+        }
+
+        private static bool Matches(Record row, Record request, ISet<int> common)
+        {
+            foreach (KeyValuePair<int, Field> field in request.Fields)
+            {
+                if (common.Contains(field.Key) || field.Value.Value is Group || !row.Fields.ContainsKey(field.Key))
+                {
+                    continue;
+                }
+                string wanted = request.ToText(field.Key);
+                if (wanted.Length == 0 || wanted == "0")
+                {
+                    continue;
+                }
+                if (row.ToText(field.Key) != wanted)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}
