@@ -95,12 +95,9 @@ namespace TradeServer
                     new Thread(Serve) { IsBackground = true, Name = "TradeServer client" }.Start(client);
                 }
             }
-            catch (SocketException)
+            catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException || ex is InvalidOperationException)
             {
                 // Stop closed the listener.
-            }
-            catch (ObjectDisposedException)
-            {
             }
         }
 
@@ -117,11 +114,9 @@ namespace TradeServer
                     stream.Write(frame, 0, frame.Length);
                 }
             }
-            catch (IOException)
+            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
             {
-            }
-            catch (ObjectDisposedException)
-            {
+                // The client went away, or Stop closed it.
             }
             finally
             {
