@@ -1,0 +1,46 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls, not available here): only the members that TelreVik calls, written from its callers.
+using System;
+using System.Collections;
+using System.Windows;
+
+namespace Telerik.Windows
+{
+    /// <summary>
+    /// The arguments of the routed events of these controls.
+    /// </summary>
+    public class RadRoutedEventArgs : RoutedEventArgs
+    {
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>
+    /// How a column is sorted.
+    /// </summary>
+    public enum SortingState
+    {
+        None,
+        Ascending,
+        Descending,
+    }
+
+    /// <summary>
+    /// Raised before a selection changes: the items that are to join and leave it; Cancel keeps the
+    /// selection as it was.
+    /// </summary>
+    public class SelectionChangingEventArgs : EventArgs
+    {
+        public SelectionChangingEventArgs(IList removedItems, IList addedItems)
+        {
+            this.RemovedItems = removedItems;
+            this.AddedItems = addedItems;
+        }
+
+        public IList AddedItems { get; }
+
+        public IList RemovedItems { get; }
+
+        public bool Cancel { get; set; }
+    }
+}

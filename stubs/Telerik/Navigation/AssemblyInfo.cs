@@ -1,0 +1,4 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Navigation, not available here): only the members that TelreVik calls, written from its callers.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]
