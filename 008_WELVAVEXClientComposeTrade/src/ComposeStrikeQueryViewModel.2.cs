@@ -21,7 +21,7 @@ using Timer = System.Timers.Timer;
 
 namespace WELVAVEX.Client.ComposeTrade
 {
-    public class ComposeStrikeQueryViewModel : LDViewModelBase
+    public partial class ComposeStrikeQueryViewModel : LDViewModelBase
     {
         private int sendTime;
         private int pd_no=0;
@@ -34,11 +34,6 @@ namespace WELVAVEX.Client.ComposeTrade
         private string tempSelStrikeNo = "";
         private bool IsAccountGroupInfoUpdate;
         private bool IsAccountUpdate;
-        public ComposeStrikeQueryViewModel()
-        {
-            this.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ComposeStrikeQueryViewModel_PropertyChanged);
-        }
-
         void ComposeStrikeQueryViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Every change of the selected total republishes the detail event.
@@ -116,6 +111,7 @@ namespace WELVAVEX.Client.ComposeTrade
             {
                 _AccountGroupInfos = new ObservableCollection<AccountGroupInfoModel>();
             }
+            AddAndRemoveTrader();
         }
 
         private void pTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -1358,6 +1354,14 @@ namespace WELVAVEX.Client.ComposeTrade
             // Delegate equality removes one matching subscription, so one handler may remain
             // subscribed.
             this.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(ComposeStrikeQueryViewModel_PropertyChanged);
+            if (AccountList != null)
+            {
+                AccountList.Clear();
+            }
+            if (ComposeStrikeList != null)
+            {
+                ComposeStrikeList.Clear();
+            }
             base.UnInit();
 
         }

@@ -19,13 +19,6 @@ namespace WELVAVEX.Client.ComposeTrade
         //账号列表
         private ObservableCollection<TraderEntity> _AccountList = new ObservableCollection<TraderEntity>();
 
-        /// <summary>
-        /// Both dates are nullable, so an unset range stays null.
-        /// </summary>
-        private DateTime? _BeginDate;
-
-        private DateTime? _EndDate;
-
         //选择账号
         private string _SelectAccount;
 
@@ -41,18 +34,6 @@ namespace WELVAVEX.Client.ComposeTrade
             set { SetProperty(ref _AccountList, value); }
         }
 
-        public DateTime? BeginDate
-        {
-            get { return _BeginDate; }
-            set { SetProperty(ref _BeginDate, value); }
-        }
-
-        public DateTime? EndDate
-        {
-            get { return _EndDate; }
-            set { SetProperty(ref _EndDate, value); }
-        }
-
         public string SelectAccount
         {
             get { return _SelectAccount; }
@@ -66,6 +47,7 @@ namespace WELVAVEX.Client.ComposeTrade
 
         public ComposeStrikeQueryViewModel()
         {
+            this.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ComposeStrikeQueryViewModel_PropertyChanged);
             EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<SelectTraderEventArg>>()
                 .Subscribe(DoSelectTraderEvent);
         }
@@ -83,26 +65,6 @@ namespace WELVAVEX.Client.ComposeTrade
             }
         }
 
-        /// <summary>
-        /// Hides the base Init, so only a call through this type reaches the trader refresh.
-        /// </summary>
-        public new void Init()
-        {
-            AddAndRemoveTrader();
-        }
-
-        public override void UnInit()
-        {
-            if (AccountList != null)
-            {
-                AccountList.Clear();
-            }
-            if (ComposeStrikeList != null)
-            {
-                ComposeStrikeList.Clear();
-            }
-            base.UnInit();
-        }
         /// <summary>
         /// 重置账户列表
         /// </summary>

@@ -14,47 +14,8 @@ using System.Timers;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {
-    public class MultiFutuCommandInputViewModel : AccountArea, IQuotaCallBack
+    public partial class MultiFutuCommandInputViewModel : AccountArea, IQuotaCallBack
     {
-        private AccountGroupInfoModel accountGroupInfo;
-        private System.Timers.Timer timer;
-        private bool isLoaded = false;
-        private bool _IsLockQtyType = false;
-        private OrderQtyTypeInfo qtyTypeInfo = null;
-        private OrderQtyTypeInfo allotTypeInfo = null;
-
-        public ObservableCollection<AccountGroupInfoModel> AccountGroupInfos { get; set; }
-
-        public AccountGroupInfoModel AccountGroupInfo { get; set; }
-
-        /// <summary>
-        /// 是否锁定分仓类型
-        /// </summary>
-        public bool IsLockAllot { get; set; }
-        
-        #region 数量使用方式
-
-        public ObservableCollection<OrderQtyTypeInfo> QtyTypeInfos { get; set; }
-
-        public OrderQtyTypeInfo QtyTypeInfo { get; set; }
-
-        public ObservableCollection<OrderQtyTypeInfo> AllotTypeInfos { get; set; }
-
-        public OrderQtyTypeInfo AllotTypeInfo { get; set; }
-
-        #endregion 数量使用方式
-
-        #region 操作员
-
-        public ObservableCollection<OperatorInfoModel> OperatorInfos { get; set; }
-
-        public OperatorInfoModel OperatorInfo { get; set; } 
-
-        #endregion 操作员
-
-        SetupTemplateModel st;
-        ConfigType configtype;
-
         public void GroupSetAccounts(AccountGroupInfoModel value)
         {
             // The timer is stopped first so no tick recalculates amounts while Accounts is being
@@ -698,40 +659,5 @@ namespace WELVAVEX.Client.MultiAccountOrder
             }
             GetUnitGroupInfos();
         }
-
-        #region 是否选择买卖类型平开今属性
-    
-
-        /// <summary>
-        /// 是否选中首选买开
-        /// </summary>
-        public bool IsSelectBuyOpen { get; set; }
-
-        /// <summary>
-        /// 是否选中首选买平
-        /// </summary>
-        public bool IsSelectBuyClose { get; set; }
-
-        /// <summary>
-        /// 是否选中首选买平今
-        /// </summary>
-        public bool IsSelectBuyCloseToday { get; set; }
-
-        /// <summary>
-        /// 是否选中首选卖开
-        /// </summary>
-        public bool IsSelectSellOpen { get; set; }
-
-        /// <summary>
-        /// 是否选中首选卖平
-        /// </summary>
-        public bool IsSelectSellClose { get; set; }
-
-        /// <summary>
-        /// 是否选中首选卖平今
-        /// </summary>
-        public bool IsSelectSellCloseToday { get; set; }
-
-        #endregion
     }
 }

@@ -865,32 +865,15 @@ namespace WELVAVEX.Client.MultiAccountOrder
         private OrderQtyTypeInfo allotTypeInfo;
 
         /// <summary>
-        /// 是否显示分配
-        /// </summary>
-        private bool isShowAllot = false;
-
-        /// <summary>
         /// 委托方式
         /// </summary>
         private OrderQtyTypeInfo selectInvestmentType;//投机
-
-        /// <summary>
-        /// 碎片分块 标识
-        /// </summary>
-        private string _DFKRadioButtonGroupName;
 
         /// <summary>
         /// 客户端需要初始化的账户数量
         /// </summary>
         private int InitAccountSum = 0;
         private int InitAccountCount = 0;
-
-        /// <summary>
-        /// 委托发送计数
-        /// </summary>
-        private int suceessCount;
-        private int failCount;
-        private int totalSendCount;
 
         /// <summary>
         /// 合约信息   用于委托状态对应合约显示

@@ -677,8 +677,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
         private TradeBase.PreOrderViewModel preOrderViewModel = new PreOrderViewModel();
 
-        private int InitAccountSum;
-        private int InitAccountCount;
         /// <summary>
         /// 成功笔数
         /// </summary>

@@ -306,15 +306,6 @@ namespace WELVAVEX.Client.Rzrq
             TotalAccountCount = accountCount;
         }
 
-        private struct paraStruct
-        {
-            public bool? allselect;
-
-            public bool initiative;
-
-            public bool operatorfilter;
-        }
-
         private void SetParameter()
         {
             if (QtyTypeInfo == null)

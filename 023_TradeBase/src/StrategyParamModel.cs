@@ -1028,11 +1028,6 @@ namespace TradeBase
 
         #region 通用 
 
-        #region JnStrategyNo
-        private bool _JnStrategyNoVisiablity;
-
-        private string _JnStrategyNo;
-        #endregion
 
 
         #region 委托时间
@@ -1103,13 +1098,6 @@ namespace TradeBase
 
 
 
-        private bool _GeneralRelativePriceLimitVisiablity;
-
-        private OrderQtyTypeInfo _selectedGeneralLimit;
-        private bool _IsNormalCommand;
-        private bool _IsArithmeticTradeCommand;
-
-        private OrderQtyTypeInfo _selectedGeneralLimitOffset;
         #endregion
         public System.Action<StrategyBrokerInfoModel> OnStrategyExecBrokerChanged;
         public System.Action OnNeedCalcQty;
@@ -1153,13 +1141,6 @@ namespace TradeBase
         private OrderQtyTypeInfo priceType;
 
         private ObservableCollection<OrderQtyTypeInfo> priceTypes;
-
-        //偏移价格
-        private double? _GeneralOffsetValue;
-
-        private string offsetUnit;
-
-        private int offsetDecimal;
 
         private bool _isCommandLimit;
 
