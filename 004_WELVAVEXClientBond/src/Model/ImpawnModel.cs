@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom;
 using Microsoft.Practices.Prism.Mvvm;
@@ -147,6 +149,34 @@ namespace WELVAVEX.Client.Bond.Model
                 if (item.CanRead && item.CanWrite)
                     item.SetValue(this, item.GetValue(baseinfo, null), null);
             }
+        }
+
+        private List<OperatorInfoModel> operatorList = new List<OperatorInfoModel>();
+        private OperatorInfoModel selectedOperator;
+        private bool needOperator = true;
+        /// <summary>
+        /// 操作员
+        /// </summary>
+        public List<OperatorInfoModel> OperatorList
+        {
+            get { return operatorList; }
+            set { SetProperty(ref operatorList, value); }
+        }
+        /// <summary>
+        /// 指定操作员
+        /// </summary>
+        public OperatorInfoModel SelectedOperator
+        {
+            get { return selectedOperator; }
+            set { SetProperty(ref selectedOperator, value); }
+        }
+        /// <summary>
+        /// 是否需要指定操作员
+        /// </summary>
+        public bool NeedOperator
+        {
+            get { return needOperator; }
+            set { SetProperty(ref needOperator, value); }
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Model;
 using System.Linq;
 using Microsoft.Practices.Prism.Mvvm;
 using WELVAVEX.Client.Contract;
@@ -368,6 +370,34 @@ namespace WELVAVEX.Client.Bond.Model
                 num = stock_code_no - other.stock_code_no;
             }
             return num;
+        }
+
+        private List<OperatorInfoModel> operatorList = new List<OperatorInfoModel>();
+        private OperatorInfoModel selectedOperator;
+        private bool needOperator = true;
+        /// <summary>
+        /// 操作员
+        /// </summary>
+        public List<OperatorInfoModel> OperatorList
+        {
+            get { return operatorList; }
+            set { SetProperty(ref operatorList, value); }
+        }
+        /// <summary>
+        /// 指定操作员
+        /// </summary>
+        public OperatorInfoModel SelectedOperator
+        {
+            get { return selectedOperator; }
+            set { SetProperty(ref selectedOperator, value); }
+        }
+        /// <summary>
+        /// 是否需要指定操作员
+        /// </summary>
+        public bool NeedOperator
+        {
+            get { return needOperator; }
+            set { SetProperty(ref needOperator, value); }
         }
     }
 }
