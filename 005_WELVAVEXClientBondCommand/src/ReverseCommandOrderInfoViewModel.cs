@@ -9,7 +9,6 @@ using WELVAVEX.Client.TradingInfo.Data;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -6,7 +6,6 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.ViewModel;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;

@@ -6,6 +6,7 @@ using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
+using Microsoft.Practices.Prism.PubSubEvents;
 using EventAggregatorHelper = WELVAVEX.Client.Commom.EventAggregatorHelper;
 
 namespace WELVAVEX.Client.GridViewPlugin

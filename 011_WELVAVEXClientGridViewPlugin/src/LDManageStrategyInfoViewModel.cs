@@ -19,8 +19,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.Enums;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;
-using Microsoft.Practices.Prism.Interactivity;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System.Windows;
 using Microsoft.Practices.Prism.Commands;
 

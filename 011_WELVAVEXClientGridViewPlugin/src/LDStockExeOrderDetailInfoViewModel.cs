@@ -15,6 +15,7 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls.DragDrop;
+using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -29,7 +29,6 @@ using WELVAVEX.Client.Rzrq.SymbolCodeInfoProvider;
 using WELVAVEX.Client.Rzrq.ViewModel;
 using WELVAVEX.Client.Util.Helper;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Events;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView.SearchPanel;
 using TradeBase.Interface;

@@ -7,7 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.Publish;
 using WELVAVEX.ClientPlugin;
-using LD.LDsdkDefineEx;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -34,7 +34,6 @@ using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.GroupTrade.Model;
 using CodeData = WELVAVEX.Client.DataCenter.Data.CodeData;
-using Microsoft.Practices.Prism.ViewModel;
 using PosiData = WELVAVEX.Client.DataCenter.Data.PosiData;
 using Attribute = WELVAVEX.Client.Commom.Extensions.Attribute;
 using WELVAVEX.Client.GroupTrade.ViewModel.View;

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using Microsoft.Practices.Prism.ViewModel;
 using WELVAVEX.Client.DataCenter;
 using System.Windows;
 

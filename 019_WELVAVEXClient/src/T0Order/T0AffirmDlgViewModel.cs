@@ -3,7 +3,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Win32;
 using System.ComponentModel.Composition.Hosting;
 using System.Windows;

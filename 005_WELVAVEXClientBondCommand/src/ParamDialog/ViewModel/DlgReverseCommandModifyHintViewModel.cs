@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
-using static LDsdkDefineEx;
+using LDsdkDefineEx;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.GridView;
 using WELVAVEX.Client.DataCenter;

@@ -16,7 +16,6 @@ namespace TradeBase.ProductSwitchNewTrade.View
     using Microsoft.Practices.Prism.PubSubEvents;
     using Telerik.Windows.Controls;
     using TradeBase.ProductSwitchNewTrade.ViewModel;
-    using TradeBaseViewModel;
     using WELVAVEX.Client.Util;
 
     [Export(typeof(PluginBase)), ExportMetadata("PluginName", "ProductSwitchCommandNewView"), ExportMetadata("MenuNo", 0), PartCreationPolicy(CreationPolicy.NonShared)]
