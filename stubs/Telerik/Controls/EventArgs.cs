@@ -26,8 +26,7 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// Raised before a selection changes: the items that are to join and leave it; Cancel keeps the
-    /// selection as it was.
+    /// The items that join and leave a selection as it changes.
     /// </summary>
     public class SelectionChangingEventArgs : EventArgs
     {
@@ -40,7 +39,5 @@ namespace Telerik.Windows.Controls
         public IList AddedItems { get; }
 
         public IList RemovedItems { get; }
-
-        public bool Cancel { get; set; }
     }
 }
