@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Threading;
 using Telerik.Windows.Controls.GridView;
@@ -62,6 +63,15 @@ namespace Telerik.Windows.Controls
         /// Raised as the selection changes, before SelectionChanged.
         /// </summary>
         public event EventHandler<SelectionChangingEventArgs> SelectionChanging;
+
+        /// <summary>
+        /// Raised when a row is selected (WPF's Selector.Selected, bubbling up from the row).
+        /// </summary>
+        public event RoutedEventHandler Selected
+        {
+            add { this.AddHandler(Selector.SelectedEvent, value); }
+            remove { this.RemoveHandler(Selector.SelectedEvent, value); }
+        }
 
         /// <summary>
         /// Raised after a cell's edit is committed or cancelled.
