@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.CodeCenter
+{
+    public enum TransactionRelationType
+    {
+        Buy,
+        FinancingBuy,
+    }
+}

@@ -1,0 +1,15 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Const
+{
+    public partial class DirectionConst
+    {
+        public static string NegativeDir { get; set; }
+        public static string PositiveDir { get; set; }
+        public static string PositiveOMDir { get; set; }
+        public static string PositiveOMDir_1 { get; set; }
+        public static int[] SwitchExeDir { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Const
+{
+    public partial class ViewQuickKeyConstForT0
+    {
+        public static global::WELVAVEX.Client.Commom.Const.ViewQuickKeyConstForT0 Instance { get; set; }
+        public global::WELVAVEX.Client.Commom.Const.ViewQuickKeyModel GetNewQuickKey() { return default; }
+        public void UnRegister(global::System.Windows.Input.Key quickKey) { }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Enums
+{
+    public enum CommandOperKindConstType
+    {
+        CommandExeView,
+        SwitchCommandExeView,
+        UnviewableExeView,
+    }
+}

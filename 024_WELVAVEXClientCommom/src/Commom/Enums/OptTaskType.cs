@@ -1,0 +1,14 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Enums
+{
+    public enum OptTaskType
+    {
+        Daily,
+        EveryDay,
+        Once,
+        ToDoLog,
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.EventArgs
+{
+    public partial class OnParamChangedEventArgs
+    {
+        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
+    }
+}

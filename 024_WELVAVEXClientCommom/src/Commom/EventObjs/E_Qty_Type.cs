@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.EventObjs
+{
+    public enum E_Qty_Type
+    {
+        Amount,
+        Proportion,
+        Volume,
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Exceptions
+{
+    public partial class ReverseRepoData
+    {
+        public double CashCaptDays { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Extensions
+{
+    public enum EnumFutuPriceType
+    {
+        BUYSELLPRICE,
+        NEWPRICE,
+        SELLBUYPRICE,
+    }
+}

@@ -1,0 +1,14 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Extensions
+{
+    public enum EnumSyncType
+    {
+        FUTUEXTENSIONPLANCANCELORDERRESTART,
+        FUTUEXTENSIONPLANCANCELORDERSTOP,
+        FUTUEXTENSIONPLANORDERRESTART,
+        FUTUEXTENSIONPLANORDERSTOP,
+    }
+}

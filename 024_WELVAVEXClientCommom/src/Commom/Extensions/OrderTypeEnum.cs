@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Extensions
+{
+    public enum OrderTypeEnum
+    {
+        ContrcFirstPrice,
+        ContrcSecondPrice,
+    }
+}

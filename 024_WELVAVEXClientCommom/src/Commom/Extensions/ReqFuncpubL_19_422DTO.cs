@@ -1,0 +1,16 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Extensions
+{
+    public partial class ReqFuncpubL_19_422DTO
+    {
+        public ReqFuncpubL_19_422DTO(object commonDTO) { }
+        public dynamic co_no { get; set; }
+        public dynamic CommonDTO { get; set; }
+        public int one_qty { get; set; }
+        public int order_batch_no { get; set; }
+        public int task_no { get; set; }
+    }
+}

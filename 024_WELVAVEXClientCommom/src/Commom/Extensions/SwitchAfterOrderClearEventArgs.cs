@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Extensions
+{
+    public partial class SwitchAfterOrderClearEventArgs
+    {
+        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+    }
+}

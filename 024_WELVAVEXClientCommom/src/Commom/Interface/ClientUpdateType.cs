@@ -1,0 +1,16 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Interface
+{
+    public enum ClientUpdateType
+    {
+        AllRequest,
+        Common,
+        CommonAndCalc,
+        LastPrice,
+        LocalCalc,
+        Normal,
+    }
+}

@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Interface
+{
+    public partial class OrderDir
+    {
+        public static int eDir_Buy { get; set; }
+        public static int eDir_Sell { get; set; }
+    }
+}

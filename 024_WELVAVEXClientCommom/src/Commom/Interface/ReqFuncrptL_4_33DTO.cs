@@ -1,0 +1,15 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Interface
+{
+    public partial class ReqFuncrptL_4_33DTO
+    {
+        public ReqFuncrptL_4_33DTO(object commonDTO) { }
+        public int begin_date { get; set; }
+        public dynamic CommonDTO { get; set; }
+        public int end_date { get; set; }
+        public int IntTag { get; set; }
+    }
+}

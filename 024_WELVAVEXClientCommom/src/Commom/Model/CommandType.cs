@@ -1,0 +1,14 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Model
+{
+    public enum CommandType
+    {
+        Close,
+        Cmdt,
+        HedgeMarketMank,
+        Open,
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Model
+{
+    public enum CommndTrdType
+    {
+        conditional_orders,
+    }
+}

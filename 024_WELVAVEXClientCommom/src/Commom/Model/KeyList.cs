@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Model
+{
+    public partial class KeyList
+    {
+        public static dynamic befor_cancel_confirm { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Models
+{
+    public partial class TwapSelectionChangedEventArgs
+    {
+        public dynamic ClientType { get; set; }
+    }
+}

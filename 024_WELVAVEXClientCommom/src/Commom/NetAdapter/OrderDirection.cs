@@ -1,0 +1,16 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.NetAdapter
+{
+    public enum OrderDirection
+    {
+        Buy,
+        CollateralBuy,
+        CollateralSell,
+        ForcingSell,
+        NO,
+        Sell,
+    }
+}

@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom
+{
+    public partial class ProductWorkFlowModel
+    {
+        public global::System.Collections.Generic.List<int> opor_noList { get; set; }
+        public int workflow_type { get; set; }
+    }
+}

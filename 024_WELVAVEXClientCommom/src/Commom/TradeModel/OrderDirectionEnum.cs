@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.TradeModel
+{
+    public enum OrderDirectionEnum
+    {
+        Buy,
+        RedemptionFund,
+        Sell,
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.UI
+{
+    public partial class PrintHelper
+    {
+        public static void AddBussinesStatistics(string arg0, long elapsedMilliseconds) { }
+    }
+}

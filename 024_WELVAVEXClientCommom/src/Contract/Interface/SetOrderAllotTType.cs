@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.Interface
+{
+    public enum SetOrderAllotTType
+    {
+        NULL,
+        Specify_Seq,
+    }
+}

@@ -1,0 +1,14 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.Interface
+{
+    public enum SetOrderQtyType
+    {
+        AvailableAmtPercent,
+        Leverage,
+        MultipleAmtPercent,
+        RefundAssetProportion,
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.Mock
+{
+    public partial class AccountClearEventArg
+    {
+        public int ClientType { get; set; }
+    }
+}

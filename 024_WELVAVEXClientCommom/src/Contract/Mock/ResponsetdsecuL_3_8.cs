@@ -1,0 +1,10 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.Mock
+{
+    public partial class ResponsetdsecuL_3_8
+    {
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.NewRequest
+{
+    public partial class BaseResponse
+    {
+        public dynamic ErrorCode { get; set; }
+        public object ErrorInfo { get; set; }
+        public bool IsSuccess { get; set; }
+    }
+}

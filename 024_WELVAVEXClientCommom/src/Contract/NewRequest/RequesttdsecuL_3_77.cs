@@ -1,0 +1,32 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.NewRequest
+{
+    public partial class RequesttdsecuL_3_77
+    {
+        public RequesttdsecuL_3_77(object commonDTO) { }
+        public string acco_concat_info { get; set; }
+        public string comm_amt_str { get; set; }
+        public int comm_batch_no { get; set; }
+        public int comm_begin_date { get; set; }
+        public int comm_begin_time { get; set; }
+        public string comm_dir_str { get; set; }
+        public int comm_end_date { get; set; }
+        public int comm_end_time { get; set; }
+        public object comm_model { get; set; }
+        public string comm_oper_way { get; set; }
+        public string comm_qty_str { get; set; }
+        public dynamic comm_remark_info { get; set; }
+        public string disp_opor_str { get; set; }
+        public string distribute_qty_str { get; set; }
+        public string exch_no_str { get; set; }
+        public string limit_actual_price_str { get; set; }
+        public string limit_price_str { get; set; }
+        public string pd_no_str { get; set; }
+        public string remark_info { get; set; }
+        public string stock_code_str { get; set; }
+        public string switch_comm_no_str { get; set; }
+    }
+}

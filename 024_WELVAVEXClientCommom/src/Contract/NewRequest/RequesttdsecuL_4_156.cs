@@ -1,0 +1,25 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.NewRequest
+{
+    public partial class RequesttdsecuL_4_156
+    {
+        public RequesttdsecuL_4_156(object commonDTO) { }
+        public int asset_acco_no { get; set; }
+        public double avail_cash { get; set; }
+        public dynamic co_no { get; set; }
+        public int exch_group_no { get; set; }
+        public int exch_no { get; set; }
+        public int exec_time { get; set; }
+        public int mul_acco_trd_qty { get; set; }
+        public string opera_type { get; set; }
+        public int order_dir { get; set; }
+        public dynamic order_no { get; set; }
+        public int pd_no { get; set; }
+        public string stock_code { get; set; }
+        public dynamic stock_code_no { get; set; }
+        public string task_status { get; set; }
+    }
+}

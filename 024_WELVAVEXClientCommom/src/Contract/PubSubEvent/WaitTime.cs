@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.PubSubEvent
+{
+    public partial class WaitTime
+    {
+        public static int Second5 { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract
+{
+    public partial class ReqFuncpubL_19_301DTO
+    {
+        public ReqFuncpubL_19_301DTO(object commonDTO) { }
+        public dynamic co_no { get; set; }
+        public int comm_trd_type { get; set; }
+        public dynamic CommonDTO { get; set; }
+        public int futu_asset_acco_no { get; set; }
+        public int futu_exch_group_no { get; set; }
+        public int futu_order_pd_no { get; set; }
+        public string hedg_name { get; set; }
+        public int secu_asset_acco_no { get; set; }
+        public int secu_exch_group_no { get; set; }
+        public int secu_order_pd_no { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract
+{
+    public partial class ReqFuncpubL_19_403DTO
+    {
+        public ReqFuncpubL_19_403DTO(object commonDTO) { }
+        public dynamic CommonDTO { get; set; }
+        public ulong row_id { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.SDK
+{
+    public enum WorkFlowTypeEnum
+    {
+        MultIsolation,
+        Rzrq,
+        TradeCommand,
+    }
+}

@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract
+{
+    public partial class UnitGroupSetViewModel
+    {
+        public static global::WELVAVEX.Client.Contract.UnitGroupSetViewModel Instance { get; set; }
+        public void Init() { }
+    }
+}

@@ -1,0 +1,18 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract
+{
+    public partial class UserClient
+    {
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_304Model> GetFuncpubL_19_304Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_404Model> GetFuncpubL_19_404Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Interface.FuncpubL_19_408Model> GetFuncpubL_19_408Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_412Model> GetFuncpubL_19_412Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static dynamic GetFuncpubL_19_419Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static dynamic GetFuncpubL_19_424Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static dynamic GetFuncpubL_19_68Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_72Model> GetFuncpubL_19_72Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+    }
+}

@@ -1,0 +1,94 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class AccountModel
+    {
+        public double AllAsset { get; set; }
+        public string AssetAcco { get; set; }
+        public string AssetAccoName { get; set; }
+        public double AssetAccoNo { get; set; }
+        public int AssetAccoType { get; set; }
+        public double Available { get; set; }
+        public double AvailableCommand { get; set; }
+        public double Balance { get; set; }
+        public double BalanceChange { get; set; }
+        public double BeginAmt { get; set; }
+        public double BeginEvaluNAVAsset { get; set; }
+        public double BeginNAV { get; set; }
+        public double BondAsset { get; set; }
+        public string BusiLimitStr { get; set; }
+        public double CashAsset { get; set; }
+        public double CloseProfit { get; set; }
+        public double Comm_capt_amt { get; set; }
+        public double Comm_No_Limit_Price_Ratio { get; set; }
+        public double Comm_releas_amt { get; set; }
+        public double Commission { get; set; }
+        public int CoNo { get; set; }
+        public string CurrencyType { get; set; }
+        public double CurrentAmt { get; set; }
+        public double CurrMargin { get; set; }
+        public double CurrMarginPropPdNav { get; set; }
+        public int DefaultGroupFlag { get; set; }
+        public double Deposit { get; set; }
+        public int Exch_group_No { get; set; }
+        public string ExchGroupName { get; set; }
+        public int Exter_Comm_Flag { get; set; }
+        public double FloatBalance { get; set; }
+        public dynamic FloatProfit { get; set; }
+        public double Frozen_amt { get; set; }
+        public double FrozenMargin { get; set; }
+        public double FundAsset { get; set; }
+        public double FutuAsset { get; set; }
+        public double HKAvailable { get; set; }
+        public bool IsEnable { get; set; }
+        public double LimitActualPrice { get; set; }
+        public double MarginAvailable { get; set; }
+        public double MarginAvailableCommand { get; set; }
+        public double MarginBeginAvailable { get; set; }
+        public double MarginBeginAvailableCommand { get; set; }
+        public double MarketValue { get; set; }
+        public int MarketValuePropPdNav { get; set; }
+        public double NAV { get; set; }
+        public dynamic OldCloseProfit { get; set; }
+        public int OperatorID { get; set; }
+        public double OrderFree { get; set; }
+        public double OtherAsset { get; set; }
+        public double PD_Begin_Evalu_Nav_Asset { get; set; }
+        public double PD_Evalu_Nav_Asset { get; set; }
+        public double Pd_Nav { get; set; }
+        public double PositionProfit { get; set; }
+        public double PPNAV { get; set; }
+        public double Pre_Frozen_amt { get; set; }
+        public double Pre_margin { get; set; }
+        public double Pre_UnFrozen_amt { get; set; }
+        public double PreBalance { get; set; }
+        public string Product_Name { get; set; }
+        public int Product_No { get; set; }
+        public double ProductFirstAsset { get; set; }
+        public string ProductName { get; set; }
+        public double ReferAvailable { get; set; }
+        public double RepoAsset { get; set; }
+        public double Risk { get; set; }
+        public double StockAsset { get; set; }
+        public double Strike_capt_amt { get; set; }
+        public double Strike_releas_amt { get; set; }
+        public double TotalMargin { get; set; }
+        public double Trade_capt_amt { get; set; }
+        public double Trade_frozen_amt { get; set; }
+        public double Trade_releas_amt { get; set; }
+        public double Trade_unfroz_amt { get; set; }
+        public dynamic TradeCodes { get; set; }
+        public double UnFrozen_amt { get; set; }
+        public int Update_times { get; set; }
+        public double Withdraw { get; set; }
+        public event global::System.Action<global::WELVAVEX.Client.DataCenter.AccountModel, double> OnNAVChange;
+        public void CalcFutuAmt() { }
+        public void copy(global::WELVAVEX.Client.DataCenter.AccountModel obj) { }
+        public string ToAccouString() { return default; }
+        public void Update(global::WELVAVEX.Client.DataCenter.Data.AccountData newaccountInfo) { }
+        public void UpdateCpital(object capital) { }
+    }
+}

@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.CommandComments
+{
+    public enum EXCHNO
+    {
+        Hk,
+        HK_SC,
+    }
+}

@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Commdity
+{
+    public enum TransSide_Type
+    {
+        Buy,
+        Sell,
+    }
+}

@@ -1,0 +1,21 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class ContractCodeInfo
+    {
+        public string Contract_code { get; set; }
+        public string Contract_name { get; set; }
+        public double Contract_unit { get; set; }
+        public int Contrc_code_no { get; set; }
+        public dynamic Contrc_type { get; set; }
+        public dynamic EndDeliDate { get; set; }
+        public dynamic Exchange_name { get; set; }
+        public int Exchange_no { get; set; }
+        public bool IsTipsCloseToday { get; set; }
+        public int Precision { get; set; }
+        public double Step_price { get; set; }
+    }
+}

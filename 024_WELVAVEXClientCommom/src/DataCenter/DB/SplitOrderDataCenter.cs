@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.DB
+{
+    public partial class SplitOrderDataCenter
+    {
+        public static dynamic GetInstance() { return default; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.DC.AccountDCInstance
+{
+    public partial class OrderTyepe
+    {
+        public static dynamic OrderConvert { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.DC
+{
+    public partial class SumCommandDC
+    {
+        public static dynamic Secu { get; set; }
+    }
+}

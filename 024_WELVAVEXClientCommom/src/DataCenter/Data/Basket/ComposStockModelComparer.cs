@@ -1,0 +1,10 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data.Basket
+{
+    public partial class ComposStockModelComparer
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data.Basket
+{
+    public enum DataState
+    {
+        Changed,
+    }
+}

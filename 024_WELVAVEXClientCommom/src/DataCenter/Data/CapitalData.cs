@@ -1,0 +1,16 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data
+{
+    public partial class CapitalData
+    {
+        public dynamic Available { get; set; }
+        public double AvailableCommand { get; set; }
+        public double BeginAmt { get; set; }
+        public dynamic HkAvailable { get; set; }
+        public double HkAvailableCommand { get; set; }
+        public dynamic GetAccount() { return default; }
+    }
+}

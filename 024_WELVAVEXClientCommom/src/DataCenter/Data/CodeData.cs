@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data
+{
+    public partial class CodeData
+    {
+        public global::WELVAVEX.Client.DataCenter.Data.CodeInfo CodeInfo { get; set; }
+    }
+}

@@ -1,0 +1,36 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data
+{
+    public partial class CodeInfo
+    {
+        public long AfterMarketMaxQty { get; set; }
+        public dynamic BondInfo { get; set; }
+        public object Code { get; set; }
+        public int CodeNo { get; set; }
+        public string CurrencyType { get; set; }
+        public dynamic ExchangeName { get; set; }
+        public int ExchangeNo { get; set; }
+        public bool IsBond { get; set; }
+        public bool IsFutu { get; set; }
+        public bool IsHK { get; set; }
+        public bool ISSTARMarket { get; set; }
+        public bool IsTipsCloseToday { get; set; }
+        public long MarketPriceMaxQty { get; set; }
+        public long MaxQty { get; set; }
+        public long MinQty { get; set; }
+        public int MinUnit { get; set; }
+        public string Name { get; set; }
+        public int Precision { get; set; }
+        public double StepPrice { get; set; }
+        public string StockCode { get; set; }
+        public string StockName { get; set; }
+        public int StockType { get; set; }
+        public string StockUnit { get; set; }
+        public string StopStatus { get; set; }
+        public int WarnFlag { get; set; }
+        public int Weight { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data.Computing
+{
+    public partial class UserOrderDir
+    {
+        public static int Sell { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data
+{
+    public partial class FutuPosiData
+    {
+        public int AssetType { get; set; }
+        public dynamic Code { get; set; }
+        public int CurQty { get; set; }
+        public dynamic HoldQty { get; set; }
+        public dynamic ReceMain { get; set; }
+        public int StrikeReleasQty { get; set; }
+        public dynamic TodayMain { get; set; }
+    }
+}

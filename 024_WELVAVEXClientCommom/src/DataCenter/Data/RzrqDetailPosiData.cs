@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data
+{
+    public partial class RzrqDetailPosiData
+    {
+        public int DebtType { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Data
+{
+    public partial class StockPosiData
+    {
+        public double BeginQty { get; set; }
+        public dynamic Code { get; set; }
+        public int codeNo { get; set; }
+        public double CommAvailableQty { get; set; }
+        public double CommBeginAvailableQty { get; set; }
+        public dynamic CostAmt { get; set; }
+        public double CurQty { get; set; }
+        public int ExchangeNo { get; set; }
+        public dynamic ExchNo { get; set; }
+        public double HoldQty { get; set; }
+        public int InvestType { get; set; }
+        public bool IsShow { get; set; }
+        public double MarketValue { get; set; }
+        public dynamic OfferCloseAlgo { get; set; }
+        public double OrderAvailableQty { get; set; }
+        public double OrderBeginAvailableQty { get; set; }
+        public double RMBMarketValue { get; set; }
+        public string StockCode { get; set; }
+        public dynamic StrikeCaptQty { get; set; }
+        public dynamic StrikeReleasQty { get; set; }
+        public dynamic TodayCostAmt { get; set; }
+        public dynamic GetCode() { return default; }
+    }
+}

@@ -1,0 +1,16 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class DataDictionaryCenter
+    {
+        public dynamic DataDictionarys { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.DataDictionaryCenter Instance { get; set; }
+        public event global::System.Action<bool, string> OnReceviedCallBack;
+        public string GetNameByFieldValue(object arg0, object arg1) { return default; }
+        public void Init() { }
+        public void InitAfterLogin() { }
+    }
+}

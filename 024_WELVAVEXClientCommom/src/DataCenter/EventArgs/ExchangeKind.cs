@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.EventArgs
+{
+    public enum ExchangeKind
+    {
+        bjgf,
+        bjgw,
+        zlgd,
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.EventArgs
+{
+    public partial class FunctdsecuL_4_130Model
+    {
+        public int order_dir { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.EventArgs
+{
+    public partial class T0SourceSelectEventArg
+    {
+        public T0SourceSelectEventArg(global::WELVAVEX.Client.SetParamDlg.T0SourceModel source, object arg1) { }
+        public bool IsBuy { get; set; }
+        public bool IsClassIn { get; set; }
+        public bool IsPing { get; set; }
+        public bool IsWithTheWindow { get; set; }
+        public object PKSkins { get; set; }
+        public global::WELVAVEX.Client.SetParamDlg.T0SourceModel T0Source { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class ExchangeNo
+    {
+        public static int HK_GEM { get; set; }
+        public static int SH { get; set; }
+        public static int SH_STAR { get; set; }
+        public static int SHFE { get; set; }
+        public static int SZ { get; set; }
+    }
+}

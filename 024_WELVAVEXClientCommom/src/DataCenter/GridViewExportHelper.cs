@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class GridViewExportHelper
+    {
+        public void Export(global::WELVAVEX.Client.DataCenter.RadGridView gridView, object arg1) { }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class HKExchangeRateDataCenter
+    {
+        public dynamic HKExchangeRate { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.HKExchangeRateDataCenter Instance { get; set; }
+        public void Init() { }
+    }
+}

@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Helper
+{
+    public enum DirectRepaymentVoucherDirectionType
+    {
+        FinaDesignatedReturn,
+        LoanDesignatedReturn,
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Helper
+{
+    public partial class LDStockCancelHintViewModel
+    {
+        public bool IsStock { get; set; }
+        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> cancelList, int arg1, int arg2) { }
+        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> cancelList) { }
+    }
+}

@@ -1,0 +1,45 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Info
+{
+    public partial class AccountInfo
+    {
+        public AccountInfo(object arg0) { }
+        public double AllAsset { get; set; }
+        public string AssetAccoName { get; set; }
+        public int AssetAccoNo { get; set; }
+        public int AssetAccoType { get; set; }
+        public double Available { get; set; }
+        public double BeginAmt { get; set; }
+        public double BeginEvaluNAVAsset { get; set; }
+        public double BeginNAV { get; set; }
+        public double CommandAvailable { get; set; }
+        public double CommNoLimitPriceRatio { get; set; }
+        public dynamic CoNo { get; set; }
+        public string CustomDisplayValue { get; set; }
+        public string ExchGroupName { get; set; }
+        public int ExchGroupNo { get; set; }
+        public int ExterCommFlag { get; set; }
+        public double FirstAsset { get; set; }
+        public double HKAvailable { get; set; }
+        public double HKCommandAvailable { get; set; }
+        public double LoanReturnAvailable { get; set; }
+        public double NAV { get; set; }
+        public double PdAllAsset { get; set; }
+        public double ProductBeginEvaluNAVAsset { get; set; }
+        public double ProductEvaluNAVAsset { get; set; }
+        public double ProductFirstAsset { get; set; }
+        public string ProductName { get; set; }
+        public double ProductNAV { get; set; }
+        public string ProductNo { get; set; }
+        public double ReferAvailable { get; set; }
+        public double ReferHKAvailable { get; set; }
+        public string StringName { get; set; }
+        public double TodayPandl { get; set; }
+        public double TotalPayabAmt { get; set; }
+        public double TotalReceAmt { get; set; }
+        public double TradeCaptAmt { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class LogHelper
+    {
+        public static dynamic Logger { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Manager
+{
+    public partial class HotKeys
+    {
+        public static int CentralizedCommandInput { get; set; }
+    }
+}

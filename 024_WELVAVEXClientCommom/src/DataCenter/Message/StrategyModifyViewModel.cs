@@ -1,0 +1,17 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Message
+{
+    public partial class StrategyModifyViewModel
+    {
+        public StrategyModifyViewModel(int ishk, bool arg1) { }
+        public string Header { get; set; }
+        public dynamic Infos { get; set; }
+        public dynamic SelectedItems { get; set; }
+        public dynamic GetNewOrderInfo() { return default; }
+        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> operateList, bool arg1, bool arg2, bool arg3) { }
+        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> sendStrategyOptInfos, bool arg1, bool isHis) { }
+    }
+}

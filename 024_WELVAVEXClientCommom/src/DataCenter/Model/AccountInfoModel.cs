@@ -1,0 +1,28 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public partial class AccountInfoModel
+    {
+        public dynamic AssetAccoName { get; set; }
+        public object AssetAccoNo { get; set; }
+        public int Available { get; set; }
+        public dynamic CoNo { get; set; }
+        public dynamic ExcessAmt { get; set; }
+        public dynamic Exch_group_Name { get; set; }
+        public object Exch_group_No { get; set; }
+        public dynamic HoldCodeList { get; set; }
+        public dynamic Index { get; set; }
+        public double LimitActualPrice { get; set; }
+        public dynamic NAV { get; set; }
+        public dynamic OperatorID { get; set; }
+        public dynamic PinYin { get; set; }
+        public dynamic Product_Name { get; set; }
+        public string Product_No { get; set; }
+        public dynamic TradeCodes { get; set; }
+        public void SetPinYin() { }
+        public string ToAccouString() { return default; }
+    }
+}

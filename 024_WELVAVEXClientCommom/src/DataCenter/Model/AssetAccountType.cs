@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public enum AssetAccountType
+    {
+        HK_NORMAL,
+        Normal,
+        Option,
+    }
+}

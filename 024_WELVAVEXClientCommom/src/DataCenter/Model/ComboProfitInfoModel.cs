@@ -1,0 +1,14 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public partial class ComboProfitInfoModel
+    {
+        public int asset_acco_no { get; set; }
+        public string combo_code { get; set; }
+        public int exch_group_no { get; set; }
+        public int pd_no { get; set; }
+    }
+}

@@ -1,0 +1,41 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public partial class ComposeTraderInfoSumModel
+    {
+        public dynamic All_fare { get; set; }
+        public dynamic AMTExchNAVRatio { get; set; }
+        public dynamic AMTExchNAVRatoStr { get; set; }
+        public dynamic AMTNAVRato { get; set; }
+        public string Asset_account_name { get; set; }
+        public dynamic Completion { get; set; }
+        public dynamic ComposeTraderInfoList { get; set; }
+        public string DirectionStr { get; set; }
+        public global::System.Windows.Visibility DirectionWithColorVisibility { get; set; }
+        public global::System.Windows.Visibility DirectionWithoutColorVisibility { get; set; }
+        public string Exch_group_name { get; set; }
+        public int Exch_Nav { get; set; }
+        public string Exchange_name { get; set; }
+        public dynamic exchgroup_nav { get; set; }
+        public string exchgroup_navStr { get; set; }
+        public dynamic Execution_amt { get; set; }
+        public dynamic Execution_price { get; set; }
+        public int Execution_qty { get; set; }
+        public int Operator_no { get; set; }
+        public dynamic Order_qty { get; set; }
+        public dynamic pd_nav { get; set; }
+        public int PD_Nav { get; set; }
+        public dynamic pd_navStr { get; set; }
+        public int PD_TotalNav { get; set; }
+        public string Product_Flname { get; set; }
+        public string Product_Name { get; set; }
+        public dynamic RMB_Execution_amt { get; set; }
+        public dynamic Strike_fare { get; set; }
+        public dynamic StrikeTotalNavRatio { get; set; }
+        public void Copy(object arg0) { }
+        public void ListItem_AddRange(object argItemDate) { }
+    }
+}

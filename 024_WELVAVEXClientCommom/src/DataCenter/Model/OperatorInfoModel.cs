@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public partial class OperatorInfoModel
+    {
+        public string Operator_name { get; set; }
+        public int OperatorNo { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public partial class ReqFuncpdsecuL_3_22DTO
+    {
+        public ReqFuncpdsecuL_3_22DTO(object commonDTO) { }
+        public dynamic CommonDTO { get; set; }
+        public int end_date { get; set; }
+        public string exch_no_str { get; set; }
+        public string stock_code_no_str { get; set; }
+    }
+}

@@ -1,0 +1,64 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Model
+{
+    public partial class StockGroupPositionModelForTrade
+    {
+        public StockGroupPositionModelForTrade(object obj) { }
+        public global::WELVAVEX.Client.DataCenter.Model.AccountInfoModel AccountInfo { get; set; }
+        public dynamic Asset_account_name { get; set; }
+        public dynamic AssetAccoNo { get; set; }
+        public dynamic ComboCode { get; set; }
+        public long ComboQty { get; set; }
+        public global::WELVAVEX.Client.DataCenter.ConfigType configtype { get; set; }
+        public dynamic CoNo { get; set; }
+        public dynamic CostAmt { get; set; }
+        public dynamic Exch_group_name { get; set; }
+        public dynamic ExchangeName { get; set; }
+        public dynamic ExchangeNo { get; set; }
+        public dynamic ExchGroupNo { get; set; }
+        public bool IsDelete { get; set; }
+        public bool IsDirEnable { get; set; }
+        public dynamic LastPrice { get; set; }
+        public dynamic MaxPrice { get; set; }
+        public int MaxQty { get; set; }
+        public dynamic MinPrice { get; set; }
+        public dynamic MinQty { get; set; }
+        public long MinUnit { get; set; }
+        public int NewCost { get; set; }
+        public int NewPosiQty { get; set; }
+        public dynamic OnFloatPandlChange { get; set; }
+        public dynamic OnHoltNVARatioChange { get; set; }
+        public dynamic OnPosiConstChange { get; set; }
+        public dynamic OpenPosiDate { get; set; }
+        public long Order_available_qty { get; set; }
+        public double OrderAmt { get; set; }
+        public string OrderDir { get; set; }
+        public int OrderPart { get; set; }
+        public double OrderPrice { get; set; }
+        public bool OrderPriceChangeByIn { get; set; }
+        public bool OrderPriceChangeByOut { get; set; }
+        public long OrderQty { get; set; }
+        public double PosiQty { get; set; }
+        public dynamic Product_Name { get; set; }
+        public dynamic ProductNo { get; set; }
+        public dynamic RowId { get; set; }
+        public dynamic SelectedTargetAccount { get; set; }
+        public dynamic SelectedTargetRowId { get; set; }
+        public dynamic Step_price { get; set; }
+        public dynamic StockAccoNo { get; set; }
+        public dynamic StockCode { get; set; }
+        public dynamic StockCodeNo { get; set; }
+        public int StockGroupDetailRowId { get; set; }
+        public dynamic StockName { get; set; }
+        public dynamic StockType { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetAccountModel> TargetAccounts { get; set; }
+        public dynamic TargetRowIds { get; set; }
+        public event global::System.Action HoldingAmtChanged;
+        public event global::System.Action OrderAmtChanged;
+        public void CalcPosiByQuo(object obj) { }
+        public void UpdateByNewInfo(global::WELVAVEX.Client.DataCenter.Model.StockGroupPositionModel obj) { }
+    }
+}

@@ -1,0 +1,105 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class OrderInfo
+    {
+        public OrderInfo(object item) { }
+        public string Acco_concat_info { get; set; }
+        public dynamic After_Hold_nav_ratio { get; set; }
+        public int After_Hold_nav_ratio_cacu { get; set; }
+        public dynamic AllParticipationRate { get; set; }
+        public string Asset_Account_Name { get; set; }
+        public int Asset_account_No { get; set; }
+        public dynamic AvgPrice { get; set; }
+        public int Batch_no { get; set; }
+        public string CalcRemarkInfo { get; set; }
+        public double CancelAmount { get; set; }
+        public string ComboCode { get; set; }
+        public int CombOffsetFlag { get; set; }
+        public int comm_operator { get; set; }
+        public int Command_Batch_no { get; set; }
+        public ulong Command_id { get; set; }
+        public dynamic Command_no { get; set; }
+        public dynamic CoNo { get; set; }
+        public dynamic contrc_unit { get; set; }
+        public int ContrcDir { get; set; }
+        public dynamic DealRatio { get; set; }
+        public dynamic DocCommandBatchNo { get; set; }
+        public string DocCommandId { get; set; }
+        public string Exch_Group_Name { get; set; }
+        public int Exch_group_No { get; set; }
+        public string Exchange_name { get; set; }
+        public int Exchange_no { get; set; }
+        public double Execution_amt { get; set; }
+        public dynamic Execution_amt_RMB { get; set; }
+        public string Execution_amt_str { get; set; }
+        public dynamic Execution_time { get; set; }
+        public int HedgeType { get; set; }
+        public dynamic Index { get; set; }
+        public string InsertTime { get; set; }
+        public string InstrumentID { get; set; }
+        public string InValidHitMsg { get; set; }
+        public bool IsSelected { get; set; }
+        public bool IsSupportSwitchLimit { get; set; }
+        public dynamic LimitPriceStr { get; set; }
+        public double LPrice { get; set; }
+        public dynamic MarginRatio { get; set; }
+        public dynamic MarketRate { get; set; }
+        public double MaxPrice { get; set; }
+        public dynamic MaxQty { get; set; }
+        public double MinPrice { get; set; }
+        public double MinQty { get; set; }
+        public int MinUnit { get; set; }
+        public int ModifyCount { get; set; }
+        public bool NeedSend { get; set; }
+        public dynamic NewOrderPrice { get; set; }
+        public double NewOrderVolume { get; set; }
+        public double NewOrderVolumeForAdditional { get; set; }
+        public double OffsetPrice { get; set; }
+        public string Oper_Kind { get; set; }
+        public int Operator_no { get; set; }
+        public int OperatorID { get; set; }
+        public dynamic Order_amt { get; set; }
+        public int Order_Date { get; set; }
+        public string Order_oper_way { get; set; }
+        public double OrderAmt { get; set; }
+        public ulong OrderId { get; set; }
+        public string OrderMsg { get; set; }
+        public int OrderPriceType { get; set; }
+        public string OrderStatus { get; set; }
+        public int Precision { get; set; }
+        public int PrePriceType { get; set; }
+        public int PriceType { get; set; }
+        public string Product_Name { get; set; }
+        public int Product_No { get; set; }
+        public string Qty_Unit { get; set; }
+        public dynamic Remark { get; set; }
+        public bool ReturnFlag { get; set; }
+        public int SendID { get; set; }
+        public dynamic SplitPriceType { get; set; }
+        public double Step_price { get; set; }
+        public string StockCode { get; set; }
+        public int StockCodeNo { get; set; }
+        public string StockName { get; set; }
+        public int StockType { get; set; }
+        public string Str_Temp { get; set; }
+        public int Strategy_id { get; set; }
+        public dynamic StrategyBatchNo { get; set; }
+        public object Update_times { get; set; }
+        public long VolumeRemain { get; set; }
+        public long VolumeTotalOriginal { get; set; }
+        public double VolumeTraded { get; set; }
+        public event global::System.EventHandler<bool> IsSelected_ChangedHandler;
+        public event global::System.Func<double, int, global::System.MidpointRounding, double> SingleParticipationRate;
+        public void ComputeStrikePrice() { }
+        public void DoCancel(global::System.Action<bool, object> receviedOrderCancel) { }
+        public void DoDocOrder() { }
+        public void DoOrder(global::System.Action<bool, object> afterSend) { }
+        public void DoUpdateDocCommand() { }
+        public void MultiChangeIsSelected(bool arg0) { }
+        public void Update(object order, bool IsSelected) { }
+    }
+}

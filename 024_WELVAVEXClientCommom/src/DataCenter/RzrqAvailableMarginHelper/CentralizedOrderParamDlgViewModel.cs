@@ -1,0 +1,10 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
+{
+    public partial class CentralizedOrderParamDlgViewModel
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
+{
+    public partial class ConfigField
+    {
+        public static dynamic CentralizedOrderConfigField { get; set; }
+    }
+}

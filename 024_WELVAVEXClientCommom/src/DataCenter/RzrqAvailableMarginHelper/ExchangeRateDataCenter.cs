@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
+{
+    public partial class ExchangeRateDataCenter
+    {
+        public static global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ExchangeRateDataCenter Instance { get; set; }
+        public void Init() { }
+    }
+}

@@ -1,0 +1,29 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class StockCodeInfo
+    {
+        public double? Cash_capt_days { get; set; }
+        public dynamic CurrencyType { get; set; }
+        public string Exchange_name { get; set; }
+        public int Exchange_no { get; set; }
+        public string ImpawnCode { get; set; }
+        public dynamic ImpawnCodeNo { get; set; }
+        public double ImpawnRatio { get; set; }
+        public long MaxQty { get; set; }
+        public double MinQty { get; set; }
+        public int MinUnit { get; set; }
+        public int Precision { get; set; }
+        public string Qty_Unit { get; set; }
+        public double Step_price { get; set; }
+        public string StockCode { get; set; }
+        public string StockCodeAndStockName { get; set; }
+        public int StockCodeNo { get; set; }
+        public string StockName { get; set; }
+        public int StockType { get; set; }
+        public string StopStatus { get; set; }
+    }
+}

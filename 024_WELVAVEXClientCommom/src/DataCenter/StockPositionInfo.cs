@@ -1,0 +1,69 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class StockPositionInfo
+    {
+        public StockPositionInfo(object tempitem) { }
+        public string Asset_account_name { get; set; }
+        public int AssetAccoNo { get; set; }
+        public int AssetAccoType { get; set; }
+        public dynamic AssetChange { get; set; }
+        public double Begin_qty { get; set; }
+        public dynamic BeginHoldQty { get; set; }
+        public double Calc_Price { get; set; }
+        public double CalcHolding_amt { get; set; }
+        public double CalcLastPrice { get; set; }
+        public bool CollectByCode { get; set; }
+        public double Command_available_qty { get; set; }
+        public dynamic Cost_price { get; set; }
+        public dynamic Cur_execution_capture_qty { get; set; }
+        public string CurrencyType { get; set; }
+        public double Current_cost_amt { get; set; }
+        public double Current_qty { get; set; }
+        public int Down_price { get; set; }
+        public string Exch_group_name { get; set; }
+        public int Exch_group_No { get; set; }
+        public dynamic Exchange_name { get; set; }
+        public int Exchange_no { get; set; }
+        public dynamic Execution_release_qty { get; set; }
+        public int Hold_nav_ratio { get; set; }
+        public double Holding_amt { get; set; }
+        public double Holding_amt_RMB { get; set; }
+        public dynamic Increase_ratio { get; set; }
+        public dynamic Increase_ratio_str { get; set; }
+        public int Invest_type { get; set; }
+        public bool IsCheckByCode { get; set; }
+        public bool IsSumByExch { get; set; }
+        public decimal KCBMin_Qty { get; set; }
+        public double Last_price { get; set; }
+        public double Min_Qty { get; set; }
+        public int OperatorID { get; set; }
+        public double Order_available_qty { get; set; }
+        public dynamic Pre_close_price { get; set; }
+        public long PreOrderSellQty { get; set; }
+        public dynamic PreQty { get; set; }
+        public string Product_Name { get; set; }
+        public string Product_No { get; set; }
+        public double QuotCalcUnit { get; set; }
+        public dynamic RealizePandl { get; set; }
+        public int Stock_type { get; set; }
+        public string StockCode { get; set; }
+        public int StockCodeNo { get; set; }
+        public string StockName { get; set; }
+        public string StrHold_nav_ratio { get; set; }
+        public dynamic Today_pandl { get; set; }
+        public dynamic TodayCostAmt { get; set; }
+        public int Up_price { get; set; }
+        public void CalculateHoldPandl() { }
+        public void CalculateHoldPandlHK() { }
+        public void NewCalculateHoldPandl() { }
+        public void NewUpdateHolding() { }
+        public void OnPropertyChanged(string arg0) { }
+        public void SetProperty(ref object buyStockCode, object arg1) { }
+        public void Update(global::WELVAVEX.Client.DataCenter.StockPositionInfoModel position) { }
+        public void UpdateHolding() { }
+    }
+}

@@ -1,0 +1,52 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class StockPositionInfoModel
+    {
+        public string Asset_account_name { get; set; }
+        public int AssetAccoNo { get; set; }
+        public decimal Begin_qty { get; set; }
+        public double Command_available_qty { get; set; }
+        public dynamic Command_unfrozen_qty { get; set; }
+        public decimal Cost_price { get; set; }
+        public dynamic CurrencyType { get; set; }
+        public decimal Current_cost_amt { get; set; }
+        public double Current_qty { get; set; }
+        public double CurrentQty { get; set; }
+        public string Exch_group_name { get; set; }
+        public int Exch_group_No { get; set; }
+        public int Exchange_no { get; set; }
+        public dynamic Execution_release_qty { get; set; }
+        public dynamic Execution_unfrozen_qty { get; set; }
+        public dynamic Exep_Put_Impawn { get; set; }
+        public decimal Float_pandl { get; set; }
+        public decimal Frozen_qty { get; set; }
+        public decimal Hold_nav_ratio { get; set; }
+        public decimal Holding_amt { get; set; }
+        public double Holding_amt_RMB { get; set; }
+        public dynamic Intrst_cost_amt { get; set; }
+        public int Invest_type { get; set; }
+        public dynamic KCBMin_Qty { get; set; }
+        public dynamic Min_Qty { get; set; }
+        public double Order_available_qty { get; set; }
+        public dynamic Order_unfrozen_qty { get; set; }
+        public int OrderAvailableQty { get; set; }
+        public decimal Pandl_ratio { get; set; }
+        public decimal Pre_close_price { get; set; }
+        public dynamic Pre_cost_amt { get; set; }
+        public dynamic Pre_Intrst_cost_amt { get; set; }
+        public string Product_Name { get; set; }
+        public int Product_No { get; set; }
+        public string Stock_code { get; set; }
+        public string Stock_name { get; set; }
+        public int Stock_type { get; set; }
+        public dynamic StockAccountNo { get; set; }
+        public int StockCodeNo { get; set; }
+        public decimal Unfrozen_qty { get; set; }
+        public void Set_Hold_nav_ratio(double arg0) { }
+        public int Set_Hold_nav_ratio(double nAV, double rate) { return default; }
+    }
+}

@@ -1,0 +1,74 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    public partial class StrategyInfo
+    {
+        public StrategyInfo(global::WELVAVEX.Client.DataCenter.MotherOrderModel d) { }
+        public string AccoConcatInfo { get; set; }
+        public dynamic After_Hold_nav_ratio { get; set; }
+        public dynamic Asset_account_No { get; set; }
+        public dynamic AssetAccoName { get; set; }
+        public int AssetAccoNo { get; set; }
+        public int BatchNo { get; set; }
+        public dynamic ComboCode { get; set; }
+        public int CommandBatchNo { get; set; }
+        public ulong CommandId { get; set; }
+        public dynamic CommandOperNo { get; set; }
+        public dynamic CoNo { get; set; }
+        public int DocCommandBatchNo { get; set; }
+        public string DocCommandId { get; set; }
+        public dynamic ExchangeName { get; set; }
+        public int ExchangeNo { get; set; }
+        public dynamic ExchGroupName { get; set; }
+        public int ExchGroupNo { get; set; }
+        public string InveRemarkInfo { get; set; }
+        public bool IsTargetHoldingAmtShow { get; set; }
+        public dynamic MaxQty { get; set; }
+        public double MinStrategyOrderAmt { get; set; }
+        public dynamic MinUnit { get; set; }
+        public bool NeedSend { get; set; }
+        public dynamic OffsetPrice { get; set; }
+        public dynamic OperNo { get; set; }
+        public dynamic OrderAmt { get; set; }
+        public string OrderMsg { get; set; }
+        public dynamic OrderOperWay { get; set; }
+        public long OrderQty { get; set; }
+        public int OStrategyPriceType { get; set; }
+        public dynamic PrePriceType { get; set; }
+        public double Price { get; set; }
+        public int PriceType { get; set; }
+        public dynamic ProductName { get; set; }
+        public int ProductNo { get; set; }
+        public string RemarkInfo { get; set; }
+        public bool ReturnFlag { get; set; }
+        public string StockCode { get; set; }
+        public dynamic StockName { get; set; }
+        public double StrategyAmt { get; set; }
+        public int StrategyBatchNo { get; set; }
+        public string StrategyExecBroker { get; set; }
+        public int StrategyExecKind { get; set; }
+        public ulong StrategyId { get; set; }
+        public string StrategyOperWay { get; set; }
+        public double StrategyPrice { get; set; }
+        public int StrategyPriceType { get; set; }
+        public double StrategyQty { get; set; }
+        public int StrategyValidType { get; set; }
+        public decimal SubOrderAmountMax { get; set; }
+        public decimal SubOrderAmountMin { get; set; }
+        public int SubOrderQryMax { get; set; }
+        public int SubOrderQryMin { get; set; }
+        public double SubOrderQty { get; set; }
+        public dynamic TargetExchNo { get; set; }
+        public string TargetStrategyType { get; set; }
+        public event global::System.Func<char[], string> TargetStrategyParam;
+        public void AddDoOrderLog() { }
+        public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend) { }
+        public void DoCancel(global::System.Action<bool, object> strategyInfoCancel) { }
+        public void DoDocStrategySync() { }
+        public void DoOrder(global::System.Action<bool, object> afterOrder) { }
+        public void DoUpdateDocCommand() { }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Threading
+{
+    public enum AccountGroupType
+    {
+        COMB,
+        IncomeSwap,
+        TradeGroup,
+    }
+}

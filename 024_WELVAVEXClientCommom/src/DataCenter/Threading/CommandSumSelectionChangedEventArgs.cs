@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Threading
+{
+    public partial class CommandSumSelectionChangedEventArgs
+    {
+        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.EventArgs.CommInfo> CommandInfos { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.Threading
+{
+    public partial class StrategySelectionChangedEventArgs
+    {
+        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+        public int MinDate { get; set; }
+        public global::System.Collections.Generic.List<ulong> StrategyIds { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.DataCenter.TimerTick
+{
+    public partial class LdTimer
+    {
+        public static dynamic Timer { get; set; }
+    }
+}

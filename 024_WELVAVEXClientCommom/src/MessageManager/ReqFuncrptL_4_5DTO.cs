@@ -1,0 +1,20 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.MessageManager
+{
+    public partial class ReqFuncrptL_4_5DTO
+    {
+        public ReqFuncrptL_4_5DTO(object commonDTO) { }
+        public dynamic asset_acco_no { get; set; }
+        public int begin_date { get; set; }
+        public dynamic CommonDTO { get; set; }
+        public int end_date { get; set; }
+        public dynamic exch_group_no { get; set; }
+        public dynamic exch_no { get; set; }
+        public dynamic pd_no { get; set; }
+        public dynamic query_opor_no { get; set; }
+        public dynamic stock_code_no { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.SetParamDlg
+{
+    public partial class GridFieldManager
+    {
+        public static void InitGridField(string arg0, global::WELVAVEX.Client.DataCenter.RadGridView gridView) { }
+    }
+}

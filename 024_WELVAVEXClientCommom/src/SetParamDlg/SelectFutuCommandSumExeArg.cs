@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.SetParamDlg
+{
+    public partial class SelectFutuCommandSumExeArg
+    {
+        public SelectFutuCommandSumExeArg(object comm_batch_no) { }
+        public dynamic BatchNo { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.SetParamDlg
+{
+    public partial class SelectTraderEventArg
+    {
+        public dynamic TraderId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.TradeBase.Enums
+{
+    public partial class GridViewRowItem
+    {
+        public object DataContext { get; set; }
+    }
+}

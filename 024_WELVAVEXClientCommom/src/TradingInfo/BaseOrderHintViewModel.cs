@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.TradingInfo
+{
+    public partial class BaseOrderHintViewModel
+    {
+        public void SetProperty(ref global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.OrderInfo> confirmList, global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.OrderInfo> arg1) { }
+    }
+}

@@ -1,0 +1,22 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.TradingInfo
+{
+    public partial class MultiRiskCalcViewModel
+    {
+        public MultiRiskCalcViewModel(global::WELVAVEX.Client.DataCenter.ConfigType configtype) { }
+        public dynamic CbxAccount { get; set; }
+        public int configtype { get; set; }
+        public bool IsStock { get; set; }
+        public string OrderAmt { get; set; }
+        public string OrderPrice { get; set; }
+        public string OrderQty { get; set; }
+        public string StockCode { get; set; }
+        public string StockName { get; set; }
+        public dynamic StockOrderHints { get; set; }
+        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batckno, global::System.Action doSendOrder, int arg3, global::System.Action arg4) { }
+        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> accountAndOrders, int arg1, int arg2, int arg3, int arg4, bool arg5, bool arg6) { }
+    }
+}

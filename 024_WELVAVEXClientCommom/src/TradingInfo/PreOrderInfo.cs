@@ -1,0 +1,54 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.TradingInfo
+{
+    public partial class PreOrderInfo
+    {
+        public PreOrderInfo(bool isSHKC, bool isCredit) { }
+        public PreOrderInfo(bool isOTC, bool isBond, bool arg2, object arg3, bool arg4) { }
+        public PreOrderInfo() { }
+        public dynamic asset_acco_no { get; set; }
+        public dynamic AssetAccoName { get; set; }
+        public dynamic combo_code { get; set; }
+        public int comm_batch_no { get; set; }
+        public int comm_id { get; set; }
+        public dynamic comm_opor { get; set; }
+        public object contrc_code { get; set; }
+        public int contrc_dir { get; set; }
+        public dynamic contrc_name { get; set; }
+        public dynamic Exch_Group_Name { get; set; }
+        public dynamic exch_group_no { get; set; }
+        public object exch_no { get; set; }
+        public dynamic Exchange_name { get; set; }
+        public object hedge_type { get; set; }
+        public int is_strategy_pre { get; set; }
+        public double OffsetMinUnit { get; set; }
+        public string order_oper_way { get; set; }
+        public int OrderDirection { get; set; }
+        public string OrderMsg { get; set; }
+        public double OrderPrice { get; set; }
+        public double OrderPriceMinUnit { get; set; }
+        public int OrderPriceOffset { get; set; }
+        public dynamic OrderPriceTypeInfos { get; set; }
+        public long OrderVolume { get; set; }
+        public dynamic OStrategyPriceType { get; set; }
+        public dynamic pd_no { get; set; }
+        public dynamic PosiQty { get; set; }
+        public ulong pre_batch_no { get; set; }
+        public int price_type { get; set; }
+        public dynamic Product_Name { get; set; }
+        public dynamic SelectedOrderPriceType { get; set; }
+        public int SendId { get; set; }
+        public dynamic StockCode { get; set; }
+        public dynamic StockName { get; set; }
+        public int strategy_batch_no { get; set; }
+        public dynamic strategy_exec_broker { get; set; }
+        public dynamic strategy_exec_kind { get; set; }
+        public string target_strategy_param { get; set; }
+        public string target_strategy_type { get; set; }
+        public dynamic UnitQty { get; set; }
+        public dynamic VolumeDecimal { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.TradingInfo
+{
+    public partial class TraderInfo
+    {
+        public TraderInfo(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord) { }
+        public string AccoConcatInfo { get; set; }
+        public string AssetAccoGroupName { get; set; }
+        public int AssetAccoGroupNo { get; set; }
+        public dynamic AssetAccoNo { get; set; }
+        public dynamic Command_id { get; set; }
+        public dynamic Exch_group_No { get; set; }
+        public dynamic Exchange_no { get; set; }
+        public dynamic Execution_date { get; set; }
+        public dynamic OperKind { get; set; }
+        public dynamic Order_batch_no { get; set; }
+        public dynamic Order_no { get; set; }
+        public dynamic Product_No { get; set; }
+        public int Record_valid_flag { get; set; }
+        public dynamic StockCode { get; set; }
+        public dynamic StockCodeNo { get; set; }
+        public dynamic StockName { get; set; }
+        public dynamic Strike_ID { get; set; }
+        public void Update(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord) { }
+    }
+}

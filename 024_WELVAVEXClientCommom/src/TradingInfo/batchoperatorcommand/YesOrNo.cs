@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.TradingInfo.batchoperatorcommand
+{
+    public partial class YesOrNo
+    {
+        public static int No { get; set; }
+        public static int Yes { get; set; }
+    }
+}

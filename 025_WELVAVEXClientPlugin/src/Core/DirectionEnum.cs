@@ -1,0 +1,13 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.ClientPlugin.Core
+{
+    public enum DirectionEnum
+    {
+        BUY,
+        SELL,
+        TARGET,
+    }
+}

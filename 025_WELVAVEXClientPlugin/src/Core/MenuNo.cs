@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.ClientPlugin.Core
+{
+    public partial class MenuNo
+    {
+        public static int Aggregatecommand { get; set; }
+    }
+}

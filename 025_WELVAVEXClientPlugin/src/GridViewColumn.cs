@@ -1,0 +1,11 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.ClientPlugin
+{
+    public partial class GridViewColumn
+    {
+        public void ClearFilters() { }
+    }
+}

@@ -1,0 +1,10 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.ClientPlugin
+{
+    public partial class GridViewFilteredEventArgs
+    {
+    }
+}

@@ -1,0 +1,17 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.ClientPlugin
+{
+    public partial class ReqFunctdsecuL_3_2DTO
+    {
+        public ReqFunctdsecuL_3_2DTO(object commonDTO) { }
+        public ulong comm_id { get; set; }
+        public dynamic CommonDTO { get; set; }
+        public int exch_no { get; set; }
+        public int is_withdraw { get; set; }
+        public dynamic OperatorID { get; set; }
+        public string StrTag { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.ClientPlugin
+{
+    public partial class StockCommandExeViewModel
+    {
+        public bool IsLockQtyType { get; set; }
+        public double Price { get; set; }
+        public dynamic QtyTypeInfo { get; set; }
+        public dynamic StrategyParamModel { get; set; }
+        public int Volume { get; set; }
+        public event global::System.Action<string> ControlFocusEvent;
+        public void CancelOrModifyByRightHangVolume(double price) { }
+        public void F5Refresh() { }
+        public void Init() { }
+        public void UnInit() { }
+    }
+}
