@@ -1,4 +1,6 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.GridView, not available here): only the members that TelreVik calls, written from its callers.
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -9,7 +11,8 @@ namespace Telerik.Windows.Controls
 {
     /// <summary>
     /// A grid column: WPF's DataGridColumn, shown by its CellTemplate, with a name (UniqueName), a
-    /// visibility switch (IsVisible) and the aggregate functions that the grid applies to its items.
+    /// visibility switch (IsVisible), the aggregate functions that the grid applies to its items, and
+    /// a filter on the values of its SortMemberPath (set from the grid's column header menu).
     /// </summary>
     public class GridViewColumn : DataGridColumn
     {
@@ -26,6 +29,9 @@ namespace Telerik.Windows.Controls
 
         public static readonly DependencyProperty FooterProperty =
             DependencyProperty.Register("Footer", typeof(object), typeof(GridViewColumn));
+
+        // The values (as text) of SortMemberPath that the rows may have; null: the column does not filter.
+        private HashSet<string> shownValues;
 
         public GridViewColumn()
         {
@@ -60,6 +66,69 @@ namespace Telerik.Windows.Controls
         /// The functions that RadGridView.CalculateAggregates applies to the grid's items for this column.
         /// </summary>
         public Collection<AggregateFunction> AggregateFunctions { get; }
+
+        internal RadGridView Owner { get; set; }
+
+        internal bool IsFiltered
+        {
+            get { return this.shownValues != null; }
+        }
+
+        /// <summary>
+        /// Drops the column's filter, so that the grid shows again the rows it hid.
+        /// </summary>
+        public void ClearFilters()
+        {
+            if (this.shownValues != null)
+            {
+                this.shownValues = null;
+                this.Owner?.ApplyFilters();
+            }
+        }
+
+        internal bool Shows(string value)
+        {
+            return this.shownValues == null || this.shownValues.Contains(value);
+        }
+
+        internal bool Passes(object item)
+        {
+            return this.shownValues == null || this.shownValues.Contains(this.ValueOf(item));
+        }
+
+        /// <summary>
+        /// Shows or hides the rows whose value is the given one, out of all the values there are.
+        /// </summary>
+        internal void SetShown(string value, bool shown, ICollection<string> allValues)
+        {
+            var values = this.shownValues ?? new HashSet<string>(allValues);
+            if (shown)
+            {
+                values.Add(value);
+            }
+            else
+            {
+                values.Remove(value);
+            }
+            this.shownValues = values.IsSupersetOf(allValues) ? null : values;
+        }
+
+        /// <summary>
+        /// The text of the item's value at SortMemberPath (dot-separated properties).
+        /// </summary>
+        internal string ValueOf(object item)
+        {
+            object value = item;
+            foreach (var name in (this.SortMemberPath ?? string.Empty).Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (value == null)
+                {
+                    break;
+                }
+                value = value.GetType().GetProperty(name)?.GetValue(value, null);
+            }
+            return Convert.ToString(value) ?? string.Empty;
+        }
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {

@@ -1,12 +1,15 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.GridView, not available here): only the members that TelreVik calls, written from its callers.
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Threading;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
@@ -24,8 +27,11 @@ namespace Telerik.Windows.Controls
 
     /// <summary>
     /// A data grid: WPF's DataGrid, whose rows are GridViewRows with GridViewCells, whose columns are
-    /// GridViewColumns, and which computes its columns' aggregate functions over the items it shows.
+    /// GridViewColumns, which filters its rows by the columns' filters and computes the columns'
+    /// aggregate functions over the items it shows.
+    /// Its XAML content is its columns (the XAML compiler can't take Items, which this class hides).
     /// </summary>
+    [ContentProperty("Columns")]
     public class RadGridView : DataGrid
     {
         public static readonly DependencyProperty ShowGroupPanelProperty =
@@ -47,10 +53,12 @@ namespace Telerik.Windows.Controls
         public RadGridView()
         {
             this.AggregateResults = new ReadOnlyObservableCollection<AggregateResult>(this.aggregateResults);
+            this.Columns.CollectionChanged += this.OnColumnsChanged;
+            this.AddHandler(PreviewMouseRightButtonUpEvent, new MouseButtonEventHandler(this.OnPreviewRightButtonUp));
         }
 
         /// <summary>
-        /// Raised when the rows are filtered.
+        /// Raised when the rows are filtered by a column's filter, or a filter is dropped.
         /// </summary>
         public event EventHandler<GridViewFilteredEventArgs> Filtered;
 
@@ -108,6 +116,14 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
+        /// The selected items (the collection raises CollectionChanged as the selection changes).
+        /// </summary>
+        public new ObservableCollection<object> SelectedItems
+        {
+            get { return (ObservableCollection<object>)base.SelectedItems; }
+        }
+
+        /// <summary>
         /// The results of the columns' aggregate functions, as the last CalculateAggregates left them.
         /// </summary>
         public ReadOnlyObservableCollection<AggregateResult> AggregateResults { get; }
@@ -146,6 +162,16 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        /// <summary>
+        /// Shows the rows that pass the filters of all the columns, and raises Filtered.
+        /// </summary>
+        internal void ApplyFilters()
+        {
+            var filtering = this.Columns.OfType<GridViewColumn>().Where(c => c.IsFiltered).ToList();
+            base.Items.Filter = filtering.Count == 0 ? null : (Predicate<object>)(item => filtering.All(c => c.Passes(item)));
+            this.Filtered?.Invoke(this, new GridViewFilteredEventArgs());
+        }
+
         protected override DependencyObject GetContainerForItemOverride()
         {
             return new GridViewRow();
@@ -180,6 +206,47 @@ namespace Telerik.Windows.Controls
             // Raised once the edit has reached the item.
             this.Dispatcher.BeginInvoke(DispatcherPriority.DataBind,
                 new Action(() => this.CellEditEnded?.Invoke(this, new GridViewCellEditEndedEventArgs())));
+        }
+
+        private void OnColumnsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (var column in this.Columns.OfType<GridViewColumn>())
+            {
+                column.Owner = this;
+            }
+        }
+
+        /// <summary>
+        /// A right click on the header of a column with a SortMemberPath opens its filter: a menu
+        /// of the values that the rows have there, each shown or hidden, and an entry that drops it.
+        /// </summary>
+        private void OnPreviewRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            var header = (e.OriginalSource as DependencyObject)?.ParentOfType<DataGridColumnHeader>();
+            var column = header?.Column as GridViewColumn;
+            if (column == null || string.IsNullOrEmpty(column.SortMemberPath))
+            {
+                return;
+            }
+            var allValues = base.Items.SourceCollection.Cast<object>().Select(column.ValueOf).Distinct().OrderBy(v => v).ToList();
+            var menu = new ContextMenu { PlacementTarget = header };
+            var clear = new MenuItem { Header = "清除筛选", IsEnabled = column.IsFiltered };
+            clear.Click += (s, a) => column.ClearFilters();
+            menu.Items.Add(clear);
+            menu.Items.Add(new Separator());
+            foreach (var value in allValues)
+            {
+                var entry = new MenuItem { Header = value, IsCheckable = true, StaysOpenOnClick = true, IsChecked = column.Shows(value) };
+                entry.Click += (s, a) =>
+                {
+                    column.SetShown(value, entry.IsChecked, allValues);
+                    clear.IsEnabled = column.IsFiltered;
+                    this.ApplyFilters();
+                };
+                menu.Items.Add(entry);
+            }
+            menu.IsOpen = true;
+            e.Handled = true;
         }
 
         private static void OnRowIndicatorVisibilityChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
