@@ -1,11 +1,9 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls, not available here): only the members that TelreVik calls, written from its callers.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 namespace Telerik.Windows.Controls
@@ -20,8 +18,8 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// A search box: typing (SearchText) filters ItemsSource to FilteredItems, shown in a drop-down
-    /// list from which the SelectedItem is taken. A Control whose template has a RadWatermarkTextBox
+    /// A search box: typing (SearchText) filters ItemsSource to FilteredItems (the items whose text
+    /// contains it), shown in a drop-down list from which the SelectedItem is taken. A Control whose template has a RadWatermarkTextBox
     /// "PART_TextBox", a Popup "PART_Popup" and a ListBox "PART_ListBox".
     /// </summary>
     [TemplatePart(Name = "PART_TextBox", Type = typeof(RadWatermarkTextBox))]
@@ -198,7 +196,7 @@ namespace Telerik.Windows.Controls
         {
             this.choosing = true;
             this.SetCurrentValue(SelectedItemProperty, item);
-            this.SetCurrentValue(SearchTextProperty, TextOf(item, this.TextPath()));
+            this.SetCurrentValue(SearchTextProperty, Convert.ToString(item) ?? string.Empty);
             this.SetCurrentValue(IsDropDownOpenProperty, false);
             this.choosing = false;
         }
@@ -209,36 +207,10 @@ namespace Telerik.Windows.Controls
             var text = this.SearchText;
             if (!string.IsNullOrWhiteSpace(text))
             {
-                var path = this.TextPath();
                 var wanted = text.Trim();
-                items = items.Where(i => TextOf(i, path).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
+                items = items.Where(i => (Convert.ToString(i) ?? string.Empty).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
             }
             this.SetValue(FilteredItemsPropertyKey, items.ToList());
-        }
-
-        private string TextPath()
-        {
-            return this.listBox?.DisplayMemberPath;
-        }
-
-        /// <summary>
-        /// The text of an item: the value at the path (dot-separated properties), or the item itself.
-        /// </summary>
-        private static string TextOf(object item, string path)
-        {
-            object value = item;
-            if (!string.IsNullOrEmpty(path))
-            {
-                foreach (var name in path.Split('.'))
-                {
-                    if (value == null)
-                    {
-                        break;
-                    }
-                    value = value.GetType().GetProperty(name)?.GetValue(value, null);
-                }
-            }
-            return Convert.ToString(value) ?? string.Empty;
         }
     }
 }
