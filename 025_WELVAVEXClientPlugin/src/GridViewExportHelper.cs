@@ -6,6 +6,6 @@ namespace WELVAVEX.ClientPlugin
 {
     public partial class GridViewExportHelper
     {
-        public void Export(global::WELVAVEX.Client.DataCenter.RadGridView gridView, object arg1) { }
+        public void Export(global::Telerik.Windows.Controls.RadGridView gridView, object arg1) { }
     }
 }

@@ -13,8 +13,8 @@ namespace WELVAVEX.ClientPlugin
         public dynamic btnStatus { get; set; }
         public string Header { get; set; }
         public bool IsActiveWindow { get; set; }
-        public global::WELVAVEX.Client.DataCenter.RadGridView stockBasketDataGrid { get; set; }
-        public global::WELVAVEX.Client.DataCenter.RadGridView stockFileDataGrid { get; set; }
+        public global::Telerik.Windows.Controls.RadGridView stockBasketDataGrid { get; set; }
+        public global::Telerik.Windows.Controls.RadGridView stockFileDataGrid { get; set; }
         protected virtual void OnWindowsClosing() { }
         public static void SelectStockCode(object sender, global::System.Windows.Input.KeyEventArgs e, int arg2) { }
         public void SelectStockCode(object sender, global::System.Windows.Input.KeyEventArgs e) { }

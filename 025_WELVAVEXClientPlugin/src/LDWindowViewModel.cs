@@ -40,6 +40,6 @@ namespace WELVAVEX.ClientPlugin
         public bool? ShowDialog<T>(string arg0, object dlgModel, string arg2) { return default; }
         public void ShowWindow<T>(string arg0, object vm, bool arg2) { }
         public virtual void UnInit() { }
-        public void UpdateCalculateAggregates(global::WELVAVEX.Client.DataCenter.RadGridView gridView) { }
+        public void UpdateCalculateAggregates(global::Telerik.Windows.Controls.RadGridView gridView) { }
     }
 }

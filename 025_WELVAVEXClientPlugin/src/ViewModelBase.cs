@@ -39,7 +39,7 @@ namespace WELVAVEX.ClientPlugin
         public bool? ShowDialog<T>(object setParamDlg, object arg1) { return default; }
         public bool? ShowDialog<T>(object viewModel) { return default; }
         public virtual void UnInit() { }
-        public static void UpdateAggregates(global::WELVAVEX.Client.DataCenter.RadGridView gridView, object pluginID, object arg2) { }
+        public static void UpdateAggregates(global::Telerik.Windows.Controls.RadGridView gridView, object pluginID, object arg2) { }
         protected virtual void UpdateQuotation(global::WELVAVEX.Client.Commom.Extensions.QuotationData obj, string StockCode, int ExchangeNo) { }
     }
 }

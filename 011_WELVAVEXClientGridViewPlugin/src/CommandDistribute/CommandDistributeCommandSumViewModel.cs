@@ -11,7 +11,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.ClientPlugin.MessageBox;
+using WELVAVEX.ClientPlugin.MessageBox;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.GridViewPlugin.CommandBinet.Dialogs;

@@ -15,7 +15,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.ClientPlugin.MessageBox;
+using WELVAVEX.ClientPlugin.MessageBox;
 using WELVAVEX.Client.DataCenter.Threading;
 using LDsdkDefineEx;
 using System.Windows.Input;

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace WELVAVEX.Client.ClientPlugin.MessageBox
+namespace WELVAVEX.ClientPlugin.MessageBox
 {
     public partial class CurrentCommandDistributeSumEventArgs
     {
