@@ -12,6 +12,7 @@ using System.ComponentModel.Composition;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.MessageManager;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using TradeBase.BaseInfo;
 using WELVAVEX.Client.Commom.LogHelper;
 using System.Windows.Threading;

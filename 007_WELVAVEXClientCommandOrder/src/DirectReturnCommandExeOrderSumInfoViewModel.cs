@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Controls.GridView;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.EventArgs;

@@ -6,6 +6,7 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;

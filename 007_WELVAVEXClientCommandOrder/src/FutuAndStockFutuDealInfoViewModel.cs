@@ -2,6 +2,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

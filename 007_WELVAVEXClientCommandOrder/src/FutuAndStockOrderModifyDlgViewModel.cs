@@ -13,6 +13,7 @@ using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Controls;
 using TradeBase.SpotTraders.SpotOrder.ViewModel;
 

@@ -10,6 +10,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;

@@ -9,6 +9,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.Client.MessageManager;
 using System.Windows.Input;
 using Telerik.Windows.Controls;

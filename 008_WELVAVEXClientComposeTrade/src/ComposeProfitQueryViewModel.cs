@@ -13,6 +13,7 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -6,6 +6,7 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.ClientPlugin.Telerik;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.Client.Commom;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.TradingInfo;

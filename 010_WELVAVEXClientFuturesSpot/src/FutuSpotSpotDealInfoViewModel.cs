@@ -11,6 +11,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 using System;
 

@@ -9,6 +9,7 @@ using WELVAVEX.Client.TradingInfo.FutuAStock;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

@@ -5,6 +5,7 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.SetParamDlg;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

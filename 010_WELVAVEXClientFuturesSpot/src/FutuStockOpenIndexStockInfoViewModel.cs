@@ -12,6 +12,7 @@ using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter.Model;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System.Windows;
 using WELVAVEX.Client.SetParamDlg;
 using System.Timers;

@@ -8,6 +8,7 @@ namespace WELVAVEX.Client.FuturesSpot
     using WELVAVEX.ClientPlugin;
     using LDsdkDefineEx;
     using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
     using Telerik.Windows.Controls;
     using System;
     using System.Collections.Generic;

@@ -9,6 +9,7 @@ using WELVAVEX.Client.Commom.QuickOrder;
 using WELVAVEX.Client.Commom.Basket;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.Client.Commom.Extensions;
 using System.Collections.Generic;
 using WELVAVEX.Client.Commom.Interface;

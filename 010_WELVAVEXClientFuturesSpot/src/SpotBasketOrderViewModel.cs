@@ -1,6 +1,7 @@
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.SetParamDlg;

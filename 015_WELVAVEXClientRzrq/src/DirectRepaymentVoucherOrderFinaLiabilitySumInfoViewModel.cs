@@ -6,6 +6,7 @@ using System.Windows.Input;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.EventArgs;
 using Telerik.Windows.Controls;

@@ -12,6 +12,7 @@ using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

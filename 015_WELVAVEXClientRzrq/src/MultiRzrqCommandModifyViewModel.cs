@@ -6,6 +6,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Collections.Generic;

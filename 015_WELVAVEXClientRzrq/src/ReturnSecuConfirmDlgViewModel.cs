@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;

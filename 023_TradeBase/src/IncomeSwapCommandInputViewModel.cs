@@ -11,6 +11,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System.Windows;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client;

@@ -2,6 +2,7 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

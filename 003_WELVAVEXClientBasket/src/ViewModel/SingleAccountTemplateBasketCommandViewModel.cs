@@ -8,6 +8,7 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

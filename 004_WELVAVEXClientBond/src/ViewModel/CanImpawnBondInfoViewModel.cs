@@ -1,5 +1,6 @@
 using WELVAVEX.Client.ContractCode;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -16,6 +16,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

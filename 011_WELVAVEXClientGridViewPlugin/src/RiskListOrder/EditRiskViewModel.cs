@@ -10,6 +10,7 @@ using System.Windows.Input;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.SetParamDlg;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
 {

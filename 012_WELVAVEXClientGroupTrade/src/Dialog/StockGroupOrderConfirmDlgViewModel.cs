@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.TradingInfo;
 using System.Collections.ObjectModel;

@@ -13,6 +13,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
     using WELVAVEX.Client.TradingInfo;
     using WELVAVEX.ClientPlugin;
     using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
     using Microsoft.Practices.Prism.Mvvm;
     using System;
     using System.Collections.Generic;

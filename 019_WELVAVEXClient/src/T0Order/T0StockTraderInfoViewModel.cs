@@ -8,6 +8,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.ClientPlugin;
 using System.Windows.Input;
 using Telerik.Windows.Controls;

@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Controls.GridView;
 using System.Timers;
 

@@ -6,6 +6,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using System;
 using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.Generic;
 using System.Windows;

@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class GridFieldManager
     {
-        public static void InitGridField(string arg0, global::WELVAVEX.Client.DataCenter.RadGridView gridView) { }
+        public static void InitGridField(string arg0, global::Telerik.Windows.Controls.RadGridView gridView) { }
     }
 }

@@ -6,8 +6,8 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class GridParamDlgViewModel
     {
-        public GridParamDlgViewModel(string arg0, global::WELVAVEX.Client.DataCenter.RadGridView gridView) { }
-        public GridParamDlgViewModel(string arg0, global::WELVAVEX.Client.DataCenter.RadGridView spotGridView, object arg2) { }
+        public GridParamDlgViewModel(string arg0, global::Telerik.Windows.Controls.RadGridView gridView) { }
+        public GridParamDlgViewModel(string arg0, global::Telerik.Windows.Controls.RadGridView spotGridView, object arg2) { }
         public void DoSave() { }
     }
 }

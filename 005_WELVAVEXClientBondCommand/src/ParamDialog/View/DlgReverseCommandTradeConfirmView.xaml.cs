@@ -14,6 +14,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System.Collections.ObjectModel;
 using LDsdkDefineEx;
 using WELVAVEX.Client.PanKou;

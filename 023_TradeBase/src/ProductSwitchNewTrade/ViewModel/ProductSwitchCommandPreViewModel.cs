@@ -13,6 +13,7 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

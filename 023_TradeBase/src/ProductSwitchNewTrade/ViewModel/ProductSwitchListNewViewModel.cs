@@ -12,6 +12,7 @@ using TradeBase.ProductSwitchNewTrade.EventArg;
 using TradeBase.ProductSwitchNewTrade.Model;
 using TradeBase.ProductSwitchNewTrade.View;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

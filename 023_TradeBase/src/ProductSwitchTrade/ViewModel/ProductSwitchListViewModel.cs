@@ -11,6 +11,7 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Util.Utils;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Spire.Xls;
 using System;
