@@ -19,7 +19,7 @@ namespace WELVAVEX.Client.Commom
         public static bool IsTORRORENClient { get; set; }
         public static int PasswordDate { get; set; }
         public static string Site { get; set; }
-        public static int SystemSkin { get; set; }
+        public static global::WELVAVEX.Client.Contract.ServiceContracts.MessageContracts.ESystemSkin SystemSkin { get; set; }
         public static dynamic LoadRootDirFiles(string oldUsersSaveFileName) { return default; }
         public static T LoadUserXMLFiles<T>(string arg0) { return default; }
         public static void SaveUserRootFiles(string arg0, string oldUsersSaveFileName, global::System.IO.FileMode create) { }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,12 +5,12 @@ namespace WELVAVEX.Client.Contract
 {
     public partial class AssetRptModel
     {
-        public dynamic bond_asset { get; set; }
-        public dynamic fund_asset { get; set; }
-        public dynamic futu_asset { get; set; }
-        public dynamic hk_thrgh_stock_asset { get; set; }
-        public dynamic nav_asset { get; set; }
-        public dynamic repo_asset { get; set; }
-        public dynamic stock_asset { get; set; }
+        public double bond_asset { get; set; }
+        public double fund_asset { get; set; }
+        public double futu_asset { get; set; }
+        public double hk_thrgh_stock_asset { get; set; }
+        public double nav_asset { get; set; }
+        public double repo_asset { get; set; }
+        public double stock_asset { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,13 +5,13 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class ProductPositionQueryObject
     {
-        public dynamic cost_amt { get; set; }
-        public dynamic curr_qty { get; set; }
-        public dynamic float_pandl { get; set; }
+        public double cost_amt { get; set; }
+        public double curr_qty { get; set; }
+        public double float_pandl { get; set; }
         public dynamic init_date { get; set; }
         public double nav_asset { get; set; }
         public dynamic pd_no { get; set; }
-        public dynamic posi_market_value { get; set; }
-        public dynamic rate { get; set; }
+        public double posi_market_value { get; set; }
+        public double rate { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,8 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class UnitPositionSumQueryObject
     {
-        public dynamic cost_amt { get; set; }
-        public dynamic curr_qty { get; set; }
-        public dynamic float_pandl { get; set; }
+        public double cost_amt { get; set; }
+        public double curr_qty { get; set; }
+        public double float_pandl { get; set; }
     }
 }

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.Enums
+{
+    public enum ProductStatus
+    {
+        CanNotOpen,
+        Suspension,
+    }
+}
