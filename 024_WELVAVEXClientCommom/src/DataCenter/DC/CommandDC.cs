@@ -1,12 +1,22 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class CommandDC
+    /// <summary>
+    /// The commands (instructions) of the securities (Secu) and the futures (Futu) desks, kept
+    /// under their command id.
+    /// </summary>
+    public partial class CommandDC : KeyedDC<ulong, CommandData>
     {
-        public static dynamic Futu { get; set; }
-        public static dynamic Secu { get; set; }
+        public CommandDC()
+            : base(c => c.CommandId)
+        {
+        }
+
+        public static CommandDC Futu { get; } = new CommandDC();
+
+        public static CommandDC Secu { get; } = new CommandDC();
     }
 }

@@ -1,10 +1,40 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Data
 {
-    public partial class INotifyDataChanged
+    /// <summary>
+    /// Marks a record type that a data center publishes through DataChangedHelper, so that a
+    /// grid (BaseGridViewModelEx) can take it as its data type.
+    /// </summary>
+    public interface INotifyDataChanged
+    {
+    }
+
+    public partial class OrderData : INotifyDataChanged
+    {
+    }
+
+    public partial class SumCommandData : INotifyDataChanged
+    {
+    }
+
+    public partial class FutuPosiData : INotifyDataChanged
+    {
+    }
+
+    public partial class RzrqDetailPosiData : INotifyDataChanged
+    {
+    }
+
+    public partial class RzrqPosiData : INotifyDataChanged
+    {
+    }
+}
+
+namespace WELVAVEX.Client.DataCenter.Threading
+{
+    public partial class StrikeData : WELVAVEX.Client.DataCenter.Data.INotifyDataChanged
     {
     }
 }

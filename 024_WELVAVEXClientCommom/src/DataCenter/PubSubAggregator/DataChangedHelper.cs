@@ -1,12 +1,45 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using Microsoft.Practices.Prism.PubSubEvents;
+using WELVAVEX.Client.Commom;
 
 namespace WELVAVEX.Client.DataCenter.PubSubAggregator
 {
+    /// <summary>
+    /// The data-change events of the screens: one Prism PubSubEvent per record type on
+    /// EventAggregatorHelper.EventAggregator. Subscribers are called on the publishing thread (the
+    /// screens move the work to WorkDispatcher and the UI Dispatcher themselves) and are held
+    /// until they unsubscribe with their token.
+    /// </summary>
     public partial class DataChangedHelper
     {
-        public static global::Microsoft.Practices.Prism.PubSubEvents.SubscriptionToken Subscribe<T>(global::WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData filterNone, object updateCommandData) { return default; }
-        public static void Unsubscribe<T>(object commandSubsriToken) { }
+        public static SubscriptionToken Subscribe<T>(FilterData filter, Action<DataChangedEventArgs<T>> action)
+        {
+            return EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<DataChangedEventArgs<T>>>()
+                .Subscribe(action, ThreadOption.PublisherThread, true,
+                    args => args != null && (args.FilterType == FilterData.None || args.FilterType == filter));
+        }
+
+        public static void Unsubscribe<T>(SubscriptionToken token)
+        {
+            if (token == null)
+            {
+                return;
+            }
+            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<DataChangedEventArgs<T>>>().Unsubscribe(token);
+        }
+
+        /// <summary>
+        /// Publishes the changed records to the subscribers of T; an empty batch is not sent.
+        /// </summary>
+        public static void Publish<T>(List<T> datas, FilterData filter = FilterData.None)
+        {
+            if (datas == null || datas.Count == 0)
+            {
+                return;
+            }
+            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<DataChangedEventArgs<T>>>()
+                .Publish(new DataChangedEventArgs<T>(datas, filter));
+        }
     }
 }
