@@ -1,45 +1,99 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
+using System.Windows;
+using Telerik.Windows.Controls;
 
 namespace WELVAVEX.ClientPlugin
 {
-    public partial class LDWindowViewModel : global::WELVAVEX.ClientPlugin.LDViewModelBase
+    /// <summary>
+    /// Base of the dialogs' view models: knows the window that shows it (set when the window takes
+    /// it as DataContext), so that Close ends the dialog with a result.
+    /// </summary>
+    public partial class LDWindowViewModel : LDViewModelBase
     {
+        private string header;
+        private object headerFill;
+        private object headerStroke;
+        private double fontSize = 13;
+
+        /// <summary>
+        /// The window showing this view model (a Window; object so that the class loads without WPF).
+        /// </summary>
+        internal object View { get; set; }
+
+        /// <summary>
+        /// The dialog's caption (the window's title where it has none of its own).
+        /// </summary>
+        public string Header
+        {
+            get { return this.header; }
+            set { this.SetProperty(ref this.header, value); }
+        }
+
+        // The brushes of the dialog's header, as the view switches them.
         public dynamic ColorFill { get; set; }
         public dynamic ColorFill1 { get; set; }
         public dynamic ColorStroke { get; set; }
-        public dynamic Dispatcher { get; set; }
-        public dynamic EventAggregator { get; set; }
-        public dynamic FontSize { get; set; }
-        public dynamic HeaderFill { get; set; }
-        public dynamic HeaderStroke { get; set; }
-        public bool IsBusy { get; set; }
-        public bool NeedUpdate { get; set; }
-        public void Alert(string arg0) { }
-        public void Alert(string msgInfo, string arg1, int arg2) { }
-        public void AlertError(string msg, int arg1) { }
-        public void AlertError(string lastMsg) { }
-        public void AlertWarning(string arg0) { }
-        public void AlertWarning(string arg0, int arg1) { }
-        public void Close(bool arg0) { }
-        public void Close() { }
-        public dynamic Confirm(string arg0, string arg1, object cancel) { return default; }
-        public bool Confirm(string errorMsg, string cancel) { return default; }
-        public bool? Confirm(string arg0) { return default; }
-        public bool? ConfirmObject(global::System.Windows.Controls.StackPanel arg0, string arg1, object no) { return default; }
-        public bool? ConfirmObject(string arg0) { return default; }
-        public bool? ConfirmObject(object arg0, string arg1, object arg2, bool arg3) { return default; }
-        public bool ConfirmObject(global::System.Windows.Controls.StackPanel arg0, string arg1) { return default; }
-        public global::System.Windows.Controls.StackPanel CreateStackPanel(string arg0, string orderinfomation) { return default; }
-        public void myDispatachInvoke(global::System.Action arg0) { }
-        public void myDispatachInvoke(global::System.Action arg0, string arg1) { }
-        public void myDispatachInvoke(global::System.Action arg0, string arg1, string arg2, int arg3) { }
-        public bool? ShowDialog<T>(object arg0) { return default; }
-        public bool ShowDialog<T>(object @by, object arg1) { return default; }
-        public bool? ShowDialog<T>(string arg0, object dlgModel, string arg2) { return default; }
-        public void ShowWindow<T>(string arg0, object vm, bool arg2) { }
-        public virtual void UnInit() { }
-        public void UpdateCalculateAggregates(global::Telerik.Windows.Controls.RadGridView gridView) { }
+
+        public object HeaderFill
+        {
+            get { return this.headerFill; }
+            set { this.SetProperty(ref this.headerFill, value); }
+        }
+
+        public object HeaderStroke
+        {
+            get { return this.headerStroke; }
+            set { this.SetProperty(ref this.headerStroke, value); }
+        }
+
+        public double FontSize
+        {
+            get { return this.fontSize; }
+            set { this.SetProperty(ref this.fontSize, value); }
+        }
+
+        /// <summary>
+        /// Ends the dialog with the result (ShowDialog returns it); a window not shown modally just
+        /// closes.
+        /// </summary>
+        public void Close(bool result)
+        {
+            var window = this.View as Window;
+            if (window == null)
+            {
+                return;
+            }
+            this.Dispatcher.Invoke(() =>
+            {
+                try
+                {
+                    window.DialogResult = result;
+                }
+                catch (InvalidOperationException)
+                {
+                    window.Close();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Closes the window without a result.
+        /// </summary>
+        public void Close()
+        {
+            var window = this.View as Window;
+            if (window != null)
+            {
+                this.Dispatcher.Invoke(window.Close);
+            }
+        }
+
+        /// <summary>
+        /// Recomputes the grid's aggregates after rows changed in place.
+        /// </summary>
+        public void UpdateCalculateAggregates(RadGridView gridView)
+        {
+            UpdateAggregates(gridView, this.PluginID, this);
+        }
     }
 }
