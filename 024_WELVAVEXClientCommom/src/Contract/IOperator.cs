@@ -1,12 +1,15 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Connection;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class IOperator
+    /// <summary>
+    /// What a request sender needs of an operator: its context and its sending path.
+    /// </summary>
+    public interface IOperator
     {
-        public dynamic CommonDTO { get; set; }
-        public dynamic TradeLogic { get; set; }
+        CommonDTO CommonDTO { get; }
+
+        TradeLogic TradeLogic { get; }
     }
 }

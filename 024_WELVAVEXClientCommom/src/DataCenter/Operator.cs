@@ -1,31 +1,114 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using LDsdkDefineEx;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.Connection;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter
 {
-    public partial class Operator
+    /// <summary>
+    /// The signed-in operator: the login fields that the login window fills in, the trading
+    /// connection (DoConnection) and sign-in (DoLogin), then the operator context that every
+    /// request copies (CommonDTO) and the sending path (TradeLogic).
+    /// </summary>
+    public partial class Operator : IOperator
     {
+        public const int ConnectTimeout = 10000;
+
+        public Operator()
+        {
+            CommonDTO = new CommonDTO();
+            TradeConnect = new TradeConnection();
+            TradeLogic = new TradeLogic(TradeConnect);
+        }
+
         public dynamic Busi_config_str { get; set; }
-        public dynamic CommonDTO { get; set; }
+        public CommonDTO CommonDTO { get; set; }
         public int InitDate { get; set; }
-        public dynamic LastLoginDate { get; set; }
-        public dynamic LastLoginIp { get; set; }
-        public dynamic LastLoginMac { get; set; }
+        public int LastLoginDate { get; set; }
+        public string LastLoginIp { get; set; }
+        public string LastLoginMac { get; set; }
         public int LastLoginTime { get; set; }
-        public dynamic LastOperInfo { get; set; }
+        public string LastOperInfo { get; set; }
+        public int LoginDate { get; set; }
         public int LoginTime { get; set; }
         public string OperatorAccount { get; set; }
-        public dynamic OperatorName { get; set; }
-        public dynamic OperatorPwd { get; set; }
-        public bool TradeConnect { get; set; }
-        public dynamic TradeLogic { get; set; }
+        public string OperatorName { get; set; }
+
+        /// <summary>
+        /// The password as the login window keeps it (PasswordEncryptHelper.EncryptAES).
+        /// </summary>
+        public string OperatorPwd { get; set; }
+        public TradeConnection TradeConnect { get; set; }
+        public TradeLogic TradeLogic { get; set; }
         public bool CheckValidStrategyAmt() { return default; }
         public bool CheckValidStrategyPosi() { return default; }
-        public bool DoLogin(out string errMsg, string arg1, string arg2) { errMsg = default; return default; }
+
+        /// <summary>
+        /// Connects to the trading server of the site configuration (kept open once up).
+        /// </summary>
+        public bool DoConnection(string clientId, string clientVersion)
+        {
+            return TradeConnect.Connect(clientId + "trade", ConnectTimeout);
+        }
+
+        /// <summary>
+        /// Signs OperatorAccount in with OperatorPwd. On success the operator context is this
+        /// operator's and the login time and date are today's; on refusal errMsg is the server's
+        /// message.
+        /// </summary>
+        public bool DoLogin(out string errMsg, string clientId, string clientVersion)
+        {
+            int operatorNo;
+            if (!int.TryParse((OperatorAccount ?? "").Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out operatorNo))
+            {
+                errMsg = "操作员[" + OperatorAccount + "]不存在";
+                return false;
+            }
+            CommonDTO common = new CommonDTO
+            {
+                operator_no = operatorNo,
+                opor_pwd = Convert.ToString(PasswordEncryptHelper.DecryptAES(OperatorPwd), CultureInfo.InvariantCulture) ?? "",
+            };
+            ReqFuncpubL_1_1DTO req = new ReqFuncpubL_1_1DTO(common)
+            {
+                client_id = clientId ?? "",
+                client_version = clientVersion ?? "",
+            };
+            LDFastMessageAdapter reply;
+            if (!TradeLogic.SyncSend(req, out errMsg, out reply, ConnectTimeout))
+            {
+                return false;
+            }
+            reply.FreeMsg();
+            common.func_code = "";
+            CommonDTO = common;
+            DateTime now = DateTime.Now;
+            LoginTime = int.Parse(now.ToString("HHmmss", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+            InitDate = int.Parse(now.ToString("yyyyMMdd", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+            return true;
+        }
+
         public int GetMaxCommandBatchNo() { return default; }
         public int GetMaxStrategyBatchNo() { return default; }
         public int GetOrderBatchNo() { return default; }
         public ulong GetPreOrderBatchNo() { return default; }
+
+        /// <summary>
+        /// The sign-in request (function pubL.1.1): the operator number and password travel in
+        /// the operator context; the client's id and version with it.
+        /// </summary>
+        private sealed class ReqFuncpubL_1_1DTO : ReqBaseDTO
+        {
+            public ReqFuncpubL_1_1DTO(CommonDTO commonDTO)
+                : base(commonDTO)
+            {
+            }
+
+            public string client_id { get; set; }
+            public string client_version { get; set; }
+        }
     }
 }

@@ -1,13 +1,22 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter
 {
+    /// <summary>
+    /// Holds the operator of this client: the login window fills it in and signs it in, the
+    /// screens read it and send through it.
+    /// </summary>
     public partial class OperatorManager
     {
-        public static global::WELVAVEX.Client.DataCenter.OperatorManager Instance { get; set; }
-        public global::WELVAVEX.Client.DataCenter.Operator GetOperatorInfo() { return default; }
+        private readonly Operator operatorInfo = new Operator();
+
+        public static OperatorManager Instance { get; set; } = new OperatorManager();
+
+        public Operator GetOperatorInfo()
+        {
+            return operatorInfo;
+        }
+
         public void LoadTheme() { }
     }
 }
