@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using MelviZo;
+using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
@@ -102,6 +104,35 @@ namespace TelreVik.Tests
             }
             Assert.True(finished.Wait(5000));
             Assert.Equal(Enumerable.Range(0, 50).Where(n => n != 10), done);
+        }
+
+        private class QuoteScreen : IQuotaCallBack
+        {
+            public readonly List<QuotationData> Received = new List<QuotationData>();
+
+            public void OnQuotationRecevied(QuotationData obj)
+            {
+                Received.Add(obj);
+            }
+        }
+
+        [Fact]
+        public void PushedQuotationIsKeptAndReachesTheScreensOfItsCode()
+        {
+            var center = new QuotationDataCenter();
+            var screen = new QuoteScreen();
+            var other = new QuoteScreen();
+            center.SubQuotation(new List<SubQuotationCode> { new SubQuotationCode { ExchangeNo = 1, Code = "600000", StockCodeNo = 5 } }, screen);
+            center.SubQuotation(0, 2, "000001", other);
+
+            Assert.True(center.OnPush(TopicType.QUOTE_REALTIME, new QuotationData { ExchangeNo = 1, Code = "600000" }));
+            center.RemoveSubQuotation(screen);
+            center.OnPush(TopicType.QUOTE_REALTIME, new QuotationData { ExchangeNo = 1, Code = "600000" });
+
+            Assert.Single(screen.Received);
+            Assert.Empty(other.Received);
+            Assert.Equal("600000", center.GetLastQuotation(5, 1, "600000").Code);
+            Assert.Null(center.GetLastQuotation(6, 1, "600001"));
         }
 
         [Theory]
