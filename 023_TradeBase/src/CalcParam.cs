@@ -9,6 +9,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom;
 using TradeBase.BaseInfo;
 using WELVAVEX.Client.DataCenter.Model;
+using WELVAVEX.Client.SetParamDlg;
 using System.Windows;
 
 namespace TradeBase

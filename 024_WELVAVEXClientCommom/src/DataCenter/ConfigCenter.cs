@@ -1,6 +1,12 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.EventArgs;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter
 {
@@ -10,11 +16,8 @@ namespace WELVAVEX.Client.DataCenter
         public static dynamic BREAK_CHAR { get; set; }
         public bool CanOrderOrther { get; set; }
         public dynamic Co_comm_appr_oper { get; set; }
-        public dynamic ConfigModels { get; set; }
         public static string CONVERTTOHIDE_CHAR { get; set; }
-        public dynamic GridFieldModels { get; set; }
         public dynamic GridViewReflashTS { get; set; }
-        public static global::WELVAVEX.Client.DataCenter.ConfigCenter Instance { get; set; }
         public bool IsPriceTypeVisiable { get; set; }
         public bool IsShowOrther { get; set; }
         public bool IsShowOtherCommand { get; set; }
@@ -39,31 +42,238 @@ namespace WELVAVEX.Client.DataCenter
         public string GetAccountTargetBuyDiviConfigStr() { return default; }
         public string GetAccountTargetDiviConfigStr() { return default; }
         public string GetAccountTargetSellDiviConfigStr() { return default; }
-        public bool GetConfigBool(global::WELVAVEX.Client.DataCenter.ConfigType docCommandApprSum, object arg1, bool arg2) { return default; }
-        public bool GetConfigBool(global::WELVAVEX.Client.DataCenter.ConfigType multiCommandInputParams, string arg1) { return default; }
-        public decimal GetConfigDecimal(global::WELVAVEX.Client.DataCenter.ConfigType strategyParam, string arg1, decimal arg2) { return default; }
-        public double? GetConfigDouble(object funcSwitch, object arg1, double arg2) { return default; }
-        public double GetConfigDouble(object accoMgrPage, string arg1) { return default; }
-        public global::WELVAVEX.Client.Commom.Enums.DelegationQtyEnum GetConfigEnum<T>(global::WELVAVEX.Client.DataCenter.ConfigType strategyParam, string arg1, object 固定数量) { return default; }
-        public T GetConfigEnum<T>(object plugin, string arg1) { return default; }
-        public int GetConfigInt(object configType, string arg1, int arg2) { return default; }
-        public int GetConfigInt(global::WELVAVEX.Client.DataCenter.ConfigType switchInStock, string arg1) { return default; }
-        public string GetConfigStr(global::WELVAVEX.Client.DataCenter.ConfigType configType, object arg1) { return default; }
         public int GetLastTradingDay(ref bool isYesterday) { return default; }
         public global::System.Collections.Generic.IEnumerable<global::System.DateTime> GetNoTradeDateInfos(int arg0) { return default; }
         public static dynamic GetOrderFee(object assetAccoNo, object exchangeNo, object stockCode, int arg3, double qty, double arg5, int arg6) { return default; }
-        public void Init() { }
         public bool isTradeDate(int arg0) { return default; }
         public static dynamic NewBatchGetOrderFee(string arg0, string arg1, string arg2, string arg3, string arg4, string stockCode, int exchangeNo) { return default; }
         public static dynamic NewGetOrderFee(object asset_account_No, object exchange_no, object stockCode, object direction, double arg4, object limitPrice, object price_type) { return default; }
-        public void ReflashConfig(global::WELVAVEX.Client.DataCenter.ConfigType 运行参数) { }
-        public void SaveConfig(object docCommandApprSum) { }
-        public void SaveGridField(string fieldname, object name) { }
         public void SetAccountIndex() { }
-        public void SetConfigBool(global::WELVAVEX.Client.DataCenter.ConfigType docCommandApprSum, string arg1, bool isApproved) { }
-        public void SetConfigDecimal(object strategyParam, string arg1, decimal proportional) { }
-        public void SetConfigDouble(global::WELVAVEX.Client.DataCenter.ConfigType repurchase, string arg1, double arg2) { }
-        public void SetConfigInt(object configType, string arg1, int qty_type) { }
-        public void SetConfigStr(global::WELVAVEX.Client.DataCenter.ConfigType configType, string arg1, string paramValue) { }
+
+        // ---- The user's settings: sections of key=value pairs, one section per ConfigType, kept
+        // in UserData\<user>\UserConfig.ini; the grid column settings in GridField.xml beside it.
+        // Get* read the copy in memory (loaded on first use and by Init), Set* change it, SaveConfig
+        // writes one section to the file, ReflashConfig reads one section from the file again.
+
+        private const string ConfigFileName = "UserConfig.ini";
+        private const string GridFieldFileName = "GridField.xml";
+        private readonly object configLock = new object();
+        private ObservableCollection<ConfigModel> configModels;
+        private List<GridFieldModel> gridFieldModels;
+
+        public static global::WELVAVEX.Client.DataCenter.ConfigCenter Instance { get; set; } = new ConfigCenter();
+
+        public ObservableCollection<ConfigModel> ConfigModels
+        {
+            get
+            {
+                EnsureLoaded();
+                return configModels;
+            }
+            set { configModels = value; }
+        }
+
+        public List<GridFieldModel> GridFieldModels
+        {
+            get
+            {
+                EnsureLoaded();
+                return gridFieldModels;
+            }
+            set { gridFieldModels = value; }
+        }
+
+        /// <summary>
+        /// Reads the settings of the signed-in user (ConfigDataCenter.CurrentUserName) from the files.
+        /// </summary>
+        public void Init()
+        {
+            lock (configLock)
+            {
+                var models = new ObservableCollection<ConfigModel>();
+                var ini = new IniFileHelp(ConfigFilePath);
+                foreach (string section in ini.GetSectionNames())
+                {
+                    ConfigType type;
+                    if (!global::System.Enum.TryParse(section, out type))
+                    {
+                        continue;
+                    }
+                    var values = new Dictionary<string, string>();
+                    foreach (var pair in ini.GetSectionValuesAsList(section))
+                    {
+                        values[pair.Key] = pair.Value;
+                    }
+                    models.Add(new ConfigModel { Config_id = (ulong)type, ConfigKeyValue = values });
+                }
+                configModels = models;
+                gridFieldModels = ConfigDataCenter.LoadUserXMLFiles<List<GridFieldModel>>(GridFieldFileName) ?? new List<GridFieldModel>();
+            }
+        }
+
+        public string GetConfigStr(ConfigType configType, string key, string defaultValue = "")
+        {
+            lock (configLock)
+            {
+                ConfigModel model = FindModel(configType, false);
+                string value;
+                if (model == null || model.ConfigKeyValue == null || !model.ConfigKeyValue.TryGetValue(key, out value) || value == null)
+                {
+                    return defaultValue;
+                }
+                return value;
+            }
+        }
+
+        public int GetConfigInt(ConfigType configType, string key, int defaultValue = 0)
+        {
+            int value;
+            return int.TryParse(GetConfigStr(configType, key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// "1"/"0" as written by SetConfigBool, and "true"/"false".
+        /// </summary>
+        public bool GetConfigBool(ConfigType configType, string key, bool defaultValue = false)
+        {
+            string text = GetConfigStr(configType, key, null);
+            bool flag;
+            int number;
+            if (bool.TryParse(text, out flag))
+            {
+                return flag;
+            }
+            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+            {
+                return number != 0;
+            }
+            return defaultValue;
+        }
+
+        public double GetConfigDouble(ConfigType configType, string key, double defaultValue = 0)
+        {
+            double value;
+            return double.TryParse(GetConfigStr(configType, key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
+        public decimal GetConfigDecimal(ConfigType configType, string key, decimal defaultValue = 0)
+        {
+            decimal value;
+            return decimal.TryParse(GetConfigStr(configType, key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// The member's name or number, as SetConfigEnum would have stored it.
+        /// </summary>
+        public T GetConfigEnum<T>(ConfigType configType, string key, T defaultValue = default(T)) where T : struct
+        {
+            T value;
+            string text = GetConfigStr(configType, key, null);
+            return text != null && global::System.Enum.TryParse(text, out value) ? value : defaultValue;
+        }
+
+        public void SetConfigStr(ConfigType configType, string key, string value)
+        {
+            lock (configLock)
+            {
+                FindModel(configType, true).ConfigKeyValue[key] = value ?? "";
+            }
+        }
+
+        public void SetConfigInt(ConfigType configType, string key, int value)
+        {
+            SetConfigStr(configType, key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public void SetConfigBool(ConfigType configType, string key, bool value)
+        {
+            SetConfigStr(configType, key, value ? "1" : "0");
+        }
+
+        public void SetConfigDouble(ConfigType configType, string key, double value)
+        {
+            SetConfigStr(configType, key, value.ToString("R", CultureInfo.InvariantCulture));
+        }
+
+        public void SetConfigDecimal(ConfigType configType, string key, decimal value)
+        {
+            SetConfigStr(configType, key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// Writes the section of configType, as it is in memory, to the user's file.
+        /// </summary>
+        public void SaveConfig(ConfigType configType)
+        {
+            lock (configLock)
+            {
+                ConfigModel model = FindModel(configType, false);
+                if (model == null || model.ConfigKeyValue == null)
+                {
+                    return;
+                }
+                var ini = new IniFileHelp(ConfigFilePath);
+                foreach (var pair in model.ConfigKeyValue)
+                {
+                    ini.WriteValue(configType.ToString(), pair.Key, pair.Value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Drops the values of configType held in memory and reads them from the user's file again.
+        /// </summary>
+        public void ReflashConfig(ConfigType configType)
+        {
+            lock (configLock)
+            {
+                ConfigModel model = FindModel(configType, true);
+                model.ConfigKeyValue.Clear();
+                foreach (var pair in new IniFileHelp(ConfigFilePath).GetSectionValuesAsList(configType.ToString()))
+                {
+                    model.ConfigKeyValue[pair.Key] = pair.Value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the grid column settings to the user's file (all of them: the file holds every grid).
+        /// </summary>
+        public void SaveGridField(string parentPanel, string gridName)
+        {
+            lock (configLock)
+            {
+                ConfigDataCenter.SaveUserXMLFiles(GridFieldModels, GridFieldFileName);
+            }
+        }
+
+        private static string ConfigFilePath
+        {
+            get { return Path.Combine(ConfigDataCenter.UserDir, ConfigFileName); }
+        }
+
+        private void EnsureLoaded()
+        {
+            if (configModels == null || gridFieldModels == null)
+            {
+                Init();
+            }
+        }
+
+        private ConfigModel FindModel(ConfigType configType, bool create)
+        {
+            ulong id = (ulong)configType;
+            ConfigModel model = ConfigModels.FirstOrDefault(o => o.Config_id == id);
+            if (model == null && create)
+            {
+                model = new ConfigModel { Config_id = id };
+                ConfigModels.Add(model);
+            }
+            if (model != null && model.ConfigKeyValue == null && create)
+            {
+                model.ConfigKeyValue = new Dictionary<string, string>();
+            }
+            return model;
+        }
     }
 }

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.MessageManager;
+using WELVAVEX.Client.SetParamDlg;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The shared core of 024: the user's settings (ConfigCenter, ConfigDataCenter), the ini
+    /// files (IniFileHelp), the grid column settings (GridFieldManager), the message panel's
+    /// messages (MessageLogCenter) and the log (Logger). Each test signs in a user of its own, so
+    /// that it starts without settings files.
+    /// </summary>
+    public class CommomTests : IDisposable
+    {
+        private readonly string user = "test" + Guid.NewGuid().ToString("N");
+        private readonly List<string> rootFiles = new List<string>();
+
+        public CommomTests()
+        {
+            ConfigDataCenter.CurrentUserName = user;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(ConfigDataCenter.UserDir))
+            {
+                Directory.Delete(ConfigDataCenter.UserDir, true);
+            }
+            foreach (string file in rootFiles)
+            {
+                File.Delete(file);
+            }
+        }
+
+        private string RootFile(string name)
+        {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+            rootFiles.Add(path);
+            return path;
+        }
+
+        [Fact]
+        public void SettingsSavedByAScreenAreReadBackAfterInit()
+        {
+            // A parameter dialog stores its choices and saves its section, as the bond dialogs do.
+            var screen = new ConfigCenter();
+            screen.Init();
+            screen.SetConfigBool(ConfigType.CFG_INI_PAPAYA_REPORT, "befor_confirm", false);
+            screen.SetConfigInt(ConfigType.CFG_INI_PAPAYA_REPORT, "focus_type", 0);
+            screen.SetConfigDouble(ConfigType.CFG_INI_PAPAYA_REPORT, "shortcut_value1", 12.5);
+            screen.SetConfigStr(ConfigType.CFG_INI_PAPAYA_REPORT, "sell_price_type", "卖价1");
+            screen.SetConfigInt((ConfigType)1999, "IsCheckOrderPriceType", 1);
+            screen.SaveConfig(ConfigType.CFG_INI_PAPAYA_REPORT);
+            screen.SaveConfig((ConfigType)1999);
+
+            var next = new ConfigCenter();
+            next.Init();
+            Assert.False(next.GetConfigBool(ConfigType.CFG_INI_PAPAYA_REPORT, "befor_confirm", true));
+            Assert.Equal(0, next.GetConfigInt(ConfigType.CFG_INI_PAPAYA_REPORT, "focus_type", 1));
+            Assert.Equal(12.5, next.GetConfigDouble(ConfigType.CFG_INI_PAPAYA_REPORT, "shortcut_value1", 20));
+            Assert.Equal("卖价1", next.GetConfigStr(ConfigType.CFG_INI_PAPAYA_REPORT, "sell_price_type"));
+            Assert.True(next.GetConfigBool((ConfigType)1999, "IsCheckOrderPriceType", false));
+        }
+
+        [Fact]
+        public void MissingSettingsGiveTheCallersDefaults()
+        {
+            var center = new ConfigCenter();
+            center.Init();
+            center.SetConfigStr(ConfigType.CommandSetting, "show_type", "not a number");
+
+            Assert.Equal(1, center.GetConfigInt(ConfigType.CFG_INI_CRYEPOTION_REPORT, "focus_type", 1));
+            Assert.True(center.GetConfigBool(ConfigType.CFG_INI_CRYEPOTION_REPORT, "after_confirm", true));
+            Assert.Equal(33, center.GetConfigDouble(ConfigType.CFG_INI_CRYEPOTION_REPORT, "shortcut_value3", 33));
+            Assert.Equal("", center.GetConfigStr(ConfigType.BASKET_TRADE, "buy_price_type"));
+            Assert.Equal(7, center.GetConfigInt(ConfigType.CommandSetting, "show_type", 7));
+        }
+
+        [Fact]
+        public void UnsavedChangesAreDroppedByReflashConfig()
+        {
+            var center = new ConfigCenter();
+            center.Init();
+            center.SetConfigInt(ConfigType.StrategyParam, "DelegationQtySelect", 2);
+            center.SaveConfig(ConfigType.StrategyParam);
+            center.SetConfigInt(ConfigType.StrategyParam, "DelegationQtySelect", 5);
+
+            center.ReflashConfig(ConfigType.StrategyParam);
+
+            Assert.Equal(2, center.GetConfigInt(ConfigType.StrategyParam, "DelegationQtySelect", 0));
+        }
+
+        [Fact]
+        public void ConfigModelAddedByTheMenuScreenIsSaved()
+        {
+            // The custom menu screen adds its own ConfigModel and fills its dictionary.
+            var center = new ConfigCenter();
+            center.Init();
+            var menus = new WELVAVEX.Client.Commom.EventArgs.ConfigModel
+            {
+                Config_id = (ulong)ConfigType.CustonMenu,
+                ConfigKeyValue = new Dictionary<string, string> { { "0", "0|常用|101,102" } },
+            };
+            center.ConfigModels.Add(menus);
+            center.SaveConfig(ConfigType.CustonMenu);
+
+            var next = new ConfigCenter();
+            next.Init();
+            var read = next.ConfigModels.FirstOrDefault(o => o.Config_id == (ulong)ConfigType.CustonMenu);
+            Assert.Equal("0|常用|101,102", read.ConfigKeyValue["0"]);
+        }
+
+        [Fact]
+        public void RootFileKeepsTheLastUsersAndIsNullWhenMissing()
+        {
+            string name = "OldUsers" + user + ".txt";
+            RootFile(name);
+            Assert.Null(ConfigDataCenter.LoadRootDirFiles(name));
+
+            ConfigDataCenter.SaveUserRootFiles("8001,8002", name, FileMode.Create);
+            ConfigDataCenter.SaveUserRootFiles("8002", name, FileMode.Create);
+
+            Assert.Equal("8002", ConfigDataCenter.LoadRootDirFiles(name));
+            Assert.Null(ConfigDataCenter.LoadUserXMLFiles<List<string>>("T0SourceConfigInfos.xml"));
+        }
+
+        [Fact]
+        public void IniFileRoundTripAsTheLoginWindowUsesIt()
+        {
+            string path = RootFile("config" + user + ".ini");
+            File.WriteAllText(path, "; site\n[trade]\nIP=127.0.0.1\nport=9601\nAutoUpdateMode=2\nSite=\n\n[hq]\nIP=127.0.0.1\n");
+            var ini = new IniFileHelp(path);
+
+            foreach (var item in ini.GetSectionValuesAsList("trade"))
+            {
+                ini.WriteValue("trade1", item.Key, item.Value);
+            }
+            ini.WriteValue("trade1", "main", 1);
+            ini.WriteValue("trade", "port", 9700);
+
+            var reread = new IniFileHelp(path);
+            Assert.Equal(new[] { "IP", "port", "AutoUpdateMode", "Site", "main" }, reread.GetSectionValuesAsList("trade1").Select(p => p.Key));
+            Assert.Equal(9700, reread.GetInt32("trade", "port", 0));
+            Assert.Equal(2, reread.GetInt32("trade", "AutoUpdateMode", 1));
+            Assert.Equal(1, reread.GetInt32("trade1", "main", 0));
+            Assert.Equal("", reread.GetString("trade", "Site", "x"));
+            Assert.Equal("127.0.0.1", reread.GetString("hq", "IP", ""));
+            Assert.StartsWith("; site", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void IniFileMissingSectionOrKeyGivesTheDefault()
+        {
+            var missing = new IniFileHelp(RootFile("none" + user + ".ini"));
+            Assert.Empty(missing.GetSectionValuesAsList("futuhq"));
+            Assert.Equal(1, missing.GetInt32("trade", "AutoUpdateMode", 1));
+            Assert.Equal("", missing.GetString("trade", "Site", ""));
+        }
+
+        private class Column
+        {
+            public string Header;
+            public bool Visible = true;
+            public int Place;
+        }
+
+        [Fact]
+        public void SavedGridFieldsOrderAndHideTheColumns()
+        {
+            ConfigCenter.Instance.Init();
+            GridFieldManager.SaveGridFields("CommandManagerInfoView", "grid1", new[]
+            {
+                new GridFieldModel { DBGrid_column = "指令数量", Column_order = 0, Column_width = 80 },
+                new GridFieldModel { DBGrid_column = "证券代码", Column_order = 1, Column_width = 60 },
+                new GridFieldModel { DBGrid_column = "成交进度", Column_order = 2, Column_width = 0 },
+            });
+            ConfigCenter.Instance.Init();
+            var columns = new List<Column>
+            {
+                new Column { Header = "证券代码" }, new Column { Header = "成交进度" }, new Column { Header = "新列" }, new Column { Header = "指令数量" },
+            };
+
+            bool applied = GridFieldManager.ApplyGridField("CommandManagerInfoView", "grid1", columns, c => c.Header, (c, visible, place) =>
+            {
+                c.Visible = visible;
+                c.Place = place;
+            });
+
+            Assert.True(applied);
+            Assert.Equal(new[] { "指令数量", "证券代码", "成交进度", "新列" }, columns.OrderBy(c => c.Place).Select(c => c.Header));
+            Assert.Equal(new[] { true, true, false, true }, columns.OrderBy(c => c.Place).Select(c => c.Visible));
+        }
+
+        [Fact]
+        public void GridWithoutSavedFieldsIsLeftAsItIs()
+        {
+            ConfigCenter.Instance.Init();
+            var columns = new List<Column> { new Column { Header = "证券代码", Place = 4 } };
+
+            Assert.False(GridFieldManager.ApplyGridField("OtherView", "grid1", columns, c => c.Header, (c, visible, place) => c.Place = place));
+            Assert.Equal(4, columns[0].Place);
+        }
+
+        [Fact]
+        public void AddedMessagesAreKeptForThePanelAndAnnounced()
+        {
+            var center = new MessageLogCenter();
+            MessageLogItem announced = null;
+            center.MessageAdded += m => announced = m;
+
+            center.AddErrorMessage("下单失败\r\n资金不足", 0, 1);
+            center.AddErrorMessage((object)"撤单成功");
+
+            Assert.Equal(new[] { "下单失败 资金不足", "撤单成功" }, center.GetMessages().Select(m => m.Text));
+            Assert.Equal(1, center.GetMessages()[0].Code);
+            Assert.Equal("撤单成功", announced.Text);
+        }
+
+        [Fact]
+        public void LoggerWritesTheLevelAndMessageToTodaysFile()
+        {
+            string text = "log line " + user;
+            WELVAVEX.Client.Commom.LogHelper.Logger.Warn(text);
+            WELVAVEX.Client.DataCenter.LogHelper.Logger.Error(text, new InvalidOperationException("boom"));
+
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", DateTime.Now.ToString("yyyyMMdd") + ".log");
+            string[] lines = File.ReadAllLines(file).Where(l => l.Contains(text)).ToArray();
+            Assert.Contains("WARN", lines[0]);
+            Assert.Contains("ERROR", lines[1]);
+            Assert.Contains("boom", File.ReadAllText(file));
+        }
+    }
+}
