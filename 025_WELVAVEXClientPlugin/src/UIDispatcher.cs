@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows.Threading;
 
 namespace WELVAVEX.ClientPlugin
 {
@@ -100,6 +101,24 @@ namespace WELVAVEX.ClientPlugin
         public void BeginInvoke(Action action, string name, int line)
         {
             this.BeginInvoke(action);
+        }
+
+        /// <summary>
+        /// BeginInvoke of a delegate without arguments (the priority is not kept).
+        /// </summary>
+        public void BeginInvoke(DispatcherPriority priority, Delegate method)
+        {
+            this.BeginInvoke(() => method.DynamicInvoke());
+        }
+
+        public void BeginInvoke(DispatcherPriority priority, Delegate method, string name)
+        {
+            this.BeginInvoke(priority, method);
+        }
+
+        public void Invoke(DispatcherPriority priority, Delegate method)
+        {
+            this.Invoke(() => method.DynamicInvoke());
         }
 
         public void InvokeUI(Action action)
