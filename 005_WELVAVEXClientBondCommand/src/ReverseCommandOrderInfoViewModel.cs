@@ -19,7 +19,7 @@ using System.Windows.Input;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.ContractCode.Stock.Common;
 using LDsdkDefineEx;
-using WELVAVEX.ClientPlugin.Contract;
+using WELVAVEX.Client.Contract;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;

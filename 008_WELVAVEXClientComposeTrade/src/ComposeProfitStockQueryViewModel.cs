@@ -7,7 +7,6 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.Trading;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.ClientPlugin.MenuViewDispatcher;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -6,7 +6,6 @@ using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.ClientPlugin.Telerik;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;

@@ -4,7 +4,6 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.ClientPlugin.Telerik;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.Mvvm;

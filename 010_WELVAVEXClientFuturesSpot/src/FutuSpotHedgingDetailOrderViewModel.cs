@@ -20,7 +20,6 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.Extensions;
 using LDsdkDefineEx;
-using WELVAVEX.ClientPlugin.Behaviors;
 
 namespace WELVAVEX.Client.FuturesSpot
 {

@@ -5,7 +5,6 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.MessageManager;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using WELVAVEX.ClientPlugin.Helper;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.FuturesSpot

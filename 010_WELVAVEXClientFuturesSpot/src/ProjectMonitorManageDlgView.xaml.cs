@@ -3,7 +3,6 @@ using System.Windows;
 using WELVAVEX.Client.MessageManager;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using WELVAVEX.ClientPlugin.Helper;
 using System.Windows.Input;
 using WELVAVEX.ClientPlugin;
 

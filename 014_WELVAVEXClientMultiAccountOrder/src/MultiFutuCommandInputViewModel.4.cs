@@ -7,8 +7,6 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PanKou.Config;
-using WELVAVEX.Client.PanKou.ViewModels;
 using WELVAVEX.Client.PlugIn;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.SysParam;

@@ -14,7 +14,6 @@ using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.MessageManager.BusinessManagement;
-using WELVAVEX.Client.PanKou.HQKnet;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;

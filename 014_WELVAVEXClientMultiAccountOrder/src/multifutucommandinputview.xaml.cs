@@ -4,7 +4,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
     using WELVAVEX.Client.Contract.DataCenter;
     using WELVAVEX.Client.Contract.TradingInfo;
     using WELVAVEX.Client.Dig.Enum;
-    using WELVAVEX.Client.PanKou.ViewModel;
     using WELVAVEX.Client.TradeBase;
     using WELVAVEX.Client.Util;
     using System;

@@ -16,7 +16,6 @@ using WELVAVEX.Client.DataCenter.Manager;
 using WELVAVEX.Client.DataCenter.Strategy.Msg.WebQuotation.Subscribe;
 using WELVAVEX.Client.GridViewPlugin.Helper;
 using WELVAVEX.Client.Message;
-using WELVAVEX.Client.PanKou.Helper;
 using WELVAVEX.Client.Rzrq.Behaviors;
 using WELVAVEX.Client.Rzrq.Common;
 using WELVAVEX.Client.Rzrq.Controls;

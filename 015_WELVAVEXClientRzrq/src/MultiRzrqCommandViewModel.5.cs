@@ -20,7 +20,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PanKou.Model;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.DC;

@@ -15,7 +15,6 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.NewWarning;
-using WELVAVEX.Client.PanKou.ViewModel;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using LDsdkDefine;
@@ -33,7 +32,6 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using TradeBase.Common;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.ClientPlugin.Actions;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model.TradeViewModel;
 

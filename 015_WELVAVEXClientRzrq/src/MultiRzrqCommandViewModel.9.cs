@@ -14,7 +14,6 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PanKou.Model;
 using WELVAVEX.Client.Commom.Interface;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Contract;

@@ -11,8 +11,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.GridViewPlugin.ViewModel;
 using WELVAVEX.Client.GridViewPlugin.ViewModel.Helper;
-using WELVAVEX.Client.PanKou.Model;
-using WELVAVEX.Client.PanKou.ViewModel;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
 using WELVAVEX.sdk.DataCenter;

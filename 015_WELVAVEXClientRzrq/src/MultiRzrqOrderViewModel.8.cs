@@ -9,8 +9,6 @@ using WELVAVEX.Client.Commom.Notify;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.MessageManager.MessageView;
-using WELVAVEX.Client.PanKou.Panel;
-using WELVAVEX.Client.PanKou.Tree;
 using WELVAVEX.Client.Rzrq.Model;
 using WELVAVEX.Client.Rzrq.View;
 using WELVAVEX.Client.SetParamDlg;

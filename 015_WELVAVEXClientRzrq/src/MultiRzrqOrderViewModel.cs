@@ -7,8 +7,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo.Commom;
-using WELVAVEX.Client.PanKou.ViewModel;
-using WELVAVEX.Client.PanKouModule;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.ObjectModel;

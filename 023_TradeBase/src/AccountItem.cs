@@ -13,7 +13,6 @@ using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.PanKou.Model;
 using WELVAVEX.Client.Commom.Telerik;
 using WELVAVEX.Client.Commom.Helper;
 

@@ -36,7 +36,6 @@ using WELVAVEX.Client.SetParamDlg;
 using System.IO;
 using System.Diagnostics;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.PanKou.LDPrice;
 using WELVAVEX.Client.PanKou;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;

@@ -12,7 +12,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.ViewModel;
 using WELVAVEX.Client.MessageManager.MessageInterface;
-using WELVAVEX.Client.PanKou.Stock;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo.AccountCommandHandle.TradeData;
 using WELVAVEX.Client.Util;

@@ -7,7 +7,6 @@ using WELVAVEX.Client.Contract.Models;
 using WELVAVEX.Client.Contract.ServiceModels;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.ClientPlugin.ConfigurationServices;
 using LD.Util.Serialize;
 using Microsoft.Practices.Prism.Mvvm;
 using System;

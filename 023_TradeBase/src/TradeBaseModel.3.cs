@@ -15,7 +15,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PanKou.Controls;
 using WELVAVEX.Client.SetParamDlg.Help;
 using WELVAVEX.Client.SetParamDlg.ViewModels;
 using WELVAVEX.Client.Util;

@@ -35,8 +35,6 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.SetParamDlg.SetAccountDlg;
 using WELVAVEX.Client.Trader.ZX;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.ClientPlugin.Package.CustomPackageCommand.PackageCommandMethod;
-using WELVAVEX.ClientPlugin.Package.CustomPackageCommand.PackageCommandModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

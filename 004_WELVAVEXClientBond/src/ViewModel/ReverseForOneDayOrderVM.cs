@@ -5,8 +5,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.PathUtil;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PanKou.PanKouEnum;
-using WELVAVEX.Client.PanKou.ViewModel;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;

@@ -20,7 +20,6 @@ using WELVAVEX.Client.ContractCode.Model;
 using WELVAVEX.Client.ContractCode.Quotes;
 using WELVAVEX.Client.ContractCode.ViewModel.OrderInfo.Model;
 using WELVAVEX.Client.ContractCode.ViewModel.OrderInfo.ViewModel;
-using WELVAVEX.Client.PanKou.MarketPanKou.Model;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.BondCommand.ParamDialog.View;

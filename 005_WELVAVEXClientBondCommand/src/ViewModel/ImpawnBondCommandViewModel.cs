@@ -10,7 +10,6 @@ using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.ContractCode.ViewModel;
 using WELVAVEX.Client.ContractCode.View;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PanKou.Model;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;

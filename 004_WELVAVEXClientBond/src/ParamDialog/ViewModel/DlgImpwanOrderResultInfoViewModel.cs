@@ -1,6 +1,5 @@
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.ClientPlugin.EntityModel;
 using System;
 using System.Collections.Generic;
 

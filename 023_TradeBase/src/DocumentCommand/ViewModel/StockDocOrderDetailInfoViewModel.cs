@@ -15,7 +15,6 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter.OrderReqHandler.EW;
-using WELVAVEX.Client.PanKou.Model.WPModel;
 using WELVAVEX.Client.DataCenter.DC.Base;
 
 namespace TradeBase.DocumentCommand.ViewModel
