@@ -135,6 +135,45 @@ namespace TelreVik.Tests
             Assert.Null(center.GetLastQuotation(6, 1, "600001"));
         }
 
+        [Fact]
+        public void CodeTablesAnswerLookUpsByNumberAndByExchangeAndCode()
+        {
+            ContractCodeCenter.SetCodeInfos(
+                new List<StockCodeInfo>
+                {
+                    new StockCodeInfo { StockCodeNo = 5, Exchange_no = 1, StockCode = "600000" },
+                    new StockCodeInfo { StockCodeNo = 6, Exchange_no = 2, StockCode = "000001" },
+                },
+                new List<ContractCodeInfo> { new ContractCodeInfo { Contrc_code_no = 9, Exchange_no = 3, Contract_code = "IF2612" } });
+
+            Assert.Equal("600000", DataToNoMap.Instance.GetStockCodeByNo(5).StockCode);
+            Assert.Equal(6, DataToNoMap.Instance.GetStockCodeByStr(2, "000001").StockCodeNo);
+            Assert.Null(DataToNoMap.Instance.GetStockCodeByStr(1, "000001"));
+            Assert.Equal("IF2612", DataToNoMap.Instance.GetContractCodeInfo(9).Contract_code);
+        }
+
+        [Theory]
+        [InlineData(1, "688001", true)]
+        [InlineData(1, "689009", true)]
+        [InlineData(2, "688001", false)]
+        [InlineData(1, "600000", false)]
+        public void StarMarketCodesAreShanghai688And689(int exchangeNo, string code, bool expected)
+        {
+            Assert.Equal(expected, ContractCodeCenter.IsSTARMarketCode(exchangeNo, code));
+        }
+
+        [Theory]
+        [InlineData(0, 10.5)]
+        [InlineData(2, 10.0)]
+        [InlineData(11, 10.49)]
+        [InlineData(21, 10.51)]
+        [InlineData(99, 0.0)]
+        public void QuotationPriceByTypeIsTheRawPriceOverItsUnit(int priceType, double expected)
+        {
+            var quote = new LDsdkDefineEx.StockLevelRealTimeData { PriceUnit = 1000, NewPrice = 10500, PrevClose = 10000, BuyPrice1 = 10490, SellPrice1 = 10510 };
+            Assert.Equal(expected, ContractCodeCenter.GetQutationPriceByPriceType(priceType, quote, 1), 9);
+        }
+
         [Theory]
         [InlineData(12.9, 12)]
         [InlineData(-12.9, -12)]

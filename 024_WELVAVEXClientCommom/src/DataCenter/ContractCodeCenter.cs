@@ -1,25 +1,140 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using LDsdkDefineEx;
 
 namespace WELVAVEX.Client.DataCenter
 {
+    /// <summary>
+    /// The stock and contract code tables (kept here, indexed by DataToNoMap) and the code and
+    /// quotation-price rules of the order screens.
+    /// </summary>
     public partial class ContractCodeCenter
     {
-        public static dynamic ContractCodeInfos { get; set; }
-        public static dynamic StockCodeInfos { get; set; }
+        /// <summary>Shanghai and Shenzhen in the exchange numbers of the code tables.</summary>
+        private const int ShanghaiExchangeNo = 1;
+        private const int ShenzhenExchangeNo = 2;
+
+        public static List<ContractCodeInfo> ContractCodeInfos { get; set; } = new List<ContractCodeInfo>();
+        public static List<StockCodeInfo> StockCodeInfos { get; set; } = new List<StockCodeInfo>();
         public static event global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Interface.BondCodeInfo>> OnBondCodeInfoRecevied;
         public static event global::System.Action<bool, string> OnRecevied;
         public static dynamic GetAllNewStockInfo() { return default; }
-        public static double GetLimitMaxPrice(global::WELVAVEX.Client.DataCenter.StockRealTime realTimeData) { return default; }
-        public static double GetLimitMinPrice(global::WELVAVEX.Client.DataCenter.StockRealTime realTimeData) { return default; }
-        public static double GetQuotationPrice(bool arg0, int buyPriceType, int sellPriceType, object marketData) { return default; }
-        public static double GetQutationPriceByPriceType(int pricetype, global::LDsdkDefineEx.StockLevelRealTimeData stockData, int exch_no) { return default; }
-        public static double GetStockStep(int priceDecimal) { return default; }
+
+        /// <summary>The highest price a buy may take: the price-cage top when the quote has one, else the limit-up price.</summary>
+        public static double GetLimitMaxPrice(StockRealTime realTimeData)
+        {
+            if (realTimeData == null)
+            {
+                return 0;
+            }
+            return realTimeData.LimitMaxPrice > 0 ? realTimeData.LimitMaxPrice : realTimeData.UpperLimitPrice;
+        }
+
+        /// <summary>The lowest price a sell may take: the price-cage bottom when the quote has one, else the limit-down price.</summary>
+        public static double GetLimitMinPrice(StockRealTime realTimeData)
+        {
+            if (realTimeData == null)
+            {
+                return 0;
+            }
+            return realTimeData.LimitMinPrice > 0 ? realTimeData.LimitMinPrice : realTimeData.LowerLimitPrice;
+        }
+
+        /// <summary>The quote's price of the buy (isBuy) or the sell price type.</summary>
+        public static double GetQuotationPrice(bool isBuy, int buyPriceType, int sellPriceType, object marketData)
+        {
+            return GetQutationPriceByPriceType(isBuy ? buyPriceType : sellPriceType, marketData as StockLevelRealTimeData, 0);
+        }
+
+        /// <summary>
+        /// A price of the quote by price type: 0 latest, 1 average, 2 previous close, 11-15 buy
+        /// 1-5, 21-25 sell 1-5, 99 (no limit) 0; any other type the latest price. The raw
+        /// integers are divided by the quote's PriceUnit; no quote gives 0.
+        /// </summary>
+        public static double GetQutationPriceByPriceType(int pricetype, StockLevelRealTimeData stockData, int exch_no)
+        {
+            if (stockData == null || stockData.PriceUnit == 0)
+            {
+                return 0;
+            }
+            int raw;
+            switch (pricetype)
+            {
+                case 1: raw = stockData.AvgPrice; break;
+                case 2: raw = stockData.PrevClose; break;
+                case 11: raw = stockData.BuyPrice1; break;
+                case 12: raw = stockData.BuyPrice2; break;
+                case 13: raw = stockData.BuyPrice3; break;
+                case 14: raw = stockData.BuyPrice4; break;
+                case 15: raw = stockData.BuyPrice5; break;
+                case 21: raw = stockData.SellPrice1; break;
+                case 22: raw = stockData.SellPrice2; break;
+                case 23: raw = stockData.SellPrice3; break;
+                case 24: raw = stockData.SellPrice4; break;
+                case 25: raw = stockData.SellPrice5; break;
+                case 99: raw = 0; break;
+                default: raw = stockData.NewPrice; break;
+            }
+            return (double)raw / stockData.PriceUnit;
+        }
+
+        /// <summary>The price step of a price shown with priceDecimal decimals: 2 gives 0.01.</summary>
+        public static double GetStockStep(int priceDecimal)
+        {
+            return Math.Pow(10, -Math.Max(0, priceDecimal));
+        }
+
         public static void Init() { }
         public static void InitAfterLogin() { }
-        public static bool IsSTARMarketCode(object exchangeNo, object stockCode) { return default; }
-        public static bool IsSTARTSZGEMMarketCode(object exchangeNo, object stockCode) { return default; }
+
+        /// <summary>A STAR-market code: Shanghai 688xxx or 689xxx.</summary>
+        public static bool IsSTARMarketCode(object exchangeNo, object stockCode)
+        {
+            string code = Convert.ToString(stockCode) ?? "";
+            return ExchangeOf(exchangeNo) == ShanghaiExchangeNo && (code.StartsWith("688") || code.StartsWith("689"));
+        }
+
+        /// <summary>A STAR-market code, or a Shenzhen growth-board code (300xxx, 301xxx).</summary>
+        public static bool IsSTARTSZGEMMarketCode(object exchangeNo, object stockCode)
+        {
+            string code = Convert.ToString(stockCode) ?? "";
+            return IsSTARMarketCode(exchangeNo, stockCode)
+                || (ExchangeOf(exchangeNo) == ShenzhenExchangeNo && (code.StartsWith("300") || code.StartsWith("301")));
+        }
+
         public static void QueryBondCodeInfo() { }
+
+        /// <summary>
+        /// Keeps the code tables as loaded (either may be null to keep the kept one) and has
+        /// DataToNoMap index them.
+        /// </summary>
+        public static void SetCodeInfos(List<StockCodeInfo> stockCodeInfos, List<ContractCodeInfo> contractCodeInfos)
+        {
+            if (stockCodeInfos != null)
+            {
+                StockCodeInfos = stockCodeInfos;
+            }
+            if (contractCodeInfos != null)
+            {
+                ContractCodeInfos = contractCodeInfos;
+            }
+            DataToNoMap.Instance.IndexCodes(StockCodeInfos, ContractCodeInfos);
+        }
+
+        private static int ExchangeOf(object exchangeNo)
+        {
+            try
+            {
+                return Convert.ToInt32(exchangeNo);
+            }
+            catch (FormatException)
+            {
+                return -1;
+            }
+            catch (InvalidCastException)
+            {
+                return -1;
+            }
+        }
     }
 }
