@@ -12,7 +12,6 @@ using System.Runtime.InteropServices;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Contract.DataContract;
-using WELVAVEX.Client.Contract.Functions;
 using System.Windows.Threading;
 using WELVAVEX.Client.Contract.DataContract.BaseModel;
 using WELVAVEX.ClientPlugin;

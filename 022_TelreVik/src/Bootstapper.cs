@@ -10,12 +10,12 @@ using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Contract.Menu;
 using System.Collections.Generic;
 using WELVAVEX.Client.DataCenter;
 using System.Windows.Controls.Primitives;
 using WELVAVEX.Client.Contract;
 using System.Windows.Threading;
+using Dispatcher = System.Windows.Threading.Dispatcher;
 using Microsoft.Practices.Prism;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Helper;
@@ -28,9 +28,6 @@ using System.Windows;
 using WELVAVEX.Client.Contract.DataContract.BaseModel;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Contract.DataContract.BaseModel.Message;
-using Telerik.Windows.Navigation;
-using WELVAVEX.Client.Commom.ToolTipAttribute;
 namespace TelreVik
 {
     public class Bootstapper : MefBootstrapper

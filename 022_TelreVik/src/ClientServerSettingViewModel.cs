@@ -1,6 +1,5 @@
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
-using log4net;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
 using Microsoft.Practices.Prism.Commands;

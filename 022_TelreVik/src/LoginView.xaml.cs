@@ -1,4 +1,3 @@
-using LD.BoostCore.Shell;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Practices.Prism.Modularity;
@@ -74,7 +75,7 @@ namespace Microsoft.Practices.Prism.MefExtensions
             var initialized = new HashSet<Type>();
             foreach (ModuleInfo module in this.ModuleCatalog.Modules)
             {
-                if (!string.IsNullOrEmpty(module.ModuleType))
+                if (!string.IsNullOrEmpty(module.ModuleType) && !IsMissing(module))
                 {
                     InitializeModule(Type.GetType(module.ModuleType, true), exports, initialized);
                 }
@@ -103,6 +104,15 @@ namespace Microsoft.Practices.Prism.MefExtensions
         }
 
         /// <summary>
+        /// A module whose assembly file isn't there (a part not built or not installed) is
+        /// skipped.
+        /// </summary>
+        private static bool IsMissing(ModuleInfo module)
+        {
+            return !string.IsNullOrEmpty(module.Ref) && !File.Exists(module.Ref);
+        }
+
+        /// <summary>
         /// Each module of the catalog that names an assembly file puts that assembly into the
         /// aggregate catalog (once), so that its exports reach the container.
         /// </summary>
@@ -110,7 +120,7 @@ namespace Microsoft.Practices.Prism.MefExtensions
         {
             foreach (ModuleInfo module in this.ModuleCatalog.Modules)
             {
-                if (string.IsNullOrEmpty(module.Ref))
+                if (string.IsNullOrEmpty(module.Ref) || IsMissing(module))
                 {
                     continue;
                 }
