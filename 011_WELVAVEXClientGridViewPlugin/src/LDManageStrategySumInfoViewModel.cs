@@ -20,6 +20,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

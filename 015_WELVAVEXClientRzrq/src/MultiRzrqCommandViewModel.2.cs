@@ -19,6 +19,7 @@ using WELVAVEX.Client.Contract;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Util.EmQuery;
+using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.Rzrq
 {

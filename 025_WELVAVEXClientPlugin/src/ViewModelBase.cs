@@ -3,7 +3,9 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.Mvvm;
+using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
+using WELVAVEX.Client.Commom;
 
 namespace WELVAVEX.ClientPlugin
 {
@@ -31,7 +33,10 @@ namespace WELVAVEX.ClientPlugin
         /// </summary>
         public UIDispatcher Dispatcher { get; set; }
 
-        public dynamic EventAggregator { get; set; }
+        /// <summary>
+        /// The program's one event aggregator, through which screens and data centers talk.
+        /// </summary>
+        public IEventAggregator EventAggregator { get; set; } = EventAggregatorHelper.EventAggregator;
         public dynamic filterData { get; set; }
         public dynamic PluginID { get; set; }
 

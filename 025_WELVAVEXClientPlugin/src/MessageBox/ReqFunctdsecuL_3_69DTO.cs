@@ -1,20 +1,24 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.ClientPlugin.MessageBox
 {
-    public partial class ReqFunctdsecuL_3_69DTO
+    /// <summary>
+    /// The request that assigns a command to an executor (disp_status 1) or rejects it (2).
+    /// </summary>
+    public partial class ReqFunctdsecuL_3_69DTO : ReqBaseDTO
     {
-        public ReqFunctdsecuL_3_69DTO(object commonDTO) { }
-        public dynamic co_no { get; set; }
+        public ReqFunctdsecuL_3_69DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
         public int comm_executor { get; set; }
-        public dynamic comm_id { get; set; }
-        public dynamic CommonDTO { get; set; }
+        public ulong comm_id { get; set; }
         public string disp_remark { get; set; }
         public int disp_status { get; set; }
-        public dynamic exch_group_no { get; set; }
-        public dynamic exch_no { get; set; }
+        public int exch_group_no { get; set; }
+        public int exch_no { get; set; }
         public int is_withdraw { get; set; }
     }
 }
