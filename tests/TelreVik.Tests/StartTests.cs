@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.IO;
+using LDsdkDefineEx;
+using WELVAVEX.Client.Connection;
+using WELVAVEX.Client.Navigation;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The start of the program without WPF: the market data connection that the login opens,
+    /// and the menu's lookup of the screens of a menu number. (App's auto-lock timers live in the
+    /// WPF Application class and can't be loaded under Mono.)
+    /// </summary>
+    [Collection("Site configuration")]
+    public class StartTests : IDisposable
+    {
+        private readonly TradeServer.Server server = new TradeServer.Server();
+        private readonly string configPath = Path.GetTempFileName();
+        private readonly CConfigIAdapter config = new CConfigIAdapter();
+
+        public StartTests()
+        {
+            server.Start(0);
+            // [futuhq] names a port where nothing listens.
+            File.WriteAllText(configPath, "[hq]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\nhqgroup=3\r\n[futuhq]\r\nIP=127.0.0.1\r\nport=1\r\n");
+            Assert.Equal(0, config.Load(configPath));
+            Assert.Equal(0, config.Init());
+        }
+
+        public void Dispose()
+        {
+            config.Release();
+            config.UnInit();
+            server.Stop();
+            File.Delete(configPath);
+        }
+
+        [Fact]
+        public void MarketConnection_AsLoginOpensIt_ConnectsToTheHqServer()
+        {
+            var market = new MarketConnection("hq");
+            Assert.True(market.Init("4711", 3));
+            Assert.Equal(ConnectionStatus.Connected, market.Connection.Status);
+            Assert.Equal(3, market.GroupId);
+            market.Connection.Close();
+        }
+
+        [Fact]
+        public void MarketConnection_WithoutServer_FailsAndKeepsNoConnection()
+        {
+            var market = new MarketConnection("futuhq");
+            Assert.False(market.Init("4711", 0));
+            Assert.Null(market.Connection);
+        }
+
+        [Fact]
+        public void Menu_FindsEveryScreenOfAMenuNumber_AndNoneForZero()
+        {
+            var screens = new[]
+            {
+                Screen("ManageStrategyInfoView", 11002020),
+                Screen("CentralizedCommandSumInfoView", 0),
+                Screen("ManageHisStrategyInfoView", 11002020),
+                Screen("SwitchExeOrderSellListView", 999999999),
+            };
+
+            var found = PluginExports.FindByMenuNo(screens, 11002020);
+
+            Assert.Equal(new[] { "ManageStrategyInfoView", "ManageHisStrategyInfoView" }, found.ConvertAll(s => PluginExports.PluginName(s.Metadata)));
+            Assert.Empty(PluginExports.FindByMenuNo(screens, 0));
+            Assert.Empty(PluginExports.FindByMenuNo(screens, 12001000));
+        }
+
+        private static ExportFactory<object, IDictionary<string, object>> Screen(string pluginName, int menuNo)
+        {
+            var metadata = new Dictionary<string, object> { { "PluginName", pluginName }, { "MenuNo", menuNo } };
+            return new ExportFactory<object, IDictionary<string, object>>(() => Tuple.Create<object, Action>(new object(), () => { }), metadata);
+        }
+    }
+}
