@@ -22,6 +22,7 @@ namespace WELVAVEX.Client.Connection
         public const int ResultSetTag = LDSdkTag.LDTAG_NO_RESULTSET;
         public const int ErrorNoTag = 1359;
         public const int ErrorInfoTag = 1365;
+        public const int ErrorDealTag = 1361;
 
         private static readonly Dictionary<string, int> KnownTags = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
         {

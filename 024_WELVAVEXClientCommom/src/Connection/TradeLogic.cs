@@ -130,6 +130,7 @@ namespace WELVAVEX.Client.Connection
             {
                 req.ErrorCode = reply.GetInt32(MessageMapping.ErrorNoTag);
                 req.ErrorInfo = reply.GetString(MessageMapping.ErrorInfoTag);
+                req.ErrorDeal = reply.GetString(MessageMapping.ErrorDealTag);
             }
             else
             {
@@ -137,6 +138,7 @@ namespace WELVAVEX.Client.Connection
                 req.ErrorInfo = result == TimedOut
                     ? "功能[" + funcId + "]应答超时"
                     : "功能[" + funcId + "]发送失败，与交易服务器的连接已断开";
+                req.ErrorDeal = "";
             }
             req.IsSuccess = result == 0 && reply != null && req.ErrorCode == 0;
             req.ErrorMessage = req.ErrorInfo;

@@ -41,14 +41,29 @@ namespace WELVAVEX.Client.Contract
 
         public string ErrorMessage { get; set; }
 
+        /// <summary>
+        /// What the server advises on an error (reply tag 1361).
+        /// </summary>
+        public string ErrorDeal { get; set; }
+
         public object HintViewModel { get; set; }
 
         /// <summary>
-        /// Free for the sender, to know its request again in the callback; never sent.
+        /// Free for the sender, to know its request again in the callback. The members of this
+        /// class are never sent.
         /// </summary>
         public int IntTag { get; set; }
 
         public string StrTag { get; set; }
+
+        public int OperatorID { get; set; }
+
+        /// <summary>
+        /// The page size a paged query asked for, to tell whether more rows may follow.
+        /// </summary>
+        public int ReqCount { get; set; }
+
+        public object begInvokeContext { get; set; }
 
         public event Action<ReqBaseDTO, LDFastMessageAdapter> OnReceviedCallBack;
 

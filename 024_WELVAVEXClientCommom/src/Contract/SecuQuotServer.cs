@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,9 @@ namespace WELVAVEX.Client.Contract
 {
     public partial class SecuQuotServer
     {
-        public static dynamic GetFuncpubL_16_16Models(global::WELVAVEX.Client.Contract.ReqBaseDTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_16_16Model> GetFuncpubL_16_16Models(global::WELVAVEX.Client.Contract.ReqBaseDTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FuncpubL_16_16Model>(unpacker);
+        }
     }
 }
