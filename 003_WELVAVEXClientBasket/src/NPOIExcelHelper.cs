@@ -1,6 +1,7 @@
 using WELVAVEX.Client.Basket.View;
 using WELVAVEX.Client.Basket.ViewModel;
 using WELVAVEX.Client.Commom;
+using LogHelper = WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Win32;

@@ -11,6 +11,7 @@ using Telerik.Windows.Controls;
 
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom;
+using LogHelper = WELVAVEX.Client.Commom.LogHelper;
 
 using System.Windows.Media.Effects;
 using TradeBase;

@@ -15,7 +15,6 @@ using WELVAVEX.Client.Commom.Enums;
 using System.Windows;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.EventAggregatorHelper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.LogHelper;
 

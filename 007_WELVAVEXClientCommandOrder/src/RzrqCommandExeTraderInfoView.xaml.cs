@@ -1,5 +1,6 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter.Data;
+using ConfigType = WELVAVEX.Client.DataCenter.ConfigType;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;

@@ -2,6 +2,7 @@ namespace WELVAVEX.Client.GridViewPlugin
 {
     using WELVAVEX.Client.Commom.Enums;
     using WELVAVEX.Client.DataCenter.PubSubAggregator;
+    using ConfigType = WELVAVEX.Client.DataCenter.ConfigType;
     using WELVAVEX.ClientPlugin;
     using System.ComponentModel.Composition;
     using Telerik.Windows.Controls;

@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Commom;
+using LogHelper = WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;

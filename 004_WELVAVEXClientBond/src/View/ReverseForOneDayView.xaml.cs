@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WELVAVEX.Client.Bond.ViewModel;
 using WELVAVEX.Client.Commom;
+using LogHelper = WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

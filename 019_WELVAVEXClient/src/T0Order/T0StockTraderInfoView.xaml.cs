@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Commom;
+using LogHelper = WELVAVEX.Client.Commom.LogHelper;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 

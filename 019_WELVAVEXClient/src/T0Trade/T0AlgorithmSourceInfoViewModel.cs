@@ -28,7 +28,6 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism;
-using WELVAVEX.Client.Commom.EventAggregatorHelper;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.T0Order;
 using System.Reflection;

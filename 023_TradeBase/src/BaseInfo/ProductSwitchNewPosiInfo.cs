@@ -6,7 +6,6 @@ using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
-using WELVAVEX.Client.Commom.EventAggregatorHelper;
 using TradeBase.ProductSwitchNewTrade.EventArg;
 using TradeBase.ProductSwitchNewTrade.Center;
 using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Command;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.Commom.Enums;
-using WELVAVEX.Client.Commom.EventAggregatorHelper;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.DataCenter;

@@ -471,5 +471,10 @@ namespace WELVAVEX.Client.DataCenter
         视图快捷,
         运行参数,
         配置码1116,
+        ProductSwitchAndSimuCommandInfo,
+        ProductSwitchOTCCommandInfo,
+        ProductSwitchOTCCommandSumInfo,
+        TradeSumGridView,
+        TradeSumGridView_FC,
     }
 }

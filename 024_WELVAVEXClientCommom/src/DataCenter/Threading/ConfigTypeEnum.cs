@@ -1,12 +1,14 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Threading
 {
-    public enum ConfigTypeEnum
+    /// <summary>
+    /// The settings sections of the trade sum grids, compared with their ConfigType.
+    /// </summary>
+    public static class ConfigTypeEnum
     {
-        TradeSumGridView,
-        TradeSumGridView_FC,
+        public const ConfigType TradeSumGridView = ConfigType.TradeSumGridView;
+        public const ConfigType TradeSumGridView_FC = ConfigType.TradeSumGridView_FC;
     }
 }

@@ -1,15 +1,17 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Data.Key
 {
-    public enum LdCommonEnumConfigType
+    /// <summary>
+    /// The settings sections of the product switch screens, compared with their ConfigType.
+    /// </summary>
+    public static class LdCommonEnumConfigType
     {
-        ProductSwitchAndSimuCommandInfo,
-        ProductSwitchCommandInfo,
-        ProductSwitchCommandSumInfo,
-        ProductSwitchOTCCommandInfo,
-        ProductSwitchOTCCommandSumInfo,
+        public const ConfigType ProductSwitchAndSimuCommandInfo = ConfigType.ProductSwitchAndSimuCommandInfo;
+        public const ConfigType ProductSwitchCommandInfo = ConfigType.ProductSwitchCommandInfo;
+        public const ConfigType ProductSwitchCommandSumInfo = ConfigType.ProductSwitchCommandSumInfo;
+        public const ConfigType ProductSwitchOTCCommandInfo = ConfigType.ProductSwitchOTCCommandInfo;
+        public const ConfigType ProductSwitchOTCCommandSumInfo = ConfigType.ProductSwitchOTCCommandSumInfo;
     }
 }
