@@ -37,8 +37,14 @@ namespace WELVAVEX.ClientPlugin
         /// The program's one event aggregator, through which screens and data centers talk.
         /// </summary>
         public IEventAggregator EventAggregator { get; set; } = EventAggregatorHelper.EventAggregator;
-        public dynamic filterData { get; set; }
-        public dynamic PluginID { get; set; }
+        /// <summary>
+        /// The filter the view model subscribes to data changes with (DataChangedHelper.Subscribe).
+        /// </summary>
+        public global::WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData filterData { get; set; }
+        /// <summary>
+        /// The view model's number, keying its background work (WorkDispatcher).
+        /// </summary>
+        public int PluginID { get; set; } = global::WELVAVEX.Client.Commom.Helper.CalculateHelper.GetPluginId();
 
         /// <summary>
         /// True while the view model waits for the server (the view shows a busy indicator).
