@@ -1,13 +1,12 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.ClientPlugin.Core
 {
+    /// <summary>
+    /// Order directions, numbered as the orders carry them (1 buy, 2 sell).
+    /// </summary>
     public enum DirectionEnum
     {
-        BUY,
-        SELL,
-        TARGET,
+        BUY = 1,
+        SELL = 2,
+        TARGET = 3,
     }
 }

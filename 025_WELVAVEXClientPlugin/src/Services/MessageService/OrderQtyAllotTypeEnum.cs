@@ -1,13 +1,12 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.ClientPlugin.Services.MessageService
 {
+    /// <summary>
+    /// How a command's quantity is given (the Qty_type of the quantity-type lists).
+    /// </summary>
     public enum OrderQtyAllotTypeEnum
     {
-        总量比例,
-        未完成比例,
-        绝对数量,
+        绝对数量 = 1,
+        总量比例 = 2,
+        未完成比例 = 3,
     }
 }
