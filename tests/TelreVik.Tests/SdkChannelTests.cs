@@ -11,6 +11,7 @@ namespace TelreVik.Tests
     /// The LD SDK channel of 021 against the trading-server stand-in, started in process on a free
     /// port with the site configuration pointing at it.
     /// </summary>
+    [Collection("Site configuration")]
     public class SdkChannelTests : IDisposable
     {
         private readonly TradeServer.Server server = new TradeServer.Server();
