@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Linq;
 using LDsdkDefineEx;
+using Microsoft.Practices.Prism.Regions;
+using WELVAVEX.Client.Commom.Behavior;
 using WELVAVEX.Client.Connection;
 using WELVAVEX.Client.Navigation;
 using Xunit;
@@ -11,8 +15,9 @@ namespace TelreVik.Tests
 {
     /// <summary>
     /// The start of the program without WPF: the market data connection that the login opens,
-    /// and the menu's lookup of the screens of a menu number. (App's auto-lock timers live in the
-    /// WPF Application class and can't be loaded under Mono.)
+    /// the shell's regions filled with the exported views, and the menu's lookup of the screens
+    /// of a menu number. (App's auto-lock timers live in the WPF Application class and can't be
+    /// loaded under Mono.)
     /// </summary>
     [Collection("Site configuration")]
     public class StartTests : IDisposable
@@ -72,6 +77,67 @@ namespace TelreVik.Tests
             Assert.Equal(new[] { "ManageStrategyInfoView", "ManageHisStrategyInfoView" }, found.ConvertAll(s => PluginExports.PluginName(s.Metadata)));
             Assert.Empty(PluginExports.FindByMenuNo(screens, 0));
             Assert.Empty(PluginExports.FindByMenuNo(screens, 12001000));
+        }
+
+        [Fact]
+        public void RegionBehavior_AddsTheViewsExportedForItsRegionOnly()
+        {
+            // Made and composed as the bootstrapper makes a region's behaviours.
+            var container = new CompositionContainer(new TypeCatalog(typeof(MenuRegionView), typeof(WorkRoomRegionView)));
+            var behavior = new AutoPopulateExportedViewsBehavior();
+            container.SatisfyImportsOnce(behavior);
+            var region = new ListRegion(RegionNames.MenuRegion);
+
+            behavior.Region = region;
+            behavior.Attach();
+
+            Assert.IsType<MenuRegionView>(Assert.Single(region.Views));
+        }
+
+        [ViewExport(RegionNames.MenuRegion)]
+        public class MenuRegionView
+        {
+        }
+
+        [ViewExport(RegionNames.WorkRoomRegion)]
+        public class WorkRoomRegionView
+        {
+        }
+
+        private class ListRegion : IRegion
+        {
+            private readonly List<object> views = new List<object>();
+
+            public ListRegion(string name)
+            {
+                this.Name = name;
+            }
+
+            public string Name { get; private set; }
+
+            public IEnumerable<object> Views
+            {
+                get { return this.views; }
+            }
+
+            public IEnumerable<object> ActiveViews
+            {
+                get { return this.views.Take(1); }
+            }
+
+            public void Add(object view)
+            {
+                this.views.Add(view);
+            }
+
+            public void Remove(object view)
+            {
+                this.views.Remove(view);
+            }
+
+            public void Activate(object view)
+            {
+            }
         }
 
         private static ExportFactory<object, IDictionary<string, object>> Screen(string pluginName, int menuNo)
