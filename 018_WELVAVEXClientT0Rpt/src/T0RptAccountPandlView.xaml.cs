@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.T2SDK.LDAPI;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Common;
 using WELVAVEX.Client.MessageManager;

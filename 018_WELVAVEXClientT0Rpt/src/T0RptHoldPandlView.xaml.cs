@@ -2,7 +2,6 @@ using System.Windows;
 using System.ComponentModel.Composition;
 using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.T2SDK.LDAPI;
 using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.T0Rpt

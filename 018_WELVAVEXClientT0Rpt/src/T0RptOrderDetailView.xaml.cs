@@ -4,7 +4,6 @@ using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Common;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.T2SDK.LDAPI;
 
 
 namespace WELVAVEX.Client.T0Rpt

@@ -3,7 +3,6 @@ using WELVAVEX.Client.Common;
 using WELVAVEX.Client.MessageManager;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.T2SDK.LDAPI;
 using System.Windows;
 using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;

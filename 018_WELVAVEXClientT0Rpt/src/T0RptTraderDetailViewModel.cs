@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Practices.Prism.Commands;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using System.Collections.ObjectModel;
 using System.Windows;
 using WELVAVEX.Client.SetParamDlg;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using WELVAVEX.ClientPlugin;
 using System.Windows;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.DataCenter;

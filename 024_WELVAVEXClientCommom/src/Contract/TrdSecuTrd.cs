@@ -5,7 +5,10 @@ namespace WELVAVEX.Client.Contract
 {
     public partial class TrdSecuTrd
     {
-        public static dynamic GetFunctdsecuL_4_101Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpack) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_4_101Model> GetFunctdsecuL_4_101Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpack)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_4_101Model>(unpack);
+        }
         public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Interface.FunctdsecuL_4_102Model> GetFunctdsecuL_4_102Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpack)
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Commom.Interface.FunctdsecuL_4_102Model>(unpack);

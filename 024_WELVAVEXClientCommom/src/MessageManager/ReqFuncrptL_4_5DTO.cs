@@ -1,15 +1,16 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.MessageManager
 {
-    public partial class ReqFuncrptL_4_5DTO
+    public partial class ReqFuncrptL_4_5DTO : ReqBaseDTO
     {
-        public ReqFuncrptL_4_5DTO(object commonDTO) { }
+        public ReqFuncrptL_4_5DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public dynamic asset_acco_no { get; set; }
         public int begin_date { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int end_date { get; set; }
         public dynamic exch_group_no { get; set; }
         public dynamic exch_no { get; set; }

@@ -1,22 +1,21 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.MessageManager
 {
-    public partial class ReqFunctdsecuL_5_122DTO
+    public partial class ReqFunctdsecuL_5_122DTO : ReqBaseDTO
     {
-        public ReqFunctdsecuL_5_122DTO(object commonDTO) { }
+        public ReqFunctdsecuL_5_122DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public dynamic busi_opor_no { get; set; }
         public dynamic co_no { get; set; }
         public string combo_code { get; set; }
-        public dynamic CommonDTO { get; set; }
         public dynamic exch_group_no { get; set; }
         public dynamic exch_no_str { get; set; }
-        public int IntTag { get; set; }
         public bool IsInitLoad { get; set; }
         public int pd_no { get; set; }
-        public dynamic ReqCount { get; set; }
         public int row_count { get; set; }
         public ulong row_id { get; set; }
         public int stock_code_no { get; set; }

@@ -9,7 +9,7 @@ namespace WELVAVEX.Client.Commom.Interface
         public int asset_acco_no { get; set; }
         public object comm_opor { get; set; }
         public int exch_group_no { get; set; }
-        public object opor_no { get; set; }
+        public int opor_no { get; set; }
         public string order_batch_no { get; set; }
         public int order_dir { get; set; }
         public string order_oper_way { get; set; }

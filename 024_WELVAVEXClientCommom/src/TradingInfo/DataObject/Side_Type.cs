@@ -1,14 +1,13 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.Client.TradingInfo.DataObject
 {
-    public enum Side_Type
+    /// <summary>
+    /// The two sides of a choice list: the value a request takes ("1" or "2") and the text shown.
+    /// </summary>
+    public static class Side_Type
     {
-        Buy,
-        Buy_cn,
-        Sell,
-        Sell_cn,
+        public const string Buy = "1";
+        public const string Buy_cn = "买入";
+        public const string Sell = "2";
+        public const string Sell_cn = "卖出";
     }
 }

@@ -1,0 +1,16 @@
+namespace WELVAVEX.Client.Contract
+{
+    /// <summary>
+    /// A row of the reply to ReqFunctdsecuL_2_111DTO.
+    /// </summary>
+    public partial class FunctdsecuL_2_111Model
+    {
+        public int asset_acco_no { get; set; }
+        public int exch_group_no { get; set; }
+        public string order_oper_way { get; set; }
+        public int pd_no { get; set; }
+        public int record_valid_flag { get; set; }
+        public ulong row_id { get; set; }
+        public int stock_code_no { get; set; }
+    }
+}
