@@ -44,6 +44,27 @@ namespace TelreVik.Tests
         }
 
         [Fact]
+        public void PushedCapitalIsWhatACashQueryAnswers()
+        {
+            var center = new AccountDataCenter(TopicType.SECU_ASACCAPITAL);
+            center.ReceiveAccounts(new List<AccountModel> { new AccountModel { Product_No = 1, AssetAccoNo = 11, Exch_group_No = 111 } });
+            AccountModel updated = null;
+            center.OnAccountUpdated += a => updated = a;
+            var answers = new List<AccountModel>();
+            center.OnAccountForQueryUpdated += (type, a, ok, error) => answers.Add(ok ? a : null);
+
+            var pushed = new AccountModel { Product_No = 1, AssetAccoNo = 11, Exch_group_No = 111 };
+            Assert.True(center.OnPush(TopicType.SECU_ASACCAPITAL, pushed));
+            Assert.False(center.OnPush(TopicType.FUTU_ASACCAPITAL, new AccountModel()));
+            center.QueryCash(default(WELVAVEX.Client.Commom.Enums.ClientType), 111, 1, 11);
+            center.QueryCash(default(WELVAVEX.Client.Commom.Enums.ClientType), 112, 1, 11);
+
+            Assert.Same(pushed, updated);
+            Assert.Single(center.GetAccounts());
+            Assert.Equal(new[] { pushed, null }, answers);
+        }
+
+        [Fact]
         public void CenterUpdatePublishesToSubscribersOfItsFilterUntilUnsubscribed()
         {
             var center = new CommandDC();

@@ -18,7 +18,14 @@ namespace WELVAVEX.Client.DataCenter
         public static List<StockCodeInfo> StockCodeInfos { get; set; } = new List<StockCodeInfo>();
         public static event global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Interface.BondCodeInfo>> OnBondCodeInfoRecevied;
         public static event global::System.Action<bool, string> OnRecevied;
-        public static dynamic GetAllNewStockInfo() { return default; }
+
+        /// <summary>The new shares of the current issues (rows of pubL.1.35), as their query set them.</summary>
+        public static List<global::WELVAVEX.Client.TradingInfo.Dialogs.FuncpubL_1_35Model> NewStockInfos { get; set; } = new List<global::WELVAVEX.Client.TradingInfo.Dialogs.FuncpubL_1_35Model>();
+
+        public static List<global::WELVAVEX.Client.TradingInfo.Dialogs.FuncpubL_1_35Model> GetAllNewStockInfo()
+        {
+            return NewStockInfos;
+        }
 
         /// <summary>The highest price a buy may take: the price-cage top when the quote has one, else the limit-up price.</summary>
         public static double GetLimitMaxPrice(StockRealTime realTimeData)
@@ -76,6 +83,12 @@ namespace WELVAVEX.Client.DataCenter
                 default: raw = stockData.NewPrice; break;
             }
             return (double)raw / stockData.PriceUnit;
+        }
+
+        /// <summary>The quote's price of the price type, as GetQutationPriceByPriceType gives it.</summary>
+        public static double GetOrgQutationPriceByPriceType(int pricetype, StockLevelRealTimeData stockData)
+        {
+            return GetQutationPriceByPriceType(pricetype, stockData, 0);
         }
 
         /// <summary>The price step of a price shown with priceDecimal decimals: 2 gives 0.01.</summary>

@@ -1,15 +1,16 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
+    /// <summary>The kinds of business number the desks draw (CommomDC.GetBizBatchNo).</summary>
     public enum BizNoType
     {
         AggregateStockCommand,
         CallAuction,
         Command,
         CommandBizBatchNo,
+        CommandBtachNo,
         CommandTrading,
         commbatch_no,
         Cross_market,
@@ -27,6 +28,7 @@ namespace WELVAVEX.Client.DataCenter.DC
         NoType_Option_Command,
         order,
         Order,
+        Order_Batch_no,
         ORDER,
         OrderBatch,
         OrderBatchNo,
@@ -42,6 +44,7 @@ namespace WELVAVEX.Client.DataCenter.DC
         Trade,
         TradingStrategyBatchNo,
         TradingStrategyChallengerBatchNo,
+        TradeBatchNo2,
         WTPH,
         WTPICCJSL,
         指令批次号,

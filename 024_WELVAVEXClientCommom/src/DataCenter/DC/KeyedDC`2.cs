@@ -24,6 +24,12 @@ namespace WELVAVEX.Client.DataCenter.DC
         /// <summary>Reads the records anew from the server, for Refresh; null keeps the records.</summary>
         public Func<List<T>> Loader { get; set; }
 
+        /// <summary>True once the center holds its first load.</summary>
+        public bool Inited { get; private set; }
+
+        /// <summary>False while a Refresh is reloading the records.</summary>
+        public bool IsRefreshInited { get; private set; } = true;
+
         /// <summary>The records in the order they first came.</summary>
         public IList<T> AllData()
         {
@@ -38,6 +44,15 @@ namespace WELVAVEX.Client.DataCenter.DC
             lock (records)
             {
                 return order.Select(k => records[k]).Where(match).ToList();
+            }
+        }
+
+        /// <summary>The first record (in order) that matches, or null.</summary>
+        public T Find(Func<T, bool> match)
+        {
+            lock (records)
+            {
+                return order.Select(k => records[k]).FirstOrDefault(match);
             }
         }
 
@@ -78,6 +93,7 @@ namespace WELVAVEX.Client.DataCenter.DC
                     records[key] = record;
                     batch.Add(record);
                 }
+                Inited = true;
             }
             DataChangedHelper.Publish(batch);
         }
@@ -120,12 +136,20 @@ namespace WELVAVEX.Client.DataCenter.DC
             Func<List<T>> loader = Loader;
             if (loader != null)
             {
-                List<T> loaded = loader();
-                if (loaded != null)
+                IsRefreshInited = false;
+                try
                 {
-                    Clear();
-                    Update(loaded);
-                    return;
+                    List<T> loaded = loader();
+                    if (loaded != null)
+                    {
+                        Clear();
+                        Update(loaded);
+                        return;
+                    }
+                }
+                finally
+                {
+                    IsRefreshInited = true;
                 }
             }
             DataChangedHelper.Publish(AllData().ToList());

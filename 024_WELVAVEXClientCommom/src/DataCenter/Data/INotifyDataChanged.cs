@@ -11,6 +11,38 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
     }
 
+    public partial class CommandData : INotifyDataChanged
+    {
+    }
+
+    public partial class SumStrategyData : INotifyDataChanged
+    {
+    }
+
+    public partial class StrategyData : INotifyDataChanged
+    {
+    }
+
+    public partial class DocumentCommandData : INotifyDataChanged
+    {
+    }
+
+    public partial class SumOrderData : INotifyDataChanged
+    {
+    }
+
+    public partial class StockPosiData : INotifyDataChanged
+    {
+    }
+
+    public partial class ExchGroupData : INotifyDataChanged
+    {
+    }
+
+    public partial class ProductSwitchCommandData : INotifyDataChanged
+    {
+    }
+
     public partial class OrderData : INotifyDataChanged
     {
     }

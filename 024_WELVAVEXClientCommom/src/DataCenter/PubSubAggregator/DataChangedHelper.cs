@@ -13,20 +13,42 @@ namespace WELVAVEX.Client.DataCenter.PubSubAggregator
     /// </summary>
     public partial class DataChangedHelper
     {
+        private static readonly Dictionary<SubscriptionToken, EventBase> subscriptions = new Dictionary<SubscriptionToken, EventBase>();
+
         public static SubscriptionToken Subscribe<T>(FilterData filter, Action<DataChangedEventArgs<T>> action)
         {
-            return EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<DataChangedEventArgs<T>>>()
-                .Subscribe(action, ThreadOption.PublisherThread, true,
-                    args => args != null && (args.FilterType == FilterData.None || args.FilterType == filter));
+            var changed = EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<DataChangedEventArgs<T>>>();
+            SubscriptionToken token = changed.Subscribe(action, ThreadOption.PublisherThread, true,
+                args => args != null && (args.FilterType == FilterData.None || args.FilterType == filter));
+            lock (subscriptions)
+            {
+                subscriptions[token] = changed;
+            }
+            return token;
         }
 
         public static void Unsubscribe<T>(SubscriptionToken token)
+        {
+            Unsubscribe(token);
+        }
+
+        /// <summary>Ends the subscription that Subscribe gave this token for, whatever its record type.</summary>
+        public static void Unsubscribe(SubscriptionToken token)
         {
             if (token == null)
             {
                 return;
             }
-            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<DataChangedEventArgs<T>>>().Unsubscribe(token);
+            EventBase changed;
+            lock (subscriptions)
+            {
+                if (!subscriptions.TryGetValue(token, out changed))
+                {
+                    return;
+                }
+                subscriptions.Remove(token);
+            }
+            changed.Unsubscribe(token);
         }
 
         /// <summary>
