@@ -7,7 +7,9 @@ namespace WELVAVEX.Client.Contract
     {
         public int asset_acco_no { get; set; }
         public int exch_group_no { get; set; }
+        public int init_date { get; set; }
         public string order_oper_way { get; set; }
+        public int order_time { get; set; }
         public int pd_no { get; set; }
         public int record_valid_flag { get; set; }
         public ulong row_id { get; set; }

@@ -9,6 +9,7 @@ namespace WELVAVEX.Client.Contract
         public int comm_opor { get; set; }
         public int exch_group_no { get; set; }
         public int opor_no { get; set; }
+        public int order_date { get; set; }
         public string order_oper_way { get; set; }
         public int pd_no { get; set; }
         public ulong row_id { get; set; }

@@ -7,10 +7,12 @@ namespace WELVAVEX.Client.Contract
     {
         public int asset_acco_no { get; set; }
         public int exch_group_no { get; set; }
+        public int init_date { get; set; }
         public string order_oper_way { get; set; }
         public int pd_no { get; set; }
         public int record_valid_flag { get; set; }
         public ulong row_id { get; set; }
         public int stock_code_no { get; set; }
+        public int strike_time { get; set; }
     }
 }

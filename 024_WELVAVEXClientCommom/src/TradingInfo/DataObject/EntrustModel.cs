@@ -1,16 +1,20 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.TradingInfo.DataObject
 {
-    public partial class EntrustModel
+    /// <summary>
+    /// A row of the T0 order serial report: the order as the server reports it (today's or a past
+    /// day's), with the names that the screen looks up.
+    /// </summary>
+    public partial class EntrustModel : FunctdsecuL_2_111Model
     {
-        public EntrustModel(object item) { }
+        public EntrustModel(object item)
+        {
+            ReplyRowCopy.Copy(item, this);
+        }
+
         public dynamic asset_acco_name { get; set; }
         public string exch_group_name { get; set; }
-        public dynamic init_date { get; set; }
-        public dynamic order_time { get; set; }
         public string pd_name { get; set; }
         public string stock_code { get; set; }
         public dynamic stock_name { get; set; }
