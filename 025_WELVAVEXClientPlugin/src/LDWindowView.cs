@@ -35,7 +35,7 @@ namespace WELVAVEX.ClientPlugin
         /// </summary>
         public bool IsActiveWindow { get; set; }
 
-        // Elements that dialogs whose XAML is missing name in their code.
+        // Elements that dialogs name in their code where the XAML that would declare them is missing.
         public dynamic btnAbsolute { get; set; }
         public dynamic btnPrivate { get; set; }
         public dynamic btnPublic { get; set; }

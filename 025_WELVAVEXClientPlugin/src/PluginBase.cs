@@ -64,7 +64,7 @@ namespace WELVAVEX.ClientPlugin
         /// </summary>
         public bool IsLoadMore { get; set; }
 
-        // Grids that screens whose XAML is missing name in their code.
+        // Grids that screens name in their code where the XAML that would declare them is missing.
         public RadGridView basketDataGrid { get; set; }
         public RadGridView stockAccountDataGrid { get; set; }
         public RadGridView SwitchOrderBuyGrid { get; set; }

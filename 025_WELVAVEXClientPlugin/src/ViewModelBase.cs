@@ -37,10 +37,12 @@ namespace WELVAVEX.ClientPlugin
         /// The program's one event aggregator, through which screens and data centers talk.
         /// </summary>
         public IEventAggregator EventAggregator { get; set; } = EventAggregatorHelper.EventAggregator;
+
         /// <summary>
         /// The filter the view model subscribes to data changes with (DataChangedHelper.Subscribe).
         /// </summary>
         public global::WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData filterData { get; set; }
+
         /// <summary>
         /// The view model's number, keying its background work (WorkDispatcher).
         /// </summary>
