@@ -15,6 +15,7 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.HomePage.Model;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.TradingInfo;

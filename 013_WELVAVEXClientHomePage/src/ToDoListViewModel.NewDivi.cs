@@ -6,6 +6,7 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;

@@ -6,6 +6,7 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
@@ -165,7 +166,7 @@ namespace WELVAVEX.Client.HomePage
                 //满足需要按照当前时间 完成日期!=当前日期的条件
                 Dispatcher.Invoke(() =>
                 {
-                    var findmc = ToDoList.FirstOrDefault(o => o.RowId == item.RowId);
+                    var findmc = ToDoList.FirstOrDefault(o => o.RowId == (long)item.RowId);
                     if (findmc == null)
                     {
                         findmc = new RemandModel(item);
@@ -190,7 +191,7 @@ namespace WELVAVEX.Client.HomePage
                 //先删除显示列表中已过期
                 Dispatcher.Invoke(() =>
                 {
-                    var findmc = ToDoList.FirstOrDefault(o => o.RowId == item.RowId);
+                    var findmc = ToDoList.FirstOrDefault(o => o.RowId == (long)item.RowId);
                     if (findmc != null)
                     {
                         ToDoList.Remove(findmc);

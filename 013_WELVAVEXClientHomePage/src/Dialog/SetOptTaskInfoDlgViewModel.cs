@@ -7,7 +7,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.HomePage.Model;
-using WELVAVEX.Client.HomePage.ViewModel;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using WELVAVEX.Client.Commom;

@@ -197,7 +197,7 @@ namespace WELVAVEX.Client.HomePage.Model
         /// </summary>
         public RemandModel(OptTaskInfoModel basemodel)
         {
-            RowId = basemodel.RowId;
+            RowId = (long)basemodel.RowId;
             BusiMenuNo = basemodel.BusiMenuNo;
             ExecDate = basemodel.ExecDate;
             ExecTime = basemodel.ExecTime;

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.TradingInfo
 {
     public partial class StockCommandInfo
     {
+        public StockCommandInfo() { }
         public StockCommandInfo(object item) { }
         public dynamic AccoConcatInfo { get; set; }
         public dynamic AssetAccoName { get; set; }
@@ -95,5 +96,6 @@ namespace WELVAVEX.Client.TradingInfo
         public void SetIsSelect(bool arg0) { }
         public void SetProperty(ref object remaining_qty, object arg1, string arg2) { }
         public virtual void Update(global::WELVAVEX.Client.DataCenter.StockCommandInfoModel newInfo) { }
+        public void Update(global::WELVAVEX.Client.DataCenter.FutuCommandInfoModel newInfo) { }
     }
 }

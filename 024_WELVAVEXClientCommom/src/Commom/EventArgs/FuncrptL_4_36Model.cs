@@ -1,13 +1,9 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.Client.Commom.EventArgs
 {
     public partial class FuncrptL_4_36Model
     {
-        public dynamic exch_group_no { get; set; }
-        public dynamic pd_no { get; set; }
+        public int exch_group_no { get; set; }
+        public int pd_no { get; set; }
         public double posi_market_value { get; set; }
         public double realize_pandl { get; set; }
     }

@@ -1,12 +1,12 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.Commom.EventArgs
 {
-    public partial class ReqFuncrptL_4_36DTO
+    public partial class ReqFuncrptL_4_36DTO : ReqBaseDTO
     {
-        public ReqFuncrptL_4_36DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncrptL_4_36DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
     }
 }

@@ -31,6 +31,6 @@ namespace WELVAVEX.Client.Commom.Helper
         public static global::System.Collections.Generic.Dictionary<string, double> ReadValueFromJson(object strategyParticipationRate, char arg1) { return default; }
         public static string ReadValueFromJSON(string strategyExecBrokerName, string lockedStrategyType) { return default; }
         public static string ReadValueFromJSON(bool isCustom, string[] lstConfig, string remarkInfo) { return default; }
-        public static bool TryReadValueFromJSON(object arg0, string @param, ref object sb, object arg3) { return default; }
+        public static bool TryReadValueFromJSON<T>(string key, string @param, ref T value, T defaultValue) { return default; }
     }
 }

@@ -1,18 +1,14 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class FunctdsecuL_2_7Model
     {
-        public dynamic asset_acco_no { get; set; }
-        public dynamic curr_qty { get; set; }
-        public dynamic exch_group_no { get; set; }
-        public dynamic exch_no { get; set; }
-        public dynamic pd_no { get; set; }
-        public dynamic stock_code_no { get; set; }
-        public dynamic strike_capt_qty { get; set; }
-        public dynamic strike_releas_qty { get; set; }
+        public int asset_acco_no { get; set; }
+        public double curr_qty { get; set; }
+        public int exch_group_no { get; set; }
+        public int exch_no { get; set; }
+        public int pd_no { get; set; }
+        public int stock_code_no { get; set; }
+        public double strike_capt_qty { get; set; }
+        public double strike_releas_qty { get; set; }
     }
 }

@@ -1,15 +1,15 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFuncclsecuL_3_204DTO
+    public partial class ReqFuncclsecuL_3_204DTO : ReqBaseDTO
     {
-        public ReqFuncclsecuL_3_204DTO(object commonDTO) { }
-        public dynamic co_no { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public int IntTag { get; set; }
+        public ReqFuncclsecuL_3_204DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
         public string placement_status { get; set; }
     }
 }

@@ -1,13 +1,14 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFuncclsecuL_3_214DTO
+    public partial class ReqFuncclsecuL_3_214DTO : ReqBaseDTO
     {
-        public ReqFuncclsecuL_3_214DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncclsecuL_3_214DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int ex_date { get; set; }
         public int reg_date { get; set; }
     }

@@ -1,12 +1,12 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFuncpdsecuL_3_647DTO
+    public partial class ReqFuncpdsecuL_3_647DTO : ReqBaseDTO
     {
-        public ReqFuncpdsecuL_3_647DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpdsecuL_3_647DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
     }
 }

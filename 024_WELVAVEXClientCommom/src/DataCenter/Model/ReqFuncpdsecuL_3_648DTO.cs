@@ -1,13 +1,14 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFuncpdsecuL_3_648DTO
+    public partial class ReqFuncpdsecuL_3_648DTO : ReqBaseDTO
     {
-        public ReqFuncpdsecuL_3_648DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpdsecuL_3_648DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int init_date { get; set; }
     }
 }

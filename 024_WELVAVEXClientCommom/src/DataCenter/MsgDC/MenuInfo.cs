@@ -1,12 +1,11 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.Client.DataCenter.MsgDC
 {
+    /// <summary>
+    /// One menu of the system: its number and its name.
+    /// </summary>
     public partial class MenuInfo
     {
-        public dynamic MenuName { get; set; }
-        public dynamic MenuNo { get; set; }
+        public string MenuName { get; set; }
+        public int MenuNo { get; set; }
     }
 }

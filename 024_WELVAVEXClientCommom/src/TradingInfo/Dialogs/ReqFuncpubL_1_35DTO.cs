@@ -1,12 +1,12 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.TradingInfo.Dialogs
 {
-    public partial class ReqFuncpubL_1_35DTO
+    public partial class ReqFuncpubL_1_35DTO : ReqBaseDTO
     {
-        public ReqFuncpubL_1_35DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_1_35DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
     }
 }

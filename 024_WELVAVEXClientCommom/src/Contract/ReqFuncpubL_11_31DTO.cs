@@ -1,0 +1,18 @@
+namespace WELVAVEX.Client.Contract
+{
+    public partial class ReqFuncpubL_11_31DTO : ReqBaseDTO
+    {
+        public ReqFuncpubL_11_31DTO(CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int busi_menu_no { get; set; }
+        public int comple_date { get; set; }
+        public int comple_time { get; set; }
+        public int exec_date { get; set; }
+        public int exec_time { get; set; }
+        public int log_level { get; set; }
+        public string mark_info { get; set; }
+    }
+}
