@@ -333,7 +333,7 @@ namespace WELVAVEX.Client.Rzrq
 
             arg.StockCodeNo = p.StockCodeNo;
             arg.IsCheckByCode = false;
-            arg.Dir = WELVAVEX.Client.Commom.Enums.RzrqDir.ReturnStocks;
+            arg.Dir = WELVAVEX.Client.Commom.EventArgs.RzrqDir.ReturnStocks;
             arg.ClientType = Client.Commom.Enums.ClientType.Other;
 
             EventAggregator.GetEvent<PubSubEvent<DoubleClickStockPositionEventArgs>>().Publish(arg);

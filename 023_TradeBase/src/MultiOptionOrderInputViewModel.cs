@@ -19,6 +19,8 @@ using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
+using StopWorkEventArg = WELVAVEX.Client.Commom.EventArgs.StopWorkEventArg;
+using OnParamChangedEventArgs = WELVAVEX.Client.Commom.EventArgs.OnParamChangedEventArgs;
 
 namespace TradeBase
 {

@@ -1910,7 +1910,7 @@ namespace TradeBase.SingleComm
             var combocode = SelectComboInfo == null ? " " : SelectComboInfo.ComboCode;
             // Public combos plus the operator's own. A "无" entry with code " " goes first, and the
             // previous selection is restored by code.
-            ComboInfos = new ObservableCollection<WELVAVEX.Client.DataCenter.Model.StockGroupUnitModel>(TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockGroupUnitInfos().Where(o => !o.IsDelete && (o.IsPublic == 1 || o.OporNo.ToString() == OperatorManager.Instance.GetOperatorInfo().OperatorAccount)));
+            ComboInfos = new ObservableCollection<WELVAVEX.Client.Commom.StockGroupUnitModel>(TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockGroupUnitInfos().Where(o => !o.IsDelete && (o.IsPublic == 1 || o.OporNo.ToString() == OperatorManager.Instance.GetOperatorInfo().OperatorAccount)));
             IsComboVisiable = System.Windows.Visibility.Collapsed;
             var allmodel = new StockGroupUnitModel();
             allmodel.CombName = "无";
@@ -2466,7 +2466,7 @@ namespace TradeBase.SingleComm
         {
             var combocode = SelectComboInfo == null ? " " : SelectComboInfo.ComboCode;
             var combList = CombInfoDC.Ins.FindAll(o => o.isPublic == 1 || o.OporNo.ToString() == OperatorManager.Instance.GetOperatorInfo().OperatorAccount);
-            ComboInfos = new ObservableCollection<WELVAVEX.Client.DataCenter.Model.StockGroupUnitModel>();
+            ComboInfos = new ObservableCollection<WELVAVEX.Client.Commom.StockGroupUnitModel>();
             var allmodel = new StockGroupUnitModel();
             allmodel.CombName = "无";
             allmodel.ComboCode = " ";

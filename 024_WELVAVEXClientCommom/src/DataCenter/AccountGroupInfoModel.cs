@@ -9,5 +9,9 @@ namespace WELVAVEX.Client.DataCenter
         public string AccountGroupName { get; set; }
         public int GroupID { get; set; }
         public dynamic index { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.UnitGroupDetailModel> DetailInfoDatas { get; set; }
+        public string DisplayString { get; set; }
+        public int OperatorID { get; set; }
+        public string Productname { get; set; }
     }
 }

@@ -1,13 +1,11 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.EventArgs
 {
-    public partial class DoubleClickStockPositionEventArgs
+    public partial class DoubleClickStockPositionEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
         public dynamic AssetAccoNo { get; set; }
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
         public dynamic ExchGroupNo { get; set; }
         public bool IsCheckByCode { get; set; }
         public bool IsCombo { get; set; }

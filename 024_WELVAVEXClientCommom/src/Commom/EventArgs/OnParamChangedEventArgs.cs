@@ -1,11 +1,9 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.EventArgs
 {
-    public partial class OnParamChangedEventArgs
+    public partial class OnParamChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
     }
 }

@@ -1,12 +1,10 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.EventArgs
 {
-    public partial class OrderSumSelectionChangedEventArgs
+    public partial class OrderSumSelectionChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
         public global::System.Collections.Generic.List<int> OrderBatchNos { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -18,5 +17,6 @@ namespace WELVAVEX.Client.Commom.EventArgs
         public static dynamic 担保品卖出 { get; set; }
         public static dynamic 普通买入 { get; set; }
         public static dynamic 普通卖出 { get; set; }
+        public static dynamic ReturnStocks { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,5 +5,7 @@ namespace WELVAVEX.Client.Commom.EventArgs
 {
     public partial class SelectCommandManagerEventArgs
     {
+        public string CommandidList { get; set; }
+        public int OperatorID { get; set; }
     }
 }

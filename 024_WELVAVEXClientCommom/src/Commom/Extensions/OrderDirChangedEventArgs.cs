@@ -1,12 +1,10 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Extensions
 {
-    public partial class OrderDirChangedEventArgs
+    public partial class OrderDirChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
         public int OrderDir { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -7,5 +6,6 @@ namespace WELVAVEX.Client.Commom.Extensions
     public partial class QuotationExtensions
     {
         public static double Get_CalcGains(global::LDsdkDefineEx.StockLevelRealTimeData stockData) { return default; }
+        public static double Get_CalcGains(object futuData) { return default; }
     }
 }

@@ -15,5 +15,6 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic PreRetInterest { get; set; }
         public dynamic TodayInterestAmt { get; set; }
         public dynamic TodayRetInterest { get; set; }
+        public double OrderDebtQty { get; set; }
     }
 }
