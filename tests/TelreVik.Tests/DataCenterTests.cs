@@ -171,6 +171,11 @@ namespace TelreVik.Tests
             Assert.Equal(6, DataToNoMap.Instance.GetStockCodeByStr(2, "000001").StockCodeNo);
             Assert.Null(DataToNoMap.Instance.GetStockCodeByStr(1, "000001"));
             Assert.Equal("IF2612", DataToNoMap.Instance.GetContractCodeInfo(9).Contract_code);
+
+            var codes = new CodeDC();
+            codes.Update(new CodeData { CodeInfo = new CodeInfo { CodeNo = 5, ExchangeNo = 1, StockCode = "600000" } });
+            Assert.Equal(5, codes.FastFindFirst(1, "600000").CodeInfo.CodeNo);
+            Assert.Null(codes.FastFindFirst(2, "600000"));
         }
 
         [Theory]

@@ -1,12 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class OrderDC
+    /// <summary>The orders of the securities (Secu) and futures (Futu) desks, kept under their order id.</summary>
+    public partial class OrderDC : KeyedDC<ulong, OrderData>
     {
-        public static dynamic Futu { get; set; }
-        public static dynamic Secu { get; set; }
+        public OrderDC()
+            : base(o => Convert.ToUInt64((object)o.OrderId))
+        {
+        }
+
+        public static OrderDC Futu { get; } = new OrderDC();
+
+        public static OrderDC Secu { get; } = new OrderDC();
     }
 }
