@@ -70,7 +70,7 @@ namespace WELVAVEX.Client.DataCenter
             CommonDTO common = new CommonDTO
             {
                 operator_no = operatorNo,
-                opor_pwd = Convert.ToString(PasswordEncryptHelper.DecryptAES(OperatorPwd), CultureInfo.InvariantCulture) ?? "",
+                opor_pwd = PasswordEncryptHelper.DecryptAES(OperatorPwd),
             };
             ReqFuncpubL_1_1DTO req = new ReqFuncpubL_1_1DTO(common)
             {
