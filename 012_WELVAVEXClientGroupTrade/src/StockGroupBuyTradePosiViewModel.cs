@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Input;
 
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Contract.Models;
 using WELVAVEX.Client.Contract.Interface;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.LogHelper;

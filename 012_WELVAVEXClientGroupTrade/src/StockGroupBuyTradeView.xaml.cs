@@ -3,7 +3,6 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using System.Windows.Controls;
-using static WELVAVEX.Client.DataCenter.DataMng;
 
 namespace WELVAVEX.Client.GroupTrade
 {

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using static WELVAVEX.Client.Commom.Enums.EnumUtils;
 
 namespace WELVAVEX.Client.GroupTrade
 {

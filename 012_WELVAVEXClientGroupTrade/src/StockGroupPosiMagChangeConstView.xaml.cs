@@ -1,4 +1,3 @@
-using WELVAVEX.Client.GroupTrade.ViewModels.StockTrade;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

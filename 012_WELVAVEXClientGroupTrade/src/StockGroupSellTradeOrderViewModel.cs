@@ -2,6 +2,7 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.GroupTrade.Dialog;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
@@ -18,6 +19,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.GroupTrade
 {

@@ -11,7 +11,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.GroupTrade.Dialog;
-using WELVAVEX.Client.GroupTrade.Window;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.Commom.Extensions;
 
@@ -26,7 +25,7 @@ namespace WELVAVEX.Client.GroupTrade
     public class StockGroupSellTradeViewModel : AccountArea, IQuotaCallBack
     {
         public Action OnGridViewDateChange;
-        private ClientType clienttype = ClientType.StockGroupTrad;
+        private ClientType clienttype = ClientType.StockGroupTrade;
         private ConfigType configtype = ConfigCenter.StockGroupOutConfigSetting;
         private WELVAVEX.Client.GroupTrade.Dialog.StockGroupOrderHintDlgViewModel hintView = null;
         List<SubQuotationCode> subLists = new List<SubQuotationCode>();

@@ -4,6 +4,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.DC;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;

@@ -84,7 +84,7 @@ namespace WELVAVEX.Client.DataCenter
         public double UnFrozen_amt { get; set; }
         public int Update_times { get; set; }
         public double Withdraw { get; set; }
-        public event global::System.Action<global::WELVAVEX.Client.DataCenter.AccountModel, double> OnNAVChange;
+        public global::System.Action<global::WELVAVEX.Client.DataCenter.AccountModel, double> OnNAVChange;
         public void CalcFutuAmt() { }
         public void copy(global::WELVAVEX.Client.DataCenter.AccountModel obj) { }
         public string ToAccouString() { return default; }

@@ -7,6 +7,7 @@ namespace WELVAVEX.Client.DataCenter
     public partial class OrderInfo
     {
         public OrderInfo(object item) { }
+        public int Direction { get; set; }
         public string Acco_concat_info { get; set; }
         public dynamic After_Hold_nav_ratio { get; set; }
         public int After_Hold_nav_ratio_cacu { get; set; }

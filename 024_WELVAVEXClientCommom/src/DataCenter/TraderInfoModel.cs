@@ -6,6 +6,8 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class TraderInfoModel
     {
+        public int Direction { get; set; }
+        public string Strike_No { get; set; }
         public string Asset_account_name { get; set; }
         public dynamic AssetAccoNo { get; set; }
         public int CombOffsetFlag { get; set; }

@@ -7,6 +7,8 @@ namespace WELVAVEX.Client.TradingInfo
     public partial class ModifyOrderInfo
     {
         public ModifyOrderInfo(global::WELVAVEX.Client.TradingInfo.OrderInfoRsp arg0, object arg1) { }
+        public int Direction { get; set; }
+        public double LimitPrice { get; set; }
         public dynamic Asset_account_No { get; set; }
         public dynamic Batch_no { get; set; }
         public dynamic Exch_group_No { get; set; }

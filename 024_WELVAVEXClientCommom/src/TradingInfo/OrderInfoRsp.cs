@@ -7,6 +7,9 @@ namespace WELVAVEX.Client.TradingInfo
     public partial class OrderInfoRsp
     {
         public OrderInfoRsp(object arg0) { }
+        public OrderInfoRsp() { }
+        public int Direction { get; set; }
+        public double LimitPrice { get; set; }
         public string Asset_Account_Name { get; set; }
         public int Asset_account_No { get; set; }
         public int Batch_no { get; set; }

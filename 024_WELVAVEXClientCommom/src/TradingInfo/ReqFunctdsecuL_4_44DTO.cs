@@ -1,18 +1,23 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
-    public partial class ReqFunctdsecuL_4_44DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_4_44DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_4_44DTO(object commonDTO) { }
+        public ReqFunctdsecuL_4_44DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public dynamic asset_acco_no { get; set; }
         public dynamic combo_code { get; set; }
         public double combo_copies { get; set; }
         public string combo_posi_id_str { get; set; }
         public string comm_id_str { get; set; }
-        public dynamic CommonDTO { get; set; }
         public dynamic exch_group_no { get; set; }
         public string exch_no_str { get; set; }
         public dynamic order_batch_no { get; set; }
@@ -22,6 +27,5 @@ namespace WELVAVEX.Client.TradingInfo
         public string order_qty_str { get; set; }
         public string price_type_str { get; set; }
         public string stock_code_str { get; set; }
-        public string StrTag { get; set; }
     }
 }

@@ -7,6 +7,8 @@ namespace WELVAVEX.Client.TradingInfo
     public partial class TraderInfo
     {
         public TraderInfo(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord) { }
+        public int Direction { get; set; }
+        public string Strike_No { get; set; }
         public string AccoConcatInfo { get; set; }
         public string AssetAccoGroupName { get; set; }
         public int AssetAccoGroupNo { get; set; }

@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.Commom.Const
     {
         public static string NegativeDir { get; set; }
         public static string PositiveDir { get; set; }
-        public static string PositiveOMDir { get; set; }
+        public static int[] PositiveOMDir { get; set; }
         public static string PositiveOMDir_1 { get; set; }
         public static int[] SwitchExeDir { get; set; }
     }

@@ -1,14 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFunctdsecuL_1_33DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_1_33DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_1_33DTO(object commonDTO) { }
+        public ReqFunctdsecuL_1_33DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public dynamic combo_id { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public dynamic StrTag { get; set; }
     }
 }
