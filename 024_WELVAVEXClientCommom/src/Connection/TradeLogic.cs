@@ -11,7 +11,8 @@ namespace WELVAVEX.Client.Connection
     /// send, on the channel's thread, when the reply comes (IsSuccess from the server's error
     /// number, the error text from the reply) or when the wait times out or the connection is
     /// lost (IsSuccess false, the error text says which, the reply is null); a callback that the
-    /// caller unsubscribed in the meantime is not called. SyncSend waits for the reply.
+    /// caller unsubscribed in the meantime is not called (without a callback, the request's own
+    /// OnReceviedCallBack handlers are raised). SyncSend waits for the reply.
     /// Both return false, with the error text, when the request could not be sent or failed.
     /// Senders pass the error text with out or with ref; both forms are here.
     /// </summary>
@@ -37,7 +38,7 @@ namespace WELVAVEX.Client.Connection
             connection.Adapter.OnReceivedEx += OnReceived;
         }
 
-        public bool AsyncSend(ReqBaseDTO req, out string errorMsg, Action<ReqBaseDTO, LDFastMessageAdapter> callback, int timeout = DefaultTimeout)
+        public bool AsyncSend(ReqBaseDTO req, out string errorMsg, Action<ReqBaseDTO, LDFastMessageAdapter> callback = null, int timeout = DefaultTimeout)
         {
             string funcId = MessageMapping.FunctionIdOf(req.GetType());
             LDFastMessageAdapter message = MessageMapping.Pack(req);
@@ -70,7 +71,7 @@ namespace WELVAVEX.Client.Connection
             return false;
         }
 
-        public bool AsyncSend<TReq>(TReq req, ref string errorMsg, Action<ReqBaseDTO, LDFastMessageAdapter> callback, int timeout = DefaultTimeout)
+        public bool AsyncSend<TReq>(TReq req, ref string errorMsg, Action<ReqBaseDTO, LDFastMessageAdapter> callback = null, int timeout = DefaultTimeout)
             where TReq : ReqBaseDTO
         {
             return AsyncSend(req, out errorMsg, callback, timeout);
