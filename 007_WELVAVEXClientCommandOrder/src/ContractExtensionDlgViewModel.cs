@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Commom.Cmd;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Contract;

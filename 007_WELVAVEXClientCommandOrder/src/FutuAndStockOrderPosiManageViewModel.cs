@@ -1,6 +1,5 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.BusiHelper;
-using WELVAVEX.Client.Commom.Enumerate;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;

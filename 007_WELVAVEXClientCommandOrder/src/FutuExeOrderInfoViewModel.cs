@@ -1,7 +1,5 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.ViewModelSafeSortableCollection;
-using WELVAVEX.Client.Commom.ViewModelSortableCollection;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;

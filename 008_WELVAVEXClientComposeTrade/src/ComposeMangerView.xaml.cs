@@ -15,9 +15,7 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using System.ComponentModel.Composition;
 using WELVAVEX.Client.Util;
-using WELVAVEX.Client.Commom.Extension;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.Commom.LogModule;
 using System.Threading.Tasks;
 
 namespace WELVAVEX.Client.ComposeTrade

@@ -17,13 +17,10 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter.Exception;
-using WELVAVEX.Client.Commom.Extension;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.DataCenter.Model.Trading;
-using WELVAVEX.Client.Commom.Constant;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.PubSubEvents;
-using WELVAVEX.Client.Commom.LogModule;
 
 namespace WELVAVEX.Client.ComposeTrade
 {

@@ -22,7 +22,6 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.Contract.Delegate;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Commom.UIUtilities;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.SetParamDlg;
 

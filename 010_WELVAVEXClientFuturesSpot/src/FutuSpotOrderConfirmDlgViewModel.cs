@@ -11,7 +11,6 @@ using LDsdkDefine;
 using LDsdkDefDataType;
 using WELVAVEX.Client.TradingInfo;
 using System.Windows;
-using WELVAVEX.Client.Commom.FutuSpotUtil;
 using LDsdkDefineEx;
 
 namespace WELVAVEX.Client.FuturesSpot

@@ -13,7 +13,6 @@ using WELVAVEX.Client.Commom;
 using Telerik.Windows.Controls;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
-using WELVAVEX.Client.Commom.Base;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Extensions;
 using Microsoft.Practices.Prism.Regions;

@@ -5,8 +5,6 @@ using System.Windows.Input;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.QuickOrder;
-using WELVAVEX.Client.Commom.Basket;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;

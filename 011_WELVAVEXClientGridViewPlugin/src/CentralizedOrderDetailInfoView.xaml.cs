@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
-using WELVAVEX.Client.Commom.ILogoutCommon;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Extensions;

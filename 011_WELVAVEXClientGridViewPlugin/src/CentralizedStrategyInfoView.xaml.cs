@@ -1,5 +1,4 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Components;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;

@@ -8,7 +8,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.DataType;
 using System.Windows.Forms;
 using WELVAVEX.Client.Contract.Interface;
 using WELVAVEX.Client.DataCenter.Enums;

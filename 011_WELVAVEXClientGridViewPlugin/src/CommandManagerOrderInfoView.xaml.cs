@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Commom.ILogoutCommon;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Command;
-using WELVAVEX.Client.Commom.DataCenter;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Contract.Enumerator;

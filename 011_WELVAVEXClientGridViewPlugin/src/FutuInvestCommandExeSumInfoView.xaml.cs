@@ -3,7 +3,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Commom.Utilities;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;

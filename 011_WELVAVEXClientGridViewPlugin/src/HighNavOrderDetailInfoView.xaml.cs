@@ -1,6 +1,5 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.ILogoutCommon;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;

@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.WindowsManager;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
 using WELVAVEX.Client.DataCenter.EditOrder;
-using WELVAVEX.Client.Commom.MessageControlHelper;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
 using System.Windows.Controls;

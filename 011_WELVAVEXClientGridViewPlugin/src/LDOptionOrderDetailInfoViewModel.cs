@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.Commom.MessageControlHelper;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;

@@ -1,9 +1,7 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Controls;
-using WELVAVEX.Client.Commom.DataTransferArg;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helpers;
-using WELVAVEX.Client.Commom.WindowsManager;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.ADO;
 using WELVAVEX.Client.DataCenter.DataCollect;

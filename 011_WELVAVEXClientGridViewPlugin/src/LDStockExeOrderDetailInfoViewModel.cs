@@ -5,7 +5,6 @@ using System.Linq;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.ViewState;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;

@@ -15,9 +15,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.EventArgs;
 using System.Windows.Controls;
 using System.Windows;
-using WELVAVEX.Client.Commom.Extensions.Resource;
 using System.Data;
-using WELVAVEX.Client.Commom.Utilities;
 using Telerik.Windows.Controls.GridView;
 
 namespace WELVAVEX.Client.GridViewPlugin

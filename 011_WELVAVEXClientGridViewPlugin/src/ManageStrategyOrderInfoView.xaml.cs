@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Commom.ILogoutCommon;
 using System.Windows;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.EventArgs;

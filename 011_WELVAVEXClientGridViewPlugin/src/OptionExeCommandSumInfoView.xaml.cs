@@ -14,7 +14,6 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.EventArgs;
 using Microsoft.Practices.Prism.PubSubEvents;
-using WELVAVEX.Client.Commom.Utilities;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -12,7 +12,6 @@ using WELVAVEX.Client.Commom.Interface;
 
 using WELVAVEX.Client.Commom.Model;
 
-using WELVAVEX.Client.Commom.Properties;
 
 using WELVAVEX.Client.Commom.Util;
 

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Commom.ViewModel;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.MessageManager.Message;

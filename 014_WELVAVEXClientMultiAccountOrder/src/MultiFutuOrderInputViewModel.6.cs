@@ -1,5 +1,4 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.BaseViewModel;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;

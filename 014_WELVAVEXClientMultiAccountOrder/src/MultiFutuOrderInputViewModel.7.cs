@@ -1,5 +1,4 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Extension;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Messages;

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Commom.BLLProxy;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.ComponentModel.Composition;

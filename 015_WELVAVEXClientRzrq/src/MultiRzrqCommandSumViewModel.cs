@@ -17,7 +17,6 @@ using System.Timers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Microsoft.Practices.Prism.PubSubEvents;
-using WELVAVEX.Client.Commom.ExceptionHandle;
 using System.Security.Cryptography;
 using WELVAVEX.Client.DataCenter.Data;
 using System.Windows.Controls;

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using CommonUI.Ctrl.DataBinding.Converter;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Core.DataModel;
-using WELVAVEX.Client.Commom.Core.Implement.MessageManager;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.DataCenter;

@@ -24,7 +24,6 @@ using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
-using WELVAVEX.Client.Commom.RzrqTradeCore;
 
 namespace WELVAVEX.Client.Rzrq
 {

@@ -1,5 +1,4 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Actions;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Extensions;

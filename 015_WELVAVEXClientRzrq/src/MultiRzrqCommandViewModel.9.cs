@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Authorize;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;

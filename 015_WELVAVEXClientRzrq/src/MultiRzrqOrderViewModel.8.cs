@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Controls;
 using WELVAVEX.Client.Commom.Controls.KeyBoard;
-using WELVAVEX.Client.Commom.Controls.Validation;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Model;

@@ -7,7 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using TradeBase;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Commom.BasketObjectEx;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.SwitchCommand

@@ -13,7 +13,6 @@ using WELVAVEX.Client.SetParamDlg;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Contract.Command;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Commom.BasketObjectEx;
 using WELVAVEX.Client.TradingInfo;
 
 namespace WELVAVEX.Client.SwitchCommand

@@ -7,7 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.SetParamDlg;
 using TradeBase;
-using WELVAVEX.Client.Commom.BasketObjectEx;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.SwitchCommand

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Commom.Yunyingbu;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataContract.OrderPublish;

@@ -4,7 +4,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Commom.Mvvm;
 using WELVAVEX.Client.Contract.Modlue.DataBase;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;

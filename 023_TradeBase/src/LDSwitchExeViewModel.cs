@@ -8,7 +8,6 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Commom.Service;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.MessageManager;

@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extend;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.Commom.Main.Extend;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Resources;
 using WELVAVEX.Client.Contract;

@@ -13,7 +13,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.Commom.UserControls;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.EventArgs;

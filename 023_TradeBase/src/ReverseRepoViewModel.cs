@@ -8,7 +8,6 @@ namespace TradeBase
     using WELVAVEX.Client.Commom.Helper;
     using WELVAVEX.Client.Commom.Model;
     using WELVAVEX.Client.Commom.UI;
-    using WELVAVEX.Client.Commom.Validate;
     using WELVAVEX.Client.Contract;
     using WELVAVEX.Client.Contract.Enums;
     using WELVAVEX.Client.Contract.modal;

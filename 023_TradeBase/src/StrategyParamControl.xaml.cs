@@ -1,8 +1,5 @@
-using WELVAVEX.Client.Common.Events;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Infrastructure;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Commom.ViewModel;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.Publish;

@@ -18,7 +18,6 @@ using WELVAVEX.Client.Util.Converters;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.PlugInInterface.ConvertibleBonds;
-using WELVAVEX.Client.Commom.Dic;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract.Domain;

@@ -1,7 +1,5 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Constant;
 using WELVAVEX.Client.Commom.Data;
-using WELVAVEX.Client.Commom.Log;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;

@@ -1,5 +1,4 @@
 using WELVAVEX.Client.Commom.Data;
-using WELVAVEX.Client.Commom.Global;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Contract.Global;

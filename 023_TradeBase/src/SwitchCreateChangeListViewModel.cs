@@ -17,7 +17,6 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.TradingInfo.Data;
 using System.Collections;
-using WELVAVEX.Client.Commom.Log;
 using WELVAVEX.Client.Commom.TradeModel;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.EventArgs;

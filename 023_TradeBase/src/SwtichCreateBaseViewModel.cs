@@ -39,7 +39,6 @@ using Attribute = WELVAVEX.Client.Commom.Extensions.Attribute;
 using WELVAVEX.Client.GroupTrade.ViewModel.View;
 using System.IO;
 using WELVAVEX.Client.SmartAssistant.Config;
-using WELVAVEX.Client.Commom.Models.Account;
 
 namespace TradeBase
 {

@@ -1,14 +1,10 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.CodeCenter;
-using WELVAVEX.Client.Commom.Communication;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Notify;
-using WELVAVEX.Client.Commom.Protocol;
-using WELVAVEX.Client.Commom.RealTime;
-using WELVAVEX.Client.Commom.Resource;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;

@@ -9,7 +9,6 @@ using WELVAVEX.Client.DataCenter.Data.Key;
 
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Common.Controls;
 
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.DataCenter.DC;

@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Commom.Model.Contract;
 using WELVAVEX.Client.Commom.Util;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;

@@ -1,7 +1,4 @@
 using WELVAVEX.Client.Basket.ViewModel;
-using WELVAVEX.Client.Commom.Framework;
-using WELVAVEX.Client.Commom.Input;
-using WELVAVEX.Client.Commom.Util.DialogPolicy;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Basket.LoadNb;
 using WELVAVEX.Client.Commom.Controls;

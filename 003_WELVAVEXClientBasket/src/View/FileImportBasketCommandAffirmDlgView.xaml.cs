@@ -1,7 +1,4 @@
 using WELVAVEX.Client.Basket.ViewModel;
-using WELVAVEX.Client.Commom.Framework;
-using WELVAVEX.Client.Commom.Input;
-using WELVAVEX.Client.Commom.Util.DialogPolicy;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Basket.LoadNb;
 using WELVAVEX.Client.Commom.Controls;
@@ -10,7 +7,6 @@ using WELVAVEX.Client.Trader.UHelper;
 using WELVAVEX.Client.TradingInfo.FileLoad;
 using WELVAVEX.Client.TradingInfo.FileLoad.Config;
 using LDsdkDefineEx.Bridge2;
-using WELVAVEX.Client.Commom.Struct;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System.ComponentModel.Composition;
@@ -18,10 +14,8 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Commom.CommonConverter;
 using WELVAVEX.Client.Contract.DependencyInterface;
 using Microsoft.Practices.Prism.PubSubEvents;
-using WELVAVEX.Client.Commom.Events.EventsPubSub;
 
 namespace WELVAVEX.Client.Basket.View
 {

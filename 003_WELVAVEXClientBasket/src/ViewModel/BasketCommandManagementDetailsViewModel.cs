@@ -6,7 +6,6 @@ using System.Windows;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.WCFModel;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;

@@ -8,9 +8,7 @@ using System.Windows;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.GridView;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Commom.WCFService;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Commom.WCFModel;
 using Microsoft.Practices.Prism.Commands;
 
 

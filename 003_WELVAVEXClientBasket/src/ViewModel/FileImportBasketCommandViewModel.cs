@@ -3,7 +3,6 @@ using WELVAVEX.Client.Basket.View;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Commom.Mapping;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;

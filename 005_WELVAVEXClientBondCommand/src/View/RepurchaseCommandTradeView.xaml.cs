@@ -10,7 +10,6 @@ using System.ComponentModel.Composition;
 using WELVAVEX.Client.DataCenter.MarketData;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition.Hosting;
-using WELVAVEX.Client.Commom.Services;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.BondCommand.MotifiedView;
@@ -18,7 +17,6 @@ using WELVAVEX.Client.Commom;
 using LDsdkDefineEx;
 using Telerik.Windows.Controls;
 using System.Threading.Tasks;
-using WELVAVEX.Client.Commom.UserProperty;
 
 namespace WELVAVEX.Client.BondCommand.View
 {

@@ -16,7 +16,6 @@ using Telerik.Windows.Controls.GridView;
 using WELVAVEX.Client.DataCenter;
 using System.Data;
 using WELVAVEX.ClientCalculateCommon;
-using WELVAVEX.Client.CommonService;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;

@@ -10,7 +10,6 @@ using Microsoft.Practices.Prism.Commands;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Commom.CommomInfo;
 using System.Linq;
 using LDsdkDefineEx;
 

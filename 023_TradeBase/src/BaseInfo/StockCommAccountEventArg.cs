@@ -6,7 +6,6 @@ using WELVAVEX.Client.Globals;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter.StockTradingDataCenter;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Commom.AppSetting;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.DataCenter;
 namespace TradeBase.BaseInfo

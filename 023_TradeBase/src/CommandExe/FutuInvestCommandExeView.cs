@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Commom.BaseInfo;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.ClientPlugin;

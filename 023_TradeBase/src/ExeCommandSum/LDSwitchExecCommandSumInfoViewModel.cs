@@ -4,7 +4,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Utils;
-using WELVAVEX.Client.Commom.View;
 using System;
 using System.Collections.Generic;
 using System.Linq;

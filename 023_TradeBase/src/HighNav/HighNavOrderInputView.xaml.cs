@@ -20,7 +20,6 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Const;
-using WELVAVEX.Client.Commom.ProtoEntity;
 using WELVAVEX.Client.Commom.EventArgs;
 
 namespace TradeBase.HighNav

@@ -7,8 +7,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.Commom.Interface.IPresenter;
-using WELVAVEX.Client.Commom.MyAttribute;
 using WELVAVEX.Client.Commom.Utility;
 using LDSDKString;
 using WELVAVEX.Client.Contract.Contract;

@@ -7,7 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter.OrderReqHandler;
-using WELVAVEX.Client.Commom.Interface.IPresenter;
 using WELVAVEX.Client.DataCenter.TimerTick;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.DC;

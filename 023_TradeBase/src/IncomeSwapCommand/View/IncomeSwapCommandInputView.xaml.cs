@@ -20,7 +20,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Model;
 using System.Collections.Generic;
 using System;
-using WELVAVEX.Client.Common.Model;
 using WELVAVEX.Client.DataCenter.NewMessageHandler;
 
 namespace TradeBase.IncomeSwapCommand.View

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.MetaDataName;
 using WELVAVEX.Client.Commom.EntityEnum;
 using System.ComponentModel.Composition.Hosting;
 using WELVAVEX.Client.Contract;

@@ -7,7 +7,6 @@ using System.ComponentModel.Composition;
 namespace TradeBase.ProductSwitchNewTrade.View
 {
     using WELVAVEX.Client.Commom.Enums;
-    using WELVAVEX.Client.Commom.ViewModel;
     using WELVAVEX.Client.DataCenter;
     using WELVAVEX.Client.DataCenter.PubSubAggregator;
     using WELVAVEX.Client.MessageManager;

@@ -1,5 +1,4 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.Domain;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
