@@ -6,5 +6,6 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class ComposeStrikeEntity
     {
+        public dynamic ComposeStrikeModelList { get; set; }
     }
 }

@@ -7,5 +7,6 @@ namespace WELVAVEX.Client.Commom.Command
     public partial class StrategyParam
     {
         public StrategyParam(object targetStrategyParam) { }
+        public double ParticipationRate { get; set; }
     }
 }

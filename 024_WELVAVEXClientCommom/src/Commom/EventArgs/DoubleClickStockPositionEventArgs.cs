@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.Commom.EventArgs
     public partial class DoubleClickStockPositionEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
         public dynamic AssetAccoNo { get; set; }
+        public int Dir { get; set; }
         public dynamic ExchGroupNo { get; set; }
         public bool IsCheckByCode { get; set; }
         public bool IsCombo { get; set; }

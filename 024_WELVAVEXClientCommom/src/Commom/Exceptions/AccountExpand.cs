@@ -21,5 +21,8 @@ namespace WELVAVEX.Client.Commom.Exceptions
         public dynamic WeightRatio { get; set; }
         public event global::System.Action OnSelected;
         public void SetSelect(bool arg0) { }
+        public double NAVW { get; set; }
+        public double PdChangeAssetW { get; set; }
+        public double PdNAVW { get; set; }
     }
 }

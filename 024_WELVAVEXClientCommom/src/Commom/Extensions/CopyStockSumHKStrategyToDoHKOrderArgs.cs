@@ -25,5 +25,8 @@ namespace WELVAVEX.Client.Commom.Extensions
         public dynamic TimeTypeInfo { get; set; }
         public dynamic TradingStyleInfo { get; set; }
         public double? Voluem { get; set; }
+        public string ChangeTypestringInfo { get; set; }
+        public int HKStrategyBatchNo { get; set; }
+        public double ParticipationRate { get; set; }
     }
 }

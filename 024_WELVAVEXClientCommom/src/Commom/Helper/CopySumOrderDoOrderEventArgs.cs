@@ -16,5 +16,6 @@ namespace WELVAVEX.Client.Commom.Helper
         public dynamic QtyType { get; set; }
         public dynamic StockCode { get; set; }
         public double? Volume { get; set; }
+        public int OrderBatchNo { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace WELVAVEX.Client.Commom.Interface
     public enum ChangeType
     {
         Add,
+        All,
         Delete,
         Edit,
         NoChange,

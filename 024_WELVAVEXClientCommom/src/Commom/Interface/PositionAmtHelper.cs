@@ -12,5 +12,6 @@ namespace WELVAVEX.Client.Commom.Interface
         public dynamic OldClosePandl { get; set; }
         public dynamic PositionProfit { get; set; }
         public dynamic Product_No { get; set; }
+        public double FloatProfit { get; set; }
     }
 }

@@ -9,5 +9,6 @@ namespace WELVAVEX.Client.Commom.Resources
         public int CommBatchNo { get; set; }
         public string OrderOperWay { get; set; }
         public string PendOrderStatus { get; set; }
+        public ulong ExternalNo { get; set; }
     }
 }

@@ -9,5 +9,6 @@ namespace WELVAVEX.Client.Commom.Controls.MultiComboBox
         public string ContrcCode { get; set; }
         public dynamic ContrcCodeNo { get; set; }
         public dynamic ExchNo { get; set; }
+        public dynamic CodeList { get; set; }
     }
 }
