@@ -1,10 +1,10 @@
+using System;
+using System.Collections.Generic;
 using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    /// <summary>
-    /// The commands of the document (file) command lists, kept under their document command id.
-    /// </summary>
+    /// <summary>The document commands (to-do list), kept under their document command id.</summary>
     public partial class DocumentCommandDC : KeyedDC<ulong, DocumentCommandData>
     {
         public DocumentCommandDC()
@@ -12,6 +12,6 @@ namespace WELVAVEX.Client.DataCenter.DC
         {
         }
 
-        public static DocumentCommandDC Ins { get; } = new DocumentCommandDC();
+        public static DocumentCommandDC Ins { get; set; } = new DocumentCommandDC();
     }
 }
