@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
@@ -161,6 +163,33 @@ namespace TelreVik.Tests
             Assert.Empty(missing.GetSectionValuesAsList("futuhq"));
             Assert.Equal(1, missing.GetInt32("trade", "AutoUpdateMode", 1));
             Assert.Equal("", missing.GetString("trade", "Site", ""));
+        }
+
+        [Fact]
+        public void ExcelTableIsReadBackWithTheFirstRowAsColumnNames()
+        {
+            // A basket is exported to Excel and imported again from its sheet "Sheet1".
+            string path = RootFile("basket" + user + ".xlsx");
+            var table = new DataTable();
+            table.Columns.Add("证券代码");
+            table.Columns.Add("数量", typeof(double));
+            table.Rows.Add("600000", 1000.0);
+            table.Rows.Add("000001", 200.5);
+            using (var helper = new ExcelHelper(path))
+            {
+                Assert.Equal(2, helper.DataTableToExcel(table, "Sheet1", true));
+            }
+
+            DataTable read;
+            using (var helper = new ExcelHelper(path))
+            {
+                read = helper.ExcelToDataTable("Sheet1", true);
+                Assert.Throws<InvalidOperationException>(() => helper.ExcelToDataTable("Sheet2", true));
+            }
+            Assert.Equal(new[] { "证券代码", "数量" }, read.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(2, read.Rows.Count);
+            Assert.Equal("600000", read.Rows[0]["证券代码"]);
+            Assert.Equal("200.5", read.Rows[1]["数量"]);
         }
 
         private class Column
