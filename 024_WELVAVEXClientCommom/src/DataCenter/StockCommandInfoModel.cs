@@ -18,7 +18,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic Command_operator { get; set; }
         public long Command_qty { get; set; }
         public string Command_status { get; set; }
-        public double CommandQty { get; set; }
+        public long CommandQty { get; set; }
         public dynamic Exch_group_name { get; set; }
         public dynamic Exch_group_No { get; set; }
         public int Exchange_no { get; set; }
@@ -35,7 +35,7 @@ namespace WELVAVEX.Client.DataCenter
         public double Par_value { get; set; }
         public dynamic Product_Name { get; set; }
         public dynamic Product_No { get; set; }
-        public double Remain_Qty { get; set; }
+        public long Remain_Qty { get; set; }
         public dynamic StockAccount { get; set; }
         public string StockCode { get; set; }
         public int StockCodeNo { get; set; }

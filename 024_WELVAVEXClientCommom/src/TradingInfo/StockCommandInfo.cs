@@ -21,13 +21,13 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic Comm_comple_flag { get; set; }
         public string Comm_Remark_Info { get; set; }
         public object Command_amt { get; set; }
-        public object Command_begin_date { get; set; }
-        public object Command_begin_time { get; set; }
+        public int Command_begin_date { get; set; }
+        public int Command_begin_time { get; set; }
         public dynamic Command_complete_date { get; set; }
         public dynamic Command_complete_time { get; set; }
         public int Command_dir { get; set; }
-        public object Command_end_date { get; set; }
-        public object Command_end_time { get; set; }
+        public int Command_end_date { get; set; }
+        public int Command_end_time { get; set; }
         public int Command_executor { get; set; }
         public dynamic Command_executor_name { get; set; }
         public ulong Command_id { get; set; }
@@ -56,7 +56,7 @@ namespace WELVAVEX.Client.TradingInfo
         public bool IsChangeOthers { get; set; }
         public bool IsSelected { get; set; }
         public double Limit_price { get; set; }
-        public object LimitActualPrice { get; set; }
+        public double LimitActualPrice { get; set; }
         public long MarginCalcelQty { get; set; }
         public dynamic MarginCancel_qty { get; set; }
         public dynamic MarginCommand_qty { get; set; }

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.TradingInfo
 {
     public partial class TraderInfo
     {
+        public TraderInfo() { }
         public TraderInfo(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord) { }
         public int Direction { get; set; }
         public string Strike_No { get; set; }
