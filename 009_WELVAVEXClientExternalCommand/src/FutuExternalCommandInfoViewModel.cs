@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
