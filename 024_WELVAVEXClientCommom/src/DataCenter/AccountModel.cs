@@ -9,7 +9,7 @@ namespace WELVAVEX.Client.DataCenter
         public double AllAsset { get; set; }
         public string AssetAcco { get; set; }
         public string AssetAccoName { get; set; }
-        public double AssetAccoNo { get; set; }
+        public int AssetAccoNo { get; set; }
         public int AssetAccoType { get; set; }
         public double Available { get; set; }
         public double AvailableCommand { get; set; }

@@ -8,6 +8,8 @@ namespace WELVAVEX.Client.DataCenter
     {
         public OrderInfo(object item) { }
         public int Direction { get; set; }
+        public double ExpectOrderVolume { get; set; }
+        public double LimitPrice { get; set; }
         public string Acco_concat_info { get; set; }
         public dynamic After_Hold_nav_ratio { get; set; }
         public int After_Hold_nav_ratio_cacu { get; set; }

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
-    public partial class ModifyOrderInfo
+    public partial class ModifyOrderInfo : global::WELVAVEX.Client.TradingInfo.OrderInfoRsp
     {
-        public ModifyOrderInfo(global::WELVAVEX.Client.TradingInfo.OrderInfoRsp arg0, object arg1) { }
-        public int Direction { get; set; }
-        public double LimitPrice { get; set; }
+        public ModifyOrderInfo(global::WELVAVEX.Client.TradingInfo.OrderInfoRsp arg0, object arg1) : base(arg0) { }
         public dynamic Asset_account_No { get; set; }
         public dynamic Batch_no { get; set; }
         public dynamic Exch_group_No { get; set; }
@@ -17,10 +15,9 @@ namespace WELVAVEX.Client.TradingInfo
         public bool IsSelected { get; set; }
         public dynamic MinUnit { get; set; }
         public dynamic NewOrderPrice { get; set; }
-        public int NewOrderVolume { get; set; }
+        public double? NewOrderVolume { get; set; }
         public dynamic OperatorID { get; set; }
         public dynamic Order_Date { get; set; }
-        public string OrderId { get; set; }
         public string OrderMsg { get; set; }
         public int Precision { get; set; }
         public dynamic PriceType { get; set; }

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
-    public partial class OrderInfoRsp
+    public partial class OrderInfoRsp : global::WELVAVEX.Client.DataCenter.OrderInfo
     {
-        public OrderInfoRsp(object arg0) { }
-        public OrderInfoRsp() { }
-        public int Direction { get; set; }
-        public double LimitPrice { get; set; }
+        public OrderInfoRsp(object arg0) : base(arg0) { }
+        public OrderInfoRsp() : base(null) { }
         public string Asset_Account_Name { get; set; }
         public int Asset_account_No { get; set; }
         public int Batch_no { get; set; }

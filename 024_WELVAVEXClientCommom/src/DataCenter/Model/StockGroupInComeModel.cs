@@ -6,9 +6,9 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class StockGroupInComeModel
     {
-        public dynamic CalcTotalComboCost { get; set; }
-        public dynamic CalcTotalFloatPandl { get; set; }
-        public dynamic CalcTotalHoldNVARatio { get; set; }
+        public void CalcTotalComboCost() { }
+        public void CalcTotalFloatPandl() { }
+        public void CalcTotalHoldNVARatio() { }
         public string ComboCode { get; set; }
         public dynamic ComboCopies { get; set; }
         public dynamic ComboCost { get; set; }

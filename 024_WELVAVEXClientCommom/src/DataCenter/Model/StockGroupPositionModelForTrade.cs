@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class StockGroupPositionModelForTrade
     {
+        public StockGroupPositionModelForTrade() { }
         public StockGroupPositionModelForTrade(object obj) { }
         public global::WELVAVEX.Client.DataCenter.Model.AccountInfoModel AccountInfo { get; set; }
         public dynamic Asset_account_name { get; set; }
@@ -27,20 +28,20 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic MinPrice { get; set; }
         public dynamic MinQty { get; set; }
         public long MinUnit { get; set; }
-        public int NewCost { get; set; }
-        public int NewPosiQty { get; set; }
-        public dynamic OnFloatPandlChange { get; set; }
-        public dynamic OnHoltNVARatioChange { get; set; }
-        public dynamic OnPosiConstChange { get; set; }
+        public double? NewCost { get; set; }
+        public long? NewPosiQty { get; set; }
+        public global::System.Action OnFloatPandlChange { get; set; }
+        public global::System.Action OnHoltNVARatioChange { get; set; }
+        public global::System.Action OnPosiConstChange { get; set; }
         public dynamic OpenPosiDate { get; set; }
         public long Order_available_qty { get; set; }
-        public double OrderAmt { get; set; }
+        public double? OrderAmt { get; set; }
         public string OrderDir { get; set; }
         public int OrderPart { get; set; }
-        public double OrderPrice { get; set; }
+        public double? OrderPrice { get; set; }
         public bool OrderPriceChangeByIn { get; set; }
         public bool OrderPriceChangeByOut { get; set; }
-        public long OrderQty { get; set; }
+        public long? OrderQty { get; set; }
         public double PosiQty { get; set; }
         public dynamic Product_Name { get; set; }
         public dynamic ProductNo { get; set; }
@@ -56,7 +57,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic StockType { get; set; }
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetAccountModel> TargetAccounts { get; set; }
         public dynamic TargetRowIds { get; set; }
-        public event global::System.Action HoldingAmtChanged;
+        public global::System.Action HoldingAmtChanged { get; set; }
         public event global::System.Action OrderAmtChanged;
         public void CalcPosiByQuo(object obj) { }
         public void UpdateByNewInfo(global::WELVAVEX.Client.DataCenter.Model.StockGroupPositionModel obj) { }
