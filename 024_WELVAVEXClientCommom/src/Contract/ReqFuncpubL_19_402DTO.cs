@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFuncpubL_19_402DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_402DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_402DTO(object commonDTO) { }
+        public ReqFuncpubL_19_402DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public double basket_qty { get; set; }
-        public dynamic CommonDTO { get; set; }
         public double down_value_ratio { get; set; }
         public double futu_price_offset { get; set; }
         public double futu_qty { get; set; }

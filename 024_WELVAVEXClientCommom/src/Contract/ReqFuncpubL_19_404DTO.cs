@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFuncpubL_19_404DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_404DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_404DTO(object commonDTO) { }
+        public ReqFuncpubL_19_404DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int comm_trd_type { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int query_opor_no { get; set; }
     }
 }

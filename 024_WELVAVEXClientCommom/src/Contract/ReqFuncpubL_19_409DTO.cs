@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFuncpubL_19_409DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_409DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_409DTO(object commonDTO) { }
-        public dynamic co_no { get; set; }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_19_409DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
         public int futu_offset_change { get; set; }
         public int futu_price_type { get; set; }
         public int futu_qty { get; set; }

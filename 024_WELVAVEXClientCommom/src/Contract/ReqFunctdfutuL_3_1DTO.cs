@@ -1,17 +1,23 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdfutuL_3_1DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdfutuL_3_1DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdfutuL_3_1DTO(object commonDTO) { }
+        public ReqFunctdfutuL_3_1DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int asset_acco_no { get; set; }
-        public dynamic co_no { get; set; }
+        public int co_no { get; set; }
         public int comm_batch_no { get; set; }
-        public dynamic comm_begin_date { get; set; }
-        public dynamic comm_begin_time { get; set; }
+        public int comm_begin_date { get; set; }
+        public int comm_begin_time { get; set; }
         public int comm_dir { get; set; }
         public int comm_end_date { get; set; }
         public int comm_end_time { get; set; }
@@ -19,7 +25,6 @@ namespace WELVAVEX.Client.Contract
         public double comm_limit_price { get; set; }
         public string comm_oper_way { get; set; }
         public double comm_qty { get; set; }
-        public dynamic CommonDTO { get; set; }
         public string contrc_code { get; set; }
         public int contrc_dir { get; set; }
         public string contrc_name { get; set; }
@@ -28,6 +33,6 @@ namespace WELVAVEX.Client.Contract
         public int hedge_type { get; set; }
         public dynamic limit_actual_price { get; set; }
         public int pd_no { get; set; }
-        public dynamic remark_info { get; set; }
+        public string remark_info { get; set; }
     }
 }

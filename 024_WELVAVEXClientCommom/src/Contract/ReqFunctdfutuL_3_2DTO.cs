@@ -1,16 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdfutuL_3_2DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdfutuL_3_2DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdfutuL_3_2DTO(object commonDTO) { }
+        public ReqFunctdfutuL_3_2DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public ulong comm_id { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int exch_no { get; set; }
         public int is_withdraw { get; set; }
-        public string StrTag { get; set; }
     }
 }

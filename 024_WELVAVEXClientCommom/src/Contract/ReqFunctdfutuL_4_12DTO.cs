@@ -1,16 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdfutuL_4_12DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdfutuL_4_12DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdfutuL_4_12DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
-        public dynamic OperatorID { get; set; }
+        public ReqFunctdfutuL_4_12DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int order_date { get; set; }
         public ulong order_id { get; set; }
-        public string StrTag { get; set; }
     }
 }

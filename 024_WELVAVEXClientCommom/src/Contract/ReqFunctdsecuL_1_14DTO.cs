@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdsecuL_1_14DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_1_14DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_1_14DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFunctdsecuL_1_14DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int row_count { get; set; }
     }
 }

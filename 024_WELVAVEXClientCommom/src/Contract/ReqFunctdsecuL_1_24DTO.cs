@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdsecuL_1_24DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_1_24DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_1_24DTO(object commonDTO) { }
+        public ReqFunctdsecuL_1_24DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public ulong basket_id { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int row_count { get; set; }
     }
 }

@@ -1,14 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdsecuL_3_1DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_3_1DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_3_1DTO(object commonDTO) { }
+        public ReqFunctdsecuL_3_1DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int asset_acco_no { get; set; }
-        public dynamic co_no { get; set; }
+        public int co_no { get; set; }
         public long comm_amt { get; set; }
         public int comm_batch_no { get; set; }
         public int comm_dir { get; set; }
@@ -18,12 +24,10 @@ namespace WELVAVEX.Client.Contract
         public double comm_limit_price { get; set; }
         public string comm_oper_way { get; set; }
         public double comm_qty { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }
         public int pd_no { get; set; }
         public string remark_info { get; set; }
         public string stock_code { get; set; }
-        public string StrTag { get; set; }
     }
 }

@@ -1,16 +1,24 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdsecuL_3_66DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_3_66DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_3_66DTO(dynamic commonDTO) { }
+        public ReqFunctdsecuL_3_66DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int asset_acco_no { get; set; }
         public dynamic co_no { get; set; }
         public double comm_amt { get; set; }
         public int comm_batch_no { get; set; }
+        public int comm_begin_date { get; set; }
+        public int comm_begin_time { get; set; }
         public int comm_dir { get; set; }
         public dynamic comm_end_date { get; set; }
         public int comm_end_time { get; set; }
@@ -19,11 +27,14 @@ namespace WELVAVEX.Client.Contract
         public string comm_oper_way { get; set; }
         public double comm_qty { get; set; }
         public dynamic comm_remark_info { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }
+        public int limit_actual_price { get; set; }
+        public dynamic pd_no { get; set; }
         public dynamic remark_info { get; set; }
         public string stock_code { get; set; }
-        public string StrTag { get; set; }
+        public dynamic strategy_exec_broker { get; set; }
+        public dynamic target_strategy_param { get; set; }
+        public dynamic target_strategy_type { get; set; }
     }
 }

@@ -1,16 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdsecuL_3_67DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_3_67DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_3_67DTO(object commonDTO) { }
-        public dynamic comm_id { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public dynamic exch_no { get; set; }
+        public ReqFunctdsecuL_3_67DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int comm_id { get; set; }
+        public int exch_no { get; set; }
         public int is_withdraw { get; set; }
-        public dynamic StrTag { get; set; }
     }
 }

@@ -1,20 +1,24 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract
 {
-    public partial class ReqFunctdsecuL_4_130DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_4_130DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_4_130DTO(object commonDTO) { }
-        public dynamic acco_concat_info { get; set; }
+        public ReqFunctdsecuL_4_130DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public string acco_concat_info { get; set; }
         public int asset_acco_no { get; set; }
-        public dynamic comm_id { get; set; }
+        public long comm_id { get; set; }
         public dynamic comm_opor { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }
-        public object HintViewModel { get; set; }
         public double order_amt { get; set; }
         public int order_batch_no { get; set; }
         public int order_dir { get; set; }
@@ -23,6 +27,5 @@ namespace WELVAVEX.Client.Contract
         public double order_qty { get; set; }
         public int price_type { get; set; }
         public string stock_code { get; set; }
-        public string StrTag { get; set; }
     }
 }

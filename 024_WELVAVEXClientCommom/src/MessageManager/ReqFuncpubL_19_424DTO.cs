@@ -1,14 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.MessageManager
 {
-    public partial class ReqFuncpubL_19_424DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_424DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_424DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
-        public dynamic OnReceviedCallBack { get; set; }
+        public ReqFuncpubL_19_424DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int query_opor_no { get; set; }
     }
 }

@@ -1,14 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.MessageManager
 {
-    public partial class ReqFunctdsecuL_1_13DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_1_13DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_1_13DTO(object commonDTO) { }
-        public dynamic basket_id { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public dynamic StrTag { get; set; }
+        public ReqFunctdsecuL_1_13DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public ulong basket_id { get; set; }
     }
 }

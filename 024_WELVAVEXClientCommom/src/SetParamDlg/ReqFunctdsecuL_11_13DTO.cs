@@ -1,17 +1,21 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.SetParamDlg
 {
-    public partial class ReqFunctdsecuL_11_13DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_11_13DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_11_13DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFunctdsecuL_11_13DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public string strategy_contr_comm { get; set; }
-        public dynamic strategy_id { get; set; }
-        public dynamic StrTag { get; set; }
-        public dynamic target_strategy_param { get; set; }
-        public dynamic target_strategy_type { get; set; }
+        public ulong strategy_id { get; set; }
+        public string target_strategy_param { get; set; }
+        public string target_strategy_type { get; set; }
     }
 }

@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.SetParamDlg
 {
-    public partial class ReqFunctdsecuL_2_37DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_2_37DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_2_37DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFunctdsecuL_2_37DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int row_count { get; set; }
     }
 }

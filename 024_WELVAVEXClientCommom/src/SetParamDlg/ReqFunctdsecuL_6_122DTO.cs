@@ -1,14 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.SetParamDlg
 {
-    public partial class ReqFunctdsecuL_6_122DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_6_122DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_6_122DTO(object commonDTO) { }
-        public dynamic co_no { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public bool IsSuccess { get; set; }
+        public ReqFunctdsecuL_6_122DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
     }
 }

@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Command
 {
-    public partial class RequesttdsecuL_11_107
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_11_107 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequesttdsecuL_11_107(object commonDTO) { }
+        public RequesttdsecuL_11_107(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int begin_date { get; set; }
         public int end_date { get; set; }
         public int row_count { get; set; }

@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Extensions
 {
-    public partial class ReqFuncpubL_19_418DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_418DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_418DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_19_418DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public ulong row_id { get; set; }
     }
 }

@@ -1,17 +1,22 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Extensions
 {
-    public partial class ReqFuncpubL_19_425DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_425DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_425DTO(object commonDTO) { }
-        public dynamic co_no { get; set; }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_19_425DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
         public int one_qty { get; set; }
         public int order_batch_no { get; set; }
-        public dynamic row_id { get; set; }
+        public ulong row_id { get; set; }
         public int task_no { get; set; }
     }
 }

@@ -1,17 +1,22 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Extensions
 {
-    public partial class ReqFuncpubL_19_426DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_426DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_426DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_19_426DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int far_strike_qty { get; set; }
         public int near_strike_qty { get; set; }
-        public dynamic order_batch_no { get; set; }
-        public dynamic strike_amt { get; set; }
+        public int order_batch_no { get; set; }
+        public double strike_amt { get; set; }
         public string task_no { get; set; }
     }
 }

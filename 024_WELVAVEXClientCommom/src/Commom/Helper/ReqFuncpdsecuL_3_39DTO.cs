@@ -1,15 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Helper
 {
-    public partial class ReqFuncpdsecuL_3_39DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpdsecuL_3_39DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpdsecuL_3_39DTO(object commonDTO) { }
-        public dynamic asset_acco_no { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public dynamic exch_group_no { get; set; }
-        public dynamic pd_no { get; set; }
+        public ReqFuncpdsecuL_3_39DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public double asset_acco_no { get; set; }
+        public int exch_group_no { get; set; }
+        public int pd_no { get; set; }
     }
 }

@@ -1,16 +1,21 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ReqFuncpubL_13_161DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_13_161DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_13_161DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_13_161DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public dynamic contrc_code { get; set; }
-        public dynamic contrc_type { get; set; }
-        public dynamic exch_no { get; set; }
+        public int contrc_type { get; set; }
+        public int exch_no { get; set; }
         public int row_count { get; set; }
         public int row_id { get; set; }
     }

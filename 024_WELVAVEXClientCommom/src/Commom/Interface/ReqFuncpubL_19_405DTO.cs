@@ -1,17 +1,22 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ReqFuncpubL_19_405DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_405DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_405DTO(object commonDTO) { }
+        public ReqFuncpubL_19_405DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int auth_time { get; set; }
-        public dynamic basket_no { get; set; }
-        public dynamic co_no { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public dynamic contrc_code_no { get; set; }
+        public int basket_no { get; set; }
+        public int co_no { get; set; }
+        public int contrc_code_no { get; set; }
         public int effe_date { get; set; }
         public ulong hedg_no { get; set; }
         public string hedg_plan_name { get; set; }

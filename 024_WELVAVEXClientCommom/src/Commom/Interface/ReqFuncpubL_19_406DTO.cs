@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ReqFuncpubL_19_406DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_406DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_406DTO(object commonDTO) { }
+        public ReqFuncpubL_19_406DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int auth_time { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int effe_date { get; set; }
         public string hedg_plan_name { get; set; }
         public double hedg_ratio { get; set; }

@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ReqFuncpubL_19_408DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_408DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_408DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_19_408DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int query_opor_no { get; set; }
     }
 }

@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ReqFuncpubL_19_415DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_415DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_415DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFuncpubL_19_415DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int order_count { get; set; }
-        public dynamic row_id { get; set; }
+        public ulong row_id { get; set; }
     }
 }

@@ -1,16 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ReqFuncrptL_4_38DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncrptL_4_38DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncrptL_4_38DTO(object commonDTO) { }
+        public ReqFuncrptL_4_38DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int begin_date { get; set; }
-        public dynamic CommonDTO { get; set; }
         public int end_date { get; set; }
-        public int IntTag { get; set; }
         public int pd_no { get; set; }
         public int row_count { get; set; }
         public ulong row_id { get; set; }

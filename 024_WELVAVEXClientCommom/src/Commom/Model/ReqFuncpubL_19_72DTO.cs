@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Model
 {
-    public partial class ReqFuncpubL_19_72DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_19_72DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_19_72DTO(object commonDTO) { }
-        public dynamic group_no { get; set; }
-        public dynamic StrTag { get; set; }
+        public ReqFuncpubL_19_72DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int group_no { get; set; }
     }
 }

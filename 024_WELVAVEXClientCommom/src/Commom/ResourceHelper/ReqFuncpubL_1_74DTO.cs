@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.ResourceHelper
 {
-    public partial class ReqFuncpubL_1_74DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_1_74DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_1_74DTO(object commonDTO) { }
-        public dynamic ErrorMessage { get; set; }
+        public ReqFuncpubL_1_74DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int exch_no { get; set; }
         public string stock_code { get; set; }
     }

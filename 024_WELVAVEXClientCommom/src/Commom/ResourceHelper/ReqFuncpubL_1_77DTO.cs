@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.ResourceHelper
 {
-    public partial class ReqFuncpubL_1_77DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_1_77DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_1_77DTO(object commonDTO) { }
-        public dynamic ErrorMessage { get; set; }
+        public ReqFuncpubL_1_77DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public string stock_code_no_str { get; set; }
     }
 }

@@ -1,12 +1,16 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.ResourceHelper
 {
-    public partial class ReqFunctdsecuL_6_1DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_6_1DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_6_1DTO(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public ReqFunctdsecuL_6_1DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
     }
 }

@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.WinAPIs
 {
-    public partial class ReqFuncpubL_16_16DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFuncpubL_16_16DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFuncpubL_16_16DTO(object commonDTO) { }
+        public ReqFuncpubL_16_16DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public dynamic ask_exec_qty { get; set; }
         public int begin_time { get; set; }
         public dynamic comm_begin_date { get; set; }
@@ -14,10 +20,8 @@ namespace WELVAVEX.Client.Commom.WinAPIs
         public ulong comm_id { get; set; }
         public int comm_limit_price { get; set; }
         public dynamic end_time { get; set; }
-        public dynamic exch_no { get; set; }
-        public dynamic IntTag { get; set; }
+        public int exch_no { get; set; }
         public int order_dir { get; set; }
-        public dynamic stock_code { get; set; }
-        public dynamic StrTag { get; set; }
+        public string stock_code { get; set; }
     }
 }

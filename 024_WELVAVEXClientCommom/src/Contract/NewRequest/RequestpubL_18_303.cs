@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequestpubL_18_303
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_18_303 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_18_303(object commonDTO) { }
+        public RequestpubL_18_303(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int asset_acco_no { get; set; }
         public int contrc_code_no { get; set; }
         public int contrc_dir { get; set; }

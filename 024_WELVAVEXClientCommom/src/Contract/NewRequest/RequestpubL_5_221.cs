@@ -1,14 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequestpubL_5_221
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_5_221 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_5_221(object commonDTO) { }
+        public RequestpubL_5_221(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int asset_acco_no { get; set; }
-        public dynamic CommonDTO { get; set; }
         public string config_value { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }

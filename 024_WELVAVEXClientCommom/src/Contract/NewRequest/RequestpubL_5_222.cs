@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequestpubL_5_222
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_5_222 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_5_222(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public RequestpubL_5_222(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int exch_no { get; set; }
         public int order_dir { get; set; }
         public string stock_code { get; set; }

@@ -1,18 +1,23 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequestrksecuL_4_7
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestrksecuL_4_7 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestrksecuL_4_7(object commonDTO) { }
-        public object asset_acco_no { get; set; }
+        public RequestrksecuL_4_7(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int asset_acco_no { get; set; }
         public dynamic co_no { get; set; }
-        public dynamic CommonDTO { get; set; }
-        public object exch_group_no { get; set; }
+        public int exch_group_no { get; set; }
         public int exch_no { get; set; }
-        public dynamic order_dir { get; set; }
+        public int order_dir { get; set; }
         public double order_price { get; set; }
         public long order_qty { get; set; }
         public string pd_no { get; set; }

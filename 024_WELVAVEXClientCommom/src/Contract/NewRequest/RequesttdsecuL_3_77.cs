@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequesttdsecuL_3_77
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_3_77 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequesttdsecuL_3_77(object commonDTO) { }
+        public RequesttdsecuL_3_77(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public string acco_concat_info { get; set; }
         public string comm_amt_str { get; set; }
         public int comm_batch_no { get; set; }
@@ -15,7 +21,7 @@ namespace WELVAVEX.Client.Contract.NewRequest
         public string comm_dir_str { get; set; }
         public int comm_end_date { get; set; }
         public int comm_end_time { get; set; }
-        public object comm_model { get; set; }
+        public int comm_model { get; set; }
         public string comm_oper_way { get; set; }
         public string comm_qty_str { get; set; }
         public dynamic comm_remark_info { get; set; }

@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequesttdsecuL_3_78
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_3_78 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequesttdsecuL_3_78(object commonDTO) { }
+        public RequesttdsecuL_3_78(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public string acco_concat_info { get; set; }
         public string asset_acco_no_str { get; set; }
         public string comm_amt_str { get; set; }
@@ -19,8 +25,8 @@ namespace WELVAVEX.Client.Contract.NewRequest
         public int comm_model { get; set; }
         public string comm_oper_way { get; set; }
         public string comm_qty_str { get; set; }
-        public dynamic comm_remark_info { get; set; }
-        public object disp_opor { get; set; }
+        public string comm_remark_info { get; set; }
+        public int disp_opor { get; set; }
         public string distribute_qty_str { get; set; }
         public string exch_group_no_str { get; set; }
         public string exch_no_str { get; set; }

@@ -1,15 +1,21 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequesttdsecuL_3_8
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_3_8 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequesttdsecuL_3_8(object commonDTO) { }
+        public RequesttdsecuL_3_8(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int asset_acco_no { get; set; }
         public ulong basket_id { get; set; }
-        public dynamic co_no { get; set; }
+        public int co_no { get; set; }
         public object combo_code { get; set; }
         public string comm_amt_str { get; set; }
         public int comm_batch_no { get; set; }
@@ -18,7 +24,7 @@ namespace WELVAVEX.Client.Contract.NewRequest
         public string comm_dir_str { get; set; }
         public int comm_end_date { get; set; }
         public int comm_end_time { get; set; }
-        public object comm_executor { get; set; }
+        public int comm_executor { get; set; }
         public double comm_frozen_amt { get; set; }
         public string comm_oper_way { get; set; }
         public string comm_qty_str { get; set; }

@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewRequest
 {
-    public partial class RequesttdsecuL_3_86
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_3_86 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequesttdsecuL_3_86(object commonDTO) { }
+        public RequesttdsecuL_3_86(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int comm_appr_date { get; set; }
         public string comm_appr_status { get; set; }
         public int comm_appr_time { get; set; }

@@ -1,12 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewResponse
 {
-    public partial class RequestpubL_19_72
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_19_72 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_19_72(object commonDTO) { }
-        public dynamic group_no { get; set; }
+        public RequestpubL_19_72(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int group_no { get; set; }
     }
 }

@@ -1,13 +1,18 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewResponse
 {
-    public partial class RequestpubL_1_78
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_1_78 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_1_78(object commonDTO) { }
-        public dynamic CommonDTO { get; set; }
+        public RequestpubL_1_78(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public int stock_code_no { get; set; }
     }
 }

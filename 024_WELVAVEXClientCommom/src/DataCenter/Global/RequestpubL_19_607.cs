@@ -1,13 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Global
 {
-    public partial class RequestpubL_19_607
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_19_607 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_19_607(object commonDTO) { }
-        public dynamic group_name { get; set; }
+        public RequestpubL_19_607(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public string group_name { get; set; }
         public int is_public { get; set; }
         public dynamic pd_account_group_type { get; set; }
     }

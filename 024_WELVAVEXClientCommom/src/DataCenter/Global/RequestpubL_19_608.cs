@@ -1,14 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Global
 {
-    public partial class RequestpubL_19_608
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_19_608 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_19_608(object commonDTO) { }
-        public dynamic group_name { get; set; }
-        public dynamic invest_group_no { get; set; }
+        public RequestpubL_19_608(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public string group_name { get; set; }
+        public int invest_group_no { get; set; }
         public int is_public { get; set; }
     }
 }

@@ -1,11 +1,16 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Global
 {
-    public partial class RequestpubL_19_610
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_19_610 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_19_610(object commonDTO) { }
+        public RequestpubL_19_610(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
     }
 }

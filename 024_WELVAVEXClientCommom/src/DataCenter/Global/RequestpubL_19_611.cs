@@ -1,15 +1,21 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Global
 {
-    public partial class RequestpubL_19_611
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequestpubL_19_611 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequestpubL_19_611(object commonDTO) { }
-        public dynamic co_no { get; set; }
+        public RequestpubL_19_611(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
         public dynamic group_no { get; set; }
-        public dynamic invest_group_no { get; set; }
+        public int invest_group_no { get; set; }
         public double weight_ratio { get; set; }
     }
 }

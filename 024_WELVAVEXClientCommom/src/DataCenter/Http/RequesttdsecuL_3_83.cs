@@ -1,27 +1,33 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Http
 {
-    public partial class RequesttdsecuL_3_83
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_3_83 : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public RequesttdsecuL_3_83(object commonDTO) { }
+        public RequesttdsecuL_3_83(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
         public string acco_concat_info { get; set; }
         public int asset_acco_no { get; set; }
-        public dynamic co_no { get; set; }
+        public int co_no { get; set; }
         public int comm_appr_oper { get; set; }
         public string comm_appr_status { get; set; }
-        public dynamic comm_begin_date { get; set; }
+        public int comm_begin_date { get; set; }
         public int comm_begin_time { get; set; }
-        public dynamic comm_date { get; set; }
+        public int comm_date { get; set; }
         public int comm_dir { get; set; }
-        public dynamic comm_end_date { get; set; }
+        public int comm_end_date { get; set; }
         public int comm_end_time { get; set; }
-        public dynamic comm_executor { get; set; }
+        public int comm_executor { get; set; }
         public double comm_limit_price { get; set; }
         public string comm_oper_way { get; set; }
-        public dynamic comm_opor { get; set; }
+        public int comm_opor { get; set; }
         public double comm_qty { get; set; }
         public string comm_remark_info { get; set; }
         public int comm_time { get; set; }

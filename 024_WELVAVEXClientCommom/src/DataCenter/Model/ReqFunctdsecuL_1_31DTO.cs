@@ -1,15 +1,21 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFunctdsecuL_1_31DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_1_31DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_1_31DTO(object commonDTO) { }
-        public dynamic co_no { get; set; }
-        public dynamic comb_name { get; set; }
-        public dynamic combo_code { get; set; }
+        public ReqFunctdsecuL_1_31DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int co_no { get; set; }
+        public string comb_name { get; set; }
+        public string combo_code { get; set; }
         public int is_public { get; set; }
     }
 }

@@ -1,14 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class ReqFunctdsecuL_1_32DTO
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class ReqFunctdsecuL_1_32DTO : global::WELVAVEX.Client.Contract.ReqBaseDTO
     {
-        public ReqFunctdsecuL_1_32DTO(object commonDTO) { }
-        public dynamic comb_name { get; set; }
-        public dynamic combo_code { get; set; }
+        public ReqFunctdsecuL_1_32DTO(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public string comb_name { get; set; }
+        public string combo_code { get; set; }
         public dynamic combo_id { get; set; }
         public int is_public { get; set; }
     }
