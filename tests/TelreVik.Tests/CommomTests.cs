@@ -192,6 +192,31 @@ namespace TelreVik.Tests
             Assert.Equal("200.5", read.Rows[1]["数量"]);
         }
 
+        [Fact]
+        public void ServerDateAndTimeNumbersBecomeTheMoment()
+        {
+            Assert.Equal(new DateTime(2026, 12, 13, 9, 30, 15), DateTimeTransformHelper.GetDateTimeByInt(20261213, 93015));
+            Assert.Equal(new DateTime(2026, 12, 13, 9, 30, 15, 500), DateTimeTransformHelper.GetDateTimeByStr("20261213", "093015500"));
+            Assert.Equal(new DateTime(2026, 12, 1), DateTimeTransformHelper.SetDatePicker(20261201));
+            Assert.Equal(DateTime.Today, DateTimeTransformHelper.SetDatePicker(0));
+        }
+
+        private enum RiskState
+        {
+            [System.ComponentModel.Description("待审批")]
+            Waiting = 1,
+            Approved = 3,
+        }
+
+        [Fact]
+        public void EnumListCarriesNumberNameAndDescription()
+        {
+            var list = EnumHelper.GetListFromEnum<RiskState>();
+
+            Assert.Equal(new[] { 1, 3 }, list.Select(i => i.ID));
+            Assert.Equal(new[] { "待审批", "Approved" }, list.Select(i => i.Description));
+        }
+
         private class Column
         {
             public string Header;
