@@ -98,6 +98,26 @@ namespace TelreVik.Tests
             Assert.Equal(3, center.AllData().Count);
         }
 
+        private class CommandRow : BaseSelectBindModel<CommandData>
+        {
+        }
+
+        [Fact]
+        public void RowTellsItsGridOfEachSelectionChangeButNotOfABulkOne()
+        {
+            var row = new CommandRow();
+            var told = new List<bool>();
+            row.IsSelected_ChangedHandler += (sender, selected) => told.Add(selected);
+
+            row.IsSelected = true;
+            row.IsSelected = true;
+            row.MultiChangeIsSelected(false);
+            row.IsSelected = true;
+
+            Assert.Equal(new[] { true, true }, told);
+            Assert.True(row.IsSelected);
+        }
+
         [Fact]
         public void WorkOfOneKeyRunsInQueuedOrder()
         {

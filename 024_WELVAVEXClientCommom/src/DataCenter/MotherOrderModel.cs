@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +11,6 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic exch_group_no { get; set; }
         public int exch_no { get; set; }
         public dynamic Exchange_name { get; set; }
-        public bool IsSelected { get; set; }
         public int long_curr_qty { get; set; }
         public int OperatorID { get; set; }
         public dynamic opor_no { get; set; }
@@ -46,6 +44,5 @@ namespace WELVAVEX.Client.DataCenter
         public string target_strategy_type { get; set; }
         public dynamic TargetStrategyParam { get; set; }
         public void Copy(global::WELVAVEX.Client.DataCenter.MotherOrderModel item) { }
-        public void MultiChangeIsSelected(bool arg0) { }
     }
 }

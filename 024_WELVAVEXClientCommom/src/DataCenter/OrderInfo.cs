@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -45,7 +44,6 @@ namespace WELVAVEX.Client.DataCenter
         public string InsertTime { get; set; }
         public string InstrumentID { get; set; }
         public string InValidHitMsg { get; set; }
-        public bool IsSelected { get; set; }
         public bool IsSupportSwitchLimit { get; set; }
         public dynamic LimitPriceStr { get; set; }
         public double LPrice { get; set; }
@@ -95,14 +93,12 @@ namespace WELVAVEX.Client.DataCenter
         public long VolumeRemain { get; set; }
         public long VolumeTotalOriginal { get; set; }
         public double VolumeTraded { get; set; }
-        public event global::System.EventHandler<bool> IsSelected_ChangedHandler;
         public event global::System.Func<double, int, global::System.MidpointRounding, double> SingleParticipationRate;
         public void ComputeStrikePrice() { }
         public void DoCancel(global::System.Action<bool, object> receviedOrderCancel) { }
         public void DoDocOrder() { }
         public void DoOrder(global::System.Action<bool, object> afterSend) { }
         public void DoUpdateDocCommand() { }
-        public void MultiChangeIsSelected(bool arg0) { }
         public void Update(object order, bool IsSelected) { }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -24,6 +23,5 @@ namespace WELVAVEX.Client.DataCenter
         public int Waste_qty { get; set; }
         public dynamic NewGetCopyHKOrderInfo(ref string msg) { return default; }
         public dynamic NewGetCopyOrderInfo(ref string msg) { return default; }
-        public void Update(global::WELVAVEX.Client.DataCenter.Threading.SumOrderData data) { }
     }
 }

@@ -1,11 +1,32 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class StrategyDC
+    /// <summary>The trading strategies (algorithm orders), kept under their strategy id.</summary>
+    public partial class StrategyDC : KeyedDC<ulong, StrategyData>
     {
-        public static dynamic Ins { get; set; }
+        public StrategyDC()
+            : base(s => s.StrategyId)
+        {
+        }
+
+        public static StrategyDC Ins { get; set; } = new StrategyDC();
+
+        /// <summary>The strategy with this id (as the order rows carry it), or null.</summary>
+        public StrategyData FastFindFirst(long strategyId)
+        {
+            return strategyId < 0 ? null : FastFindFirst((ulong)strategyId);
+        }
+
+        /// <summary>Skeleton: the running strategies' participation rate on a code (StrategyData carries no rate yet).</summary>
+        public double GetTradingStrategyParRate(int codeNo) { return default; }
+
+        public List<StrategyData> GetStrategyDatas()
+        {
+            return AllData().ToList();
+        }
     }
 }

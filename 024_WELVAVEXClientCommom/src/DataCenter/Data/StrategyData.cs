@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +19,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string RowId { get; set; }
         public dynamic StockCode { get; set; }
         public int StrategyBatchNo { get; set; }
+        public ulong StrategyId { get; set; }
         public dynamic StrategyDate { get; set; }
         public string StrategyExecBroker { get; set; }
         public dynamic StrategyFaildQty { get; set; }
@@ -29,5 +29,9 @@ namespace WELVAVEX.Client.DataCenter.Data
         public long StrategyWtdrawQty { get; set; }
         public object TargetStrategyParam { get; set; }
         public dynamic TargetStrategyType { get; set; }
+        public int BatchNo { get; set; }
+        public int Dir { get; set; }
+        public int OrderBatchNo { get; set; }
+        public int StrategyDir { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +7,6 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
         public dynamic Acco_concat_info { get; set; }
         public int exch_no { get; set; }
-        public bool IsSelected { get; set; }
         public dynamic LastPrice { get; set; }
         public dynamic order_batch_no { get; set; }
         public int price_type { get; set; }
@@ -22,14 +20,9 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string StrategyId { get; set; }
         public string StrategySumStatus { get; set; }
         public string target_strategy_type { get; set; }
-        public event global::System.EventHandler<object> Before_IsSelected_ChangedHandler;
-        public event global::System.EventHandler<bool> IsSelected_ChangedHandler;
-        public void Create(global::WELVAVEX.Client.DataCenter.Data.SumStrategyData data) { }
         public void GetLastPrice() { }
-        public void MultiChangeIsSelected(bool arg0) { }
         public global::WELVAVEX.Client.Commom.Extensions.CopyStockSumHKStrategyToDoHKOrderArgs NewGetCopyHKStrategyInfo(ref string errorStr) { return default; }
         public dynamic NewGetCopyStrategyInfo(ref string errorStr) { return default; }
         public void SetPosiNav() { }
-        public void Update(global::WELVAVEX.Client.DataCenter.Data.SumStrategyData data) { }
     }
 }

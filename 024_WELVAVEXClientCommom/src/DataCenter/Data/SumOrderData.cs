@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +7,10 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
         public string BatchNo { get; set; }
         public int CancelQty { get; set; }
+        public dynamic Code { get; set; }
         public dynamic ExecutionQty { get; set; }
         public int OperatorNo { get; set; }
+        public int OrderDir { get; set; }
         public string OrderOperWay { get; set; }
         public dynamic OrderQty { get; set; }
         public string Status { get; set; }
