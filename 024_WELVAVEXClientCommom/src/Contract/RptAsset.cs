@@ -5,7 +5,10 @@ namespace WELVAVEX.Client.Contract
 {
     public partial class RptAsset
     {
-        public static dynamic GetFuncrptL_4_106Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpack) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncrptL_4_106Model> GetFuncrptL_4_106Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpack)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FuncrptL_4_106Model>(unpack);
+        }
         public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.EventArgs.FuncrptL_4_116Model> GetFuncrptL_4_116Models(object reqTradeDate, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Commom.EventArgs.FuncrptL_4_116Model>(unpacker);

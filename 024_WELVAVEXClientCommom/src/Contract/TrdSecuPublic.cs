@@ -13,7 +13,10 @@ namespace WELVAVEX.Client.Contract
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_1_14Model>(unpacker);
         }
-        public static dynamic GetFunctdsecuL_1_21Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_1_21Model> GetFunctdsecuL_1_21Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_1_21Model>(unpacker);
+        }
         public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_1_24Model> GetFunctdsecuL_1_24Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_1_24Model>(unpacker);

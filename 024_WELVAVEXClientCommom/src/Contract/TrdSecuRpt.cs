@@ -25,6 +25,9 @@ namespace WELVAVEX.Client.Contract
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<FunctdsecuL_5_123Model>(unpack);
         }
 
-        public static void GetFunctdsecuL_5_52Models(object arg1, global::LDsdkDefineEx.LDFastMessageAdapter arg2) { }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_5_52Model> GetFunctdsecuL_5_52Models(object arg1, global::LDsdkDefineEx.LDFastMessageAdapter arg2)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_5_52Model>(arg2);
+        }
     }
 }

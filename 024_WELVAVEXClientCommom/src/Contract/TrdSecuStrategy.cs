@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,9 @@ namespace WELVAVEX.Client.Contract
 {
     public partial class TrdSecuStrategy
     {
-        public static dynamic GetFunctdsecuL_11_11Models(global::WELVAVEX.Client.Contract.ReqBaseDTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_11_11Model> GetFunctdsecuL_11_11Models(global::WELVAVEX.Client.Contract.ReqBaseDTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_11_11Model>(unpacker);
+        }
     }
 }

@@ -25,7 +25,13 @@ namespace WELVAVEX.Client.Contract
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_4_138Model>(unpacker);
         }
-        public static dynamic GetFunctdsecuL_4_16Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
-        public static dynamic GetFunctdsecuL_4_44Models(global::WELVAVEX.Client.TradingInfo.ReqFunctdsecuL_4_44DTO reqobj, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_4_16Model> GetFunctdsecuL_4_16Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_4_16Model>(unpacker);
+        }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_4_44Model> GetFunctdsecuL_4_44Models(global::WELVAVEX.Client.TradingInfo.ReqFunctdsecuL_4_44DTO reqobj, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_4_44Model>(unpacker);
+        }
     }
 }

@@ -29,7 +29,10 @@ namespace WELVAVEX.Client.Contract
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FuncpubL_19_424Model>(unpacker);
         }
-        public static dynamic GetFuncpubL_19_68Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_68Model> GetFuncpubL_19_68Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FuncpubL_19_68Model>(unpacker);
+        }
         public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_72Model> GetFuncpubL_19_72Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FuncpubL_19_72Model>(unpacker);

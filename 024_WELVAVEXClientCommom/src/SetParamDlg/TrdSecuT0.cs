@@ -5,8 +5,14 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class TrdSecuT0
     {
-        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_122Model> GetFunctdsecuL_6_122Models(global::WELVAVEX.Client.SetParamDlg.ReqFunctdsecuL_6_122DTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
-        public static dynamic GetFunctdsecuL_6_1Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_122Model> GetFunctdsecuL_6_122Models(global::WELVAVEX.Client.SetParamDlg.ReqFunctdsecuL_6_122DTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_122Model>(unpacker);
+        }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_1Model> GetFunctdsecuL_6_1Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_1Model>(unpacker);
+        }
         public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FunctdsecuL_6_201Model> GetFunctdsecuL_6_201Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpack)
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Contract.FunctdsecuL_6_201Model>(unpack);

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,9 @@ namespace WELVAVEX.Client.Commom.EventArgs
 {
     public partial class TrdFutuRpt
     {
-        public static dynamic GetFunctdfutuL_5_122Models(object arg0, global::LDsdkDefineEx.LDFastMessageAdapter packer) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.EventArgs.FunctdfutuL_5_122Model> GetFunctdfutuL_5_122Models(object arg0, global::LDsdkDefineEx.LDFastMessageAdapter packer)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Commom.EventArgs.FunctdfutuL_5_122Model>(packer);
+        }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,9 @@ namespace WELVAVEX.Client.Commom.Interface
 {
     public partial class BaseFutuData
     {
-        public static dynamic GetFuncpubL_13_161Models(global::WELVAVEX.Client.Commom.Interface.ReqFuncpubL_13_161DTO req, global::LDsdkDefineEx.LDFastMessageAdapter taskadapter) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Interface.FuncpubL_13_161Model> GetFuncpubL_13_161Models(global::WELVAVEX.Client.Commom.Interface.ReqFuncpubL_13_161DTO req, global::LDsdkDefineEx.LDFastMessageAdapter taskadapter)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.Commom.Interface.FuncpubL_13_161Model>(taskadapter);
+        }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,9 @@ namespace WELVAVEX.Client.Commom.Interface
 {
     public partial class RiskSecuRisk
     {
-        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.FuncrksecuL_4_7Model> GetFuncrksecuL_4_7Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker) { return default; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.FuncrksecuL_4_7Model> GetFuncrksecuL_4_7Models(object req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.DataCenter.Model.FuncrksecuL_4_7Model>(unpacker);
+        }
     }
 }

@@ -1,0 +1,24 @@
+using System;
+
+namespace WELVAVEX.Client.Contract
+{
+    /// <summary>
+    /// A row of the trading server's reply to pubL.19.68, as Connection.MessageMapping.Parse reads it.
+    /// </summary>
+    public class FuncpubL_19_68Model
+    {
+        public int group_no { get; set; }
+
+        public string group_name { get; set; }
+
+        public int pd_account_group_type { get; set; }
+
+        public int is_public { get; set; }
+
+        public int opor_no { get; set; }
+
+        public int OperatorID { get; set; }
+
+        public string remark_info { get; set; }
+    }
+}
