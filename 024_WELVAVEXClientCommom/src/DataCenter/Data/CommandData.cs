@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class CommandData
     {
+        public double LimitPrice { get; set; }
         public dynamic AcceptOrgTime { get; set; }
         public string ApprStatus { get; set; }
         public int AssetAccoNo { get; set; }

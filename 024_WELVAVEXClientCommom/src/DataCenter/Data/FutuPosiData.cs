@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class FutuPosiData
     {
+        public global::WELVAVEX.Client.DataCenter.Data.AccountData Account { get; set; }
         public int AssetType { get; set; }
         public dynamic Code { get; set; }
         public int CurQty { get; set; }
