@@ -201,6 +201,25 @@ namespace TelreVik.Tests
             Assert.Equal(DateTime.Today, DateTimeTransformHelper.SetDatePicker(0));
         }
 
+        [Fact]
+        public void RemindParametersAndRemarksAreReadBackByKey()
+        {
+            // The task dialog stores a reminder's parameters and reads them back when it reopens.
+            string param = JSONHelper.AddPriceRiseFallRemindInfo(2.5, 1, 10, 2);
+            int raiseFall = 0;
+            Assert.True(JSONHelper.TryReadValueFromJSON("RaiseFallType", param, ref raiseFall, 0));
+            Assert.Equal(2, raiseFall);
+            Assert.Equal(2.5, double.Parse(JSONHelper.ReadValueFromJSON("FloatPercent", param), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("1", JSONHelper.ReadValueFromJSON("Dir", param));
+
+            // A command's remark gets its hidden flag set, keeping its other keys.
+            string remark = JSONHelper.ModifyJSONValue("隐藏", "1", "{\"方向\":\"目标\"}");
+            Assert.Equal("1", JSONHelper.ReadValueFromJSON("隐藏", remark));
+            Assert.Equal("目标", JSONHelper.ReadValueFromJSON("方向", remark));
+            Assert.Equal("", JSONHelper.ReadValueFromJSON("数量参数", remark));
+            Assert.Equal("", JSONHelper.ReadValueFromJSON("方向", "not json"));
+        }
+
         private enum RiskState
         {
             [System.ComponentModel.Description("待审批")]
