@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.DC.AccountDC;
 using WELVAVEX.Client.GroupTrade.Dialog;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;

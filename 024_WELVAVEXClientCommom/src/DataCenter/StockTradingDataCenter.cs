@@ -128,6 +128,7 @@ namespace WELVAVEX.Client.DataCenter
                 }
             }
             OnOrderInfosUpdated?.Invoke(received);
+            OnOrderInfosLoad?.Invoke();
         }
 
         /// <summary>A pushed order: kept in place of the one with its order id; OnOrderInfoRecevied.</summary>

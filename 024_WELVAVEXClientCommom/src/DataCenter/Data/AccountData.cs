@@ -9,6 +9,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic AssetAccount { get; set; }
         public dynamic Capital { get; set; }
         public dynamic ExchGroup { get; set; }
+        public dynamic Product { get; set; }
         public dynamic GetPosis() { return default; }
     }
 }

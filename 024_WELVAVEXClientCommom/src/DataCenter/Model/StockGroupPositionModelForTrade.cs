@@ -47,7 +47,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic ProductNo { get; set; }
         public dynamic RowId { get; set; }
         public dynamic SelectedTargetAccount { get; set; }
-        public dynamic SelectedTargetRowId { get; set; }
+        public global::WELVAVEX.Client.DataCenter.Model.TargetRowIdModel SelectedTargetRowId { get; set; }
         public dynamic Step_price { get; set; }
         public dynamic StockAccoNo { get; set; }
         public dynamic StockCode { get; set; }
@@ -56,7 +56,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic StockName { get; set; }
         public dynamic StockType { get; set; }
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetAccountModel> TargetAccounts { get; set; }
-        public dynamic TargetRowIds { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetRowIdModel> TargetRowIds { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetRowIdModel>();
         public global::System.Action HoldingAmtChanged { get; set; }
         public event global::System.Action OrderAmtChanged;
         public void CalcPosiByQuo(object obj) { }

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace WELVAVEX.Client.DataCenter.DC.AccountDC.Ins
+namespace WELVAVEX.Client.TradingInfo
 {
     public partial class StockModifyConfirmViewModel
     {

@@ -2,9 +2,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace WELVAVEX.Client.DataCenter.DC.AccountDC.Ins
+namespace WELVAVEX.Client.TradingInfo
 {
-    public partial class Inited
+    public partial class DlgModifyOneOrderView
     {
     }
 }

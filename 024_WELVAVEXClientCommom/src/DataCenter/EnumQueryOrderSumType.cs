@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace WELVAVEX.Client.DataCenter.DC.AccountDC
+namespace WELVAVEX.Client.DataCenter
 {
     public enum EnumQueryOrderSumType
     {
