@@ -220,6 +220,27 @@ namespace TelreVik.Tests
             Assert.Equal(expected, ContractCodeCenter.GetQutationPriceByPriceType(priceType, quote, 1), 9);
         }
 
+        [Fact]
+        public void LastPriceIsTheKeptQuotationsLatestPrice()
+        {
+            QuotationDataCenter.Instance.OnPush(TopicType.QUOTE_UPDATE, new QuotationData
+            {
+                ExchangeNo = 1,
+                Code = "601398",
+                stockData = new LDsdkDefineEx.StockLevelRealTimeData { PriceUnit = 1000, NewPrice = 5230 },
+            });
+            QuotationDataCenter.Instance.OnPush(TopicType.QUOTE_UPDATE, new QuotationData
+            {
+                ExchangeNo = 3,
+                Code = "IF2612",
+                futuData = new LDsdkDefineEx.FutuLevelRealTimeData { LastPrice = 3912.4 },
+            });
+
+            Assert.Equal(5.23, QuotationDC.Instance.GetLastPrice(1, "601398"), 9);
+            Assert.Equal(3912.4, QuotationDC.Instance.GetLastPrice(3, "IF2612"), 9);
+            Assert.Equal(0.0, QuotationDC.Instance.GetLastPrice(1, "000000"), 9);
+        }
+
         [Theory]
         [InlineData(12.9, 12)]
         [InlineData(-12.9, -12)]
