@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public partial class SwitchAfterOrderClearEventArgs
     {
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
     }
 }

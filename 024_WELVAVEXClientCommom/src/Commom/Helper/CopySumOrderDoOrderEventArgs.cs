@@ -7,7 +7,7 @@ namespace WELVAVEX.Client.Commom.Helper
     public partial class CopySumOrderDoOrderEventArgs
     {
         public dynamic AllotType { get; set; }
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
         public dynamic ExchangeNo { get; set; }
         public dynamic GroupId { get; set; }
         public int OrderDir { get; set; }

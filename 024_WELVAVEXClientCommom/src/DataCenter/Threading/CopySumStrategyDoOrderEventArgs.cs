@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter.Threading
     {
         public dynamic AllotType { get; set; }
         public dynamic ChangeTypestringInfoVolume { get; set; }
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
         public string EndTimeSpan { get; set; }
         public dynamic ExchangeNo { get; set; }
         public dynamic GroupId { get; set; }

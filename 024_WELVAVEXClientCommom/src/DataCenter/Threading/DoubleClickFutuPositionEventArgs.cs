@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter.Threading
     {
         public dynamic AssetAccoNo { get; set; }
         public double? CanCloseVolume { get; set; }
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
+        public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
         public dynamic Code { get; set; }
         public dynamic CodeNo { get; set; }
         public dynamic ExchGroupNo { get; set; }
