@@ -1,35 +1,56 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
-    public partial class StockModifyCommandInfo
+    /// <summary>
+    /// A command as the modify dialogs edit it: a copy of the command whose new price, volume,
+    /// dates and times start at the command's own. A new price set while IsChangeOthers is on is
+    /// handed to the dialog's changeOthersPrice, which carries it over to the linked rows (and
+    /// turns IsChangeOthers off on each row it writes, so that the change does not come back).
+    /// </summary>
+    public partial class StockModifyCommandInfo : StockCommandInfoRsp
     {
-        public StockModifyCommandInfo(global::WELVAVEX.Client.TradingInfo.StockCommandInfo stockOrder, global::System.Action<global::WELVAVEX.Client.TradingInfo.StockModifyCommandInfo> changeOthersPrice) { }
-        public dynamic Batch_no { get; set; }
-        public dynamic Comm_Remark_Info { get; set; }
-        public int Command_begin_date { get; set; }
-        public int Command_begin_time { get; set; }
+        private readonly Action<StockModifyCommandInfo> changeOthersPrice;
+
+        private double newLimitPrice;
+
+        public StockModifyCommandInfo(StockCommandInfo stockOrder, Action<StockModifyCommandInfo> changeOthersPrice)
+            : base(stockOrder)
+        {
+            this.changeOthersPrice = changeOthersPrice;
+            newLimitPrice = stockOrder.Limit_price;
+            NewCommandVolume = stockOrder.Command_qty;
+            NewBeginDate = stockOrder.Command_begin_date;
+            NewBeginTime = stockOrder.Command_begin_time;
+            NewEndDate = stockOrder.Command_end_date;
+            NewEndTime = stockOrder.Command_end_time;
+        }
+
+        public new double NewLimitPrice
+        {
+            get
+            {
+                return newLimitPrice;
+            }
+            set
+            {
+                if (newLimitPrice == value)
+                {
+                    return;
+                }
+                newLimitPrice = value;
+                OnPropertyChanged("NewLimitPrice");
+                if (IsChangeOthers && changeOthersPrice != null)
+                {
+                    changeOthersPrice(this);
+                }
+            }
+        }
+
         public dynamic Command_date { get; set; }
-        public dynamic Command_dir { get; set; }
-        public dynamic Command_end_date { get; set; }
-        public dynamic Command_end_time { get; set; }
-        public dynamic Command_id { get; set; }
         public dynamic Command_time { get; set; }
-        public int Exchange_no { get; set; }
-        public bool IsChangeOthers { get; set; }
-        public int MinUnit { get; set; }
-        public dynamic NewBeginDate { get; set; }
-        public dynamic NewBeginTime { get; set; }
         public double NewCommandVolume { get; set; }
-        public dynamic NewEndDate { get; set; }
-        public dynamic NewEndTime { get; set; }
-        public double NewLimitPrice { get; set; }
-        public dynamic OperatorID { get; set; }
-        public string OrderMsg { get; set; }
-        public dynamic ReturnFlag { get; set; }
-        public dynamic StockCode { get; set; }
         public int ValueChangeUnit { get; set; }
     }
 }

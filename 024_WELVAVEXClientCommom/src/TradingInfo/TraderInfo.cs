@@ -1,13 +1,20 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
+    /// <summary>
+    /// A fill as the trade grids show it: made from, and refreshed by, the data center's fill
+    /// record (every member of the record under the same name).
+    /// </summary>
     public partial class TraderInfo
     {
         public TraderInfo() { }
-        public TraderInfo(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord) { }
+        public TraderInfo(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord)
+        {
+            Update(sumRecord);
+        }
+
         public int Direction { get; set; }
         public string Strike_No { get; set; }
         public string AccoConcatInfo { get; set; }
@@ -27,6 +34,10 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic StockCodeNo { get; set; }
         public dynamic StockName { get; set; }
         public dynamic Strike_ID { get; set; }
-        public void Update(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord) { }
+
+        public void Update(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(sumRecord, this);
+        }
     }
 }

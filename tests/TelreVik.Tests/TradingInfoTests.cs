@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using WELVAVEX.Client.TradingInfo;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The trading records that compute: a command row of the modify dialogs.
+    /// </summary>
+    public class TradingInfoTests
+    {
+        [Fact]
+        public void ModifyCommandRow_StartsAtTheCommand_AndLinksANewPriceOnlyWhileChangeOthersIsOn()
+        {
+            StockCommandInfo command = new StockCommandInfo
+            {
+                Command_id = 88,
+                StockCode = "204001",
+                Limit_price = 2.35,
+                Command_qty = 2000,
+                Command_begin_date = 20261213,
+                Command_begin_time = 93000,
+                Command_end_date = 20261214,
+                Command_end_time = 150000,
+            };
+            List<StockModifyCommandInfo> linked = new List<StockModifyCommandInfo>();
+
+            // As ReverseCommandOrderInfoViewModel opens the modify dialog.
+            StockModifyCommandInfo row = new StockModifyCommandInfo(command, linked.Add) { OrderMsg = "sending" };
+            Assert.Equal(88UL, row.Command_id);
+            Assert.Equal("204001", (string)row.StockCode);
+            Assert.Equal(2.35, row.NewLimitPrice);
+            Assert.Equal(2000, row.NewCommandVolume);
+            Assert.Equal(20261213, row.NewBeginDate);
+            Assert.Equal(150000, row.NewEndTime);
+            Assert.Empty(linked);
+
+            row.IsChangeOthers = true;
+            row.NewLimitPrice = 2.4;
+            Assert.Same(row, Assert.Single(linked));
+
+            // The dialog writes the linked rows with IsChangeOthers off: no change comes back.
+            row.IsChangeOthers = false;
+            row.NewLimitPrice = 2.5;
+            Assert.Single(linked);
+            Assert.Equal(2.5, row.NewLimitPrice);
+            Assert.Equal(2.35, command.Limit_price);
+        }
+    }
+}
