@@ -5,7 +5,7 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class TrdSecuT0
     {
-        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_122Model> GetFunctdsecuL_6_122Models(global::WELVAVEX.Client.SetParamDlg.ReqFunctdsecuL_6_122DTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_122Model> GetFunctdsecuL_6_122Models(global::WELVAVEX.Client.Contract.ReqBaseDTO req, global::LDsdkDefineEx.LDFastMessageAdapter unpacker)
         {
             return global::WELVAVEX.Client.Connection.MessageMapping.Parse<global::WELVAVEX.Client.SetParamDlg.FunctdsecuL_6_122Model>(unpacker);
         }

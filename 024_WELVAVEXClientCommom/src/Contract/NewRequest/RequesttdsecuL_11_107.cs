@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Contract.NewRequest
+{
+    /// <summary>
+    /// A request to the trading server (function id from the class name); its members are the body.
+    /// </summary>
+    public partial class RequesttdsecuL_11_107 : global::WELVAVEX.Client.Contract.ReqBaseDTO
+    {
+        public RequesttdsecuL_11_107(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
+            : base(commonDTO)
+        {
+        }
+
+        public int begin_date { get; set; }
+        public int end_date { get; set; }
+        public int row_count { get; set; }
+        public ulong row_id { get; set; }
+    }
+}
