@@ -48,8 +48,6 @@ namespace WELVAVEX.Client.TradingInfo
             }
         }
 
-        public dynamic Command_date { get; set; }
-        public dynamic Command_time { get; set; }
         public double NewCommandVolume { get; set; }
         public int ValueChangeUnit { get; set; }
     }
