@@ -17,6 +17,7 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.SetParamDlg;
 using Microsoft.Practices.Prism.Commands;
 using WELVAVEX.ClientPlugin;
+using WELVAVEX.Client.Commom.UI;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

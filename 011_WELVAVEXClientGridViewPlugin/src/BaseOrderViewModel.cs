@@ -13,25 +13,14 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.TradingInfo.Event;
-using WELVAVEX.Client.Util.StockOrder;
-using WELVAVEX.Client.Util;
-using System.ServiceModel;
 using LDsdkDefineEx;
-using WELVAVEX.LDBrokerDefine;
 using System.Windows;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Util.LogicHelper;
-using Telerik.Windows.Documents.Model;
-using WELVAVEX.Client.Util.ExportHelper;
-using LDsdkExWrap;
-using WELVAVEX.ClientSdkWrap;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.Util.XmlHelper;
-using WELVAVEX.Client.TradingInfo.Views;
 using WELVAVEX.Client.SetParamDlg;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

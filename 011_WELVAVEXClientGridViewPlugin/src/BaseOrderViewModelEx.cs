@@ -1,13 +1,11 @@
 using WELVAVEX.Client.Commom.BaseDataTypes;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.Contract.Commands;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.TradingInfo.batchoperatororder;
-using WELVAVEX.Client.TradingInfo.BatchSelect;
 using WELVAVEX.Client.TradingInfo.NewDialogViewModel;
 using System;
 using System.Collections.Generic;
@@ -15,6 +13,7 @@ using System.Linq;
 using System.Windows;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -13,7 +13,6 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.TradingInfo.batchoperatororder;
 using WELVAVEX.Client.TradingInfo.NewDialogViewModel;
-using WELVAVEX.Client.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

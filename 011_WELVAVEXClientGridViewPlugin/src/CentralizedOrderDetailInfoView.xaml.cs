@@ -3,14 +3,9 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.DataCenter.Extensions;
-using WELVAVEX.Client.DataCenter.Plugin;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.SetParamDlg.Models;
-using WELVAVEX.Client.SetParamDlg.Plugin;
-using WELVAVEX.Client.SetParamDlg.ViewModel;
 using WELVAVEX.ClientPlugin;
 using System;
 using System.ComponentModel.Composition;
@@ -85,7 +80,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 RadPane pane = ParentRadPaneContainer;
                 if (obj.IsOrder)

@@ -77,7 +77,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only tab changes for this view's own client type move focus; others are ignored.
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 // The pane is activated for order tabs and deactivated otherwise, so focus follows
                 // the selected tab.

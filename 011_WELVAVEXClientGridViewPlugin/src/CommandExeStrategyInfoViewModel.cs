@@ -7,6 +7,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Models;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

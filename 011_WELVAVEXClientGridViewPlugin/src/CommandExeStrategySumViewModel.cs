@@ -8,10 +8,10 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.Commom.EventArgs;
-using System.Windows.Forms;
 using WELVAVEX.Client.Contract.Interface;
 using WELVAVEX.Client.DataCenter.Enums;
 using WELVAVEX.Client.Commom.Helper;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -18,8 +18,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
-using System.Windows.Forms;
 using System.Windows.Input;
+using WELVAVEX.Client.Commom.UI;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

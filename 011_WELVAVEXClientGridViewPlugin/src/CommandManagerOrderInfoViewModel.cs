@@ -6,6 +6,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Threading;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

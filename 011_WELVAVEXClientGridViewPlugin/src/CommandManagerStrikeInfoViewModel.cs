@@ -14,6 +14,7 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

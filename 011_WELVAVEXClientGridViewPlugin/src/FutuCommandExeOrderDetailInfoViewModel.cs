@@ -14,7 +14,6 @@ using WELVAVEX.Client.Commom;
 
 using System.Diagnostics;
 using WELVAVEX.Client.Commom.LogHelper;
-using WELVAVEX.Client.DataCenter.Utilities;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

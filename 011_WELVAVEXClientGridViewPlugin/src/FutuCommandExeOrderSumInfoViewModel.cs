@@ -7,18 +7,16 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Command;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Contract.Enumerator;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.Util.Command;
 using WELVAVEX.ClientPlugin;
-using LDSdkDefine.Def;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Data;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

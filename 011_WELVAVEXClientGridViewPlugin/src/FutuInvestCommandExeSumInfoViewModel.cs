@@ -9,6 +9,7 @@ using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

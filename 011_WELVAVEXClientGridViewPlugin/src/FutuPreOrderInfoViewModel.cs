@@ -6,12 +6,12 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo.Dialogs;
-using WELVAVEX.Client.Util.Threading;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -9,6 +9,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -13,6 +13,7 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -73,7 +73,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 RadPane pane = ParentRadPaneContainer;
                 if (obj.IsOrder)

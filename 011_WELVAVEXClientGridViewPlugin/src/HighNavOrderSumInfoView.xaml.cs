@@ -76,7 +76,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;
                 if (obj.IsOrder)

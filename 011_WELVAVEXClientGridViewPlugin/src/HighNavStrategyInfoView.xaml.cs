@@ -70,7 +70,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var items = this.ParentRadPaneContainer;
                 if (obj.IsOrder == true)

@@ -74,7 +74,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Reacts only when the changed tab belongs to the HighNav client type.
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 RadPane pane = ParentRadPaneContainer;
                 // An order tab activates this pane; any other tab of the same client type

@@ -8,7 +8,6 @@ using WELVAVEX.Client.DataCenter.Threading;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
-using WELVAVEX.Client.DataCenter.EditOrder;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
 using System.Windows.Controls;

@@ -8,7 +8,6 @@ using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using System;

@@ -11,7 +11,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Commom.Utility;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.TradingInfo.Model;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.TradingInfo;
@@ -22,6 +21,8 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.Contract.NewResponse;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.Commom.Command;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

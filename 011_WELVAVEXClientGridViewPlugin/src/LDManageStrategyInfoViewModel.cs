@@ -9,8 +9,6 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCenter.Event;
-using WELVAVEX.Client.DataCenter.Extdata;
 using WELVAVEX.Client.DataCenter.Threading;
 using Microsoft.Practices.Prism.Mvvm;
 using Telerik.Windows.Controls;
@@ -21,6 +19,7 @@ using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;
 using System.Windows;
 using Microsoft.Practices.Prism.Commands;
+using WELVAVEX.Client.Commom.Command;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -16,6 +16,7 @@ using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.Contract.NewResponse;
 using WELVAVEX.Client.DataCenter.DataAccess.DataDictionaryDAO;
 using WELVAVEX.Client.Commom.LogHelper;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -21,6 +21,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELVAVEX.ClientPlugin;
+using DC = WELVAVEX.Client.DataCenter.DC;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -6,6 +6,7 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

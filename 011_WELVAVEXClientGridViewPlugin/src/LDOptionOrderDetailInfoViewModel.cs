@@ -5,7 +5,6 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCenter.EditOrder;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.ClientPlugin;
 using System;

@@ -12,6 +12,7 @@ using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.MessageManager;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

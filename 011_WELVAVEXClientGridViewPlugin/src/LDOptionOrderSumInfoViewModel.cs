@@ -3,18 +3,15 @@ using WELVAVEX.Client.Commom.Controls;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helpers;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.ADO;
-using WELVAVEX.Client.DataCenter.DataCollect;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.GridViewPlugin.algotrade;
-using WELVAVEX.Client.GridViewPlugin.vo;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {
@@ -326,7 +323,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;
                 if (obj.IsOrder)

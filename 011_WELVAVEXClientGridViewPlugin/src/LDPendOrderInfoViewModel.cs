@@ -13,6 +13,7 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo;
 using LDsdkDefineEx;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {
@@ -79,13 +80,13 @@ namespace WELVAVEX.Client.GridViewPlugin
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(this.PluginID, () =>
                             {
                                 base.SelectionChanged(obj);
-                                WELVAVEX.Client.Commom.EventArgs.PendOrderInfoSelectionChangedEventArgs args = new WELVAVEX.Client.Commom.EventArgs.PendOrderInfoSelectionChangedEventArgs();
+                                WELVAVEX.Client.Commom.LogHelper.PendOrderInfoSelectionChangedEventArgs args = new WELVAVEX.Client.Commom.LogHelper.PendOrderInfoSelectionChangedEventArgs();
                                 args.ClientType = this._clientType;
                                 foreach (var i in this.SelectedInfoList)
                                 {
                                     args.ExternalNoList.Add(i.FunctdsecuL_4_111Model.external_no);
                                 }
-                                EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<WELVAVEX.Client.Commom.EventArgs.PendOrderInfoSelectionChangedEventArgs>>().Publish(args);
+                                EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<WELVAVEX.Client.Commom.LogHelper.PendOrderInfoSelectionChangedEventArgs>>().Publish(args);
                             });
         }
 

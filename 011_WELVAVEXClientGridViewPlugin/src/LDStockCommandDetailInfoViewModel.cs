@@ -7,6 +7,7 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

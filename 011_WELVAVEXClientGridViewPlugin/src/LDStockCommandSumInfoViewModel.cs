@@ -5,9 +5,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.DataCenter.OperatorInfomation;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using WELVAVEX.Client.DataCenter.SystemFunctionInfomation;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.TradingInfo.Dialogs;
@@ -19,6 +17,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Telerik.Windows.Controls.GridView;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -23,8 +23,8 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.Data;
 using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls.GridView;
-using WELVAVEX.Client.TradingInfo.Setting;
 using WELVAVEX.Client.TradingInfo.Dialogs;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -11,10 +11,9 @@ using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
-using Telerik.Windows.Controls.DragDrop;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -12,6 +12,7 @@ using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.DataCenter.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

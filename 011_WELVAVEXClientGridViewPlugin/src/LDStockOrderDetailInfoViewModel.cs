@@ -6,7 +6,6 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.LogHelper;
-using LDClient.Order.OpEntry;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

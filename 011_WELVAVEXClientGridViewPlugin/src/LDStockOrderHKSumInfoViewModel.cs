@@ -9,6 +9,7 @@ using WELVAVEX.Client.DataCenter.Threading;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.Generic;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

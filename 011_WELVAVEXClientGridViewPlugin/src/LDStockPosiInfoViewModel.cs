@@ -20,6 +20,7 @@ using WELVAVEX.Client.DataCenter.Data;
 using Telerik.Windows.Controls.GridView;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Threading;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Primitives;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -8,7 +8,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Interface;
 using System.ComponentModel.Composition;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Util;
 using System.Windows.Input;
 using WELVAVEX.Client.DataCenter.Data;
 using Microsoft.Practices.Prism.Commands;
@@ -22,10 +21,9 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using System.Runtime.ConstrainedExecution;
 using Telerik.Windows.Controls.GridView;
 using System.Collections;
-using WELVAVEX.Client.SetParamDlg.ViewModels;
-using WELVAVEX.Client.TradingData.ViewModels;
-using WELVAVEX.Client.TradingFunction;
 using WELVAVEX.Client.TradingInfo;
+using DC = WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.Commom.Command;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -17,6 +17,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Data;
 using Telerik.Windows.Controls.GridView;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

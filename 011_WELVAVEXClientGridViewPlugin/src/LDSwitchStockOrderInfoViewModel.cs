@@ -5,7 +5,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.LogHelper;
-using LDClient.Order.OpEntry;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

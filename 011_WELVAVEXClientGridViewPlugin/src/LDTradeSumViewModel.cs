@@ -11,8 +11,8 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Commom.Helper;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -81,7 +81,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only requests for this panel's ClientType are acted on; all others are ignored.
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;// 得到RadPane，
                 // IsOrder decides whether the pane becomes active or is deactivated.

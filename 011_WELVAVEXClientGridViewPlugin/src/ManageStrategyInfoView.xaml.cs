@@ -82,7 +82,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         {
             // Only ChangeTab requests whose ClientType matches this panel activate or deactivate
             // its pane.
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {  
                 var pan = this.ParentRadPaneContainer;// 得到RadPane，
                 if (obj.IsOrder)

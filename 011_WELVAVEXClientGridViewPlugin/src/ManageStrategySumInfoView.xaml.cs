@@ -71,7 +71,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only ChangeTab events for the management client type affect this pane.
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 RadPane pane = ParentRadPaneContainer;
                 if (obj.IsOrder)

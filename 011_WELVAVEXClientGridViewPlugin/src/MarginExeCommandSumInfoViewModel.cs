@@ -21,6 +21,7 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Contract.PubSubEvent;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -77,7 +77,7 @@ namespace WELVAVEX.Client.GridViewPlugin
 
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var radPane = ParentRadPaneContainer;
                 // Switching to the order tab deactivates this pane, and switching to the detail

@@ -2,12 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.EF;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
@@ -86,7 +84,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;
                 if (obj.IsOrder)

@@ -71,7 +71,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only tab changes for the multi margin-equity client type move focus.
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 RadPane pane = ParentRadPaneContainer;
                 if (obj.IsOrder)

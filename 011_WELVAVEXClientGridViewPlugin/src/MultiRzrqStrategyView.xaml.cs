@@ -80,7 +80,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Focus requests for other ClientTypes are ignored.
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;// 得到RadPane，
                 // IsOrder true activates this pane and false deactivates it.

@@ -7,7 +7,6 @@ using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Forms;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

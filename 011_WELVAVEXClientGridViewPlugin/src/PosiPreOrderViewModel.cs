@@ -11,6 +11,7 @@ using LDsdkDefineEx;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

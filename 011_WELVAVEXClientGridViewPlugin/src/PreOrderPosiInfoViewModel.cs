@@ -11,6 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using DC = WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.Commom.NetAdapter;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -8,7 +8,6 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Forms;
 using Telerik.Windows.Controls;
 
 namespace WELVAVEX.Client.GridViewPlugin

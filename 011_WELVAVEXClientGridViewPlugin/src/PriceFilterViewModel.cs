@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
@@ -10,6 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -15,6 +15,7 @@ using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Extensions;
 using LDsdkDefineEx;
 using WELVAVEX.Client.DataCenter.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 
 namespace WELVAVEX.Client.GridViewPlugin

@@ -80,7 +80,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only a ChangeTab with this panel's ClientType changes the pane's active state.
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;// 得到RadPane，
                 if (obj.IsOrder)

@@ -86,7 +86,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only ChangeTab requests for this panel's ClientType are acted on.
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var pan = this.ParentRadPaneContainer;// 得到RadPane，
                 // IsOrder true activates this pane and false deactivates it.

@@ -78,7 +78,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only messages for this panel's client type move the pane; other panels ignore them.
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 var radPane = ParentRadPaneContainer;
                 if (obj.IsOrder)

@@ -7,7 +7,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Resources;
 using WELVAVEX.Client.Commom.SendOrder;
-using WELVAVEX.Client.ConfigMgr;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
@@ -83,7 +82,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         {
             // ClieneType is matched against this plugin's ClientType, so tab changes aimed at
             // other views are ignored.
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 var rad = ParentRadPaneContainer;
                 // An order tab change deactivates this pane. Any other tab change activates it.

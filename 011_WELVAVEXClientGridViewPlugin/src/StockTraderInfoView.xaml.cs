@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using Telerik.Windows.Data;

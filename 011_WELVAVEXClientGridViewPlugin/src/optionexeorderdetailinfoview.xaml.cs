@@ -70,7 +70,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void Getfocus(ChangeTab obj)
         {
             // Only tab changes for this view's own client type are handled.
-            if (obj.ClieneType == ClientType)
+            if (obj.ClieneType == (int)ClientType)
             {
                 // This assumes the view is already hosted in a pane container; the handler does
                 // not check for null.

@@ -3,7 +3,6 @@ using System.Linq;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.GridViewPlugin.CommandBinet;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Commom;
@@ -14,7 +13,6 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.ClientPlugin.MessageBox;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.GridViewPlugin.CommandBinet.Dialogs;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Data.Key;
 

@@ -9,7 +9,6 @@ using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.Commom.Enums;
 using Telerik.Windows.Controls.GridView;
 using System.Linq.Expressions;
-using WELVAVEX.Client.Contract.ModelDefine;
 
 namespace WELVAVEX.Client.GridViewPlugin.CommandDistribute
 {

@@ -7,7 +7,6 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.GridViewPlugin.CommandBinet;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Commom;
@@ -19,7 +18,6 @@ using WELVAVEX.ClientPlugin.MessageBox;
 using WELVAVEX.Client.DataCenter.Threading;
 using LDsdkDefineEx;
 using System.Windows.Input;
-using WELVAVEX.Client.GridViewPlugin.CommandBinet.Dialogs;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.Contract;
 

@@ -17,6 +17,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.Util.Converters;
 using System.Collections;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin.ExeCommandSum
 {

@@ -3,7 +3,6 @@ namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
     using WELVAVEX.Client.DataCenter;
     using WELVAVEX.Client.DataCenter.Data;
     using WELVAVEX.Client.DataCenter.DC;
-    using WELVAVEX.Client.Contract.Commom;
     using Microsoft.Practices.Prism.Mvvm;
 
     /// <summary>

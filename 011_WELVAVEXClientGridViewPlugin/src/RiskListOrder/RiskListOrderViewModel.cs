@@ -12,12 +12,12 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract.NewRequest;
-using WELVAVEX.Client.Util;
 using WELVAVEX.Client.SetParamDlg;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom;
 using Microsoft.Practices.Prism.PubSubEvents;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
 {

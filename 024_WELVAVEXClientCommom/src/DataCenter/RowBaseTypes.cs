@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 
 // The grid rows of the data centers' records: each row type is a BaseSelectBindModel of the
@@ -47,6 +48,34 @@ namespace WELVAVEX.Client.DataCenter.Enums
     }
 
     public partial class RzrqPosiDetailInfo : BaseSelectBindModel<RzrqDetailPosiData>
+    {
+    }
+}
+
+namespace WELVAVEX.Client.TradingInfo
+{
+    public partial class StockCommandInfo : BaseSelectBindModel<CommandData>
+    {
+    }
+
+    public partial class StockCommandSumInfo : BaseSelectBindModel<SumCommandData>
+    {
+        public StockCommandSumInfo()
+        {
+        }
+    }
+}
+
+namespace WELVAVEX.Client.TradingInfo.Dialogs
+{
+    public partial class PreFutuOrderInfo : BaseSelectBindModel<PreFutuOrderData>
+    {
+    }
+}
+
+namespace WELVAVEX.Client.Commom.SendOrder
+{
+    public partial class PendOrderInfo : BaseSelectBindModel<WELVAVEX.Client.Commom.Resources.PendOrderData>
     {
     }
 }

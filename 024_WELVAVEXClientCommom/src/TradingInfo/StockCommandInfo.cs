@@ -54,7 +54,6 @@ namespace WELVAVEX.Client.TradingInfo
         public bool HideCommand { get; set; }
         public dynamic IncompleteQty { get; set; }
         public bool IsChangeOthers { get; set; }
-        public bool IsSelected { get; set; }
         public double Limit_price { get; set; }
         public double LimitActualPrice { get; set; }
         public long MarginCalcelQty { get; set; }

@@ -34,7 +34,6 @@ namespace WELVAVEX.Client.TradingInfo
         public string Execution_status { get; set; }
         public bool IsAlgorithmCommand { get; set; }
         public bool IsSelect { get; set; }
-        public bool IsSelected { get; set; }
         public double LastPrice { get; set; }
         public int Limit_price { get; set; }
         public dynamic Max_comm_comple_date { get; set; }
@@ -52,11 +51,9 @@ namespace WELVAVEX.Client.TradingInfo
         public string StockCode { get; set; }
         public int StockCodeNo { get; set; }
         public dynamic target_strategy_param { get; set; }
-        public event global::System.EventHandler<bool> IsSelected_ChangedHandler;
         public void AddEventHandler(global::System.EventHandler<global::WELVAVEX.Client.SetParamDlg.CheckedCommandEventArg> itemIsSelectedChanged) { }
         public bool Compare(global::WELVAVEX.Client.TradingInfo.StockCommandSumInfo @select) { return default; }
         public void DoModify(object arg0) { }
-        public void MultiChangeIsSelected(bool arg0) { }
         public void SetIsSelect(bool arg0) { }
         public void Update(object obj) { }
         public void UpdateCommandAnaly(object ask_avg_price, object ask_avg_price2, object ask_avg_price3, ulong sum_ask_exec_qty, ulong ask_exec_qty1, ulong ask_exec_qty2, ulong ask_exec_qty3, ulong ask_exec_qty4, ulong weighted_ask_qty, ulong weighted_bid_qty) { }

@@ -70,3 +70,17 @@ namespace WELVAVEX.Client.DataCenter.Threading
     {
     }
 }
+
+namespace WELVAVEX.Client.Commom.Resources
+{
+    public partial class PendOrderData : WELVAVEX.Client.DataCenter.Data.INotifyDataChanged
+    {
+    }
+}
+
+namespace WELVAVEX.Client.TradingInfo.Dialogs
+{
+    public partial class PreFutuOrderData : WELVAVEX.Client.DataCenter.Data.INotifyDataChanged
+    {
+    }
+}

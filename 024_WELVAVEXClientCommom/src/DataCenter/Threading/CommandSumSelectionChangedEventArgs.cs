@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Threading
 {
-    public partial class CommandSumSelectionChangedEventArgs
+    public partial class CommandSumSelectionChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.EventArgs.CommInfo> CommandInfos { get; set; }
     }
 }

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Threading
 {
-    public partial class ExeFutuInvestCommandSumSelectionChangedEventArgs
+    public partial class ExeFutuInvestCommandSumSelectionChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
         public long CommandBatchNo { get; set; }
     }
 }

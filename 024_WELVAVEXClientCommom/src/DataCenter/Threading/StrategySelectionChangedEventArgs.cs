@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Threading
 {
-    public partial class StrategySelectionChangedEventArgs
+    public partial class StrategySelectionChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
         public int MinDate { get; set; }
         public global::System.Collections.Generic.List<ulong> StrategyIds { get; set; }
     }

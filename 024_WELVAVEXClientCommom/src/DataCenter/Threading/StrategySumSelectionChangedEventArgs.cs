@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Threading
 {
-    public partial class StrategySumSelectionChangedEventArgs
+    public partial class StrategySumSelectionChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
         public global::System.Collections.Generic.List<int> AllStrategyBatchNos { get; set; }
-        public global::WELVAVEX.Client.Commom.EventArgs._clientType ClientType { get; set; }
         public global::WELVAVEX.Client.DataCenter.Data.FreshEnum Fresh { get; set; }
         public int MinDate { get; set; }
         public global::System.Collections.Generic.List<int> OrderBatchNos { get; set; }

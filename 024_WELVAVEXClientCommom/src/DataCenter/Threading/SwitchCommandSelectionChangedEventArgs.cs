@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Threading
 {
-    public partial class SwitchCommandSelectionChangedEventArgs
+    public partial class SwitchCommandSelectionChangedEventArgs : global::WELVAVEX.Client.Commom.EventArgs.BaseEventArgs
     {
-        public dynamic ClientType { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Threading.SwitchCommandInfo> CommandInfos { get; set; }
     }
 }

@@ -12,7 +12,6 @@ namespace WELVAVEX.Client.TradingInfo.Dialogs
         public string CodeName { get; set; }
         public int ContrcDir { get; set; }
         public string ExchGroupName { get; set; }
-        public bool IsSelected { get; set; }
         public int OrderDir { get; set; }
         public string OrderMsg { get; set; }
         public dynamic OrderPrice { get; set; }
@@ -27,8 +26,6 @@ namespace WELVAVEX.Client.TradingInfo.Dialogs
         public string SPSLCondition { get; set; }
         public string TraceCondition { get; set; }
         public string TrigCondition { get; set; }
-        public event global::System.EventHandler<bool> IsSelected_ChangedHandler;
         public void Create(object item) { }
-        public void MultiChangeIsSelected(bool arg0) { }
     }
 }
