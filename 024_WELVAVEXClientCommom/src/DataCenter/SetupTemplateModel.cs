@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class SetupTemplateModel
     {
+        public int Dir { get; set; }
         public string AccountGroupName { get; set; }
         public bool AfterConfirm { get; set; }
         public int Allot_Qty_type { get; set; }

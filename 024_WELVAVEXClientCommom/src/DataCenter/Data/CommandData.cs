@@ -5,6 +5,11 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class CommandData
     {
+        public int BeginDate { get; set; }
+        public int EndDate { get; set; }
+        public int ExchNo { get; set; }
+        public string RemarkInfo { get; set; }
+        public string StockCode { get; set; }
         public double LimitPrice { get; set; }
         public dynamic AcceptOrgTime { get; set; }
         public string ApprStatus { get; set; }
