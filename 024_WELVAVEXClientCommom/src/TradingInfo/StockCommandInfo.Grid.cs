@@ -8,6 +8,30 @@ namespace WELVAVEX.Client.TradingInfo
     /// </summary>
     public partial class StockCommandInfo
     {
+        private bool? islimitUp;
+
+        /// <summary>
+        /// Whether the last price stands at the upper limit (true), the lower limit (false) or
+        /// between them (null); the grid colours the row by it as quotes come in.
+        /// </summary>
+        public bool? IslimitUp
+        {
+            get
+            {
+                return islimitUp;
+            }
+            set
+            {
+                islimitUp = value;
+                OnPropertyChanged("IslimitUp");
+            }
+        }
+
+        /// <summary>
+        /// Whether the request sent for this row succeeded.
+        /// </summary>
+        public bool ReturnFlag { get; set; }
+
         /// <summary>
         /// The account type of the row; -1 on a summed row whose commands' types differ.
         /// </summary>

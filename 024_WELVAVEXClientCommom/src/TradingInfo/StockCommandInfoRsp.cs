@@ -26,7 +26,6 @@ namespace WELVAVEX.Client.TradingInfo
         public int InvestBatchNo { get; set; }
         public bool IsError { get; set; }
         public string OrderMsg { get; set; }
-        public bool ReturnFlag { get; set; }
         public string RiskRuleAction { get; set; }
         public int SendID { get; set; }
         public object StockAccount { get; set; }
