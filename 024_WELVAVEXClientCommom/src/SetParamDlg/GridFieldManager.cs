@@ -101,7 +101,7 @@ namespace WELVAVEX.Client.SetParamDlg
     /// <summary>
     /// The WPF side of GridFieldManager, kept apart so that the rest of it loads without WPF.
     /// </summary>
-    internal static class GridColumns
+    public static class GridColumns
     {
         public static void Apply(string parentPanel, global::Telerik.Windows.Controls.RadGridView gridView)
         {

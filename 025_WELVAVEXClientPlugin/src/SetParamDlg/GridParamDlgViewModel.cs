@@ -3,17 +3,18 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.Prism.Mvvm;
 using Telerik.Windows.Controls;
+using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.SetParamDlg
 {
     /// <summary>
     /// The column settings dialog of a grid: Fields lists the grid's columns in their present
     /// order, with their saved settings where there are some; DoSave stores Fields under the
-    /// screen key and the grid's name and applies them to the grid.
+    /// screen key and the grid's name and applies them to the grid. It lives beside the plugin
+    /// base because the screens hand it on as an LDViewModelBase.
     /// </summary>
-    public partial class GridParamDlgViewModel : BindableBase
+    public partial class GridParamDlgViewModel : LDWindowViewModel
     {
         private readonly string parentPanel;
         private readonly RadGridView gridView;
