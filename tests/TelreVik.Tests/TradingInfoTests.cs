@@ -1,11 +1,13 @@
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using Xunit;
 
 namespace TelreVik.Tests
 {
     /// <summary>
-    /// The trading records that compute: a command row of the modify dialogs.
+    /// The trading records that compute: a command row of the modify dialogs, a futures position
+    /// row.
     /// </summary>
     public class TradingInfoTests
     {
@@ -45,6 +47,41 @@ namespace TelreVik.Tests
             Assert.Single(linked);
             Assert.Equal(2.5, row.NewLimitPrice);
             Assert.Equal(2.35, command.Limit_price);
+        }
+
+        [Fact]
+        public void FuturesPositionRow_TakesItsFiguresFromThePositionRecord_AndFollowsItsUpdates()
+        {
+            PositionInfoModel record = new PositionInfoModel
+            {
+                AssetAccoNo = 3101,
+                Exch_group_No = 7,
+                Exchange_no = 5,
+                Contract_code = "IF2612",
+                Contract_code_no = 410,
+                Longshort_type = 1,
+                Current_qty = 12,
+                Open_amount = 4200000,
+                Order_available_qty = 9,
+                Command_available_qty = 10,
+            };
+
+            // As FutuAndStockCommandExeViewModel reads the closable lots of a position.
+            PositionInfo row = new PositionInfo(record);
+            Assert.Equal("IF2612", row.InstrumentId);
+            Assert.Equal(1, row.PosiDirection);
+            Assert.Equal(12, row.TotalVolume);
+            Assert.Equal(9, row.CanCloseVolume);
+            Assert.Equal(10, row.CommandCanCloseVolume);
+            Assert.Equal((object)3101, (object)row.AssetAccoNo);
+
+            // A fill closes 4 lots: the position feed sends the changed record.
+            record.Current_qty = 8;
+            record.Order_available_qty = 5;
+            row.Update(record);
+            Assert.Equal(8, row.TotalVolume);
+            Assert.Equal(8, row.Current_qty);
+            Assert.Equal(5, row.CanCloseVolume);
         }
     }
 }

@@ -1,12 +1,22 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
+    /// <summary>
+    /// A futures position as the position grids and order screens show it, made from and
+    /// refreshed by the data center's position record: the members of the same name, the
+    /// contract code as InstrumentId, the long/short type as PosiDirection, the current quantity
+    /// as TotalVolume, the opening amount as OpenAmount, and what may still be ordered (closed)
+    /// against it as CanCloseVolume, what may still be commanded as CommandCanCloseVolume.
+    /// </summary>
     public partial class PositionInfo
     {
-        public PositionInfo(object pm) { }
+        public PositionInfo(object pm)
+        {
+            Update(pm);
+        }
+
         public dynamic AssetAccoNo { get; set; }
         public double CanCloseVolume { get; set; }
         public long CommandCanCloseVolume { get; set; }
@@ -32,6 +42,21 @@ namespace WELVAVEX.Client.TradingInfo
         public double TotalVolume { get; set; }
         public dynamic VolumeMultiple { get; set; }
         public long YesterdayCanCloseVolume { get; set; }
-        public void Update(object findItem) { }
+
+        public void Update(object findItem)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(findItem, this);
+            global::WELVAVEX.Client.DataCenter.PositionInfoModel record = findItem as global::WELVAVEX.Client.DataCenter.PositionInfoModel;
+            if (record == null)
+            {
+                return;
+            }
+            InstrumentId = record.Contract_code;
+            PosiDirection = record.Longshort_type;
+            TotalVolume = record.Current_qty;
+            OpenAmount = record.Open_amount;
+            CanCloseVolume = record.Order_available_qty;
+            CommandCanCloseVolume = (long)record.Command_available_qty;
+        }
     }
 }
