@@ -5,6 +5,18 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class StockOrderSumInfo
     {
+        public StockOrderSumInfo()
+        {
+        }
+
+        /// <summary>A row made from its order summary record (Create). The callers' second argument is not told by them.</summary>
+        public StockOrderSumInfo(global::WELVAVEX.Client.DataCenter.Data.SumOrderData data, bool arg1 = false)
+        {
+            Create(data);
+        }
+
+        public double LastPrice { get; set; }
+        public int StockCodeNo { get; set; }
         public dynamic Acco_concat_info { get; set; }
         public int Batch_no { get; set; }
         public int Cancel_qty { get; set; }

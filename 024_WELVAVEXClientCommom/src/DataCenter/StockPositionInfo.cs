@@ -7,6 +7,7 @@ namespace WELVAVEX.Client.DataCenter
     public partial class StockPositionInfo
     {
         public StockPositionInfo(object tempitem) { }
+        public StockPositionInfo(object data, bool displayPinYin) { }
         public string Asset_account_name { get; set; }
         public int AssetAccoNo { get; set; }
         public int AssetAccoType { get; set; }
@@ -65,5 +66,8 @@ namespace WELVAVEX.Client.DataCenter
         public void SetProperty(ref object buyStockCode, object arg1) { }
         public void Update(global::WELVAVEX.Client.DataCenter.StockPositionInfoModel position) { }
         public void UpdateHolding() { }
+        public void CalcTodayPandl() { }
+        public bool IsSumByCode { get; set; }
+        public string IsExistPreOrder { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace WELVAVEX.Client.Commom.SendOrder
     {
         public dynamic FunctdsecuL_4_111Model { get; set; }
         public string Order_status { get; set; }
+        public ulong ExternalNo { get; set; }
     }
 }

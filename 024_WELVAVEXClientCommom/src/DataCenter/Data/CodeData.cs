@@ -7,5 +7,6 @@ namespace WELVAVEX.Client.DataCenter.Data
     public partial class CodeData
     {
         public global::WELVAVEX.Client.DataCenter.Data.CodeInfo CodeInfo { get; set; }
+        public dynamic GetPosis() { return default; }
     }
 }

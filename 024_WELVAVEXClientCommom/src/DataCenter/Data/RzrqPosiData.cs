@@ -16,5 +16,6 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic TodayInterestAmt { get; set; }
         public dynamic TodayRetInterest { get; set; }
         public double OrderDebtQty { get; set; }
+        public global::WELVAVEX.Client.DataCenter.Data.AccountData Account { get; set; }
     }
 }

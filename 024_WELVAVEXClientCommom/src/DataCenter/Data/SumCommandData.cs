@@ -28,5 +28,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public double SellCommAmt { get; set; }
         public double SellCommQty { get; set; }
         public dynamic SellStrikeQty { get; set; }
+        public int CommandDate { get; set; }
+        public double LimitPrice { get; set; }
     }
 }

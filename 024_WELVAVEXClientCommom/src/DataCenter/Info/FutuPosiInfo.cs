@@ -15,5 +15,14 @@ namespace WELVAVEX.Client.DataCenter.Info
         public dynamic LastPrice { get; set; }
         public dynamic LngshtType { get; set; }
         public dynamic ProductNo { get; set; }
+        public double ContrcUnit { get; set; }
+        public double CurrOpenAmount { get; set; }
+        public long HoldQty { get; set; }
+        public double OpenAmount { get; set; }
+        public double PosiAvgPrice { get; set; }
+        public double PositionProfitByDate { get; set; }
+        public long PreCurrQty { get; set; }
+        public double PreSettlePrice { get; set; }
+        public long PreStrikeCaptQty { get; set; }
     }
 }

@@ -17,5 +17,6 @@ namespace WELVAVEX.Client.DataCenter.PubSubAggregator
         public dynamic AskExecQty5 { get; set; }
         public dynamic AskExecQty6 { get; set; }
         public dynamic CommandBatchNo { get; set; }
+        public ulong CommandId { get; set; }
     }
 }

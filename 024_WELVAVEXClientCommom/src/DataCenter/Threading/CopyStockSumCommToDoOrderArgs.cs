@@ -16,5 +16,6 @@ namespace WELVAVEX.Client.DataCenter.Threading
         public string QtyType { get; set; }
         public dynamic StockCodeNo { get; set; }
         public double? Voluem { get; set; }
+        public double LimitPrice { get; set; }
     }
 }
