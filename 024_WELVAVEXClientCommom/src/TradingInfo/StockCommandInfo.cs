@@ -1,13 +1,22 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
+    /// <summary>
+    /// A command as the command grids show it. Made from, or refreshed by, a command record (the
+    /// data center's StockCommandInfoModel or FutuCommandInfoModel, or another command row): every
+    /// member of the record under the same name.
+    /// </summary>
     public partial class StockCommandInfo
     {
         public StockCommandInfo() { }
-        public StockCommandInfo(object item) { }
+
+        public StockCommandInfo(object item)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(item, this);
+        }
+
         public dynamic AccoConcatInfo { get; set; }
         public dynamic AssetAccoName { get; set; }
         public dynamic AssetAccoNo { get; set; }
@@ -91,10 +100,16 @@ namespace WELVAVEX.Client.TradingInfo
         public void DoModifyRemark(object action) { }
         public void DoRead() { }
         public void GetIsHideCommandByRemakInfo() { }
-        public void OnPropertyChanged(string arg0) { }
         public void SetIsSelect(bool arg0) { }
-        public void SetProperty(ref object remaining_qty, object arg1, string arg2) { }
-        public virtual void Update(global::WELVAVEX.Client.DataCenter.StockCommandInfoModel newInfo) { }
-        public void Update(global::WELVAVEX.Client.DataCenter.FutuCommandInfoModel newInfo) { }
+
+        public virtual void Update(global::WELVAVEX.Client.DataCenter.StockCommandInfoModel newInfo)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(newInfo, this);
+        }
+
+        public void Update(global::WELVAVEX.Client.DataCenter.FutuCommandInfoModel newInfo)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(newInfo, this);
+        }
     }
 }
