@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
         public long AfterMarketMaxQty { get; set; }
         public dynamic BondInfo { get; set; }
-        public object Code { get; set; }
+        public string Code { get; set; }
         public int CodeNo { get; set; }
         public string CurrencyType { get; set; }
         public dynamic ExchangeName { get; set; }
