@@ -1,8 +1,8 @@
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Contract.DataStruct;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using System;
 using System.Collections.Generic;
 using System.Linq;

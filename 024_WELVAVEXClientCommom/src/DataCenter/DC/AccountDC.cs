@@ -28,6 +28,19 @@ namespace WELVAVEX.Client.DataCenter.DC
             get { return OperatorSupportPdDC.Ins; }
         }
 
+        /// <summary>The account of a product, asset account and exchange group, or null.</summary>
+        public AccountData FindAccount(int productNo, int assetAccoNo, int exchGroupNo)
+        {
+            return FastFindFirst(new AccountKey(productNo, assetAccoNo, exchGroupNo));
+        }
+
+        /// <summary>As above, with the product number as text (the position rows carry it so).</summary>
+        public AccountData FindAccount(string productNo, int assetAccoNo, int exchGroupNo)
+        {
+            int no;
+            return int.TryParse(productNo, out no) ? FindAccount(no, assetAccoNo, exchGroupNo) : null;
+        }
+
         private static AccountKey KeyOf(AccountData account)
         {
             return new AccountKey((int)account.Product.No, (int)account.AssetAccount.No, (int)account.ExchGroup.No);

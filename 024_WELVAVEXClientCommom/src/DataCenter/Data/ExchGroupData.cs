@@ -6,6 +6,8 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class ExchGroupData
     {
+        public double NavAsset { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperInfoData> OperatorInfoDatas { get; set; }
+        public string Status { get; set; }
     }
 }
