@@ -1,12 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
+    /// <summary>
+    /// A row of the command summaries (per batch or basket), made from and refreshed by its
+    /// summary record: every member of the record under the same name.
+    /// </summary>
     public partial class StockCommandSumInfo
     {
-        public StockCommandSumInfo(object obj) { }
+        public StockCommandSumInfo(object obj)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(obj, this);
+        }
+
         public string acco_concat_info { get; set; }
         public dynamic Asset_acco_name { get; set; }
         public dynamic Asset_type { get; set; }
@@ -55,7 +62,12 @@ namespace WELVAVEX.Client.TradingInfo
         public bool Compare(global::WELVAVEX.Client.TradingInfo.StockCommandSumInfo @select) { return default; }
         public void DoModify(object arg0) { }
         public void SetIsSelect(bool arg0) { }
-        public void Update(object obj) { }
+
+        public void Update(object obj)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(obj, this);
+        }
+
         public void UpdateCommandAnaly(object ask_avg_price, object ask_avg_price2, object ask_avg_price3, ulong sum_ask_exec_qty, ulong ask_exec_qty1, ulong ask_exec_qty2, ulong ask_exec_qty3, ulong ask_exec_qty4, ulong weighted_ask_qty, ulong weighted_bid_qty) { }
         public void UpdateExecutionAmtHK() { }
         public void UpdateStrategyStr() { }
