@@ -1,12 +1,23 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
-    public partial class ProductSwitchCommandInfo
+    /// <summary>
+    /// A product switch command as its grids show it: a grid row of ProductSwitchCommandData,
+    /// or a copy of another command row (every member under the same name).
+    /// </summary>
+    public partial class ProductSwitchCommandInfo : global::WELVAVEX.Client.DataCenter.BaseSelectBindModel<global::WELVAVEX.Client.DataCenter.Data.ProductSwitchCommandData>
     {
-        public ProductSwitchCommandInfo(object currentInfo) { }
+        public ProductSwitchCommandInfo()
+        {
+        }
+
+        public ProductSwitchCommandInfo(object currentInfo)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(currentInfo, this);
+        }
+
         public dynamic Batch_no { get; set; }
         public dynamic Command_id_str { get; set; }
         public dynamic Command_operator { get; set; }
