@@ -10,7 +10,7 @@ namespace WELVAVEX.Client.DataCenter
     /// IsSelected is the row's check box; a change raises Before_IsSelected_ChangedHandler, then
     /// IsSelected_ChangedHandler (sender, new value), so the grid can recount its selection.
     /// </summary>
-    public partial class BaseSelectBindModel<T> : BindableBase
+    public partial class BaseSelectBindModel<T> : WELVAVEX.Client.DataCenter.DC.BaseBindModel<T>
     {
         private bool isSelected;
 

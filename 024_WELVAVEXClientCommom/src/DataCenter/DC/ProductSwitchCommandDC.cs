@@ -1,11 +1,17 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class ProductSwitchCommandDC
+    /// <summary>The product switch commands of the securities desk (Secu), kept under their switch command number.</summary>
+    public partial class ProductSwitchCommandDC : KeyedDC<int, ProductSwitchCommandData>
     {
-        public static dynamic Secu { get; set; }
+        public ProductSwitchCommandDC()
+            : base(c => c.ProductSwitchCommandNo)
+        {
+        }
+
+        public static ProductSwitchCommandDC Secu { get; } = new ProductSwitchCommandDC();
     }
 }

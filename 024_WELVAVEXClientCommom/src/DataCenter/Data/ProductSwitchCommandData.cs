@@ -25,5 +25,6 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string RemarkInfo { get; set; }
         public long SwitchCommStatus { get; set; }
         public long SwitchDispStatus { get; set; }
+        public string CommIdStr { get; set; }
     }
 }

@@ -1,16 +1,16 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo.NewDialogViewModel
 {
-    public partial class CommandOperate
+    /// <summary>The operations the command grids apply to the selected commands (the confirm dialog names them).</summary>
+    public enum CommandOperate
     {
-        public const global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate 下达 = default;
-        public const global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate 修改 = default;
-        public const global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate 启用 = default;
-        public const global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate 撤销 = default;
-        public const global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate 暂停 = default;
-        public const global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate 暂停并撤单 = default;
+        下达,
+        修改,
+        启用,
+        撤销,
+        暂停,
+        暂停并撤单,
     }
 }
