@@ -1,10 +1,12 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Command
 {
-    public partial class ResponsetdsecuL_3_77
+    /// <summary>
+    /// A reply as CommServiceHelper hands it to the sender: the outcome (BaseResponse) and the rows.
+    /// </summary>
+    public partial class ResponsetdsecuL_3_77 : global::WELVAVEX.Client.Contract.BaseResponse
     {
     }
 }

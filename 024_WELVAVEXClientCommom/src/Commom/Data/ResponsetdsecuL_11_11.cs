@@ -1,10 +1,12 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Data
 {
-    public partial class ResponsetdsecuL_11_11
+    /// <summary>
+    /// A reply as CommServiceHelper hands it to the sender: the outcome (BaseResponse) and the rows.
+    /// </summary>
+    public partial class ResponsetdsecuL_11_11 : global::WELVAVEX.Client.Contract.BaseResponse
     {
     }
 }

@@ -1,10 +1,12 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewResponse
 {
-    public partial class ResponsepubL_19_72
+    /// <summary>
+    /// A reply as CommServiceHelper hands it to the sender: the outcome (BaseResponse) and the rows.
+    /// </summary>
+    public partial class ResponsepubL_19_72 : global::WELVAVEX.Client.Contract.BaseResponse
     {
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_72Model> DataList { get; set; }
     }

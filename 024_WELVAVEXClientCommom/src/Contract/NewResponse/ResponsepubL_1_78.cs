@@ -1,12 +1,13 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewResponse
 {
-    public partial class ResponsepubL_1_78
+    /// <summary>
+    /// A reply as CommServiceHelper hands it to the sender: the outcome (BaseResponse) and the rows.
+    /// </summary>
+    public partial class ResponsepubL_1_78 : global::WELVAVEX.Client.Contract.BaseResponse
     {
         public dynamic DataList { get; set; }
-        public bool IsSuccess { get; set; }
     }
 }
