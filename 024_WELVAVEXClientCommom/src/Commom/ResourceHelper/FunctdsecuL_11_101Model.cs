@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -12,5 +11,6 @@ namespace WELVAVEX.Client.Commom.ResourceHelper
         public int opor_no { get; set; }
         public dynamic pd_no { get; set; }
         public dynamic stock_code { get; set; }
+        public string strategy_status { get; set; }
     }
 }

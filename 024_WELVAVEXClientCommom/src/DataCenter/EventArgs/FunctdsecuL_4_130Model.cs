@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -7,5 +6,6 @@ namespace WELVAVEX.Client.DataCenter.EventArgs
     public partial class FunctdsecuL_4_130Model
     {
         public int order_dir { get; set; }
+        public ulong order_id { get; set; }
     }
 }
