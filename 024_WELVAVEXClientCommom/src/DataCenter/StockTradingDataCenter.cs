@@ -11,7 +11,8 @@ namespace WELVAVEX.Client.DataCenter
     /// load of a query (OnStockPositionRecevied / OnOrderInfosUpdated) and the pushed changes of
     /// the feeds (TopicType.SECU_ASACPOSI and SECU_EXGPPOSI for positions, SECU_ORDER for
     /// orders), each of which replaces the kept record with the same key and raises
-    /// OnStockPositionUpdate / OnOrderInfoRecevied.
+    /// OnStockPositionUpdate / OnOrderInfoRecevied. A query's positions are announced to the
+    /// impawn screens too (OnStockPositionReceviedForImpawn).
     /// </summary>
     public partial class StockTradingDataCenter
     {
@@ -101,6 +102,7 @@ namespace WELVAVEX.Client.DataCenter
                 }
             }
             OnStockPositionRecevied?.Invoke(req, received);
+            OnStockPositionReceviedForImpawn?.Invoke(req, received);
         }
 
         /// <summary>A pushed position: kept in place of the one with its key; OnStockPositionUpdate.</summary>

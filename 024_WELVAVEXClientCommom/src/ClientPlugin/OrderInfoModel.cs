@@ -1,9 +1,13 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.ClientPlugin
 {
+    /// <summary>
+    /// An order row of the order grids, kept by the securities trading center (GetOrderInfoModel,
+    /// GetOrderInfo). It lives in the core, under the namespace its callers import, so that the
+    /// center can hand it out.
+    /// </summary>
     public partial class OrderInfoModel
     {
         public string Asset_account_name { get; set; }
@@ -11,6 +15,7 @@ namespace WELVAVEX.ClientPlugin
         public int Batch_no { get; set; }
         public int CancelAmount { get; set; }
         public int CombOffsetFlag { get; set; }
+        public int Direction { get; set; }
         public int Command_batch_no { get; set; }
         public string Exch_group_name { get; set; }
         public dynamic Exch_group_No { get; set; }
