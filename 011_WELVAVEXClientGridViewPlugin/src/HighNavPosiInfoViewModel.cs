@@ -23,6 +23,7 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter.Info;
 using Microsoft.Practices.Prism.Mvvm;
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -10,6 +10,7 @@ using WELVAVEX.Client.TradingInfo;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter.Threading;
+using WELVAVEX.Client.Commom.LogHelper;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

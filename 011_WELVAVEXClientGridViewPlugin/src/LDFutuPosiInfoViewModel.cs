@@ -18,6 +18,7 @@ using System.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 
 namespace WELVAVEX.Client.GridViewPlugin

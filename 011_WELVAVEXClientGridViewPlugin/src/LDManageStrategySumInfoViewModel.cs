@@ -23,6 +23,7 @@ using System.Linq;
 using WELVAVEX.ClientPlugin;
 using DC = WELVAVEX.Client.DataCenter.DC;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

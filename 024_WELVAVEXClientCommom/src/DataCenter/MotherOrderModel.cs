@@ -36,7 +36,7 @@ namespace WELVAVEX.Client.DataCenter
         public string strategy_status { get; set; }
         public int strategy_valid_type { get; set; }
         public dynamic strategy_wtdraw_qty { get; set; }
-        public string StrategyBatchNo { get; set; }
+        public int StrategyBatchNo { get; set; }
         public string StrategyId { get; set; }
         public dynamic StrategySumStatus { get; set; }
         public dynamic T0_strategy_dir { get; set; }

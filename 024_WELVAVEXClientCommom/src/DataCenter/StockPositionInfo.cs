@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class StockPositionInfo
     {
+        public StockPositionInfo() { }
         public StockPositionInfo(object tempitem) { }
         public StockPositionInfo(object data, bool displayPinYin) { }
         public string Asset_account_name { get; set; }

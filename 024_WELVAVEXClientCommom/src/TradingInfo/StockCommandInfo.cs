@@ -29,7 +29,7 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic Comm_appr_status { get; set; }
         public dynamic Comm_comple_flag { get; set; }
         public string Comm_Remark_Info { get; set; }
-        public object Command_amt { get; set; }
+        public double Command_amt { get; set; }
         public int Command_begin_date { get; set; }
         public int Command_begin_time { get; set; }
         public dynamic Command_complete_date { get; set; }
@@ -82,13 +82,13 @@ namespace WELVAVEX.Client.TradingInfo
         public double Order_qty { get; set; }
         public dynamic Precision { get; set; }
         public string Product_Name { get; set; }
-        public string Product_No { get; set; }
+        public int Product_No { get; set; }
         public dynamic ProductName { get; set; }
         public string Qty_Unit { get; set; }
         public dynamic Remark_Info { get; set; }
         public dynamic sendId { get; set; }
         public dynamic Step_price { get; set; }
-        public object StockCode { get; set; }
+        public string StockCode { get; set; }
         public dynamic StockCodeNo { get; set; }
         public string StockName { get; set; }
         public dynamic StockType { get; set; }

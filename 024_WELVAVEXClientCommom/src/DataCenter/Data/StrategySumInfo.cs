@@ -16,7 +16,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string strategy_exec_broker { get; set; }
         public double strategy_price { get; set; }
         public string strategy_price_str { get; set; }
-        public string StrategyBatchNo { get; set; }
+        public int StrategyBatchNo { get; set; }
         public string StrategyId { get; set; }
         public string StrategySumStatus { get; set; }
         public string target_strategy_type { get; set; }
