@@ -8,6 +8,8 @@ using Microsoft.Win32;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
+using HorizontalAlignment = NPOI.SS.UserModel.HorizontalAlignment;
+using VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment;
 using NPOI.XSSF.UserModel;
 using System;
 using System.Collections.Generic;

@@ -126,6 +126,11 @@ namespace WELVAVEX.ClientPlugin
             this.Invoke(action);
         }
 
+        public void InvokeUI(Action action, string name)
+        {
+            this.Invoke(action);
+        }
+
         public void InvokeAsync(Action action)
         {
             this.BeginInvoke(action);

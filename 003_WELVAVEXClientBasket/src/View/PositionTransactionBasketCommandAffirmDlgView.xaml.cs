@@ -1,12 +1,6 @@
 using WELVAVEX.Client.Basket.ViewModel;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.Basket.LoadNb;
 using WELVAVEX.Client.Commom.Controls;
-using WELVAVEX.Client.PluginUtilHelper;
-using WELVAVEX.Client.Trader.UHelper;
-using WELVAVEX.Client.TradingInfo.FileLoad;
-using WELVAVEX.Client.TradingInfo.FileLoad.Config;
-using LDsdkDefineEx.Bridge2;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System.ComponentModel.Composition;
@@ -14,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Contract.DependencyInterface;
 using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace WELVAVEX.Client.Basket.View

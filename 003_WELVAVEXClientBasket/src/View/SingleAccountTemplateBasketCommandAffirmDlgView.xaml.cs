@@ -1,12 +1,6 @@
 using WELVAVEX.Client.Basket.ViewModel;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.Basket.LoadNb;
 using WELVAVEX.Client.Commom.Controls;
-using WELVAVEX.Client.PluginUtilHelper;
-using WELVAVEX.Client.Trader.UHelper;
-using WELVAVEX.Client.TradingInfo.FileLoad;
-using WELVAVEX.Client.TradingInfo.FileLoad.Config;
-using LDsdkDefineEx.Bridge2;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows;
 using Telerik.Windows.Controls;

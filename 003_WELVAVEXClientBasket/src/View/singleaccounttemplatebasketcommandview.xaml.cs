@@ -71,7 +71,7 @@ namespace WELVAVEX.Client.Basket.View
 
         public int Client_Type
         {
-            get { return base.ClientType; }
+            get { return (int)base.ClientType; }
         }
     }
 }

@@ -13,7 +13,6 @@ using Microsoft.Practices.Prism.Commands;
 
 
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.DataCenter.CommandNetEventArgs;
 using System.Collections.Concurrent;
 using Microsoft.Practices.Prism.PubSubEvents;
 

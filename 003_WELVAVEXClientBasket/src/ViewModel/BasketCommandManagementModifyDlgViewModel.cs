@@ -12,6 +12,7 @@ using System.Threading;
 using System.Windows.Input;
 using LDsdkDefineEx;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.Basket.ViewModel
 {

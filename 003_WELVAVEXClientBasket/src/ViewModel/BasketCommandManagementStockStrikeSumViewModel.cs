@@ -11,6 +11,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.SetParamDlg;
 using NPOI.HSSF.UserModel;

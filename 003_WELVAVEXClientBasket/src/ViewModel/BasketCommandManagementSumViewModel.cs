@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Basket.Model;
+using AccountInfoViewModel = WELVAVEX.Client.Basket.Model.AccountInfoViewModel;
 using WELVAVEX.Client.Basket.View;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Basket.BasketStaticHelper;
 using WELVAVEX.Client.Basket.Model;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;

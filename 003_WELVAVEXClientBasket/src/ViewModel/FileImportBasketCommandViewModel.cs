@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Basket.Model;
+using AccountInfoViewModel = WELVAVEX.Client.Basket.Model.AccountInfoViewModel;
 using WELVAVEX.Client.Basket.View;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Extensions;
@@ -6,7 +7,6 @@ using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.DataCenter.ResourceName;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.ClientPlugin;
@@ -22,6 +22,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.Basket.ViewModel
 {

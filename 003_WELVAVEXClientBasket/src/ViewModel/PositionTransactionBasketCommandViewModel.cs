@@ -10,6 +10,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using WELVAVEX.Client.Basket.Model;
+using AccountInfoViewModel = WELVAVEX.Client.Basket.Model.AccountInfoViewModel;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Basket.EventArgs;

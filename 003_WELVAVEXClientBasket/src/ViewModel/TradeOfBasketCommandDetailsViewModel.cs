@@ -1,4 +1,5 @@
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Basket.EventArgs;

@@ -17,6 +17,7 @@ using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Basket.Model;
+using AccountInfoViewModel = WELVAVEX.Client.Basket.Model.AccountInfoViewModel;
 using WELVAVEX.Client.Basket.EventArgs;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;

@@ -23,6 +23,12 @@ public class StockLevelRealTimeData
     public int SellPrice3;
     public int SellPrice4;
     public int SellPrice5;
+    /// <summary>Volume at the best bid; 0 means no bid.</summary>
+    public uint BuyCount1;
+    /// <summary>Volume at the best offer; 0 means no offer.</summary>
+    public uint SellCount1;
+    /// <summary>1 when the stock is suspended from trading.</summary>
+    public int StopFlag;
     /// <summary>
     /// Traded volume so far; unchanged between two quotes means nothing was traded.
     /// </summary>

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Contract
 {
     public partial class FunctdsecuL_1_14Model
     {
-        public int basket_id { get; set; }
+        public ulong basket_id { get; set; }
         public dynamic basket_name { get; set; }
         public string basket_status { get; set; }
         public dynamic cash_replace_amt { get; set; }

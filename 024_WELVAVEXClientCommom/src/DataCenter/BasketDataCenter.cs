@@ -6,5 +6,8 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class BasketDataCenter
     {
+        public class WeightType
+        {
+        }
     }
 }

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class BasketModel
     {
+        public BasketModel() { }
         public BasketModel(global::WELVAVEX.Client.DataCenter.Data.Basket.BasketData item) { }
         public ulong BasketId { get; set; }
         public string BasketName { get; set; }

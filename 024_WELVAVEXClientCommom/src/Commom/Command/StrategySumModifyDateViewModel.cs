@@ -1,0 +1,12 @@
+// <generated-skeleton/>
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Client.Commom.Command
+{
+    public partial class StrategySumModifyDateViewModel
+    {
+        public dynamic GetNewOrderInfo() { return default; }
+        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.StrategySumInfo> arg0) { }
+    }
+}
