@@ -19,8 +19,8 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string OrderMsg { get; set; }
         public dynamic pd_no { get; set; }
         public int price_type { get; set; }
-        public dynamic PriceType { get; set; }
-        public dynamic PriceTypes { get; set; }
+        public global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo PriceType { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> PriceTypes { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo>();
         public dynamic stock_code { get; set; }
         public dynamic strategy_exec_broker { get; set; }
         public dynamic StrategyBatchNo { get; set; }
@@ -28,7 +28,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic StrategyType { get; set; }
         public dynamic strike_qty { get; set; }
         public string target_strategy_type { get; set; }
-        public dynamic TimeTypeInfo { get; set; }
-        public dynamic TimeTypeInfos { get; set; }
+        public global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo TimeTypeInfo { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> TimeTypeInfos { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo>();
     }
 }

@@ -6,6 +6,8 @@ namespace WELVAVEX.Client.DataCenter.Global
 {
     public partial class InvestGroupDetailInfo
     {
+        public InvestGroupDetailInfo() { }
+        public InvestGroupDetailInfo(object info) { }
         public InvestGroupDetailInfo(global::System.Action<global::WELVAVEX.Client.DataCenter.Global.InvestGroupDetailInfo> setWeightRatio) { }
         public dynamic DetailInfoDatas { get; set; }
         public dynamic GroupName { get; set; }
