@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Telerik.Windows.Controls.Input;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;

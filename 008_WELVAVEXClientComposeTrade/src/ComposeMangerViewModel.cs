@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism.Commands;
-using Telerik.Windows.Controls.Input;
 using WELVAVEX.Client.Util;
 using System.Reflection;
 using WELVAVEX.Client.Commom;
@@ -18,7 +17,6 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter.Exception;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.DataCenter.Model.Trading;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.PubSubEvents;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;

@@ -14,7 +14,6 @@ using WELVAVEX.Client.MessageManager;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using WELVAVEX.Client.TradingInfo.Manager;
 using Microsoft.Practices.Prism.Mvvm;
 using Timer = System.Timers.Timer;
 
@@ -53,8 +52,8 @@ namespace WELVAVEX.Client.ComposeTrade
             //手动获取
             GetPositions();
             //自动获取
-            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionUpdated += Instance_OnPositionUpdated;
-            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionRecevied += Instance_OnPositionRecevied;
+            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionUpdated += new Action<string, List<PositionInfoModel>>(Instance_OnPositionUpdated);
+            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionRecevied += new Action<PositionInfoModel>(Instance_OnPositionRecevied);
 
             int outNumber = 0;
             // Ticks exceed int range, so TryParse fails and the seed stays 0; the interval then
@@ -324,8 +323,8 @@ namespace WELVAVEX.Client.ComposeTrade
         public override void UnInit()
         {
             QuotationDataCenter.Instance.RemoveSubQuotation(this);
-            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionUpdated -= Instance_OnPositionUpdated;
-            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionRecevied -= Instance_OnPositionRecevied;
+            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionUpdated -= new Action<string, List<PositionInfoModel>>(Instance_OnPositionUpdated);
+            TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionRecevied -= new Action<PositionInfoModel>(Instance_OnPositionRecevied);
 
             timer.Stop();
             timer.Elapsed -= Timer_Elapsed;

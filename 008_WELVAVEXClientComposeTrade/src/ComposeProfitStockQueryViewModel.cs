@@ -5,7 +5,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.Trading;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;

@@ -1358,9 +1358,9 @@ namespace WELVAVEX.Client.ComposeTrade
             {
                 AccountList.Clear();
             }
-            if (ComposeStrikeList != null)
+            if (_ComposeStrikeList != null)
             {
-                ComposeStrikeList.Clear();
+                _ComposeStrikeList.Clear();
             }
             base.UnInit();
 

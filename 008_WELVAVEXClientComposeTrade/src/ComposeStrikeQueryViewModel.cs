@@ -7,9 +7,9 @@ using System.Windows;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Util.Controls;
 using Telerik.Windows.Controls.GridView;
 
 namespace WELVAVEX.Client.ComposeTrade
@@ -125,10 +125,10 @@ namespace WELVAVEX.Client.ComposeTrade
             // Matching is by account string, so two traders sharing an account resolve to the
             // first one.
             int traderId = AccountList.FirstOrDefault(it=>it.TraderAccount == SelectAccount).TraderId;
-            ComposeStrikeList.TryGetValue(traderId.ToString(), out ComposeStrikeEntity composeStrikeEntity);
+            _ComposeStrikeList.TryGetValue(traderId.ToString(), out ComposeStrikeEntity composeStrikeEntity);
 
             // A trader with no combined trades sets the list to null, which empties the grid.
-            ComposeStrikeModelList = composeStrikeEntity?.ComposeStrikeModelList;
+            ComposeStrikeInfos = composeStrikeEntity?.ComposeStrikeModelList ?? new ObservableCollection<ComposeTraderInfoSumModel>();
         }
     }
 }

@@ -15,14 +15,14 @@ namespace WELVAVEX.Client.DataCenter
         public int Contract_code_no { get; set; }
         public dynamic ContractUnit { get; set; }
         public dynamic Cur_command_capture_qty { get; set; }
-        public double Cur_execution_capture_qty { get; set; }
+        public long Cur_execution_capture_qty { get; set; }
         public dynamic Cur_order_capture_qty { get; set; }
         public dynamic Cur_receivable_margin { get; set; }
-        public double Current_qty { get; set; }
+        public long Current_qty { get; set; }
         public string Exch_group_name { get; set; }
         public int Exch_group_No { get; set; }
         public int Exchange_no { get; set; }
-        public double Execution_release_qty { get; set; }
+        public long Execution_release_qty { get; set; }
         public double HedgeFlag { get; set; }
         public double Last_price { get; set; }
         public int Longshort_type { get; set; }
@@ -30,7 +30,7 @@ namespace WELVAVEX.Client.DataCenter
         public double Open_amount { get; set; }
         public double Order_available_qty { get; set; }
         public dynamic Pre_command_capture_qty { get; set; }
-        public double Pre_execution_capture_qty { get; set; }
+        public long Pre_execution_capture_qty { get; set; }
         public double Pre_order_capture_qty { get; set; }
         public dynamic Pre_receivable_margin { get; set; }
         public string Product_Name { get; set; }

@@ -98,9 +98,14 @@ namespace WELVAVEX.Client.DataCenter
             return GetLastQuotation(null, exchange_no, stockCode);
         }
 
-        /// <summary>Nothing to do while the codes' quotations are kept as they arrive.</summary>
-        public void SyncRequestStockQuotation(List<SubQuotationCode> tmpquotaList)
+        /// <summary>The kept quotations of the codes (those that arrived; the quotations are kept as they arrive).</summary>
+        public List<QuotationData> SyncRequestStockQuotation(List<SubQuotationCode> tmpquotaList)
         {
+            return (tmpquotaList ?? new List<SubQuotationCode>())
+                .Where(s => s != null)
+                .Select(s => GetLastQuotation(null, s.ExchangeNo, s.Code))
+                .Where(q => q != null)
+                .ToList();
         }
 
         /// <summary>

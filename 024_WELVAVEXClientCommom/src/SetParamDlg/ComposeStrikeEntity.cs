@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class ComposeStrikeEntity
     {
-        public dynamic ComposeStrikeModelList { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.ComposeTraderInfoSumModel> ComposeStrikeModelList { get; set; }
     }
 }

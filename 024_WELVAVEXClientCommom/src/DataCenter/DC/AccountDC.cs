@@ -22,6 +22,9 @@ namespace WELVAVEX.Client.DataCenter.DC
         /// <summary>The exchange groups of the kept accounts.</summary>
         public List<ExchGroupData> ExchGroupDatas { get; set; } = new List<ExchGroupData>();
 
+        /// <summary>The products of the kept accounts.</summary>
+        public List<ProductData> ProductDatas { get; set; } = new List<ProductData>();
+
         /// <summary>The operators and products the signed-in operator may act for.</summary>
         public OperatorSupportPdDC OperatorSupportPdDC
         {

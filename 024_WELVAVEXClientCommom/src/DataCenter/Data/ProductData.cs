@@ -6,6 +6,12 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class ProductData
     {
+        public dynamic AssetAccountList { get; set; }
+        public int CoNo { get; set; }
+        public string Name { get; set; }
+        public int No { get; set; }
+        public string Status { get; set; }
+        public bool Visiable { get; set; }
         public bool CheckValidCommandCapitl(object busi_config_str) { return default; }
         public bool CheckValidCommandPosi(object busi_config_str) { return default; }
     }

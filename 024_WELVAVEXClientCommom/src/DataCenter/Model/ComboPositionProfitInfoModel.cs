@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class ComboPositionProfitInfoModel
     {
+        public ComboPositionProfitInfoModel() { }
         public ComboPositionProfitInfoModel(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel obj) { }
         public dynamic achieving_profit { get; set; }
         public string asset_acco_name { get; set; }
@@ -20,7 +21,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public int curr_qty { get; set; }
         public string exch_group_name { get; set; }
         public int exch_group_no { get; set; }
-        public dynamic exch_no { get; set; }
+        public int exch_no { get; set; }
         public dynamic floating_profit { get; set; }
         public dynamic futu_market_value { get; set; }
         public int hold_nav_ratio { get; set; }

@@ -12,7 +12,8 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic AMTNAVRato { get; set; }
         public string Asset_account_name { get; set; }
         public dynamic Completion { get; set; }
-        public dynamic ComposeTraderInfoList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.ComposeTraderInfoModel> ComposeTraderInfoList { get; set; }
+        public int Direction { get; set; }
         public string DirectionStr { get; set; }
         public global::System.Windows.Visibility DirectionWithColorVisibility { get; set; }
         public global::System.Windows.Visibility DirectionWithoutColorVisibility { get; set; }
@@ -35,6 +36,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic RMB_Execution_amt { get; set; }
         public dynamic Strike_fare { get; set; }
         public dynamic StrikeTotalNavRatio { get; set; }
+        public string Strike_No { get; set; }
         public void Copy(object arg0) { }
         public void ListItem_AddRange(object argItemDate) { }
     }
