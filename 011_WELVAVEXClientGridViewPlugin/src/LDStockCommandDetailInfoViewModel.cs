@@ -8,6 +8,7 @@ using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.TradingInfo;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -7,6 +7,7 @@ namespace WELVAVEX.Client.DataCenter
     public partial class StrategyInfo
     {
         public StrategyInfo(global::WELVAVEX.Client.DataCenter.MotherOrderModel d) { }
+        public StrategyInfo(global::WELVAVEX.Client.DataCenter.Data.StrategyData d) { }
         public string AccoConcatInfo { get; set; }
         public dynamic After_Hold_nav_ratio { get; set; }
         public dynamic Asset_account_No { get; set; }

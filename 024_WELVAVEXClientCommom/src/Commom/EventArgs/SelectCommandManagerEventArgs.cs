@@ -5,7 +5,7 @@ namespace WELVAVEX.Client.Commom.EventArgs
 {
     public partial class SelectCommandManagerEventArgs
     {
-        public string CommandidList { get; set; }
+        public global::System.Collections.Generic.List<ulong> CommandidList { get; set; } = new global::System.Collections.Generic.List<ulong>();
         public int OperatorID { get; set; }
     }
 }

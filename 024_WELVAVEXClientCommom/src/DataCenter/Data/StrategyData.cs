@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int AssetAccoNo { get; set; }
         public dynamic Code { get; set; }
         public int CommBatchNo { get; set; }
-        public string CommId { get; set; }
+        public ulong CommId { get; set; }
         public int ExchGroupNo { get; set; }
         public dynamic ExchNo { get; set; }
         public long ExecutionQty { get; set; }
