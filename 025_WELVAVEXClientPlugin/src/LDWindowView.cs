@@ -45,6 +45,17 @@ namespace WELVAVEX.ClientPlugin
         public RadGridView stockFileDataGrid { get; set; }
 
         /// <summary>
+        /// Raised once the window has closed, with the arguments that the dialogs' handlers take.
+        /// </summary>
+        public new event EventHandler<WindowClosedEventArgs> Closed;
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            this.Closed?.Invoke(this, new WindowClosedEventArgs());
+        }
+
+        /// <summary>
         /// Runs as the window closes; dialogs release their subscriptions here.
         /// </summary>
         protected virtual void OnWindowsClosing()

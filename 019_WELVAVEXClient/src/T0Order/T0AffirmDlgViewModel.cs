@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.T0Trade;
 

@@ -1788,7 +1788,7 @@ namespace WELVAVEX.Client.T0Order
             {
                 this.btnBuyOK.Focus();
                 this.viewmodel.autoBuyPrice = false;
-                this.txtEntrustBuyPrice.Value = new double?(price);
+                this.txtEntrustBuyPrice.Value = price;
                 this.txtEntrustBuyPrice.Focus();
                 return;
             }
@@ -1796,7 +1796,7 @@ namespace WELVAVEX.Client.T0Order
             {
                 this.btnSellOK.Focus();
                 this.viewmodel.autoSellPrice = false;
-                this.txtEntrustSellPrice.Value = new double?(price);
+                this.txtEntrustSellPrice.Value = price;
                 this.txtEntrustSellPrice.Focus();
                 return;
             }
@@ -1806,13 +1806,13 @@ namespace WELVAVEX.Client.T0Order
             {
                 this.btnBuyOK.Focus();
                 this.viewmodel.autoBuyPrice = false;
-                this.txtEntrustBuyPrice.Value = new double?(price);
+                this.txtEntrustBuyPrice.Value = price;
                 this.txtEntrustBuyPrice.Focus();
                 return;
             }
             this.btnSellOK.Focus();
             this.viewmodel.autoSellPrice = false;
-            this.txtEntrustSellPrice.Value = new double?(price);
+            this.txtEntrustSellPrice.Value = price;
             this.txtEntrustSellPrice.Focus();
         }
 
@@ -1829,7 +1829,7 @@ namespace WELVAVEX.Client.T0Order
                 RadNumericUpDown radNumericUpDown = this.txtEntrustBuyVolume;
                 bool flag = isBuy;
                 isChecked = this.buyorbuy.IsChecked;
-                radNumericUpDown.Value = new double?((double)((flag == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume));
+                radNumericUpDown.Value = (double)((flag == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
                 this.txtEntrustBuyVolume.Focus();
                 return;
             }
@@ -1838,7 +1838,7 @@ namespace WELVAVEX.Client.T0Order
                 RadNumericUpDown radNumericUpDown2 = this.txtEntrustSellVolume;
                 bool flag2 = isBuy;
                 isChecked = this.buyorbuy.IsChecked;
-                radNumericUpDown2.Value = new double?((double)((flag2 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume));
+                radNumericUpDown2.Value = (double)((flag2 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
                 this.txtEntrustSellVolume.Focus();
                 return;
             }
@@ -1850,7 +1850,7 @@ namespace WELVAVEX.Client.T0Order
                 RadNumericUpDown radNumericUpDown3 = this.txtEntrustBuyVolume;
                 bool flag4 = isBuy;
                 isChecked = this.buyorbuy.IsChecked;
-                radNumericUpDown3.Value = new double?((double)((flag4 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume));
+                radNumericUpDown3.Value = (double)((flag4 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
                 this.txtEntrustBuyVolume.Focus();
                 return;
             }
@@ -1858,7 +1858,7 @@ namespace WELVAVEX.Client.T0Order
             RadNumericUpDown radNumericUpDown4 = this.txtEntrustSellVolume;
             bool flag5 = isBuy;
             isChecked = this.buyorbuy.IsChecked;
-            radNumericUpDown4.Value = new double?((double)((flag5 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume));
+            radNumericUpDown4.Value = (double)((flag5 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
             this.txtEntrustSellVolume.Focus();
         }
 

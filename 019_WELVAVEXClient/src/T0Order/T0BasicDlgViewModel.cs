@@ -20,7 +20,6 @@ using WELVAVEX.Client.Util;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Resources;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Contract.Model;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.LogHelper;
@@ -30,6 +29,8 @@ using WELVAVEX.Client.Commom.Helper;
 using System.Threading;
 using LDsdkDefineEx;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
+using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.T0Order
 {
@@ -2565,7 +2566,7 @@ namespace WELVAVEX.Client.T0Order
             {
                 Commom.LogHelper.Logger.Debug("券源选中事件" + s.IsClassIn + s.T0Source.StockName);
                 IsWithTheWindow = s.IsWithTheWindow;
-                PKSkins = s.PKSkins;
+                PKSkins = (T0Uri_Type)s.PKSkins;
                 IsBuy = s.IsBuy;
                 // Quantities are cleared when the source changes, so a volume from the previous
                 // stock cannot be sent.
@@ -2642,7 +2643,7 @@ namespace WELVAVEX.Client.T0Order
             if (Source != null && Source.stock_code_no != 0)
             {
                 IsWithTheWindow = s.IsWithTheWindow;
-                PKSkins = s.PKSkins;
+                PKSkins = (T0Uri_Type)s.PKSkins;
                 IsBuy = s.IsBuy;
                 BuyVolume = 0;
                 SellVolume = 0;

@@ -29,6 +29,8 @@ namespace WELVAVEX.Client.T0Order
     using System.IO;
     using WELVAVEX.Client.Util;
     using WELVAVEX.Client.Commom.Model;
+    using LDsdkDefineEx;
+    using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
     public class T0OrderInfoViewModel : LDWindowViewModel
     {

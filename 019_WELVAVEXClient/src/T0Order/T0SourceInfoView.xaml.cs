@@ -11,9 +11,9 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Resources;
-using WELVAVEX.Client.PubClasses.StockInfosDB;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 
 namespace WELVAVEX.Client.T0Order
 {

@@ -6,7 +6,6 @@ namespace WELVAVEX.Client.T0Trade
     using WELVAVEX.Client.Contract;
     using WELVAVEX.Client.DataCenter;
     using WELVAVEX.Client.MessageManager;
-    using WELVAVEX.Client.MessageManager.Model;
     using WELVAVEX.Client.PanKou;
     using WELVAVEX.Client.TradingInfo;
     using WELVAVEX.Client.Util;

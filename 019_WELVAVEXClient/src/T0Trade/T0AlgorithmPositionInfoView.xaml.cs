@@ -10,7 +10,6 @@ using WELVAVEX.Client.Commom.Extensions;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.SetParamDlg;
-using Telerik.Windows.Controls.TransitionEffects;
 using System.Windows.Resources;
 using System.Timers;
 using Telerik.Windows.Data;

@@ -21,7 +21,6 @@ using WELVAVEX.Client.PanKou;
 
 using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.LogHelper;
-using WELVAVEX.Client.Contract.Assamble;
 using System.Linq;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Model;

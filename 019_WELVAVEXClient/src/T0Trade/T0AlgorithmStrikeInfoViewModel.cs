@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
+using Utility = WELVAVEX.Client.Commom.Utility;
 
 namespace WELVAVEX.Client.T0Trade
 {

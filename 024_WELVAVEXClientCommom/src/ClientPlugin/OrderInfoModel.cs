@@ -36,6 +36,7 @@ namespace WELVAVEX.ClientPlugin
         public string StockCode { get; set; }
         public dynamic StockCodeNo { get; set; }
         public string StockName { get; set; }
+        public ulong Strategy_id { get; set; }
         public double VolumeTotalOriginal { get; set; }
         public int VolumeTraded { get; set; }
         public void Copy(object arg0) { }

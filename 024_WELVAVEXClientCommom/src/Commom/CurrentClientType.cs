@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom
 {
-    public enum CurrentClientType
+    public static class CurrentClientType
     {
-        ClientType,
+        public static global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
     }
 }

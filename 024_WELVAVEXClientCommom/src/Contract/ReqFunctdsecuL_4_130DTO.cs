@@ -23,7 +23,7 @@ namespace WELVAVEX.Client.Contract
         public int order_batch_no { get; set; }
         public int order_dir { get; set; }
         public string order_oper_way { get; set; }
-        public int order_price { get; set; }
+        public double order_price { get; set; }
         public double order_qty { get; set; }
         public int price_type { get; set; }
         public string stock_code { get; set; }

@@ -87,7 +87,7 @@ namespace WELVAVEX.Client.DataCenter
         public string StockName { get; set; }
         public int StockType { get; set; }
         public string Str_Temp { get; set; }
-        public int Strategy_id { get; set; }
+        public ulong Strategy_id { get; set; }
         public dynamic StrategyBatchNo { get; set; }
         public object Update_times { get; set; }
         public long VolumeRemain { get; set; }

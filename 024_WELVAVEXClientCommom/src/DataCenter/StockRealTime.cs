@@ -14,10 +14,10 @@ namespace WELVAVEX.Client.DataCenter
         public double? AvgPrice { get; set; }
         public dynamic BeginDelistinglDate { get; set; }
         public double BuyPrice1 { get; set; }
-        public double? BuyPrice2 { get; set; }
-        public double? BuyPrice3 { get; set; }
-        public double? BuyPrice4 { get; set; }
-        public double? BuyPrice5 { get; set; }
+        public double BuyPrice2 { get; set; }
+        public double BuyPrice3 { get; set; }
+        public double BuyPrice4 { get; set; }
+        public double BuyPrice5 { get; set; }
         public double HightestPrice { get; set; }
         public double LastPrice { get; set; }
         public double LimitMaxPrice { get; set; }
@@ -29,16 +29,17 @@ namespace WELVAVEX.Client.DataCenter
         public double PrevSett { get; set; }
         public int PriceDecimal { get; set; }
         public double SellPrice1 { get; set; }
-        public double? SellPrice2 { get; set; }
-        public double? SellPrice3 { get; set; }
-        public double? SellPrice4 { get; set; }
-        public double? SellPrice5 { get; set; }
+        public double SellPrice2 { get; set; }
+        public double SellPrice3 { get; set; }
+        public double SellPrice4 { get; set; }
+        public double SellPrice5 { get; set; }
         public string StockCode { get; set; }
         public dynamic StockCodeNo { get; set; }
         public int StopFlag { get; set; }
         public int TodayAmount { get; set; }
         public double UpperLimitPrice { get; set; }
         public double Volumes { get; set; }
+        public double GetNotZeroPrice(bool arg0, bool arg1, int buyPriceType, int sellPriceType) { return default; }
         public double GetPrice(bool arg0, bool arg1, int paramTag, int paramTag3) { return default; }
         public void UpdateQuotation(object stockData, global::WELVAVEX.Client.DataCenter.Data.CodeInfo stockCode) { }
     }

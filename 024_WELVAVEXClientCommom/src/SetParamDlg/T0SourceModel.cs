@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.SetParamDlg
 {
     public partial class T0SourceModel
     {
+        public T0SourceModel() { }
         public T0SourceModel(object i) { }
         public int asset_acco_no { get; set; }
         public string Asset_account_name { get; set; }
@@ -18,7 +19,7 @@ namespace WELVAVEX.Client.SetParamDlg
         public string Exch_group_name { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }
-        public int FinaMarginLevel { get; set; }
+        public double FinaMarginLevel { get; set; }
         public int is_hide { get; set; }
         public bool IsCanOrder { get; set; }
         public bool IsDeleted { get; set; }

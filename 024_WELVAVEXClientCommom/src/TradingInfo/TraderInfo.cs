@@ -39,5 +39,11 @@ namespace WELVAVEX.Client.TradingInfo
         {
             global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(sumRecord, this);
         }
+
+        /// <summary>A total row takes the figures of its recomputed sum record.</summary>
+        public void UpdateSum(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord)
+        {
+            Update(sumRecord);
+        }
     }
 }

@@ -10,6 +10,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic Capital { get; set; }
         public dynamic ExchGroup { get; set; }
         public dynamic Product { get; set; }
+        public bool IsFrozen { get; set; }
         public dynamic GetPosis() { return default; }
     }
 }

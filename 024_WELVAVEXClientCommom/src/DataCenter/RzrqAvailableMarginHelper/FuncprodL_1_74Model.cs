@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
 {
     public partial class FuncprodL_1_74Model
     {
-        public dynamic pass_no { get; set; }
+        public int asset_acco_no { get; set; }
+        public int pass_no { get; set; }
     }
 }
