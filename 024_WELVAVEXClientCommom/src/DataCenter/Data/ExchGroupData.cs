@@ -9,5 +9,6 @@ namespace WELVAVEX.Client.DataCenter.Data
         public double NavAsset { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperInfoData> OperatorInfoDatas { get; set; }
         public string Status { get; set; }
+        public int No { get; set; }
     }
 }
