@@ -15,7 +15,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.EventArgs;
-using Telerik.Windows.Controls.Navigation;
 using WELVAVEX.Client.Commom;
 
 namespace WELVAVEX.Client.FuturesSpot

@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Commom;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;

@@ -20,7 +20,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.Contract.Util;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.TradingInfo;
 

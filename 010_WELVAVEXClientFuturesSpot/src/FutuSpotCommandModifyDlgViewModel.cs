@@ -15,6 +15,7 @@ using System.Windows.Input;
 
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 using WELVAVEX.Client.Contract;
 
 

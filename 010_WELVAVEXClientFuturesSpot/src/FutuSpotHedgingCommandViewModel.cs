@@ -19,6 +19,8 @@ using WELVAVEX.Client.Commom.Model;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
+using InputMode = Telerik.Windows.Controls.InputMode;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.DataCenter.Model;
 

@@ -4,7 +4,6 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.Plugin.CommonLibrary;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;

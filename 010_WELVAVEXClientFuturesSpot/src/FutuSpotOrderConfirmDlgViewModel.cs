@@ -7,8 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Commom;
 using System.Collections.ObjectModel;
-using LDsdkDefine;
-using LDsdkDefDataType;
 using WELVAVEX.Client.TradingInfo;
 using System.Windows;
 using LDsdkDefineEx;

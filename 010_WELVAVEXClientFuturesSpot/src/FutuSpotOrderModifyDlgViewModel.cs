@@ -5,7 +5,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.MessageManager.ViewModels;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
@@ -17,6 +16,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.FuturesSpot
 {

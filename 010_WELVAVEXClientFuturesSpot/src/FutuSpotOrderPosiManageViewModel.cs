@@ -12,7 +12,6 @@ using WELVAVEX.Client.Commom.Extensions;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.Contract.Core.Messages;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.SetParamDlg;
 using System.Windows.Input;

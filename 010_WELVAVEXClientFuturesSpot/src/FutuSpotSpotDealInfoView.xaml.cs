@@ -10,7 +10,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Util;
 using System.Windows.Threading;
 using System.Timers;
-using LDsdkDefine;
 using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.FuturesSpot

@@ -1,10 +1,10 @@
 using WELVAVEX.ClientPlugin;
+using DC = WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.TradingInfo.MonitorControl;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;

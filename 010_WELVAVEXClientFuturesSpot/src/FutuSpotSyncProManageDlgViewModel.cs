@@ -1,3 +1,4 @@
+using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;

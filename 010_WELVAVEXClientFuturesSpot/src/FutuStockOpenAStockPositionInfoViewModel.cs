@@ -5,7 +5,6 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.TradingInfo.FutuAStock;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;

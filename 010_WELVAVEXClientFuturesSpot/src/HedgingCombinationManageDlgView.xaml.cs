@@ -1,13 +1,5 @@
-using WELVAVEX.Client.Contract.Common;
-using WELVAVEX.Client.Contract.Data;
-using WELVAVEX.Client.Contract.Manager;
-using WELVAVEX.Client.DataCenter.DataCache;
-using WELVAVEX.Client.FuturesSpot.ViewModel;
-using WELVAVEX.Client.MessageManager.CommonMessage;
-using WELVAVEX.Client.MessageManager.CommonMessage.Model;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.sdk.common.Contract.Data;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Windows;

@@ -1,5 +1,4 @@
-using Client.Commom;
-using WELVAVEX.Client.Contract.FuturesSpot;
+using WELVAVEX.Client.Commom;
 using Microsoft.Practices.Prism.Mvvm;
 using System;
 

@@ -14,7 +14,6 @@ using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.MessageManager.Manager;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;

@@ -1122,7 +1122,7 @@ namespace WELVAVEX.Client.FuturesSpot
         /// </summary>
         public FutuStockOpenIndexStockPosiModel(StockPositionInfoModel newPosition, double nav = 0.0) {
             this.InitDate = OperatorManager.Instance.GetOperatorInfo().InitDate;
-            this.ExchName = Util.Converters.DictSubEntryConverter.GetDictByFiled("exch_no", newPosition.Exchange_no.ToString());
+            this.ExchName = DictSubEntryConverter.GetDictByFiled("exch_no", newPosition.Exchange_no.ToString());
             this.ExchNo = newPosition.Exchange_no;
             this.Product_Name = newPosition.Product_Name;
             this.Product_No = newPosition.Product_No;

@@ -27,6 +27,12 @@ public class StockLevelRealTimeData
     public uint BuyCount1;
     /// <summary>Volume at the best offer; 0 means no offer.</summary>
     public uint SellCount1;
+    public uint BuyCount2;
+    public uint SellCount2;
+    public uint BuyCount3;
+    public uint SellCount3;
+    public uint BuyCount4;
+    public uint SellCount4;
     /// <summary>1 when the stock is suspended from trading.</summary>
     public int StopFlag;
     /// <summary>

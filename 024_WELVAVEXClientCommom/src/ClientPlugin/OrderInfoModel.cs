@@ -10,6 +10,9 @@ namespace WELVAVEX.ClientPlugin
     /// </summary>
     public partial class OrderInfoModel
     {
+        public double LimitPrice { get; set; }
+        public int CombHedgeFlag { get; set; }
+        public string Qty_Unit { get; set; }
         public string Asset_account_name { get; set; }
         public dynamic Asset_account_No { get; set; }
         public int Batch_no { get; set; }

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class AccountModel
     {
+        public double hk_thrgh_stock_asset { get; set; }
         public double AllAsset { get; set; }
         public string AssetAcco { get; set; }
         public string AssetAccoName { get; set; }

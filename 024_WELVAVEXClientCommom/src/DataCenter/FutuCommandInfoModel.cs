@@ -6,6 +6,9 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class FutuCommandInfoModel
     {
+        public double Step_price { get; set; }
+        public int comm_begin_date { get; set; }
+        public int comm_begin_time { get; set; }
         public int asset_acco_no { get; set; }
         public string Asset_account_name { get; set; }
         public int comm_appr_oper { get; set; }

@@ -7,6 +7,7 @@ namespace WELVAVEX.Client.DataCenter
     {
         public OrderInfo(object item) { }
         public int Direction { get; set; }
+        public int CombHedgeFlag { get; set; }
         public double ExpectOrderVolume { get; set; }
         public double LimitPrice { get; set; }
         public string Acco_concat_info { get; set; }

@@ -6,6 +6,10 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class StockCommandInfoModel
     {
+        public int Command_begin_date { get; set; }
+        public int Command_begin_time { get; set; }
+        public int Command_end_date { get; set; }
+        public int Command_end_time { get; set; }
         public dynamic AssetAccoNo { get; set; }
         public long Batch_no { get; set; }
         public long Cancel_qty { get; set; }

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class TraderInfoModel
     {
+        public int CombHedgeFlag { get; set; }
         public int Direction { get; set; }
         public string Strike_No { get; set; }
         public string Asset_account_name { get; set; }

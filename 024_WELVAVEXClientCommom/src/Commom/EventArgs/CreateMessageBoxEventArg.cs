@@ -6,6 +6,19 @@ namespace WELVAVEX.Client.Commom.EventArgs
 {
     public partial class CreateMessageBoxEventArg
     {
-        public static dynamic DefaultButtonFocus { get; set; }
+        public enum DefaultButtonFocus
+        {
+            Default,
+            Yes,
+            No,
+            Confirm,
+            Cancel,
+            Accept,
+            ButtonOK,
+            ButtonCancel,
+            None,
+            CANCEL,
+            cancal,
+        }
     }
 }

@@ -12,5 +12,6 @@ namespace WELVAVEX.Client.Commom.Extensions
             return stockData.PriceUnit == 0 ? 0 : (double)stockData.NewPrice / stockData.PriceUnit;
         }
         public static double Get_CalcGains(object futuData) { return default; }
+        public static double Get_CalcGains(this global::LDsdkDefineEx.FutuLevelRealTimeData futuData) { return Get_CalcGains((object)futuData); }
     }
 }
