@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Contract.Util;
 using WELVAVEX.Client.TradingInfo;
 using LDsdkDefineEx;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.Contract.Services;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
@@ -19,6 +18,8 @@ using Telerik.Windows.Controls.GridView;
 using System.Windows.Input;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
+
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace TradeBase
 {

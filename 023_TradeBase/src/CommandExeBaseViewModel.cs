@@ -8,7 +8,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.DataContract.OrderPublish;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 namespace TradeBase

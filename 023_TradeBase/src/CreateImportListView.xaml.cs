@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Contract.Model;
 using WELVAVEX.ClientPlugin;
 using System.Windows;
 

@@ -14,7 +14,6 @@ using Spire.Xls;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Util;
 using Microsoft.Practices.Prism.PubSubEvents;
-using TradeBaseViewModel;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.SetParamDlg;
 #endregion

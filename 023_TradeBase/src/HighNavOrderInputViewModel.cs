@@ -15,7 +15,6 @@ using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.GroupTrade.DefGrid;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;

@@ -4,12 +4,10 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Contract.Modlue.DataBase;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.TradingInfo.Model;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using System;
@@ -962,6 +960,11 @@ namespace TradeBase
         protected bool _isCommand = false; //是否是命令下单
 
         protected ConfigType _configType;//模块类型
+
+        public ConfigType ConfigType
+        {
+            get { return _configType; }
+        }
 
         /// <summary>
         /// 0 means one-click ordering; any other value means combined ordering, which adds account

@@ -27,6 +27,8 @@ using WELVAVEX.Client.DataCenter.Threading;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.GroupTrade;
 
+using InputMode = Telerik.Windows.Controls.InputMode;
+
 namespace TradeBase
 {
     /// <summary>

@@ -16,7 +16,6 @@ using WELVAVEX.Client.GroupTrade;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Util.Log;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.Generic;

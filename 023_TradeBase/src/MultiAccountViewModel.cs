@@ -21,8 +21,6 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using WPFCommon;
-using static WELVAVEX.Client.Commom.Enums.ClientTypeEnum;
 
 namespace TradeBase
 {

@@ -21,7 +21,6 @@ using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using TradeBase.Dialogs;
-using TradeBase.ViewModel;
 using TradeBase.Option.Model;
 
 namespace TradeBase

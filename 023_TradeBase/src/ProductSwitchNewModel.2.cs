@@ -7,11 +7,8 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
-using WELVAVEX.Client.DataCenter.MessageConvert;
-using WELVAVEX.Client.DataCenter.MsgHandler;
 using Microsoft.Practices.Prism.PubSubEvents;
 using TradeBase.BaseInfo;
-using TradeBase.Helper;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
 

@@ -13,11 +13,9 @@ using WELVAVEX.Client.DataCenter.CommandComments;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Contract.Service;
-using WELVAVEX.Client.Contract.Service.Model;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using WELVAVEX.Client.GroupTrade;
-using WELVAVEX.Client.GroupTrade.Common;
 
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;

@@ -8,10 +8,7 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
 using TradeBase.ProductSwitchNewTrade.Center;
-using WELVAVEX.Client.MessageManagerBusi.Message;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Contract.StockCombine;
-using WELVAVEX.Client.DataCenter.Managers;
 using System.Windows;
 
 namespace TradeBase

@@ -6,8 +6,6 @@ using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.DataCenter.StaticData;
-using WELVAVEX.Client.Util.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

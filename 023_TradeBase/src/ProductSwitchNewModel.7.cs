@@ -4,7 +4,6 @@ using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCenter.JsonObj;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.Util;
 using System;

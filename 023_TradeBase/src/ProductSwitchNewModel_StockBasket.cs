@@ -7,19 +7,15 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Basket;
-using WELVAVEX.Client.DataCenter.Data.Contractsizes;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.DataCenter.Other.Extend;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Helper;
 using Telerik.Windows.Controls;
 using TradeBase.BaseInfo;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
-using WELVAVEX.Client.PlugInInterface.GroupTrade.Service;
-using WELVAVEX.Client.PlugInInterface.GroupTrade.Sharing;
 namespace TradeBase
 {
     /// <summary>

@@ -10,13 +10,10 @@ namespace TradeBase
     using WELVAVEX.Client.Commom.UI;
     using WELVAVEX.Client.Contract;
     using WELVAVEX.Client.Contract.Enums;
-    using WELVAVEX.Client.Contract.modal;
     using WELVAVEX.Client.Contract.NewRequest;
     using WELVAVEX.Client.Contract.NewResponse;
     using WELVAVEX.Client.DataCenter;
     using WELVAVEX.Client.DataCenter.CommunicationCenter;
-    using WELVAVEX.Client.DataCenter.CommunicationCenter.Requests;
-    using WELVAVEX.Client.DataCenter.CommunicationCenter.Responses;
     using WELVAVEX.Client.DataCenter.Data;
     using WELVAVEX.Client.DataCenter.DC;
     using WELVAVEX.Client.DataCenter.Helper;
@@ -25,8 +22,6 @@ namespace TradeBase
     using WELVAVEX.Client.DataCenter.Threading;
     using WELVAVEX.Client.DataCenter.PubSubAggregator;
     using WELVAVEX.Client.MessageManager;
-    using WELVAVEX.Client.Plugin;
-    using WELVAVEX.Client.PlugInModels;
     using WELVAVEX.Client.SetParamDlg;
     using WELVAVEX.Client.TradingInfo;
     using WELVAVEX.Client.Util;

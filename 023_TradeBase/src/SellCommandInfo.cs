@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Contract.Models;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;

@@ -24,7 +24,6 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.DataCenter.Info;
-using WELVAVEX.Client.DataCenter.Config;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
@@ -35,7 +34,6 @@ using WELVAVEX.Client.DataCenter.DB;
 using System.Threading;
 using System.Threading.Tasks;
 using WELVAVEX.Client.Commom.LogHelper;
-using WELVAVEX.Client.DataCenter.Control;
 using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.Contract.NewResponse;
 namespace TradeBase

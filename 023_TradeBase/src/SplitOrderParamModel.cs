@@ -19,7 +19,6 @@ using Telerik.Windows.Controls.GridView;
 using ResponsepubL_5_220 = WELVAVEX.Client.Contract.NewResponse.ResponsepubL_5_220;
 using ResponsepubL_5_221 = WELVAVEX.Client.Contract.NewResponse.ResponsepubL_5_221;
 using ResponsepubL_5_222 = WELVAVEX.Client.Contract.NewResponse.ResponsepubL_5_222;
-using WELVAVEX.Client.DataCenter.Handler;
 using WELVAVEX.Client.GridViewPlugin;
 using System.Windows.Input;
 using System.Data;

@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.DataCenter.Publish;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.ObjectModel;

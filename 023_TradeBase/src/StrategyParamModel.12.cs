@@ -6,19 +6,11 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Models;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Contract.Enum;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCenter.TradeData;
-using WELVAVEX.Client.Util.Conn;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.TradingInfo.TradingInfoMonitor.MonitorViews.MonitorView;
 using WELVAVEX.Client.TradingInfo;
-using TradeBase.AirOrderAuth;
-using WELVAVEX.Client.GroupTrade.TradingGroup;
-using TradeBase.OtherExchangeVM;
 using WELVAVEX.Client.PanKou;
-using TradeBase.MeetFinesselWindowVM;
 
 namespace TradeBase
 {

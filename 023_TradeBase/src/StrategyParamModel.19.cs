@@ -13,8 +13,7 @@ using WELVAVEX.ClientPlugin;
 using System;
 using System.Linq;
 using WELVAVEX.Client.GroupTrade;
-using static WELVAVEX.Client.DataCenter.DC;
-using static WELVAVEX.Client.DataCenter.TradeData;
+using WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -1,12 +1,8 @@
 using WELVAVEX.Client.Commom.Data;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Contract.Global;
-using WELVAVEX.Client.Contract.Models;
-using WELVAVEX.Client.Contract.ServiceModels;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
-using LD.Util.Serialize;
 using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Collections.Generic;

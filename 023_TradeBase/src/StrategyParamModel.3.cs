@@ -10,18 +10,12 @@ using WELVAVEX.ClientPlugin;
 
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Common;
-using WELVAVEX.Client.Util.Entity;
 using WELVAVEX.Client.MessageManager;
 
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter;
 using Telerik.Windows.Controls.GridView;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Esunny.DataCenter.Entity;
-using WELVAVEX.Client.Business.EsSimulatorOperation.ViewModels;
-using WELVAVEX.Client.Business.EsTradingRecord.ViewModels;
-using WELVAVEX.Client.Business.EsReportAnalysis.ViewModels;
-using WELVAVEX.Client.DataCenter.CommonAttribute;
 
 
 

@@ -7,8 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Util.Model;
-using WELVAVEX.Client.DataCenter.Check;
 using System.Data;
 using LDsdkDefineEx;
 // ReSharper disable CheckNamespace

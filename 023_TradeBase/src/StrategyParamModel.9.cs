@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.Const;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.ClientPlugin;

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using WELVAVEX.Client.Commom;
 using Telerik.Windows.Controls;
 using System.Windows;
-using Telerik.Windows.Controls.Carousel;
 using System.Windows.Threading;
 using WELVAVEX.Client.GroupTrade;
 using Telerik.Windows.Data;

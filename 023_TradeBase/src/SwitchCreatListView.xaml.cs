@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using WELVAVEX.Client.TradeBase.Enums;
 
 namespace TradeBase
 {

@@ -15,17 +15,13 @@ using System.Linq;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.TradingInfo.Data;
 using System.Collections;
 using WELVAVEX.Client.Commom.TradeModel;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
-using Telerik.Windows.Extensions;
 using System.ComponentModel.Composition.Hosting;
-using WELVAVEX.Client.Util.Print;
 using System.ComponentModel.Composition;
-using WELVAVEX.Client.Contract.Data;
 using WELVAVEX.Client.GroupTrade;
 using TradeBase.BaseInfo;
 

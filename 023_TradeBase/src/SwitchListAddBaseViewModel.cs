@@ -7,7 +7,6 @@ using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.DataCenter.Data;
-using LD.PublicInterface.Contract;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.Helper;
 using Telerik.Windows.Controls;

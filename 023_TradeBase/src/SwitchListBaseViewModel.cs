@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
-using LD.Compatible.Client.Trade.Account;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using System.Collections.Generic;

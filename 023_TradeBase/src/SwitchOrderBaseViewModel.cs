@@ -5,7 +5,6 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.Common;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.MessageManager;

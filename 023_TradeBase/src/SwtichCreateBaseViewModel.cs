@@ -14,16 +14,11 @@ using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Models;
-using WELVAVEX.Client.ContractBusiness.ViewModel.Args;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Basket;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.GroupTrade;
-using WELVAVEX.Client.GroupTrade.Model.Trade;
-using WELVAVEX.Client.IndexExecute.Context;
-using WELVAVEX.Client.Parameter;
-using WELVAVEX.Client.PortfolioTrading.Common;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
@@ -32,13 +27,10 @@ using Spire.Xls;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.PanKou;
-using WELVAVEX.Client.GroupTrade.Model;
 using CodeData = WELVAVEX.Client.DataCenter.Data.CodeData;
 using PosiData = WELVAVEX.Client.DataCenter.Data.PosiData;
 using Attribute = WELVAVEX.Client.Commom.Extensions.Attribute;
-using WELVAVEX.Client.GroupTrade.ViewModel.View;
 using System.IO;
-using WELVAVEX.Client.SmartAssistant.Config;
 
 namespace TradeBase
 {

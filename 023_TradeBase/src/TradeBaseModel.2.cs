@@ -3,7 +3,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Contract.Custom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Util;
@@ -12,7 +11,6 @@ using WELVAVEX.Client.TradingInfo;
 using System;
 using System.Linq;
 
-using WELVAVEX.Client.Contract.Id;
 using LDsdkDefineEx;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;

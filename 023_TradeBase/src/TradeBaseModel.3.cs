@@ -11,8 +11,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.SetParamDlg.Help;
-using WELVAVEX.Client.SetParamDlg.ViewModels;
 using WELVAVEX.Client.Util;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;

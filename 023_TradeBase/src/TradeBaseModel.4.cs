@@ -218,11 +218,11 @@ namespace TradeBase
           switch (calcParam.Dir)
           {
               case Direction.BUY:
-                  account.Direction = (int)LDsdkDefineEx.DOP_ORDER_BS_BUY;
+                  account.Direction = (int)LDsdkDefineEx.LdsdkDefine.DOP_ORDER_BS_BUY;
                   unitQty = CheckBuy(account, calcParam, unitQty, isMinAmt, price, buyDir, marginQty);
                   break;
               case Direction.SELL:
-                  account.Direction = (int)LDsdkDefineEx.DOP_ORDER_BS_SELL;
+                  account.Direction = (int)LDsdkDefineEx.LdsdkDefine.DOP_ORDER_BS_SELL;
                   unitQty = CheckSell(account, calcParam, unitQty, isMinAmt,sellDir);
                   break;
               case Direction.TARGET:
@@ -231,11 +231,11 @@ namespace TradeBase
                   if (unitQty >= 0)
                   {
                       unitQty = CheckBuy(account, calcParam, unitQty, isMinAmt, price, buyDir, marginQty);
-                      account.Direction = (int)LDsdkDefineEx.DOP_ORDER_BS_BUY;
+                      account.Direction = (int)LDsdkDefineEx.LdsdkDefine.DOP_ORDER_BS_BUY;
                   }
                   else
                   {
-                      account.Direction = (int)LDsdkDefineEx.DOP_ORDER_BS_SELL;
+                      account.Direction = (int)LDsdkDefineEx.LdsdkDefine.DOP_ORDER_BS_SELL;
                       unitQty = Math.Abs(unitQty);
                       unitQty = CheckSell(account, calcParam, unitQty, isMinAmt,sellDir);
                   }
@@ -361,7 +361,7 @@ namespace TradeBase
                 // the cap is 0.
                 long orderDebtQty = 0;
                 var rzrqPosi = DC.PosiDC.Ins.RzrqPosi.FastFindFirst(new RzrqPosiKey(account.PdNo, account.AssetAccoNo, account.ExchGroupNo, calcParam.Stockcode.CodeNo,
-                    (int)DOP_RZRQ_ACCT_TYPE_ENUM.DOP_RZRQ_ACCT_CREDIT, (int)LDsdkDefineEx.DOP_POSI_TYPE_DEBT));
+                    (int)DOP_RZRQ_ACCT_TYPE_ENUM.DOP_RZRQ_ACCT_CREDIT, (int)LDsdkDefineEx.LdsdkDefine.DOP_POSI_TYPE_DEBT));
                 if (rzrqPosi != null)
                 {
                     orderDebtQty = (long)rzrqPosi.OrderDebtQty;
@@ -436,7 +436,7 @@ namespace TradeBase
             // gets 0.
             if (sellDir == (int)ZDTradeMode.SELLANDRETURN)
             {
-                if (account.AssetAccoType != (int)LDsdkDefineEx.DOP_ASSET_ACCOUNT_SIMPLE_CREDIT)
+                if (account.AssetAccoType != (int)LDsdkDefineEx.LdsdkDefine.DOP_ASSET_ACCOUNT_SIMPLE_CREDIT)
                 {
                     orderQty = 0;
                 }

@@ -10,7 +10,6 @@ using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.Util.Helper;
 using WELVAVEX.Client.Contract.DataContract;
 using WELVAVEX.Client.DataCenter.DC.Key;
 using WELVAVEX.Client.DataCenter.DC;

@@ -8,12 +8,10 @@ using WELVAVEX.Client.DataCenter.ContractCode;
 
 using WELVAVEX.Client.DataCenter.DC;
 using System.Data;
-using WELVAVEX.Client.DataCenter.CodeHelper;
 using WELVAVEX.Client.DataCenter.Data;
 using System.Windows;
 using Telerik.Windows.Controls.Docking;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Data.WorkWindow;
 using WELVAVEX.Client.Commom.Extensions;
 
 namespace TradeBase

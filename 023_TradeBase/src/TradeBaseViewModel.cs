@@ -1,6 +1,5 @@
 #region using
 
-using HKStockDataCenter;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Data;
 using WELVAVEX.Client.Commom.EventArgs;
@@ -9,11 +8,9 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.Microscope.Util;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
-using LD.Components;
 using Microsoft.Practices.Prism.Commands;
 using System;
 using System.Collections.Generic;
@@ -23,8 +20,6 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using TradeBase.BaseInfo;
-using TradingInfo;
-using TradingInfoTable;
 
 #endregion
 

@@ -11,6 +11,7 @@ namespace WELVAVEX.ClientPlugin
         public dynamic QtyTypeInfo { get; set; }
         public dynamic StrategyParamModel { get; set; }
         public int Volume { get; set; }
+        public delegate void ControlFocusHandler(string controlName);
         public event global::System.Action<string> ControlFocusEvent;
         public void CancelOrModifyByRightHangVolume(double price) { }
         public void F5Refresh() { }

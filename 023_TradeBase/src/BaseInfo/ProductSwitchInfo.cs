@@ -12,9 +12,7 @@ namespace TradeBase.BaseInfo
     using WELVAVEX.Client.DataCenter.Data;
     using WELVAVEX.Client.DataCenter.DC;
     using TradeBase.ProductSwitchTrade.Center;
-    using TradeBase.Base;
     using WELVAVEX.Client.DataCenter.Data.Key;
-    using WELVAVEX.Client.Contract.Util;
 
     /// <summary>
     /// 产品切换界面信息类

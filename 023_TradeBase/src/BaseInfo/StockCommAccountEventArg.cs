@@ -1,10 +1,6 @@
 using System.Linq;
-using WELVAVEX.Client.DataCenter.AccountDataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.DataCenter.GeneralDataCenter;
-using WELVAVEX.Client.Globals;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.DataCenter.StockTradingDataCenter;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.DataCenter;

@@ -15,16 +15,11 @@ namespace TradeBase.CentralizedOrder
     using WELVAVEX.Client.Commom.Enums;
     using WELVAVEX.Client.Contract;
     using WELVAVEX.Client.DataCenter;
-    using WELVAVEX.Client.GroupTrade.ViewModel;
-    using WELVAVEX.Client.Panel;
     using WELVAVEX.Client.Util;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Data;
 
-    using TradeBase.Modal;
-    using TradeBase.StrategyStopPrice;
-    using WELVAVEX.Client.Plugin.StrategyStop;
     using WELVAVEX.Client.PanKou;
     using WELVAVEX.ClientPlugin;
     using System.ComponentModel.Composition;
@@ -32,7 +27,6 @@ namespace TradeBase.CentralizedOrder
     using Telerik.Windows.Controls.GridView;
     using WELVAVEX.Client.SetParamDlg;
     using WELVAVEX.Client.TradingInfo;
-    using LDSDK;
 
     /// <summary>
     /// CentralizedOrderInputView.xaml 的交互逻辑

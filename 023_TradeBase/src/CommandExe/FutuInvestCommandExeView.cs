@@ -9,7 +9,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.ClientPlugin;
 using System.Threading;
-using Telerik.Windows.Controls.Navigation;
 
 namespace TradeBase.CommandExe
 {

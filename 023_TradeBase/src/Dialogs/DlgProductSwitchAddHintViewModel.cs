@@ -8,7 +8,6 @@ using WELVAVEX.Client.DataCenter.Commdity;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.DataCenter.Trading;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;

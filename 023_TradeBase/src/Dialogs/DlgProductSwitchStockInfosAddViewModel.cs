@@ -11,8 +11,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using WELVAVEX.Client.Contract.BaseData.CodeManage;
-using WELVAVEX.Client.Contract.ServiceFactory.CodeManageService;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
 

@@ -14,8 +14,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.DataCenter.WPF;
-using WELVAVEX.Client.GroupTrade.TradeLeaderDeviation.View;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;

@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using WELVAVEX.Client.DataCenter.PubSubAggregator.DataType;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.WPF;
-using TradeBase.Common;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Enums;
 using TradeBase.DocumentCommand.ViewModel;

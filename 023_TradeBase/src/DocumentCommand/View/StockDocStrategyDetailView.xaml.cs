@@ -1,6 +1,5 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.Plugin.Controls;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;

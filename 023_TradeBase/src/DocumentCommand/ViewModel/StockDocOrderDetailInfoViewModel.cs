@@ -6,15 +6,12 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.GridViewPlugin;
-using WELVAVEX.Client.DataCenter.OrderReqHandler;
 using WELVAVEX.Client.DataCenter.TimerTick;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
-using WELVAVEX.Client.DataCenter.OrderReqHandler.EW;
-using WELVAVEX.Client.DataCenter.DC.Base;
 
 namespace TradeBase.DocumentCommand.ViewModel
 {

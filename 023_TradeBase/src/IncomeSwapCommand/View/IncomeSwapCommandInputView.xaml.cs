@@ -4,14 +4,10 @@ using System.Windows.Controls;
 using WELVAVEX.Client.CommonView.AccountsGrid;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.ClientPlugin;
-using TradeBase.Basic;
 using System.Windows.Input;
 using WELVAVEX.Client.Contract;
-using WELVAVEX.Client.Contract.Model;
-using TradeBase.AbsTradeView;
 using WELVAVEX.Client.MessageManager;
 using System.Linq;
-using WELVAVEX.Client.Contract.NewMsgHandler;
 using Spire.Xls;
 using Microsoft.Win32;
 using WELVAVEX.Client.Util;
@@ -20,7 +16,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.Model;
 using System.Collections.Generic;
 using System;
-using WELVAVEX.Client.DataCenter.NewMessageHandler;
 
 namespace TradeBase.IncomeSwapCommand.View
 {

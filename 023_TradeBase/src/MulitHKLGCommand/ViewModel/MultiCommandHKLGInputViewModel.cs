@@ -19,7 +19,6 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
-using TradeBase.LinkageTrade.Model;
 
 namespace TradeBase.MulitHKLGCommand.ViewModel
 {

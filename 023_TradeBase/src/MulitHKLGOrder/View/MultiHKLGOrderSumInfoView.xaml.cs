@@ -7,7 +7,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using WELVAVEX.Client.DataCenter.MetaDataName;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.EntityEnum;
 

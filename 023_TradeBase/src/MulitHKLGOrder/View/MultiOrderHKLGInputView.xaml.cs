@@ -9,18 +9,11 @@ using WELVAVEX.Client.Commom.EntityEnum;
 using System.ComponentModel.Composition.Hosting;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.MetaDataName;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.DataCenter.ServerPushModle;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ChildrenOfTypeExtensions;
 using System.Windows.Threading;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.Contract.RiskControl;
-using WELVAVEX.Client.SetParamDlg.Un_compatibleTypeSpace;
 using WELVAVEX.Client.Util;
-using TradeBase.ViewModel;
 
 namespace TradeBase.MulitHKLGOrder.View
 {

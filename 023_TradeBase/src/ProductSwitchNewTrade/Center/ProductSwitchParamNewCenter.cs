@@ -10,7 +10,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Basket;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.DataCenter.Model.Parameter;
 using TradeBase.ProductSwitchNewTrade.Model;
 
 #endregion

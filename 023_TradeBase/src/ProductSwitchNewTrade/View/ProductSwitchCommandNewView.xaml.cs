@@ -10,7 +10,6 @@ namespace TradeBase.ProductSwitchNewTrade.View
     using WELVAVEX.Client.DataCenter;
     using WELVAVEX.Client.DataCenter.PubSubAggregator;
     using WELVAVEX.Client.MessageManager;
-    using WELVAVEX.Client.Util.Common;
     using WELVAVEX.ClientPlugin;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Telerik.Windows.Controls;

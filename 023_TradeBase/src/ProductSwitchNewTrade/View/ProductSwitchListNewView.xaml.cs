@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using WELVAVEX.Client.Contract.Trade;
-using WELVAVEX.Client.DataCenter.Common.Models;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using TradeBase.ProductSwitchNewTrade.ViewModel;

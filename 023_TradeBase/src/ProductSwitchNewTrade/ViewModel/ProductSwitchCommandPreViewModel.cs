@@ -24,6 +24,8 @@ using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
 using Telerik.Windows.Controls;
 
+using InputMode = Telerik.Windows.Controls.InputMode;
+
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {
     public class ProductSwitchCommandPreViewModel : WELVAVEX.ClientPlugin.LDWindowViewModel

@@ -5,7 +5,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
 using TradeBase.BaseInfo;
 using TradeBase.Dialogs;
-using TradeBase.Event;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.EventArg;
 using TradeBase.ProductSwitchNewTrade.Model;
@@ -19,6 +18,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {

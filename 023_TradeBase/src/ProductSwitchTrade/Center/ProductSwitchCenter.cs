@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TradeBase.BaseInfo;
 using System.ComponentModel.Composition;
-using TradeBase.Account;
-using TradeBase.CommandQuery.ViewModel;
-using TradeBase.CommandQuery.View;
 
 namespace TradeBase.ProductSwitchTrade.Center
 {

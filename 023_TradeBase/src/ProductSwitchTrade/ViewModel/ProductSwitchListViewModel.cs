@@ -8,7 +8,6 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
-using WELVAVEX.Client.Util.Utils;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
@@ -20,14 +19,14 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using TD.TradeInterface;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using TradeBase.BaseInfo;
-using TradeBase.Commom;
 using TradeBase.ProductSwitchTrade.Center;
 using TradeBase.ProductSwitchTrade.EventArg;
 using Worksheet = Spire.Xls.Worksheet;
+
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace TradeBase.ProductSwitchTrade.ViewModel
 {

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TradeBase.BaseInfo;
-using TradeBase.Product;
 using TradeBase.ProductSwitchTrade.Center;
 using TradeBase.ProductSwitchTrade.EventArg;
 using WELVAVEX.Client.PanKou;

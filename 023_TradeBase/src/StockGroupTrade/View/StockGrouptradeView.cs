@@ -3,12 +3,10 @@ using WELVAVEX.Client.DataCenter;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
-using TradeBase.StockGroupTrade.ViewModel;
 using WELVAVEX.Client.TradingInfo;
 using Telerik.Windows.Controls;
 using TradeBase.BaseInfo;
 using WELVAVEX.Client.DataCenter.Data;
-using TradeBase.Product;
 using Telerik.Windows.Controls.GridView;
 
 namespace TradeBase.StockGroupTrade.View
