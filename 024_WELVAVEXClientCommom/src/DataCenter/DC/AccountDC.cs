@@ -25,6 +25,9 @@ namespace WELVAVEX.Client.DataCenter.DC
         /// <summary>The products of the kept accounts.</summary>
         public List<ProductData> ProductDatas { get; set; } = new List<ProductData>();
 
+        /// <summary>The products, kept under their number (Prodc.FastFindFirst(productNo)).</summary>
+        public KeyedDC<int, ProductData> Prodc { get; } = new KeyedDC<int, ProductData>(p => p.No);
+
         /// <summary>The operators and products the signed-in operator may act for.</summary>
         public OperatorSupportPdDC OperatorSupportPdDC
         {

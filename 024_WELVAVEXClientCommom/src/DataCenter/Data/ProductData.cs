@@ -8,6 +8,7 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
         public dynamic AssetAccountList { get; set; }
         public int CoNo { get; set; }
+        public int comm_appr_oper { get; set; }
         public string Name { get; set; }
         public int No { get; set; }
         public string Status { get; set; }
