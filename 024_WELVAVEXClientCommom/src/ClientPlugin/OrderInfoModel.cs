@@ -27,7 +27,7 @@ namespace WELVAVEX.ClientPlugin
         public string InstrumentID { get; set; }
         public int ModifyCount { get; set; }
         public string Oper_kind { get; set; }
-        public dynamic Operator_no { get; set; }
+        public int Operator_no { get; set; }
         public dynamic OperatorID { get; set; }
         public int Order_date { get; set; }
         public int Order_time { get; set; }
@@ -40,7 +40,7 @@ namespace WELVAVEX.ClientPlugin
         public dynamic StockCodeNo { get; set; }
         public string StockName { get; set; }
         public ulong Strategy_id { get; set; }
-        public double VolumeTotalOriginal { get; set; }
+        public long VolumeTotalOriginal { get; set; }
         public int VolumeTraded { get; set; }
         public void Copy(object arg0) { }
     }

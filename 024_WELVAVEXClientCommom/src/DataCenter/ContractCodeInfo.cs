@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter
     {
         public string Contract_code { get; set; }
         public string Contract_name { get; set; }
-        public double Contract_unit { get; set; }
+        public int Contract_unit { get; set; }
         public int Contrc_code_no { get; set; }
         public dynamic Contrc_type { get; set; }
         public dynamic EndDeliDate { get; set; }

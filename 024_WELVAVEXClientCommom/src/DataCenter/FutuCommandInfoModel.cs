@@ -21,7 +21,7 @@ namespace WELVAVEX.Client.DataCenter
         public int comm_end_time { get; set; }
         public int comm_executor { get; set; }
         public ulong comm_id { get; set; }
-        public double? comm_limit_price { get; set; }
+        public double comm_limit_price { get; set; }
         public string comm_oper_way { get; set; }
         public int comm_opor { get; set; }
         public double comm_qty { get; set; }

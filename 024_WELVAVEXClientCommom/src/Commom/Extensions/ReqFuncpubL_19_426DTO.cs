@@ -17,6 +17,6 @@ namespace WELVAVEX.Client.Commom.Extensions
         public int near_strike_qty { get; set; }
         public int order_batch_no { get; set; }
         public double strike_amt { get; set; }
-        public string task_no { get; set; }
+        public int task_no { get; set; }
     }
 }

@@ -17,6 +17,6 @@ namespace WELVAVEX.Client.Commom.Interface
         public dynamic co_no { get; set; }
         public int end_date { get; set; }
         public int row_count { get; set; }
-        public int row_id { get; set; }
+        public ulong row_id { get; set; }
     }
 }
