@@ -15,6 +15,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Telerik;
 using WELVAVEX.Client.Commom.Helper;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

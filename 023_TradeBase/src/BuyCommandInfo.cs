@@ -8,6 +8,7 @@ using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.GroupTrade;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.DataCenter.Helper;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -11,6 +11,7 @@ using TradeBase.BaseInfo;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.SetParamDlg;
 using System.Windows;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

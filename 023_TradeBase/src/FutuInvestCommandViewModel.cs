@@ -26,6 +26,7 @@ using System.Linq;
 using System.Windows;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

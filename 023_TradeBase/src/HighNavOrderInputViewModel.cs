@@ -31,6 +31,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

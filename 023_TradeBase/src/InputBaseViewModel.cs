@@ -19,6 +19,7 @@ using TradeBase.BaseInfo;
 using System.Collections.ObjectModel;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Commom.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

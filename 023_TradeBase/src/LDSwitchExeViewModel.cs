@@ -19,6 +19,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -21,6 +21,7 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -22,6 +22,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using TradeBase.Dialogs;
 using TradeBase.Option.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

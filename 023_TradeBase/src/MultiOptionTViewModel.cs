@@ -18,6 +18,7 @@ using System.Linq;
 using System.Windows;
 using TradeBase.Option;
 using TradeBase.Option.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace TradeBase
 {
 	/// <summary>

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

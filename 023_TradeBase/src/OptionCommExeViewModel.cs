@@ -19,6 +19,7 @@ using System.Linq;
 using System.Windows.Input;
 using TradeBase.Dialogs;
 using TradeBase.Option.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

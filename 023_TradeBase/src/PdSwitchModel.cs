@@ -18,6 +18,7 @@ using System.Text;
 using System.Windows;
 using TradeBase.BaseInfo;
 using TradeBase.ProductSwitchTrade.Center;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -6,6 +6,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

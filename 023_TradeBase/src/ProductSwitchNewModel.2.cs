@@ -11,6 +11,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using TradeBase.BaseInfo;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 
 namespace TradeBase

@@ -16,6 +16,7 @@ using Telerik.Windows.Controls;
 using TradeBase.BaseInfo;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace TradeBase
 {
     /// <summary>

@@ -4,6 +4,7 @@ using WELVAVEX.Client.DataCenter.Helper;
 using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

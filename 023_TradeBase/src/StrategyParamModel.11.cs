@@ -20,6 +20,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -15,6 +15,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 
 

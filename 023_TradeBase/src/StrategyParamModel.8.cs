@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -29,6 +29,7 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter.Data.Computing;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.GridViewPlugin;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -24,6 +24,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using WELVAVEX.Client.GroupTrade;
 using TradeBase.BaseInfo;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

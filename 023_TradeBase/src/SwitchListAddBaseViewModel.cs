@@ -18,6 +18,7 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Controls.MultiComboBox;
 using WELVAVEX.Client.Commom.Extensions;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace TradeBase
 {
     public class SwitchListAddBaseViewModel : LDWindowViewModel

@@ -21,6 +21,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.Controls;
 using WELVAVEX.ClientPlugin;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

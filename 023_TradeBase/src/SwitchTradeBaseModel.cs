@@ -15,6 +15,7 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract.LDproto;
 using System.Data;
 using WELVAVEX.Client.MessageManager;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

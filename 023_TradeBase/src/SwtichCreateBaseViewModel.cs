@@ -31,6 +31,7 @@ using CodeData = WELVAVEX.Client.DataCenter.Data.CodeData;
 using PosiData = WELVAVEX.Client.DataCenter.Data.PosiData;
 using Attribute = WELVAVEX.Client.Commom.Extensions.Attribute;
 using System.IO;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

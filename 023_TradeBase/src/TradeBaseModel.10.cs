@@ -6,6 +6,7 @@ using WELVAVEX.Client.TradingInfo;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using WELVAVEX.Client.Util;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -17,6 +17,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -13,6 +13,7 @@ using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.Contract.NewResponse;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -14,6 +14,7 @@ using WELVAVEX.Client.Contract.DataContract;
 using WELVAVEX.Client.DataCenter.DC.Key;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.PanKou;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

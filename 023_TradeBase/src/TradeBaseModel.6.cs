@@ -6,6 +6,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.Helper;
 using System.Collections.Concurrent;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

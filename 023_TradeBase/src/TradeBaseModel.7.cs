@@ -5,6 +5,7 @@ using WELVAVEX.Client.TradingInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

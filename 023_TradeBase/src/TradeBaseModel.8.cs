@@ -13,6 +13,7 @@ using System.Windows;
 using Telerik.Windows.Controls.Docking;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.Extensions;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

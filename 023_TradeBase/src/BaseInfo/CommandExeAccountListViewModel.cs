@@ -11,6 +11,7 @@ using WELVAVEX.Client.Util;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using Telerik.Windows.Controls;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.BaseInfo
 {

@@ -10,6 +10,7 @@ namespace TradeBase.BaseInfo
     using System.Windows;
     using WELVAVEX.Client.DataCenter.Data.Basket;
     using WELVAVEX.Client.DataCenter.Data;
+    using DC = WELVAVEX.Client.DataCenter.DC;
     using WELVAVEX.Client.DataCenter.DC;
     using TradeBase.ProductSwitchTrade.Center;
     using WELVAVEX.Client.DataCenter.Data.Key;

@@ -11,6 +11,7 @@ using TradeBase.ProductSwitchNewTrade.Center;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Commom.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.BaseInfo
 {

@@ -4,6 +4,7 @@ using WELVAVEX.Client.Commom.Helper;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.DataCenter;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace TradeBase.BaseInfo
 {
     ///<summary>

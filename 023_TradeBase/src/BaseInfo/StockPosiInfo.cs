@@ -5,6 +5,7 @@ using WELVAVEX.Client.DataCenter.Info;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Mvvm;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace TradeBase.BaseInfo
 {
     /// <summary>

@@ -20,6 +20,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using TradeBase.BaseInfo;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.CommandExe
 {

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows.Input;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.Dialogs
 {

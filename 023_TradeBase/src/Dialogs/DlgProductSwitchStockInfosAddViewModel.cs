@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Input;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.Dialogs
 {

@@ -20,6 +20,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
 using TradeBase.ProductSwitchNewTrade.ViewModel;
 using TradeBase.ProductSwitchNewTrade.View;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ExeCommandSum
 {

@@ -22,6 +22,7 @@ using System.Windows.Input;
 using TradeBase.DocumentCommand.EventArg;
 using TradeBase.DocumentCommand.Model;
 using TradeBase.Dialogs;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.DocumentCommand.ViewModel
 {

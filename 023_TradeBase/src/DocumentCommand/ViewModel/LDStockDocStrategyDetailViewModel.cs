@@ -16,6 +16,7 @@ using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter.TimerTick;
 using TradeBase.DocumentCommand.EventArg;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.DocumentCommand.ViewModel
 {

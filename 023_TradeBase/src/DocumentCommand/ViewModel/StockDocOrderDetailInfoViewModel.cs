@@ -12,6 +12,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.DocumentCommand.ViewModel
 {

@@ -19,6 +19,7 @@ using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.MulitHKLGCommand.ViewModel
 {

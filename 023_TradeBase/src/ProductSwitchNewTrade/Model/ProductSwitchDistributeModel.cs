@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using TradeBase.ProductSwitchNewTrade.Center;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchNewTrade.Model
 {

@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using TradeBase.BaseInfo;
 using TradeBase.ProductSwitchNewTrade.Center;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchNewTrade.Model
 {

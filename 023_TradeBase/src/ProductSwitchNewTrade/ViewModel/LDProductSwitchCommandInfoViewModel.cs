@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {

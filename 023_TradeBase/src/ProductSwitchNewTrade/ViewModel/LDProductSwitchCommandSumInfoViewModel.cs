@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using TradeBase.ProductSwitchNewTrade.View;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {

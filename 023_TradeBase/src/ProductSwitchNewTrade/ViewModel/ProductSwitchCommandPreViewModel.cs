@@ -25,6 +25,7 @@ using TradeBase.ProductSwitchNewTrade.Model;
 using Telerik.Windows.Controls;
 
 using InputMode = Telerik.Windows.Controls.InputMode;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {

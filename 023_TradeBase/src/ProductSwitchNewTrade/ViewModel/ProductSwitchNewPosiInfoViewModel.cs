@@ -21,6 +21,7 @@ using TradeBase.BaseInfo;
 using TradeBase.ProductSwitchNewTrade.Center;
 using TradeBase.ProductSwitchNewTrade.EventArg;
 using TradeBase.ProductSwitchNewTrade.Model;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchNewTrade.ViewModel
 {

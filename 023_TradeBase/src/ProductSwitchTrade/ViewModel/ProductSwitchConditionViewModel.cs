@@ -11,6 +11,7 @@ using System.Linq;
 using System.Windows.Input;
 using TradeBase.ProductSwitchTrade.Center;
 using TradeBase.ProductSwitchTrade.EventArg;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace TradeBase.ProductSwitchTrade.ViewModel
 {
     /// <summary>

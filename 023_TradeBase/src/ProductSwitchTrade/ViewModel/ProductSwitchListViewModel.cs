@@ -27,6 +27,7 @@ using TradeBase.ProductSwitchTrade.EventArg;
 using Worksheet = Spire.Xls.Worksheet;
 
 using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase.ProductSwitchTrade.ViewModel
 {
