@@ -18,7 +18,7 @@ namespace WELVAVEX.Client.TradingInfo
         }
 
         public dynamic AssetAccoNo { get; set; }
-        public double CanCloseVolume { get; set; }
+        public long CanCloseVolume { get; set; }
         public long CommandCanCloseVolume { get; set; }
         public long CommandTodayCanCloseVolume { get; set; }
         public long CommandYesterdayCanCloseVolume { get; set; }
@@ -55,7 +55,7 @@ namespace WELVAVEX.Client.TradingInfo
             PosiDirection = record.Longshort_type;
             TotalVolume = record.Current_qty;
             OpenAmount = record.Open_amount;
-            CanCloseVolume = record.Order_available_qty;
+            CanCloseVolume = (long)record.Order_available_qty;
             CommandCanCloseVolume = (long)record.Command_available_qty;
         }
     }
