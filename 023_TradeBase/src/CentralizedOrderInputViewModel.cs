@@ -28,6 +28,7 @@ using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace TradeBase
 {

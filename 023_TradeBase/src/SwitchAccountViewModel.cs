@@ -30,6 +30,7 @@ using WELVAVEX.Client.DataCenter.Data.Computing;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.GridViewPlugin;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace TradeBase
 {

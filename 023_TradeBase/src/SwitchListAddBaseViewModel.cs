@@ -19,6 +19,7 @@ using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.Controls.MultiComboBox;
 using WELVAVEX.Client.Commom.Extensions;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 namespace TradeBase
 {
     public class SwitchListAddBaseViewModel : LDWindowViewModel

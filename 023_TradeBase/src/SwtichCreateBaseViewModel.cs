@@ -32,6 +32,7 @@ using PosiData = WELVAVEX.Client.DataCenter.Data.PosiData;
 using Attribute = WELVAVEX.Client.Commom.Extensions.Attribute;
 using System.IO;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace TradeBase
 {

@@ -20,6 +20,7 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using TradeBase.BaseInfo;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 #endregion
 

@@ -17,6 +17,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic ComboCode { get; set; }
         public int CommandBatchNo { get; set; }
         public ulong CommandId { get; set; }
+        public int Dir { get; set; }
         public dynamic CommandOperNo { get; set; }
         public dynamic CoNo { get; set; }
         public int DocCommandBatchNo { get; set; }

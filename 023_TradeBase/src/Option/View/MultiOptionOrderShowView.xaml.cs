@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using ViewModelBase = WELVAVEX.ClientPlugin.ViewModelBase;
 
 namespace TradeBase.Option.View
 {

@@ -10,6 +10,7 @@ namespace WELVAVEX.Client.Contract.Symbol
         public int AssetAccoNo { get; set; }
         public dynamic CodeNo { get; set; }
         public int CoNo { get; set; }
+        public int Dir { get; set; }
         public object ExchangeName { get; set; }
         public int ExchangeNo { get; set; }
         public string ExchGroupName { get; set; }
