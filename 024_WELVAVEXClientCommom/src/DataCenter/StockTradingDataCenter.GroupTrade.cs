@@ -63,10 +63,10 @@ namespace WELVAVEX.Client.DataCenter
         public void QueryStockGroupPositionInfo() { Load(StockGroupPositionLoader, ReceiveStockGroupPositions); }
         public void QueryStockTraderDetailInfo() { Load(TraderInfoLoader, ReceiveTraderInfos); }
 
-        public void ReceiveStockGroupUnits(List<StockGroupUnitModel> received) { OnStockGroupUnitRecevied?.Invoke(groupUnits.Keep(received)); }
-        public void ReceiveStockGroupDetails(List<StockGroupDetailModel> received) { OnStockGroupDetailRecevied?.Invoke(groupDetails.Keep(received)); }
-        public void ReceiveStockGroupInComes(List<StockGroupInComeModel> received) { OnStockGroupInComeRecevied?.Invoke(groupIncomes.Keep(received)); }
-        public void ReceiveStockGroupPositions(List<StockGroupPositionModel> received) { OnStockGroupPositionRecevied?.Invoke(groupPositions.Keep(received)); }
+        public void ReceiveStockGroupUnits(List<StockGroupUnitModel> received) { var kept = groupUnits.Keep(received); OnStockGroupUnitRecevied?.Invoke(kept); }
+        public void ReceiveStockGroupDetails(List<StockGroupDetailModel> received) { var kept = groupDetails.Keep(received); OnStockGroupDetailRecevied?.Invoke(kept); }
+        public void ReceiveStockGroupInComes(List<StockGroupInComeModel> received) { var kept = groupIncomes.Keep(received); OnStockGroupInComeRecevied?.Invoke(kept); }
+        public void ReceiveStockGroupPositions(List<StockGroupPositionModel> received) { var kept = groupPositions.Keep(received); OnStockGroupPositionRecevied?.Invoke(kept); }
 
         public void ReceiveTraderInfos(List<TraderInfoModel> received)
         {

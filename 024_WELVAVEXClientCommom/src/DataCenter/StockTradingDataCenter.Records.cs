@@ -175,7 +175,7 @@ namespace WELVAVEX.Client.DataCenter
 
         public List<StockCommandSumInfoModel> GetStockCommandSumInfo() { return commandSums.All(); }
         public void QueryStockCommandSumInfo() { Load(CommandSumLoader, ReceiveStockCommandSumInfos); }
-        public void ReceiveStockCommandSumInfos(List<StockCommandSumInfoModel> received) { OnStockCommandSumInfoRecevied?.Invoke(commandSums.Keep(received)); }
+        public void ReceiveStockCommandSumInfos(List<StockCommandSumInfoModel> received) { var kept = commandSums.Keep(received); OnStockCommandSumInfoRecevied?.Invoke(kept); }
         public void UpdateStockCommandSumInfo(StockCommandSumInfoModel sum) { if (commandSums.Keep(sum)) OnStockCommandSumInfoUpdate?.Invoke(sum); }
 
         // Orders
@@ -188,7 +188,7 @@ namespace WELVAVEX.Client.DataCenter
             return orderModels.All().FirstOrDefault(o => o.OrderId == orderId);
         }
 
-        public void ReceiveOrderInfoModels(List<OrderInfoModel> received) { OnOrderInfoModelsUpdated?.Invoke(orderModels.Keep(received)); }
+        public void ReceiveOrderInfoModels(List<OrderInfoModel> received) { var kept = orderModels.Keep(received); OnOrderInfoModelsUpdated?.Invoke(kept); }
 
         /// <summary>
         /// The kept order rows of the given command batches (all if none are given), of one
@@ -222,9 +222,9 @@ namespace WELVAVEX.Client.DataCenter
             Load(OrderSumModelLoader, ReceiveStockOrderSumInfoModels);
         }
 
-        public void ReceiveStockOrderSumInfos(List<StockOrderSumInfo> received) { OnStockOrderSumInfoRecevied?.Invoke(orderSums.Keep(received)); }
+        public void ReceiveStockOrderSumInfos(List<StockOrderSumInfo> received) { var kept = orderSums.Keep(received); OnStockOrderSumInfoRecevied?.Invoke(kept); }
         public void UpdateStockOrderSumInfo(StockOrderSumInfo sum) { if (orderSums.Keep(sum)) OnStockOrderSumInfoUpdate?.Invoke(sum); }
-        public void ReceiveStockOrderSumInfoModels(List<StockOrderSumInfoModel> received) { OnStockSumOrderInfoModelUpdate?.Invoke(orderSumModels.Keep(received)); }
+        public void ReceiveStockOrderSumInfoModels(List<StockOrderSumInfoModel> received) { var kept = orderSumModels.Keep(received); OnStockSumOrderInfoModelUpdate?.Invoke(kept); }
 
         // Trades
 
@@ -371,7 +371,7 @@ namespace WELVAVEX.Client.DataCenter
                 && (stockCodeNo == null || p.StockCodeNo == stockCodeNo.Value)).ToList();
         }
 
-        public void ReceivePositionInfos(string req, List<PositionInfoModel> received) { OnPositionUpdated?.Invoke(req, futuPositions.Keep(received)); }
+        public void ReceivePositionInfos(string req, List<PositionInfoModel> received) { var kept = futuPositions.Keep(received); OnPositionUpdated?.Invoke(req, kept); }
         public void UpdatePositionInfo(PositionInfoModel position) { if (futuPositions.Keep(position)) OnPositionRecevied?.Invoke(position); }
 
         // Combos
@@ -386,9 +386,9 @@ namespace WELVAVEX.Client.DataCenter
             Load(ComboProfitLoader, ReceiveComboProfits);
         }
 
-        public void ReceiveComboPositions(List<ComboPositionInfoModel> received) { OnComboPositionRecevied?.Invoke(comboPositions.Keep(received)); }
+        public void ReceiveComboPositions(List<ComboPositionInfoModel> received) { var kept = comboPositions.Keep(received); OnComboPositionRecevied?.Invoke(kept); }
         public void UpdateComboPosition(ComboPositionInfoModel position) { if (comboPositions.Keep(position)) OnComboPositionUpdate?.Invoke(position); }
-        public void ReceiveComboProfits(List<ComboProfitInfoModel> received) { OnComboProfitRecevied?.Invoke(comboProfits.Keep(received)); }
+        public void ReceiveComboProfits(List<ComboProfitInfoModel> received) { var kept = comboProfits.Keep(received); OnComboProfitRecevied?.Invoke(kept); }
         public void UpdateComboProfit(ComboProfitInfoModel profit) { if (comboProfits.Keep(profit)) OnComboProfitUpdate?.Invoke(profit); }
 
         // Margin trading liabilities
@@ -397,27 +397,27 @@ namespace WELVAVEX.Client.DataCenter
         public List<RzrqPosiLiabilityDetailInfoModel> GetRzrqPosiLiabilityDetailInfo() { return liabilityDetails.All(); }
         public void QueryRzrqPosiLiabilityInfo() { Load(LiabilityLoader, ReceiveRzrqPosiLiabilityInfos); }
         public void QueryRzrqPosiLiabilityDetailInfo() { Load(LiabilityDetailLoader, ReceiveRzrqPosiLiabilityDetailInfos); }
-        public void ReceiveRzrqPosiLiabilityInfos(List<RzrqPosiLiabilityInfoModel> received) { OnRzrqPosiLiabilityInfoRecevied?.Invoke(liabilities.Keep(received)); }
+        public void ReceiveRzrqPosiLiabilityInfos(List<RzrqPosiLiabilityInfoModel> received) { var kept = liabilities.Keep(received); OnRzrqPosiLiabilityInfoRecevied?.Invoke(kept); }
         public void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel liability) { if (liabilities.Keep(liability)) OnRzrqPosiLiabilityInfoUpdate?.Invoke(liability); }
-        public void ReceiveRzrqPosiLiabilityDetailInfos(List<RzrqPosiLiabilityDetailInfoModel> received) { OnRzrqPosiLiabilityDetailInfoRecevied?.Invoke(liabilityDetails.Keep(received)); }
+        public void ReceiveRzrqPosiLiabilityDetailInfos(List<RzrqPosiLiabilityDetailInfoModel> received) { var kept = liabilityDetails.Keep(received); OnRzrqPosiLiabilityDetailInfoRecevied?.Invoke(kept); }
         public void UpdateRzrqPosiLiabilityDetailInfo(RzrqPosiLiabilityDetailInfoModel detail) { if (liabilityDetails.Keep(detail)) OnRzrqPosiLiabilityDetailInfoUpdate?.Invoke(detail); }
 
         // T0
 
         public List<T0SourceModel> GetT0SourceInfos() { return t0Sources.All(); }
         public void QueryT0SourceInfo() { Load(T0SourceLoader, ReceiveT0SourceInfos); }
-        public void ReceiveT0SourceInfos(List<T0SourceModel> received) { OnT0SourceInfoRecevied?.Invoke(t0Sources.Keep(received)); }
+        public void ReceiveT0SourceInfos(List<T0SourceModel> received) { var kept = t0Sources.Keep(received); OnT0SourceInfoRecevied?.Invoke(kept); }
         public void UpdateT0SourceInfo(T0SourceModel source) { if (t0Sources.Keep(source)) OnT0SourceInfoUpdate?.Invoke(source); }
         public void UpdateT0ExchSourceInfo(T0SourceModel source) { if (t0ExchSources.Keep(source)) OnT0ExchSourceInfoUpdate?.Invoke(source); }
         public void QueryT0PosiSumInfo() { Load(T0PositionSumLoader, ReceiveT0PosiSumInfos); }
-        public void ReceiveT0PosiSumInfos(List<T0PositionInfo> received) { OnT0PosiSumInfoRecevied?.Invoke(t0PositionSums.Keep(received)); }
+        public void ReceiveT0PosiSumInfos(List<T0PositionInfo> received) { var kept = t0PositionSums.Keep(received); OnT0PosiSumInfoRecevied?.Invoke(kept); }
         public void UpdateT0PosiSumInfo(T0PositionInfo sum) { if (t0PositionSums.Keep(sum)) OnT0PosiSumInfoUpdate?.Invoke(sum); }
 
         // Mother orders (algorithm strategies)
 
         public List<MotherOrderModel> GeMotherOrderInfos() { return motherOrders.All(); }
         public void QueryMotherOrderList() { Load(MotherOrderLoader, ReceiveMotherOrders); }
-        public void ReceiveMotherOrders(List<MotherOrderModel> received) { OnMotherOrderInfoQuery?.Invoke(motherOrders.Keep(received)); }
+        public void ReceiveMotherOrders(List<MotherOrderModel> received) { var kept = motherOrders.Keep(received); OnMotherOrderInfoQuery?.Invoke(kept); }
         public void AddMotherOrder(MotherOrderModel order) { if (motherOrders.Keep(order)) OnMotherOrderInfoAdd?.Invoke(order); }
         public void UpdateMotherOrder(MotherOrderModel order) { if (motherOrders.Keep(order)) OnMotherOrderInfoUpdate?.Invoke(order); }
         public void WithdrawMotherOrder(MotherOrderModel order) { if (motherOrders.Keep(order)) OnMotherOrderInfoWithdraw?.Invoke(order); }
