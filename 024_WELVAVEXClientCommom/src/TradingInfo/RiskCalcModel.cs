@@ -35,5 +35,7 @@ namespace WELVAVEX.Client.TradingInfo
         public int StockType { get; set; }
         public string Str_Temp { get; set; }
         public int Trig_Stage_Type { get; set; }
+        public int Direction { get; set; }
+        public double LimitPrice { get; set; }
     }
 }

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class CapitalData
     {
+        public AccountData Account { get; set; }
         public dynamic Available { get; set; }
         public double AvailableCommand { get; set; }
         public double BeginAmt { get; set; }

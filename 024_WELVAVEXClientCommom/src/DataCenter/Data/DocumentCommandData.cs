@@ -46,5 +46,9 @@ namespace WELVAVEX.Client.DataCenter.Data
         public ulong StrategyId { get; set; }
         public string StrategyType { get; set; }
         public string TargetStrategyParam { get; set; }
+        public int BeginDate { get; set; }
+        public int Dir { get; set; }
+        public int EndDate { get; set; }
+        public double LimitPrice { get; set; }
     }
 }
