@@ -11,7 +11,7 @@ namespace WELVAVEX.Client.DataCenter
         public decimal Begin_qty { get; set; }
         public double Command_available_qty { get; set; }
         public dynamic Command_unfrozen_qty { get; set; }
-        public decimal Cost_price { get; set; }
+        public double Cost_price { get; set; }
         public dynamic CurrencyType { get; set; }
         public decimal Current_cost_amt { get; set; }
         public double Current_qty { get; set; }
