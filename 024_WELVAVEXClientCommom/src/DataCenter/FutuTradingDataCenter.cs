@@ -22,16 +22,16 @@ namespace WELVAVEX.Client.DataCenter
     /// </summary>
     public partial class FutuTradingDataCenter
     {
-        private readonly Kept<FutuCommandInfoModel> commands = new Kept<FutuCommandInfoModel>(c => Key(c.comm_id));
-        private readonly Kept<FutuCommandSumInfoModel> commandSums = new Kept<FutuCommandSumInfoModel>(s => Key(s.comm_batch_no, s.comm_oper_way, s.pd_no, s.exch_group_no, s.asset_acco_no, s.contrc_code_no, s.comm_dir, s.hedge_type));
-        private readonly Kept<FutuOrderSumInfoModel> orderSums = new Kept<FutuOrderSumInfoModel>(s => Key(s.order_batch_no, s.order_oper_way, s.pd_no, s.exch_group_no, s.asset_acco_no, s.contrc_code, s.order_dir, s.hedge_type));
-        private readonly Kept<HedgingBasketInfoModel> hedgingBaskets = new Kept<HedgingBasketInfoModel>(b => Key(b.comm_trd_type, b.record_batch_no, b.basket_id));
-        private readonly Kept<OrderInfo> orders = new Kept<OrderInfo>(o => Key(o.OrderId));
-        private readonly Kept<OrderInfoModel> orderModels = new Kept<OrderInfoModel>(o => Key(o.OrderId));
-        private readonly Kept<PositionInfoModel> positions = new Kept<PositionInfoModel>(p => Key(p.Exch_group_No, p.AssetAccoNo, p.Exchange_no, p.Contract_code, p.Longshort_type, p.HedgeFlag));
-        private readonly Kept<TraderInfoModel> trades = new Kept<TraderInfoModel>(t => Key(t.Exchange_no, t.Strike_No, t.Strike_ID, t.Order_no, t.Execution_date));
-        private readonly Kept<FutuIndexInfoModel> indexes = new Kept<FutuIndexInfoModel>(i => Key(i.index_no));
-        private readonly Kept<FutuIndexStockInfoModel> indexStocks = new Kept<FutuIndexStockInfoModel>(s => Key(s.index_no, s.stock_code_no));
+        private readonly Kept<FutuCommandInfoModel> commands = new Kept<FutuCommandInfoModel>(c => Kept.Key(c.comm_id));
+        private readonly Kept<FutuCommandSumInfoModel> commandSums = new Kept<FutuCommandSumInfoModel>(s => Kept.Key(s.comm_batch_no, s.comm_oper_way, s.pd_no, s.exch_group_no, s.asset_acco_no, s.contrc_code_no, s.comm_dir, s.hedge_type));
+        private readonly Kept<FutuOrderSumInfoModel> orderSums = new Kept<FutuOrderSumInfoModel>(s => Kept.Key(s.order_batch_no, s.order_oper_way, s.pd_no, s.exch_group_no, s.asset_acco_no, s.contrc_code, s.order_dir, s.hedge_type));
+        private readonly Kept<HedgingBasketInfoModel> hedgingBaskets = new Kept<HedgingBasketInfoModel>(b => Kept.Key(b.comm_trd_type, b.record_batch_no, b.basket_id));
+        private readonly Kept<OrderInfo> orders = new Kept<OrderInfo>(o => Kept.Key(o.OrderId));
+        private readonly Kept<OrderInfoModel> orderModels = new Kept<OrderInfoModel>(o => Kept.Key(o.OrderId));
+        private readonly Kept<PositionInfoModel> positions = new Kept<PositionInfoModel>(p => Kept.Key(p.Exch_group_No, p.AssetAccoNo, p.Exchange_no, p.Contract_code, p.Longshort_type, p.HedgeFlag));
+        private readonly Kept<TraderInfoModel> trades = new Kept<TraderInfoModel>(t => Kept.Key(t.Exchange_no, t.Strike_No, t.Strike_ID, t.Order_no, t.Execution_date));
+        private readonly Kept<FutuIndexInfoModel> indexes = new Kept<FutuIndexInfoModel>(i => Kept.Key(i.index_no));
+        private readonly Kept<FutuIndexStockInfoModel> indexStocks = new Kept<FutuIndexStockInfoModel>(s => Kept.Key(s.index_no, s.stock_code_no));
 
         public event Action<List<FutuCommandInfoModel>> OnFutuCommandInfoRecevied;
         public event Action<FutuCommandInfoModel> OnFutuCommandInfoUpdate;
@@ -94,7 +94,7 @@ namespace WELVAVEX.Client.DataCenter
             return commands.All().Where(c => c.comm_batch_no == commandBatchNo).ToList();
         }
 
-        public void QueryFutuCommandInfo() { Load(CommandLoader, ReceiveFutuCommandInfos); }
+        public void QueryFutuCommandInfo() { Kept.Load(CommandLoader, ReceiveFutuCommandInfos); }
 
         public void ReceiveFutuCommandInfos(List<FutuCommandInfoModel> received)
         {
@@ -105,7 +105,7 @@ namespace WELVAVEX.Client.DataCenter
         public void UpdateFutuCommandInfo(FutuCommandInfoModel command) { if (commands.Keep(command)) OnFutuCommandInfoUpdate?.Invoke(command); }
 
         public List<FutuCommandSumInfoModel> GetFutuCommandSumInfo() { return commandSums.All(); }
-        public void QueryFutuCommandSumInfo() { Load(CommandSumLoader, ReceiveFutuCommandSumInfos); }
+        public void QueryFutuCommandSumInfo() { Kept.Load(CommandSumLoader, ReceiveFutuCommandSumInfos); }
 
         /// <summary>The command sums of this desk (the futures command screens call it under the securities name).</summary>
         public void QueryStockCommandSumInfo() { QueryFutuCommandSumInfo(); }
@@ -125,8 +125,8 @@ namespace WELVAVEX.Client.DataCenter
         /// <summary>Loads the order sums and the order rows they are made of.</summary>
         public void QueryFutuOrderSumInfo()
         {
-            Load(OrderSumLoader, ReceiveFutuOrderSumInfos);
-            Load(OrderModelLoader, ReceiveOrderInfoModels);
+            Kept.Load(OrderSumLoader, ReceiveFutuOrderSumInfos);
+            Kept.Load(OrderModelLoader, ReceiveOrderInfoModels);
         }
 
         public void ReceiveFutuOrderSumInfos(List<FutuOrderSumInfoModel> received)
@@ -138,7 +138,7 @@ namespace WELVAVEX.Client.DataCenter
         public void UpdateFutuOrderSumInfo(FutuOrderSumInfoModel sum) { if (orderSums.Keep(sum)) OnFutuOrderSumInfoUpdate?.Invoke(sum); }
 
         public List<HedgingBasketInfoModel> GetHedgingBasketInfo() { return hedgingBaskets.All(); }
-        public void QueryHedgingBasketInfo() { Load(HedgingBasketLoader, ReceiveHedgingBasketInfos); }
+        public void QueryHedgingBasketInfo() { Kept.Load(HedgingBasketLoader, ReceiveHedgingBasketInfos); }
 
         public void ReceiveHedgingBasketInfos(List<HedgingBasketInfoModel> received)
         {
@@ -153,7 +153,7 @@ namespace WELVAVEX.Client.DataCenter
         /// <summary>The kept orders, a copy the caller may keep (as a list or a bag).</summary>
         public OrderInfoList GetOrderInfos() { return new OrderInfoList(orders.All()); }
 
-        public void QueryOrder() { Load(OrderLoader, ReceiveOrderInfos); }
+        public void QueryOrder() { Kept.Load(OrderLoader, ReceiveOrderInfos); }
 
         public void ReceiveOrderInfos(List<OrderInfo> received)
         {
@@ -187,7 +187,7 @@ namespace WELVAVEX.Client.DataCenter
                 && p.Longshort_type == longShortType && p.HedgeFlag == hedgeFlag);
         }
 
-        public void QueryPosition() { Load(PositionLoader, r => ReceivePositionInfos("", r)); }
+        public void QueryPosition() { Kept.Load(PositionLoader, r => ReceivePositionInfos("", r)); }
 
         /// <summary>Loads the start-of-day positions and announces them (OnPositionUpdated, request "static").</summary>
         public void QueryFutuStaticPosition()
@@ -261,79 +261,6 @@ namespace WELVAVEX.Client.DataCenter
             }
             update(typed);
             return true;
-        }
-
-        private static void Load<T>(Func<List<T>> loader, Action<List<T>> receive)
-        {
-            if (loader != null)
-            {
-                receive(loader());
-            }
-        }
-
-        private static string Key(params object[] parts)
-        {
-            return string.Join("|", parts.Select(p => p == null ? "" : p.ToString()));
-        }
-
-        /// <summary>Records kept under their key in the order they first came.</summary>
-        private sealed class Kept<T> where T : class
-        {
-            private readonly Dictionary<string, T> records = new Dictionary<string, T>();
-            private readonly List<string> order = new List<string>();
-            private readonly Func<T, string> keyOf;
-
-            public Kept(Func<T, string> keyOf)
-            {
-                this.keyOf = keyOf;
-            }
-
-            public int Count
-            {
-                get { lock (records) { return records.Count; } }
-            }
-
-            public List<T> All()
-            {
-                lock (records)
-                {
-                    return order.Select(k => records[k]).ToList();
-                }
-            }
-
-            /// <summary>Keeps the records in place of those with the same key; returns them (never null).</summary>
-            public List<T> Keep(List<T> received)
-            {
-                received = (received ?? new List<T>()).Where(r => r != null).ToList();
-                lock (records)
-                {
-                    received.ForEach(Put);
-                }
-                return received;
-            }
-
-            public bool Keep(T record)
-            {
-                if (record == null)
-                {
-                    return false;
-                }
-                lock (records)
-                {
-                    Put(record);
-                }
-                return true;
-            }
-
-            private void Put(T record)
-            {
-                string key = keyOf(record);
-                if (!records.ContainsKey(key))
-                {
-                    order.Add(key);
-                }
-                records[key] = record;
-            }
         }
     }
 

@@ -17,11 +17,11 @@ namespace WELVAVEX.Client.DataCenter
     /// </summary>
     public partial class StockTradingDataCenter
     {
-        private readonly Kept<StockGroupUnitModel> groupUnits = new Kept<StockGroupUnitModel>(u => Key(u.ComboCode, u.CoNo));
-        private readonly Kept<StockGroupDetailModel> groupDetails = new Kept<StockGroupDetailModel>(d => Key(d.RowId, d.ComboCode, d.StockCodeNo));
-        private readonly Kept<StockGroupInComeModel> groupIncomes = new Kept<StockGroupInComeModel>(i => Key(i.RowId, i.ComboCode, i.ProductNo, i.ExchGroupNo));
-        private readonly Kept<StockGroupPositionModel> groupPositions = new Kept<StockGroupPositionModel>(p => Key(p.RowId, p.ComboCode, p.ProductNo, p.ExchGroupNo, p.AssetAccoNo, p.StockCodeNo));
-        private readonly Kept<TraderInfoModel> trades = new Kept<TraderInfoModel>(t => Key(t.Exchange_no, t.Strike_No, t.Strike_ID, t.Order_no, t.Execution_date));
+        private readonly Kept<StockGroupUnitModel> groupUnits = new Kept<StockGroupUnitModel>(u => Kept.Key(u.ComboCode, u.CoNo));
+        private readonly Kept<StockGroupDetailModel> groupDetails = new Kept<StockGroupDetailModel>(d => Kept.Key(d.RowId, d.ComboCode, d.StockCodeNo));
+        private readonly Kept<StockGroupInComeModel> groupIncomes = new Kept<StockGroupInComeModel>(i => Kept.Key(i.RowId, i.ComboCode, i.ProductNo, i.ExchGroupNo));
+        private readonly Kept<StockGroupPositionModel> groupPositions = new Kept<StockGroupPositionModel>(p => Kept.Key(p.RowId, p.ComboCode, p.ProductNo, p.ExchGroupNo, p.AssetAccoNo, p.StockCodeNo));
+        private readonly Kept<TraderInfoModel> trades = new Kept<TraderInfoModel>(t => Kept.Key(t.Exchange_no, t.Strike_No, t.Strike_ID, t.Order_no, t.Execution_date));
 
         public event Action<List<StockGroupUnitModel>> OnStockGroupUnitRecevied;
         public event Action<StockGroupUnitModel> OnStockGroupUnitUpdate;
@@ -57,11 +57,11 @@ namespace WELVAVEX.Client.DataCenter
         public List<StockGroupPositionModel> GetStockGroupPosiInfos() { return groupPositions.All(); }
         public List<TraderInfoModel> GetTraderInfo() { return trades.All(); }
 
-        public void QueryStockGroupUnitInfo() { Load(StockGroupUnitLoader, ReceiveStockGroupUnits); }
-        public void QueryStockGroupDetailInfo() { Load(StockGroupDetailLoader, ReceiveStockGroupDetails); }
-        public void QueryStockGroupInComeInfo() { Load(StockGroupInComeLoader, ReceiveStockGroupInComes); }
-        public void QueryStockGroupPositionInfo() { Load(StockGroupPositionLoader, ReceiveStockGroupPositions); }
-        public void QueryStockTraderDetailInfo() { Load(TraderInfoLoader, ReceiveTraderInfos); }
+        public void QueryStockGroupUnitInfo() { Kept.Load(StockGroupUnitLoader, ReceiveStockGroupUnits); }
+        public void QueryStockGroupDetailInfo() { Kept.Load(StockGroupDetailLoader, ReceiveStockGroupDetails); }
+        public void QueryStockGroupInComeInfo() { Kept.Load(StockGroupInComeLoader, ReceiveStockGroupInComes); }
+        public void QueryStockGroupPositionInfo() { Kept.Load(StockGroupPositionLoader, ReceiveStockGroupPositions); }
+        public void QueryStockTraderDetailInfo() { Kept.Load(TraderInfoLoader, ReceiveTraderInfos); }
 
         public void ReceiveStockGroupUnits(List<StockGroupUnitModel> received) { var kept = groupUnits.Keep(received); OnStockGroupUnitRecevied?.Invoke(kept); }
         public void ReceiveStockGroupDetails(List<StockGroupDetailModel> received) { var kept = groupDetails.Keep(received); OnStockGroupDetailRecevied?.Invoke(kept); }
@@ -91,82 +91,6 @@ namespace WELVAVEX.Client.DataCenter
         {
             batch = trades.Keep(batch);
             OnTraderInfosUpdated?.Invoke(Tuple.Create(trades.Count, batch));
-        }
-
-        private static void Load<T>(Func<List<T>> loader, Action<List<T>> receive)
-        {
-            if (loader != null)
-            {
-                receive(loader());
-            }
-        }
-
-        private static string Key(params object[] parts)
-        {
-            return string.Join("|", parts.Select(p => p == null ? "" : p.ToString()));
-        }
-
-        /// <summary>Records kept under their key in the order they first came.</summary>
-        private sealed class Kept<T> where T : class
-        {
-            private readonly Dictionary<string, T> records = new Dictionary<string, T>();
-            private readonly List<string> order = new List<string>();
-            private readonly Func<T, string> keyOf;
-
-            public Kept(Func<T, string> keyOf)
-            {
-                this.keyOf = keyOf;
-            }
-
-            public int Count
-            {
-                get { lock (records) { return records.Count; } }
-            }
-
-            public List<T> All()
-            {
-                lock (records)
-                {
-                    return order.Select(k => records[k]).ToList();
-                }
-            }
-
-            /// <summary>Keeps the records in place of those with the same key; returns them (never null).</summary>
-            public List<T> Keep(List<T> received)
-            {
-                received = (received ?? new List<T>()).Where(r => r != null).ToList();
-                lock (records)
-                {
-                    foreach (T r in received)
-                    {
-                        Put(r);
-                    }
-                }
-                return received;
-            }
-
-            public bool Keep(T record)
-            {
-                if (record == null)
-                {
-                    return false;
-                }
-                lock (records)
-                {
-                    Put(record);
-                }
-                return true;
-            }
-
-            private void Put(T record)
-            {
-                string key = keyOf(record);
-                if (!records.ContainsKey(key))
-                {
-                    order.Add(key);
-                }
-                records[key] = record;
-            }
         }
     }
 }

@@ -30,24 +30,24 @@ namespace WELVAVEX.Client.DataCenter
     public partial class StockTradingDataCenter
     {
         private readonly Kept<StockCommandSumInfoModel> commandSums = new Kept<StockCommandSumInfoModel>(IdOf);
-        private readonly Kept<StockOrderSumInfo> orderSums = new Kept<StockOrderSumInfo>(s => Key(s.Batch_no, s.Oper_Kind, s.Exchange_no, s.StockCodeNo, s.Order_dir));
-        private readonly Kept<StockOrderSumInfoModel> orderSumModels = new Kept<StockOrderSumInfoModel>(s => Key(s.Batch_no, s.Oper_kind, s.Product_No, s.Exch_group_No, s.asset_acco_no, s.Order_dir));
-        private readonly Kept<OrderInfoModel> orderModels = new Kept<OrderInfoModel>(o => Key(o.OrderId));
-        private readonly Kept<ComboPositionInfoModel> comboPositions = new Kept<ComboPositionInfoModel>(p => Key(p.row_id, p.combo_code, p.pd_no, p.exch_group_no, p.asset_acco_no, p.stock_code_no));
-        private readonly Kept<ComboProfitInfoModel> comboProfits = new Kept<ComboProfitInfoModel>(p => Key(p.combo_code, p.pd_no, p.exch_group_no, p.asset_acco_no));
-        private readonly Kept<RzrqPosiLiabilityInfoModel> liabilities = new Kept<RzrqPosiLiabilityInfoModel>(l => Key(l.pd_no, l.exch_group_no, l.asset_acco_no, l.stock_code_no, l.debt_type));
-        private readonly Kept<RzrqPosiLiabilityDetailInfoModel> liabilityDetails = new Kept<RzrqPosiLiabilityDetailInfoModel>(d => Key(d.row_id));
-        private readonly Kept<T0SourceModel> t0Sources = new Kept<T0SourceModel>(s => Key(s.row_id, s.pd_no, s.exch_group_no, s.asset_acco_no, s.stock_code_no));
-        private readonly Kept<T0SourceModel> t0ExchSources = new Kept<T0SourceModel>(s => Key(s.row_id, s.pd_no, s.exch_group_no, s.asset_acco_no, s.stock_code_no));
-        private readonly Kept<T0PositionInfo> t0PositionSums = new Kept<T0PositionInfo>(p => Key(p.row_id, p.Product_No, p.Exch_group_No, p.AssetAccoNo, p.StockCodeNo));
-        private readonly Kept<MotherOrderModel> motherOrders = new Kept<MotherOrderModel>(m => Key(m.strategy_id));
-        private readonly Kept<PositionInfoModel> futuPositions = new Kept<PositionInfoModel>(p => Key(p.Product_No, p.Exch_group_No, p.AssetAccoNo, p.Contract_code_no, p.Longshort_type, p.HedgeFlag));
-        private readonly Kept<UnitGroupModel> unitGroups = new Kept<UnitGroupModel>(u => Key(u.group_no, u.opor_no));
-        private readonly Kept<FuncpubL_19_408Model> syncPlans = new Kept<FuncpubL_19_408Model>(p => Key(p.row_id));
-        private readonly Kept<FuncpubL_19_412Model> syncWaitOrders = new Kept<FuncpubL_19_412Model>(w => Key(w.row_id));
-        private readonly Kept<FuncpubL_19_419Model> extensionPlans = new Kept<FuncpubL_19_419Model>(p => Key(p.row_id));
-        private readonly Kept<FuncpubL_19_424Model> extensionWaitOrders = new Kept<FuncpubL_19_424Model>(w => Key(w.row_id));
-        private readonly Kept<OnRepurhasingModelInfo> repurchases = new Kept<OnRepurhasingModelInfo>(r => Key(r.bond_repo_id, r.pd_no, r.exch_group_no, r.asset_acco_no));
+        private readonly Kept<StockOrderSumInfo> orderSums = new Kept<StockOrderSumInfo>(s => Kept.Key(s.Batch_no, s.Oper_Kind, s.Exchange_no, s.StockCodeNo, s.Order_dir));
+        private readonly Kept<StockOrderSumInfoModel> orderSumModels = new Kept<StockOrderSumInfoModel>(s => Kept.Key(s.Batch_no, s.Oper_kind, s.Product_No, s.Exch_group_No, s.asset_acco_no, s.Order_dir));
+        private readonly Kept<OrderInfoModel> orderModels = new Kept<OrderInfoModel>(o => Kept.Key(o.OrderId));
+        private readonly Kept<ComboPositionInfoModel> comboPositions = new Kept<ComboPositionInfoModel>(p => Kept.Key(p.row_id, p.combo_code, p.pd_no, p.exch_group_no, p.asset_acco_no, p.stock_code_no));
+        private readonly Kept<ComboProfitInfoModel> comboProfits = new Kept<ComboProfitInfoModel>(p => Kept.Key(p.combo_code, p.pd_no, p.exch_group_no, p.asset_acco_no));
+        private readonly Kept<RzrqPosiLiabilityInfoModel> liabilities = new Kept<RzrqPosiLiabilityInfoModel>(l => Kept.Key(l.pd_no, l.exch_group_no, l.asset_acco_no, l.stock_code_no, l.debt_type));
+        private readonly Kept<RzrqPosiLiabilityDetailInfoModel> liabilityDetails = new Kept<RzrqPosiLiabilityDetailInfoModel>(d => Kept.Key(d.row_id));
+        private readonly Kept<T0SourceModel> t0Sources = new Kept<T0SourceModel>(s => Kept.Key(s.row_id, s.pd_no, s.exch_group_no, s.asset_acco_no, s.stock_code_no));
+        private readonly Kept<T0SourceModel> t0ExchSources = new Kept<T0SourceModel>(s => Kept.Key(s.row_id, s.pd_no, s.exch_group_no, s.asset_acco_no, s.stock_code_no));
+        private readonly Kept<T0PositionInfo> t0PositionSums = new Kept<T0PositionInfo>(p => Kept.Key(p.row_id, p.Product_No, p.Exch_group_No, p.AssetAccoNo, p.StockCodeNo));
+        private readonly Kept<MotherOrderModel> motherOrders = new Kept<MotherOrderModel>(m => Kept.Key(m.strategy_id));
+        private readonly Kept<PositionInfoModel> futuPositions = new Kept<PositionInfoModel>(p => Kept.Key(p.Product_No, p.Exch_group_No, p.AssetAccoNo, p.Contract_code_no, p.Longshort_type, p.HedgeFlag));
+        private readonly Kept<UnitGroupModel> unitGroups = new Kept<UnitGroupModel>(u => Kept.Key(u.group_no, u.opor_no));
+        private readonly Kept<FuncpubL_19_408Model> syncPlans = new Kept<FuncpubL_19_408Model>(p => Kept.Key(p.row_id));
+        private readonly Kept<FuncpubL_19_412Model> syncWaitOrders = new Kept<FuncpubL_19_412Model>(w => Kept.Key(w.row_id));
+        private readonly Kept<FuncpubL_19_419Model> extensionPlans = new Kept<FuncpubL_19_419Model>(p => Kept.Key(p.row_id));
+        private readonly Kept<FuncpubL_19_424Model> extensionWaitOrders = new Kept<FuncpubL_19_424Model>(w => Kept.Key(w.row_id));
+        private readonly Kept<OnRepurhasingModelInfo> repurchases = new Kept<OnRepurhasingModelInfo>(r => Kept.Key(r.bond_repo_id, r.pd_no, r.exch_group_no, r.asset_acco_no));
 
         public event Action<List<StockCommandSumInfoModel>> OnStockCommandSumInfoRecevied;
         public event Action<StockCommandSumInfoModel> OnStockCommandSumInfoUpdate;
@@ -151,7 +151,7 @@ namespace WELVAVEX.Client.DataCenter
             return GetCommandInfo().Where(c => c.Command_executor == operatorNo || Same((object)c.OperatorID, operatorNo)).ToList();
         }
 
-        public void QueryStockCommandInfo() { Load(CommandLoader, ReceiveStockCommandInfos); }
+        public void QueryStockCommandInfo() { Kept.Load(CommandLoader, ReceiveStockCommandInfos); }
 
         /// <summary>Loads the commands of an external command (0: all) and keeps them as a query's commands.</summary>
         public void QueryStockExternalCommandInfo(ulong commandId)
@@ -174,7 +174,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         public List<StockCommandSumInfoModel> GetStockCommandSumInfo() { return commandSums.All(); }
-        public void QueryStockCommandSumInfo() { Load(CommandSumLoader, ReceiveStockCommandSumInfos); }
+        public void QueryStockCommandSumInfo() { Kept.Load(CommandSumLoader, ReceiveStockCommandSumInfos); }
         public void ReceiveStockCommandSumInfos(List<StockCommandSumInfoModel> received) { var kept = commandSums.Keep(received); OnStockCommandSumInfoRecevied?.Invoke(kept); }
         public void UpdateStockCommandSumInfo(StockCommandSumInfoModel sum) { if (commandSums.Keep(sum)) OnStockCommandSumInfoUpdate?.Invoke(sum); }
 
@@ -219,7 +219,7 @@ namespace WELVAVEX.Client.DataCenter
             {
                 ReceiveStockOrderSumInfos(loader(type));
             }
-            Load(OrderSumModelLoader, ReceiveStockOrderSumInfoModels);
+            Kept.Load(OrderSumModelLoader, ReceiveStockOrderSumInfoModels);
         }
 
         public void ReceiveStockOrderSumInfos(List<StockOrderSumInfo> received) { var kept = orderSums.Keep(received); OnStockOrderSumInfoRecevied?.Invoke(kept); }
@@ -308,25 +308,25 @@ namespace WELVAVEX.Client.DataCenter
                 case TradeSumGroupTypeEnum.StockCodeNo:
                 case TradeSumGroupTypeEnum.StockDetail:
                 case TradeSumGroupTypeEnum.证券代码:
-                    return t => Key(t.OperKind, t.StockCodeNo, t.Direction);
+                    return t => Kept.Key(t.OperKind, t.StockCodeNo, t.Direction);
                 case TradeSumGroupTypeEnum.AccountStockCodeNo:
                 case TradeSumGroupTypeEnum.AccountAccountStockCodeNo:
                 case TradeSumGroupTypeEnum.AccountStockCodeDir:
                 case TradeSumGroupTypeEnum.AccountStockCodeDirectionAndType:
                 case TradeSumGroupTypeEnum.TraderAccountStockCode:
                 case TradeSumGroupTypeEnum.账户_证券代码:
-                    return t => Key(t.OperKind, t.Product_No, t.Exch_group_No, t.AssetAccoNo, t.StockCodeNo, t.Direction);
+                    return t => Kept.Key(t.OperKind, t.Product_No, t.Exch_group_No, t.AssetAccoNo, t.StockCodeNo, t.Direction);
                 case TradeSumGroupTypeEnum.ProductNoCodeNoDir:
-                    return t => Key(t.OperKind, t.Product_No, t.StockCodeNo, t.Direction);
+                    return t => Kept.Key(t.OperKind, t.Product_No, t.StockCodeNo, t.Direction);
                 case TradeSumGroupTypeEnum.OrderNo:
                 case TradeSumGroupTypeEnum.Order_No:
                 case TradeSumGroupTypeEnum.IntrOrderNo:
                 case TradeSumGroupTypeEnum.内部订单号:
-                    return t => Key(t.OperKind, t.Order_no);
+                    return t => Kept.Key(t.OperKind, t.Order_no);
                 case TradeSumGroupTypeEnum.CommandBatchNo:
-                    return t => Key(t.OperKind, t.Command_batch_no, t.StockCodeNo, t.Direction);
+                    return t => Kept.Key(t.OperKind, t.Command_batch_no, t.StockCodeNo, t.Direction);
                 case TradeSumGroupTypeEnum.SpecialFlag:
-                    return t => Key(t.OperKind);
+                    return t => Kept.Key(t.OperKind);
                 default:
                     return null;
             }
@@ -382,8 +382,8 @@ namespace WELVAVEX.Client.DataCenter
         /// <summary>Loads the combo positions and their profits.</summary>
         public void QueryComboPosition()
         {
-            Load(ComboPositionLoader, ReceiveComboPositions);
-            Load(ComboProfitLoader, ReceiveComboProfits);
+            Kept.Load(ComboPositionLoader, ReceiveComboPositions);
+            Kept.Load(ComboProfitLoader, ReceiveComboProfits);
         }
 
         public void ReceiveComboPositions(List<ComboPositionInfoModel> received) { var kept = comboPositions.Keep(received); OnComboPositionRecevied?.Invoke(kept); }
@@ -395,8 +395,8 @@ namespace WELVAVEX.Client.DataCenter
 
         public List<RzrqPosiLiabilityInfoModel> GetRzrqPosiLiabilityInfo() { return liabilities.All(); }
         public List<RzrqPosiLiabilityDetailInfoModel> GetRzrqPosiLiabilityDetailInfo() { return liabilityDetails.All(); }
-        public void QueryRzrqPosiLiabilityInfo() { Load(LiabilityLoader, ReceiveRzrqPosiLiabilityInfos); }
-        public void QueryRzrqPosiLiabilityDetailInfo() { Load(LiabilityDetailLoader, ReceiveRzrqPosiLiabilityDetailInfos); }
+        public void QueryRzrqPosiLiabilityInfo() { Kept.Load(LiabilityLoader, ReceiveRzrqPosiLiabilityInfos); }
+        public void QueryRzrqPosiLiabilityDetailInfo() { Kept.Load(LiabilityDetailLoader, ReceiveRzrqPosiLiabilityDetailInfos); }
         public void ReceiveRzrqPosiLiabilityInfos(List<RzrqPosiLiabilityInfoModel> received) { var kept = liabilities.Keep(received); OnRzrqPosiLiabilityInfoRecevied?.Invoke(kept); }
         public void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel liability) { if (liabilities.Keep(liability)) OnRzrqPosiLiabilityInfoUpdate?.Invoke(liability); }
         public void ReceiveRzrqPosiLiabilityDetailInfos(List<RzrqPosiLiabilityDetailInfoModel> received) { var kept = liabilityDetails.Keep(received); OnRzrqPosiLiabilityDetailInfoRecevied?.Invoke(kept); }
@@ -405,18 +405,18 @@ namespace WELVAVEX.Client.DataCenter
         // T0
 
         public List<T0SourceModel> GetT0SourceInfos() { return t0Sources.All(); }
-        public void QueryT0SourceInfo() { Load(T0SourceLoader, ReceiveT0SourceInfos); }
+        public void QueryT0SourceInfo() { Kept.Load(T0SourceLoader, ReceiveT0SourceInfos); }
         public void ReceiveT0SourceInfos(List<T0SourceModel> received) { var kept = t0Sources.Keep(received); OnT0SourceInfoRecevied?.Invoke(kept); }
         public void UpdateT0SourceInfo(T0SourceModel source) { if (t0Sources.Keep(source)) OnT0SourceInfoUpdate?.Invoke(source); }
         public void UpdateT0ExchSourceInfo(T0SourceModel source) { if (t0ExchSources.Keep(source)) OnT0ExchSourceInfoUpdate?.Invoke(source); }
-        public void QueryT0PosiSumInfo() { Load(T0PositionSumLoader, ReceiveT0PosiSumInfos); }
+        public void QueryT0PosiSumInfo() { Kept.Load(T0PositionSumLoader, ReceiveT0PosiSumInfos); }
         public void ReceiveT0PosiSumInfos(List<T0PositionInfo> received) { var kept = t0PositionSums.Keep(received); OnT0PosiSumInfoRecevied?.Invoke(kept); }
         public void UpdateT0PosiSumInfo(T0PositionInfo sum) { if (t0PositionSums.Keep(sum)) OnT0PosiSumInfoUpdate?.Invoke(sum); }
 
         // Mother orders (algorithm strategies)
 
         public List<MotherOrderModel> GeMotherOrderInfos() { return motherOrders.All(); }
-        public void QueryMotherOrderList() { Load(MotherOrderLoader, ReceiveMotherOrders); }
+        public void QueryMotherOrderList() { Kept.Load(MotherOrderLoader, ReceiveMotherOrders); }
         public void ReceiveMotherOrders(List<MotherOrderModel> received) { var kept = motherOrders.Keep(received); OnMotherOrderInfoQuery?.Invoke(kept); }
         public void AddMotherOrder(MotherOrderModel order) { if (motherOrders.Keep(order)) OnMotherOrderInfoAdd?.Invoke(order); }
         public void UpdateMotherOrder(MotherOrderModel order) { if (motherOrders.Keep(order)) OnMotherOrderInfoUpdate?.Invoke(order); }
