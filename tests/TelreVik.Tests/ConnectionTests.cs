@@ -17,32 +17,17 @@ namespace TelreVik.Tests
     /// trading-server stand-in started in process (or a listener that never answers).
     /// </summary>
     [Collection("Site configuration")]
-    public class ConnectionTests : IDisposable
+    public class ConnectionTests : SiteServerTest
     {
-        private readonly TradeServer.Server server = new TradeServer.Server();
-        private readonly string configPath = Path.GetTempFileName();
-        private readonly CConfigIAdapter config = new CConfigIAdapter();
-
         public ConnectionTests()
         {
-            server.Start(0);
             UseSite(server.Port);
             OperatorManager.Instance = new OperatorManager();
         }
 
-        public void Dispose()
-        {
-            config.Release();
-            config.UnInit();
-            server.Stop();
-            File.Delete(configPath);
-        }
-
         private void UseSite(int port)
         {
-            File.WriteAllText(configPath, "[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
-            Assert.Equal(0, config.Load(configPath));
-            Assert.Equal(0, config.Init());
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
         }
 
         /// <summary>

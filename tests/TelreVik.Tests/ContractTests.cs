@@ -18,27 +18,12 @@ namespace TelreVik.Tests
     /// its row back through the reply parser into the row model.
     /// </summary>
     [Collection("Site configuration")]
-    public class ContractTests : IDisposable
+    public class ContractTests : SiteServerTest
     {
-        private readonly TradeServer.Server server = new TradeServer.Server();
-        private readonly string configPath = Path.GetTempFileName();
-        private readonly CConfigIAdapter config = new CConfigIAdapter();
-
         public ContractTests()
         {
-            server.Start(0);
-            File.WriteAllText(configPath, "[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Assert.Equal(0, config.Load(configPath));
-            Assert.Equal(0, config.Init());
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
             OperatorManager.Instance = new OperatorManager();
-        }
-
-        public void Dispose()
-        {
-            config.Release();
-            config.UnInit();
-            server.Stop();
-            File.Delete(configPath);
         }
 
         private static Operator SignIn()

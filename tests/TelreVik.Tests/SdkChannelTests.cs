@@ -12,26 +12,11 @@ namespace TelreVik.Tests
     /// port with the site configuration pointing at it.
     /// </summary>
     [Collection("Site configuration")]
-    public class SdkChannelTests : IDisposable
+    public class SdkChannelTests : SiteServerTest
     {
-        private readonly TradeServer.Server server = new TradeServer.Server();
-        private readonly string configPath = Path.GetTempFileName();
-        private readonly CConfigIAdapter config = new CConfigIAdapter();
-
         public SdkChannelTests()
         {
-            server.Start(0);
-            File.WriteAllText(configPath, "[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n[hq]\r\nhqgroup=3\r\n");
-            Assert.Equal(0, config.Load(configPath));
-            Assert.Equal(0, config.Init());
-        }
-
-        public void Dispose()
-        {
-            config.Release();
-            config.UnInit();
-            server.Stop();
-            File.Delete(configPath);
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n[hq]\r\nhqgroup=3\r\n");
         }
 
         private static CConnectionIAdapter Connect()

@@ -20,27 +20,12 @@ namespace TelreVik.Tests
     /// loaded under Mono.)
     /// </summary>
     [Collection("Site configuration")]
-    public class StartTests : IDisposable
+    public class StartTests : SiteServerTest
     {
-        private readonly TradeServer.Server server = new TradeServer.Server();
-        private readonly string configPath = Path.GetTempFileName();
-        private readonly CConfigIAdapter config = new CConfigIAdapter();
-
         public StartTests()
         {
-            server.Start(0);
             // [futuhq] names a port where nothing listens.
-            File.WriteAllText(configPath, "[hq]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\nhqgroup=3\r\n[futuhq]\r\nIP=127.0.0.1\r\nport=1\r\n");
-            Assert.Equal(0, config.Load(configPath));
-            Assert.Equal(0, config.Init());
-        }
-
-        public void Dispose()
-        {
-            config.Release();
-            config.UnInit();
-            server.Stop();
-            File.Delete(configPath);
+            WriteSite("[hq]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\nhqgroup=3\r\n[futuhq]\r\nIP=127.0.0.1\r\nport=1\r\n");
         }
 
         [Fact]

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using LDsdkDefineEx;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The trading-server stand-in started in process on a free port, and the site configuration
+    /// that the tests of a class write for it; both are released after each test.
+    /// </summary>
+    public abstract class SiteServerTest : IDisposable
+    {
+        protected readonly TradeServer.Server server = new TradeServer.Server();
+        protected readonly string configPath = Path.GetTempFileName();
+        protected readonly CConfigIAdapter config = new CConfigIAdapter();
+
+        protected SiteServerTest()
+        {
+            server.Start(0);
+        }
+
+        /// <summary>Writes the site configuration and loads it as the program does.</summary>
+        protected void WriteSite(string ini)
+        {
+            File.WriteAllText(configPath, ini);
+            Assert.Equal(0, config.Load(configPath));
+            Assert.Equal(0, config.Init());
+        }
+
+        public void Dispose()
+        {
+            config.Release();
+            config.UnInit();
+            server.Stop();
+            File.Delete(configPath);
+        }
+    }
+}
