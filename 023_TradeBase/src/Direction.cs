@@ -8,52 +8,52 @@ namespace TradeBase
         /// <summary>
         /// 买入
         /// </summary>
-        public static readonly int BUY = 1;
+        public const int BUY = 1;
 
         /// <summary>
         /// 卖出
         /// </summary>
-        public static readonly int SELL = 2;
+        public const int SELL = 2;
 
         /// <summary>
         /// 目标仓位
         /// </summary>
-        public static readonly int TARGET = 3;
+        public const int TARGET = 3;
 
         /// <summary>
         /// 融资
         /// </summary>
-        public static readonly int RZRQBUY = 5;
+        public const int RZRQBUY = 5;
 
         /// <summary>
         /// 融券
         /// </summary>
-        public static readonly int RZRQSELL = 6;
+        public const int RZRQSELL = 6;
 
         /// <summary>
         /// 融资卖出
         /// </summary>
-        public static readonly int RZRQSELL_ZX = 24;
+        public const int RZRQSELL_ZX = 24;
 
         /// <summary>
         /// 沪港通卖出
         /// </summary>
-        public static readonly int HKHQSELL = 7;
+        public const int HKHQSELL = 7;
 
         /// <summary>
         /// 沪港通买入
         /// </summary>
-        public static readonly int HKHQBUY = 8;
+        public const int HKHQBUY = 8;
 
         /// <summary>
         /// 沪港通买入------做T中的买入
         /// </summary>
-        public static readonly int HKHQBUY_ZX = 25;
+        public const int HKHQBUY_ZX = 25;
 
         /// <summary>
         /// 港股融券卖出(平仓)
         /// </summary>
-        public static readonly int HKLGSELL = 31;
+        public const int HKLGSELL = 31;
 
     }
 
@@ -65,59 +65,59 @@ namespace TradeBase
         /// <summary>
         /// 买
         /// </summary>
-        public static readonly int BUY = 1;
+        public const int BUY = 1;
         
         /// <summary>
         /// 卖
         /// </summary>
-        public static readonly int SELL = 2;
+        public const int SELL = 2;
         
         /// <summary>
         /// 质押回购正回购
         /// </summary>
-        public static readonly int AntiRepo = 3;
+        public const int AntiRepo = 3;
         
         /// <summary>
         /// 质押回购逆回购
         /// </summary>
-        public static readonly int SellRepo = 4;
+        public const int SellRepo = 4;
 
         /// <summary>
         /// 融资买入
         /// </summary>
-        public static readonly int MarginBuy = 5;
+        public const int MarginBuy = 5;
 
         /// <summary>
         /// 融券卖出
         /// </summary>
-        public static readonly int MarginSell = 6;
+        public const int MarginSell = 6;
         
         /// <summary>
         /// 债券购回
         /// </summary>
-        public static readonly int BuyReturn = 8;
+        public const int BuyReturn = 8;
 
         /// <summary>
         /// 债券返售
         /// </summary>
-        public static readonly int SellReturn = 7;
+        public const int SellReturn = 7;
 
         /// <summary>
         /// 卖券信用组合还款
         /// </summary>
-        public static readonly int OrderDir11 = 11;
+        public const int OrderDir11 = 11;
         /// <summary>
         /// 卖券还款
         /// </summary>
-        public static readonly int OrderDir21 = 21;
+        public const int OrderDir21 = 21;
         /// <summary>
         /// 买券还回
         /// </summary>
-        public static readonly int OrderDir22 = 22;
+        public const int OrderDir22 = 22;
         /// <summary>
         /// 现金还款
         /// </summary>
-        public static readonly int OrderDir31 = 31;
+        public const int OrderDir31 = 31;
        
     }
 }

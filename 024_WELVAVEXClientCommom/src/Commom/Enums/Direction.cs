@@ -1,13 +1,15 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Enums
 {
-    public enum Direction
+    /// <summary>
+    /// An order's direction as the int the order screens compare their Dir with (as TradeBase's
+    /// Direction numbers it).
+    /// </summary>
+    public static class Direction
     {
-        BUY,
-        SELL,
-        TARGET,
+        public const int BUY = 1;
+        public const int SELL = 2;
+        public const int TARGET = 3;
     }
 }
