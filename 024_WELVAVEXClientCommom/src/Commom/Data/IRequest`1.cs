@@ -1,10 +1,11 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Data
 {
-    public partial class IRequest<T>
+    /// <summary>
+    /// A request (a ReqBaseDTO) whose reply CommServiceHelper hands back as T.
+    /// </summary>
+    public interface IRequest<T>
     {
     }
 }

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Commom.Data
     /// <summary>
     /// A request to the trading server (function id from the class name); its members are the body.
     /// </summary>
-    public partial class RequesttdsecuL_11_11 : global::WELVAVEX.Client.Contract.ReqBaseDTO
+    public partial class RequesttdsecuL_11_11 : global::WELVAVEX.Client.Contract.ReqBaseDTO, global::WELVAVEX.Client.Commom.Data.IRequest<global::WELVAVEX.Client.Commom.Data.ResponsetdsecuL_11_11>
     {
         public RequesttdsecuL_11_11(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
             : base(commonDTO)

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Contract.Mock
     /// <summary>
     /// A request to the trading server (function id from the class name); its members are the body.
     /// </summary>
-    public partial class RequesttdsecuL_3_70 : global::WELVAVEX.Client.Contract.ReqBaseDTO
+    public partial class RequesttdsecuL_3_70 : global::WELVAVEX.Client.Contract.ReqBaseDTO, global::WELVAVEX.Client.Commom.Data.IRequest<global::WELVAVEX.Client.Contract.Mock.ResponsetdsecuL_3_70>
     {
         public RequesttdsecuL_3_70(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
             : base(commonDTO)

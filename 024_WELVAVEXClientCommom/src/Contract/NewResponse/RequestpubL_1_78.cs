@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Contract.NewResponse
     /// <summary>
     /// A request to the trading server (function id from the class name); its members are the body.
     /// </summary>
-    public partial class RequestpubL_1_78 : global::WELVAVEX.Client.Contract.ReqBaseDTO
+    public partial class RequestpubL_1_78 : global::WELVAVEX.Client.Contract.ReqBaseDTO, global::WELVAVEX.Client.Commom.Data.IRequest<global::WELVAVEX.Client.Contract.NewResponse.ResponsepubL_1_78>
     {
         public RequestpubL_1_78(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
             : base(commonDTO)

@@ -8,6 +8,6 @@ namespace WELVAVEX.Client.Contract.NewResponse
     /// </summary>
     public partial class ResponsepubL_1_78 : global::WELVAVEX.Client.Contract.BaseResponse
     {
-        public dynamic DataList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_1_78Model> DataList { get; set; }
     }
 }

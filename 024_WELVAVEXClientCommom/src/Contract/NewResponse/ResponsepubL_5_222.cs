@@ -8,6 +8,6 @@ namespace WELVAVEX.Client.Contract.NewResponse
     /// </summary>
     public partial class ResponsepubL_5_222 : global::WELVAVEX.Client.Contract.BaseResponse
     {
-        public dynamic DataList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_5_222Model> DataList { get; set; }
     }
 }

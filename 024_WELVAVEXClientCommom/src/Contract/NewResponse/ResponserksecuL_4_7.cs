@@ -8,6 +8,6 @@ namespace WELVAVEX.Client.Contract.NewResponse
     /// </summary>
     public partial class ResponserksecuL_4_7 : global::WELVAVEX.Client.Contract.BaseResponse
     {
-        public dynamic DataList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.FuncrksecuL_4_7Model> DataList { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.DataCenter.Http
     /// <summary>
     /// A request to the trading server (function id from the class name); its members are the body.
     /// </summary>
-    public partial class RequesttdsecuL_3_83 : global::WELVAVEX.Client.Contract.ReqBaseDTO
+    public partial class RequesttdsecuL_3_83 : global::WELVAVEX.Client.Contract.ReqBaseDTO, global::WELVAVEX.Client.Commom.Data.IRequest<global::WELVAVEX.Client.DataCenter.Http.ResponsetdsecuL_3_83>
     {
         public RequesttdsecuL_3_83(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
             : base(commonDTO)
