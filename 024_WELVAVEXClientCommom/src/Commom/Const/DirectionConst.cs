@@ -6,8 +6,8 @@ namespace WELVAVEX.Client.Commom.Const
 {
     public partial class DirectionConst
     {
-        public static string NegativeDir { get; set; }
-        public static string PositiveDir { get; set; }
+        public static int[] NegativeDir { get; set; }
+        public static int[] PositiveDir { get; set; }
         public static int[] PositiveOMDir { get; set; }
         public static string PositiveOMDir_1 { get; set; }
         public static int[] SwitchExeDir { get; set; }
