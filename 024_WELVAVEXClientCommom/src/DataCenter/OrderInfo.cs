@@ -94,7 +94,7 @@ namespace WELVAVEX.Client.DataCenter
         public long VolumeRemain { get; set; }
         public long VolumeTotalOriginal { get; set; }
         public double VolumeTraded { get; set; }
-        public event global::System.Func<double, int, global::System.MidpointRounding, double> SingleParticipationRate;
+        public double SingleParticipationRate { get; set; }
         public void ComputeStrikePrice() { }
         public void DoCancel(global::System.Action<bool, object> receviedOrderCancel) { }
         public void DoDocOrder() { }

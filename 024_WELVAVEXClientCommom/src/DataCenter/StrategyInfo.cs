@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class StrategyInfo
     {
+        public StrategyInfo() { }
         public StrategyInfo(global::WELVAVEX.Client.DataCenter.MotherOrderModel d) { }
         public StrategyInfo(global::WELVAVEX.Client.DataCenter.Data.StrategyData d) { }
         public string AccoConcatInfo { get; set; }
@@ -65,7 +66,7 @@ namespace WELVAVEX.Client.DataCenter
         public double SubOrderQty { get; set; }
         public dynamic TargetExchNo { get; set; }
         public string TargetStrategyType { get; set; }
-        public event global::System.Func<char[], string> TargetStrategyParam;
+        public string TargetStrategyParam { get; set; }
         public void AddDoOrderLog() { }
         public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend) { }
         public void DoCancel(global::System.Action<bool, object> strategyInfoCancel) { }
