@@ -1,11 +1,13 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data.Basket;
+using WELVAVEX.Client.DataCenter.Helper;
 
-namespace WELVAVEX.Client.DataCenter.Data.Basket
+namespace WELVAVEX.Client.DataCenter.DC
 {
+    /// <summary>The baskets, kept under their id.</summary>
     public partial class BasketDC
     {
-        public static global::WELVAVEX.Client.DataCenter.Helper.DictionaryDataCollection<ulong, global::WELVAVEX.Client.DataCenter.Data.Basket.BasketData> Ins { get; set; }
+        public static DictionaryDataCollection<ulong, BasketData> Ins { get; set; } = new DictionaryDataCollection<ulong, BasketData>(b => b.Id);
     }
 }
