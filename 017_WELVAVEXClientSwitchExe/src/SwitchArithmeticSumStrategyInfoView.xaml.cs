@@ -4,7 +4,6 @@ using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.TradingInfo.OrderInfo.StrategyInfo;
 using Telerik.Windows.Controls;
 using System;
 using WELVAVEX.Client.Commom.EventArgs;
@@ -91,7 +90,7 @@ namespace WELVAVEX.Client.SwitchExe
         /// </summary>
         void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 // ParentRadPaneContainer is read when the event arrives, not cached, so it
                 // reflects the pane's current host.

@@ -4,7 +4,6 @@ using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.TradingInfo.OrderInfo.CommandExeStrategyInfo;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.LogManager;
 using WELVAVEX.Client.Util.Converters;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;

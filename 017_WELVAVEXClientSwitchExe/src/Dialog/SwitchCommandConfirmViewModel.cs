@@ -1,5 +1,4 @@
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.Util.LDTheme;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;

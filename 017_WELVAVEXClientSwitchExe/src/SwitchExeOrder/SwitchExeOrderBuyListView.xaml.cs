@@ -6,14 +6,12 @@ using System.Windows.Input;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using WELVAVEX.Client.TradingInfo.TradingInfoUtil;
-using WELVAVEX.Client.Util.Utils;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using TradeBase;
-using TradeBase.Util;
+using Direction = WELVAVEX.Client.Commom.Enums.Direction;
 
 namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
 {
@@ -69,12 +67,12 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
                     first = true;
                     // A basket buy view gives all width to the buy list, less a fixed 400, and
                     // hides the sell list.
-                    if (ClientType == (int)Commom.Enums.ClientType.BasketOrderBuy)
+                    if ((int)ClientType == (int)Commom.Enums.ClientType.BasketOrderBuy)
                     {
                         newViewModel.BuyWidth = ExGrid.ActualWidth-400;
                         newViewModel.SellWidth = 0;
                     }
-                    else if (ClientType == (int)Commom.Enums.ClientType.BasketOrderSell)
+                    else if ((int)ClientType == (int)Commom.Enums.ClientType.BasketOrderSell)
                     {
                         newViewModel.SellWidth = ExGrid.ActualWidth - 400;
                         newViewModel.BuyWidth = 0;

@@ -37,7 +37,7 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
             ConfigType fatherConfig = ConfigType.OrderDataGridFatherConfigType;
             string[] operWaylist = OrderOperKindConstType.SwithOrderView;
 
-            if (ClientType == (int)Commom.Enums.ClientType.SwitchExeBasketOrderBuy)
+            if ((int)ClientType == (int)Commom.Enums.ClientType.SwitchExeBasketOrderBuy)
             {
                 clientType = Commom.Enums.ClientType.SwitchExeBasketOrderBuy;
                 config = ConfigType.SwitchExeBasketBuyOrderzDataGrid;
@@ -45,7 +45,7 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
                 operWaylist = OrderOperKindConstType.BasketBuyOrderView;
             }
 
-            else if (ClientType == (int)Commom.Enums.ClientType.SwitchExeBasketOrderSell)
+            else if ((int)ClientType == (int)Commom.Enums.ClientType.SwitchExeBasketOrderSell)
             {
                 clientType = Commom.Enums.ClientType.SwitchExeBasketOrderSell;
                 config = ConfigType.SwitchExeBasketSellOrderzDataGrid;

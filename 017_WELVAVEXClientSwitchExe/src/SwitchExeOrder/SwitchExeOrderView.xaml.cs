@@ -53,12 +53,12 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
             _newViewModel = new LDSwitchOrderViewModel((ClientType)this.ClientType);
             // Repurchase windows only buy and command-sale windows only sell, so the opposite
             // price panel and the direction buttons are hidden.
-            if (this.ClientType==(int) ClientType.ClientREPURCHASEORDER_NEW_WINDOW)
+            if ((int)this.ClientType==(int) ClientType.ClientREPURCHASEORDER_NEW_WINDOW)
             {
                 this.PanelSellPrice.Visibility = Visibility.Collapsed;
                 this.PanelDirBtn.Visibility = Visibility.Collapsed;
             }
-            else if (this.ClientType== (int)ClientType.ClientCOMMANDSALE_NEW_WINDOW)
+            else if ((int)this.ClientType== (int)ClientType.ClientCOMMANDSALE_NEW_WINDOW)
             {
                 this.PanelBuyPrice.Visibility = Visibility.Collapsed;
                 this.PanelDirBtn.Visibility = Visibility.Collapsed;

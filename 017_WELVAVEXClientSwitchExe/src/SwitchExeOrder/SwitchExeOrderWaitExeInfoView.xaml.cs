@@ -3,9 +3,7 @@ using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.GridViewPlugin;
-using WELVAVEX.Client.TradingInfo.Views;
 using WELVAVEX.ClientPlugin;
-using log4net.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using System;
@@ -41,13 +39,13 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
             ConfigType configType = ConfigType.NewWaitSaleGridview;
             ConfigType fatherType = ConfigType.NewSaleModuleGridview;
             string[] operTypes = OrderOperKindConstType.SwithOrderView;
-            if (this.ClientType == (int)ClientType.ClientREPURCHASEORDER_NEW_WINDOW)
+            if ((int)this.ClientType == (int)ClientType.ClientREPURCHASEORDER_NEW_WINDOW)
             {
                 type = ClientType.ClientREPURCHASEORDER_NEW_WINDOW;
                 configType = ConfigType.NewWaitBuyGridview;
                 fatherType = ConfigType.NewBuyModuleGridview;
                 operTypes = OrderOperKindConstType.BasketBuyOrderView;
-            }else if(this.ClientType == (int)ClientType.ClientCOMMANDSALE_NEW_WINDOW)
+            }else if((int)this.ClientType == (int)ClientType.ClientCOMMANDSALE_NEW_WINDOW)
             {
                 type = ClientType.ClientCOMMANDSALE_NEW_WINDOW;
                 configType = ConfigType.NewWaitComSaleGridview;
@@ -87,7 +85,7 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
         /// </summary>
         private void Getfocus(ChangeTab obj)
         {
-            if (obj.ClieneType == this.ClientType)
+            if (obj.ClieneType == (int)this.ClientType)
             {
                 // Assumes the plugin is hosted in a pane; a null container would throw here.
                 var parent = base.ParentRadPaneContainer;
