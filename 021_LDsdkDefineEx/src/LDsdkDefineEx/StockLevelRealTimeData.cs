@@ -35,6 +35,8 @@ public class StockLevelRealTimeData
     public uint SellCount4;
     /// <summary>1 when the stock is suspended from trading.</summary>
     public int StopFlag;
+    /// <summary>The stock's lot size: the shares of one hand, the step of an order's quantity.</summary>
+    public int HandNum;
     /// <summary>
     /// Traded volume so far; unchanged between two quotes means nothing was traded.
     /// </summary>

@@ -4,8 +4,10 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter
 {
-    public partial class StockPositionInfo
+    public partial class StockPositionInfo : global::System.ComponentModel.INotifyPropertyChanged
     {
+        public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         public StockPositionInfo() { }
         public StockPositionInfo(object tempitem) { }
         public StockPositionInfo(object data, bool displayPinYin) { }
@@ -63,8 +65,22 @@ namespace WELVAVEX.Client.DataCenter
         public void CalculateHoldPandlHK() { }
         public void NewCalculateHoldPandl() { }
         public void NewUpdateHolding() { }
-        public void OnPropertyChanged(string arg0) { }
-        public void SetProperty(ref object buyStockCode, object arg1) { }
+        public void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new global::System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>Stores the value and raises PropertyChanged when it differs; true when it changed.</summary>
+        public bool SetProperty<T>(ref T storage, T value, [global::System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+            {
+                return false;
+            }
+            storage = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
         public void Update(global::WELVAVEX.Client.DataCenter.StockPositionInfoModel position) { }
         public void UpdateHolding() { }
         public void CalcTodayPandl() { }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +12,7 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic AssetAccoName { get; set; }
         public dynamic combo_code { get; set; }
         public int comm_batch_no { get; set; }
-        public int comm_id { get; set; }
+        public ulong comm_id { get; set; }
         public dynamic comm_opor { get; set; }
         public object contrc_code { get; set; }
         public int contrc_dir { get; set; }
@@ -30,8 +29,8 @@ namespace WELVAVEX.Client.TradingInfo
         public string OrderMsg { get; set; }
         public double OrderPrice { get; set; }
         public double OrderPriceMinUnit { get; set; }
-        public int OrderPriceOffset { get; set; }
-        public dynamic OrderPriceTypeInfos { get; set; }
+        public double OrderPriceOffset { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.DC.PreParamModel> OrderPriceTypeInfos { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.DC.PreParamModel>();
         public long OrderVolume { get; set; }
         public dynamic OStrategyPriceType { get; set; }
         public dynamic pd_no { get; set; }
@@ -39,7 +38,7 @@ namespace WELVAVEX.Client.TradingInfo
         public ulong pre_batch_no { get; set; }
         public int price_type { get; set; }
         public dynamic Product_Name { get; set; }
-        public dynamic SelectedOrderPriceType { get; set; }
+        public global::WELVAVEX.Client.DataCenter.DC.PreParamModel SelectedOrderPriceType { get; set; }
         public int SendId { get; set; }
         public dynamic StockCode { get; set; }
         public dynamic StockName { get; set; }

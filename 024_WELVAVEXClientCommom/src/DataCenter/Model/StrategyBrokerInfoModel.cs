@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -9,11 +8,13 @@ namespace WELVAVEX.Client.DataCenter.Model
         public StrategyBrokerInfoModel(global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model item) { }
         public StrategyBrokerInfoModel(global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model item, global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.Commom.Data.FuncpubL_3_323Model> allowInfo) { }
         public StrategyBrokerInfoModel() { }
-        public dynamic allow_types { get; set; }
+        /// <summary>Per exchange number, the security types the broker's strategy takes.</summary>
+        public global::System.Collections.Generic.List<global::System.Collections.Generic.Dictionary<int, string>> allow_types { get; set; } = new global::System.Collections.Generic.List<global::System.Collections.Generic.Dictionary<int, string>>();
+        public string logo_path { get; set; }
         public string strategy_co_name { get; set; }
         public int strategy_co_no { get; set; }
         public string strategy_exec_broker { get; set; }
-        public object strategy_exec_kind { get; set; }
+        public int strategy_exec_kind { get; set; }
         public string strategy_name { get; set; }
     }
 }
