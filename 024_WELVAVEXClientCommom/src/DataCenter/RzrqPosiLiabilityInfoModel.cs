@@ -27,5 +27,9 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic return_interest_amt { get; set; }
         public dynamic stock_code { get; set; }
         public dynamic stock_code_no { get; set; }
+        public double fina_comm_can_return { get; set; }
+        public double fina_order_can_return { get; set; }
+        public double loan_return_comm_qty { get; set; }
+        public double loan_return_order_qty { get; set; }
     }
 }
