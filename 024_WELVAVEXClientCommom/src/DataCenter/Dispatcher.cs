@@ -90,5 +90,10 @@ namespace WELVAVEX.Client.DataCenter
         {
             BeginInvoke(action);
         }
+
+        public static void InvokeAsync(Action action, string name)
+        {
+            BeginInvoke(action);
+        }
     }
 }

@@ -7,5 +7,6 @@ namespace WELVAVEX.Client.DataCenter.DC
     public partial class ProductAssetChangeData
     {
         public int ProductChangeItem { get; set; }
+        public int ProductNo { get; set; }
     }
 }
