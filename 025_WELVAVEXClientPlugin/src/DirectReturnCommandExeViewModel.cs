@@ -9,7 +9,7 @@ namespace WELVAVEX.ClientPlugin
         public int CommandDir { get; set; }
         public bool isclear { get; set; }
         public bool IsLockQtyType { get; set; }
-        public object StockCommandInfos { get; set; }
+        public global::System.Collections.IEnumerable StockCommandInfos { get; set; }
         public void Init() { }
         public void UnInit() { }
     }

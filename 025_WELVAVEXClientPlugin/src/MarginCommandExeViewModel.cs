@@ -6,7 +6,9 @@ namespace WELVAVEX.ClientPlugin
 {
     public partial class MarginCommandExeViewModel
     {
-        public dynamic ControlFocusEvent { get; set; }
+        public delegate void ControlFocusHandler(string controlName);
+        public event ControlFocusHandler ControlFocusEvent;
+        public int Dir { get; set; }
         public bool IsLockQtyType { get; set; }
         public double Price { get; set; }
         public dynamic QtyTypeInfo { get; set; }

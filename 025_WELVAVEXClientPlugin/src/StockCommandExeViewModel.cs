@@ -6,6 +6,7 @@ namespace WELVAVEX.ClientPlugin
 {
     public partial class StockCommandExeViewModel
     {
+        public int Dir { get; set; }
         public bool IsLockQtyType { get; set; }
         public double Price { get; set; }
         public dynamic QtyTypeInfo { get; set; }

@@ -75,6 +75,11 @@ namespace WELVAVEX.ClientPlugin
             this.Invoke(action);
         }
 
+        public void Invoke(Action action, DispatcherPriority priority)
+        {
+            this.Invoke(action);
+        }
+
         /// <summary>
         /// Queues the action to the view model's thread without waiting (runs it at once where there
         /// is no such thread).

@@ -8,6 +8,8 @@ namespace WELVAVEX.Client.TradingInfo
     {
         public dynamic Asset_Acco_No { get; set; }
         public dynamic CombOffsetFlag { get; set; }
+        public int Direction { get; set; }
+        public double LimitPrice { get; set; }
         public dynamic comm_id { get; set; }
         public string ContrcCode { get; set; }
         public string ContrcName { get; set; }

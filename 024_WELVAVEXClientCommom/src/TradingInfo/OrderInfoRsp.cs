@@ -51,7 +51,7 @@ namespace WELVAVEX.Client.TradingInfo
         public int SendID { get; set; }
         public dynamic SplitPriceType { get; set; }
         public object StockAccount { get; set; }
-        public object StockCode { get; set; }
+        public string StockCode { get; set; }
         public int StockCodeNo { get; set; }
         public string StockName { get; set; }
         public string Str_Temp { get; set; }
