@@ -28,5 +28,16 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic StrikeReleasQty { get; set; }
         public dynamic TodayCostAmt { get; set; }
         public dynamic GetCode() { return default; }
+
+        /// <summary>The position's key in PosiDC.StockPosi: its account's product, asset account and exchange group, code and invest type.</summary>
+        public global::WELVAVEX.Client.DataCenter.Data.Key.StockPosiKey Key
+        {
+            get
+            {
+                return Account == null
+                    ? new global::WELVAVEX.Client.DataCenter.Data.Key.StockPosiKey(0, 0, 0, codeNo, InvestType)
+                    : new global::WELVAVEX.Client.DataCenter.Data.Key.StockPosiKey((int)Account.Product.No, (int)Account.AssetAccount.No, (int)Account.ExchGroup.No, codeNo, InvestType);
+            }
+        }
     }
 }
