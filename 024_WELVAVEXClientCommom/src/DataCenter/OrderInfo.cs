@@ -98,6 +98,9 @@ namespace WELVAVEX.Client.DataCenter
         public void ComputeStrikePrice() { }
         public void DoCancel(global::System.Action<bool, object> receviedOrderCancel) { }
         public void DoDocOrder() { }
+        public string RiskRuleAction { get; set; }
+        public string CompliRulesRemark { get; set; }
+        public bool HasError { get; set; }
         public void DoOrder(global::System.Action<bool, object> afterSend) { }
         public void DoUpdateDocCommand() { }
         public void Update(object order, bool IsSelected) { }

@@ -167,6 +167,10 @@ namespace WELVAVEX.Client.DataCenter
         public string Strategy_Exe_Broker { get; set; }
         public dynamic StrategyOrderType { get; set; }
         public dynamic StrategyParticipationRate { get; set; }
+        public double MinAmt { get; set; }
+        public double MaxAmt { get; set; }
+        public int TargetDisplayQty { get; set; }
+        public double ParticipationRate { get; set; }
         public int TargetType { get; set; }
         public dynamic TradingStyleInfo { get; set; }
     }

@@ -71,6 +71,9 @@ namespace WELVAVEX.Client.DataCenter
         public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend) { }
         public void DoCancel(global::System.Action<bool, object> strategyInfoCancel) { }
         public void DoDocStrategySync() { }
+        public void DoDocStrategy() { }
+        public string RiskRuleAction { get; set; }
+        public string CompliRulesRemark { get; set; }
         public void DoOrder(global::System.Action<bool, object> afterOrder) { }
         public void DoUpdateDocCommand() { }
     }

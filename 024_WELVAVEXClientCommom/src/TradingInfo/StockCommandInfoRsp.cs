@@ -34,6 +34,9 @@ namespace WELVAVEX.Client.TradingInfo
         public string target_strategy_type { get; set; }
         public void DoCommand(object arg0) { }
         public bool DoDocCommandSync() { return default; }
+        public void DoDocCommand() { }
+        public string CompliRulesRemark { get; set; }
+        public bool HasError { get; set; }
         public void DoUpdateDocCommand() { }
     }
 }

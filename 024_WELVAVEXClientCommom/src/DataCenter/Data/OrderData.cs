@@ -25,5 +25,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int ProductNo { get; set; }
         public string Status { get; set; }
         public ulong StrategyId { get; set; }
+        public string StockCode { get; set; }
+        public int ExchNo { get; set; }
     }
 }

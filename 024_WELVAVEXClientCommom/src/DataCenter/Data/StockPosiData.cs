@@ -28,6 +28,13 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic StrikeReleasQty { get; set; }
         public dynamic TodayCostAmt { get; set; }
         public dynamic GetCode() { return default; }
+        public double BeginHoldQty { get; set; }
+
+        /// <summary>The position's account (Account).</summary>
+        public global::WELVAVEX.Client.DataCenter.Data.AccountData GetAccount()
+        {
+            return Account;
+        }
 
         /// <summary>The position's key in PosiDC.StockPosi: its account's product, asset account and exchange group, code and invest type.</summary>
         public global::WELVAVEX.Client.DataCenter.Data.Key.StockPosiKey Key

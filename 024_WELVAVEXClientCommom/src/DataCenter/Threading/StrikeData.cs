@@ -20,5 +20,7 @@ namespace WELVAVEX.Client.DataCenter.Threading
         public dynamic ProductNo { get; set; }
         public int RecordValidFlag { get; set; }
         public dynamic StrikeId { get; set; }
+        public double ExecutionAmt { get; set; }
+        public double AllFare { get; set; }
     }
 }
