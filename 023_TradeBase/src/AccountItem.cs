@@ -26,6 +26,14 @@ namespace TradeBase
     /// </summary>
     public class AccountItem : BaseTradeModel
     {
+        // The command's times and third-party account as the row takes them from its command
+        // record (Update): accepted, completed, commanded, entered.
+        public object dAcceptorgtime { get; set; }
+        public object dComporgtime { get; set; }
+        public string dCommtime { get; set; }
+        public string dInputtime { get; set; }
+        public object ThirdAccInfo { get; set; }
+
         #region 交易费用相关了
 
         /// <summary>

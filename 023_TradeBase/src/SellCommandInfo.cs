@@ -107,7 +107,7 @@ namespace TradeBase
             {
                 this.SetProperty(ref this._Exchange_no, value, "Exchange_no");
                 // Keeps the display name in step with the code through the "exch_no" dictionary.
-                this.Exchange_name = WELVAVEX.Client.Util.Converters.DictSubEntryConverter.GetDictByFiled("exch_no", value.ToString());
+                this.Exchange_name = WELVAVEX.Client.DataCenter.DictSubEntryConverter.GetDictByFiled("exch_no", value.ToString());
             }
         }
 

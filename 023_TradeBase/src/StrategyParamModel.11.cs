@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
 
 namespace TradeBase
 {

@@ -54,7 +54,7 @@ namespace TradeBase
                 StockCode = order.StockCode,
                 StockName = order.StockName,
                 ExchangeNo = order.Exchange_no,
-                ExchangeName = WELVAVEX.Client.Util.Converters.DictSubEntryConverter.GetDictByFiled("exch_no", order.Exchange_no.ToString()),
+                ExchangeName = WELVAVEX.Client.DataCenter.DictSubEntryConverter.GetDictByFiled("exch_no", order.Exchange_no.ToString()),
                 Dir = order.Direction,
                 CommandId = order.Command_id,
                 CommandBatchNo = order.Command_Batch_no,
