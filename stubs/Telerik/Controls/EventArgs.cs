@@ -11,6 +11,9 @@ namespace Telerik.Windows
     public class RadRoutedEventArgs : RoutedEventArgs
     {
     }
+
+    /// <summary>The handler of these controls' routed events (a menu item's Click).</summary>
+    public delegate void RadRoutedEventHandler(object sender, RadRoutedEventArgs e);
 }
 
 namespace Telerik.Windows.Controls

@@ -43,9 +43,25 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class RadMenuItem : MenuItem
     {
+        /// <summary>Raised (as RadRoutedEventArgs) when the item is clicked.</summary>
+        public static new readonly RoutedEvent ClickEvent =
+            EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadMenuItem));
+
         static RadMenuItem()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(RadMenuItem), new FrameworkPropertyMetadata(typeof(MenuItem)));
+        }
+
+        public new event RadRoutedEventHandler Click
+        {
+            add { AddHandler(ClickEvent, value); }
+            remove { RemoveHandler(ClickEvent, value); }
+        }
+
+        protected override void OnClick()
+        {
+            base.OnClick();
+            RaiseEvent(new RadRoutedEventArgs { RoutedEvent = ClickEvent, Source = this });
         }
     }
 }

@@ -1,10 +1,15 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace WELVAVEX.Client.Contract.Symbol
 {
-    public partial class BaseTradeInfo
+    /// <summary>
+    /// A trading row's account and code fields (product, asset account, exchange group, code), with
+    /// the property-change notice the rows raise.
+    /// </summary>
+    public partial class BaseTradeInfo : INotifyPropertyChanged
     {
         public object AssetAccoName { get; set; }
         public int AssetAccoNo { get; set; }
@@ -17,11 +22,28 @@ namespace WELVAVEX.Client.Contract.Symbol
         public int ExchGroupNo { get; set; }
         public double Price { get; set; }
         public object ProductName { get; set; }
-        public string ProductNo { get; set; }
+        public int ProductNo { get; set; }
         public int SendId { get; set; }
         public object StockCode { get; set; }
         public dynamic StockName { get; set; }
-        public void OnPropertyChanged(string arg0) { }
-        public bool SetProperty(ref object reMarkInfo, object arg1, string arg2) { return default; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>Stores the value and raises PropertyChanged when it differs; true when it changed.</summary>
+        public bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+            {
+                return false;
+            }
+            storage = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
     }
 }

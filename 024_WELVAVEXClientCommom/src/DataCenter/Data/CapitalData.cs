@@ -10,6 +10,8 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic Available { get; set; }
         public double AvailableCommand { get; set; }
         public double BeginAmt { get; set; }
+        public double BeginAvailable { get; set; }
+        public double BeginAvailableCommand { get; set; }
         public dynamic HkAvailable { get; set; }
         public double HkAvailableCommand { get; set; }
         public dynamic GetAccount() { return default; }

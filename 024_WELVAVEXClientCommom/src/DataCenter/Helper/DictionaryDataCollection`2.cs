@@ -1,12 +1,15 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.DataCenter.Helper
 {
-    public partial class DictionaryDataCollection<T1, T2>
+    /// <summary>A data center's records kept under their key (T1): the position stores of PosiDC.</summary>
+    public partial class DictionaryDataCollection<T1, T2> : KeyedDC<T1, T2> where T2 : class
     {
-        public dynamic AllData() { return default; }
-        public void Refresh() { }
+        public DictionaryDataCollection(Func<T2, T1> keyOf)
+            : base(keyOf)
+        {
+        }
     }
 }
