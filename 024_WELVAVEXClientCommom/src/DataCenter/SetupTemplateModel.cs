@@ -171,6 +171,7 @@ namespace WELVAVEX.Client.DataCenter
         public double MaxAmt { get; set; }
         public int TargetDisplayQty { get; set; }
         public double ParticipationRate { get; set; }
+        public int TorrorenTradingStyleInfo { get; set; }
         public int TargetType { get; set; }
         public dynamic TradingStyleInfo { get; set; }
     }

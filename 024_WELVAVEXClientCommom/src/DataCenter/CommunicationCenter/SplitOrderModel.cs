@@ -28,6 +28,7 @@ namespace WELVAVEX.Client.DataCenter.CommunicationCenter
         public dynamic StockCode { get; set; }
         public dynamic StockCodeNo { get; set; }
         public dynamic StockName { get; set; }
-        public int TotalSplitOrderQty { get; set; }
+        public long TotalSplitOrderQty { get; set; }
+        public int Dir { get; set; }
     }
 }
