@@ -19,7 +19,7 @@ namespace WELVAVEX.Client.CommandOrder
     public partial class CommandExeAccountListView : PluginBase
     {
         #region Fields
-        TradeBase.BaseInfo.CommandExeAccountListViewModel LDViewModel;
+        global::TradeBase.BaseInfo.CommandExeAccountListViewModel LDViewModel;
         #endregion
 
         /// <summary>

@@ -16,13 +16,9 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using TradeBase.BaseInfo;
 using WELVAVEX.Client.Commom.LogHelper;
 using System.Windows.Threading;
-using WELVAVEX.Client.DataCenter.StaticStockInfoData;
-using WELVAVEX.Client.DataCenter.StaticInfo;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.EventArgs;
-using TraderTableInfo;
-using WELVAVEX.Client.CommandOrder.QueryData;
 using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.CommandOrder

@@ -7,6 +7,7 @@ using Telerik.Windows.Controls;
 using WELVAVEX.Client.SetParamDlg;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using System.Threading;
@@ -467,7 +468,7 @@ namespace WELVAVEX.Client.CommandOrder
                 orderinfo.StockName = m.StockName;
                 orderinfo.OperatorID = m.OperatorID;
                 orderinfo.Batch_no = batch_no;
-                orderinfo.Command_id = m.Command_id;
+                orderinfo.Command_id = (long)m.Command_id;
                 orderinfo.Command_Batch_no = (int)m.Batch_no;
                 orderinfo.comm_operator = m.Command_operator;
                 // A fresh generated ID tags each order, so a later reply can be matched back to

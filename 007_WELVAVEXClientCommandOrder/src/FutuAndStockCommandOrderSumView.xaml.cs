@@ -1,5 +1,3 @@
-using WELVAVEX.Client.Contract.Command;
-using WELVAVEX.Client.TradingInfo.TradeEntity;
 using System.ComponentModel.Composition;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;

@@ -15,9 +15,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
-using WELVAVEX.Client.Contract.Trading_153;
-using WELVAVEX.Client.Contract.DataCenter_125;
-using WELVAVEX.Client.Contract.EntityDB._153;
 using System.Windows.Data;
 using WELVAVEX.Client.Util;
 

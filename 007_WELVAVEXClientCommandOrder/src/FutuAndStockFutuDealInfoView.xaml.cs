@@ -2,7 +2,6 @@ using WELVAVEX.Client.Common;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.PanKou;
-using WELVAVEX.Client.Util.Windows;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Windows;

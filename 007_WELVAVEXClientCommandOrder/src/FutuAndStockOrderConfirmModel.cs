@@ -1,3 +1,4 @@
+using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Util.Converters;
 using Microsoft.Practices.Prism.Mvvm;
 

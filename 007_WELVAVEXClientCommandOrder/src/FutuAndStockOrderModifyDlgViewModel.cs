@@ -15,7 +15,7 @@ using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Controls;
-using TradeBase.SpotTraders.SpotOrder.ViewModel;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.CommandOrder
 {

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.ClientBasicInfoManagement;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;

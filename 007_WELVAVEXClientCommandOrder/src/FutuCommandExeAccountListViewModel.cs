@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.TemplateHandler;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -7,9 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using WELVAVEX.Client.CommandOrder;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Contract.DataCenter;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.TemplateHandler;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.CommandOrder

@@ -236,7 +236,7 @@ namespace WELVAVEX.Client.CommandOrder
             mulviewmodel.OrderQty = totalOrderQty.ToString();
             mulviewmodel.OrderAmt = totalOrderAmt.ToString();
             mulviewmodel.ShowCommandInfoRsps(riskcalclist, 0, 0, 0, 2, false, false);//快速下单试算
-            bool? dlgResult = base.ShowDialog<TradeBase.MultiRiskCalcView>(mulviewmodel);//交易风控多账户试算弹窗
+            bool? dlgResult = base.ShowDialog<global::TradeBase.MultiRiskCalcView>(mulviewmodel);//交易风控多账户试算弹窗
             // fromrisk is set here but is not read anywhere in this class.
             if (dlgResult == true)
             {
@@ -1406,7 +1406,7 @@ namespace WELVAVEX.Client.CommandOrder
             this.DirContent = "买入";
             EventAggregator.GetEvent<PubSubEvent<SelectFutuCommandSumEventArg>>().Subscribe(ReceiveCommandSumInfoByArgs);
             //交易窗口指令汇总取参数带入
-            EventAggregator.GetEvent<PubSubEvent<WELVAVEX.Client.Commom.EventArgs.SelectFutuCommandSumExeArg>>().Subscribe(ExeCommandInputInfoByArgs);
+            EventAggregator.GetEvent<PubSubEvent<SelectFutuCommandSumExeArg>>().Subscribe(ExeCommandInputInfoByArgs);
             BtnBuyForeGround = (SolidColorBrush)Application.Current.FindResource("BuyButton.Static.Foreground");
             BtnBuyBackGround = (LinearGradientBrush)Application.Current.FindResource("BuyButton.Static.Background");
 
@@ -1414,7 +1414,7 @@ namespace WELVAVEX.Client.CommandOrder
             BtnSellBackGround = (LinearGradientBrush)Application.Current.FindResource("SellButton.Static.Background");
 
 
-            QtyTypeInfos = new ObservableCollection<WELVAVEX.Client.Commom.Model.OrderQtyTypeInfo>();
+            QtyTypeInfos = new ObservableCollection<OrderQtyTypeInfo>();
             GetSetParamValue();
 
             // The lists are filled on the dispatcher. Setting the defaults fires the AllotTypeInfo

@@ -4,6 +4,7 @@ using System.Linq;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.EventArgs;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Telerik.Windows.Controls.GridView;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.DataCenter;

@@ -10,12 +10,7 @@ using LDsdkDefineEx;
 
 using _DataToNoMap = WELVAVEX.Client.DataCenter.DataToNoMap;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.ClientBasicInfoManagement;
-using WELVAVEX.Client.ClientBasicInfoManagementView.Switch;
-using WELVAVEX.Client.CommandOrderView.GridViewComparer;
 using Telerik.Windows;
-using WELVAVEX.CTP_V6v3v15;
-using WELVAVEX.Client.ClientBasicInfoManagementView;
 using WELVAVEX.Client.SetParamDlg;
 using System.Windows;
 

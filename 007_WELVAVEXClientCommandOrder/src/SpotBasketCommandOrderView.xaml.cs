@@ -1,9 +1,6 @@
 using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
-using WELVAVEX.Client.CommandOrder.Model;
-using Telerik.Windows.Controls.Data;
-using WELVAVEX.Client.TradingInfo.Model;
 using System.Windows;
 
 namespace WELVAVEX.Client.CommandOrder

@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Contract.ModelWpf;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.MessageManager;

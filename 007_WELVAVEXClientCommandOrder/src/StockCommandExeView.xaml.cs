@@ -7,8 +7,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
 using System.ComponentModel.Composition;
-using WELVAVEX.Client.Business.CommandTrading;
-using WELVAVEX.Client.Business.CommandTrading.Models;
 using WELVAVEX.ClientPlugin;
 using TradeBase;
 using WELVAVEX.Client.DataCenter;
