@@ -33,7 +33,7 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic LimitPriceStr { get; set; }
         public double MaxPrice { get; set; }
         public double MinPrice { get; set; }
-        public long MinUnit { get; set; }
+        public int MinUnit { get; set; }
         public bool NeedSend { get; set; }
         public dynamic Operator_no { get; set; }
         public int OperatorID { get; set; }

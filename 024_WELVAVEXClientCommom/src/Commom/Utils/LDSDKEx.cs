@@ -7,5 +7,10 @@ namespace WELVAVEX.Client.Commom.Utils
     public partial class LDSDKEx
     {
         public static dynamic EnumStockType { get; set; }
+
+        public enum EnumInvestType
+        {
+            University = 1,
+        }
     }
 }
