@@ -27,7 +27,7 @@ namespace WELVAVEX.Client.TradingInfo
         public string Product_Name { get; set; }
         public int Product_No { get; set; }
         public string RiskDetailMsg { get; set; }
-        public dynamic RiskList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.FuncrksecuL_4_7Model> RiskList { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.FuncrksecuL_4_7Model>();
         public string RiskStatus { get; set; }
         public string StockAccount { get; set; }
         public string StockCode { get; set; }

@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.Commom.Data
 {
     public partial class CommonData
     {
-        public static dynamic LDPassivePriceTypes { get; set; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Model.CommonDataItem> LDPassivePriceTypes { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.Commom.Model.CommonDataItem>();
     }
 }

@@ -10,5 +10,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public ulong compli_trig_id { get; set; }
         public string remark_info { get; set; }
         public string risk_rule_action { get; set; }
+        public string compli_rules_remark { get; set; }
+        public bool risk_release { get; set; }
     }
 }
