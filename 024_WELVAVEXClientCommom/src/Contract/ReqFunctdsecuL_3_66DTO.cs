@@ -23,7 +23,7 @@ namespace WELVAVEX.Client.Contract
         public dynamic comm_end_date { get; set; }
         public int comm_end_time { get; set; }
         public int comm_executor { get; set; }
-        public int comm_limit_price { get; set; }
+        public double comm_limit_price { get; set; }
         public string comm_oper_way { get; set; }
         public double comm_qty { get; set; }
         public dynamic comm_remark_info { get; set; }

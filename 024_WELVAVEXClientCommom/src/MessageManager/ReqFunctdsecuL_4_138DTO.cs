@@ -22,7 +22,7 @@ namespace WELVAVEX.Client.MessageManager
         public int order_dir { get; set; }
         public string order_oper_way { get; set; }
         public double order_price { get; set; }
-        public long order_qty { get; set; }
+        public double order_qty { get; set; }
         public int price_type { get; set; }
         public string stock_code { get; set; }
     }

@@ -18,7 +18,7 @@ namespace WELVAVEX.Client.TradingInfo
         public int Command_dir { get; set; }
         public dynamic Command_end_date { get; set; }
         public int Command_end_time { get; set; }
-        public int Command_Id { get; set; }
+        public ulong Command_Id { get; set; }
         public double Command_qty { get; set; }
         public string CommandMsg { get; set; }
         public string Exch_group_name { get; set; }
