@@ -26,6 +26,7 @@ using System.Linq;
 using System.Windows;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter.Threading;
+using WELVAVEX.Client.DataCenter.Global;
 using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
@@ -1911,7 +1912,7 @@ namespace TradeBase
                                 //试算用的临时字段
                                 commanpro.Str_Temp = index.ToString();
 
-                                totalOrderQty += commanpro.Command_qty;
+                                totalOrderQty += (long)commanpro.Command_qty;
 
                                 list.Add(commanpro);
                                 try

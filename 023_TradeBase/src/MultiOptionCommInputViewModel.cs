@@ -23,6 +23,7 @@ using Telerik.Windows.Controls.GridView;
 using TradeBase.Dialogs;
 using TradeBase.Option.Model;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using PubSubAggregator = WELVAVEX.Client.DataCenter.PubSubAggregator;
 
 namespace TradeBase
 {
@@ -179,14 +180,14 @@ namespace TradeBase
 
         protected override void Subscribe()
         {
-            _eventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Subscribe(ForceToSave);
-            _eventAggregator.GetEvent<PubSubEvent<SysParamAccountSetArg>>().Subscribe(OnAccountSetChanged);
+            EventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Subscribe(ForceToSave);
+            EventAggregator.GetEvent<PubSubEvent<SysParamAccountSetArg>>().Subscribe(OnAccountSetChanged);
         }
 
         protected override void UnSubscribe()
         {
-            _eventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Unsubscribe(ForceToSave);
-            _eventAggregator.GetEvent<PubSubEvent<SysParamAccountSetArg>>().Unsubscribe(OnAccountSetChanged);
+            EventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Unsubscribe(ForceToSave);
+            EventAggregator.GetEvent<PubSubEvent<SysParamAccountSetArg>>().Unsubscribe(OnAccountSetChanged);
         }
 
         #endregion
@@ -225,7 +226,7 @@ namespace TradeBase
                 // empty but still published.
                 args.Accounts= AccountViewModel.Accounts.Where(o=>o.IsSelect).ToList();
             }
-            _eventAggregator.GetEvent<PubSubEvent<OptionCalcParamChangedEventArgs>>().Publish(args);
+            EventAggregator.GetEvent<PubSubEvent<OptionCalcParamChangedEventArgs>>().Publish(args);
             // Only a full (All) push is stored in the order center. Partial pushes go out on the
             // event alone, so the stored args keep the values from the last All push.
             if (paramType == CalcParamChangedEnum.All)
@@ -253,7 +254,7 @@ namespace TradeBase
         private void ReLoadViewByConfigChange()
         {
             LoadConfig(_configType);
-            _eventAggregator.GetEvent<PubSubEvent<OnParamChangedEventArgs>>().Publish(new OnParamChangedEventArgs
+            EventAggregator.GetEvent<PubSubEvent<OnParamChangedEventArgs>>().Publish(new OnParamChangedEventArgs
             {
                 ClientType = _clientType
             });

@@ -22,6 +22,7 @@ using WELVAVEX.Client.DataCenter.Helper;
 using StopWorkEventArg = WELVAVEX.Client.Commom.EventArgs.StopWorkEventArg;
 using OnParamChangedEventArgs = WELVAVEX.Client.Commom.EventArgs.OnParamChangedEventArgs;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using PubSubAggregator = WELVAVEX.Client.DataCenter.PubSubAggregator;
 
 namespace TradeBase
 {

@@ -37,6 +37,7 @@ namespace TradeBase
     using System.Windows.Input;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.GridView;
+    using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
 
     /// <summary>
     /// 股票逆回购

@@ -21,6 +21,7 @@ using System.Windows;
 using System.Windows.Input;
 using TradeBase.BaseInfo;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using PubSubAggregator = WELVAVEX.Client.DataCenter.PubSubAggregator;
 
 namespace TradeBase.CommandExe
 {
@@ -435,7 +436,7 @@ namespace TradeBase.CommandExe
                     defaultData = command;
 
                     var remainQty = command.RemainQty;
-                    AccountItem commAccount = new AccountItem(command, 0);
+                    AccountItem commAccount = new AccountItem(command, 0, true);
                     accounts.Add(commAccount);
                     //已经被其他交易员承接
                     if (command.CommExecutor != operater.CommonDTO.operator_no)
@@ -944,7 +945,7 @@ namespace TradeBase.CommandExe
                 var info = this.StockCommandInfos.FirstOrDefault(p => p.CommandID == obj.CommandId);
                 if (info == null)
                 {
-                    AccountItem commAccount = new AccountItem(obj, 0);
+                    AccountItem commAccount = new AccountItem(obj, 0, true);
                     commAccount.AllAMT = this.AllAMT;
                     this.StockCommandInfos.Add(commAccount);
                 }

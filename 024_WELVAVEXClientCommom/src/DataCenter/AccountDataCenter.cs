@@ -62,7 +62,10 @@ namespace WELVAVEX.Client.DataCenter
             return GetAccounts().FirstOrDefault(a => a.AssetAccoNo == assetAccoNo);
         }
 
-        public dynamic GetReverseFeeFactor() { return default; }
+        /// <summary>The reverse repo fee terms of the desk's asset accounts, as loaded.</summary>
+        public List<global::WELVAVEX.Client.Commom.Helper.ReverseFeeFactor> ReverseFeeFactors { get; set; } = new List<global::WELVAVEX.Client.Commom.Helper.ReverseFeeFactor>();
+
+        public List<global::WELVAVEX.Client.Commom.Helper.ReverseFeeFactor> GetReverseFeeFactor() { return ReverseFeeFactors; }
 
         /// <summary>Keeps the loaded accounts in place of those with the same key; OnAccountsUpdated.</summary>
         public void ReceiveAccounts(List<AccountModel> received)

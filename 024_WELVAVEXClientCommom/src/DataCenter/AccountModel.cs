@@ -85,6 +85,15 @@ namespace WELVAVEX.Client.DataCenter
         public double UnFrozen_amt { get; set; }
         public int Update_times { get; set; }
         public double Withdraw { get; set; }
+
+        /// <summary>The account as the account filters match typed text against: product, exchange group and asset account names.</summary>
+        public string AccountString
+        {
+            get { return Product_Name + "-" + ExchGroupName + "-" + AssetAccoName; }
+        }
+
+        /// <summary>The shareholder codes of the account's asset account.</summary>
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode> HoldCodes { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode>();
         public global::System.Action<global::WELVAVEX.Client.DataCenter.AccountModel, double> OnNAVChange;
         public void CalcFutuAmt() { }
         public void copy(global::WELVAVEX.Client.DataCenter.AccountModel obj) { }

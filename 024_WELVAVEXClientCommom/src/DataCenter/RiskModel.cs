@@ -6,10 +6,11 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class RiskModel
     {
+        public RiskModel() { }
         public RiskModel(object pB_WithdrawTheman) { }
         public dynamic CbxAccount { get; set; }
         public bool IsStock { get; set; }
-        public dynamic ResultDataList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.RiskResultData> ResultDataList { get; set; }
         public dynamic StockOrderHints { get; set; }
         public void CalcRiskBeforeOrder(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.StrategyInfo> confirmList, int jobNumber, bool arg2, global::System.Func<object, object> arg3) { }
         public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int temBatchNo, global::System.Action<global::WELVAVEX.Client.DataCenter.RiskModel> doSwitchCommand, global::WELVAVEX.Client.DataCenter.RiskModel riskModel) { }

@@ -53,7 +53,7 @@ namespace WELVAVEX.Client.DataCenter
         public int InputPriceType { get; set; }
         public dynamic Invest_Allot_Qty_type { get; set; }
         public bool IsAllExecute { get; set; }
-        public bool? IsAllSelected { get; set; }
+        public bool IsAllSelected { get; set; }
         public bool IsAllTraded { get; set; }
         public bool IsAmtRatio { get; set; }
         public bool IsAnomaly { get; set; }

@@ -9,7 +9,7 @@ namespace WELVAVEX.Client.DataCenter
         public static global::WELVAVEX.Client.DataCenter.SystemFunctionCenter Instance { get; set; }
         public dynamic SpecStockQuotList { get; set; }
         public dynamic SystemFunctionModels { get; set; }
-        public string TradeStrategySetList { get; set; }
+        public global::System.Collections.Generic.List<int> TradeStrategySetList { get; set; } = new global::System.Collections.Generic.List<int>();
         public event global::System.Action OnSystemFunctionRecevied;
         public dynamic GetFinaLoanVaildList(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> qtyTypeInfos, bool arg1) { return default; }
         public dynamic GetMenuNoByFunction(dynamic function_code) { return default; }

@@ -6,9 +6,10 @@ namespace WELVAVEX.Client.TradingInfo
 {
     public partial class MultiRiskCalcViewModel
     {
-        public MultiRiskCalcViewModel(global::WELVAVEX.Client.DataCenter.ConfigType configtype) { }
+        public MultiRiskCalcViewModel() { }
+        public MultiRiskCalcViewModel(global::WELVAVEX.Client.DataCenter.ConfigType configtype) { this.configtype = configtype; }
         public dynamic CbxAccount { get; set; }
-        public int configtype { get; set; }
+        public global::WELVAVEX.Client.DataCenter.ConfigType configtype { get; set; }
         public bool IsStock { get; set; }
         public string OrderAmt { get; set; }
         public string OrderPrice { get; set; }

@@ -9,6 +9,10 @@ namespace WELVAVEX.Client.TradingInfo
     /// </summary>
     public partial class StockCommandInfoRsp : StockCommandInfo
     {
+        public StockCommandInfoRsp()
+        {
+        }
+
         public StockCommandInfoRsp(object item)
         {
             global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(item, this);

@@ -481,7 +481,7 @@ namespace TradeBase.MulitHKLGCommand.ViewModel
 
             // The stored value falls back to 1, which is not 3, so Shenzhen is selected when
             // nothing has been saved.
-            _localConfig.MarketID = DC.ConfigCenter.Instance.GetConfigInt(_localConfig.configtype, "MarketID", 1);
+            _localConfig.MarketID = ConfigCenter.Instance.GetConfigInt(_localConfig.configtype, "MarketID", 1);
 
             SHMarketIsChecked = _localConfig.MarketID == 3 ? true : false;
             SZMarketIsChecked = !SHMarketIsChecked;
@@ -982,7 +982,7 @@ namespace TradeBase.MulitHKLGCommand.ViewModel
             base.LoadConfig(configType);
             // Reloading after the parameter dialog reads the market again with the same default of
             // 1.
-            _localConfig.MarketID = DC.ConfigCenter.Instance.GetConfigInt(configType, "MarketID", 1);
+            _localConfig.MarketID = ConfigCenter.Instance.GetConfigInt(configType, "MarketID", 1);
             LocalConfigChange();
         }
 

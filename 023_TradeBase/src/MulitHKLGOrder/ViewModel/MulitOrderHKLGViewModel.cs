@@ -644,7 +644,7 @@ namespace TradeBase.MulitHKLGOrder.ViewModel
             if (_calcParam.Model == null)
                 _calcParam.Model = Model;
             _calcParam.LocalConfig = _localConfig;
-            _calcParam.Dir = (int)TradeBaseModel.Direction.HK_CONNECT;
+            _calcParam.Dir = (int)Direction.HKLGSELL;
             _calcParam.OrderOperWay = "93";
             _calcParam.Price = OrderPrice.Value.Value;
             // Falls back to declare type 8, the only type offered in Init.

@@ -47,6 +47,18 @@ namespace WELVAVEX.Client.DataCenter.DC
             return int.TryParse(productNo, out no) ? FindAccount(no, assetAccoNo, exchGroupNo) : null;
         }
 
+        /// <summary>Every kept account.</summary>
+        public IList<AccountData> AllAccount()
+        {
+            return AllData();
+        }
+
+        /// <summary>The kept accounts of the securities desk: all but the futures asset accounts (type 2).</summary>
+        public IList<AccountData> AllStockAccount()
+        {
+            return FindAll(a => a.AssetAccount == null || (int)a.AssetAccount.Type != 2);
+        }
+
         private static AccountKey KeyOf(AccountData account)
         {
             return new AccountKey((int)account.Product.No, (int)account.AssetAccount.No, (int)account.ExchGroup.No);

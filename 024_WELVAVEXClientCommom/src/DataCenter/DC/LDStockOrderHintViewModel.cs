@@ -4,10 +4,8 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class LDStockOrderHintViewModel
+    public partial class LDStockOrderHintViewModel : global::WELVAVEX.Client.TradingInfo.BaseOrderHintViewModel
     {
-        public bool IsStock { get; set; }
-        public string TitilText { get; set; }
         public void ShowOrderInfos(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> sendList, int successCount, int failCount, object arg3) { }
         public void ShowOrderInfos(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> sendList, int successCount, int failCount) { }
     }

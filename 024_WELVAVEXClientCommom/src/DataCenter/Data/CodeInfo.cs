@@ -13,6 +13,9 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string CurrencyType { get; set; }
         public dynamic ExchangeName { get; set; }
         public int ExchangeNo { get; set; }
+        public double ExecPrice { get; set; }
+        /// <summary>An option code's kind: 1 a call, 2 a put.</summary>
+        public int OptionType { get; set; }
         public bool IsBond { get; set; }
         public bool IsFutu { get; set; }
         public bool IsHK { get; set; }

@@ -7,8 +7,10 @@ namespace WELVAVEX.Client.DataCenter.Data
     public partial class ExchGroupData
     {
         public double NavAsset { get; set; }
+        public global::WELVAVEX.Client.DataCenter.Data.NavData Nav { get; set; } = new global::WELVAVEX.Client.DataCenter.Data.NavData();
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperInfoData> OperatorInfoDatas { get; set; }
         public string Status { get; set; }
         public int No { get; set; }
+        public int PdNo { get; set; }
     }
 }

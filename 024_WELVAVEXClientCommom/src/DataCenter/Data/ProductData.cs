@@ -11,6 +11,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int comm_appr_oper { get; set; }
         public string Name { get; set; }
         public int No { get; set; }
+        public double NavAsset { get; set; }
         public string Status { get; set; }
         public bool Visiable { get; set; }
         public bool CheckValidCommandCapitl(object busi_config_str) { return default; }

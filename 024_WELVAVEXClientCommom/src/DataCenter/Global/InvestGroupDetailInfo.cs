@@ -8,6 +8,13 @@ namespace WELVAVEX.Client.DataCenter.Global
     {
         public InvestGroupDetailInfo() { }
         public InvestGroupDetailInfo(object info) { }
+
+        /// <summary>An account group of an investment group, with its weight in the group.</summary>
+        public InvestGroupDetailInfo(global::WELVAVEX.Client.DataCenter.Data.AccountGroupData accountGroup, double weightRatio)
+        {
+            GroupNo = accountGroup.GroupNo;
+            WeightRatio = weightRatio;
+        }
         public InvestGroupDetailInfo(global::System.Action<global::WELVAVEX.Client.DataCenter.Global.InvestGroupDetailInfo> setWeightRatio) { }
         public dynamic DetailInfoDatas { get; set; }
         public dynamic GroupName { get; set; }

@@ -10,6 +10,7 @@ namespace WELVAVEX.Client.DataCenter.Helper
         public dynamic ClientType { get; set; }
         public dynamic DeclareTypeInfo { get; set; }
         public dynamic GroupId { get; set; }
+        public int HKOrderBatchNo { get; set; }
         public bool IsSHMarket { get; set; }
         public int OrderDir { get; set; }
         public double? OrderPrice { get; set; }

@@ -33,7 +33,7 @@ namespace WELVAVEX.Client.DataCenter.Info
         public double ProductFirstAsset { get; set; }
         public string ProductName { get; set; }
         public double ProductNAV { get; set; }
-        public string ProductNo { get; set; }
+        public int ProductNo { get; set; }
         public double ReferAvailable { get; set; }
         public double ReferHKAvailable { get; set; }
         public string StringName { get; set; }
@@ -41,5 +41,37 @@ namespace WELVAVEX.Client.DataCenter.Info
         public double TotalPayabAmt { get; set; }
         public double TotalReceAmt { get; set; }
         public double TradeCaptAmt { get; set; }
+
+        /// <summary>Takes the pushed capital of this account: its available and command-available amounts.</summary>
+        public void UpdateCapital(global::WELVAVEX.Client.DataCenter.Data.CapitalData capital)
+        {
+            Available = capital.Available;
+            CommandAvailable = capital.AvailableCommand;
+            HKAvailable = capital.HkAvailable;
+            HKCommandAvailable = capital.HkAvailableCommand;
+            BeginAmt = capital.BeginAmt;
+        }
+
+        /// <summary>Takes the pushed exchange group: its net asset.</summary>
+        public void UpdateExchGroup(global::WELVAVEX.Client.DataCenter.Data.ExchGroupData exchGroup)
+        {
+            NAV = exchGroup.NavAsset;
+        }
+
+        /// <summary>Takes the pushed account: its capital, when it carries one.</summary>
+        public void UpdateAccount(global::WELVAVEX.Client.DataCenter.Data.AccountData account)
+        {
+            if (account.Capital != null)
+            {
+                UpdateCapital((global::WELVAVEX.Client.DataCenter.Data.CapitalData)account.Capital);
+            }
+        }
+
+        /// <summary>Takes the pushed product: its name and net asset.</summary>
+        public void UpdatePorduct(global::WELVAVEX.Client.DataCenter.Data.ProductData product)
+        {
+            ProductName = product.Name;
+            ProductNAV = product.NavAsset;
+        }
     }
 }

@@ -89,5 +89,7 @@ namespace WELVAVEX.Client.DataCenter.PubSubAggregator
         分市场过滤,
         分账户分市场过滤,
         组合,
+        ByClientType,
+        Option,
     }
 }

@@ -9,5 +9,6 @@ namespace WELVAVEX.Client.DataCenter.Threading
         COMB,
         IncomeSwap,
         TradeGroup,
+        InvestMulti,
     }
 }

@@ -7,7 +7,11 @@ namespace WELVAVEX.Client.DataCenter.Threading
     public partial class CopySumStrategyDoOrderEventArgs
     {
         public dynamic AllotType { get; set; }
+        public string ChangeTypestringInfo { get; set; }
         public dynamic ChangeTypestringInfoVolume { get; set; }
+        public double ParticipationRate { get; set; }
+        public int StrategyBatchNo { get; set; }
+        public int TargetDisplayQty { get; set; }
         public global::WELVAVEX.Client.Commom.Enums.ClientType ClientType { get; set; }
         public string EndTimeSpan { get; set; }
         public dynamic ExchangeNo { get; set; }
