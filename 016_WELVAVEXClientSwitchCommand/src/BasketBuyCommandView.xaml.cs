@@ -6,6 +6,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using TradeBase;
+using Direction = WELVAVEX.Client.Commom.Enums.Direction;
 using Telerik.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 

@@ -5,13 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using TradeBase;
+using Direction = WELVAVEX.Client.Commom.Enums.Direction;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
-using LDSDKDefine;
-using LDSDKDefineEx;
 using WELVAVEX.Client.SetParamDlg;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Contract.Command;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.TradingInfo;
 

@@ -7,6 +7,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.SetParamDlg;
 using TradeBase;
+using Direction = WELVAVEX.Client.Commom.Enums.Direction;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.SwitchCommand

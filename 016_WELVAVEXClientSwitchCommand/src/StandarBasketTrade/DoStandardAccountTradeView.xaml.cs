@@ -1,8 +1,4 @@
-using WELVAVEX.Client.Contract.Services;
-using WELVAVEX.Client.SetParamDlg.SetViewProxy;
-using WELVAVEX.Client.SwitchCommand.EnumManger;
 using WELVAVEX.ClientPlugin;
-using LDSDKDefineEx;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

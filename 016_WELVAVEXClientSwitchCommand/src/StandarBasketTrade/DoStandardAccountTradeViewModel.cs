@@ -23,6 +23,7 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
     using System.Windows.Input;
     using System.Windows.Threading;
     using Telerik.Windows.Controls;
+    using InputMode = Telerik.Windows.Controls.InputMode;
 
     /// <summary>
     /// View model for the standard-basket trade dialog: turns the benchmark account's selected

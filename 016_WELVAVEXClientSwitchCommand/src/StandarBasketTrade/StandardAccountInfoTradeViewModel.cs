@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Utils;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;

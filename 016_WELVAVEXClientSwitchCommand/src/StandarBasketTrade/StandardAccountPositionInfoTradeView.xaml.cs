@@ -1,4 +1,5 @@
 using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -9,12 +9,12 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.DC.AccountDC.Ins;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using LDsdkDefineEx;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.Mvvm;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.TradingInfo.Dialogs;
@@ -220,7 +220,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
                 Alert("该订单状态无法撤销");
                 return;
             }
-            int[] allowOperOporNos = OperatorSupportPdDC.GetAllowOperOporNoList();
+            int[] allowOperOporNos = DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
             // The ownership rule depends on CanOrderOrther. When it is set, the order's operator
             // must be in the allowed list. When it is clear, only the current operator's own
             // orders qualify. The && binds tighter than ||, so each half is one complete mode.
@@ -327,7 +327,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
             // path checks status first.
             if (SelectOrderInfos.Count() == 1)
             {
-                if (ConfigCenter.Instance.CanOrderOrther && !OperatorSupportPdDC.GetAllowOperOporNoList().Contains(SelectOrderInfos.FirstOrDefault().Operator_no)
+                if (ConfigCenter.Instance.CanOrderOrther && !DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList().Contains(SelectOrderInfos.FirstOrDefault().Operator_no)
                     || !ConfigCenter.Instance.CanOrderOrther && SelectOrderInfos.FirstOrDefault().Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
                 {
                     Alert("非本操作员下达的订单无法进行操作！");
@@ -351,7 +351,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
             }
             int OperatorNo = OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no;
             var operatorCancelOrder = SelectOrderInfos.Where(p => p.Operator_no == OperatorNo);
-            int[] allowOperOporNos = OperatorSupportPdDC.GetAllowOperOporNoList();
+            int[] allowOperOporNos = DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
             var allowoperatorCancelOrder = SelectOrderInfos.Where(p => allowOperOporNos.Contains(p.Operator_no));
             // This only rejects the whole action when none of the selected orders belongs to the
             // operator. Orders owned by others are dropped one by one in the loop below.
@@ -546,7 +546,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
             orderCancelInfoReps.Clear();
             int OperatorNo = OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no;
             var operatorCancelOrder = SelectOrderInfos.Where(p => p.Operator_no == OperatorNo);
-            int[] allowOperOporNos = OperatorSupportPdDC.GetAllowOperOporNoList();
+            int[] allowOperOporNos = DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
             var allowoperatorCancelOrder = SelectOrderInfos.Where(p => allowOperOporNos.Contains(p.Operator_no));
             if (!ConfigCenter.Instance.CanOrderOrther && operatorCancelOrder.Count() == 0 ||
                 ConfigCenter.Instance.CanOrderOrther && allowoperatorCancelOrder.Count() == 0)

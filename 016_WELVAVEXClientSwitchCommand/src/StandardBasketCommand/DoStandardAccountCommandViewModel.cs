@@ -27,6 +27,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
     using System.Collections.Specialized;
     using Microsoft.Practices.Prism.Mvvm;
     using Telerik.Windows.Controls;
+    using InputMode = Telerik.Windows.Controls.InputMode;
 
     public class DoStandardAccountCommandViewModel : LDWindowViewModel
     {

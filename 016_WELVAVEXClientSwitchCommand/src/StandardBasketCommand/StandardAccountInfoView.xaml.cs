@@ -4,11 +4,9 @@ using Microsoft.Practices.Prism.Mvvm;
 using Telerik.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Controls.DataVisualization.Charting;
 using System.ComponentModel.Composition;
 using Telerik.Windows.Data;
 using Microsoft.Practices.Prism.Commands;
-using Telerik.Windows.Controls.Legend;
 
 namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
 {
