@@ -8,5 +8,7 @@ namespace WELVAVEX.Client.Contract
     {
         public int group_no { get; set; }
         public dynamic pd_no { get; set; }
+        public int exch_group_no { get; set; }
+        public int asset_acco_no { get; set; }
     }
 }

@@ -12,6 +12,10 @@ namespace WELVAVEX.Client.TradingInfo
     /// </summary>
     public partial class PositionInfo
     {
+        public PositionInfo()
+        {
+        }
+
         public PositionInfo(object pm)
         {
             Update(pm);

@@ -14,12 +14,12 @@ namespace WELVAVEX.Client.TradingInfo
         public int comm_batch_no { get; set; }
         public ulong comm_id { get; set; }
         public dynamic comm_opor { get; set; }
-        public object contrc_code { get; set; }
+        public string contrc_code { get; set; }
         public int contrc_dir { get; set; }
         public dynamic contrc_name { get; set; }
         public dynamic Exch_Group_Name { get; set; }
         public dynamic exch_group_no { get; set; }
-        public object exch_no { get; set; }
+        public int exch_no { get; set; }
         public dynamic Exchange_name { get; set; }
         public object hedge_type { get; set; }
         public int is_strategy_pre { get; set; }

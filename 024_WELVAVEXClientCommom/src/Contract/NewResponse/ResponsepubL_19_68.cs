@@ -8,5 +8,6 @@ namespace WELVAVEX.Client.Contract.NewResponse
     /// </summary>
     public partial class ResponsepubL_19_68 : global::WELVAVEX.Client.Contract.BaseResponse
     {
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.FuncpubL_19_68Model> DataList { get; set; }
     }
 }

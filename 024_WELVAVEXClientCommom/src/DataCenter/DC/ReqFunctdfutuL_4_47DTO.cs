@@ -15,7 +15,7 @@ namespace WELVAVEX.Client.DataCenter.DC
 
         public dynamic asset_acco_no { get; set; }
         public int co_no { get; set; }
-        public int comm_id { get; set; }
+        public ulong comm_id { get; set; }
         public dynamic comm_opor { get; set; }
         public dynamic contrc_code { get; set; }
         public int contrc_dir { get; set; }
@@ -35,7 +35,7 @@ namespace WELVAVEX.Client.DataCenter.DC
         public int pre_end_time { get; set; }
         public string pre_order_multi_param { get; set; }
         public int pre_order_type { get; set; }
-        public dynamic pre_price_type { get; set; }
-        public int price_offset { get; set; }
+        public int pre_price_type { get; set; }
+        public double price_offset { get; set; }
     }
 }

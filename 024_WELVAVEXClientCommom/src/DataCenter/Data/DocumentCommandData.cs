@@ -33,7 +33,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic OperatorNo { get; set; }
         public int OrderBatchNo { get; set; }
         public ulong OrderId { get; set; }
-        public double PlanTime { get; set; }
+        public int PlanTime { get; set; }
         public int PriceType { get; set; }
         public string ProductName { get; set; }
         public int ProductNo { get; set; }

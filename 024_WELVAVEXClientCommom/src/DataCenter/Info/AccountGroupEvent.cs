@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.DataCenter.Info
 {
     public partial class AccountGroupEvent
     {
-        public dynamic GroupInfo { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.UnitGroupSetModel> GroupInfo { get; set; }
     }
 }
