@@ -10,6 +10,8 @@ using WELVAVEX.Client.TradingInfo;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System.Collections.Generic;
 using System.Linq;
+using WELVAVEX.Client.DataCenter.Info;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {

@@ -12,7 +12,6 @@ namespace TradeBase
         private bool _CiticTradingStyleInfoVisiable;
         private OrderQtyTypeInfo citicTradingStyleInfo;
         private ObservableCollection<OrderQtyTypeInfo> citicTradingStyleInfos;
-        private ObservableCollection<OrderQtyTypeInfo> torrorenTradingStyleInfos;
 
         /// <summary>
         /// Torroren交易风格是否显示
