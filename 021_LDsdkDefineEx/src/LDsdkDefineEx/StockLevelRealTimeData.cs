@@ -6,6 +6,8 @@ namespace LDsdkDefineEx;
 /// </summary>
 public class StockLevelRealTimeData
 {
+    /// <summary>The stock's code, as characters (the screens read it with new string(StockCode)).</summary>
+    public char[] StockCode;
     public int PriceUnit;
     public int Decimal;
     public int PrevClose;

@@ -13,7 +13,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic Exchange_name { get; set; }
         public int long_curr_qty { get; set; }
         public int OperatorID { get; set; }
-        public dynamic opor_no { get; set; }
+        public int opor_no { get; set; }
         public dynamic order_batch_no { get; set; }
         public string OrderMsg { get; set; }
         public int orig_strategy_id { get; set; }
@@ -44,5 +44,13 @@ namespace WELVAVEX.Client.DataCenter
         public string target_strategy_type { get; set; }
         public dynamic TargetStrategyParam { get; set; }
         public void Copy(global::WELVAVEX.Client.DataCenter.MotherOrderModel item) { }
+
+        /// <summary>Fills a new row from a strategy query row (every member under the same name).</summary>
+        public void Create(global::WELVAVEX.Client.DataCenter.CommunicationCenter.FunctdsecuL_11_107Model row)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(row, this);
+        }
+
+        public void SetPosiNav() { }
     }
 }

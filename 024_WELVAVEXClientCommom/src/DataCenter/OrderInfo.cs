@@ -104,5 +104,13 @@ namespace WELVAVEX.Client.DataCenter
         public void DoOrder(global::System.Action<bool, object> afterSend) { }
         public void DoUpdateDocCommand() { }
         public void Update(object order, bool IsSelected) { }
+
+        /// <summary>Takes the values of a row built anew from the changed order; keeps this row's check box.</summary>
+        public void Update(OrderInfo changed)
+        {
+            bool selected = IsSelected;
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(changed, this);
+            MultiChangeIsSelected(selected);
+        }
     }
 }

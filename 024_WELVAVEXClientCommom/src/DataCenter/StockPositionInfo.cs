@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -33,7 +32,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic Exchange_name { get; set; }
         public int Exchange_no { get; set; }
         public dynamic Execution_release_qty { get; set; }
-        public int Hold_nav_ratio { get; set; }
+        public double Hold_nav_ratio { get; set; }
         public double Holding_amt { get; set; }
         public double Holding_amt_RMB { get; set; }
         public dynamic Increase_ratio { get; set; }
@@ -82,6 +81,12 @@ namespace WELVAVEX.Client.DataCenter
             return true;
         }
         public void Update(global::WELVAVEX.Client.DataCenter.StockPositionInfoModel position) { }
+
+        /// <summary>Takes the values of the changed position record (every member under the same name).</summary>
+        public void Update(global::WELVAVEX.Client.DataCenter.Data.StockPosiData position)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(position, this);
+        }
         public void UpdateHolding() { }
         public void CalcTodayPandl() { }
         public bool IsSumByCode { get; set; }

@@ -21,11 +21,11 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic AssetAccoName { get; set; }
         public dynamic AssetAccoNo { get; set; }
         public int Avg_Execution_amt { get; set; }
-        public object Batch_no { get; set; }
+        public long Batch_no { get; set; }
         public dynamic Bond_accr_intrst { get; set; }
         public long CalcelQty { get; set; }
         public dynamic Cancel_qty { get; set; }
-        public object ComboCode { get; set; }
+        public string ComboCode { get; set; }
         public dynamic Comm_appr_status { get; set; }
         public dynamic Comm_comple_flag { get; set; }
         public string Comm_Remark_Info { get; set; }
@@ -97,9 +97,10 @@ namespace WELVAVEX.Client.TradingInfo
         public string Strategy_order_qty { get; set; }
         public event global::System.Action<global::WELVAVEX.Client.TradingInfo.StockCommandInfo, bool> OnIsSelectedChanged;
         public void DoCommand(global::System.Action<bool, object> afterCommand) { }
-        public void DoModifyRemark(object action) { }
+        public void DoModifyRemark(global::System.Action<bool, object> action) { }
         public void DoRead() { }
         public void GetIsHideCommandByRemakInfo() { }
+        public void UpdateCommandAnaly(double askAvgPrice1, double askAvgPrice2, double askAvgPrice3, ulong askExecQty, ulong askExecQty1, ulong askExecQty2, ulong askExecQty3, ulong askExecQty4, ulong askExecQty5, ulong askExecQty6) { }
         public void SetIsSelect(bool arg0) { }
 
         public virtual void Update(global::WELVAVEX.Client.DataCenter.StockCommandInfoModel newInfo)

@@ -27,7 +27,7 @@ namespace WELVAVEX.Client.TradingInfo
         public int Command_dir { get; set; }
         public dynamic Command_end_date { get; set; }
         public dynamic Command_end_time { get; set; }
-        public dynamic Command_executor { get; set; }
+        public int Command_executor { get; set; }
         public string Command_Oper_Way { get; set; }
         public dynamic Command_operator { get; set; }
         public dynamic Command_qty { get; set; }
@@ -54,13 +54,13 @@ namespace WELVAVEX.Client.TradingInfo
         public string ReadFlag { get; set; }
         public double Remaining_qty { get; set; }
         public string Remark_Info { get; set; }
-        public dynamic Row_Id { get; set; }
+        public ulong Row_Id { get; set; }
         public string StockCode { get; set; }
         public int StockCodeNo { get; set; }
         public dynamic target_strategy_param { get; set; }
         public void AddEventHandler(global::System.EventHandler<global::WELVAVEX.Client.SetParamDlg.CheckedCommandEventArg> itemIsSelectedChanged) { }
         public bool Compare(global::WELVAVEX.Client.TradingInfo.StockCommandSumInfo @select) { return default; }
-        public void DoModify(object arg0) { }
+        public void DoModify(global::System.Action<bool, object> afterModify) { }
         public void SetIsSelect(bool arg0) { }
 
         public void Update(object obj)

@@ -15,6 +15,11 @@ namespace WELVAVEX.Client.TradingInfo
             Update(sumRecord);
         }
 
+        public TraderInfo(global::WELVAVEX.Client.DataCenter.Threading.StrikeData strike)
+        {
+            Update(strike);
+        }
+
         public int Direction { get; set; }
         public string Strike_No { get; set; }
         public string AccoConcatInfo { get; set; }
@@ -38,6 +43,11 @@ namespace WELVAVEX.Client.TradingInfo
         public void Update(global::WELVAVEX.Client.DataCenter.TraderInfoModel sumRecord)
         {
             global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(sumRecord, this);
+        }
+
+        public void Update(global::WELVAVEX.Client.DataCenter.Threading.StrikeData strike)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(strike, this);
         }
 
         /// <summary>A total row takes the figures of its recomputed sum record.</summary>

@@ -8,5 +8,6 @@ namespace WELVAVEX.Client.Commom.Command
     {
         public StrategyParam(object targetStrategyParam) { }
         public double ParticipationRate { get; set; }
+        public double ParticipationRateAll { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +8,7 @@ namespace WELVAVEX.Client.Commom.Const
         public static int[] NegativeDir { get; set; }
         public static int[] PositiveDir { get; set; }
         public static int[] PositiveOMDir { get; set; }
-        public static string PositiveOMDir_1 { get; set; }
+        public static int[] PositiveOMDir_1 { get; set; }
         public static int[] SwitchExeDir { get; set; }
     }
 }

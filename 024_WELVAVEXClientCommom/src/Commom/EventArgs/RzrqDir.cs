@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Commom.EventArgs
     public partial class RzrqDir
     {
         public static dynamic BothWay { get; set; }
-        public static global::WELVAVEX.Client.Commom.EventArgs.RzrqDir Current { get; set; }
+        public static int Current { get; set; }
         public static dynamic DirCompensate { get; set; }
         public static dynamic DirFinanceBuy { get; set; }
         public static dynamic Fina { get; set; }

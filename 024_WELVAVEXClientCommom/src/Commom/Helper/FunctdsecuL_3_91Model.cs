@@ -40,6 +40,7 @@ namespace WELVAVEX.Client.Commom.Helper
         public int opor_co_no { get; set; }
         public int opor_no { get; set; }
         public int pd_no { get; set; }
+        public ulong row_id { get; set; }
         public int price_kind { get; set; }
         public string remark_info { get; set; }
         public int risk_exempt_appr_oper { get; set; }

@@ -9,12 +9,13 @@ namespace WELVAVEX.Client.Commom.Interface
         public object comm_opor { get; set; }
         public int exch_group_no { get; set; }
         public int opor_no { get; set; }
-        public string order_batch_no { get; set; }
+        public int order_batch_no { get; set; }
         public int order_date { get; set; }
         public int order_dir { get; set; }
         public string order_oper_way { get; set; }
         public int pd_no { get; set; }
         public ulong row_id { get; set; }
+        public ulong strategy_id { get; set; }
         public dynamic stock_acco_no { get; set; }
         public int stock_code_no { get; set; }
         public dynamic strike_amt { get; set; }

@@ -9,7 +9,7 @@ namespace WELVAVEX.Client.DataCenter.CommunicationCenter
         public dynamic asset_acco_no { get; set; }
         public dynamic exch_group_no { get; set; }
         public dynamic exch_no { get; set; }
-        public string opor_no { get; set; }
+        public int opor_no { get; set; }
         public int orig_strategy_id { get; set; }
         public dynamic pd_no { get; set; }
         public dynamic stock_code { get; set; }

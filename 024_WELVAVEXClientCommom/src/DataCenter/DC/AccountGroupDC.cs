@@ -1,11 +1,17 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class AccountGroupDC
+    /// <summary>The account groups (investment groups), kept under their group number.</summary>
+    public partial class AccountGroupDC : KeyedDC<int, AccountGroupData>
     {
-        public static dynamic Ins { get; set; }
+        public AccountGroupDC()
+            : base(g => g.GroupNo)
+        {
+        }
+
+        public static AccountGroupDC Ins { get; set; } = new AccountGroupDC();
     }
 }

@@ -18,5 +18,11 @@ namespace WELVAVEX.Client.DataCenter.DC
         public static CommandDC Futu { get; } = new CommandDC();
 
         public static CommandDC Secu { get; } = new CommandDC();
+
+        /// <summary>The commands that match, for the callers that pass a Predicate.</summary>
+        public List<CommandData> FindAll(Predicate<CommandData> match)
+        {
+            return base.FindAll(c => match(c));
+        }
     }
 }

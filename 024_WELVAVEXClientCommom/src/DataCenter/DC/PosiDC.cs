@@ -17,9 +17,9 @@ namespace WELVAVEX.Client.DataCenter.DC
 
         public dynamic CombPosi { get; set; }
 
-        public dynamic RzrqPosi { get; set; }
+        public RzrqPosiDC RzrqPosi { get; } = new RzrqPosiDC();
 
-        public dynamic RzrqDetailPosi { get; set; }
+        public DictionaryDataCollection<RzrqDetailPosiData, RzrqDetailPosiData> RzrqDetailPosi { get; } = new DictionaryDataCollection<RzrqDetailPosiData, RzrqDetailPosiData>(p => p);
     }
 
     /// <summary>The stock positions, kept under product, asset account, exchange group, code and invest type.</summary>

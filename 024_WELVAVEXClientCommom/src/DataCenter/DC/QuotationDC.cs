@@ -43,6 +43,13 @@ namespace WELVAVEX.Client.DataCenter.DC
             return GetLastQuotationData(exchangeNo, stockCode);
         }
 
+        /// <summary>The quotation of the code with this code number (through DataToNoMap), or null.</summary>
+        public QuotationData GetLastQuotationData(int stockCodeNo)
+        {
+            StockCodeInfo code = DataToNoMap.Instance.GetStockCodeByNo(stockCodeNo);
+            return code == null ? null : Center.GetLastQuotation(stockCodeNo, code.Exchange_no, code.StockCode);
+        }
+
         public QuotationData GetLastQuotationData(int exchange_no, object stockCode)
         {
             return Center.GetLastQuotation(null, exchange_no, stockCode);
@@ -77,9 +84,23 @@ namespace WELVAVEX.Client.DataCenter.DC
             Center.SubQuotation(subList, subscriber);
         }
 
+        /// <summary>Subscribes the subscriber to these codes in place of the ones it had.</summary>
+        public void ResetSubBatchQuotation(List<SubQuotationCode> subList, object subscriber)
+        {
+            Center.RemoveSubQuotation(subscriber);
+            Center.SubQuotation(subList, subscriber);
+        }
+
         public void SubQuotation(int exchangeNo, object code, object subscriber)
         {
             Center.SubQuotation(0, exchangeNo, Convert.ToString(code), subscriber);
+        }
+
+        /// <summary>Subscribes the subscriber to the code with this code number in place of the codes it had.</summary>
+        public void ResetSubQuotation(object codeNo, object subscriber)
+        {
+            Center.RemoveSubQuotation(subscriber);
+            SubQuotation(codeNo, subscriber);
         }
 
         /// <summary>Subscribes the code with this code number (through DataToNoMap).</summary>

@@ -21,6 +21,13 @@ namespace WELVAVEX.Client.DataCenter.DC
             return strategyId < 0 ? null : FastFindFirst((ulong)strategyId);
         }
 
+        /// <summary>The strategy with this id as a row's text carries it, or null.</summary>
+        public StrategyData FastFindFirst(string strategyId)
+        {
+            ulong id;
+            return ulong.TryParse(strategyId, out id) ? FastFindFirst(id) : null;
+        }
+
         /// <summary>Skeleton: the running strategies' participation rate on a code (StrategyData carries no rate yet).</summary>
         public double GetTradingStrategyParRate(int codeNo) { return default; }
 

@@ -1,11 +1,17 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data;
 
 namespace WELVAVEX.Client.DataCenter.DC
 {
-    public partial class SumStrategyDC
+    /// <summary>The strategy summaries (one per strategy batch), kept under their batch number.</summary>
+    public partial class SumStrategyDC : KeyedDC<int, SumStrategyData>
     {
-        public static dynamic Ins { get; set; }
+        public SumStrategyDC()
+            : base(s => s.StrategyBatchNo)
+        {
+        }
+
+        public static SumStrategyDC Ins { get; set; } = new SumStrategyDC();
     }
 }

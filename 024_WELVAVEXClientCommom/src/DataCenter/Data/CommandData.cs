@@ -20,7 +20,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int Available { get; set; }
         public int BatchNo { get; set; }
         public int BeginTime { get; set; }
-        public string CancelQty { get; set; }
+        public double CancelQty { get; set; }
         public dynamic Code { get; set; }
         public int codeNo { get; set; }
         public string ComboCode { get; set; }
@@ -65,7 +65,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int No { get; set; }
         public int OperatorNo { get; set; }
         public string OporatorName { get; set; }
-        public string OrderQty { get; set; }
+        public double OrderQty { get; set; }
         public int PdNo { get; set; }
         public string ProductName { get; set; }
         public int ProductNo { get; set; }

@@ -24,6 +24,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic stock_code { get; set; }
         public dynamic strategy_exec_broker { get; set; }
         public dynamic StrategyBatchNo { get; set; }
+        public ulong StrategyId { get; set; }
         public dynamic StrategyQty { get; set; }
         public dynamic StrategyType { get; set; }
         public dynamic strike_qty { get; set; }

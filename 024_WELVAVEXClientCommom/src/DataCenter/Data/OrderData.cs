@@ -10,7 +10,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int BatchNo { get; set; }
         public dynamic CancelQty { get; set; }
         public dynamic Code { get; set; }
-        public long CommandBatchNo { get; set; }
+        public int CommandBatchNo { get; set; }
         public dynamic CommandId { get; set; }
         public dynamic ContrcDir { get; set; }
         public int ExchGroupNo { get; set; }

@@ -12,11 +12,11 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int ExchGroupNo { get; set; }
         public dynamic ExchNo { get; set; }
         public long ExecutionQty { get; set; }
-        public string OperatorNo { get; set; }
+        public int OperatorNo { get; set; }
         public int OrigStrategyId { get; set; }
         public string PrimaryKey { get; set; }
         public int ProductNo { get; set; }
-        public string RowId { get; set; }
+        public ulong RowId { get; set; }
         public dynamic StockCode { get; set; }
         public int StrategyBatchNo { get; set; }
         public ulong StrategyId { get; set; }
@@ -28,7 +28,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string StrategyStatus { get; set; }
         public long StrategyWtdrawQty { get; set; }
         public object TargetStrategyParam { get; set; }
-        public dynamic TargetStrategyType { get; set; }
+        public string TargetStrategyType { get; set; }
         public int BatchNo { get; set; }
         public int Dir { get; set; }
         public int OrderBatchNo { get; set; }

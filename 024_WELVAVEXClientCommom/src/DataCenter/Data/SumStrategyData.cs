@@ -10,7 +10,8 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic Code { get; set; }
         public int CommBatchNo { get; set; }
         public int OperatorNo { get; set; }
-        public string StrategyBatchNo { get; set; }
+        public int StrategyBatchNo { get; set; }
+        public int OrderBatchNo { get; set; }
         public dynamic StrategyDate { get; set; }
         public int StrategyDir { get; set; }
         public string StrategyOperWay { get; set; }

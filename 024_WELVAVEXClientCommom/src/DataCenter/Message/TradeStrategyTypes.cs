@@ -1,14 +1,14 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Message
 {
-    public enum TradeStrategyTypes
+    /// <summary>A strategy's type (StrategyData.TargetStrategyType), as the screens compare it with text: "TWAP", "VWAP", …</summary>
+    public static class TradeStrategyTypes
     {
-        TYPE_TWAP,
-        TYPE_TWAP3,
-        TYPE_VWAP,
-        TYPE_VWAP3,
+        public const string TYPE_TWAP = "TWAP";
+        public const string TYPE_TWAP3 = "TWAP3";
+        public const string TYPE_VWAP = "VWAP";
+        public const string TYPE_VWAP3 = "VWAP3";
     }
 }

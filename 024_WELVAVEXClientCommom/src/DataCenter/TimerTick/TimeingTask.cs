@@ -1,11 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.TimerTick
 {
+    /// <summary>A job that LdTimer.Timer runs every Interval (handler(task, null)) once added to it.</summary>
     public partial class TimeingTask
     {
-        public TimeingTask(global::System.TimeSpan arg0, object startAddStrategy) { }
+        public TimeingTask(TimeSpan interval, Action<object, object> handler)
+        {
+            Interval = interval;
+            Handler = handler;
+        }
+
+        public TimeSpan Interval { get; }
+
+        public Action<object, object> Handler { get; }
     }
 }
