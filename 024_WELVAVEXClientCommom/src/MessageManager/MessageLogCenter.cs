@@ -38,6 +38,12 @@ namespace WELVAVEX.Client.MessageManager
             MessageAdded?.Invoke(item);
         }
 
+        /// <summary>The message with its sound (kind and code 0).</summary>
+        public void AddErrorMessage(string errorInfo, object playMusic)
+        {
+            AddErrorMessage(errorInfo, 0, 0, playMusic);
+        }
+
         public void AddErrorMessage(object errorInfo, int kind = 0, int code = 0)
         {
             AddErrorMessage(Convert.ToString(errorInfo), kind, code);

@@ -19,8 +19,8 @@ namespace WELVAVEX.Client.Contract.NewRequest
         public int exch_no { get; set; }
         public int order_dir { get; set; }
         public double order_price { get; set; }
-        public long order_qty { get; set; }
-        public string pd_no { get; set; }
+        public double order_qty { get; set; }
+        public int pd_no { get; set; }
         public string stock_code { get; set; }
         public int trig_stage_type { get; set; }
     }

@@ -13,7 +13,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic ExcessAmt { get; set; }
         public dynamic Exch_group_Name { get; set; }
         public int Exch_group_No { get; set; }
-        public dynamic HoldCodeList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode> HoldCodeList { get; set; }
         public dynamic Index { get; set; }
         public double LimitActualPrice { get; set; }
         public dynamic NAV { get; set; }
