@@ -29,7 +29,7 @@ namespace WELVAVEX.Client.Contract
         public dynamic comm_remark_info { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }
-        public int limit_actual_price { get; set; }
+        public double limit_actual_price { get; set; }
         public dynamic pd_no { get; set; }
         public dynamic remark_info { get; set; }
         public string stock_code { get; set; }

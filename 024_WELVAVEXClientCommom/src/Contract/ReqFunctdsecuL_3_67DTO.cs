@@ -13,7 +13,7 @@ namespace WELVAVEX.Client.Contract
         {
         }
 
-        public int comm_id { get; set; }
+        public ulong comm_id { get; set; }
         public int exch_no { get; set; }
         public int is_withdraw { get; set; }
     }

@@ -21,6 +21,8 @@ namespace WELVAVEX.Client.DataCenter
         public string Command_oper_way { get; set; }
         public dynamic Command_operator { get; set; }
         public long Command_qty { get; set; }
+        public string Asset_account_name { get; set; }
+        public int MinUnit { get; set; }
         public string Command_status { get; set; }
         public long CommandQty { get; set; }
         public dynamic Exch_group_name { get; set; }

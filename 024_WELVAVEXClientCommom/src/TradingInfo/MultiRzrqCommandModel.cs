@@ -10,7 +10,7 @@ namespace WELVAVEX.Client.TradingInfo
         public string Asset_Acco_name { get; set; }
         public int AssetAccoNo { get; set; }
         public int Batch_no { get; set; }
-        public dynamic ChangeAction { get; set; }
+        public global::System.Action<global::WELVAVEX.Client.TradingInfo.MultiRzrqCommandModel> ChangeAction { get; set; }
         public dynamic Comm_Remark_info { get; set; }
         public double Command_amt { get; set; }
         public dynamic Command_begin_date { get; set; }

@@ -20,7 +20,7 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic Exchange_no { get; set; }
         public bool IsChangeOthers { get; set; }
         public double MaxLimitPrice { get; set; }
-        public int MinLimitPrice { get; set; }
+        public double MinLimitPrice { get; set; }
         public dynamic MinQty { get; set; }
         public dynamic MinUnit { get; set; }
         public dynamic NewOrder_price { get; set; }

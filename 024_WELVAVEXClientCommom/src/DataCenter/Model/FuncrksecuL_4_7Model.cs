@@ -12,5 +12,6 @@ namespace WELVAVEX.Client.DataCenter.Model
         public string risk_rule_action { get; set; }
         public string compli_rules_remark { get; set; }
         public bool risk_release { get; set; }
+        public string risk_tips { get; set; }
     }
 }
