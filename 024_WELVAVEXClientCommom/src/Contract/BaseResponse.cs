@@ -12,5 +12,8 @@ namespace WELVAVEX.Client.Contract
         public int ErrorCode { get; set; }
         public string ErrorInfo { get; set; }
         public bool IsSuccess { get; set; }
+
+        /// <summary>The object the request carried in its OrigAttachObj, handed back with the reply.</summary>
+        public object OrigAttachObj { get; set; }
     }
 }

@@ -43,7 +43,8 @@ namespace WELVAVEX.Client.DataCenter
         public string GetAccountTargetDiviConfigStr() { return default; }
         public string GetAccountTargetSellDiviConfigStr() { return default; }
         public int GetLastTradingDay(ref bool isYesterday) { return default; }
-        public global::System.Collections.Generic.IEnumerable<global::System.DateTime> GetNoTradeDateInfos(int arg0) { return default; }
+        /// <summary>The exchange's non-trading dates (none are configured here: an empty list).</summary>
+        public global::System.Collections.Generic.List<global::System.DateTime> GetNoTradeDateInfos(int arg0) { return new global::System.Collections.Generic.List<global::System.DateTime>(); }
         public static dynamic GetOrderFee(object assetAccoNo, object exchangeNo, object stockCode, int arg3, double qty, double arg5, int arg6) { return default; }
         public bool isTradeDate(int arg0) { return default; }
         public static dynamic NewBatchGetOrderFee(string arg0, string arg1, string arg2, string arg3, string arg4, string stockCode, int exchangeNo) { return default; }

@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter
         public OrderInfo(object item) { }
         public int Direction { get; set; }
         public int CombHedgeFlag { get; set; }
-        public double ExpectOrderVolume { get; set; }
+        public double? ExpectOrderVolume { get; set; }
         public double LimitPrice { get; set; }
         public string Acco_concat_info { get; set; }
         public dynamic After_Hold_nav_ratio { get; set; }
@@ -31,7 +31,7 @@ namespace WELVAVEX.Client.DataCenter
         public int ContrcDir { get; set; }
         public dynamic DealRatio { get; set; }
         public dynamic DocCommandBatchNo { get; set; }
-        public string DocCommandId { get; set; }
+        public ulong DocCommandId { get; set; }
         public string Exch_Group_Name { get; set; }
         public int Exch_group_No { get; set; }
         public string Exchange_name { get; set; }
@@ -57,7 +57,7 @@ namespace WELVAVEX.Client.DataCenter
         public int MinUnit { get; set; }
         public int ModifyCount { get; set; }
         public bool NeedSend { get; set; }
-        public dynamic NewOrderPrice { get; set; }
+        public double? NewOrderPrice { get; set; }
         public double NewOrderVolume { get; set; }
         public double NewOrderVolumeForAdditional { get; set; }
         public double OffsetPrice { get; set; }

@@ -22,7 +22,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic CommandOperNo { get; set; }
         public dynamic CoNo { get; set; }
         public int DocCommandBatchNo { get; set; }
-        public string DocCommandId { get; set; }
+        public ulong DocCommandId { get; set; }
         public dynamic ExchangeName { get; set; }
         public int ExchangeNo { get; set; }
         public dynamic ExchGroupName { get; set; }

@@ -7,7 +7,7 @@ namespace WELVAVEX.Client.DataCenter
     public partial class SystemFunctionCenter
     {
         public static global::WELVAVEX.Client.DataCenter.SystemFunctionCenter Instance { get; set; }
-        public dynamic SpecStockQuotList { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.NewResponse.FuncpubL_1_164Model> SpecStockQuotList { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.Contract.NewResponse.FuncpubL_1_164Model>();
         public dynamic SystemFunctionModels { get; set; }
         public global::System.Collections.Generic.List<int> TradeStrategySetList { get; set; } = new global::System.Collections.Generic.List<int>();
         public event global::System.Action OnSystemFunctionRecevied;

@@ -1,8 +1,9 @@
 namespace WELVAVEX.Client.DataCenter
 {
-    /// <summary>A command row's buy/sell direction (Command_Dir): 1 is a buy.</summary>
+    /// <summary>A command row's direction (Command_Dir): 1 a buy, 5 a margin (financed) buy.</summary>
     public enum eEntrustBs
     {
         Buy = 1,
+        MarginBuy = 5,
     }
 }

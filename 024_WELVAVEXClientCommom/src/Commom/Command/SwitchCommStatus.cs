@@ -1,13 +1,15 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Command
 {
-    public enum SwitchCommStatus
+    /// <summary>
+    /// A switch command row's status (ProductSwitchCommandData.SwitchCommStatus) where the screens
+    /// leave it out: 4, 5 and 6 are never distributed or counted.
+    /// </summary>
+    public static class SwitchCommStatus
     {
-        Cancel,
-        CancelFail,
-        Postpone,
+        public const long Postpone = 4;
+        public const long Cancel = 5;
+        public const long CancelFail = 6;
     }
 }

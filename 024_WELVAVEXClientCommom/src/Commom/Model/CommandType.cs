@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -10,5 +9,13 @@ namespace WELVAVEX.Client.Commom.Model
         Cmdt,
         HedgeMarketMank,
         Open,
+
+        // The product switch command screen's calculation requests (SwitchCalcEventArg.CalcModel):
+        // the switch list recalculates its tree on 1 (2, 3 and 5 are its rebuild and edit requests).
+        CALC_MODEL_CALC = 1,
+        CALC_MODEL_OK = 4,
+        CALC_MODEL_RELISTPS = 6,
+        CALC_MODEL_IMPORT = 7,
+        CALC_MODEL_EXPORT = 8,
     }
 }

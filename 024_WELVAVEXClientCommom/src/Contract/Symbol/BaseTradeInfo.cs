@@ -11,20 +11,20 @@ namespace WELVAVEX.Client.Contract.Symbol
     /// </summary>
     public partial class BaseTradeInfo : INotifyPropertyChanged
     {
-        public object AssetAccoName { get; set; }
+        public string AssetAccoName { get; set; }
         public int AssetAccoNo { get; set; }
         public dynamic CodeNo { get; set; }
         public int CoNo { get; set; }
         public int Dir { get; set; }
-        public object ExchangeName { get; set; }
+        public string ExchangeName { get; set; }
         public int ExchangeNo { get; set; }
         public string ExchGroupName { get; set; }
         public int ExchGroupNo { get; set; }
         public double Price { get; set; }
-        public object ProductName { get; set; }
+        public string ProductName { get; set; }
         public int ProductNo { get; set; }
         public int SendId { get; set; }
-        public object StockCode { get; set; }
+        public string StockCode { get; set; }
         public dynamic StockName { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;

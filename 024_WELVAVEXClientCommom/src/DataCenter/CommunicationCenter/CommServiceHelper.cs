@@ -65,6 +65,11 @@ namespace WELVAVEX.Client.DataCenter.CommunicationCenter
             where T : BaseResponse, new()
         {
             T response = new T { IsSuccess = req.IsSuccess, ErrorCode = req.ErrorCode, ErrorInfo = req.ErrorInfo };
+            PropertyInfo attached = req.GetType().GetProperty("OrigAttachObj");
+            if (attached != null)
+            {
+                response.OrigAttachObj = attached.GetValue(req);
+            }
             PropertyInfo rows = typeof(T).GetProperty("DataList");
             if (rows != null && rows.PropertyType.IsGenericType && rows.PropertyType.GetGenericTypeDefinition() == typeof(List<>))
             {

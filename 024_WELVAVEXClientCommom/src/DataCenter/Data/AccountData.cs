@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -11,6 +10,19 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic ExchGroup { get; set; }
         public dynamic Product { get; set; }
         public bool IsFrozen { get; set; }
+
+        /// <summary>Whether the account is shown to the signed-in operator.</summary>
+        public bool IsShow { get; set; } = true;
+
+        /// <summary>True when the account's product, asset account and exchange group are all in normal status ("1").</summary>
+        public bool StatusNormal
+        {
+            get
+            {
+                return Product != null && AssetAccount != null && ExchGroup != null
+                    && Product.Status == "1" && AssetAccount.Status == "1" && ExchGroup.Status == "1";
+            }
+        }
         public dynamic GetPosis() { return default; }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,10 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class ProductPosiData
     {
+        public global::WELVAVEX.Client.DataCenter.Data.AccountData Account { get; set; }
         public double BeginQty { get; set; }
+        public double CurQty { get; set; }
+        public bool IsShow { get; set; } = true;
         public dynamic Code { get; set; }
         public int codeNo { get; set; }
         public double CommandRMBMarketValue { get; set; }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +6,7 @@ namespace WELVAVEX.Client.DataCenter.Data
     public partial class ProductSwitchCommandData
     {
         public double ActulLimitPrice { get; set; }
+        public double LimitPrice { get; set; }
         public int BatchNo { get; set; }
         public dynamic CancelQty { get; set; }
         public dynamic Code { get; set; }
@@ -14,7 +14,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic CommandQty { get; set; }
         public int CommDir { get; set; }
         public string CommExecutorStr { get; set; }
-        public long CommModel { get; set; }
+        public int CommModel { get; set; }
         public string CommOperWay { get; set; }
         public dynamic CommOpor { get; set; }
         public dynamic DispOpor { get; set; }

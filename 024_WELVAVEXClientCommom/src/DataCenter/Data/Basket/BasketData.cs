@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +7,12 @@ namespace WELVAVEX.Client.DataCenter.Data.Basket
     {
         public int ComposCount { get; set; }
         public ulong Id { get; set; }
+
+        /// <summary>1 when every operator may use the basket, 2 when only its owner (OporNo) may.</summary>
+        public int IsPublic { get; set; }
+
+        /// <summary>The operator number of the basket's owner.</summary>
+        public int OporNo { get; set; }
         public string Name { get; set; }
         public dynamic Status { get; set; }
         public int WeightType { get; set; }
