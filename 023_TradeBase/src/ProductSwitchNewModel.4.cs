@@ -114,7 +114,7 @@ namespace TradeBase
                             foreach (ProductSwitchDistributeModel subAccount in accountList)
                             {
                                 double temp = 0;
-                                total += GetAccountAvailable(codeInfo, subAccount, subitem.IsAddFreeMargin, out temp);
+                                total += GetAccountAvailable(codeInfo, subAccount, subitem.IsAddFreeMargin, ref temp);
                                 if (subAccount.AccountDetailData.AssetAccount.Type == AssetAccountType.HK_NORMAL)
                                 {
                                     total += temp;
@@ -123,7 +123,7 @@ namespace TradeBase
                             if (total > 0)
                             {
                                 double temp = 0;
-                                double available = GetAccountAvailable(codeInfo, account, subitem.IsAddFreeMargin, out temp);
+                                double available = GetAccountAvailable(codeInfo, account, subitem.IsAddFreeMargin, ref temp);
                                 if (account.AccountDetailData.AssetAccount.Type == AssetAccountType.HK_NORMAL)
                                 {
                                     available += temp;
@@ -163,7 +163,7 @@ namespace TradeBase
                         else//按照按照报价转成买入手数
                         {
                             double temp = 0;
-                            double availableNumer = GetAccountAvailable(codeInfo, account, subitem.IsAddFreeMargin, out temp);
+                            double availableNumer = GetAccountAvailable(codeInfo, account, subitem.IsAddFreeMargin, ref temp);
                             if (account.AccountDetailData.AssetAccount.Type == AssetAccountType.HK_NORMAL)
                             {
                                 availableNumer += temp;

@@ -10,6 +10,7 @@ using WELVAVEX.Client.DataCenter;
 using TradeBase.ProductSwitchNewTrade.Center;
 using WELVAVEX.Client.Commom;
 using System.Windows;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace TradeBase
 {

@@ -19,6 +19,7 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
+using PubSubAggregator = WELVAVEX.Client.DataCenter.PubSubAggregator;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows.Threading;

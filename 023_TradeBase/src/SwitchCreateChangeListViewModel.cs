@@ -25,6 +25,7 @@ using System.ComponentModel.Composition;
 using WELVAVEX.Client.GroupTrade;
 using TradeBase.BaseInfo;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace TradeBase
 {

@@ -14,6 +14,7 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Contract.NewRequest;
 using WELVAVEX.Client.Contract.NewResponse;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using PriceType = WELVAVEX.Client.Contract.PriceType;
 
 namespace TradeBase
 {

@@ -2385,7 +2385,7 @@ namespace TradeBase.BaseInfo
                 default:
                     // Unknown policy types fall back to product NAV when the dimension is Account,
                     // and to exchange-group NAV otherwise.
-                    if (accountype == (int)AccountDimension.Account)
+                    if (accountype == (int)AccountDimension.ExchGroup)
                         nav = ProdNav;
                     else
                         nav = Nav;

@@ -73,6 +73,12 @@ namespace TradeBase.ProductSwitchNewTrade.Model
         }
         public AccountInfoViewModel AccountInfo = new AccountInfoViewModel();
         public AccountData AccountDetailData = new AccountData();
+
+        /// <summary>The account's available funds for commands (its capital's AvailableCommand).</summary>
+        public double CommAvailable
+        {
+            get { return AccountDetailData == null || AccountDetailData.Capital == null ? 0 : (double)AccountDetailData.Capital.AvailableCommand; }
+        }
         public List<StockPosiData> PosiInfo = new List<StockPosiData>();
         public StockPosiData PosiDetail = new StockPosiData();
 

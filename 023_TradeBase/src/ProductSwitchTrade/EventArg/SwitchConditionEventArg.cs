@@ -67,3 +67,15 @@ namespace TradeBase.ProductSwitchTrade.EventArg
         }
     }
 }
+
+namespace TradeBase.ProductSwitchTrade.EventArg
+{
+    /// <summary>
+    /// SwitchCalcEventArg.ChangeType values: the product switch command screen's own requests are
+    /// hand adjustments (2).
+    /// </summary>
+    public enum UpdateType
+    {
+        SWITCH_PRODUCT_TYPE = 2,
+    }
+}

@@ -10,7 +10,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using TradeBase.BaseInfo;
 using System.Windows.Input;
-using System.Data;
 using System.Windows;
 
 using WELVAVEX.Client.SetParamDlg;
@@ -804,7 +803,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
                 {
                     // The limit-price box is shown only for the limited type; a null price type
                     // leaves visibility unchanged.
-                    ShowPrice = value.Price_type == (int)PriceType.Limited;
+                    ShowPrice = value.Price_type == (int)ProductSwitchPriceType.SWITCH_PRICE_LIMIT;
                 }
 
                 SendCalcEvent((int)CommandType.CALC_MODEL_CALC);
@@ -865,7 +864,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
 
                 // For Warehousing the price box follows the current price type instead of being
                 // hidden.
-                ShowPrice = PriceTypeInfo != null && PriceTypeInfo.Price_type == (int)PriceType.Limited;
+                ShowPrice = PriceTypeInfo != null && PriceTypeInfo.Price_type == (int)ProductSwitchPriceType.SWITCH_PRICE_LIMIT;
             }
             else if (arg.SharesDimension == (int)ProductTypeInfo.OpenLimit)
             {

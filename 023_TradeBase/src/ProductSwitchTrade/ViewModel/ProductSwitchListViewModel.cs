@@ -586,7 +586,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
         /// <returns></returns>
         private ProductSwitchInfo GetAccountNode(AccountItem account, PolicyParam param)
         {
-            ProductSwitchInfo info = new ProductSwitchInfo(isIsIncrements: true);
+            ProductSwitchInfo info = new ProductSwitchInfo(iscommand: true);
             info.UpdateAccountInfo(account, param.AccountDimension);
 
             //增加此属性，以使用产品维度的时候,区分output、target,input
@@ -618,14 +618,14 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
             {
                 // In the product dimension leaves come from product holdings. Otherwise they come
                 // from stock holdings of one exchange group, product and asset account.
-                if (param.AccountDimension == (int)AccountDimension.PRODUCT)//按产品维度，取出存在表中的叶子结点（产品，股票）
+                if (param.AccountDimension == (int)AccountDimension.Product)//按产品维度，取出存在表中的叶子结点（产品，股票）
                 {
                     //根据产品查找产品持仓中的数据
                     if (param.Code == null)//没有调仓代码
                     {
                         foreach (var stockPosiData in ProductPosiDC.Ins.FindAll(p => p.ProductNo == Info.ProductNo && p.IsShow))
                         {
-                            ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(isIsIncrements: true);
+                            ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(iscommand: true);
                             tempSubInfo.Dir = Info.Dir;
                             tempSubInfo.UpdatePosition(stockPosiData, Info);
                             observeInfos.Add(tempSubInfo);
@@ -637,7 +637,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
                         // account does not hold the code, the leaf is built from the code alone
                         // and starts with no position.
                         var stockPosiData = ProductPosiDC.Ins.Find(p => p.ProductNo == Info.ProductNo && p.codeNo == param.Code.CodeNo && (p.InvestType == 1 || p.InvestType == 10));
-                        ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(isIsIncrements: true);
+                        ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(iscommand: true);
                         tempSubInfo.Dir = Info.Dir;
                         if (stockPosiData == null)
                         {
@@ -663,7 +663,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
                         {
                             if (data.Code != null)
                             {
-                                ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(isIsIncrements: true);
+                                ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(iscommand: true);
                                 tempSubInfo.Dir = Info.Dir;
                                 tempSubInfo.UpdatePosition(data, Info);
                                 observeInfos.Add(tempSubInfo);
@@ -674,7 +674,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
                     {//如果调整代码不为空
                         var stockPosiData = PosiDC.Ins.StockPosi.Find(p => p.Account.ExchGroup.No == Info.ExchGroupNo && p.Account.Product.No == Info.ProductNo && p.Account.AssetAccount.No == Info.AssetAccoNo && p.IsShow && p.codeNo == param.Code.CodeNo);
 
-                        ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(isIsIncrements: true);
+                        ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(iscommand: true);
                         tempSubInfo.Dir = Info.Dir;
                         if (stockPosiData == null)
                         {
@@ -691,7 +691,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
             }
             else if (param.SharesDimension == 2)
             {
-                ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(isIsIncrements: true);
+                ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(iscommand: true);
                 tempSubInfo.Dir = Info.Dir;
                 tempSubInfo.UpdateBasket(param.BasketData, Info, param, 0);
                 observeInfos.Add(tempSubInfo);
@@ -702,11 +702,11 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
                 // children carry explicit BUY and SELL directions.
                 Info.Dir = Direction.TARGET; //设置为目标、但界面不显示、只用于计算
 
-                ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(isIsIncrements: true);
+                ProductSwitchInfo tempSubInfo = new ProductSwitchInfo(iscommand: true);
                 tempSubInfo.UpdateBasket(param.BuyBasketData, Info, param, Direction.BUY);
                 observeInfos.Add(tempSubInfo);
 
-                ProductSwitchInfo tempSubInfo2 = new ProductSwitchInfo(isIsIncrements: true);
+                ProductSwitchInfo tempSubInfo2 = new ProductSwitchInfo(iscommand: true);
                 tempSubInfo2.UpdateBasket(param.SellBasketData, Info, param, Direction.SELL);
                 observeInfos.Add(tempSubInfo2);
 
