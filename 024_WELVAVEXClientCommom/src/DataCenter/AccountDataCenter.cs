@@ -135,6 +135,12 @@ namespace WELVAVEX.Client.DataCenter
             }
         }
 
+        /// <summary>Reloads the accounts and answers the screen of this client type (a ClientType number) with this one.</summary>
+        public void ReqSecuCash(int exchGroupNo, int productNo, double assetAccoNo, int clientType)
+        {
+            QueryCash((ClientType)clientType, exchGroupNo, productNo, assetAccoNo);
+        }
+
         /// <summary>Reloads the accounts and answers the screen with all of them.</summary>
         public void ReqMulitSecuCash(ClientType clientType)
         {

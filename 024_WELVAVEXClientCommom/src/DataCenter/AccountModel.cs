@@ -81,7 +81,7 @@ namespace WELVAVEX.Client.DataCenter
         public double Trade_frozen_amt { get; set; }
         public double Trade_releas_amt { get; set; }
         public double Trade_unfroz_amt { get; set; }
-        public dynamic TradeCodes { get; set; }
+        public List<TradeCode> TradeCodes { get; set; } = new List<TradeCode>();
         public double UnFrozen_amt { get; set; }
         public int Update_times { get; set; }
         public double Withdraw { get; set; }

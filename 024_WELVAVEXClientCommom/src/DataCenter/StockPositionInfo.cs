@@ -26,7 +26,7 @@ namespace WELVAVEX.Client.DataCenter
         public string CurrencyType { get; set; }
         public double Current_cost_amt { get; set; }
         public double Current_qty { get; set; }
-        public int Down_price { get; set; }
+        public double Down_price { get; set; }
         public string Exch_group_name { get; set; }
         public int Exch_group_No { get; set; }
         public dynamic Exchange_name { get; set; }
@@ -49,7 +49,7 @@ namespace WELVAVEX.Client.DataCenter
         public long PreOrderSellQty { get; set; }
         public dynamic PreQty { get; set; }
         public string Product_Name { get; set; }
-        public string Product_No { get; set; }
+        public int Product_No { get; set; }
         public double QuotCalcUnit { get; set; }
         public dynamic RealizePandl { get; set; }
         public int Stock_type { get; set; }
@@ -59,7 +59,7 @@ namespace WELVAVEX.Client.DataCenter
         public string StrHold_nav_ratio { get; set; }
         public dynamic Today_pandl { get; set; }
         public dynamic TodayCostAmt { get; set; }
-        public int Up_price { get; set; }
+        public double Up_price { get; set; }
         public void CalculateHoldPandl() { }
         public void CalculateHoldPandlHK() { }
         public void NewCalculateHoldPandl() { }

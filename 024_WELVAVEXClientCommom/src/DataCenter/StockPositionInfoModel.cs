@@ -8,7 +8,8 @@ namespace WELVAVEX.Client.DataCenter
     {
         public string Asset_account_name { get; set; }
         public int AssetAccoNo { get; set; }
-        public decimal Begin_qty { get; set; }
+        public int Asset_type { get; set; }
+        public double Begin_qty { get; set; }
         public double Command_available_qty { get; set; }
         public dynamic Command_unfrozen_qty { get; set; }
         public double Cost_price { get; set; }

@@ -1,12 +1,12 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
-    public enum EntrustDirection
+    /// <summary>The order directions that the screens compare an order's Direction number with.</summary>
+    public static class EntrustDirection
     {
-        BUY,
-        SELL,
+        public const int BUY = 1;
+        public const int SELL = 2;
     }
 }

@@ -226,5 +226,6 @@ namespace WELVAVEX.Client.Commom.Enums
         租赁会员,
         集中下单,
         高频下单,
+        Bond金融债,
     }
 }

@@ -6,6 +6,7 @@ namespace WELVAVEX.Client.Commom.Helper
 {
     public partial class OnRepurhasingModelInfo
     {
+        public OnRepurhasingModelInfo() { }
         public OnRepurhasingModelInfo(object item, int arg1) { }
         public dynamic asset_acco_no { get; set; }
         public dynamic bond_repo_id { get; set; }

@@ -59,6 +59,13 @@ namespace WELVAVEX.Client.DataCenter.DC
             return FindAll(a => a.AssetAccount == null || (int)a.AssetAccount.Type != 2);
         }
 
+        /// <summary>The type of an asset account (as its kept accounts carry it), or 0 when none is kept.</summary>
+        public int GetAssetAccountType(int assetAccoNo)
+        {
+            AccountData account = Find(a => a.AssetAccount != null && (int)a.AssetAccount.No == assetAccoNo);
+            return account == null ? 0 : (int)account.AssetAccount.Type;
+        }
+
         private static AccountKey KeyOf(AccountData account)
         {
             return new AccountKey((int)account.Product.No, (int)account.AssetAccount.No, (int)account.ExchGroup.No);
