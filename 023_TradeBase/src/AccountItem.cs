@@ -34,6 +34,11 @@ namespace TradeBase
         public string dInputtime { get; set; }
         public object ThirdAccInfo { get; set; }
 
+        // The account's algorithm and shareholder-account numbers that the strategy parameters
+        // join into their sequence strings; no screen of this part sets them.
+        public string CalcAlgoNumber { get; set; }
+        public string GDAccountCount { get; set; }
+
         #region 交易费用相关了
 
         /// <summary>

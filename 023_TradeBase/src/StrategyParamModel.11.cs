@@ -528,7 +528,7 @@ namespace TradeBase
         /// <param name="accounts">账户列表，用于计算比例</param>
         /// <param name="totalcalcqty">总量</param>
         /// <param name="isOtherExch"></param>
-        private bool GetDiffParticipationRate(IEnumerable<AccountItem> accounts, long totalcalcqty, ref bool tipsShow, ref bool? result, bool isOtherExch)
+        private bool GetDiffParticipationRate(IEnumerable<AccountItem> accounts, long totalcalcqty, ref bool tipsShow, ref bool? result, bool isOtherExch = false)
         {
             foreach (AccountItem item in accounts)
             {
