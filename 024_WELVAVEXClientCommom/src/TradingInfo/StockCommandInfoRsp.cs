@@ -41,6 +41,9 @@ namespace WELVAVEX.Client.TradingInfo
         public void DoDocCommand() { }
         public string CompliRulesRemark { get; set; }
         public bool HasError { get; set; }
+
+        /// <summary>Whether the document-command screen sends this command (a flag here, unlike the grid's int).</summary>
+        public new bool NeedSend { get; set; }
         public void DoUpdateDocCommand() { }
     }
 }

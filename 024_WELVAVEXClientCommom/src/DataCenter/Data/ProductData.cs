@@ -12,6 +12,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string Name { get; set; }
         public int No { get; set; }
         public double NavAsset { get; set; }
+        public global::WELVAVEX.Client.DataCenter.Data.NavData Nav { get; set; } = new global::WELVAVEX.Client.DataCenter.Data.NavData();
         public string Status { get; set; }
         public bool Visiable { get; set; }
         public bool CheckValidCommandCapitl(object busi_config_str) { return default; }

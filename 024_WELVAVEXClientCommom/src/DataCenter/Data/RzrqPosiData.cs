@@ -16,6 +16,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic TodayInterestAmt { get; set; }
         public dynamic TodayRetInterest { get; set; }
         public double OrderDebtQty { get; set; }
+        public double OrderDebtAmt { get; set; }
         public int codeNo { get; set; }
         public global::WELVAVEX.Client.DataCenter.Data.AccountData Account { get; set; }
     }
