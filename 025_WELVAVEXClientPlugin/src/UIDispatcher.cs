@@ -140,5 +140,10 @@ namespace WELVAVEX.ClientPlugin
         {
             this.BeginInvoke(action);
         }
+
+        public void InvokeAsync(Action action, string name)
+        {
+            this.BeginInvoke(action);
+        }
     }
 }
