@@ -20,6 +20,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.UI;
+using Application = System.Windows.Forms.Application;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {

@@ -416,7 +416,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             LdTimer.Timer.AddTimeingTask(task);
 
             // Read before base.Init so the first load already uses the stored link setting.
-            _linkHold = ConfigCenter.Instance.GetConfigBool(BaseGridViewModel.FatherConfigType, "link_hold", _linkHold);
+            _linkHold = ConfigCenter.Instance.GetConfigBool(FatherConfigType, "link_hold", _linkHold);
 
             base.Init();
             EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<StockPosiInfoViewModelInitedEventArgs>>().Publish(new StockPosiInfoViewModelInitedEventArgs()

@@ -13,6 +13,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.Commom.Helper;
 using DC = WELVAVEX.Client.DataCenter.DC;
+using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace WELVAVEX.Client.GridViewPlugin
 {
@@ -139,7 +140,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             });
         }
 
-        private int _subsriToken;
+        private SubscriptionToken _subsriToken;
 
         protected override void Subscribe()
         {
