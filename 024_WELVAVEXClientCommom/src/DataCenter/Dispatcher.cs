@@ -86,6 +86,15 @@ namespace WELVAVEX.Client.DataCenter
             BeginInvoke(action);
         }
 
+        /// <summary>A delegate of any type, with its arguments, queued as BeginInvoke(Action).</summary>
+        public static void BeginInvoke(Delegate method, params object[] args)
+        {
+            if (method != null)
+            {
+                BeginInvoke(() => method.DynamicInvoke(args));
+            }
+        }
+
         public static void InvokeAsync(Action action)
         {
             BeginInvoke(action);

@@ -12,7 +12,8 @@ namespace WELVAVEX.Client.DataCenter
         public bool IsStock { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.RiskResultData> ResultDataList { get; set; }
         public dynamic StockOrderHints { get; set; }
-        public void CalcRiskBeforeOrder(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.StrategyInfo> confirmList, int jobNumber, bool arg2, global::System.Func<object, object> arg3) { }
+        public void CalcRiskBeforeOrder(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.StrategyInfo> confirmList, int jobNumber, bool arg2, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> arg3) { }
+        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batchNo, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> callback) { }
         public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int temBatchNo, global::System.Action<global::WELVAVEX.Client.DataCenter.RiskModel> doSwitchCommand, global::WELVAVEX.Client.DataCenter.RiskModel riskModel) { }
         public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, object tempBatchNo, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> doCommand, int arg3, object arg4) { }
         public void CalcRiskBeforeRisk(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int batchno, global::System.Action<object> arg2) { }

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Contract.NewRequest
     /// <summary>
     /// A request to the trading server (function id from the class name); its members are the body.
     /// </summary>
-    public partial class RequesttdsecuL_3_86 : global::WELVAVEX.Client.Contract.ReqBaseDTO
+    public partial class RequesttdsecuL_3_86 : global::WELVAVEX.Client.Contract.ReqBaseDTO, global::WELVAVEX.Client.Commom.Data.IRequest<global::WELVAVEX.Client.Contract.NewResponse.ResponsetdsecuL_3_86>
     {
         public RequesttdsecuL_3_86(global::WELVAVEX.Client.Contract.CommonDTO commonDTO)
             : base(commonDTO)
