@@ -1,11 +1,9 @@
 using WELVAVEX.Client.BondCommand.ParamDialog.View;
 using WELVAVEX.Client.BondCommand.ParamDialog.ViewModel;
-using WELVAVEX.Client.BondCommand.Report.View;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.TradingInfo.Data;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
@@ -23,6 +21,7 @@ using WELVAVEX.Client.Contract;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.BondCommand
 {

@@ -4,7 +4,6 @@ using System;
 using System.Windows;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Commom.Helper;
-using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.ClientPlugin;
 

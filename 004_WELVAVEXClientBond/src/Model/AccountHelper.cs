@@ -126,7 +126,7 @@ namespace WELVAVEX.Client.Bond.Model
                 {
                     // Securities accounts are left out here, unlike in the live update handler,
                     // which does not check the account type.
-                    if (FilterAccountHelper.filterOrderAccountByPdNo(temp.Product_No) && temp.Exter_Comm_Flag == 1 && temp.AssetAccoType != AccountType.SecuAccount)
+                    if (FilterAccountHelper.filterOrderAccountByPdNo(temp.Product_No) && temp.Exter_Comm_Flag == 1 && temp.AssetAccoType != (int)AccountType.SecuAccount)
                     {
                         foreach (var temp1 in temp.TradeCodes)
                         {

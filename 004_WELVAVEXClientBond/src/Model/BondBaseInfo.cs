@@ -9,9 +9,7 @@ using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using System.Globalization;
 using Telerik.Windows.Controls;
-using TradeBase.Entity;
 
-using LDsdkDefine;
 
 namespace WELVAVEX.Client.Bond.Model
 {

@@ -7,7 +7,6 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.ContractCode;
-using WELVAVEX.Client.Util;
 
 
 namespace WELVAVEX.Client.Bond.Model

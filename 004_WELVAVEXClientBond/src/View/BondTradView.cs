@@ -2,8 +2,6 @@ using WELVAVEX.Client.Bond.ViewModel;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.PanKou;
-using WELVAVEX.Client.SetParamDlg.ViewModel;
-using WELVAVEX.Client.TradingInfo.ViewModel;
 using WELVAVEX.ClientPlugin;
 using System;
 using System.Collections.Generic;

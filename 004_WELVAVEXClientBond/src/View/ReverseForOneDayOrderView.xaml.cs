@@ -5,7 +5,6 @@ using System.Windows;
 using WELVAVEX.Client.Bond.ViewModel;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.ClientPlugin;
-using LDsdk.Define;
 
 namespace WELVAVEX.Client.Bond.View
 {

@@ -15,6 +15,7 @@ using System.Collections.Concurrent;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 
 namespace WELVAVEX.Client.Bond.ViewModel

@@ -18,6 +18,8 @@ using WELVAVEX.Client.Contract;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
+using DC = WELVAVEX.Client.DataCenter.DC;
 namespace WELVAVEX.Client.Bond.ViewModel
 {
     public class BondOrderInfoViewModel : LDWindowViewModel

@@ -21,7 +21,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Util.Converters;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Bond.ParamDialog.ViewModel;
@@ -29,7 +28,7 @@ using WELVAVEX.Client.Bond.ParamDialog.View;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.Data;
 using System.Threading.Tasks;
-using WELVAVEX.Client.ContractCode.View;
+using BondBaseInfo = WELVAVEX.Client.Bond.Model.BondBaseInfo;
 
 namespace WELVAVEX.Client.Bond.ViewModel
 {

@@ -8,12 +8,10 @@ using System.Linq;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Bond.Model;
 using WELVAVEX.Client.Bond.ParamDialog.ViewModel;
 using WELVAVEX.Client.Bond.ParamDialog.View;
@@ -148,7 +146,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
                         // Sets each row to its full available quantity. Setting it after
                         // SetExpandInfo lets the PutImpawnChange callback add the row to the
                         // selection.
-                        item.PutImpawnQty = item.PositionInfo.Order_available_qty;
+                        item.PutImpawnQty = (long)item.PositionInfo.Order_available_qty;
                     }
                 }, "GetPositions");                
             }
@@ -206,7 +204,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
                                 // The quantity is set after the row is added to Impawninfos
                                 // because PutImpawnChange selects only rows that are already in
                                 // that collection.
-                                einfo.PutImpawnQty = einfo.PositionInfo.Order_available_qty;
+                                einfo.PutImpawnQty = (long)einfo.PositionInfo.Order_available_qty;
                             }), "UpdatePosition");
                         }
 

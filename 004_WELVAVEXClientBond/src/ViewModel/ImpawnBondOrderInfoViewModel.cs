@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.Bond.ViewModel
 {

@@ -19,7 +19,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Input;
 using System.Windows.Input;
 using System.Reflection;
 using WELVAVEX.ClientPlugin;

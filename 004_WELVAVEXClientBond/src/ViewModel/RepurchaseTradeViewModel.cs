@@ -11,7 +11,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Util.Converters;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
@@ -28,6 +27,8 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.Bond.ParamDialog.ViewModel;
 using WELVAVEX.Client.Bond.ParamDialog.View;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
+using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
 
 namespace WELVAVEX.Client.Bond.ViewModel
 {

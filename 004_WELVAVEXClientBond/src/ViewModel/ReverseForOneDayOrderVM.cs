@@ -19,6 +19,7 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 
 namespace WELVAVEX.Client.Bond.ViewModel

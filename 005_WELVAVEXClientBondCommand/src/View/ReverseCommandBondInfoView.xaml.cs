@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using WELVAVEX.Client.BondCommand.Model;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.ContractCode.DloadSource;
 
 
 namespace WELVAVEX.Client.BondCommand.View

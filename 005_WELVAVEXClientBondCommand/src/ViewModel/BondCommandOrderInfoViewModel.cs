@@ -16,6 +16,7 @@ using LDsdkDefineEx;
 using WELVAVEX.Client.MessageManager;
 using Telerik.Windows.Data;
 using System.Windows.Input;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.BondCommand.ViewModel
 {

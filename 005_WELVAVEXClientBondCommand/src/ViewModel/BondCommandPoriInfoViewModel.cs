@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Contract.ProtocolModel;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
@@ -16,6 +15,7 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.BondCommand.ViewModel
 {

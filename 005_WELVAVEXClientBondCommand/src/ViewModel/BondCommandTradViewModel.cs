@@ -9,6 +9,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
     using WELVAVEX.Client.BondCommand.Model;
     using WELVAVEX.Client.Commom;
     using WELVAVEX.Client.Commom.EventArgs;
+    using ClientType = WELVAVEX.Client.Commom.Enums.ClientType;
+    using BondBaseInfo = WELVAVEX.Client.Bond.Model.BondBaseInfo;
     using WELVAVEX.Client.Commom.Extensions;
     using WELVAVEX.Client.Commom.Interface;
     using WELVAVEX.Client.Commom.Model;

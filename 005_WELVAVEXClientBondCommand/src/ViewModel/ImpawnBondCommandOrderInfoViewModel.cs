@@ -11,15 +11,9 @@ using Telerik.Windows.Controls.GridView;
 using System.Windows.Input;
 
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Contract.Command;
 using WELVAVEX.Client.Contract.Enums;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.ContractCode.Enums;
-using WELVAVEX.Client.ContractCode.Model;
-using WELVAVEX.Client.ContractCode.Quotes;
-using WELVAVEX.Client.ContractCode.ViewModel.OrderInfo.Model;
-using WELVAVEX.Client.ContractCode.ViewModel.OrderInfo.ViewModel;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.BondCommand.ParamDialog.View;
@@ -28,6 +22,7 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.BondCommand.ViewModel
 {
@@ -247,7 +242,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 // The handler is attached only while the hint dialog is open. The dialog raises
                 // OnSendCommandInfo, and the requests are then sent from OnSendCancelInfo.
                 hintCancelVm.OnSendCommandInfo += new Action<List<StockCommandInfoRsp>>(OnSendCancelInfo);
-                hintCancelVm.ShowCommandInfoRsps(commandCancelInfoReps);
+                hintCancelVm.ShowCommandInfoRsps(commandCancelInfoReps, 0, 0);
                 ShowDialog<DlgBondCommandCancelHintView>(hintCancelVm);
                 // This runs after the modal dialog closes. Replies that arrive later find
                 // hintCancelVm null and are ignored.
@@ -400,7 +395,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 newCommandInfos = confirmmodifyvm.GetNewCommandInfo();
                 hintModifyVm = new DlgBondCommandModifyHintViewModel();
                 hintModifyVm.OnSendCommandInfo += new Action<List<StockModifyCommandInfo>>(OnSendModifyInfo);
-                hintModifyVm.ShowOrderInfoRsps(newCommandInfos);
+                hintModifyVm.ShowOrderInfoRsps(newCommandInfos, 0, 0);
                 ShowDialog<DlgBondCommandModifyHintView>(hintModifyVm);
                 hintModifyVm.OnSendCommandInfo -= new Action<List<StockModifyCommandInfo>>(OnSendModifyInfo);
                 hintModifyVm = null;

@@ -7,8 +7,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.ContractCode.ViewModel;
-using WELVAVEX.Client.ContractCode.View;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
@@ -25,8 +23,7 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using System.Windows.Input;
-using WELVAVEX.Client.DataCenter.RiskRiginModel;
-using WELVAVEX.Client.DataCenter.StatisticsModule;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.BondCommand.ViewModel
 {
@@ -364,7 +361,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     {
                         // Each row starts with its full command-available quantity as the pledge
                         // quantity.
-                        item.PutImpawnQty = item.PositionInfo.Command_available_qty;
+                        item.PutImpawnQty = (long)item.PositionInfo.Command_available_qty;
                     }
                 }
             }
@@ -461,7 +458,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                         Dispatcher.Invoke(new Action(() =>
                         {
                             Impawninfos.Add(einfo);
-                            einfo.PutImpawnQty = einfo.PositionInfo.Command_available_qty;
+                            einfo.PutImpawnQty = (long)einfo.PositionInfo.Command_available_qty;
                         }));
                     }
                 }

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Bond.Controls;
 using WELVAVEX.Client.Bond.Model;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.LogHelper;
@@ -6,9 +5,7 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCommon;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.MessageManager.MessageBox;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
@@ -27,9 +24,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Message = WELVAVEX.Client.Bond.Model.Message;
 using WELVAVEX.Client.BondCommand.ParamDialog.View;
 using WELVAVEX.Client.BondCommand.ParamDialog.ViewModel;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.BondCommand.ViewModel
 {
@@ -477,7 +474,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     foreach (var item in Restitutioninfos)
                     {
                         item.GetExpandInfo(PutImpawnChange);
-                        item.PutImpawnQty = item.Impawn_Qty;
+                        item.PutImpawnQty = (long)item.Impawn_Qty;
                     }
                     // Periodic refreshes stay blocked until this first load has fully finished on
                     // the UI thread.
@@ -692,7 +689,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 item.GetExpandInfo(PutImpawnChange);
-                item.PutImpawnQty = item.Impawn_Qty;
+                item.PutImpawnQty = (long)item.Impawn_Qty;
             }));
         }
 
@@ -1073,7 +1070,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     // The put-back quantity starts at the full impawn quantity. GetExpandInfo is
                     // called first, so this assignment reaches PutImpawnChange and selects the
                     // row.
-                    initinfo.PutImpawnQty = initinfo.Impawn_Qty;
+                    initinfo.PutImpawnQty = (long)initinfo.Impawn_Qty;
                 }));
             }
         }

@@ -9,7 +9,6 @@ using System.Linq;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.BondCommand.Interface;
 using WELVAVEX.Client.BondCommand.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.BondModel;
@@ -32,6 +31,7 @@ using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.SetParamDlg;
 using InputMode = Telerik.Windows.Controls.InputMode;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
 namespace WELVAVEX.Client.BondCommand.ViewModel
 {
@@ -248,7 +248,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                             var productFlow = DataToNoMap.Instance.GetProductWorkFlowByNo(AccountModelInfo.AccountInfo.Product_No);
                             if (productFlow != null)
                             {
-                                if (productFlow.workflow_type == WorkFlowType.AllSelectReview)
+                                if (productFlow.workflow_type == (int)WorkFlowType.AllSelectReview)
                                 {
                                     IsOperatorVisiable = Visibility.Visible;
                                     string workflowStr = string.Format("{0}-{1}", AccountModelInfo.AccountInfo.Product_No, (int)Menu_No.CommandTrade);//根据产品账户和菜单编号获取工作流编号
@@ -264,7 +264,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                                     }
                                 }
                                     //是否授权处理
-                                else if (productFlow.workflow_type == WorkFlowType.AuthorizedProcess)
+                                else if (productFlow.workflow_type == (int)WorkFlowType.AuthorizedProcess)
                                 {
                                     // Under authorised processing no trader is chosen, and
                                     // SendOrder then sends executor 0.

@@ -5,7 +5,6 @@ using System.Linq;
 using LDsdkDefineEx;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
-using WELVAVEX.Client.DataCenter.IModel;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.TradingInfo;

@@ -10,7 +10,6 @@ using LDsdkDefineEx;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCenter.IModel;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.Commom.Const;
 using WELVAVEX.Client.DataCenter.Data;

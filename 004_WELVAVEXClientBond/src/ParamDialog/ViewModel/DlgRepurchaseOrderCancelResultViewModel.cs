@@ -7,7 +7,6 @@ using WELVAVEX.Client.ContractCode;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
-using LDsdkDefine;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 

@@ -630,15 +630,15 @@ namespace WELVAVEX.Client.BondCommand.ParamDialog.ViewModel
             // Items with no explicit begin date or time take the instruction's own creation date
             // and time. This must run before the min/max scan, otherwise an unset zero would win
             // Math.Min.
-            foreach (StockModifyCommandInfo info in commandInfos)
+            foreach (StockModifyCommandInfo commandInfo in commandInfos)
             {
-                if (info.Command_begin_date == 0)
+                if (commandInfo.Command_begin_date == 0)
                 {
-                    info.Command_begin_date = info.Command_date;
+                    commandInfo.Command_begin_date = commandInfo.Command_date;
                 }
-                if (info.Command_begin_time == 0)
+                if (commandInfo.Command_begin_time == 0)
                 {
-                    info.Command_begin_time = info.Command_time;
+                    commandInfo.Command_begin_time = commandInfo.Command_time;
                 }
             }
 

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Contract.Structs;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.BondCommand.ParamDialog.View
