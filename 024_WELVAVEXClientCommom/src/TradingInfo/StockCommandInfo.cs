@@ -65,7 +65,7 @@ namespace WELVAVEX.Client.TradingInfo
         public bool IsChangeOthers { get; set; }
         public double Limit_price { get; set; }
         public double LimitActualPrice { get; set; }
-        public long MarginCalcelQty { get; set; }
+        public double MarginCalcelQty { get; set; }
         public dynamic MarginCancel_qty { get; set; }
         public dynamic MarginCommand_qty { get; set; }
         public dynamic MarginOrder_qty { get; set; }
@@ -93,8 +93,8 @@ namespace WELVAVEX.Client.TradingInfo
         public string StockName { get; set; }
         public dynamic StockType { get; set; }
         public dynamic Str_Temp { get; set; }
-        public string Strategy_capt_qty { get; set; }
-        public string Strategy_order_qty { get; set; }
+        public double Strategy_capt_qty { get; set; }
+        public double Strategy_order_qty { get; set; }
         public event global::System.Action<global::WELVAVEX.Client.TradingInfo.StockCommandInfo, bool> OnIsSelectedChanged;
         public void DoCommand(global::System.Action<bool, object> afterCommand) { }
         public void DoModifyRemark(global::System.Action<bool, object> action) { }

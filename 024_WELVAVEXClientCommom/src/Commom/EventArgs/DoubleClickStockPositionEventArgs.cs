@@ -10,7 +10,7 @@ namespace WELVAVEX.Client.Commom.EventArgs
         public dynamic ExchGroupNo { get; set; }
         public bool IsCheckByCode { get; set; }
         public bool IsCombo { get; set; }
-        public double? OrderAvaiQty { get; set; }
+        public double OrderAvaiQty { get; set; }
         public dynamic ProductNo { get; set; }
         public int StockCodeNo { get; set; }
     }

@@ -41,6 +41,11 @@ namespace WELVAVEX.Client.DataCenter.DC
             return FastFindFirst(new StockPosiKey(productNo, assetAccoNo, exchGroupNo, codeNo, investType));
         }
 
+        public List<StockPosiData> FindAll(Predicate<StockPosiData> match)
+        {
+            return base.FindAll(p => match(p));
+        }
+
         /// <summary>Reads the positions anew (Refresh).</summary>
         public void QueryData()
         {
