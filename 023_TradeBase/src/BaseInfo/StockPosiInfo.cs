@@ -616,6 +616,23 @@ namespace TradeBase.BaseInfo
             HoldingAmt = _LastPrice * CurrentQty;
         }
 
+        /// <summary>
+        /// 更新最新价格: the code's latest quote as the last price (and the holding's value), as
+        /// the constructors take it; without a quote nothing changes.
+        /// </summary>
+        public void UpdateLastPrice()
+        {
+            var code = CodeDC.Ins.FastFindFirst(StockCodeNo);
+            if (code != null && code.Maket != null && code.Maket.HaveMarket && code.Maket.Quot != null)
+            {
+                var quot = code.Maket.Quot.stockData;
+                if (quot != null && quot.PriceUnit != 0)
+                {
+                    SetLastPrice((double)quot.NewPrice / (double)quot.PriceUnit);
+                }
+            }
+        }
+
         public void Set_RMB_Rate(double _Rate)
         {
             Set_Hold_nav_ratio(TotalNAV, _Rate);
