@@ -16,7 +16,7 @@ namespace WELVAVEX.Client.TradingInfo
         public string OrderQty { get; set; }
         public string StockCode { get; set; }
         public string StockName { get; set; }
-        public dynamic StockOrderHints { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> StockOrderHints { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>();
         public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batckno, global::System.Action doSendOrder, int arg3, global::System.Action arg4) { }
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> accountAndOrders, int arg1, int arg2, int arg3, int arg4, bool arg5, bool arg6) { }
     }
