@@ -1176,7 +1176,7 @@ namespace WELVAVEX.Client.Rzrq
         #endregion
 
         #region 构造函数
-        public Account(AccountModel accountInfo, bool isSelect, bool isBuy, UnitGroupDetailModel ugdm)
+        public Account(AccountModel accountInfo, bool isSelect, bool isBuy, UnitGroupDetailModel ugdm = null)
         {
             this.OperatorID = accountInfo.OperatorID;
             this.Product_No = accountInfo.Product_No;
@@ -1206,7 +1206,7 @@ namespace WELVAVEX.Client.Rzrq
             // handler can be attached yet at this point anyway.
             this.SetIsSelect(isSelect);
             //投资组合
-            this.WeightRatio = ugdm == null ? 0 : ((FuncpubL_19_72Model)ugdm).weight_ratio;
+            this.WeightRatio = ugdm == null ? 0 : ugdm.weight_ratio;
             this.AllAsset = accountInfo.AllAsset;
             this.ProductNAV = accountInfo.Pd_Nav;
         } 

@@ -1,4 +1,3 @@
-using WELVAVEX.Client.Contract.Enums.TradingInfo;
 
 namespace WELVAVEX.Client.Rzrq
 {

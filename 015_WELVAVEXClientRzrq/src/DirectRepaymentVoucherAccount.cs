@@ -25,7 +25,7 @@ namespace WELVAVEX.Client.Rzrq
         /// WeightRatio of 0. Available and AvailableCommand take the margin-specific values of the
         /// account.
         /// </summary>
-        public DirectRepaymentVoucherAccount(AccountModel accountInfo, bool isSelect,bool isBuy,UnitGroupDetailModel ugdm)
+        public DirectRepaymentVoucherAccount(AccountModel accountInfo, bool isSelect,bool isBuy,UnitGroupDetailModel ugdm = null)
         {
             OperatorID = accountInfo.OperatorID;
             Product_No = accountInfo.Product_No;
@@ -537,7 +537,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             switch (type)
             {
-                case AccountEventType.IsSelect_Changed:
+                case AccountEventType.IsSelectEvent:
                     // A null handler is dereferenced on this first registration.
                     if (m_IsSelected_ChangedHandler == null)
                     {

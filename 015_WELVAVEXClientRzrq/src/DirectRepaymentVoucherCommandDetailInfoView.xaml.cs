@@ -8,7 +8,6 @@ using Telerik.Windows.Data;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using Microsoft.Practices.Prism.Commands;
-using WELVAVEX.Client.Trade.Model;
 using WELVAVEX.Client.DataCenter.DC;
 using Microsoft.Practices.Prism.PubSubEvents;
 namespace WELVAVEX.Client.Rzrq

@@ -204,12 +204,12 @@ namespace WELVAVEX.Client.Rzrq
         /// </summary>
         private bool FilterOrderInfo(RzrqPosiLiabilityDetailInfoModel orderInfo)
         {
-            if (IsFinancingLiabilitiesCheck == false && orderInfo.debt_type == (int)debt_type.debt_fina)
+            if (IsFinancingLiabilitiesCheck == false && orderInfo.debt_type == (int)RzrqDebtType.FinaBuyDebt)
             {
                 return false;
             }
 
-            if (IsMarginDebtCheck == false && orderInfo.debt_type == (int)debt_type.debt_loan)
+            if (IsMarginDebtCheck == false && orderInfo.debt_type == (int)RzrqDebtType.LoanSellDebt)
             {
                 return false;
             }

@@ -25,6 +25,7 @@ using System.Windows.Input;
 using Telerik.Windows;
 using Telerik.Windows.Controls.GridView;
 using WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
+using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
 
 namespace WELVAVEX.Client.Rzrq
 {

@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.DC.AccountDC;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;

@@ -9,7 +9,6 @@ using LDsdkDefineEx;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using WELVAVEX.Client.TradeBase;
-using WELVAVEX.Client.Rzrq.Viewmodel;
 using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.Rzrq

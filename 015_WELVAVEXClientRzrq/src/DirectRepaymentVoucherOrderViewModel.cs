@@ -29,6 +29,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.Rzrq
 {

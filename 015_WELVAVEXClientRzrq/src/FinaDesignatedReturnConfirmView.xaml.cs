@@ -15,6 +15,17 @@ using WELVAVEX.ClientPlugin;
 namespace WELVAVEX.Client.Rzrq
 {
     /// <summary>
+    /// The designated repayment dialog; its view model is FinaDesignatedReturnConfirmViewModel.
+    /// </summary>
+    public partial class FinaDesignatedReturnConfirmView : LDWindowView
+    {
+        public FinaDesignatedReturnConfirmView()
+        {
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>
     /// View model for the designated repayment dialog. It works in order mode, or in command mode
     /// when ShowOrderInfoRsps gets isCommand as true. Rows with a zero quantity are skipped.
     /// </summary>

@@ -2,17 +2,10 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Contract.Contract;
-using WELVAVEX.Client.TradingInfo.TacticsOrder.Service;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Contract.Enums.TradingInfo;
 using WELVAVEX.Client.Util;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.TradingInfo.UserControls;
-using WELVAVEX.Client.TradingInfo.ViewModels.OrderViewModels;
-using WELVAVEX.ClientInfrastructure;
-using WELVAVEX.Client.Contract.Interface.TradingInfo;
 using WELVAVEX.Client.Contract.Enums;
 using WELVAVEX.Client.Contract;
 

@@ -10,6 +10,7 @@ using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Commom.Enums;

@@ -17,6 +17,7 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.Rzrq
 {

@@ -15,7 +15,6 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo.NewDialogViewModel;
 using WELVAVEX.Client.DataCenter.Model;
-using LDsdkDefine;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Helper;

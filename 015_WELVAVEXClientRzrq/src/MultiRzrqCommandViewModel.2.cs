@@ -18,8 +18,8 @@ using WELVAVEX.Client.Contract;
 
 using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.Util.EmQuery;
 using WELVAVEX.ClientPlugin;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.Rzrq
 {

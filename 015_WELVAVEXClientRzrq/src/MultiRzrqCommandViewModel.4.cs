@@ -4,7 +4,6 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.CommandCommon;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.Rzrq.Window;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
@@ -20,6 +19,7 @@ using System.Xml.Serialization;
 using WELVAVEX.Client.GridViewPlugin;
 using Telerik.Windows.Controls.GridView;
 using System.Collections.Concurrent;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.Rzrq
 {

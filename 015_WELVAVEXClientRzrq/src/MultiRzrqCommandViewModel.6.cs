@@ -7,7 +7,6 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradandQuery.ViewModel;
-using WELVAVEX.Client.Rzrq.Views;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Threading;
@@ -21,9 +20,9 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using WELVAVEX.Client.DataCenter.DataHelper;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.Rzrq
 {
@@ -672,7 +671,7 @@ namespace WELVAVEX.Client.Rzrq
             this.riskCalcViewModel.ShowCommandInfoRsps(riskcalcmodels,0, 0, bizno, (int)WELVAVEX.Client.Commom.Enums.ProductRealKindEnum.MultCombing, true, isCountRz);
             // Only a confirmed trial places the order. fromrisk is set before DoOK so that the
             // order path can tell it came from the risk trial.
-            if (this.ShowDialog<TradeBase.MultiRiskCalcView>(this.riskCalcViewModel) == true)
+            if (this.ShowDialog<global::TradeBase.MultiRiskCalcView>(this.riskCalcViewModel) == true)
             {
                 object tb = new object();
                 this.fromrisk = true;

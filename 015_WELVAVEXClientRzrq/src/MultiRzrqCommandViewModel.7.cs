@@ -19,6 +19,7 @@ using WELVAVEX.Client.Contract;
 using System.Windows;
 using WELVAVEX.Client.Commom;
 using TradeBase;
+using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
 
 namespace WELVAVEX.Client.Rzrq
 {

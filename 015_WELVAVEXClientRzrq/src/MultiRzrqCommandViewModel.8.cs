@@ -9,14 +9,11 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Info;
-using WELVAVEX.Client.DataCenter.Interface;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.GridViewPlugin;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.NewWarning;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using LDsdkDefine;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
@@ -29,10 +26,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using TradeBase.Common;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.DataCenter.DC;
-using WELVAVEX.Client.DataCenter.Model.TradeViewModel;
+using NewDialogViewModel = WELVAVEX.Client.TradingInfo.NewDialogViewModel;
 
 namespace WELVAVEX.Client.Rzrq
 {

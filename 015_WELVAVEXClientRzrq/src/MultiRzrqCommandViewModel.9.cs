@@ -16,11 +16,11 @@ using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Commom.Interface;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Contract;
-using WELVAVEX.Client.MessageManager.Base;
 using WELVAVEX.Client.SetParamDlg;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using LDsdkTradingInfoEx = WELVAVEX.Client.TradingInfo.td_trading_info;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.Rzrq
 {
@@ -137,7 +137,7 @@ namespace WELVAVEX.Client.Rzrq
         /// </summary>
         /// <param name="allselect">The allselect.主动更新全选/反选</param>
         /// <param name="initiative">主动更新账户的订单数量，反之只更新主单显示的信息</param>
-        public void DoChangeAsync(bool? allselect, bool initiative = true, bool operatorfilter = false, bool ischeckall = false)
+        public void DoChangeAsync(bool? allselect = null, bool initiative = true, bool operatorfilter = false, bool ischeckall = false)
         {
             // With ischeckall, the selection is applied and the select-all box refreshed at once,
             // before any recalculation. The recalculation may later apply the same selection

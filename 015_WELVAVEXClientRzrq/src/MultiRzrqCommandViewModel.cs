@@ -9,7 +9,6 @@ using WELVAVEX.Client.Commom.EventObjs;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.DataCenter.DataBus;
 using WELVAVEX.Client.DataCenter.Info;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.Model;
@@ -25,10 +24,10 @@ using System.Windows.Controls;
 using WELVAVEX.Client.Rzrq;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.SetParamDlg;
-using Telerik.Windows.Controls.Input;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
 using TradeBase;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.Rzrq
 {

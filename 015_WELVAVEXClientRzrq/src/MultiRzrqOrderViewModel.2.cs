@@ -2,20 +2,12 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Contract.Model;
 using WELVAVEX.Client.Contract.ViewModel;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.Cache.SysCfgCatch;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Info;
-using WELVAVEX.Client.GridViewPlugin.ViewModel;
-using WELVAVEX.Client.GridViewPlugin.ViewModel.Helper;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
-using WELVAVEX.sdk.DataCenter;
-using WELVAVEX.sdk.TradeAdpter;
-using WELVAVEX.sdk.TradeAdpter.Enumerate;
-using LDsdkDefineEx.LDStruct;
 using Microsoft.Practices.Prism.Commands;
 using System;
 using System.Collections.Generic;
@@ -24,15 +16,11 @@ using System.Timers;
 using System.Windows;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.DataCenter.ControlData;
 using System.ComponentModel.Composition;
 using System.Collections.ObjectModel;
 using TradeBase;
-using Telerik.Windows.Controls.Data.PropertyGrid;
-using WELVAVEX.Client.Message;
 using System.Runtime.CompilerServices;
 using Microsoft.Practices.Prism.Mvvm;
-using WELVAVEX.Client.DataCenter.Info.DensityGears;
 
 namespace WELVAVEX.Client.Rzrq
 {

@@ -15,7 +15,6 @@ using System.Windows;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.PubSubAggregator;
-using WELVAVEX.Client.Util.SendOrder;
 using WELVAVEX.Client.Commom.Enums;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Mvvm;
@@ -23,6 +22,7 @@ using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.TradingInfo;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.Rzrq
 {

@@ -24,6 +24,8 @@ using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.Contract;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.Rzrq
 {
@@ -353,7 +355,7 @@ namespace WELVAVEX.Client.Rzrq
 
         public override void DoSetParam()
         {
-            WELVAVEX.Client.SetParamDlg.RzrqMultOrderParamDlgViewModel vm = new RzrqMultOrderParamDlgViewModel();
+            WELVAVEX.Client.SetParamDlg.RzrqMultOrderParamDlgViewModel vm = new WELVAVEX.Client.SetParamDlg.RzrqMultOrderParamDlgViewModel();
             // The settings are reloaded and listeners are told only when the dialog returns true;
             // cancelling changes nothing.
             if (ShowDialog<RzrqMultOrderParamDlgView>(vm) == true)
@@ -522,7 +524,7 @@ namespace WELVAVEX.Client.Rzrq
                 // Financing buy and financing sell go through the 4_138 request; every other
                 // direction, collateral trades included, goes through the 4_130 request. Both
                 // carry the same fields.
-                if (item.Order_dir == (int)OrderDirection.融资买入 || item.Order_dir == (int)OrderDirection.融资卖出)
+                if (item.Order_dir == (int)WELVAVEX.Client.Contract.LDproto.RZRQDirection.融资买入 || item.Order_dir == (int)WELVAVEX.Client.Contract.LDproto.RZRQDirection.融券卖出)
                 {
                     var reqFunctdsecuL4138dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO);
                     reqFunctdsecuL4138dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(reqFunctdsecuL4138dto.CommonDTO.function_code);

@@ -20,6 +20,7 @@ using WELVAVEX.Client.Contract;
 using LDsdkDefineEx;
 using WELVAVEX.Client.TradingInfo;
 using System.Threading;
+using DC = WELVAVEX.Client.DataCenter.DC;
 #endregion DLL引用
 
 namespace WELVAVEX.Client.Rzrq
@@ -780,7 +781,7 @@ namespace WELVAVEX.Client.Rzrq
                     var vm = new MultiRzrqOrderConfirmViewModel();
                     vm.StockCode = SelectedContractCode.StockCode;
                     vm.StockName = SelectedContractCode.StockName;
-                    vm.ExchangeName = WELVAVEX.Client.Util.Converters.DictSubEntryConverter.GetDictByFiled("exch_no", SelectedContractCode.ExchangeNo.ToString());
+                    vm.ExchangeName = WELVAVEX.Client.DataCenter.DictSubEntryConverter.GetDictByFiled("exch_no", SelectedContractCode.ExchangeNo.ToString());
                     vm.HaveConfirm = true;
                     vm.HeaderText = "订单下达反馈";
                     vm.IsOrdered = System.Windows.Visibility.Visible;

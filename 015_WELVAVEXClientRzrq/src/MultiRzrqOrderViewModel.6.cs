@@ -1,6 +1,5 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Interface;
-using WELVAVEX.Client.Contract.ET;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using System;

@@ -4,15 +4,9 @@ using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Message;
 using WELVAVEX.Client.Contract.Service;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.Models;
-using WELVAVEX.Client.DataCenter.Utils;
-using WELVAVEX.Client.DataCenter.Utils.TradingUtil;
-using WELVAVEX.Client.GridViewPlugin.ViewModels;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.TradingInfo.ViewModels;
 using WELVAVEX.Client.Util;
-using LDsdkDefine;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
@@ -36,7 +30,7 @@ namespace WELVAVEX.Client.Rzrq
         /// <param name="calcAccountInfo"></param>
         /// <param name="IsAutoCalc"></param>
         /// <returns></returns>
-        private long CalcOneQty(TradeBase.AccountItem calcAccountInfo, bool IsAutoCalc = true)
+        private long CalcOneQty(AccountItem calcAccountInfo, bool IsAutoCalc = true)
         {
             // Returns 0 for every account until a contract is chosen, because the lot size and the
             // STAR-market checks further down both read SelectedContractCode.

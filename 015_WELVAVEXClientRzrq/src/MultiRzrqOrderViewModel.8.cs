@@ -7,14 +7,8 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Notify;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.MessageManager.MessageView;
-using WELVAVEX.Client.Rzrq.Model;
-using WELVAVEX.Client.Rzrq.View;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.SetParamDlg.Model;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.TradingInfo.Event;
-using WELVAVEX.Client.TradingInfo.Model;
 using WELVAVEX.Client.Util;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
@@ -25,6 +19,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using TradeBase;
+using Direction = WELVAVEX.Client.Commom.Enums.Direction;
 
 namespace WELVAVEX.Client.Rzrq
 {

@@ -6,7 +6,6 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.Util;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.TradingInfo.Commom;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
 using System.Collections.ObjectModel;
@@ -15,6 +14,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using TradeBase;
+using RzrqAvailableMarginHelper = WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper;
 
 namespace WELVAVEX.Client.Rzrq
 {
@@ -25,7 +25,7 @@ namespace WELVAVEX.Client.Rzrq
         /// Model and riskModel are not read in this file.
         /// </summary>
         TradeBaseModel Model;
-        TradeBase.RiskModel riskModel;
+        RiskModel riskModel;
 
         private bool _IsHKHQChecked;
         private string _BuyDirText;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
-using WELVAVEX.Client.Contract.Enums.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using Telerik.Windows.Controls;
 

@@ -46,7 +46,7 @@ namespace WELVAVEX.Client.Rzrq
         DateTime _SelectedReachTime;//触发时间
         private bool _IsQtyTypeInfo = false;
         string ErrorMsg = "";
-        private ObservableCollection<WELVAVEX.Client.Commom.Model.OrderQtyTypeInfo> _QtyTypeInfos;
+        private ObservableCollection<OrderQtyTypeInfo> _QtyTypeInfos;
         private WELVAVEX.Client.DataCenter.ConfigType configtype = WELVAVEX.Client.DataCenter.ConfigType.RZRQZJHKyujingcedtzShezhi;
         private WELVAVEX.Client.DataCenter.SetupTemplateModel st = new WELVAVEX.Client.DataCenter.SetupTemplateModel();
         #endregion
@@ -359,7 +359,7 @@ namespace WELVAVEX.Client.Rzrq
                 if (data != null)
                 {
                     conditionOrderCodeList.Add(data.ProductName);
-                    item.OrderNo = (uint)(data.OrderNo);
+                    item.OrderNo = (int)(data.OrderNo);
                 }
             }
 

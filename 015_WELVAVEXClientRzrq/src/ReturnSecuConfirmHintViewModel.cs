@@ -8,7 +8,6 @@ using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Rzrq.UI;
 
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Util;
@@ -89,7 +88,7 @@ namespace WELVAVEX.Client.Rzrq
             }
         }
 
-        public void Instance_OnReceviedCallBack(BaseRequest req, ResponsetdsecuL_4_156 ret)
+        public void Instance_OnReceviedCallBack(ReqBaseDTO req, ResponsetdsecuL_4_156 ret)
         {
             var data = req as RequesttdsecuL_4_156;
 

@@ -1,5 +1,4 @@
 using WELVAVEX.ClientPlugin;
-using WELVAVEX.Client.Rzrq.Viewmodel;
 using System.ComponentModel.Composition;
 
 namespace WELVAVEX.Client.Rzrq
