@@ -15,11 +15,33 @@ namespace WELVAVEX.Client.DataCenter.DC
 
         public dynamic FutuPosi { get; set; }
 
-        public dynamic CombPosi { get; set; }
+        public CombPosiDC CombPosi { get; } = new CombPosiDC();
 
         public RzrqPosiDC RzrqPosi { get; } = new RzrqPosiDC();
 
         public DictionaryDataCollection<RzrqDetailPosiData, RzrqDetailPosiData> RzrqDetailPosi { get; } = new DictionaryDataCollection<RzrqDetailPosiData, RzrqDetailPosiData>(p => p);
+    }
+
+    /// <summary>The combination (basket) positions, kept under combination, account and code.</summary>
+    public class CombPosiDC : DictionaryDataCollection<string, CombPosiData>
+    {
+        public CombPosiDC()
+            : base(p => p.Key)
+        {
+        }
+
+        /// <summary>The positions of a combination.</summary>
+        public List<CombPosiData> GetComboPosis(string comboCode)
+        {
+            return FindAll(p => p.CombCode == comboCode);
+        }
+
+        /// <summary>The position of a code of a combination in an account, or null.</summary>
+        public CombPosiData GetComboPosi(string comboCode, int codeNo, int productNo, int exchGroupNo, int assetAccoNo)
+        {
+            return Find(p => p.CombCode == comboCode && p.codeNo == codeNo && p.Account != null
+                && p.Account.Product.No == productNo && p.Account.ExchGroup.No == exchGroupNo && p.Account.AssetAccount.No == assetAccoNo);
+        }
     }
 
     /// <summary>The stock positions, kept under product, asset account, exchange group, code and invest type.</summary>

@@ -5,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class AccountData
     {
-        public dynamic AssetAccount { get; set; }
+        public AssetAccountData AssetAccount { get; set; }
         public dynamic Capital { get; set; }
         public dynamic ExchGroup { get; set; }
         public dynamic Product { get; set; }
