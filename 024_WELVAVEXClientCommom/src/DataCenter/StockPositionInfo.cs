@@ -40,9 +40,9 @@ namespace WELVAVEX.Client.DataCenter
         public int Invest_type { get; set; }
         public bool IsCheckByCode { get; set; }
         public bool IsSumByExch { get; set; }
-        public decimal KCBMin_Qty { get; set; }
+        public int KCBMin_Qty { get; set; }
         public double Last_price { get; set; }
-        public double Min_Qty { get; set; }
+        public int Min_Qty { get; set; }
         public int OperatorID { get; set; }
         public double Order_available_qty { get; set; }
         public dynamic Pre_close_price { get; set; }

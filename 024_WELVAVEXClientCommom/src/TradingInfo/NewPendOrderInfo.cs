@@ -19,7 +19,7 @@ namespace WELVAVEX.Client.TradingInfo
         public dynamic OrderDir { get; set; }
         public string OrderMsg { get; set; }
         public dynamic OrderOperWay { get; set; }
-        public int OrderPrice { get; set; }
+        public double OrderPrice { get; set; }
         public dynamic OrderQty { get; set; }
         public dynamic PriceOffset { get; set; }
         public int PriceType { get; set; }

@@ -10,6 +10,9 @@ namespace WELVAVEX.Client.TradingInfo
         public int AssetAccoNo { get; set; }
         public dynamic AssetProp_No { get; set; }
         public bool bRiskStatus { get; set; }
+
+        /// <summary>The order or command the check was made for.</summary>
+        public object Context { get; set; }
         public double Comm_Actual_Limit_Price { get; set; }
         public dynamic Comm_Executor { get; set; }
         public int ContrcDir { get; set; }

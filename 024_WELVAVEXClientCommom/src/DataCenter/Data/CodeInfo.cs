@@ -27,7 +27,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int MinUnit { get; set; }
         public string Name { get; set; }
         public int Precision { get; set; }
-        public double StepPrice { get; set; }
+        public float StepPrice { get; set; }
         public string StockCode { get; set; }
         public string StockName { get; set; }
         public int StockType { get; set; }

@@ -4,5 +4,6 @@ namespace WELVAVEX.Client.DataCenter.Data
     public class NavData
     {
         public double begin_evalu_nav_asset { get; set; }
+        public double nav_asset { get; set; }
     }
 }

@@ -17,6 +17,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic ExecutionAmt { get; set; }
         public dynamic ExecutionQty { get; set; }
         public ulong ExternalNo { get; set; }
+        public double LimitPrice { get; set; }
         public int OperatorNo { get; set; }
         public dynamic OrderDir { get; set; }
         public dynamic OrderId { get; set; }

@@ -20,7 +20,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic DispOpor { get; set; }
         public int DistributeQty { get; set; }
         public dynamic ExecutionQty { get; set; }
-        public string ProductNo { get; set; }
+        public int ProductNo { get; set; }
         public int ProductSwitchCommandNo { get; set; }
         public string RemarkInfo { get; set; }
         public long SwitchCommStatus { get; set; }

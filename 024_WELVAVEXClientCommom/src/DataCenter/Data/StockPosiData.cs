@@ -36,6 +36,40 @@ namespace WELVAVEX.Client.DataCenter.Data
             return Account;
         }
 
+        /// <summary>The position's account's product, asset account and exchange group (null without an account).</summary>
+        public dynamic Product
+        {
+            get { return Account == null ? null : Account.Product; }
+        }
+
+        public dynamic AssetAccount
+        {
+            get { return Account == null ? null : Account.AssetAccount; }
+        }
+
+        public dynamic ExchGroup
+        {
+            get { return Account == null ? null : Account.ExchGroup; }
+        }
+
+        /// <summary>The product and asset account numbers of the position's account (0 without an account).</summary>
+        public int PdNo
+        {
+            get { return Account == null ? 0 : (int)Account.Product.No; }
+        }
+
+        public int AssetAccoNo
+        {
+            get { return Account == null ? 0 : (int)Account.AssetAccount.No; }
+        }
+
+        /// <summary>The position's seat, asset and fund account, direction (long/short) and contract, as the holding records carry them.</summary>
+        public string PartNo { get; set; }
+        public string AssetNo { get; set; }
+        public string FundAccounts { get; set; }
+        public int BSPL { get; set; }
+        public string Contrct { get; set; }
+
         /// <summary>The position's key in PosiDC.StockPosi: its account's product, asset account and exchange group, code and invest type.</summary>
         public global::WELVAVEX.Client.DataCenter.Data.Key.StockPosiKey Key
         {

@@ -6,6 +6,8 @@ namespace WELVAVEX.Client.DataCenter.Info
 {
     public partial class AccountInfo
     {
+        /// <summary>The contract number of the account's futures or option holdings.</summary>
+        public string ContractNo { get; set; }
         public AccountInfo(object arg0) { }
         public double AllAsset { get; set; }
         public string AssetAccoName { get; set; }

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.DataCenter.Data.Basket
 {
     public partial class BasketComponent
     {
-        public double ComposQty { get; set; }
+        public int ComposQty { get; set; }
         public double ComposRatio { get; set; }
         public double ReplQty { get; set; }
         public dynamic ReplStockCodeNo { get; set; }
