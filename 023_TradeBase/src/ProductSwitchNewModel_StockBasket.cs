@@ -288,7 +288,7 @@ namespace TradeBase
             List<OperatorInfoModel> oplist = new List<OperatorInfoModel>();
             foreach (var pdinfo in pdInfos)
             {
-                foreach (var item in DC.AccountDC.Ins.ExchGroupDatas.Where(p => p.ProductNo == pdinfo))
+                foreach (var item in DC.AccountDC.Ins.ExchGroupDatas.Where(p => p.PdNo == pdinfo))
                 {
                     foreach (var itemOp in item.OperatorInfoDatas)
                     {
