@@ -5,6 +5,8 @@ namespace LDsdkDefineEx;
 /// </summary>
 public class FutuLevelRealTimeData
 {
+    /// <summary>The contract's code (the screens drop quotes whose code is not their contract's).</summary>
+    public string InstrumentID;
     public double LastPrice;
     public double PreSettlementPrice;
     public double UpperLimitPrice;

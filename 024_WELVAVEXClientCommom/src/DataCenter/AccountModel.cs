@@ -51,7 +51,7 @@ namespace WELVAVEX.Client.DataCenter
         public double MarginBeginAvailable { get; set; }
         public double MarginBeginAvailableCommand { get; set; }
         public double MarketValue { get; set; }
-        public int MarketValuePropPdNav { get; set; }
+        public double MarketValuePropPdNav { get; set; }
         public double NAV { get; set; }
         public dynamic OldCloseProfit { get; set; }
         public int OperatorID { get; set; }

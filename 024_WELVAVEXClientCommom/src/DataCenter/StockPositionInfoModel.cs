@@ -26,7 +26,7 @@ namespace WELVAVEX.Client.DataCenter
         public decimal Float_pandl { get; set; }
         public decimal Frozen_qty { get; set; }
         public decimal Hold_nav_ratio { get; set; }
-        public decimal Holding_amt { get; set; }
+        public double Holding_amt { get; set; }
         public double Holding_amt_RMB { get; set; }
         public dynamic Intrst_cost_amt { get; set; }
         public int Invest_type { get; set; }

@@ -59,6 +59,12 @@ namespace WELVAVEX.Client.DataCenter.DC
             return FindAll(a => a.AssetAccount == null || (int)a.AssetAccount.Type != 2);
         }
 
+        /// <summary>The kept accounts of the futures desk: the futures asset accounts (type 2).</summary>
+        public IList<AccountData> AllFutuAccount()
+        {
+            return FindAll(a => a.AssetAccount != null && (int)a.AssetAccount.Type == 2);
+        }
+
         /// <summary>The type of an asset account (as its kept accounts carry it), or 0 when none is kept.</summary>
         public int GetAssetAccountType(int assetAccoNo)
         {

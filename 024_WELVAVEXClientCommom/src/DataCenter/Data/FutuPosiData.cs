@@ -13,5 +13,15 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic ReceMain { get; set; }
         public int StrikeReleasQty { get; set; }
         public dynamic TodayMain { get; set; }
+        public int codeNo { get; set; }
+        public int ExchNo { get; set; }
+        public int LngshtType { get; set; }
+        public int HedgeType { get; set; }
+
+        /// <summary>The position's account (Account).</summary>
+        public global::WELVAVEX.Client.DataCenter.Data.AccountData GetAccount()
+        {
+            return Account;
+        }
     }
 }
