@@ -8,7 +8,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Linq;
 using WELVAVEX.Client.Commom.Behavior;
-using LDsdkDefine;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Util;
 

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using System.Windows.Data;
 using WELVAVEX.Client.Contract;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {

@@ -15,7 +15,6 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Commom.Event;
 using WELVAVEX.Client.PanKou;
 using WELVAVEX.Client.Commom.Models;
-using WELVAVEX.Client.Contract.DataCenter;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {

@@ -168,7 +168,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         item.MarginRatio = model.margin_ratio;
                     }
 
-                    DoChangeAsync();
+                    DoChangeAsync(null);
                 }
             }
             else
@@ -391,7 +391,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
                 // Runs even when the price did not change, so dependent values are recomputed on
                 // every assignment.
-                DoChangeAsync();
+                DoChangeAsync(null);
             }
         }
 

@@ -67,7 +67,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     if (WELVAVEX.Client.DataCenter.FilterAccountHelper.filterCommandAccountByPdNo(item.Product.No))
                     {
                         string accountKey = item.Product.No + "-" + item.ExchGroup.No + "-" + item.AssetAccount.No;
-                        var tempAccount = new Account(item, IsAllSelected == null ? false : (bool)IsAllSelected, IsSelectBuyOpen || IsSelectSellOpen);
+                        var tempAccount = new Account(item, IsAllSelected == null ? false : (bool)IsAllSelected, IsSelectBuyOpen || IsSelectSellOpen, null);
                         // order_dir is side, then order type, then a literal "0". Sell close gives
                         // "220", and no selection gives "000".
                         tempAccount.order_dir = side.ToString() + orderType + "0";

@@ -7,12 +7,8 @@ using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.PlugIn;
 using WELVAVEX.Client.SetParamDlg;
-using WELVAVEX.Client.SysParam;
-using WELVAVEX.Client.TradeLogic;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.TradingInfo.Manager;
 using WELVAVEX.Client.Util;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
@@ -561,7 +557,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 SetProperty(ref allotTypeInfo, value);
                 // Changing the allocation method starts the async recalculation, just as a
                 // direction change does.
-                DoChangeAsync();
+                DoChangeAsync(null);
             }
         }
 
@@ -774,7 +770,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "buy";
                         BackgroundBrush = LDStyle.BuyBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("BuyButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         // Buy open passes 1 here, while the other buy directions pass 2.
                         GetAssetMarginRatio(1);
                     }
@@ -812,7 +808,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "buy";
                         BackgroundBrush = LDStyle.BuyBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("BuyButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(2);
                     }
                 }
@@ -849,7 +845,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "buy";
                         BackgroundBrush = LDStyle.BuyBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("BuyButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(2);
                     }
                 }
@@ -887,7 +883,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "sell";
                         BackgroundBrush = LDStyle.SellBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("SellButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(2);
                     }
                 }
@@ -924,7 +920,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "sell";
                         BackgroundBrush = LDStyle.SellBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("SellButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(1);
                     }
 
@@ -962,7 +958,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "sell";
                         BackgroundBrush = LDStyle.SellBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("SellButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(1);
 
                     }
@@ -1002,7 +998,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         BSModelType = "goal";
                         BackgroundBrush = LDStyle.TargetBorderStock;
                         ButtonStyle = (Style)Application.Current.FindResource("GoalButtonStyle");
-                        DoChangeAsync();
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(1);
                     }
                 }

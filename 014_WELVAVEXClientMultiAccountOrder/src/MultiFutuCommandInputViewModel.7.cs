@@ -4,7 +4,6 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenters.TOrderManager;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.Util;
 using Microsoft.Practices.Prism.Commands;

@@ -20,8 +20,8 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using WELVAVEX.Client.Util.Converters;
+using DictSubEntryConverter = WELVAVEX.Client.DataCenter.DictSubEntryConverter;
 namespace WELVAVEX.Client.MultiAccountOrder
 {
     public partial class MultiFutuCommandInputViewModel : AccountArea, IQuotaCallBack

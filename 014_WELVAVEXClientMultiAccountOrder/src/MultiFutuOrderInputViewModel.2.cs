@@ -691,7 +691,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
         /// <summary>
         /// 预委托界面数据源
         /// </summary>
-        public TradeBase.PreOrderViewModel PreOrderViewModel
+        public global::TradeBase.PreOrderViewModel PreOrderViewModel
         {
             get { return this.preOrderViewModel; }
             set { SetProperty(ref this.preOrderViewModel, value, "PreOrderViewModel"); }

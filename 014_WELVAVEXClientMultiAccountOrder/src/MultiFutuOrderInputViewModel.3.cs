@@ -39,6 +39,8 @@ using System.Timers;
 
 using System.Windows;
 
+using DC = WELVAVEX.Client.DataCenter.DC;
+
 
 
 
@@ -410,7 +412,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 				}
 
-				DoChangeAsync(null, isClearTotalQty: true);
+				DoChangeAsync(null, true);
 
 			}
 
@@ -554,7 +556,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 					string index = item.Product.No + "-" + item.ExchGroup.No + "-" + item.AssetAccount.No;
 
-					Account account = new Account(item, IsAllSelected ?? false, IsSelectBuyOpen || IsSelectSellOpen, null, isdisplayselect: true);
+					Account account = new Account(item, IsAllSelected ?? false, IsSelectBuyOpen || IsSelectSellOpen, null);
 
 					account.order_dir = num2 + "" + num + "0";
 
@@ -566,7 +568,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 					account.AddEventHandler(AccountEventType.OrderQtyEvent2, ItemOrderQtyChanged2);
 
-					account.Index = ConfigCenter.Instance.GetAccountIndex((AccountLevel)3, 0, index);
+					account.Index = ConfigCenter.Instance.GetAccountIndex(AccountLevel.Acct, 0, index);
 
 					observableCollection.Add(account);
 
@@ -590,7 +592,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 						string index2 = accountData.Product.No + "-" + accountData.ExchGroup.No + "-" + accountData.AssetAccount.No;
 
-						Account account2 = new Account(accountData, IsAllSelected ?? false, IsSelectBuyOpen || IsSelectSellOpen, detailUnit, isdisplayselect: true);
+						Account account2 = new Account(accountData, IsAllSelected ?? false, IsSelectBuyOpen || IsSelectSellOpen, detailUnit);
 
 						account2.order_dir = num2 + "" + num + "0";
 
@@ -602,7 +604,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 						account2.AddEventHandler(AccountEventType.OrderQtyEvent2, ItemOrderQtyChanged2);
 
-						account2.Index = ConfigCenter.Instance.GetAccountIndex((AccountLevel)3, 0, index2);
+						account2.Index = ConfigCenter.Instance.GetAccountIndex(AccountLevel.Acct, 0, index2);
 
 						observableCollection.Add(account2);
 
@@ -704,7 +706,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 			{
 
-				DoChangeAsync(null, isClearTotalQty: true);
+				DoChangeAsync(null, true);
 
 			}
 
@@ -728,7 +730,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 		{
 
-			DoChangeAsync(null, isClearTotalQty: true);
+			DoChangeAsync(null, true);
 
 			if (ConfigDataCenter.IsPBSystem)
 

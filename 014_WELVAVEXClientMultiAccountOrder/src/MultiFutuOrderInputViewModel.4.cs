@@ -696,7 +696,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     autoPrice = false;
                     autoPriceByHand = true;
                 }
-                DoChangeAsync(isTakePrice: false);
+                DoChangeAsync(null);
             }
         }
         #endregion
@@ -713,7 +713,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
             set
             {
                 SetProperty(ref allotTypeInfo, value);
-                DoChangeAsync(isTakePrice: false);
+                DoChangeAsync(null);
             }
         }
         #endregion
@@ -864,7 +864,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         {
                             UpdatePriceByConfig(1);
                         }
-                        DoChangeAsync(isTakePrice: false);
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(1);
                     }
                 }
@@ -909,7 +909,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             UpdatePriceByConfig(1);
                         }
 
-                        DoChangeAsync(isTakePrice: false);
+                        DoChangeAsync(null);
                         GetAssetMarginRatio(2);
                     }
                 }

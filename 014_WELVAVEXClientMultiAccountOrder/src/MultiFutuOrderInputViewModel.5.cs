@@ -1,10 +1,7 @@
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
-using WELVAVEX.Client.MessageManager.Message;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
-using LDProxy;
-using LDsdkDefine;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
@@ -20,11 +17,11 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Interface;
 using System.Windows.Controls;
-using WELVAVEX.Client.MultiQuickOrder;
 using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Contract;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {

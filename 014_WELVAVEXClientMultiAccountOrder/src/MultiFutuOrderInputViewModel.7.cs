@@ -2,18 +2,15 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Messages;
-using WELVAVEX.Client.Contract.Commands;
-using WELVAVEX.Client.Contract.Events;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.MultiAccountOrder.Helper;
-using WELVAVEX.Client.MultiAccountOrder.StructModule;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
 using System;
 using System.Linq;
+using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {

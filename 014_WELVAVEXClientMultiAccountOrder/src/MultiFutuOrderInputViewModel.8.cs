@@ -1,4 +1,3 @@
-using Acct;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.BizException;
 using WELVAVEX.Client.Commom.EventArgs;
@@ -6,26 +5,21 @@ using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.Config;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
-using WELVAVEX.Client.MessageManager.BusinessManagement;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.Util;
-using WELVAVEX.Client.Util.Config;
 using WELVAVEX.ClientPlugin;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
-using Quote;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using TimeKeyScopeLibrary;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {

@@ -10,7 +10,6 @@ using WELVAVEX.Client.DataCenter.PubSubAggregator;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Util.AsynQuotationUpdate;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.PubSubEvents;
 using System;
@@ -28,13 +27,12 @@ using WELVAVEX.Client.Commom.EventArgs.Arguments;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Commom.Model;
 using Telerik.Windows.Controls;
-using WELVAVEX.Client.Util.DBHelper;
 using Telerik.Windows;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.PanKou;
-using Telerik.Windows.Controls.GridView.FormattingConditionalRules;
 using WELVAVEX.Client.Util.Converters;
+using TradeCode = WELVAVEX.Client.DataCenter.TradeCode;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {
@@ -495,7 +493,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     }
                     if (st.ContiAutoCalc)
                     {
-                        DoCalcQty(isContiCalcUpdated:true);
+                        DoCalcQty(true);
                     }
 
                     SumOrderDC.Futu.Refresh();

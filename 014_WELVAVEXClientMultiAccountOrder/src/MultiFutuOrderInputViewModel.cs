@@ -20,6 +20,7 @@ using System.Windows;
 using System.Windows.Input;
 using TradeBase;
 using Telerik.Windows.Controls;
+using InputMode = Telerik.Windows.Controls.InputMode;
 
 namespace WELVAVEX.Client.MultiAccountOrder
 {
@@ -259,12 +260,12 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     {
                         // Only child-customer groups and the all-accounts group are kept; the
                         // all-accounts group always gets ID 0.
-                        if (Group.AccountGroupType == Convert.ToInt32(Commom.Enums.AccountGroupType.ChildCustomer) ||
-                          Group.AccountGroupType == Convert.ToInt32(Commom.Enums.AccountGroupType.All))
+                        if (Group.AccountGroupType == Convert.ToInt32(AccountGroupType.ChildCustomer) ||
+                          Group.AccountGroupType == Convert.ToInt32(AccountGroupType.All))
                         {
                             AccountGroupInfoModel temGroup = new AccountGroupInfoModel()
                             {
-                                GroupID = Group.AccountGroupType == Convert.ToInt32(Commom.Enums.AccountGroupType.ChildCustomer) ? Group.GroupNo : 0,
+                                GroupID = Group.AccountGroupType == Convert.ToInt32(AccountGroupType.ChildCustomer) ? Group.GroupNo : 0,
                                 AccountGroupName = Group.GroupName
                             };
                             if (Group.DetailInfoDatas != null)
@@ -675,7 +676,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 
 
-        private TradeBase.PreOrderViewModel preOrderViewModel = new PreOrderViewModel();
+        private global::TradeBase.PreOrderViewModel preOrderViewModel = new PreOrderViewModel();
 
         /// <summary>
         /// 成功笔数
@@ -752,7 +753,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
         /// <summary>
         /// 量类型集合
         /// </summary>
-        private ObservableCollection<Commom.Model.OrderQtyTypeInfo> qtyTypeInfos = new ObservableCollection<OrderQtyTypeInfo>();
+        private ObservableCollection<OrderQtyTypeInfo> qtyTypeInfos = new ObservableCollection<OrderQtyTypeInfo>();
         #endregion
 
         #region 自动报价

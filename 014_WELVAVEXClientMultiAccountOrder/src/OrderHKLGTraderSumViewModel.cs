@@ -1,7 +1,5 @@
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.DataCenter;
-using WELVAVEX.Client.DataCenter.BLL;
-using WELVAVEX.Client.Message;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using Microsoft.Practices.Prism.Commands;

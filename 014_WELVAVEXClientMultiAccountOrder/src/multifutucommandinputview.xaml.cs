@@ -1,9 +1,5 @@
 namespace WELVAVEX.Client.MultiAccountOrder
 {
-    using WELVAVEX.Client.Contract.Data;
-    using WELVAVEX.Client.Contract.DataCenter;
-    using WELVAVEX.Client.Contract.TradingInfo;
-    using WELVAVEX.Client.Dig.Enum;
     using WELVAVEX.Client.TradeBase;
     using WELVAVEX.Client.Util;
     using System;
