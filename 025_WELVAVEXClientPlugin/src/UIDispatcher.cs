@@ -108,6 +108,15 @@ namespace WELVAVEX.ClientPlugin
             this.BeginInvoke(action);
         }
 
+        /// <summary>A delegate of any type, with its arguments, queued as BeginInvoke(Action).</summary>
+        public void BeginInvoke(Delegate method, params object[] args)
+        {
+            if (method != null)
+            {
+                this.BeginInvoke(() => method.DynamicInvoke(args));
+            }
+        }
+
         /// <summary>
         /// BeginInvoke of a delegate without arguments (the priority is not kept).
         /// </summary>

@@ -11,7 +11,7 @@ namespace WELVAVEX.Client.DataCenter
         public StockRealTime(int stockCodeNo, string stock_name, global::LDsdkDefineEx.StockLevelRealTimeData marketData) { }
         public StockRealTime(int stockCodeNo, string stockName, object stockData, object arg3, object arg4) { }
         public StockRealTime() { }
-        public double? AvgPrice { get; set; }
+        public double AvgPrice { get; set; }
         public dynamic BeginDelistinglDate { get; set; }
         public double BuyPrice1 { get; set; }
         public double BuyPrice2 { get; set; }

@@ -20,6 +20,14 @@ namespace WELVAVEX.Client.SetParamDlg
         private readonly RadGridView gridView;
 
         public GridParamDlgViewModel(string parentPanel, RadGridView gridView)
+            : this(parentPanel, gridView, (Func<GridViewColumn, bool>)null)
+        {
+        }
+
+        /// <summary>
+        /// The dialog lists only the grid's columns that columnFilter accepts (all when it is null).
+        /// </summary>
+        public GridParamDlgViewModel(string parentPanel, RadGridView gridView, Func<GridViewColumn, bool> columnFilter)
         {
             this.parentPanel = parentPanel;
             this.gridView = gridView;
@@ -35,6 +43,10 @@ namespace WELVAVEX.Client.SetParamDlg
                 string name = GridColumns.ColumnName(column);
                 GridFieldModel field = saved.FirstOrDefault(f => f.DBGrid_column == name);
                 var gridColumn = column as GridViewColumn;
+                if (columnFilter != null && gridColumn != null && !columnFilter(gridColumn))
+                {
+                    continue;
+                }
                 bool visible = gridColumn != null ? gridColumn.IsVisible : column.Visibility == Visibility.Visible;
                 Fields.Add(new GridFieldModel
                 {

@@ -27,6 +27,9 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty UniqueNameProperty =
             DependencyProperty.Register("UniqueName", typeof(string), typeof(GridViewColumn));
 
+        public static readonly DependencyProperty TagProperty =
+            DependencyProperty.Register("Tag", typeof(object), typeof(GridViewColumn));
+
         public static readonly DependencyProperty FooterProperty =
             DependencyProperty.Register("Footer", typeof(object), typeof(GridViewColumn));
 
@@ -54,6 +57,13 @@ namespace Telerik.Windows.Controls
         {
             get { return (string)this.GetValue(UniqueNameProperty); }
             set { this.SetValue(UniqueNameProperty, value); }
+        }
+
+        /// <summary>Free for the screen (e.g. which screens list the column in their column dialog).</summary>
+        public object Tag
+        {
+            get { return this.GetValue(TagProperty); }
+            set { this.SetValue(TagProperty, value); }
         }
 
         public object Footer
