@@ -455,7 +455,7 @@ namespace TradeBase
                     orderInfo.Acco_concat_info = calcParam.AccoConcatInfo;
                     orderInfo.OrderMsg = "下单中。。。";
                     orderInfo.Str_Temp = sendID.ToString();
-                    StockPositionModel stockPosition = account.StockPositionInfo;
+                    BaseInfo.StockPosiInfo stockPosition = account.StockPositionInfo;
                     string log = string.Format(
                     "多账户普通交易订单分档拆单，账户：{0}，净值:{1},持仓数量{2},数量策略：{3},数量参数：{4}{5} ,订单数量{6},最新价{7},订单价格{8} ,可用金额{9},分配方式:{10},证券代码：{11},订单方向：{12},申报类型：{13}",
                     account.AccountInfo.ToString(), account.AccountInfo.NAV,
