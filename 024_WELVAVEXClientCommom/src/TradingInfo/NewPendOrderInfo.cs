@@ -20,7 +20,10 @@ namespace WELVAVEX.Client.TradingInfo
         public string OrderMsg { get; set; }
         public dynamic OrderOperWay { get; set; }
         public double OrderPrice { get; set; }
-        public dynamic OrderQty { get; set; }
+        public double OrderQty { get; set; }
+        public double CancelQty { get; set; }
+        public string PendOrderStatus { get; set; }
+        public string ExeOrderStatus { get; set; }
         public dynamic PriceOffset { get; set; }
         public int PriceType { get; set; }
         public dynamic ProductName { get; set; }
