@@ -154,5 +154,10 @@ namespace WELVAVEX.ClientPlugin
         {
             this.BeginInvoke(action);
         }
+
+        public void InvokeAsync(Action action, string name, int line)
+        {
+            this.BeginInvoke(action);
+        }
     }
 }

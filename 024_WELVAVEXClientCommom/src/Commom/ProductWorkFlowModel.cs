@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.Commom
 {
     public partial class ProductWorkFlowModel
     {
-        public global::System.Collections.Generic.List<int> opor_noList { get; set; }
+        public int[] opor_noList { get; set; }
         public int workflow_type { get; set; }
     }
 }

@@ -26,7 +26,7 @@ namespace WELVAVEX.Client.TradingInfo
         public double Execution_amt { get; set; }
         public string Execution_amt_str { get; set; }
         public bool HasError { get; set; }
-        public object HedgeType { get; set; }
+        public int HedgeType { get; set; }
         public dynamic ImpawnCode { get; set; }
         public dynamic ImpawnCodeNo { get; set; }
         public string InsertTime { get; set; }
@@ -42,7 +42,7 @@ namespace WELVAVEX.Client.TradingInfo
         public ulong OrderId { get; set; }
         public string OrderMsg { get; set; }
         public string OrderStatus { get; set; }
-        public object Precision { get; set; }
+        public int Precision { get; set; }
         public int PriceType { get; set; }
         public string Product_Name { get; set; }
         public dynamic Product_No { get; set; }

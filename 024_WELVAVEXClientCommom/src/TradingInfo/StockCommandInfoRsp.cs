@@ -25,7 +25,7 @@ namespace WELVAVEX.Client.TradingInfo
         public int DocCommandBatchNo { get; set; }
         public ulong DocCommandId { get; set; }
         public dynamic ExchCrncyType { get; set; }
-        public object HedgeType { get; set; }
+        public int HedgeType { get; set; }
         public double Hold_nav_ratio { get; set; }
         public int InvestBatchNo { get; set; }
         public bool IsError { get; set; }

@@ -103,6 +103,13 @@ namespace WELVAVEX.Client.DataCenter.DC
             SubQuotation(codeNo, subscriber);
         }
 
+        /// <summary>Subscribes the subscriber to this exchange's code in place of the codes it had.</summary>
+        public void ResetSubQuotation(int exchangeNo, object code, object subscriber)
+        {
+            Center.RemoveSubQuotation(subscriber);
+            SubQuotation(exchangeNo, code, subscriber);
+        }
+
         /// <summary>Subscribes the code with this code number (through DataToNoMap).</summary>
         public void SubQuotation(object codeNo, object subscriber)
         {

@@ -17,6 +17,10 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int ExchNo { get; set; }
         public int LngshtType { get; set; }
         public int HedgeType { get; set; }
+        public int StrikeCaptQty { get; set; }
+        public int TodayStrikeCaptQty { get; set; }
+        public int TradeCaptQty { get; set; }
+        public int TodayTradeCaptQty { get; set; }
 
         /// <summary>The position's account (Account).</summary>
         public global::WELVAVEX.Client.DataCenter.Data.AccountData GetAccount()

@@ -5,5 +5,12 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
         public double begin_evalu_nav_asset { get; set; }
         public double nav_asset { get; set; }
+        public double begin_NAV { get; set; }
+        public double evalu_nav_asset { get; set; }
+        public double total_fina_debt { get; set; }
+        public double total_loan_debt { get; set; }
+        public double stock_asset { get; set; }
+        public double hk_thrgh_stock_asset { get; set; }
+        public double hgt_fund_asset { get; set; }
     }
 }
