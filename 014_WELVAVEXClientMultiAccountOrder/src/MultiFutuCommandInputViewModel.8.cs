@@ -410,7 +410,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     // Str_Temp holds the sequential SendID. It is the key the async reply is
                     // matched on, so it must stay unique within one submission.
                     model.Str_Temp = CommandID.ToString();
-                    CommandQty += model.Command_qty;
+                    CommandQty += (long)model.Command_qty;
                     OrderAmt += model.Command_amt;
                     orderConfirmInfos.Add(model);
                     // Formatting the log must never block the order, so any exception is

@@ -21,6 +21,8 @@ using Telerik.Windows.Data;
 using WELVAVEX.Client.SetParamDlg;
 using Telerik.Windows.Controls;
 using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter.Helper;
+using WELVAVEX.Client.DataCenter.Data.Key;
 using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.MultiAccountOrder
@@ -569,7 +571,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         // Only one position record is taken per account: it must match the
                         // contract, exchange, hedge type and the account's exchange group, product
                         // and asset account.
-                        FutuPosiData futuPositionInfo = DC.PosiDC.Ins.FutuPosi.AllData().FirstOrDefault(p =>
+                        FutuPosiData futuPositionInfo = ((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)DC.PosiDC.Ins.FutuPosi).AllData().FirstOrDefault(p =>
                         p.codeNo == SelectedContractCode.CodeNo && p.Account.ExchGroup.No == item.AccountInfo.Exch_group_No
                         && p.Account.Product.No == item.AccountInfo.Product_No && p.Account.AssetAccount.No == item.AccountInfo.AssetAccoNo
                         && p.ExchNo == SelectedContractCode.ExchangeNo &&

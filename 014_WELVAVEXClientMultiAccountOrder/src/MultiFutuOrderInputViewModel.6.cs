@@ -142,7 +142,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             else
                             {
                                 // 相同账户，相同产品，相同代码，相同类型的已有持仓
-                                var fpsp = from p in DataCenter.DC.PosiDC.Ins.FutuPosi.AllData() where
+                                var fpsp = from p in ((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)DataCenter.DC.PosiDC.Ins.FutuPosi).AllData() where
                                            p.codeNo == SelectedContractCode.CodeNo && 
                                            p.Account.ExchGroup.No == ((Account)sender).AccountInfo.Exch_group_No && 
                                            p.Account.Product.No == ((Account)sender).AccountInfo.Product_No && 

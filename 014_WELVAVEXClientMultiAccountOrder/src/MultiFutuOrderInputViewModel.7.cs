@@ -267,7 +267,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     if (Volume > -0.00001 && Volume < 0.00001)
                     {
                         double qty = 0;
-                        var posi = (from p in DC.PosiDC.Ins.FutuPosi.AllData()
+                        var posi = (from p in ((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)DC.PosiDC.Ins.FutuPosi).AllData()
                                     where p.codeNo == SelectedContractCode.CodeNo && p.Account.ExchGroup.No == calcAccountInfo.AccountInfo.Exch_group_No && p.Account.Product.No == calcAccountInfo.AccountInfo.Product_No
                                     && p.Account.AssetAccount.No == calcAccountInfo.AccountInfo.AssetAccoNo && p.ExchNo == SelectedContractCode.ExchangeNo
                                     && ((this.IsSelectBuyOpen || this.IsSelectSellClose || this.IsSelectSellCloseToday || this.IsSelectLongAimRatio ? 1 : 2) == p.LngshtType)
@@ -284,7 +284,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     {
                         try
                         {
-                            var tmpposi2 = (from p in DC.PosiDC.Ins.FutuPosi.AllData()
+                            var tmpposi2 = (from p in ((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)DC.PosiDC.Ins.FutuPosi).AllData()
                                             where p.codeNo == SelectedContractCode.CodeNo && p.Account.ExchGroup.No == calcAccountInfo.AccountInfo.Exch_group_No && p.Account.Product.No == calcAccountInfo.AccountInfo.Product_No
                                             && p.Account.AssetAccount.No == calcAccountInfo.AccountInfo.AssetAccoNo && p.ExchNo == SelectedContractCode.ExchangeNo
                                             && ((this.IsSelectBuyOpen || this.IsSelectSellClose || this.IsSelectSellCloseToday || this.IsSelectLongAimRatio ? 1 : 2) == p.LngshtType)
@@ -319,7 +319,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     if (Volume > -0.00001 && Volume < 0.00001)
                     {
                         double qty = 0;
-                        var posi = (from p in DC.PosiDC.Ins.FutuPosi.AllData()
+                        var posi = (from p in ((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)DC.PosiDC.Ins.FutuPosi).AllData()
                                     where p.codeNo == SelectedContractCode.CodeNo && p.Account.ExchGroup.No == calcAccountInfo.AccountInfo.Exch_group_No && p.Account.Product.No == calcAccountInfo.AccountInfo.Product_No
                                     && p.Account.AssetAccount.No == calcAccountInfo.AccountInfo.AssetAccoNo && p.ExchNo == SelectedContractCode.ExchangeNo
                                     && ((this.IsSelectBuyOpen || this.IsSelectSellClose || this.IsSelectSellCloseToday || this.IsSelectLongAimRatio ? 1 : 2) == p.LngshtType)
