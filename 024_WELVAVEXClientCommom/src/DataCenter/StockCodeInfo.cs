@@ -11,7 +11,7 @@ namespace WELVAVEX.Client.DataCenter
         public string Exchange_name { get; set; }
         public int Exchange_no { get; set; }
         public string ImpawnCode { get; set; }
-        public dynamic ImpawnCodeNo { get; set; }
+        public int ImpawnCodeNo { get; set; }
         public double ImpawnRatio { get; set; }
         public long MaxQty { get; set; }
         public double MinQty { get; set; }

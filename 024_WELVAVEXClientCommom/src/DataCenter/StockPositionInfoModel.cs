@@ -22,7 +22,7 @@ namespace WELVAVEX.Client.DataCenter
         public int Exchange_no { get; set; }
         public dynamic Execution_release_qty { get; set; }
         public dynamic Execution_unfrozen_qty { get; set; }
-        public dynamic Exep_Put_Impawn { get; set; }
+        public double Exep_Put_Impawn { get; set; }
         public decimal Float_pandl { get; set; }
         public decimal Frozen_qty { get; set; }
         public decimal Hold_nav_ratio { get; set; }
@@ -33,7 +33,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic KCBMin_Qty { get; set; }
         public dynamic Min_Qty { get; set; }
         public double Order_available_qty { get; set; }
-        public dynamic Order_unfrozen_qty { get; set; }
+        public double Order_unfrozen_qty { get; set; }
         public int OrderAvailableQty { get; set; }
         public decimal Pandl_ratio { get; set; }
         public decimal Pre_close_price { get; set; }
@@ -44,7 +44,7 @@ namespace WELVAVEX.Client.DataCenter
         public string Stock_code { get; set; }
         public string Stock_name { get; set; }
         public int Stock_type { get; set; }
-        public dynamic StockAccountNo { get; set; }
+        public int StockAccountNo { get; set; }
         public int StockCodeNo { get; set; }
         public decimal Unfrozen_qty { get; set; }
         public void Set_Hold_nav_ratio(double arg0) { }
