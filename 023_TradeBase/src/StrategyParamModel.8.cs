@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
-using DC = WELVAVEX.Client.DataCenter.DC;
 
 namespace TradeBase
 {
@@ -551,7 +550,8 @@ namespace TradeBase
                     // Because && binds tighter than ||, this reads as (citic broker and trade
                     // price) or (price type is trade price or opposite quote). The first half
                     // dereferences PriceType without a null check.
-                    if (StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType.Qty_type == DC.OrderQtyType.TRADE_PRICE || PriceType != null && (PriceType.Qty_type == DC.OrderQtyType.TRADE_PRICE || PriceType.Qty_type == DC.OrderQtyType.QUOTE_OPPONSITE))
+                    // TRADE_PRICE is price type 2 and QUOTE_OPPONSITE 10, as GenerationStrategyInfos tests them.
+                    if (StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType.Qty_type == 2 || PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
                     {
                         confirmModel.OrderPrice = calcParam.Price.ToString();
                     }
