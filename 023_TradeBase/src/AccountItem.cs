@@ -39,6 +39,15 @@ namespace TradeBase
         public string CalcAlgoNumber { get; set; }
         public string GDAccountCount { get; set; }
 
+        // The account's seat, asset and fund-account codes that the order model matches
+        // positions by, and the exchange and asset-account numbers it matches strategies by;
+        // no screen of this part sets them.
+        public string SeatNo { get; set; }
+        public string AssetNo { get; set; }
+        public string FundAccounts { get; set; }
+        public int AssetExchNo { get; set; }
+        public int Syw_ls { get; set; }
+
         #region 交易费用相关了
 
         /// <summary>
