@@ -42,7 +42,7 @@ namespace WELVAVEX.Client.TradingInfo
         public ulong Command_id { get; set; }
         public string Command_oper_way { get; set; }
         public int Command_operator { get; set; }
-        public double Command_qty { get; set; }
+        public long Command_qty { get; set; }
         public string Command_status { get; set; }
         public dynamic CommandidList { get; set; }
         public string CommandMsg { get; set; }
