@@ -176,14 +176,14 @@ namespace TradeBase
         void CancelStrategy(string stockcode, int dir)
         {
             // A strategy is selected only for the given stock code. It must either not be in the
-            // SSA success status, or the order direction in Dir must not be a sell while the
+            // SSA success status, or the order direction dir must not be a sell while the
             // strategy is in that status. dir 0 matches every direction. dir 2 matches only
             // strategies that are not in that status. Any other dir matches status 1 with the same
             // direction. && binds tighter than ||, so each dir case is a separate alternative.
             var dd = StrategyDC.Ins.FindAll(p =>
                    p.StockCode == stockcode
-                   && (p.StrategyStatus != (int)StrategyStatus.SSA成功 || (SelectedIntelligent.IsNotSell(Dir) && p.StrategyStatus == (int)StrategyStatus.SSA成功))
-                   && (dir == 0 || dir == 2 && p.StrategyStatus != (int)StrategyStatus.SSA成功 || 1 == p.StrategyStatus && p.Dir == dir));
+                   && (p.StrategyStatus != ((int)StrategyStatus.SSA成功).ToString() || (SelectedIntelligent.IsNotSell(dir) && p.StrategyStatus == ((int)StrategyStatus.SSA成功).ToString()))
+                   && (dir == 0 || dir == 2 && p.StrategyStatus != ((int)StrategyStatus.SSA成功).ToString() || "1" == p.StrategyStatus && p.Dir == dir));
 
             foreach (var d in dd)
             {
