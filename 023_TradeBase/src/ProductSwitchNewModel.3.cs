@@ -373,7 +373,7 @@ namespace TradeBase
                     {
                         // Accounts already configured are not added again; only the rest are
                         // appended as unordered.
-                        if (SqrDictTemp[account.Product.No.ToString()].Exists(o => o.Item1.AssetAccount.No == account.AssetAccount.No && o.Item1.ExchGroup.No == account.ExchGroup.No))
+                        if (SqrDictTemp[(string)account.Product.No.ToString()].Exists(o => o.Item1.AssetAccount.No == account.AssetAccount.No && o.Item1.ExchGroup.No == account.ExchGroup.No))
                         {
                             continue;
                         }

@@ -1728,7 +1728,7 @@ namespace TradeBase
                                 Last_price = buyinfo.BuyLastPrice,
                                 Amt = buyinfo.BuyFloatPrice * buyinfo.BuyQty,
                                 Min_Qty = (int)buyinfo.BuyStockCodeInfo.MinQty,
-                                step_price = buyinfo.BuyStockCodeInfo.Step_price,
+                                step_price = (float)buyinfo.BuyStockCodeInfo.Step_price,
                                 FloatPrice = buyinfo.BuyFloatPrice,
                                 QtyTypeName = changePosi.QtyTypeName,
                                 QtyTypeUnit = changePosi.QtyTypeUnit,

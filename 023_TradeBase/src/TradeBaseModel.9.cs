@@ -433,7 +433,7 @@ namespace TradeBase
                     StockCode = docCommand.StockCode,
                     Command_dir = docCommand.Dir,
                     Batch_no = batchNo,
-                    Command_qty = docCommand.Qty,
+                    Command_qty = (long)docCommand.Qty,
                     Limit_price = docCommand.Price,
                     LimitActualPrice = actualPrice,
                     Command_amt = Math.Round(actualPrice * (double)docCommand.Qty, 2),
