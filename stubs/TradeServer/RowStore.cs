@@ -36,6 +36,17 @@ namespace TradeServer
         }
 
         /// <summary>
+        /// Keeps a row as it is (the seed data read at start).
+        /// </summary>
+        public void Add(string store, Record row)
+        {
+            lock (sync)
+            {
+                Rows(store).Add(row);
+            }
+        }
+
+        /// <summary>
         /// Copies of the rows that every filtering field of the request matches.
         /// </summary>
         public List<Record> Query(string store, Record request, ISet<int> common)

@@ -3,7 +3,9 @@
 // each request by its function id from the handler table, with the request's packet id.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -27,7 +29,8 @@ namespace TradeServer
         private TcpListener listener;
 
         /// <summary>
-        /// Reads functions.txt and operators.txt from the folder of TradeServer.exe.
+        /// Reads functions.txt, operators.txt and the seed rows (data/*.txt) from the folder of
+        /// TradeServer.exe.
         /// </summary>
         public Server() : this(DefaultDirectory())
         {
@@ -39,6 +42,41 @@ namespace TradeServer
             foreach (string[] words in FunctionTable.ReadLines(Path.Combine(dataDirectory, "operators.txt")))
             {
                 operators[words[0]] = words.Length > 1 ? words[1] : "";
+            }
+            string seedDirectory = Path.Combine(dataDirectory, "data");
+            if (Directory.Exists(seedDirectory))
+            {
+                foreach (string path in Directory.GetFiles(seedDirectory, "*.txt"))
+                {
+                    Seed(Path.GetFileNameWithoutExtension(path), path);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The rows of a store at start: the first line lists the tags, each further line one
+        /// row's values (as text) in that order.
+        /// </summary>
+        private void Seed(string storeName, string path)
+        {
+            int[] tags = null;
+            foreach (string[] words in FunctionTable.ReadLines(path))
+            {
+                if (tags == null)
+                {
+                    tags = words.Select(w => int.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    continue;
+                }
+                if (words.Length != tags.Length)
+                {
+                    throw new InvalidDataException(path + ": " + tags.Length + " values expected: " + string.Join(" ", words));
+                }
+                Record row = new Record();
+                for (int i = 0; i < tags.Length; i++)
+                {
+                    row.Set(tags[i], LDSdkTag.TypeString, words[i]);
+                }
+                store.Add(storeName, row);
             }
         }
 
