@@ -85,9 +85,17 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>
-        /// Reads the settings of the signed-in user (ConfigDataCenter.CurrentUserName) from the files.
+        /// Reads the settings of the signed-in user (ConfigDataCenter.CurrentUserName) from the
+        /// files and raises OnRecevied(true, …) (the settings are the user's own: a missing file
+        /// gives no settings, not a failure).
         /// </summary>
         public void Init()
+        {
+            Load();
+            OnRecevied?.Invoke(true, "用户配置加载完成");
+        }
+
+        private void Load()
         {
             lock (configLock)
             {
@@ -257,7 +265,7 @@ namespace WELVAVEX.Client.DataCenter
         {
             if (configModels == null || gridFieldModels == null)
             {
-                Init();
+                Load();
             }
         }
 

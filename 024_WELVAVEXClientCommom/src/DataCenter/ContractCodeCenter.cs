@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using LDsdkDefineEx;
+using WELVAVEX.Client.DataCenter.Data.Request;
+using WELVAVEX.Client.DataCenter.Service;
 
 namespace WELVAVEX.Client.DataCenter
 {
@@ -97,7 +99,22 @@ namespace WELVAVEX.Client.DataCenter
             return Math.Pow(10, -Math.Max(0, priceDecimal));
         }
 
-        public static void Init() { }
+        /// <summary>
+        /// Loads the stock codes (pubL.1.2) into StockCodeInfos and raises OnRecevied(success,
+        /// error text).
+        /// </summary>
+        public static void Init()
+        {
+            DcService.Ins.Query<StockCodeInfo>(new ReqFuncpubL_1_2DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
+            {
+                if (ok)
+                {
+                    SetCodeInfos(rows, null);
+                }
+                OnRecevied?.Invoke(ok, ok ? "证券代码加载完成" : "证券代码加载失败：" + error);
+            });
+        }
+        /// <summary>Nothing more to load after the sign-in: Init loaded every stock code.</summary>
         public static void InitAfterLogin() { }
 
         /// <summary>A STAR-market code: Shanghai 688xxx or 689xxx.</summary>

@@ -1,13 +1,14 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter
 {
+    /// <summary>An exchange group (a row of pubL.2.4): its number, name, status and product.</summary>
     public partial class ExchGroupInfoDatasModel
     {
         public string exch_group_name { get; set; }
-        public dynamic exch_group_no { get; set; }
+        public int exch_group_no { get; set; }
+        public int pd_no { get; set; }
         public string exch_group_status { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel> OperatorInfoDatas { get; set; }
     }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -7,7 +6,7 @@ namespace WELVAVEX.Client.DataCenter
     public partial class HKExchangeRateDataCenter
     {
         public dynamic HKExchangeRate { get; set; }
-        public static global::WELVAVEX.Client.DataCenter.HKExchangeRateDataCenter Instance { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.HKExchangeRateDataCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.HKExchangeRateDataCenter();
         public void Init() { }
     }
 }

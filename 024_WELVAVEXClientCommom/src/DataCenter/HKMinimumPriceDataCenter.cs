@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,8 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class HKMinimumPriceDataCenter
     {
-        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Data.HKMinimumPriceModel> InfoDatas { get; set; }
-        public static global::WELVAVEX.Client.DataCenter.HKMinimumPriceDataCenter Instance { get; set; }
+        public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Data.HKMinimumPriceModel> InfoDatas { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Data.HKMinimumPriceModel>();
+        public static global::WELVAVEX.Client.DataCenter.HKMinimumPriceDataCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.HKMinimumPriceDataCenter();
         public void Init() { }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class T0QueryOporTsholdSetDataCenter
     {
-        public static global::WELVAVEX.Client.DataCenter.T0QueryOporTsholdSetDataCenter Instance { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.T0QueryOporTsholdSetDataCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.T0QueryOporTsholdSetDataCenter();
         public dynamic SetInfo { get; set; }
         public dynamic T0MAXPositionMarketValue { get; set; }
         public event global::System.Action<bool> OnFinancingBuySetAction;

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
 {
     public partial class ConditionOrderCenter
     {
-        public static global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ConditionOrderCenter Instance { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ConditionOrderCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ConditionOrderCenter();
         public void Init() { }
     }
 }

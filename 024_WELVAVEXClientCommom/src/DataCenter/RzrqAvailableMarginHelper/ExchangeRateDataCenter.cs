@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
 {
     public partial class ExchangeRateDataCenter
     {
-        public static global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ExchangeRateDataCenter Instance { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ExchangeRateDataCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.ExchangeRateDataCenter();
         public void Init() { }
     }
 }
