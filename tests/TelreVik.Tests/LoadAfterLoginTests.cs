@@ -60,7 +60,20 @@ namespace TelreVik.Tests
             Assert.True(account.StatusNormal);
             Assert.Equal(1000000d, AccountDataCenterManager.Instance.InStockAccountDataCenter.GetAccount(11).Available);
 
-            initializer.InitAfterLogin();
+            ManualResetEventSlim positions = new ManualResetEventSlim();
+            Action<string, System.Collections.Generic.List<StockPositionInfoModel>> received = (req, rows) => positions.Set();
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            stock.OnStockPositionRecevied += received;
+            try
+            {
+                initializer.InitAfterLogin();
+                Assert.True(positions.Wait(10000));
+            }
+            finally
+            {
+                stock.OnStockPositionRecevied -= received;
+            }
+            Assert.Contains(stock.GetStockPositionInfo(), p => p.Stock_code == "600000" && p.CurrentQty == 1000 && p.AssetAccoNo == 11);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace WELVAVEX.Client.DataCenter
     /// accounts' capital (pubL.2.5): the futures asset accounts' (type 2) go to
     /// InAccountDataCenter, the others to InStockAccountDataCenter, and every account, with its
     /// product, asset account and exchange group as loaded before, to AccountDC.Ins; then
-    /// OnInitEnd(success, error text).
+    /// OnInitEnd(success, error text). The desks' ReqSecuCash reload through the same query.
     /// </summary>
     public partial class AccountDataCenterManager
     {
@@ -29,6 +29,8 @@ namespace WELVAVEX.Client.DataCenter
 
         public void Init()
         {
+            InStockAccountDataCenter.AccountLoader = () => LoadNow(false);
+            InAccountDataCenter.AccountLoader = () => LoadNow(true);
             DcService.Ins.Query<AccountModel>(new ReqFuncpubL_2_5DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
             {
                 if (ok)
@@ -37,6 +39,13 @@ namespace WELVAVEX.Client.DataCenter
                 }
                 OnInitEnd?.Invoke(ok, ok ? "账户信息加载完成" : "账户信息加载失败：" + error);
             });
+        }
+
+        /// <summary>The desk's accounts read anew (for ReqSecuCash), or null when the query failed.</summary>
+        private static List<AccountModel> LoadNow(bool futures)
+        {
+            List<AccountModel> rows = DcService.Ins.QueryNow<AccountModel>(new ReqFuncpubL_2_5DTO(DcService.Ins.CommonDTO));
+            return rows == null ? null : rows.Where(a => (a.AssetAccoType == FutuAssetAccountType) == futures).ToList();
         }
 
         private void Keep(List<AccountModel> rows)

@@ -60,5 +60,18 @@ namespace WELVAVEX.Client.DataCenter.Service
                 done(false, errorMsg, new List<T>());
             }
         }
+
+        /// <summary>
+        /// Sends the query and waits: the rows of the reply, or null when it failed (a center's
+        /// loader then keeps its rows).
+        /// </summary>
+        public List<T> QueryNow<T>(ReqBaseDTO req) where T : new()
+        {
+            string errorMsg = "";
+            LDFastMessageAdapter reply = null;
+            List<T> rows = Current.TradeLogic.SyncSend(req, ref errorMsg, ref reply) ? MessageMapping.Parse<T>(reply) : null;
+            reply?.FreeMsg();
+            return rows;
+        }
     }
 }
