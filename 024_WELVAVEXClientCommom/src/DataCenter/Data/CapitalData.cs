@@ -14,6 +14,8 @@ namespace WELVAVEX.Client.DataCenter.Data
         public double BeginAvailableCommand { get; set; }
         public dynamic HkAvailable { get; set; }
         public double HkAvailableCommand { get; set; }
+        public double MarginAvailable { get; set; }
+        public double MarginAvailableCommand { get; set; }
         public dynamic GetAccount() { return default; }
     }
 }
