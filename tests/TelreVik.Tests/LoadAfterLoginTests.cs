@@ -75,6 +75,7 @@ namespace TelreVik.Tests
             }
             Assert.Contains(stock.GetStockPositionInfo(), p => p.Stock_code == "600000" && p.CurrentQty == 1000 && p.AssetAccoNo == 11);
             Assert.Contains(HKMinimumPriceDataCenter.Instance.InfoDatas, o => o.begin_price <= 5 && 5 < o.end_price && o.step_price == 0.01);
+            Assert.Equal(200000, T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(1, 101, 11).avail_amt);
         }
 
         [Fact]
