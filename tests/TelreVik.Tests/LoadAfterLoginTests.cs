@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using TelreVik;
 using WELVAVEX.Client.Commom.Helper;
@@ -60,22 +61,15 @@ namespace TelreVik.Tests
             Assert.True(account.StatusNormal);
             Assert.Equal(1000000d, AccountDataCenterManager.Instance.InStockAccountDataCenter.GetAccount(11).Available);
 
-            ManualResetEventSlim positions = new ManualResetEventSlim();
-            Action<string, System.Collections.Generic.List<StockPositionInfoModel>> received = (req, rows) => positions.Set();
+            // The loads after the shell shows report to no one: wait for their data.
             StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
-            stock.OnStockPositionRecevied += received;
-            try
-            {
-                initializer.InitAfterLogin();
-                Assert.True(positions.Wait(10000));
-            }
-            finally
-            {
-                stock.OnStockPositionRecevied -= received;
-            }
+            initializer.InitAfterLogin();
+            Assert.True(SpinWait.SpinUntil(() => stock.GetStockPositionInfo().Count > 0 && HKMinimumPriceDataCenter.Instance.InfoDatas.Count > 0
+                && T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(1, 101, 11) != null && AvailableMarginHelper.PassNoList.Count > 0, 10000));
             Assert.Contains(stock.GetStockPositionInfo(), p => p.Stock_code == "600000" && p.CurrentQty == 1000 && p.AssetAccoNo == 11);
             Assert.Contains(HKMinimumPriceDataCenter.Instance.InfoDatas, o => o.begin_price <= 5 && 5 < o.end_price && o.step_price == 0.01);
             Assert.Equal(200000, T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(1, 101, 11).avail_amt);
+            Assert.Equal(1, AvailableMarginHelper.PassNoList.Single(p => p.asset_acco_no == 11).pass_no);
         }
 
         [Fact]
