@@ -3,6 +3,10 @@ using System.IO;
 using LDsdkDefineEx;
 using Xunit;
 
+// The core keeps its data in static centers (stock codes, accounts) that several test classes set:
+// the classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TelreVik.Tests
 {
     /// <summary>
