@@ -55,6 +55,16 @@ namespace TradeBase
         /// </summary>
         public const int HKLGSELL = 31;
 
+        // The names the order generator (TradeBaseModel.8) gives the directions: 买/卖 are BUY/SELL,
+        // 买券还券/卖券还款 are HKHQBUY/HKHQSELL (as CalcParam.DirName names them), 担保品买入 (a credit
+        // account's buy of collateral) is a plain buy, 盈亏比例 (the profit/loss-ratio mode) is 4.
+        public const int 买 = BUY;
+        public const int 卖 = SELL;
+        public const int 盈亏比例 = 4;
+        public const int 担保品买入 = BUY;
+        public const int 买券还券 = HKHQBUY;
+        public const int 卖券还款 = HKHQSELL;
+
     }
 
     /// <summary>
