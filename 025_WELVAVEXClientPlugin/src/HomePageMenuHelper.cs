@@ -6,6 +6,6 @@ namespace WELVAVEX.ClientPlugin
 {
     public partial class HomePageMenuHelper
     {
-        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.MsgDC.MenuInfo> MenuInfoList { get; set; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.MsgDC.MenuInfo> MenuInfoList { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.MsgDC.MenuInfo>();
     }
 }

@@ -6,7 +6,7 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class LinkHoldAccountDataCenter
     {
-        public static global::WELVAVEX.Client.DataCenter.LinkHoldAccountDataCenter Instance { get; set; }
+        public static global::WELVAVEX.Client.DataCenter.LinkHoldAccountDataCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.LinkHoldAccountDataCenter();
         public bool RzrqCommStockAccount { get; set; }
         public global::WELVAVEX.Client.Commom.EventArgs.SelectRzrqAccountEventArgs SelectedRzrqCommAccount { get; set; }
         public void Init(global::WELVAVEX.Client.Commom.Converter.SelectCommandAccountEventArgs arg0) { }

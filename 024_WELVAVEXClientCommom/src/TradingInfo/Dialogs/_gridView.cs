@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.TradingInfo.Dialogs
 {
     public partial class _gridView
     {
-        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.Dialogs.PreFutuOrderInfo> Items { get; set; }
+        public static global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.Dialogs.PreFutuOrderInfo> Items { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.Dialogs.PreFutuOrderInfo>();
     }
 }
