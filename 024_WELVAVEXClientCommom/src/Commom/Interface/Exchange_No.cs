@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Interface
 {
     public partial class Exchange_No
     {
-        public static int SHF { get; set; }
+        public static int SHF { get; set; } = 12;
     }
 }

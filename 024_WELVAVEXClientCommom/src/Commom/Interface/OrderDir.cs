@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.Interface
 {
     public partial class OrderDir
     {
-        public static int eDir_Buy { get; set; }
-        public static int eDir_Sell { get; set; }
+        public static int eDir_Buy { get; set; } = 1;
+        public static int eDir_Sell { get; set; } = 2;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.Telerik
 {
     public partial class OpOrderDir
     {
-        public static dynamic OD_Buy { get; set; }
-        public static dynamic OD_Sell { get; set; }
+        public static dynamic OD_Buy { get; set; } = 1;
+        public static dynamic OD_Sell { get; set; } = 2;
     }
 }

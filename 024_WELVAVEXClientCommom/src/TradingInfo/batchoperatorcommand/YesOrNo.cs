@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.TradingInfo.batchoperatorcommand
 {
     public partial class YesOrNo
     {
-        public static int No { get; set; }
-        public static int Yes { get; set; }
+        public static int No { get; set; } = 2;
+        public static int Yes { get; set; } = 1;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.DataCenter.Data.Computing
 {
     public partial class UserOrderDir
     {
-        public static int Sell { get; set; }
+        public static int Sell { get; set; } = 2;
     }
 }
