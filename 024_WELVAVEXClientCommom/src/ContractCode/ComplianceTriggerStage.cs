@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.ContractCode
 {
     public partial class ComplianceTriggerStage
     {
-        public static int 委托申报前 { get; set; }
+        public static int 委托申报前 { get; set; } = 1;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.ClientPlugin.Core
 {
     public partial class AccountAabContractAllotMethod
     {
-        public static int BySqr { get; set; }
+        public static int BySqr { get; set; } = 10;
     }
 }

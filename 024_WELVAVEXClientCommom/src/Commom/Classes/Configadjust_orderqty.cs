@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Classes
 {
     public partial class Configadjust_orderqty
     {
-        public static int AJUST_ORDERQTY { get; set; }
+        public static int AJUST_ORDERQTY { get; set; } = 1;
     }
 }

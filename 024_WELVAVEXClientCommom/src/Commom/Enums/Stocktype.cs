@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Enums
 {
     public partial class Stocktype
     {
-        public static int AStock { get; set; }
+        public static int AStock { get; set; } = 1;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Messages
 {
     public partial class HedgeTag
     {
-        public static int Speculation { get; set; }
+        public static int Speculation { get; set; } = 1;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Telerik
 {
     public partial class InvestProp
     {
-        public static int Normal { get; set; }
+        public static int Normal { get; set; } = 1;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Contract.PubSubEvent
 {
     public partial class WaitTime
     {
-        public static int Second5 { get; set; }
+        public static int Second5 { get; set; } = 5000;
     }
 }

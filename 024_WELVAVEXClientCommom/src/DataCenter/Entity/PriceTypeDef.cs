@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Entity
 {
     public partial class PriceTypeDef
     {
-        public static int Limit { get; set; }
-        public static int MarketPrice { get; set; }
+        public static int Limit { get; set; } = 6;
+        public static int MarketPrice { get; set; } = 5;
     }
 }

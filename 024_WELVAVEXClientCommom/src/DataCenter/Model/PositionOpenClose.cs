@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class PositionOpenClose
     {
-        public static int Close { get; set; }
-        public static int Open { get; set; }
+        public static int Close { get; set; } = 2;
+        public static int Open { get; set; } = 1;
     }
 }

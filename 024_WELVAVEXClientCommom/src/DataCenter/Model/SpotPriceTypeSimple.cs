@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class SpotPriceTypeSimple
     {
-        public static int VMarket { get; set; }
+        public static int VMarket { get; set; } = 12;
     }
 }
