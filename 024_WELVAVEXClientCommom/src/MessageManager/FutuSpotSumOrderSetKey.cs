@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.MessageManager
 {
     public partial class FutuSpotSumOrderSetKey
     {
-        public static dynamic befor_cancel_confirm { get; set; }
+        public static dynamic befor_cancel_confirm { get; set; } = "befor_cancel_confirm";
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Const
 {
     public partial class EnumField
     {
-        public static dynamic order_dir { get; set; }
+        public static dynamic order_dir { get; set; } = "order_dir";
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.DataCenter.DC
 {
     public partial class ControlName
     {
-        public static string StockCodeBox { get; set; }
+        public static string StockCodeBox { get; set; } = "RadAutoCompleteBoxStock";
     }
 }
