@@ -1,6 +1,5 @@
 namespace WELVAVEX.Client.MultiAccountOrder
 {
-    using WELVAVEX.Client.TradeBase;
     using WELVAVEX.Client.Util;
     using System;
     using System.ComponentModel.Composition;
