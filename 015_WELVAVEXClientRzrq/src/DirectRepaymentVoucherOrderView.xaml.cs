@@ -8,7 +8,6 @@ using Telerik.Windows.Controls;
 using LDsdkDefineEx;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
-using WELVAVEX.Client.TradeBase;
 using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.Rzrq
