@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.Helper
 {
     public partial class MenuBackColor
     {
-        public static int Rzrq { get; set; }
+        public static int Rzrq { get; set; } = 4;
     }
 }
