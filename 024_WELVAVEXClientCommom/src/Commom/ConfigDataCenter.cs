@@ -10,7 +10,8 @@ namespace WELVAVEX.Client.Commom
     {
         public static string ClientVersion { get; set; }
         public static string CurrentUserName { get; set; }
-        public static global::System.DateTime InitDate { get; set; }
+        // The trade date, as the sign-in takes it (Operator.InitDate: today).
+        public static global::System.DateTime InitDate { get; set; } = global::System.DateTime.Today;
         public static bool IsComboVisiable { get; set; }
         public static bool IsCommandNeedTrader { get; set; }
         public static bool IsGemRegistrationSystem { get; set; }
