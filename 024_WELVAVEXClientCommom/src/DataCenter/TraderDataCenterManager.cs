@@ -10,7 +10,8 @@ namespace WELVAVEX.Client.DataCenter
     /// Holds the trading data centers of the desks: InStockTradingDataCenter is the securities
     /// desk's center, InFutuTradingDataCenter the futures desk's, both typed, so that the screens
     /// subscribe their events with their handlers. Init (after sign-in) gives the securities desk
-    /// its position loader (tdsecuL.2.1) and loads the positions once.
+    /// its position loader (tdsecuL.2.1) and loads the positions once, and loads the trading
+    /// records the screens list (TradingRecordLoads).
     /// </summary>
     public partial class TraderDataCenterManager
     {
@@ -32,6 +33,7 @@ namespace WELVAVEX.Client.DataCenter
                     Logger.Error("持仓加载失败：" + error);
                 }
             });
+            TradingRecordLoads.Init();
         }
     }
 }

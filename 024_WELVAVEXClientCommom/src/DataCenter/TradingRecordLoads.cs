@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using WELVAVEX.Client.Commom.EventArgs;
+using WELVAVEX.Client.Commom.LogHelper;
+using WELVAVEX.Client.Commom.ResourceHelper;
+using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.Data.Basket;
+using WELVAVEX.Client.DataCenter.Data.Request;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Framework.Attribute;
+using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.DataCenter.Threading;
+using WELVAVEX.Client.MessageManager;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    /// <summary>
+    /// The trading records that the screens list, loaded after sign-in (TraderDataCenterManager.Init)
+    /// and reloaded by the screens' Refresh (the store's Loader): the desks' orders of the day
+    /// (tdsecuL.4.101, tdfutuL.4.101), trades (tdsecuL.5.122, tdfutuL.5.122), strategies
+    /// (tdsecuL.11.101), baskets (tdsecuL.1.14) and the accounts' capital (pubL.2.5, the futures
+    /// asset accounts to CapitalDC.Futu, the others to CapitalDC.Secu). A row's account is the kept
+    /// account of its product, asset account and exchange group (a row without a product, as an
+    /// order sent by tdsecuL.4.138 is kept, takes the product of its asset account and exchange
+    /// group); a capital row without a kept account is left out.
+    /// </summary>
+    internal static class TradingRecordLoads
+    {
+        private const int FutuAssetAccountType = 2;
+
+        public static void Init()
+        {
+            Bind(OrderDC.Secu, () => new ReqFunctdsecuL_4_101DTO(DcService.Ins.CommonDTO), (OrderRow r) => r.ToOrder());
+            Bind(OrderDC.Futu, () => new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), (OrderRow r) => r.ToOrder());
+            Bind(StrikeDC.Secu, () => new ReqFunctdsecuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
+            Bind(StrikeDC.Futu, () => new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
+            Bind(StrategyDC.Ins, () => new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), (StrategyRow r) => r.ToStrategy());
+            Bind(BasketDC.Ins, () => new ReqFunctdsecuL_1_14DTO(DcService.Ins.CommonDTO), (BasketRow r) => r.ToBasket());
+            Bind(CapitalDC.Secu, () => new ReqFuncpubL_2_5DTO(DcService.Ins.CommonDTO), (AccountModel a) => a.AssetAccoType == FutuAssetAccountType ? null : ToCapital(a));
+            Bind(CapitalDC.Futu, () => new ReqFuncpubL_2_5DTO(DcService.Ins.CommonDTO), (AccountModel a) => a.AssetAccoType == FutuAssetAccountType ? ToCapital(a) : null);
+        }
+
+        /// <summary>
+        /// Gives the store its loader (for Refresh) and loads it once: the rows replace the kept
+        /// records and are published (the data-changed event of T).
+        /// </summary>
+        private static void Bind<TKey, T, TRow>(KeyedDC<TKey, T> store, Func<ReqBaseDTO> request, Func<TRow, T> convert)
+            where T : class
+            where TRow : new()
+        {
+            Func<List<TRow>, List<T>> records = rows => rows.Select(convert).Where(r => r != null).ToList();
+            store.Loader = () =>
+            {
+                List<TRow> rows = DcService.Ins.QueryNow<TRow>(request());
+                return rows == null ? null : records(rows);
+            };
+            ReqBaseDTO first = request();
+            DcService.Ins.Query<TRow>(first, (ok, error, rows) =>
+            {
+                if (ok)
+                {
+                    store.Clear();
+                    store.Update(records(rows));
+                }
+                else
+                {
+                    Logger.Error("交易记录加载失败(" + MessageMappingName(first) + ")：" + error);
+                }
+            });
+        }
+
+        private static string MessageMappingName(ReqBaseDTO req)
+        {
+            return global::WELVAVEX.Client.Connection.MessageMapping.FunctionIdOf(req.GetType());
+        }
+
+        /// <summary>The kept account of the numbers; without a product number, the first of the asset account and exchange group.</summary>
+        internal static AccountData AccountOf(int productNo, int assetAccoNo, int exchGroupNo)
+        {
+            if (productNo != 0)
+            {
+                return AccountDC.Ins.FindAccount(productNo, assetAccoNo, exchGroupNo);
+            }
+            return AccountDC.Ins.Find(a => a.AssetAccount != null && a.ExchGroup != null
+                && (int)a.AssetAccount.No == assetAccoNo && (int)a.ExchGroup.No == exchGroupNo);
+        }
+
+        private static int ProductOf(AccountData account, int productNo)
+        {
+            return account == null || account.Product == null ? productNo : (int)account.Product.No;
+        }
+
+        private static CapitalData ToCapital(AccountModel a)
+        {
+            AccountData account = AccountDC.Ins.FindAccount(a.Product_No, a.AssetAccoNo, a.Exch_group_No);
+            if (account == null)
+            {
+                return null;
+            }
+            return new CapitalData
+            {
+                Account = account,
+                Available = a.Available,
+                AvailableCommand = a.AvailableCommand,
+                BeginAmt = a.BeginAmt,
+                HkAvailable = a.HKAvailable,
+                MarginAvailable = a.MarginAvailable,
+                MarginAvailableCommand = a.MarginAvailableCommand,
+            };
+        }
+
+        /// <summary>An order row: the order request's fields (tdsecuL.4.138) and what the server adds.</summary>
+        internal sealed class OrderRow
+        {
+            public ulong order_id { get; set; }
+            public int operator_no { get; set; }
+            public int pd_no { get; set; }
+            public int asset_acco_no { get; set; }
+            public int exch_group_no { get; set; }
+            public int exch_no { get; set; }
+            public string stock_code { get; set; }
+            public int order_dir { get; set; }
+            public int contrc_dir { get; set; }
+            public string order_oper_way { get; set; }
+            public double order_price { get; set; }
+            public double order_qty { get; set; }
+            public int order_batch_no { get; set; }
+            public string order_status { get; set; }
+            public double strike_qty { get; set; }
+            public double strike_amt { get; set; }
+            public double wtdraw_qty { get; set; }
+            public ulong comm_id { get; set; }
+            public int comm_batch_no { get; set; }
+            public ulong strategy_id { get; set; }
+            public ulong external_no { get; set; }
+
+            public OrderData ToOrder()
+            {
+                AccountData account = AccountOf(pd_no, asset_acco_no, exch_group_no);
+                return new OrderData
+                {
+                    OrderId = order_id,
+                    OperatorNo = operator_no,
+                    ProductNo = ProductOf(account, pd_no),
+                    AssetAccoNo = asset_acco_no,
+                    ExchGroupNo = exch_group_no,
+                    ExchNo = exch_no,
+                    StockCode = stock_code,
+                    Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
+                    OrderDir = order_dir,
+                    ContrcDir = contrc_dir,
+                    OrderOperWay = order_oper_way,
+                    LimitPrice = order_price,
+                    OrderQty = order_qty,
+                    BatchNo = order_batch_no,
+                    Status = order_status,
+                    ExecutionQty = strike_qty,
+                    ExecutionAmt = strike_amt,
+                    CancelQty = wtdraw_qty,
+                    CommandId = comm_id,
+                    CommandBatchNo = comm_batch_no,
+                    StrategyId = strategy_id,
+                    ExternalNo = external_no,
+                };
+            }
+        }
+
+        /// <summary>A trade row.</summary>
+        internal sealed class StrikeRow
+        {
+            public string strike_id { get; set; }
+            public ulong order_id { get; set; }
+            public int operator_no { get; set; }
+            public int pd_no { get; set; }
+            public int asset_acco_no { get; set; }
+            public int exch_group_no { get; set; }
+            public int exch_no { get; set; }
+            public string stock_code { get; set; }
+            public int order_dir { get; set; }
+            public string order_oper_way { get; set; }
+            public double strike_amt { get; set; }
+            public double all_fee { get; set; }
+            public ulong comm_id { get; set; }
+            public int comm_batch_no { get; set; }
+            public int record_valid_flag { get; set; }
+
+            public StrikeData ToStrike()
+            {
+                AccountData account = AccountOf(pd_no, asset_acco_no, exch_group_no);
+                return new StrikeData
+                {
+                    StrikeId = strike_id,
+                    OrderId = order_id,
+                    OperatorNo = operator_no,
+                    ProductNo = ProductOf(account, pd_no),
+                    AssetAccoNo = asset_acco_no,
+                    ExchGroupNo = exch_group_no,
+                    Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
+                    OrderDir = order_dir,
+                    OrderOperWay = order_oper_way,
+                    ExecutionAmt = strike_amt,
+                    AllFare = all_fee,
+                    CommandId = comm_id,
+                    CommandBatchNo = comm_batch_no,
+                    RecordValidFlag = record_valid_flag,
+                };
+            }
+        }
+
+        /// <summary>A strategy (algorithm order) row.</summary>
+        internal sealed class StrategyRow
+        {
+            public ulong strategy_id { get; set; }
+            public int opor_no { get; set; }
+            public int pd_no { get; set; }
+            public int asset_acco_no { get; set; }
+            public int exch_group_no { get; set; }
+            public int exch_no { get; set; }
+            public string stock_code { get; set; }
+            public int strategy_dir { get; set; }
+            public long strategy_qty { get; set; }
+            public long strike_qty { get; set; }
+            public long wtdraw_qty { get; set; }
+            public string strategy_status { get; set; }
+            public string strategy_oper_way { get; set; }
+            public int strategy_batch_no { get; set; }
+            public ulong comm_id { get; set; }
+            public int comm_batch_no { get; set; }
+            public string target_strategy_type { get; set; }
+            public string strategy_exec_broker { get; set; }
+
+            public StrategyData ToStrategy()
+            {
+                AccountData account = AccountOf(pd_no, asset_acco_no, exch_group_no);
+                return new StrategyData
+                {
+                    StrategyId = strategy_id,
+                    OperatorNo = opor_no,
+                    ProductNo = ProductOf(account, pd_no),
+                    AssetAccoNo = asset_acco_no,
+                    ExchGroupNo = exch_group_no,
+                    ExchNo = exch_no,
+                    StockCode = stock_code,
+                    Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
+                    StrategyDir = strategy_dir,
+                    Dir = strategy_dir,
+                    StrategyQty = strategy_qty,
+                    ExecutionQty = strike_qty,
+                    StrategyWtdrawQty = wtdraw_qty,
+                    StrategyStatus = strategy_status,
+                    StrategyOperWay = strategy_oper_way,
+                    StrategyBatchNo = strategy_batch_no,
+                    BatchNo = strategy_batch_no,
+                    CommId = comm_id,
+                    CommBatchNo = comm_batch_no,
+                    TargetStrategyType = target_strategy_type,
+                    StrategyExecBroker = strategy_exec_broker,
+                };
+            }
+        }
+
+        /// <summary>A basket row: the basket request's fields (tdsecuL.1.11) and its new number.</summary>
+        internal sealed class BasketRow
+        {
+            public ulong basket_id { get; set; }
+            public int operator_no { get; set; }
+            public string basket_name { get; set; }
+            public string basket_status { get; set; }
+            public int compos_count { get; set; }
+            public int is_public { get; set; }
+            public int weight_type { get; set; }
+
+            public BasketData ToBasket()
+            {
+                return new BasketData
+                {
+                    Id = basket_id,
+                    OporNo = operator_no,
+                    Name = basket_name,
+                    Status = basket_status,
+                    ComposCount = compos_count,
+                    IsPublic = is_public,
+                    WeightType = weight_type,
+                };
+            }
+        }
+    }
+}
