@@ -8,6 +8,8 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Basket;
+using WELVAVEX.Client.DataCenter.Data.Key;
+using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.MessageManager;
@@ -49,12 +51,17 @@ namespace TelreVik.Tests
         public void DeskLoad_FillsTheStores_AndRefreshShowsAnOrderSentSince()
         {
             SignInAndLoad(server.Port);
-            Assert.True(SpinWait.SpinUntil(() => OrderDC.Secu.FastFindFirst(900001UL) != null && StrikeDC.Futu.AllData().Count > 0
+            object posiStore = PosiDC.Ins.FutuPosi;
+            var futuPosi = (DictionaryDataCollection<FutuPosiKey, FutuPosiData>)posiStore;
+            Assert.True(SpinWait.SpinUntil(() => OrderDC.Secu.FastFindFirst(900001UL) != null && futuPosi.AllData().Count > 0 && StrikeDC.Futu.AllData().Count > 0
                 && StrategyDC.Ins.FastFindFirst(900001UL) != null
-                && CapitalDC.Secu.GetCapital(1, 11, 101) != null, 10000));
+                && CapitalDC.Secu.GetCapital(1, 11, 101) != null && TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetPositionInfo().Count > 0, 10000));
             Assert.Equal("600036", OrderDC.Secu.FastFindFirst(900001UL).StockCode);
             Assert.Equal(1000000d, Convert.ToDouble((object)CapitalDC.Secu.GetCapital(1, 11, 101).Available));
             Assert.Null(CapitalDC.Futu.GetCapital(1, 11, 101));
+            // The futures position as the futures order screen finds it.
+            FutuPosiData posi = futuPosi.FastFindFirst(new FutuPosiKey(1, 11, 101, 9001, 11, 1, 1));
+            Assert.Equal(2, posi.CurQty);
 
             // An order sent as the order screens send it, then the order grid's refresh.
             Operator op = OperatorManager.Instance.GetOperatorInfo();

@@ -7,9 +7,11 @@ using WELVAVEX.Client.Commom.ResourceHelper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Basket;
+using WELVAVEX.Client.DataCenter.Data.Key;
 using WELVAVEX.Client.DataCenter.Data.Request;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Framework.Attribute;
+using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.DataCenter.Threading;
 using WELVAVEX.Client.MessageManager;
@@ -20,7 +22,8 @@ namespace WELVAVEX.Client.DataCenter
     /// The trading records that the screens list, loaded after sign-in (TraderDataCenterManager.Init)
     /// and reloaded by the screens' Refresh (the store's Loader): the desks' orders of the day
     /// (tdsecuL.4.101, tdfutuL.4.101), trades (tdsecuL.5.122, tdfutuL.5.122), strategies
-    /// (tdsecuL.11.101), baskets (tdsecuL.1.14) and the accounts' capital (pubL.2.5, the futures
+    /// (tdsecuL.11.101), baskets (tdsecuL.1.14), the futures positions (tdfutuL.2.1: PosiDC.FutuPosi
+    /// and the futures center's PositionLoader) and the accounts' capital (pubL.2.5, the futures
     /// asset accounts to CapitalDC.Futu, the others to CapitalDC.Secu). A row's account is the kept
     /// account of its product, asset account and exchange group (a row without a product, as an
     /// order sent by tdsecuL.4.138 is kept, takes the product of its asset account and exchange
@@ -38,6 +41,16 @@ namespace WELVAVEX.Client.DataCenter
             Bind(StrikeDC.Futu, () => new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
             Bind(StrategyDC.Ins, () => new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), (StrategyRow r) => r.ToStrategy());
             Bind(BasketDC.Ins, () => new ReqFunctdsecuL_1_14DTO(DcService.Ins.CommonDTO), (BasketRow r) => r.ToBasket());
+            Bind((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)PosiDC.Ins.FutuPosi, () => new ReqFunctdfutuL_2_1DTO(DcService.Ins.CommonDTO), (PositionInfoModel p) => ToFutuPosi(p));
+            FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
+            futu.PositionLoader = () => DcService.Ins.QueryNow<PositionInfoModel>(new ReqFunctdfutuL_2_1DTO(DcService.Ins.CommonDTO));
+            DcService.Ins.Query<PositionInfoModel>(new ReqFunctdfutuL_2_1DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
+            {
+                if (ok)
+                {
+                    futu.ReceivePositionInfos("", rows);
+                }
+            });
             Bind(CapitalDC.Secu, () => new ReqFuncpubL_2_5DTO(DcService.Ins.CommonDTO), (AccountModel a) => a.AssetAccoType == FutuAssetAccountType ? null : ToCapital(a));
             Bind(CapitalDC.Futu, () => new ReqFuncpubL_2_5DTO(DcService.Ins.CommonDTO), (AccountModel a) => a.AssetAccoType == FutuAssetAccountType ? ToCapital(a) : null);
         }
@@ -90,6 +103,34 @@ namespace WELVAVEX.Client.DataCenter
         private static int ProductOf(AccountData account, int productNo)
         {
             return account == null || account.Product == null ? productNo : (int)account.Product.No;
+        }
+
+        /// <summary>The key of a futures position: its account's numbers, contract, long/short and hedge type.</summary>
+        internal static FutuPosiKey FutuPosiKeyOf(FutuPosiData p)
+        {
+            AccountData a = p.Account;
+            int productNo = a == null || a.Product == null ? 0 : (int)a.Product.No;
+            int assetAccoNo = a == null || a.AssetAccount == null ? 0 : (int)a.AssetAccount.No;
+            int exchGroupNo = a == null || a.ExchGroup == null ? 0 : (int)a.ExchGroup.No;
+            return new FutuPosiKey(productNo, assetAccoNo, exchGroupNo, p.codeNo, assetAccoNo, p.LngshtType, p.HedgeType);
+        }
+
+        private static FutuPosiData ToFutuPosi(PositionInfoModel p)
+        {
+            return new FutuPosiData
+            {
+                Account = AccountOf(p.Product_No, p.AssetAccoNo, p.Exch_group_No),
+                codeNo = p.Contract_code_no,
+                ExchNo = p.Exchange_no,
+                Code = CodeDC.Ins.FastFindFirst(p.Exchange_no, p.Contract_code),
+                LngshtType = p.Longshort_type,
+                HedgeType = (int)p.HedgeFlag,
+                CurQty = (int)p.Current_qty,
+                HoldQty = p.Current_qty,
+                StrikeReleasQty = (int)p.Execution_release_qty,
+                StrikeCaptQty = (int)(p.Cur_execution_capture_qty + p.Pre_execution_capture_qty),
+                TodayStrikeCaptQty = (int)p.Cur_execution_capture_qty,
+            };
         }
 
         private static CapitalData ToCapital(AccountModel a)

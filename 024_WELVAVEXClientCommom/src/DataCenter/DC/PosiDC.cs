@@ -13,7 +13,8 @@ namespace WELVAVEX.Client.DataCenter.DC
 
         public StockPosiDC StockPosi { get; } = new StockPosiDC();
 
-        public dynamic FutuPosi { get; set; }
+        /// <summary>The futures positions, a DictionaryDataCollection&lt;FutuPosiKey, FutuPosiData&gt; (as the screens cast it).</summary>
+        public dynamic FutuPosi { get; set; } = new DictionaryDataCollection<FutuPosiKey, FutuPosiData>(TradingRecordLoads.FutuPosiKeyOf);
 
         public CombPosiDC CombPosi { get; } = new CombPosiDC();
 
