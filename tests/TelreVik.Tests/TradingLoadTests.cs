@@ -54,9 +54,10 @@ namespace TelreVik.Tests
             object posiStore = PosiDC.Ins.FutuPosi;
             var futuPosi = (DictionaryDataCollection<FutuPosiKey, FutuPosiData>)posiStore;
             Assert.True(SpinWait.SpinUntil(() => OrderDC.Secu.FastFindFirst(900001UL) != null && futuPosi.AllData().Count > 0 && StrikeDC.Futu.AllData().Count > 0
-                && StrategyDC.Ins.FastFindFirst(900001UL) != null
+                && StrategyDC.Ins.FastFindFirst(900001UL) != null && CommandDC.Secu.FastFindFirst(900001UL) != null
                 && CapitalDC.Secu.GetCapital(1, 11, 101) != null && TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetPositionInfo().Count > 0, 10000));
             Assert.Equal("600036", OrderDC.Secu.FastFindFirst(900001UL).StockCode);
+            Assert.Equal("稳健一号", CommandDC.Secu.FastFindFirst(900001UL).ProductName);
             Assert.Equal(1000000d, Convert.ToDouble((object)CapitalDC.Secu.GetCapital(1, 11, 101).Available));
             Assert.Null(CapitalDC.Futu.GetCapital(1, 11, 101));
             // The futures position as the futures order screen finds it.

@@ -21,7 +21,7 @@ namespace WELVAVEX.Client.DataCenter
     /// <summary>
     /// The trading records that the screens list, loaded after sign-in (TraderDataCenterManager.Init)
     /// and reloaded by the screens' Refresh (the store's Loader): the desks' orders of the day
-    /// (tdsecuL.4.101, tdfutuL.4.101), trades (tdsecuL.5.122, tdfutuL.5.122), strategies
+    /// (tdsecuL.4.101, tdfutuL.4.101), commands (tdsecuL.3.101, tdfutuL.3.101), trades (tdsecuL.5.122, tdfutuL.5.122), strategies
     /// (tdsecuL.11.101), baskets (tdsecuL.1.14), the futures positions (tdfutuL.2.1: PosiDC.FutuPosi
     /// and the futures center's PositionLoader) and the accounts' capital (pubL.2.5, the futures
     /// asset accounts to CapitalDC.Futu, the others to CapitalDC.Secu). A row's account is the kept
@@ -39,6 +39,8 @@ namespace WELVAVEX.Client.DataCenter
             Bind(OrderDC.Futu, () => new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), (OrderRow r) => r.ToOrder());
             Bind(StrikeDC.Secu, () => new ReqFunctdsecuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
             Bind(StrikeDC.Futu, () => new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
+            Bind(CommandDC.Secu, () => new ReqFunctdsecuL_3_101DTO(DcService.Ins.CommonDTO), (CommandRow r) => r.ToCommand());
+            Bind(CommandDC.Futu, () => new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), (CommandRow r) => r.ToCommand());
             Bind(StrategyDC.Ins, () => new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), (StrategyRow r) => r.ToStrategy());
             Bind(BasketDC.Ins, () => new ReqFunctdsecuL_1_14DTO(DcService.Ins.CommonDTO), (BasketRow r) => r.ToBasket());
             Bind((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)PosiDC.Ins.FutuPosi, () => new ReqFunctdfutuL_2_1DTO(DcService.Ins.CommonDTO), (PositionInfoModel p) => ToFutuPosi(p));
@@ -204,6 +206,63 @@ namespace WELVAVEX.Client.DataCenter
                     CommandBatchNo = comm_batch_no,
                     StrategyId = strategy_id,
                     ExternalNo = external_no,
+                };
+            }
+        }
+
+        /// <summary>A command (instruction) row.</summary>
+        internal sealed class CommandRow
+        {
+            public ulong comm_id { get; set; }
+            public int comm_opor { get; set; }
+            public int comm_executor { get; set; }
+            public int pd_no { get; set; }
+            public int asset_acco_no { get; set; }
+            public int exch_group_no { get; set; }
+            public int exch_no { get; set; }
+            public string stock_code { get; set; }
+            public int comm_dir { get; set; }
+            public double comm_qty { get; set; }
+            public double comm_amt { get; set; }
+            public double comm_limit_price { get; set; }
+            public string comm_status { get; set; }
+            public int comm_batch_no { get; set; }
+            public string comm_oper_way { get; set; }
+            public double order_qty { get; set; }
+            public double strike_qty { get; set; }
+            public double strike_amt { get; set; }
+            public int comm_date { get; set; }
+
+            public CommandData ToCommand()
+            {
+                AccountData account = AccountOf(pd_no, asset_acco_no, exch_group_no);
+                int productNo = ProductOf(account, pd_no);
+                return new CommandData
+                {
+                    CommandId = comm_id,
+                    OperatorNo = comm_opor,
+                    CommOpor = comm_opor,
+                    CommExecutor = comm_executor,
+                    ProductNo = productNo,
+                    PdNo = productNo,
+                    AssetAccoNo = asset_acco_no,
+                    ExchGroupNo = exch_group_no,
+                    ExchNo = exch_no,
+                    StockCode = stock_code,
+                    Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
+                    CommDir = comm_dir,
+                    CommandQty = comm_qty,
+                    CommandAmt = comm_amt,
+                    LimitPrice = comm_limit_price,
+                    CommandStatus = comm_status,
+                    BatchNo = comm_batch_no,
+                    CommOperWay = comm_oper_way,
+                    OrderQty = order_qty,
+                    ExecutionQty = strike_qty,
+                    ExecutionAmt = strike_amt,
+                    CommandDate = comm_date,
+                    ProductName = AccountDC.Ins.GetProductName(productNo),
+                    AssetAccountName = AccountDC.Ins.GetAssetName(asset_acco_no),
                 };
             }
         }
