@@ -1,6 +1,12 @@
 // <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using LDsdkDefineEx;
+using WELVAVEX.Client.Connection;
+using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.MessageManager;
 
 namespace WELVAVEX.Client.DataCenter
 {
@@ -20,10 +26,130 @@ namespace WELVAVEX.Client.DataCenter
         public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> infos, object accounts, object calcParam, long batchNo1, bool fromRisk, object configType) { }
         public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> errorRsps, object accounts, object calcParam, long nErrBatch, bool fromRisk, object multiCommandInputParams, bool arg6) { }
         public void FutuInvestCommandConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> list, object accountGroups, global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> arg2, object calcParam, long totalOrderQty, bool fromRisk, object configType, bool arg7) { }
-        public void FutuOrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> testInfos, object arg1, object calcParam, long batchNo_, bool fromRisk, object configType) { }
+        /// <summary>
+        /// Sends the futures orders (tdfutuL.4.11), after the confirmation the screen's settings ask
+        /// for (none when they come from the risk trial, which the trader already confirmed).
+        /// </summary>
+        public void FutuOrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> testInfos, object arg1, object calcParam, long batchNo_, bool fromRisk, object configType)
+        {
+            if (!fromRisk && !ConfirmBeforeOrder(testInfos, configType as ConfigType?, batchNo_))
+                return;
+            foreach (OrderInfo order in testInfos)
+            {
+                var opr = OperatorManager.Instance.GetOperatorInfo();
+                var dto = new ReqFunctdfutuL_4_11DTO(opr.CommonDTO);
+                dto.order_oper_way = OrderOperWay;
+                dto.exch_group_no = order.Exch_group_No;
+                dto.asset_acco_no = order.Asset_account_No;
+                dto.exch_no = order.Exchange_no;
+                dto.contrc_code = order.StockCode;
+                dto.contrc_name = order.StockName;
+                dto.contrc_dir = order.ContrcDir;
+                dto.hedge_type = order.HedgeType;
+                dto.order_dir = order.Direction;
+                dto.order_qty = order.VolumeTotalOriginal;
+                dto.order_price = order.LimitPrice;
+                dto.order_batch_no = order.Batch_no;
+                Send(opr, dto, order);
+            }
+        }
         public global::WELVAVEX.Client.TradingInfo.RiskCalcModel GetRiskInfo(global::WELVAVEX.Client.DataCenter.OrderInfo item) { return default; }
-        public void OrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> res, object accounts, object calcParam, long opBillNo, bool fromRisk, object configType) { }
-        public void OrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> sendList, object accounts, object calcParam, long totalQty, bool fromRisk, object mult_HKOrder_ViewCenter, bool arg6) { }
+        /// <summary>
+        /// Sends the securities orders (tdsecuL.4.138), after the confirmation the screen's
+        /// settings ask for ("befor_confirm"; none when they come from the risk trial, which the
+        /// trader already confirmed). Each reply sets the order's number or, when rejected, its
+        /// message, which goes to the message log.
+        /// </summary>
+        public void OrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> res, object accounts, object calcParam, long opBillNo, bool fromRisk, object configType)
+        {
+            if (!fromRisk && !ConfirmBeforeOrder(res, configType as ConfigType?, opBillNo))
+                return;
+            foreach (OrderInfo order in res)
+            {
+                var opr = OperatorManager.Instance.GetOperatorInfo();
+                var dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO);
+                dto.order_oper_way = OrderOperWay;
+                dto.exch_group_no = order.Exch_group_No;
+                dto.asset_acco_no = order.Asset_account_No;
+                dto.exch_no = order.Exchange_no;
+                dto.stock_code = order.StockCode;
+                dto.combo_code = order.ComboCode;
+                dto.order_dir = order.Direction;
+                dto.order_qty = order.VolumeTotalOriginal;
+                dto.price_type = order.PriceType;
+                dto.order_price = order.LimitPrice;
+                dto.order_batch_no = order.Batch_no;
+                dto.acco_concat_info = order.Acco_concat_info;
+                Send(opr, dto, order);
+            }
+        }
+
+        public void OrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> sendList, object accounts, object calcParam, long totalQty, bool fromRisk, object mult_HKOrder_ViewCenter, bool arg6)
+        {
+            OrderConfirm(sendList, accounts, calcParam, totalQty, fromRisk, mult_HKOrder_ViewCenter);
+        }
+
+        /// <summary>The way of the orders these screens send, as the margin command screen sends its own.</summary>
+        private const string OrderOperWay = "81";
+
+        /// <summary>
+        /// Asks the trader to confirm the orders (the plugin base sets this to its message box: the
+        /// core can't show one). It gets the question and returns true to send.
+        /// </summary>
+        public static Func<string, bool?> ConfirmOrders { get; set; }
+
+        /// <summary>
+        /// True when the orders may go: the screen's "befor_confirm" is off, or the trader
+        /// confirmed them. With confirmation on and no one to ask, nothing is sent.
+        /// </summary>
+        private static bool ConfirmBeforeOrder(List<OrderInfo> orders, ConfigType? configType, long totalQty)
+        {
+            if (orders == null || orders.Count == 0)
+                return false;
+            if (configType == null || !ConfigCenter.Instance.GetConfigBool(configType.Value, "befor_confirm", true))
+                return true;
+            var text = new StringBuilder();
+            text.Append("订单笔数：").Append(orders.Count).Append("\n订单总数量：").Append(totalQty.ToString("N0"));
+            foreach (OrderInfo order in orders.Take(20))
+                text.Append("\n").Append(order.Asset_Account_Name ?? order.Asset_account_No.ToString()).Append("  ").Append(order.StockCode)
+                    .Append("  方向 ").Append(order.Direction).Append("  价格 ").Append(order.LimitPrice).Append("  数量 ").Append(order.VolumeTotalOriginal.ToString("N0"));
+            var confirm = ConfirmOrders;
+            if (confirm == null)
+            {
+                MessageLogCenter.Instance.AddErrorMessage("订单未下达：无法进行下单确认");
+                return false;
+            }
+            return confirm(text.ToString()) == true;
+        }
+
+        /// <summary>
+        /// Sends one order; the reply sets its number, or its message when rejected, which goes
+        /// to the message log as a failed send does.
+        /// </summary>
+        private static void Send(Operator opr, ReqBaseDTO dto, OrderInfo order)
+        {
+            dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(dto.CommonDTO.function_code);
+            string errorMsg = null;
+            if (!opr.TradeLogic.AsyncSend(dto, ref errorMsg, (req, reply) => OnOrderReplied(req, reply, order)))
+            {
+                order.HasError = true;
+                order.OrderMsg = "订单下达失败" + errorMsg;
+                MessageLogCenter.Instance.AddErrorMessage(order.OrderMsg);
+            }
+        }
+
+        private static void OnOrderReplied(ReqBaseDTO req, LDFastMessageAdapter reply, OrderInfo order)
+        {
+            if (req.IsSuccess)
+            {
+                order.OrderId = (ulong)reply.GetInt64(MessageMapping.TagOf("order_id"));
+                order.OrderMsg = "订单下达成功";
+                return;
+            }
+            order.HasError = true;
+            order.OrderMsg = "订单下达失败" + req.ErrorInfo;
+            MessageLogCenter.Instance.AddErrorMessage(order.OrderMsg);
+        }
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2) { }
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int nBatch, int arg2, bool arg3, bool arg4, bool arg5) { }
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2, bool showOrderTypeMsg, bool showErrInfo) { }

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Threading;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The order screens' send path: RiskModel.OrderConfirm sends the orders to the trading-server
+    /// stand-in when the screen's settings ask for no confirmation.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class RiskModelTests : SiteServerTest
+    {
+        [Fact]
+        public void OrderConfirm_WithConfirmationOff_SendsTheOrders()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            ConfigCenter saved = ConfigCenter.Instance;
+            ConfigCenter.Instance = new ConfigCenter();
+            try
+            {
+                ConfigCenter.Instance.SetConfigBool(ConfigType.multiOrderInputViewAccF1, "befor_confirm", false);
+                var orders = new List<OrderInfo>
+                {
+                    new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1, LimitPrice = 10.5, VolumeTotalOriginal = 300 },
+                    new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1, LimitPrice = 10.5, VolumeTotalOriginal = 200 },
+                };
+
+                new RiskModel().OrderConfirm(orders, null, null, 500, false, ConfigType.multiOrderInputViewAccF1);
+
+                Assert.True(SpinWait.SpinUntil(() => orders.TrueForAll(o => o.OrderId > 0), 10000));
+                Assert.NotEqual(orders[0].OrderId, orders[1].OrderId);
+                Assert.False(orders[0].HasError);
+            }
+            finally
+            {
+                ConfigCenter.Instance = saved;
+            }
+        }
+    }
+}
