@@ -28,10 +28,11 @@ namespace WELVAVEX.Client.DataCenter.DC
             return product == null ? "" : product.Name;
         }
 
+        /// <summary>The name of the exchange group with this number, as the exchange groups loaded after sign-in (pubL.2.4) name it.</summary>
         public string GetExchGroupName(int exchGroupNo)
         {
-            dynamic group = FindExchGroup(exchGroupNo);
-            return group == null ? "" : (string)group.Name;
+            ExchGroupInfoDatasModel group = ExchGroupInfoDatasCenter.Instance.ExchGroupDatas.FirstOrDefault(g => g.exch_group_no == exchGroupNo);
+            return group == null ? "" : group.exch_group_name;
         }
 
         public string GetAssetName(int assetAccoNo)
