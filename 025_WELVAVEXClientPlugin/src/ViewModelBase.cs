@@ -20,6 +20,12 @@ namespace WELVAVEX.ClientPlugin
         private bool isOrderEnable = true;
         private bool needUpdate;
 
+        /// <summary>The core's order confirmation (RiskModel.ConfirmOrders) asks with this base's message box.</summary>
+        static ViewModelBase()
+        {
+            global::WELVAVEX.Client.DataCenter.RiskModel.ConfirmOrders = text => MessageDialog.Show(text, "订单二次确认", new[] { "确定", "取消" }, 0, 13);
+        }
+
         public ViewModelBase()
         {
             this.Dispatcher = new UIDispatcher();

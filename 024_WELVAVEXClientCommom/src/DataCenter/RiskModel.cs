@@ -64,6 +64,11 @@ namespace WELVAVEX.Client.DataCenter
         {
             if (!fromRisk && !ConfirmBeforeOrder(res, configType as ConfigType?, opBillNo))
                 return;
+            SendSecuOrders(res);
+        }
+
+        private static void SendSecuOrders(List<OrderInfo> res)
+        {
             foreach (OrderInfo order in res)
             {
                 var opr = OperatorManager.Instance.GetOperatorInfo();
@@ -154,6 +159,19 @@ namespace WELVAVEX.Client.DataCenter
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int nBatch, int arg2, bool arg3, bool arg4, bool arg5) { }
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2, bool showOrderTypeMsg, bool showErrInfo) { }
         public void ShowFutuCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> calclateInfos, int batchNo, int arg2, bool arg3) { }
-        public bool SwitchOrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> orderinfolist, global::WELVAVEX.Client.DataCenter.ConfigType configType, int dir, object arg3, object arg4) { return default; }
+        /// <summary>
+        /// The switch screen's orders (the sells and buys of one switch), sent as the other order
+        /// screens send theirs, after the confirmation its "befor_confirm" (arg3) asks for. True
+        /// when they were sent.
+        /// </summary>
+        public bool SwitchOrderConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderInfo> orderinfolist, global::WELVAVEX.Client.DataCenter.ConfigType configType, int dir, object arg3, object arg4)
+        {
+            if (orderinfolist == null || orderinfolist.Count == 0)
+                return false;
+            if (true.Equals(arg3) && !ConfirmBeforeOrder(orderinfolist, configType, orderinfolist.Sum(o => o.VolumeTotalOriginal)))
+                return false;
+            SendSecuOrders(orderinfolist);
+            return true;
+        }
     }
 }
