@@ -90,6 +90,23 @@ namespace TelreVik.Tests
         }
 
         [Fact]
+        public void OrderRow_FromALoadedOrder_ShowsItsCodeDirectionQuantityAndPrice()
+        {
+            SignInAndLoad(server.Port);
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            Assert.True(SpinWait.SpinUntil(() => OrderDC.Secu.FastFindFirst(900001UL) != null && stock.GetOrderInfos().Any(o => o.OrderId == 900001UL), 10000));
+
+            // As the order grids build their rows from the records.
+            OrderInfo row = new OrderInfo((object)OrderDC.Secu.FastFindFirst(900001UL));
+
+            Assert.Equal("600036", row.StockCode);
+            Assert.Equal(1, row.Direction);
+            Assert.Equal(1000L, row.VolumeTotalOriginal);
+            Assert.Equal(35.5, row.LimitPrice);
+            Assert.Equal("600036", stock.GetOrderInfos().First(o => o.OrderId == 900001UL).StockCode);
+        }
+
+        [Fact]
         public void Refresh_RefusedByTheServer_KeepsTheLoadedRecords()
         {
             SignInAndLoad(server.Port);

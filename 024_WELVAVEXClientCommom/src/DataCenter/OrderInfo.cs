@@ -5,7 +5,70 @@ namespace WELVAVEX.Client.DataCenter
 {
     public partial class OrderInfo
     {
-        public OrderInfo(object item) { }
+        /// <summary>
+        /// A row made from what the screens hand over: an order record (OrderDC), another order
+        /// row (its values and check box), or any other row, whose members of the same name are taken.
+        /// </summary>
+        public OrderInfo(object item)
+        {
+            if (item is OrderInfo row)
+            {
+                global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(row, this);
+            }
+            else if (item is global::WELVAVEX.Client.DataCenter.Data.OrderData order)
+            {
+                Create(order);
+            }
+            else
+            {
+                global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(item, this);
+            }
+        }
+
+        public override void Create(global::WELVAVEX.Client.DataCenter.Data.OrderData data)
+        {
+            Update(data);
+        }
+
+        /// <summary>The order record's values under the names the order grids read.</summary>
+        public override void Update(global::WELVAVEX.Client.DataCenter.Data.OrderData data)
+        {
+            OrderId = Convert.ToUInt64(data.OrderId ?? 0UL);
+            Operator_no = data.OperatorNo;
+            Product_No = data.ProductNo;
+            Asset_account_No = data.AssetAccoNo;
+            Exch_group_No = data.ExchGroupNo;
+            Product_Name = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetProductName(data.ProductNo);
+            Asset_Account_Name = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetAssetName(data.AssetAccoNo);
+            Exch_Group_Name = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetExchGroupName(data.ExchGroupNo);
+            Exchange_no = data.ExchNo;
+            StockCode = data.StockCode;
+            var code = data.Code as global::WELVAVEX.Client.DataCenter.Data.CodeData;
+            if (code != null && code.CodeInfo != null)
+            {
+                StockCodeNo = code.CodeInfo.CodeNo;
+                StockName = code.CodeInfo.Name;
+            }
+            Direction = Convert.ToInt32(data.OrderDir ?? 0);
+            ContrcDir = Convert.ToInt32(data.ContrcDir ?? 0);
+            Order_oper_way = data.OrderOperWay;
+            LimitPrice = data.LimitPrice;
+            LPrice = data.LimitPrice;
+            double orderQty = Convert.ToDouble(data.OrderQty ?? 0.0);
+            double tradedQty = Convert.ToDouble(data.ExecutionQty ?? 0.0);
+            double cancelQty = Convert.ToDouble(data.CancelQty ?? 0.0);
+            VolumeTotalOriginal = (long)orderQty;
+            VolumeTraded = tradedQty;
+            CancelAmount = cancelQty;
+            VolumeRemain = (long)(orderQty - tradedQty - cancelQty);
+            Execution_amt = Convert.ToDouble(data.ExecutionAmt ?? 0.0);
+            AvgPrice = tradedQty > 0 ? Execution_amt / tradedQty : 0.0;
+            OrderStatus = data.Status;
+            Batch_no = data.BatchNo;
+            Command_id = Convert.ToUInt64(data.CommandId ?? 0UL);
+            Command_Batch_no = data.CommandBatchNo;
+            Strategy_id = data.StrategyId;
+        }
         public int Direction { get; set; }
         public int CombHedgeFlag { get; set; }
         public double? ExpectOrderVolume { get; set; }

@@ -21,7 +21,8 @@ namespace WELVAVEX.Client.DataCenter
     /// <summary>
     /// The trading records that the screens list, loaded after sign-in (TraderDataCenterManager.Init)
     /// and reloaded by the screens' Refresh (the store's Loader): the desks' orders of the day
-    /// (tdsecuL.4.101, tdfutuL.4.101), commands (tdsecuL.3.101, tdfutuL.3.101), trades (tdsecuL.5.122, tdfutuL.5.122), strategies
+    /// (tdsecuL.4.101, tdfutuL.4.101; the securities ones also to the securities center, as order rows,
+    /// with its OrderLoader for QueryOrder), commands (tdsecuL.3.101, tdfutuL.3.101), trades (tdsecuL.5.122, tdfutuL.5.122), strategies
     /// (tdsecuL.11.101), baskets (tdsecuL.1.14), the futures positions (tdfutuL.2.1: PosiDC.FutuPosi
     /// and the futures center's PositionLoader) and the accounts' capital (pubL.2.5, the futures
     /// asset accounts to CapitalDC.Futu, the others to CapitalDC.Secu). A row's account is the kept
@@ -37,6 +38,19 @@ namespace WELVAVEX.Client.DataCenter
         {
             Bind(OrderDC.Secu, () => new ReqFunctdsecuL_4_101DTO(DcService.Ins.CommonDTO), (OrderRow r) => r.ToOrder());
             Bind(OrderDC.Futu, () => new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), (OrderRow r) => r.ToOrder());
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            stock.OrderLoader = () =>
+            {
+                List<OrderRow> rows = DcService.Ins.QueryNow<OrderRow>(new ReqFunctdsecuL_4_101DTO(DcService.Ins.CommonDTO));
+                return rows == null ? null : rows.Select(r => new OrderInfo(r.ToOrder())).ToList();
+            };
+            DcService.Ins.Query<OrderRow>(new ReqFunctdsecuL_4_101DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
+            {
+                if (ok)
+                {
+                    stock.ReceiveOrderInfos(rows.Select(r => new OrderInfo(r.ToOrder())).ToList());
+                }
+            });
             Bind(StrikeDC.Secu, () => new ReqFunctdsecuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
             Bind(StrikeDC.Futu, () => new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), (StrikeRow r) => r.ToStrike());
             Bind(CommandDC.Secu, () => new ReqFunctdsecuL_3_101DTO(DcService.Ins.CommonDTO), (CommandRow r) => r.ToCommand());
