@@ -14,7 +14,8 @@ namespace TradeServer
         public string Kind;
         public string Store;
         /// <summary>
-        /// login: operator tag, password tag; create: id tag (optional); modify/delete: key tag.
+        /// login: operator tag, password tag; create: id tag (optional); modify/delete: key tag;
+        /// limit: value tag, limit tag.
         /// </summary>
         public int[] Tags;
     }
@@ -53,11 +54,13 @@ namespace TradeServer
                     case "create":
                     case "modify":
                     case "delete":
+                    case "limit":
                         Require(entry, words.Length >= 3, path);
                         entry.Store = words[2];
                         entry.Tags = words.Skip(3).Select(w => ParseTag(w, path)).ToArray();
                         Require(entry, entry.Kind == "query" ? entry.Tags.Length == 0
-                            : entry.Kind == "create" ? entry.Tags.Length <= 1 : entry.Tags.Length == 1, path);
+                            : entry.Kind == "create" ? entry.Tags.Length <= 1
+                            : entry.Kind == "limit" ? entry.Tags.Length == 2 : entry.Tags.Length == 1, path);
                         break;
                     default:
                         throw new InvalidDataException(path + ": unknown kind " + words[1]);

@@ -194,6 +194,11 @@ namespace TradeServer
                     Group rows = reply.Body.AddGroup(LDSdkTag.LDTAG_NO_RESULTSET);
                     rows.Records.AddRange(store.Query(entry.Store, body, table.CommonTags));
                     break;
+                case "limit":
+                    double value = ToNumber(body.ToText(entry.Tags[0]));
+                    Group hits = reply.Body.AddGroup(LDSdkTag.LDTAG_NO_RESULTSET);
+                    hits.Records.AddRange(store.Query(entry.Store, body, table.CommonTags).Where(row => value > ToNumber(row.ToText(entry.Tags[1]))));
+                    break;
                 case "create":
                     reply.Body = store.Create(entry.Store, body, table.CommonTags, entry.Tags.Length > 0 ? entry.Tags[0] : 0);
                     break;
@@ -213,6 +218,12 @@ namespace TradeServer
                     break;
             }
             return Result(reply, 0, "");
+        }
+
+        private static double ToNumber(string text)
+        {
+            double number;
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : 0;
         }
 
         /// <summary>

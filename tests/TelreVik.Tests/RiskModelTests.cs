@@ -2,19 +2,20 @@ using System.Collections.Generic;
 using System.Threading;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.TradingInfo;
 using Xunit;
 
 namespace TelreVik.Tests
 {
     /// <summary>
     /// The order screens' send path: RiskModel.OrderConfirm sends the orders to the trading-server
-    /// stand-in when the screen's settings ask for no confirmation.
+    /// stand-in when the screen's settings ask for no confirmation; CalcRiskBeforeOrder brings back
+    /// the stand-in's risk rules that an order breaks.
     /// </summary>
     [Collection("Site configuration")]
     public class RiskModelTests : SiteServerTest
     {
-        [Fact]
-        public void OrderConfirm_WithConfirmationOff_SendsTheOrders()
+        private void SignIn()
         {
             OperatorManager.Instance = new OperatorManager();
             WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
@@ -24,6 +25,32 @@ namespace TelreVik.Tests
             Assert.True(operatorInfo.DoConnection("42", "1.0"));
             string err;
             Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+        }
+
+        [Fact]
+        public void CalcRiskBeforeOrder_OrderOverARule_ComesBackWithTheRuleAndOneUnderItClean()
+        {
+            SignIn();
+            var riskList = new List<RiskCalcModel>
+            {
+                new RiskCalcModel { Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 1, StockCode = "600000", Direction = 1, LimitPrice = 10.5, OrderQty = 200000 },
+                new RiskCalcModel { Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 1, StockCode = "600000", Direction = 1, LimitPrice = 10.5, OrderQty = 500 },
+            };
+            List<RiskCalcModel> called = null;
+
+            new RiskModel().CalcRiskBeforeOrder(ref riskList, 1, list => called = list);
+
+            Assert.Same(riskList, called);
+            Assert.False(riskList[0].bRiskStatus);
+            Assert.Equal("4", Assert.Single(riskList[0].RiskList).risk_rule_action);
+            Assert.True(riskList[1].bRiskStatus);
+            Assert.Empty(riskList[1].RiskList);
+        }
+
+        [Fact]
+        public void OrderConfirm_WithConfirmationOff_SendsTheOrders()
+        {
+            SignIn();
             ConfigCenter saved = ConfigCenter.Instance;
             ConfigCenter.Instance = new ConfigCenter();
             try

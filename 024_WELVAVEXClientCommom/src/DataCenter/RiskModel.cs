@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,6 +5,11 @@ using System.Text;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Connection;
 using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.Contract.NewRequest;
+using WELVAVEX.Client.Contract.NewResponse;
+using WELVAVEX.Client.DataCenter.CommunicationCenter;
+using WELVAVEX.Client.DataCenter.Model;
+using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.Client.MessageManager;
 
 namespace WELVAVEX.Client.DataCenter
@@ -18,10 +22,90 @@ namespace WELVAVEX.Client.DataCenter
         public bool IsStock { get; set; }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.RiskResultData> ResultDataList { get; set; }
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> StockOrderHints { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>();
-        public void CalcRiskBeforeOrder(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.StrategyInfo> confirmList, int jobNumber, bool arg2, global::System.Func<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>, bool> arg3, int kind = 0) { }
-        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batchNo, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> callback, int kind = 0) { }
-        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int temBatchNo, global::System.Action<global::WELVAVEX.Client.DataCenter.RiskModel> doSwitchCommand, global::WELVAVEX.Client.DataCenter.RiskModel riskModel) { }
-        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, object tempBatchNo, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> doCommand, int arg3, object arg4) { }
+        /// <summary>
+        /// The risk trial of the strategies: one check a strategy (its code, account, direction,
+        /// quantity and price), then the callback gets the results.
+        /// </summary>
+        public void CalcRiskBeforeOrder(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.StrategyInfo> confirmList, int jobNumber, bool arg2, global::System.Func<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>, bool> arg3, int kind = 0)
+        {
+            List<RiskCalcModel> riskList = (confirmList ?? new List<StrategyInfo>()).Select(s => new RiskCalcModel
+            {
+                Context = s,
+                StockCode = s.StockCode,
+                Exch_group_No = s.ExchGroupNo,
+                AssetAccoNo = s.AssetAccoNo,
+                Product_No = s.ProductNo,
+                Exchange_no = s.ExchangeNo,
+                Direction = s.Dir,
+                OrderQty = s.StrategyQty != 0 ? s.StrategyQty : s.OrderQty,
+                LimitPrice = s.StrategyPrice != 0 ? s.StrategyPrice : s.Price,
+            }).ToList();
+            CalcRisk(riskList);
+            arg3?.Invoke(riskList);
+        }
+
+        /// <summary>
+        /// The risk trial of the orders or commands: each row is checked (rksecuL.4.7), its
+        /// RiskList gets the rules it breaks, then the callback gets the rows.
+        /// </summary>
+        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batchNo, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> callback, int kind = 0)
+        {
+            CalcRisk(riskList);
+            callback?.Invoke(riskList);
+        }
+
+        /// <summary>The switch screen's trial: the results become riskModel's StockOrderHints, which the action shows.</summary>
+        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int temBatchNo, global::System.Action<global::WELVAVEX.Client.DataCenter.RiskModel> doSwitchCommand, global::WELVAVEX.Client.DataCenter.RiskModel riskModel)
+        {
+            CalcRisk(riskList);
+            RiskModel target = riskModel ?? this;
+            target.StockOrderHints = new global::System.Collections.ObjectModel.ObservableCollection<RiskCalcModel>(riskList ?? new List<RiskCalcModel>());
+            doSwitchCommand?.Invoke(target);
+        }
+
+        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, object tempBatchNo, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> doCommand, int arg3, object arg4)
+        {
+            CalcRisk(riskList);
+            doCommand?.Invoke(riskList);
+        }
+
+        /// <summary>
+        /// Sends the risk check (rksecuL.4.7) of each row; the rules the row breaks go into its
+        /// RiskList. A row passes (bRiskStatus) unless a rule forbids it (action "4") or the check
+        /// itself failed; RiskStatus and RiskDetailMsg say why.
+        /// </summary>
+        private static void CalcRisk(List<RiskCalcModel> riskList)
+        {
+            if (riskList == null)
+                return;
+            foreach (RiskCalcModel risk in riskList)
+            {
+                var request = new RequestrksecuL_4_7(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
+                request.pd_no = risk.Product_No;
+                request.asset_acco_no = risk.AssetAccoNo;
+                request.exch_group_no = risk.Exch_group_No;
+                request.exch_no = risk.Exchange_no;
+                request.stock_code = risk.StockCode;
+                request.order_dir = risk.Direction;
+                request.order_qty = risk.OrderQty;
+                request.order_price = risk.LimitPrice;
+                request.trig_stage_type = risk.Trig_Stage_Type;
+                ResponserksecuL_4_7 response = CommServiceHelper.Ins[Channel.trade].SyncExecute(request);
+                if (!response.IsSuccess)
+                {
+                    risk.RiskList = new List<FuncrksecuL_4_7Model>();
+                    risk.bRiskStatus = false;
+                    risk.RiskStatus = "风险试算失败";
+                    risk.RiskDetailMsg = "风险试算失败" + response.ErrorInfo;
+                    continue;
+                }
+                risk.RiskList = response.DataList ?? new List<FuncrksecuL_4_7Model>();
+                List<FuncrksecuL_4_7Model> forbidden = risk.RiskList.Where(r => r.risk_rule_action == "4").ToList();
+                risk.bRiskStatus = forbidden.Count == 0;
+                risk.RiskStatus = risk.bRiskStatus ? "风险试算通过" : "风险试算未通过";
+                risk.RiskDetailMsg = string.Join(";", (risk.bRiskStatus ? risk.RiskList : forbidden).Select(r => r.remark_info ?? r.compli_rules_remark));
+            }
+        }
         public void CalcRiskBeforeRisk(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int batchno, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> arg2) { }
         public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> infos, object accounts, object calcParam, long batchNo1, bool fromRisk, object configType) { }
         public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> errorRsps, object accounts, object calcParam, long nErrBatch, bool fromRisk, object multiCommandInputParams, bool arg6) { }
