@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Threading;
+using TelreVik;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.TradingInfo;
 using Xunit;
 
@@ -67,6 +70,32 @@ namespace TelreVik.Tests
                 Assert.True(SpinWait.SpinUntil(() => orders.TrueForAll(o => o.OrderId > 0), 10000));
                 Assert.NotEqual(orders[0].OrderId, orders[1].OrderId);
                 Assert.False(orders[0].HasError);
+            }
+            finally
+            {
+                ConfigCenter.Instance = saved;
+            }
+        }
+
+        [Fact]
+        public void FutuOrderConfirm_WithConfirmationOff_SendsTheOrderAndTheFuturesLoadShowsIt()
+        {
+            SignIn();
+            ConfigCenter saved = ConfigCenter.Instance;
+            ConfigCenter.Instance = new ConfigCenter();
+            try
+            {
+                ConfigCenter.Instance.SetConfigBool(ConfigType.multiOrderInputViewAccF1, "befor_confirm", false);
+                var order = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 5, StockCode = "IF2412", Direction = 1, LimitPrice = 3900, VolumeTotalOriginal = 2 };
+
+                new RiskModel().FutuOrderConfirm(new List<OrderInfo> { order }, null, null, 2, false, ConfigType.multiOrderInputViewAccF1);
+
+                Assert.True(SpinWait.SpinUntil(() => order.OrderId > 0, 10000));
+                Assert.False(order.HasError);
+                DcService.Ins.Init();
+                new ProgramInitializer().Init();
+                TraderDataCenterManager.Instance.Init();
+                Assert.True(SpinWait.SpinUntil(() => OrderDC.Futu.FastFindFirst(order.OrderId) != null, 10000));
             }
             finally
             {
