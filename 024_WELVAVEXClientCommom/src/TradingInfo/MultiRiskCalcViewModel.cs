@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -17,7 +16,16 @@ namespace WELVAVEX.Client.TradingInfo
         public string StockCode { get; set; }
         public string StockName { get; set; }
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> StockOrderHints { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>();
-        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batckno, global::System.Action doSendOrder, int arg3, global::System.Action arg4) { }
+        public void CalcRiskBeforeOrder(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskList, int batckno, global::System.Action doSendOrder, int arg3, global::System.Action arg4)
+        {
+            // The risk trial (RiskModel) fills each row's results, which the send step reads;
+            // then the orders go (doSendOrder drops the rows that failed) and arg4 follows.
+            new global::WELVAVEX.Client.DataCenter.RiskModel().CalcRiskBeforeOrder(ref riskList, batckno, rows =>
+            {
+                doSendOrder?.Invoke();
+                arg4?.Invoke();
+            }, arg3);
+        }
         public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> accountAndOrders, int arg1, int arg2, int arg3, int arg4, bool arg5, bool arg6) { }
     }
 }
