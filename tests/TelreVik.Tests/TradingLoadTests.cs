@@ -107,6 +107,23 @@ namespace TelreVik.Tests
         }
 
         [Fact]
+        public void StrategyRow_FromALoadedStrategy_ShowsItsCodeDirectionQuantityAndProduct()
+        {
+            SignInAndLoad(server.Port);
+            Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));
+
+            // As the strategy screens build the rows they pause, resume or cancel.
+            StrategyInfo row = new StrategyInfo(StrategyDC.Ins.FastFindFirst(900001UL));
+
+            Assert.Equal(900001UL, row.StrategyId);
+            Assert.Equal("600000", row.StockCode);
+            Assert.Equal(1, row.Dir);
+            Assert.Equal(2000d, row.StrategyQty);
+            object product = row.ProductName;
+            Assert.Equal("稳健一号", product);
+        }
+
+        [Fact]
         public void Refresh_RefusedByTheServer_KeepsTheLoadedRecords()
         {
             SignInAndLoad(server.Port);

@@ -8,8 +8,29 @@ namespace WELVAVEX.Client.DataCenter
         public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public StockPositionInfo() { }
-        public StockPositionInfo(object tempitem) { }
-        public StockPositionInfo(object data, bool displayPinYin) { }
+
+        /// <summary>
+        /// A row made from what the position screens hand over: a stock position record (PosiDC.StockPosi),
+        /// a position row of the trading center (StockPositionInfoModel), or another row, whose members
+        /// of the same name are taken.
+        /// </summary>
+        public StockPositionInfo(object tempitem)
+        {
+            if (tempitem is global::WELVAVEX.Client.DataCenter.Data.StockPosiData posi)
+            {
+                Update(posi);
+            }
+            else if (tempitem is global::WELVAVEX.Client.DataCenter.StockPositionInfoModel model)
+            {
+                Update(model);
+            }
+            else
+            {
+                global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(tempitem, this);
+            }
+        }
+
+        public StockPositionInfo(object data, bool displayPinYin) : this(data) { }
         public string Asset_account_name { get; set; }
         public int AssetAccoNo { get; set; }
         public int AssetAccoType { get; set; }
@@ -80,12 +101,47 @@ namespace WELVAVEX.Client.DataCenter
             OnPropertyChanged(propertyName);
             return true;
         }
-        public void Update(global::WELVAVEX.Client.DataCenter.StockPositionInfoModel position) { }
+        /// <summary>Takes the values of the trading center's position row (members of the same name, and its code and name).</summary>
+        public void Update(global::WELVAVEX.Client.DataCenter.StockPositionInfoModel position)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(position, this);
+            StockCode = position.Stock_code;
+            StockName = position.Stock_name;
+        }
 
-        /// <summary>Takes the values of the changed position record (every member under the same name).</summary>
+        /// <summary>Takes the values of the changed position record under the names the position grids read.</summary>
         public void Update(global::WELVAVEX.Client.DataCenter.Data.StockPosiData position)
         {
             global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(position, this);
+            if (position.Account != null)
+            {
+                Product_No = position.PdNo;
+                Exch_group_No = (int)position.Account.ExchGroup.No;
+                Product_Name = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetProductName(Product_No);
+                Asset_account_name = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetAssetName(AssetAccoNo);
+                Exch_group_name = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetExchGroupName(Exch_group_No);
+            }
+            StockCodeNo = position.codeNo;
+            Exchange_no = position.ExchangeNo != 0 ? position.ExchangeNo : Convert.ToInt32(position.ExchNo ?? 0);
+            Invest_type = position.InvestType;
+            var code = position.Code as global::WELVAVEX.Client.DataCenter.Data.CodeData;
+            if (code != null && code.CodeInfo != null)
+            {
+                StockName = code.CodeInfo.Name;
+                Stock_type = code.CodeInfo.StockType;
+                Exchange_name = code.CodeInfo.ExchangeName;
+                CurrencyType = code.CodeInfo.CurrencyType;
+            }
+            Begin_qty = position.BeginQty;
+            Current_qty = position.CurQty;
+            Order_available_qty = position.OrderAvailableQty;
+            Command_available_qty = position.CommAvailableQty;
+            Holding_amt = position.MarketValue;
+            Holding_amt_RMB = position.RMBMarketValue;
+            Current_cost_amt = Convert.ToDouble(position.CostAmt ?? 0.0);
+            Cost_price = position.CurQty > 0 ? Current_cost_amt / position.CurQty : 0.0;
+            Cur_execution_capture_qty = position.StrikeCaptQty;
+            Execution_release_qty = position.StrikeReleasQty;
         }
         public void UpdateHolding() { }
         public void CalcTodayPandl() { }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +7,39 @@ namespace WELVAVEX.Client.DataCenter
     {
         public StrategyInfo() { }
         public StrategyInfo(global::WELVAVEX.Client.DataCenter.MotherOrderModel d) { }
-        public StrategyInfo(global::WELVAVEX.Client.DataCenter.Data.StrategyData d) { }
+
+        /// <summary>A row made from a strategy record (StrategyDC): its id, operator, account numbers and names, code and name, direction, quantity, batches, command, operation way, broker and target strategy.</summary>
+        public StrategyInfo(global::WELVAVEX.Client.DataCenter.Data.StrategyData d)
+        {
+            StrategyId = d.StrategyId;
+            OperNo = d.OperatorNo;
+            ProductNo = d.ProductNo;
+            AssetAccoNo = d.AssetAccoNo;
+            Asset_account_No = d.AssetAccoNo;
+            ExchGroupNo = d.ExchGroupNo;
+            ProductName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetProductName(d.ProductNo);
+            AssetAccoName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetAssetName(d.AssetAccoNo);
+            ExchGroupName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetExchGroupName(d.ExchGroupNo);
+            ExchangeNo = Convert.ToInt32(d.ExchNo ?? 0);
+            StockCode = d.StockCode;
+            var code = d.Code as global::WELVAVEX.Client.DataCenter.Data.CodeData;
+            if (code != null && code.CodeInfo != null)
+            {
+                StockName = code.CodeInfo.Name;
+                ExchangeName = code.CodeInfo.ExchangeName;
+                MinUnit = code.CodeInfo.MinUnit;
+            }
+            Dir = d.StrategyDir != 0 ? d.StrategyDir : d.Dir;
+            StrategyQty = d.StrategyQty;
+            StrategyBatchNo = d.StrategyBatchNo;
+            BatchNo = d.BatchNo;
+            CommandId = d.CommId;
+            CommandBatchNo = d.CommBatchNo;
+            StrategyOperWay = d.StrategyOperWay;
+            StrategyExecBroker = d.StrategyExecBroker;
+            TargetStrategyType = d.TargetStrategyType;
+            TargetStrategyParam = d.TargetStrategyParam == null ? null : d.TargetStrategyParam.ToString();
+        }
         public string AccoConcatInfo { get; set; }
         public dynamic After_Hold_nav_ratio { get; set; }
         public dynamic Asset_account_No { get; set; }
