@@ -96,6 +96,7 @@ namespace TelreVik.Tests
                 new ProgramInitializer().Init();
                 TraderDataCenterManager.Instance.Init();
                 Assert.True(SpinWait.SpinUntil(() => OrderDC.Futu.FastFindFirst(order.OrderId) != null, 10000));
+                Assert.Equal("IF2412", OrderDC.Futu.FastFindFirst(order.OrderId).StockCode);
             }
             finally
             {

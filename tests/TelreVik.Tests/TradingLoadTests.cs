@@ -94,10 +94,11 @@ namespace TelreVik.Tests
         {
             SignInAndLoad(server.Port);
             StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
-            Assert.True(SpinWait.SpinUntil(() => OrderDC.Secu.FastFindFirst(900001UL) != null && stock.GetOrderInfos().Any(o => o.OrderId == 900001UL), 10000));
+            OrderData record = null;
+            Assert.True(SpinWait.SpinUntil(() => (record = OrderDC.Secu.FastFindFirst(900001UL)) != null && stock.GetOrderInfos().Any(o => o.OrderId == 900001UL), 10000));
 
             // As the order grids build their rows from the records.
-            OrderInfo row = new OrderInfo((object)OrderDC.Secu.FastFindFirst(900001UL));
+            OrderInfo row = new OrderInfo((object)record);
 
             Assert.Equal("600036", row.StockCode);
             Assert.Equal(1, row.Direction);
@@ -110,10 +111,12 @@ namespace TelreVik.Tests
         public void StrategyRow_FromALoadedStrategy_ShowsItsCodeDirectionQuantityAndProduct()
         {
             SignInAndLoad(server.Port);
-            Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));
+            // A later load of the same desk clears the store before refilling it: the record is taken once.
+            StrategyData record = null;
+            Assert.True(SpinWait.SpinUntil(() => (record = StrategyDC.Ins.FastFindFirst(900001UL)) != null, 10000));
 
             // As the strategy screens build the rows they pause, resume or cancel.
-            StrategyInfo row = new StrategyInfo(StrategyDC.Ins.FastFindFirst(900001UL));
+            StrategyInfo row = new StrategyInfo(record);
 
             Assert.Equal(900001UL, row.StrategyId);
             Assert.Equal("600000", row.StockCode);

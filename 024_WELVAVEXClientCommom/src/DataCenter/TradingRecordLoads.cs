@@ -178,6 +178,8 @@ namespace WELVAVEX.Client.DataCenter
             public int exch_group_no { get; set; }
             public int exch_no { get; set; }
             public string stock_code { get; set; }
+            // A futures order is sent with its contract in contrc_code (tdfutuL.4.11).
+            public string contrc_code { get; set; }
             public int order_dir { get; set; }
             public int contrc_dir { get; set; }
             public string order_oper_way { get; set; }
@@ -196,6 +198,7 @@ namespace WELVAVEX.Client.DataCenter
             public OrderData ToOrder()
             {
                 AccountData account = AccountOf(pd_no, asset_acco_no, exch_group_no);
+                string code = string.IsNullOrEmpty(stock_code) ? contrc_code : stock_code;
                 return new OrderData
                 {
                     OrderId = order_id,
@@ -204,8 +207,8 @@ namespace WELVAVEX.Client.DataCenter
                     AssetAccoNo = asset_acco_no,
                     ExchGroupNo = exch_group_no,
                     ExchNo = exch_no,
-                    StockCode = stock_code,
-                    Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
+                    StockCode = code,
+                    Code = CodeDC.Ins.FastFindFirst(exch_no, code),
                     OrderDir = order_dir,
                     ContrcDir = contrc_dir,
                     OrderOperWay = order_oper_way,
