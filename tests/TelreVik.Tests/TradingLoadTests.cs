@@ -111,7 +111,7 @@ namespace TelreVik.Tests
         public void StrategyRow_FromALoadedStrategy_ShowsItsCodeDirectionQuantityAndProduct()
         {
             SignInAndLoad(server.Port);
-            // A later load of the same desk clears the store before refilling it: the record is taken once.
+            // The record is taken once, as the screens take the one they build a row from.
             StrategyData record = null;
             Assert.True(SpinWait.SpinUntil(() => (record = StrategyDC.Ins.FastFindFirst(900001UL)) != null, 10000));
 

@@ -90,8 +90,7 @@ namespace WELVAVEX.Client.DataCenter
             {
                 if (ok)
                 {
-                    store.Clear();
-                    store.Update(records(rows));
+                    store.Replace(records(rows));
                 }
                 else
                 {

@@ -76,9 +76,28 @@ namespace WELVAVEX.Client.DataCenter.DC
         /// </summary>
         public void Update(IEnumerable<T> changed)
         {
+            Put(changed, false);
+        }
+
+        /// <summary>
+        /// Keeps these records in place of all the kept ones, in one step (no reader finds the
+        /// store empty in between), and publishes them as one change.
+        /// </summary>
+        public void Replace(IEnumerable<T> loaded)
+        {
+            Put(loaded, true);
+        }
+
+        private void Put(IEnumerable<T> changed, bool replace)
+        {
             var batch = new List<T>();
             lock (records)
             {
+                if (replace)
+                {
+                    records.Clear();
+                    order.Clear();
+                }
                 foreach (T record in changed ?? Enumerable.Empty<T>())
                 {
                     if (record == null)
@@ -142,8 +161,7 @@ namespace WELVAVEX.Client.DataCenter.DC
                     List<T> loaded = loader();
                     if (loaded != null)
                     {
-                        Clear();
-                        Update(loaded);
+                        Replace(loaded);
                         return;
                     }
                 }
