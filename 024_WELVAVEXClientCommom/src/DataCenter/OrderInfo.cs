@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.Connection;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter
 {
@@ -159,14 +161,81 @@ namespace WELVAVEX.Client.DataCenter
         public double VolumeTraded { get; set; }
         public double SingleParticipationRate { get; set; }
         public void ComputeStrikePrice() { }
-        public void DoCancel(global::System.Action<bool, object> receviedOrderCancel) { }
         public void DoDocOrder() { }
         public string RiskRuleAction { get; set; }
         public string CompliRulesRemark { get; set; }
         public bool HasError { get; set; }
-        public void DoOrder(global::System.Action<bool, object> afterSend) { }
         public void DoUpdateDocCommand() { }
         public void Update(object order, bool IsSelected) { }
+
+        /// <summary>
+        /// Sends the order under its command (tdsecuL.4.11 with the command id and the command's
+        /// operator, as the parts send a command's orders; the command execution sums hand their
+        /// commands' rows here). The reply sets the order's number, or its message when the server
+        /// refuses it; then afterSend gets whether it went and this row.
+        /// </summary>
+        public void DoOrder(Action<bool, object> afterSend)
+        {
+            var dto = new ReqFunctdsecuL_4_11DTO(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
+            dto.comm_id = Command_id;
+            dto.comm_opor = comm_operator;
+            dto.order_oper_way = Order_oper_way;
+            dto.exch_group_no = Exch_group_No;
+            dto.asset_acco_no = Asset_account_No;
+            dto.exch_no = Exchange_no;
+            dto.stock_code = StockCode;
+            dto.order_dir = Direction;
+            dto.order_qty = VolumeTotalOriginal;
+            dto.price_type = PriceType;
+            dto.order_price = LimitPrice;
+            dto.order_batch_no = Batch_no;
+            dto.StrTag = Str_Temp;
+            RowRequests.Send(dto, (req, reply) =>
+            {
+                ReturnFlag = req.IsSuccess;
+                HasError = !req.IsSuccess;
+                if (req.IsSuccess)
+                {
+                    OrderId = (ulong)reply.GetInt64(MessageMapping.TagOf("order_id"));
+                    OrderMsg = "订单下达成功";
+                }
+                else
+                {
+                    OrderMsg = "订单下达失败" + req.ErrorInfo;
+                }
+                afterSend?.Invoke(req.IsSuccess, this);
+            });
+        }
+
+        /// <summary>
+        /// Cancels the order (tdsecuL.4.12 by its date and number; a futures order, one that the
+        /// futures desk's orders hold under this number and code, tdfutuL.4.12). Then
+        /// receviedOrderCancel gets whether the server took it and this row, whose OrderMsg says
+        /// why when it was refused.
+        /// </summary>
+        public void DoCancel(Action<bool, object> receviedOrderCancel)
+        {
+            CommonDTO common = OperatorManager.Instance.GetOperatorInfo().CommonDTO;
+            var futu = global::WELVAVEX.Client.DataCenter.DC.OrderDC.Futu.FastFindFirst(OrderId);
+            ReqBaseDTO dto;
+            if (futu != null && futu.StockCode == StockCode)
+            {
+                dto = new ReqFunctdfutuL_4_12DTO(common) { order_date = Order_Date, order_id = OrderId };
+            }
+            else
+            {
+                dto = new ReqFunctdsecuL_4_12DTO(common) { order_date = Order_Date, order_id = OrderId };
+            }
+            dto.StrTag = OrderId.ToString();
+            RowRequests.Send(dto, (req, reply) =>
+            {
+                if (!req.IsSuccess)
+                {
+                    OrderMsg = "撤单失败" + req.ErrorInfo;
+                }
+                receviedOrderCancel?.Invoke(req.IsSuccess, this);
+            });
+        }
 
         /// <summary>Takes the values of a row built anew from the changed order; keeps this row's check box.</summary>
         public void Update(OrderInfo changed)

@@ -98,14 +98,80 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic TargetExchNo { get; set; }
         public string TargetStrategyType { get; set; }
         public string TargetStrategyParam { get; set; }
-        public void AddDoOrderLog() { }
         public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend) { }
-        public void DoCancel(global::System.Action<bool, object> strategyInfoCancel) { }
         public void DoDocStrategySync() { }
         public void DoDocStrategy() { }
+
+        /// <summary>Writes the strategy about to be sent to the log.</summary>
+        public void AddDoOrderLog()
+        {
+            global::WELVAVEX.Client.Commom.LogHelper.Logger.Info("下达策略 " + StockCode + " 方向" + Dir + " 数量" + StrategyQty + " 批号" + StrategyBatchNo + " " + TargetStrategyType);
+        }
+
+        /// <summary>
+        /// Sends the strategy (tdsecuL.11.11, as the T0 algorithm screen sends its strategies). The
+        /// reply sets its id, or its message when the server refuses it; then afterOrder gets
+        /// whether it went and this row.
+        /// </summary>
+        public void DoOrder(Action<bool, object> afterOrder)
+        {
+            var dto = new global::WELVAVEX.Client.MessageManager.ReqFunctdsecuL_11_11DTO(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
+            dto.comm_opor = Convert.ToInt32((object)CommandOperNo);
+            dto.co_no = Convert.ToInt32((object)CoNo);
+            dto.pd_code = ProductNo.ToString();
+            dto.exch_group_no = ExchGroupNo;
+            dto.asset_acco_no = AssetAccoNo;
+            dto.exch_no = ExchangeNo;
+            dto.stock_code = StockCode;
+            dto.strategy_dir = Dir;
+            dto.strategy_qty = StrategyQty;
+            dto.strategy_amt = StrategyAmt;
+            dto.strategy_batch_no = StrategyBatchNo;
+            dto.order_batch_no = BatchNo;
+            dto.strategy_oper_way = StrategyOperWay;
+            dto.strategy_exec_broker = StrategyExecBroker;
+            dto.strategy_valid_type = StrategyValidType;
+            dto.target_strategy_param = TargetStrategyParam;
+            RowRequests.Send(dto, (req, reply) =>
+            {
+                ReturnFlag = req.IsSuccess;
+                if (req.IsSuccess)
+                {
+                    StrategyId = (ulong)reply.GetInt64(global::WELVAVEX.Client.Connection.MessageMapping.TagOf("strategy_id"));
+                    OrderMsg = "策略下达成功";
+                }
+                else
+                {
+                    OrderMsg = "策略下达失败" + req.ErrorInfo;
+                }
+                afterOrder?.Invoke(req.IsSuccess, this);
+            });
+        }
+
+        /// <summary>
+        /// Cancels the strategy (tdsecuL.11.14 by its id, as the strategy screens cancel theirs);
+        /// then strategyInfoCancel gets whether the server took it and this row, whose OrderMsg
+        /// says why when it was refused.
+        /// </summary>
+        public void DoCancel(Action<bool, object> strategyInfoCancel)
+        {
+            var dto = new global::WELVAVEX.Client.SetParamDlg.ReqFunctdsecuL_11_14DTO(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
+            dto.strategy_id = StrategyId;
+            dto.target_strategy_type = TargetStrategyType;
+            dto.target_strategy_param = TargetStrategyParam;
+            dto.remark_info = RemarkInfo;
+            dto.StrTag = StrategyId.ToString();
+            RowRequests.Send(dto, (req, reply) =>
+            {
+                if (!req.IsSuccess)
+                {
+                    OrderMsg = "策略撤销失败" + req.ErrorInfo;
+                }
+                strategyInfoCancel?.Invoke(req.IsSuccess, this);
+            });
+        }
         public string RiskRuleAction { get; set; }
         public string CompliRulesRemark { get; set; }
-        public void DoOrder(global::System.Action<bool, object> afterOrder) { }
         public void DoUpdateDocCommand() { }
     }
 }

@@ -1,0 +1,108 @@
+using System;
+using System.Threading;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The order and strategy rows' own actions against the trading-server stand-in: a command
+    /// execution sum's order row sent (OrderInfo.DoOrder) and cancelled by an order grid's cancel
+    /// button (OrderInfo.DoCancel); a cancel the server refuses; a switch screen's strategy sent and
+    /// cancelled (StrategyInfo.DoOrder, DoCancel).
+    /// </summary>
+    [Collection("Site configuration")]
+    public class OrderActionTests : SiteServerTest
+    {
+        /// <summary>Signs in and gives the desks' stores their loads.</summary>
+        private void SignInAndLoad()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            TraderDataCenterManager.Instance.Init();
+        }
+
+        /// <summary>Calls the action with a callback and waits for it; returns what it got.</summary>
+        private static Tuple<bool, object> Await(Action<Action<bool, object>> action)
+        {
+            Tuple<bool, object> got = null;
+            action((ok, obj) => got = Tuple.Create(ok, obj));
+            Assert.True(SpinWait.SpinUntil(() => got != null, 10000));
+            return got;
+        }
+
+        [Fact]
+        public void CommandOrder_SentThenCancelled_IsGoneOnTheNextLoad()
+        {
+            SignInAndLoad();
+            // As a command execution sum builds a command's order row.
+            var order = new OrderInfo
+            {
+                Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1,
+                VolumeTotalOriginal = 400, LimitPrice = 10.2, PriceType = 1, Batch_no = 7,
+                Command_id = 900001, Command_Batch_no = 1, comm_operator = 8001, Order_oper_way = "81",
+            };
+
+            Tuple<bool, object> sent = Await(order.DoOrder);
+            Assert.True(sent.Item1, order.OrderMsg);
+            Assert.Same(order, sent.Item2);
+            OrderDC.Secu.Refresh();
+            OrderData loaded = OrderDC.Secu.FastFindFirst(order.OrderId);
+            Assert.NotNull(loaded);
+            Assert.Equal(900001UL, Convert.ToUInt64((object)loaded.CommandId));
+
+            // As an order grid's cancel button cancels the row it shows.
+            var row = new OrderInfo((object)loaded);
+            Tuple<bool, object> cancelled = Await(row.DoCancel);
+            Assert.True(cancelled.Item1, row.OrderMsg);
+            OrderDC.Secu.Refresh();
+            Assert.Null(OrderDC.Secu.FastFindFirst(order.OrderId));
+        }
+
+        [Fact]
+        public void Cancel_RefusedByTheServer_HandsFalseAndTheServersMessage()
+        {
+            SignInAndLoad();
+            var row = new OrderInfo { OrderId = 777777, StockCode = "600000", Exchange_no = 1 };
+
+            Tuple<bool, object> got = Await(row.DoCancel);
+
+            Assert.False(got.Item1);
+            var order = Assert.IsType<OrderInfo>(got.Item2);
+            Assert.Contains("记录不存在", order.OrderMsg);
+        }
+
+        [Fact]
+        public void Strategy_SentThenCancelled_ShowsInTheLoadThenIsGone()
+        {
+            SignInAndLoad();
+            // As the switch screens build a strategy row from an order.
+            var strategy = new StrategyInfo
+            {
+                ProductNo = 1, ExchGroupNo = 101, AssetAccoNo = 11, ExchangeNo = 1, StockCode = "600000", Dir = 1,
+                StrategyQty = 3000, StrategyAmt = 30600, StrategyBatchNo = 5, BatchNo = 6, StrategyOperWay = "81",
+                StrategyExecBroker = " ", TargetStrategyType = "TWAP", CommandOperNo = 8001, CoNo = 1,
+            };
+
+            Assert.True(Await(strategy.DoOrder).Item1, strategy.OrderMsg);
+            Assert.True(strategy.StrategyId > 0);
+            StrategyDC.Ins.Refresh();
+            Assert.Equal("600000", (object)StrategyDC.Ins.FastFindFirst(strategy.StrategyId).StockCode);
+
+            Assert.True(Await(strategy.DoCancel).Item1, strategy.OrderMsg);
+            StrategyDC.Ins.Refresh();
+            Assert.Null(StrategyDC.Ins.FastFindFirst(strategy.StrategyId));
+        }
+    }
+}
