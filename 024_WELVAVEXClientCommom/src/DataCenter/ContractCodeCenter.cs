@@ -135,8 +135,8 @@ namespace WELVAVEX.Client.DataCenter
         public static void QueryBondCodeInfo() { }
 
         /// <summary>
-        /// Keeps the code tables as loaded (either may be null to keep the kept one) and has
-        /// DataToNoMap index them.
+        /// Keeps the code tables as loaded (either may be null to keep the kept one), has
+        /// DataToNoMap index them and CodeDC hold them.
         /// </summary>
         public static void SetCodeInfos(List<StockCodeInfo> stockCodeInfos, List<ContractCodeInfo> contractCodeInfos)
         {
@@ -149,6 +149,7 @@ namespace WELVAVEX.Client.DataCenter
                 ContractCodeInfos = contractCodeInfos;
             }
             DataToNoMap.Instance.IndexCodes(StockCodeInfos, ContractCodeInfos);
+            global::WELVAVEX.Client.DataCenter.DC.CodeDC.Ins.Load(StockCodeInfos, ContractCodeInfos);
         }
 
         private static int ExchangeOf(object exchangeNo)

@@ -11,7 +11,7 @@ namespace WELVAVEX.Client.DataCenter
     /// desk's center, InFutuTradingDataCenter the futures desk's, both typed, so that the screens
     /// subscribe their events with their handlers. Init (after sign-in) gives the securities desk
     /// its position loader (tdsecuL.2.1) and loads the positions once, and loads the trading
-    /// records the screens list (TradingRecordLoads).
+    /// records the screens list (TradingRecordLoads) and the centers beside them (CenterLoads).
     /// </summary>
     public partial class TraderDataCenterManager
     {
@@ -34,6 +34,7 @@ namespace WELVAVEX.Client.DataCenter
                 }
             });
             TradingRecordLoads.Init();
+            CenterLoads.Init();
         }
     }
 }

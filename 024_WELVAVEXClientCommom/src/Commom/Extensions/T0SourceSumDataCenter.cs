@@ -1,9 +1,14 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom.Extensions
 {
+    /// <summary>
+    /// The T0 screens' summary bar: the T0 source list's market value goes from the source
+    /// screens to the cash bar (PublishSourceMarketValue, UpdateSourceMarketValue). The summary's
+    /// query (Init, QueryInfos: InfoData and its events) has no function the code names, so none
+    /// is sent; the screens read a null InfoData as no summary.
+    /// </summary>
     public partial class T0SourceSumDataCenter
     {
         public global::WELVAVEX.Client.Commom.Extensions.T0SourceSumModel InfoData { get; set; }
@@ -13,7 +18,13 @@ namespace WELVAVEX.Client.Commom.Extensions
         public event global::System.Action<global::WELVAVEX.Client.Commom.Extensions.T0SourceSumModel> OnAction_Update;
         public event global::System.Action<double> UpdateSourceMarketValue;
         public void Init() { }
-        public void PublishSourceMarketValue(int arg0) { }
+
+        /// <summary>The T0 source list's market value (the sum of its rows), for the T0 cash bar.</summary>
+        public void PublishSourceMarketValue(double marketValue)
+        {
+            UpdateSourceMarketValue?.Invoke(marketValue);
+        }
+
         public void QueryInfos(bool arg0) { }
     }
 }

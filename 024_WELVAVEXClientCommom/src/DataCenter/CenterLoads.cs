@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using WELVAVEX.Client.Commom.EventArgs;
+using WELVAVEX.Client.Commom.Exceptions;
+using WELVAVEX.Client.Commom.LogHelper;
+using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.Data.Request;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.ClientPlugin;
+
+namespace WELVAVEX.Client.DataCenter
+{
+    /// <summary>
+    /// The centers loaded after sign-in beside the trading records (TraderDataCenterManager.Init):
+    /// the futures desk's orders of the day (tdfutuL.4.101) as order rows and as order grid rows,
+    /// its commands (tdfutuL.3.101) and trades (tdfutuL.5.122), each with its loader for the
+    /// screens' Query; the products' adjusted assets (ProductAssetChangeDC, pubL.2.31) and the
+    /// asset accounts' trading fees (TradingFeeDC, pubL.2.32).
+    /// </summary>
+    internal static class CenterLoads
+    {
+        public static void Init()
+        {
+            FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
+            futu.OrderLoader = () => Rows<TradingRecordLoads.OrderRow, OrderInfo>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), ToOrderInfo);
+            futu.OrderModelLoader = () => Rows<TradingRecordLoads.OrderRow, OrderInfoModel>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), ToOrderInfoModel);
+            futu.CommandLoader = () => Rows<FutuCommandInfoModel, FutuCommandInfoModel>(new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), WithNames);
+            Load<TradingRecordLoads.OrderRow>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), rows =>
+            {
+                futu.ReceiveOrderInfos(rows.Select(ToOrderInfo).ToList());
+                futu.ReceiveOrderInfoModels(rows.Select(ToOrderInfoModel).ToList());
+            });
+            Load<FutuCommandInfoModel>(new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), rows => futu.ReceiveFutuCommandInfos(rows.Select(WithNames).ToList()));
+            Load<TradingRecordLoads.StrikeRow>(new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), rows => futu.UpdateTraderInfos(rows.Select(ToTraderInfo).ToList()));
+
+            ProductAssetChangeDC.Ins.Loader = () => Rows<ProductAssetChangeDC.Row, ProductAssetChangeData>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), r => r.ToData());
+            Load<ProductAssetChangeDC.Row>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), rows => ProductAssetChangeDC.Ins.Replace(rows.Select(r => r.ToData()).ToList()));
+            Load<FeeRow>(new ReqFuncpubL_2_32DTO(DcService.Ins.CommonDTO), rows => TradingFeeDC.Ins.Replace(rows.Select(r => r.ToFee()).ToList()));
+        }
+
+        /// <summary>A row of pubL.2.32: an asset account's fee of a code.</summary>
+        internal sealed class FeeRow
+        {
+            public int asset_acco_no { get; set; }
+            public int exch_no { get; set; }
+            public string stock_code { get; set; }
+            public double fee_ratio { get; set; }
+            public double min_fee { get; set; }
+
+            public TradingFeeData ToFee()
+            {
+                return new TradingFeeData { AssetAccoNo = asset_acco_no, ExchNo = exch_no, StockCode = stock_code, FeeRatio = fee_ratio, MinFee = min_fee };
+            }
+        }
+
+        /// <summary>Sends the query once; the rows go to keep, a failure to the log.</summary>
+        private static void Load<TRow>(ReqBaseDTO req, Action<List<TRow>> keep) where TRow : new()
+        {
+            DcService.Ins.Query<TRow>(req, (ok, error, rows) =>
+            {
+                if (ok)
+                {
+                    keep(rows);
+                }
+                else
+                {
+                    Logger.Error("数据加载失败(" + global::WELVAVEX.Client.Connection.MessageMapping.FunctionIdOf(req.GetType()) + ")：" + error);
+                }
+            });
+        }
+
+        /// <summary>A loader's read: the rows converted, or null when the query failed (the kept ones stay).</summary>
+        private static List<T> Rows<TRow, T>(ReqBaseDTO req, Func<TRow, T> convert) where TRow : new()
+        {
+            List<TRow> rows = DcService.Ins.QueryNow<TRow>(req);
+            return rows == null ? null : rows.Select(convert).ToList();
+        }
+
+        private static OrderInfo ToOrderInfo(TradingRecordLoads.OrderRow row)
+        {
+            return new OrderInfo(row.ToOrder());
+        }
+
+        /// <summary>An order grid row: the order row's values, under the grid's names.</summary>
+        private static OrderInfoModel ToOrderInfoModel(TradingRecordLoads.OrderRow row)
+        {
+            OrderInfo order = ToOrderInfo(row);
+            return new OrderInfoModel
+            {
+                OrderId = order.OrderId,
+                Operator_no = order.Operator_no,
+                Product_No = order.Product_No,
+                Product_Name = order.Product_Name,
+                Asset_account_No = order.Asset_account_No,
+                Asset_account_name = order.Asset_Account_Name,
+                Exch_group_No = order.Exch_group_No,
+                Exch_group_name = order.Exch_Group_Name,
+                Exchange_no = order.Exchange_no,
+                StockCode = order.StockCode,
+                InstrumentID = order.StockCode,
+                StockCodeNo = order.StockCodeNo,
+                StockName = order.StockName,
+                Direction = order.Direction,
+                LimitPrice = order.LimitPrice,
+                VolumeTotalOriginal = order.VolumeTotalOriginal,
+                VolumeTraded = (int)Convert.ToDouble((object)order.VolumeTraded),
+                CancelAmount = (int)order.CancelAmount,
+                Execution_amt = order.Execution_amt,
+                OrderStatus = order.OrderStatus,
+                Batch_no = order.Batch_no,
+                Command_batch_no = order.Command_Batch_no,
+                Strategy_id = order.Strategy_id,
+            };
+        }
+
+        /// <summary>A futures command with the names of its product, asset account, exchange group and operators.</summary>
+        private static FutuCommandInfoModel WithNames(FutuCommandInfoModel c)
+        {
+            AccountData account = TradingRecordLoads.AccountOf(c.pd_no, c.asset_acco_no, c.exch_group_no);
+            if (c.pd_no == 0 && account != null && account.Product != null)
+            {
+                c.pd_no = (int)account.Product.No;
+            }
+            c.Product_Name = AccountDC.Ins.GetProductName(c.pd_no);
+            c.Asset_account_name = AccountDC.Ins.GetAssetName(c.asset_acco_no);
+            c.Exch_group_name = AccountDC.Ins.GetExchGroupName(c.exch_group_no);
+            return c;
+        }
+
+        /// <summary>A futures trade row from a trade record of tdfutuL.5.122.</summary>
+        private static TraderInfoModel ToTraderInfo(TradingRecordLoads.StrikeRow s)
+        {
+            AccountData account = TradingRecordLoads.AccountOf(s.pd_no, s.asset_acco_no, s.exch_group_no);
+            int productNo = account == null || account.Product == null ? s.pd_no : (int)account.Product.No;
+            CodeData code = CodeDC.Ins.FastFindFirst(s.exch_no, s.stock_code);
+            return new TraderInfoModel
+            {
+                Strike_ID = s.strike_id,
+                Order_no = s.order_id,
+                Operator_no = s.operator_no,
+                Product_No = productNo,
+                Product_Name = AccountDC.Ins.GetProductName(productNo),
+                AssetAccoNo = s.asset_acco_no,
+                Asset_account_name = AccountDC.Ins.GetAssetName(s.asset_acco_no),
+                Exch_group_No = s.exch_group_no,
+                Exch_group_name = AccountDC.Ins.GetExchGroupName(s.exch_group_no),
+                Exchange_no = s.exch_no,
+                StockCode = s.stock_code,
+                InstrumentId = s.stock_code,
+                StockCodeNo = code == null ? 0 : code.CodeInfo.CodeNo,
+                StockName = code == null ? null : code.CodeInfo.Name,
+                Direction = s.order_dir,
+                Execution_amt = s.strike_amt,
+                Strike_fare = s.all_fee,
+                Command_id = s.comm_id,
+                Command_batch_no = s.comm_batch_no,
+                Record_valid_flag = s.record_valid_flag,
+            };
+        }
+    }
+}

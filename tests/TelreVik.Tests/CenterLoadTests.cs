@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using System.Threading;
+using TelreVik;
+using WELVAVEX.Client.Bond.Model;
+using TradingFeeDC = WELVAVEX.Client.Commom.Exceptions.TradingFeeDC;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The centers loaded beside the trading records after sign-in (the code table, the futures
+    /// desk's orders, commands and trades, the products' adjusted assets, the trading fees) answer the look-ups of
+    /// their screens; the bond screen's account row shows the loaded adjusted asset, and the
+    /// reverse repo screen's most units fit an amount with the loaded fee.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class CenterLoadTests : SiteServerTest
+    {
+        public CenterLoadTests()
+        {
+            OperatorManager.Instance = new OperatorManager();
+        }
+
+        private void SignInAndLoad()
+        {
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            AccountDataCenterManager.Instance.IsLogined = false;
+            new ProgramInitializer().Init();
+            Assert.True(AccountDataCenterManager.Instance.IsLogined);
+            TraderDataCenterManager.Instance.Init();
+        }
+
+        [Fact]
+        public void AfterSignIn_TheCentersAnswerTheScreensLookUps()
+        {
+            ProductAssetChangeDC.Ins.Clear();
+            SignInAndLoad();
+            FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
+            Assert.True(SpinWait.SpinUntil(() => futu.GetOrderInfos().Any(o => o.OrderId == 900001UL) && futu.GetOrderInfoModel().Count > 0
+                && futu.GetFutuCommandInfo(1).Count > 0 && futu.GetTraderInfo().Count > 0 && ProductAssetChangeDC.Ins.FastFindFirst(1) != null, 10000));
+
+            // The order screens find a code by exchange and code, or by its number.
+            Assert.Equal("浦发银行", CodeDC.Ins.FastFindFirst(1, "600000").CodeInfo.Name);
+            Assert.Equal("000001", CodeDC.Ins.FastFindFirst(3).CodeInfo.Code);
+            // The futures desk screens: orders of a command batch, commands of a batch, trades.
+            OrderInfo order = futu.GetOrderInfos().Single(o => o.OrderId == 900001UL);
+            Assert.Equal("IF2412", order.StockCode);
+            Assert.Equal("稳健一号", order.Product_Name);
+            Assert.Equal("IF2412", futu.GetOrderInfoModel().Single(o => o.OrderId == 900001UL).InstrumentID);
+            FutuCommandInfoModel command = futu.GetFutuCommandInfo(1).Single();
+            Assert.Equal("IF2412", command.contrc_code);
+            Assert.Equal("稳健一号", command.Product_Name);
+            // The order screens' quantity type 27: which asset the product's change is of.
+            Assert.Equal(1, ProductAssetChangeDC.Ins.FastFindFirst(1).ProductChangeItem);
+        }
+
+        [Fact]
+        public void LoadedFigures_GiveTheScreensTheirAmounts()
+        {
+            ProductAssetChangeDC.Ins.Clear();
+            TradingFeeDC.Ins.Clear();
+            SignInAndLoad();
+            Assert.True(SpinWait.SpinUntil(() => ProductAssetChangeDC.Ins.FastFindFirst(1) != null && TradingFeeDC.Ins.AllData().Count > 0, 10000));
+
+            // The bond screen's account row shows the product's adjusted asset in ten thousands.
+            AccountExpand row = new AccountExpand(new AccountModel { Product_No = 1, AssetAccoNo = 11, Exch_group_No = 101 });
+            Assert.Equal(500d, row.PdChangeAssetW);
+
+            // The reverse repo screen's most units in 100000.5 at 100 a unit, steps of 10: 1000 units
+            // would cost 100000 and the minimum fee 1, so 990 fit (99000 and the fee 1).
+            Assert.Equal(990, TradingFeeDC.Ins.CalcSecuBondMaxQty(11, 1, "204001", 100000.5, 10));
+            // Without a fee of the code, the amount alone counts.
+            Assert.Equal(1000, TradingFeeDC.Ins.CalcSecuBondMaxQty(11, 1, "204002", 100000.5, 10));
+        }
+    }
+}
