@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,13 +5,16 @@ namespace WELVAVEX.Client.DataCenter
 {
     public enum AccountType
     {
-        COMB,
+        // Asset account types (AssetAccoType / AssetAccount.Type): 1 the normal stock account (the order inputs list it as
+        // type 1), 2 the futures account (the futures desk's accounts).
+        FUTURE = 2,
+        STOCK = 1,
+        // No code states a number for these: numbered from 100, so that they match no code a record carries.
+        COMB = 100,
         COMMODITY,
-        FUTURE,
         FuturesAccount,
         InComeSwap,
         SecuAccount,
-        STOCK,
         T0,
         TA,
         专户,

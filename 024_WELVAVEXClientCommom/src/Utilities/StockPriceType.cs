@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,17 +5,19 @@ namespace WELVAVEX.Client.Utilities
 {
     public enum StockPriceType
     {
-        BestPrice,
-        BP1,
-        BP2,
-        BP3,
-        BP4,
-        BP5,
-        FirstPhase,
-        FivePhase,
-        FourPhase,
-        NewestPrice,
-        SecondPhase,
-        ThreePhase,
+        // Spot price types: 1-5 sell five .. sell one, 6 the last price, 7-11 buy one .. buy five, 12 the quote (the sibling
+        // spot screens list these numbers with the same names; the hedging order screen selects 12 as the quote by default).
+        BestPrice = 12,
+        BP1 = 7,
+        BP2 = 8,
+        BP3 = 9,
+        BP4 = 10,
+        BP5 = 11,
+        FirstPhase = 5,
+        FivePhase = 1,
+        FourPhase = 2,
+        NewestPrice = 6,
+        SecondPhase = 4,
+        ThreePhase = 3,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Commom.BizException
 {
     public enum DM_LngshtType
     {
-        dml_Long,
-        dml_Short,
+        // A futures position's long/short type: 1 long, 2 short (as PositionDirection).
+        dml_Long = 1,
+        dml_Short = 2,
     }
 }

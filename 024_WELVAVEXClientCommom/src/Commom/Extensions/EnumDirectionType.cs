@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public enum EnumDirectionType
     {
-        ORDERBUY,
-        ORDERSELL,
+        // Order directions as order_dir carries them: 1 buy, 2 sell.
+        ORDERBUY = 1,
+        ORDERSELL = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public enum OrderDirEnum
     {
-        Buy,
-        Sell,
+        // An option order's direction: 1 buy, 2 sell (the option command execution screen tests OrderDir == 1 as buy).
+        Buy = 1,
+        Sell = 2,
     }
 }

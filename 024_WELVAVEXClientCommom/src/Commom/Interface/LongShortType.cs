@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,9 @@ namespace WELVAVEX.Client.Commom.Interface
 {
     public enum LongShortType
     {
-        Long,
-        Order_long,
-        Order_short,
+        // A futures position's long/short type: 1 long, 2 short (as PositionDirection).
+        Long = 1,
+        Order_long = 1,
+        Order_short = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Commom.Realize
 {
     public enum BuySellDirection
     {
-        Order_buy,
-        Order_sell,
+        // Order directions as order_dir carries them: 1 buy, 2 sell.
+        Order_buy = 1,
+        Order_sell = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,10 @@ namespace WELVAVEX.Client.Commom.TradeModel
 {
     public enum OrderDirectionEnum
     {
-        Buy,
-        RedemptionFund,
-        Sell,
+        // Order directions as order_dir carries them: 1 buy, 2 sell (also HKRateDC's rate kinds).
+        Buy = 1,
+        Sell = 2,
+        // No code states a number for these: numbered from 100, so that they match no code a record carries.
+        RedemptionFund = 100,
     }
 }

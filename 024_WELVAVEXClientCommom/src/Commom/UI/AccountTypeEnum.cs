@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,9 @@ namespace WELVAVEX.Client.Commom.UI
 {
     public enum AccountTypeEnum
     {
-        现货账户,
-        融资账户,
+        // Asset account types: 1 the normal (spot) account, 5 the margin account (the order inputs list {1, 5} as normal and
+        // margin accounts; the margin screens take AssetAccoType 5 as the margin account).
+        现货账户 = 1,
+        融资账户 = 5,
     }
 }

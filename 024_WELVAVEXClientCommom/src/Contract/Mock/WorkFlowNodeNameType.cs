@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Contract.Mock
 {
     public enum WorkFlowNodeNameType
     {
-        PCmigrationTHREE,
-        ProcessPBTwo,
+        // Workflow node numbers looked up as "product-node": 2 the PB command node, 3 the middle-office one (as the single command screen).
+        PCmigrationTHREE = 3,
+        ProcessPBTwo = 2,
     }
 }

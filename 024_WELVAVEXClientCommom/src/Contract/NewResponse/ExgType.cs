@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,10 +5,12 @@ namespace WELVAVEX.Client.Contract.NewResponse
 {
     public enum ExgType
     {
-        ACC_NEEQ,
+        // Exchange numbers (exch_no): 1 Shanghai, 2 Shenzhen (the dictionary's exch_no).
+        SH = 1,
+        SZ = 2,
+        // No code states a number for these: numbered from 100, so that they match no code a record carries.
+        ACC_NEEQ = 100,
         HK,
         NQ,
-        SH,
-        SZ,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.DataCenter.BondModel
 {
     public enum TELVOTORTradeDirection
     {
-        OnRepurhasingTrade,
+        // The reverse repo order direction: the bond repurchase screen adds rows of order_dir 3 where this screen tests OnRepurhasingTrade.
+        OnRepurhasingTrade = 3,
     }
 }

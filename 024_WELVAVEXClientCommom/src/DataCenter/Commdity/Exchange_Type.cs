@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.DataCenter.Commdity
 {
     public enum Exchange_Type
     {
-        HK,
-        HRA,
+        // The Hong Kong connect exchanges 3 and 4, tested together (as the product switch screens test 3 or 4).
+        HK = 3,
+        HRA = 4,
     }
 }

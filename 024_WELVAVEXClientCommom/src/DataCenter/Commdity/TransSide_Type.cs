@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.DataCenter.Commdity
 {
     public enum TransSide_Type
     {
-        Buy,
-        Sell,
+        // Command directions and Hong Kong rate kinds: 1 buy, 2 sell (HKRateDC's kinds; the order screens' directions).
+        Buy = 1,
+        Sell = 2,
     }
 }

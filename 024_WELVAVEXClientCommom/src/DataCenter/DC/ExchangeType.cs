@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,9 +5,11 @@ namespace WELVAVEX.Client.DataCenter.DC
 {
     public enum ExchangeType
     {
-        CoZC,
-        SH,
-        三板,
-        沪,
+        // Exchange numbers (exch_no): 1 Shanghai, 14 the Zhengzhou commodity exchange (CZCEExchangeRef).
+        CoZC = 14,
+        SH = 1,
+        沪 = 1,
+        // No code states a number for these: numbered from 100, so that they match no code a record carries.
+        三板 = 100,
     }
 }

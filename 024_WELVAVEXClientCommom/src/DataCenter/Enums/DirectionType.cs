@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.DataCenter.Enums
 {
     public enum DirectionType
     {
-        Buy,
-        Sale,
+        // A strategy's direction (strategy_dir) as the order directions: 1 buy, 2 sell.
+        Buy = 1,
+        Sale = 2,
     }
 }

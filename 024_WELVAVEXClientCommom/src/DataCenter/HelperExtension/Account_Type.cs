@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.DataCenter.HelperExtension
 {
     public enum Account_Type
     {
-        Asset_All,
+        // The Hong Kong order screen's account types: its sibling Hong Kong screens (MulitCommandHKViewModel, MulitOrderHKLGViewModel)
+        // list type 1 where it lists Asset_All.
+        Asset_All = 1,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public enum ExchangeNoType
     {
-        SHMarket,
-        SZMarket,
+        // Exchange numbers (exch_no): 1 Shanghai, 2 Shenzhen (the dictionary's exch_no).
+        SHMarket = 1,
+        SZMarket = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,9 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public enum PositionDirection
     {
-        Long,
-        Short,
+        // A futures position's long/short type (Longshort_type): 1 long, 2 short (the index position screen sums type 1 as long
+        // and 2 as short market value).
+        Long = 1,
+        Short = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Commom.EventArgs.Arguments
 {
     public enum LngShortType
     {
-        LONG,
-        SHORT,
+        // A futures position's long/short type: 1 long, 2 short (as PositionDirection).
+        LONG = 1,
+        SHORT = 2,
     }
 }
