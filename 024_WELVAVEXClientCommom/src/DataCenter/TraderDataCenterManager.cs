@@ -34,6 +34,7 @@ namespace WELVAVEX.Client.DataCenter
                 }
             });
             TradingRecordLoads.Init();
+            PendOrderLoads.Init();
             CenterLoads.Init();
         }
     }

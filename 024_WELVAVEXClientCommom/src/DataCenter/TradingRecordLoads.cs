@@ -75,7 +75,7 @@ namespace WELVAVEX.Client.DataCenter
         /// Gives the store its loader (for Refresh) and loads it once: the rows replace the kept
         /// records and are published (the data-changed event of T).
         /// </summary>
-        private static void Bind<TKey, T, TRow>(KeyedDC<TKey, T> store, Func<ReqBaseDTO> request, Func<TRow, T> convert)
+        internal static void Bind<TKey, T, TRow>(KeyedDC<TKey, T> store, Func<ReqBaseDTO> request, Func<TRow, T> convert)
             where T : class
             where TRow : new()
         {
