@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Utilities
 {
     public enum StockTypeFlag
     {
-        Stock,
+        // The exchange the hedging screen looks the index codes up on: 1 Shanghai (its command twin tests 000300 on SHMarket, 1).
+        Stock = 1,
     }
 }

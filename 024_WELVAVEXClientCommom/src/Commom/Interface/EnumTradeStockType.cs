@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,9 @@ namespace WELVAVEX.Client.Commom.Interface
 {
     public enum EnumTradeStockType
     {
-        STOCK_TYPE_501,
-        STOCK_TYPE_502,
-        STOCK_TYPE_507,
+        // Security types 501, 502 and 507, as their names state (507 the option pairing of the switch screens' Define).
+        STOCK_TYPE_501 = 501,
+        STOCK_TYPE_502 = 502,
+        STOCK_TYPE_507 = 507,
     }
 }
