@@ -3,6 +3,13 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter
 {
+    /// <summary>
+    /// A screen's settings template: what the order and command screens, their grids and settings
+    /// dialogs keep between sessions (directions, price and quantity types, locks, list filters,
+    /// the confirmation, clearing and quick-quantity settings, an export folder). SetupTemplateHelper
+    /// loads and saves it, on the trading server as XML text, in the user's folder, or (the
+    /// settings dialogs' part) in the user's settings (ConfigCenter).
+    /// </summary>
     public partial class SetupTemplateModel
     {
         public int Dir { get; set; }
@@ -28,7 +35,11 @@ namespace WELVAVEX.Client.DataCenter
         public int CLockTargetSellDir { get; set; }
         public int CollateralBuyType { get; set; }
         public int CollateralSellType { get; set; }
-        public dynamic configtype { get; set; }
+        /// <summary>
+        /// The settings section the template was loaded for (set by SetupTemplateHelper's loads); the
+        /// screens read and write their other settings of that section with it.
+        /// </summary>
+        public global::WELVAVEX.Client.DataCenter.ConfigType configtype { get; set; }
         public dynamic CoNo { get; set; }
         public bool ContiAutoCalc { get; set; }
         public dynamic CSellDir { get; set; }
@@ -129,36 +140,36 @@ namespace WELVAVEX.Client.DataCenter
         public bool ShortCutType3 { get; set; }
         public bool ShortCutType4 { get; set; }
         public bool ShortCutType5 { get; set; }
-        public dynamic ShortCutValue1 { get; set; }
-        public dynamic ShortCutValue10 { get; set; }
-        public dynamic ShortCutValue11 { get; set; }
-        public dynamic ShortCutValue12 { get; set; }
-        public dynamic ShortCutValue13 { get; set; }
-        public dynamic ShortCutValue14 { get; set; }
-        public dynamic ShortCutValue15 { get; set; }
-        public dynamic ShortCutValue2 { get; set; }
-        public dynamic ShortCutValue21 { get; set; }
-        public dynamic ShortCutValue22 { get; set; }
-        public dynamic ShortCutValue23 { get; set; }
-        public dynamic ShortCutValue24 { get; set; }
-        public dynamic ShortCutValue25 { get; set; }
-        public dynamic ShortCutValue26 { get; set; }
-        public dynamic ShortCutValue27 { get; set; }
-        public dynamic ShortCutValue28 { get; set; }
-        public dynamic ShortCutValue29 { get; set; }
-        public dynamic ShortCutValue3 { get; set; }
-        public dynamic ShortCutValue30 { get; set; }
-        public dynamic ShortCutValue31 { get; set; }
-        public dynamic ShortCutValue32 { get; set; }
-        public dynamic ShortCutValue33 { get; set; }
-        public dynamic ShortCutValue34 { get; set; }
-        public dynamic ShortCutValue35 { get; set; }
-        public dynamic ShortCutValue4 { get; set; }
-        public dynamic ShortCutValue5 { get; set; }
-        public dynamic ShortCutValue6 { get; set; }
-        public dynamic ShortCutValue7 { get; set; }
-        public dynamic ShortCutValue8 { get; set; }
-        public dynamic ShortCutValue9 { get; set; }
+        public double ShortCutValue1 { get; set; }
+        public double ShortCutValue10 { get; set; }
+        public double ShortCutValue11 { get; set; }
+        public double ShortCutValue12 { get; set; }
+        public double ShortCutValue13 { get; set; }
+        public double ShortCutValue14 { get; set; }
+        public double ShortCutValue15 { get; set; }
+        public double ShortCutValue2 { get; set; }
+        public double ShortCutValue21 { get; set; }
+        public double ShortCutValue22 { get; set; }
+        public double ShortCutValue23 { get; set; }
+        public double ShortCutValue24 { get; set; }
+        public double ShortCutValue25 { get; set; }
+        public double ShortCutValue26 { get; set; }
+        public double ShortCutValue27 { get; set; }
+        public double ShortCutValue28 { get; set; }
+        public double ShortCutValue29 { get; set; }
+        public double ShortCutValue3 { get; set; }
+        public double ShortCutValue30 { get; set; }
+        public double ShortCutValue31 { get; set; }
+        public double ShortCutValue32 { get; set; }
+        public double ShortCutValue33 { get; set; }
+        public double ShortCutValue34 { get; set; }
+        public double ShortCutValue35 { get; set; }
+        public double ShortCutValue4 { get; set; }
+        public double ShortCutValue5 { get; set; }
+        public double ShortCutValue6 { get; set; }
+        public double ShortCutValue7 { get; set; }
+        public double ShortCutValue8 { get; set; }
+        public double ShortCutValue9 { get; set; }
         public dynamic SingleQtyInfo { get; set; }
         public int SpotBasket { get; set; }
         public double SpotPriceDeviation { get; set; }
