@@ -13,6 +13,9 @@ public class StockLevelRealTimeData
     public int PrevClose;
     public int NewPrice;
     public int AvgPrice;
+    /// <summary>The day's highest and lowest traded prices (the quote row's HightestPrice, LowestPrice).</summary>
+    public int HighPrice;
+    public int LowPrice;
     public int UpPrice;
     public int DownPrice;
     public int BuyPrice1;
@@ -35,6 +38,8 @@ public class StockLevelRealTimeData
     public uint SellCount3;
     public uint BuyCount4;
     public uint SellCount4;
+    public uint BuyCount5;
+    public uint SellCount5;
     /// <summary>1 when the stock is suspended from trading.</summary>
     public int StopFlag;
     /// <summary>The stock's lot size: the shares of one hand, the step of an order's quantity.</summary>

@@ -50,6 +50,15 @@ namespace WELVAVEX.Client.DataCenter.DC
             return code == null ? null : Center.GetLastQuotation(stockCodeNo, code.Exchange_no, code.StockCode);
         }
 
+        /// <summary>
+        /// The quotation of the code with this code number, as the order screens ask for it
+        /// when a code is picked (GetLastQuotationData(CodeNo, 5000)).
+        /// </summary>
+        public QuotationData GetLastQuotationData(int stockCodeNo, int waitMilliseconds)
+        {
+            return GetLastQuotationData(stockCodeNo);
+        }
+
         public QuotationData GetLastQuotationData(int exchange_no, object stockCode)
         {
             return Center.GetLastQuotation(null, exchange_no, stockCode);
