@@ -78,9 +78,10 @@ namespace WELVAVEX.Client.DataCenter
         {
             if (riskList == null)
                 return;
+            var opr = OperatorManager.Instance.GetOperatorInfo();
             foreach (RiskCalcModel risk in riskList)
             {
-                var request = new RequestrksecuL_4_7(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
+                var request = new RequestrksecuL_4_7(opr.CommonDTO);
                 request.pd_no = risk.Product_No;
                 request.asset_acco_no = risk.AssetAccoNo;
                 request.exch_group_no = risk.Exch_group_No;
@@ -107,9 +108,158 @@ namespace WELVAVEX.Client.DataCenter
             }
         }
         public void CalcRiskBeforeRisk(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int batchno, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> arg2) { }
-        public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> infos, object accounts, object calcParam, long batchNo1, bool fromRisk, object configType) { }
-        public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> errorRsps, object accounts, object calcParam, long nErrBatch, bool fromRisk, object multiCommandInputParams, bool arg6) { }
-        public void FutuInvestCommandConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> list, object accountGroups, global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> arg2, object calcParam, long totalOrderQty, bool fromRisk, object configType, bool arg7) { }
+        /// <summary>
+        /// Issues the command screens' securities commands (tdsecuL.3.1), after the confirmation
+        /// the screen's settings ask for ("befor_confirm"; none when they come from the risk
+        /// trial, which the trader already confirmed). Each reply sets the command's number
+        /// (Command_id) and ReturnFlag or, when refused, its message (IsError), which goes to the
+        /// message log.
+        /// </summary>
+        public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> infos, object accounts, object calcParam, long batchNo1, bool fromRisk, object configType)
+        {
+            if (!fromRisk && !ConfirmBeforeCommand(infos, configType as ConfigType?))
+                return;
+            SendCommands(infos);
+        }
+
+        public void CommandrConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> errorRsps, object accounts, object calcParam, long nErrBatch, bool fromRisk, object multiCommandInputParams, bool arg6)
+        {
+            CommandrConfirm(errorRsps, accounts, calcParam, nErrBatch, fromRisk, multiCommandInputParams);
+        }
+
+        /// <summary>
+        /// Issues the futures command screen's commands (tdfutuL.3.1), after the confirmation its
+        /// settings ask for, as CommandrConfirm does the securities ones.
+        /// </summary>
+        public void FutuInvestCommandConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfoRsp> list, object accountGroups, global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> arg2, object calcParam, long totalOrderQty, bool fromRisk, object configType, bool arg7)
+        {
+            if (!fromRisk && !ConfirmBeforeCommand(list, configType as ConfigType?))
+                return;
+            var opr = OperatorManager.Instance.GetOperatorInfo();
+            foreach (StockCommandInfoRsp info in list)
+            {
+                var dto = new ReqFunctdfutuL_3_1DTO(opr.CommonDTO);
+                dto.co_no = dto.CommonDTO.opor_co_no;
+                dto.pd_no = info.Product_No;
+                dto.exch_group_no = ToInt(info.Exch_group_No);
+                dto.asset_acco_no = ToInt(info.AssetAccoNo);
+                dto.exch_no = info.Exchange_no;
+                dto.contrc_code = info.StockCode;
+                dto.contrc_name = info.StockName;
+                dto.contrc_dir = info.ContrcDir;
+                dto.hedge_type = info.HedgeType;
+                dto.comm_dir = info.Command_dir;
+                dto.comm_qty = info.Command_qty;
+                dto.comm_limit_price = info.Limit_price;
+                dto.limit_actual_price = info.LimitActualPrice;
+                dto.comm_batch_no = (int)info.Batch_no;
+                dto.comm_executor = info.Command_executor;
+                dto.comm_begin_date = info.Command_begin_date;
+                dto.comm_begin_time = info.Command_begin_time;
+                dto.comm_end_date = info.Command_end_date;
+                dto.comm_end_time = info.Command_end_time;
+                dto.comm_oper_way = info.Command_oper_way;
+                dto.remark_info = info.Comm_Remark_Info;
+                SendCommand(opr, dto, info, null);
+            }
+        }
+
+        /// <summary>
+        /// Sends securities commands (tdsecuL.3.1) without asking; replied, when given, gets each
+        /// command once its reply (or a failed send) has set its outcome.
+        /// </summary>
+        internal static void SendCommands(List<StockCommandInfoRsp> infos, Action<StockCommandInfoRsp> replied = null)
+        {
+            var opr = OperatorManager.Instance.GetOperatorInfo();
+            foreach (StockCommandInfoRsp info in infos)
+            {
+                SendCommand(opr, SecuCommandRequest(opr, info), info, replied);
+            }
+        }
+
+        /// <summary>Sends one securities command and waits for the reply; true when the server took it.</summary>
+        internal static bool SendCommandSync(StockCommandInfoRsp info)
+        {
+            var opr = OperatorManager.Instance.GetOperatorInfo();
+            var dto = SecuCommandRequest(opr, info);
+            dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(dto.CommonDTO.function_code);
+            string errorMsg = null;
+            LDFastMessageAdapter reply = null;
+            if (!opr.TradeLogic.SyncSend(dto, ref errorMsg, ref reply))
+            {
+                CommandFailed(info, errorMsg);
+            }
+            else
+            {
+                OnCommandReplied(dto, reply, info);
+            }
+            reply?.FreeMsg();
+            return dto.IsSuccess;
+        }
+
+        private static ReqFunctdsecuL_3_1DTO SecuCommandRequest(Operator opr, StockCommandInfoRsp info)
+        {
+            var dto = new ReqFunctdsecuL_3_1DTO(opr.CommonDTO);
+            dto.co_no = dto.CommonDTO.opor_co_no;
+            dto.pd_no = info.Product_No;
+            dto.exch_group_no = ToInt(info.Exch_group_No);
+            dto.asset_acco_no = ToInt(info.AssetAccoNo);
+            dto.exch_no = info.Exchange_no;
+            dto.stock_code = info.StockCode;
+            dto.comm_dir = info.Command_dir;
+            dto.comm_qty = info.Command_qty;
+            dto.comm_limit_price = info.Limit_price;
+            dto.comm_batch_no = (int)info.Batch_no;
+            dto.comm_executor = info.Command_executor;
+            dto.comm_end_date = info.Command_end_date;
+            dto.comm_end_time = info.Command_end_time;
+            dto.comm_oper_way = info.Command_oper_way;
+            // The command's parameters (account group, quantity type, …) as the screens wrote them.
+            dto.remark_info = info.Comm_Remark_Info;
+            return dto;
+        }
+
+        private static void SendCommand(Operator opr, ReqBaseDTO dto, StockCommandInfoRsp info, Action<StockCommandInfoRsp> replied)
+        {
+            Send(opr, dto, (req, reply) =>
+            {
+                OnCommandReplied(req, reply, info);
+                replied?.Invoke(info);
+            }, error =>
+            {
+                CommandFailed(info, error);
+                replied?.Invoke(info);
+            });
+        }
+
+        private static void OnCommandReplied(ReqBaseDTO req, LDFastMessageAdapter reply, StockCommandInfoRsp info)
+        {
+            if (!req.IsSuccess)
+            {
+                CommandFailed(info, req.ErrorInfo);
+                return;
+            }
+            info.Command_id = (ulong)reply.GetInt64(MessageMapping.TagOf("comm_id"));
+            info.ReturnFlag = true;
+            info.IsError = false;
+            info.OrderMsg = "指令下达成功";
+        }
+
+        private static void CommandFailed(StockCommandInfoRsp info, string error)
+        {
+            info.ReturnFlag = false;
+            info.IsError = true;
+            info.HasError = true;
+            info.OrderMsg = "指令下达失败" + error;
+            MessageLogCenter.Instance.AddErrorMessage(info.OrderMsg);
+        }
+
+        // Some command row members are untyped (dynamic); unset they are null.
+        private static int ToInt(object value)
+        {
+            return value == null ? 0 : Convert.ToInt32(value);
+        }
+
         /// <summary>
         /// Sends the futures orders (tdfutuL.4.11), after the confirmation the screen's settings ask
         /// for (none when they come from the risk trial, which the trader already confirmed).
@@ -118,9 +268,9 @@ namespace WELVAVEX.Client.DataCenter
         {
             if (!fromRisk && !ConfirmBeforeOrder(testInfos, configType as ConfigType?, batchNo_))
                 return;
+            var opr = OperatorManager.Instance.GetOperatorInfo();
             foreach (OrderInfo order in testInfos)
             {
-                var opr = OperatorManager.Instance.GetOperatorInfo();
                 var dto = new ReqFunctdfutuL_4_11DTO(opr.CommonDTO);
                 dto.order_oper_way = OrderOperWay;
                 dto.exch_group_no = order.Exch_group_No;
@@ -151,25 +301,35 @@ namespace WELVAVEX.Client.DataCenter
             SendSecuOrders(res);
         }
 
-        private static void SendSecuOrders(List<OrderInfo> res)
+        /// <summary>
+        /// Sends securities orders without asking: each as an order (tdsecuL.4.138) or, where
+        /// isRepayment says so, as a margin repayment order (tdsecuL.4.130; the margin command
+        /// screen's repay and sell-to-repay orders). Each reply sets the order's number or its
+        /// message, as OrderConfirm's do.
+        /// </summary>
+        public static void SendSecuOrders(List<OrderInfo> res, Func<OrderInfo, bool> isRepayment = null)
         {
+            var opr = OperatorManager.Instance.GetOperatorInfo();
             foreach (OrderInfo order in res)
             {
-                var opr = OperatorManager.Instance.GetOperatorInfo();
-                var dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO);
+                // The two requests carry the same order fields (the repayment one no combination code).
+                dynamic dto;
+                if (isRepayment != null && isRepayment(order))
+                    dto = new ReqFunctdsecuL_4_130DTO(opr.CommonDTO);
+                else
+                    dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO) { combo_code = order.ComboCode };
                 dto.order_oper_way = OrderOperWay;
                 dto.exch_group_no = order.Exch_group_No;
                 dto.asset_acco_no = order.Asset_account_No;
                 dto.exch_no = order.Exchange_no;
                 dto.stock_code = order.StockCode;
-                dto.combo_code = order.ComboCode;
                 dto.order_dir = order.Direction;
                 dto.order_qty = order.VolumeTotalOriginal;
                 dto.price_type = order.PriceType;
                 dto.order_price = order.LimitPrice;
                 dto.order_batch_no = order.Batch_no;
                 dto.acco_concat_info = order.Acco_concat_info;
-                Send(opr, dto, order);
+                Send(opr, (ReqBaseDTO)dto, order);
             }
         }
 
@@ -195,17 +355,35 @@ namespace WELVAVEX.Client.DataCenter
         {
             if (orders == null || orders.Count == 0)
                 return false;
+            return ConfirmBeforeSend(configType, "订单", orders.Count, totalQty,
+                orders.Select(order => (order.Asset_Account_Name ?? order.Asset_account_No.ToString()) + "  " + order.StockCode
+                    + "  方向 " + order.Direction + "  价格 " + order.LimitPrice + "  数量 " + order.VolumeTotalOriginal.ToString("N0")),
+                "订单未下达：无法进行下单确认");
+        }
+
+        /// <summary>As ConfirmBeforeOrder, for commands: their count, total quantity and rows.</summary>
+        private static bool ConfirmBeforeCommand(List<StockCommandInfoRsp> infos, ConfigType? configType)
+        {
+            if (infos == null || infos.Count == 0)
+                return false;
+            return ConfirmBeforeSend(configType, "指令", infos.Count, infos.Sum(i => i.Command_qty),
+                infos.Select(i => (i.Product_Name ?? i.Product_No.ToString()) + "  " + i.StockCode
+                    + "  方向 " + i.Command_dir + "  价格 " + i.Limit_price + "  数量 " + i.Command_qty.ToString("N0")),
+                "指令未下达：无法进行指令确认");
+        }
+
+        private static bool ConfirmBeforeSend(ConfigType? configType, string what, int count, long totalQty, IEnumerable<string> rows, string noOneToAsk)
+        {
             if (configType == null || !ConfigCenter.Instance.GetConfigBool(configType.Value, "befor_confirm", true))
                 return true;
             var text = new StringBuilder();
-            text.Append("订单笔数：").Append(orders.Count).Append("\n订单总数量：").Append(totalQty.ToString("N0"));
-            foreach (OrderInfo order in orders.Take(20))
-                text.Append("\n").Append(order.Asset_Account_Name ?? order.Asset_account_No.ToString()).Append("  ").Append(order.StockCode)
-                    .Append("  方向 ").Append(order.Direction).Append("  价格 ").Append(order.LimitPrice).Append("  数量 ").Append(order.VolumeTotalOriginal.ToString("N0"));
+            text.Append(what).Append("笔数：").Append(count).Append("\n").Append(what).Append("总数量：").Append(totalQty.ToString("N0"));
+            foreach (string row in rows.Take(20))
+                text.Append("\n").Append(row);
             var confirm = ConfirmOrders;
             if (confirm == null)
             {
-                MessageLogCenter.Instance.AddErrorMessage("订单未下达：无法进行下单确认");
+                MessageLogCenter.Instance.AddErrorMessage(noOneToAsk);
                 return false;
             }
             return confirm(text.ToString()) == true;
@@ -217,13 +395,21 @@ namespace WELVAVEX.Client.DataCenter
         /// </summary>
         private static void Send(Operator opr, ReqBaseDTO dto, OrderInfo order)
         {
+            Send(opr, dto, (req, reply) => OnOrderReplied(req, reply, order), error => OrderFailed(order, error));
+        }
+
+        /// <summary>
+        /// Sends one request of the screens' sends on the operator's trading connection: replied
+        /// gets the reply (the request carries its outcome), failed the text of a send that did
+        /// not go.
+        /// </summary>
+        private static void Send(Operator opr, ReqBaseDTO dto, Action<ReqBaseDTO, LDFastMessageAdapter> replied, Action<string> failed)
+        {
             dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(dto.CommonDTO.function_code);
             string errorMsg = null;
-            if (!opr.TradeLogic.AsyncSend(dto, ref errorMsg, (req, reply) => OnOrderReplied(req, reply, order)))
+            if (!opr.TradeLogic.AsyncSend(dto, ref errorMsg, replied))
             {
-                order.HasError = true;
-                order.OrderMsg = "订单下达失败" + errorMsg;
-                MessageLogCenter.Instance.AddErrorMessage(order.OrderMsg);
+                failed(errorMsg);
             }
         }
 
@@ -235,14 +421,42 @@ namespace WELVAVEX.Client.DataCenter
                 order.OrderMsg = "订单下达成功";
                 return;
             }
+            OrderFailed(order, req.ErrorInfo);
+        }
+
+        private static void OrderFailed(OrderInfo order, string error)
+        {
             order.HasError = true;
-            order.OrderMsg = "订单下达失败" + req.ErrorInfo;
+            order.OrderMsg = "订单下达失败" + error;
             MessageLogCenter.Instance.AddErrorMessage(order.OrderMsg);
         }
-        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2) { }
-        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int nBatch, int arg2, bool arg3, bool arg4, bool arg5) { }
-        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2, bool showOrderTypeMsg, bool showErrInfo) { }
-        public void ShowFutuCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> calclateInfos, int batchNo, int arg2, bool arg3) { }
+
+        /// <summary>
+        /// The risk trial that the screens show before they send: each row is checked (as
+        /// CalcRiskBeforeOrder does) and the rows become StockOrderHints, which the risk dialog
+        /// (MultiRiskCalcView over this model) lists; its OK sends.
+        /// </summary>
+        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2)
+        {
+            CalcRisk(infos);
+            StockOrderHints = new global::System.Collections.ObjectModel.ObservableCollection<RiskCalcModel>(infos ?? new List<RiskCalcModel>());
+        }
+
+        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int nBatch, int arg2, bool arg3, bool arg4, bool arg5)
+        {
+            ShowCommandInfoRsps(riskCalcModels, nBatch, arg2);
+        }
+
+        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> infos, int batchNo, int arg2, bool showOrderTypeMsg, bool showErrInfo)
+        {
+            ShowCommandInfoRsps(infos, batchNo, arg2);
+        }
+
+        /// <summary>The futures screens' trial, as ShowCommandInfoRsps.</summary>
+        public void ShowFutuCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> calclateInfos, int batchNo, int arg2, bool arg3)
+        {
+            ShowCommandInfoRsps(calclateInfos, batchNo, arg2);
+        }
         /// <summary>
         /// The switch screen's orders (the sells and buys of one switch), sent as the other order
         /// screens send theirs, after the confirmation its "befor_confirm" (arg3) asks for. True

@@ -237,6 +237,8 @@ namespace WELVAVEX.Client.DataCenter
             public int exch_group_no { get; set; }
             public int exch_no { get; set; }
             public string stock_code { get; set; }
+            // A futures command is sent with its contract in contrc_code (tdfutuL.3.1).
+            public string contrc_code { get; set; }
             public int comm_dir { get; set; }
             public double comm_qty { get; set; }
             public double comm_amt { get; set; }
@@ -253,6 +255,7 @@ namespace WELVAVEX.Client.DataCenter
             {
                 AccountData account = AccountOf(pd_no, asset_acco_no, exch_group_no);
                 int productNo = ProductOf(account, pd_no);
+                string code = string.IsNullOrEmpty(stock_code) ? contrc_code : stock_code;
                 return new CommandData
                 {
                     CommandId = comm_id,
@@ -264,8 +267,8 @@ namespace WELVAVEX.Client.DataCenter
                     AssetAccoNo = asset_acco_no,
                     ExchGroupNo = exch_group_no,
                     ExchNo = exch_no,
-                    StockCode = stock_code,
-                    Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
+                    StockCode = code,
+                    Code = CodeDC.Ins.FastFindFirst(exch_no, code),
                     CommDir = comm_dir,
                     CommandQty = comm_qty,
                     CommandAmt = comm_amt,

@@ -26,6 +26,15 @@ namespace WELVAVEX.Client.TradingInfo
                 arg4?.Invoke();
             }, arg3);
         }
-        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> accountAndOrders, int arg1, int arg2, int arg3, int arg4, bool arg5, bool arg6) { }
+
+        /// <summary>
+        /// The risk trial that the screens show before they send (RiskModel's): the checked rows
+        /// become StockOrderHints, which the risk dialog (MultiRiskCalcView over this model) lists.
+        /// </summary>
+        public void ShowCommandInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> accountAndOrders, int arg1, int arg2, int arg3, int arg4, bool arg5, bool arg6)
+        {
+            new global::WELVAVEX.Client.DataCenter.RiskModel().CalcRiskBeforeOrder(ref accountAndOrders, arg3, rows =>
+                StockOrderHints = new global::System.Collections.ObjectModel.ObservableCollection<RiskCalcModel>(rows ?? new global::System.Collections.Generic.List<RiskCalcModel>()), arg4);
+        }
     }
 }

@@ -36,9 +36,30 @@ namespace WELVAVEX.Client.TradingInfo
         public string strategy_exec_broker { get; set; }
         public string target_strategy_param { get; set; }
         public string target_strategy_type { get; set; }
-        public void DoCommand(object arg0) { }
-        public bool DoDocCommandSync() { return default; }
-        public void DoDocCommand() { }
+        /// <summary>
+        /// Issues this command (tdsecuL.3.1) without asking; its reply sets Command_id, ReturnFlag
+        /// and OrderMsg, then afterCommand, when it is an Action&lt;bool, object&gt;, gets the
+        /// outcome and this command.
+        /// </summary>
+        public void DoCommand(object arg0)
+        {
+            var afterCommand = arg0 as Action<bool, object>;
+            global::WELVAVEX.Client.DataCenter.RiskModel.SendCommands(new List<StockCommandInfoRsp> { this },
+                info => afterCommand?.Invoke(info.ReturnFlag, info));
+        }
+
+        /// <summary>The document-command screen's send of this command, waiting for the reply: true when it was taken (Command_id set).</summary>
+        public bool DoDocCommandSync()
+        {
+            return global::WELVAVEX.Client.DataCenter.RiskModel.SendCommandSync(this);
+        }
+
+        /// <summary>The document-command screen's send of this command (as DoCommand).</summary>
+        public void DoDocCommand()
+        {
+            DoCommand(null);
+        }
+
         public string CompliRulesRemark { get; set; }
         public bool HasError { get; set; }
 

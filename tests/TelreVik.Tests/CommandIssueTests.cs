@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using TelreVik;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.MessageManager;
+using WELVAVEX.Client.TradingInfo;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The command input screens' send path: RiskModel.CommandrConfirm issues the commands to the
+    /// trading-server stand-in (tdsecuL.3.1) when the screen's settings ask for no confirmation,
+    /// and they come back on the desk's command load; a command the server refuses comes back
+    /// marked, with the server's text, which the message log gets too.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class CommandIssueTests : SiteServerTest
+    {
+        private void SignIn(int port)
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+        }
+
+        private static StockCommandInfoRsp Command(long qty)
+        {
+            return new StockCommandInfoRsp
+            {
+                Product_No = 1, Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 1, StockCode = "600000",
+                Command_dir = 1, Command_qty = qty, Limit_price = 10.5, Batch_no = 7, Command_oper_way = "13",
+            };
+        }
+
+        [Fact]
+        public void CommandrConfirm_WithConfirmationOff_IssuesTheCommandsAndTheCommandLoadShowsThem()
+        {
+            SignIn(server.Port);
+            ConfigCenter saved = ConfigCenter.Instance;
+            ConfigCenter.Instance = new ConfigCenter();
+            try
+            {
+                ConfigCenter.Instance.SetConfigBool(ConfigType.MultiCommandInputParams, "befor_confirm", false);
+                var commands = new List<StockCommandInfoRsp> { Command(3000), Command(2000) };
+
+                new RiskModel().CommandrConfirm(commands, null, null, 5000, false, ConfigType.MultiCommandInputParams, false);
+
+                Assert.True(SpinWait.SpinUntil(() => commands.TrueForAll(c => c.Command_id > 0), 10000));
+                Assert.True(commands[0].ReturnFlag);
+                Assert.NotEqual(commands[0].Command_id, commands[1].Command_id);
+                DcService.Ins.Init();
+                new ProgramInitializer().Init();
+                TraderDataCenterManager.Instance.Init();
+                Assert.True(SpinWait.SpinUntil(() => CommandDC.Secu.FastFindFirst(commands[1].Command_id) != null, 10000));
+                CommandData loaded = CommandDC.Secu.FastFindFirst(commands[1].Command_id);
+                Assert.Equal("600000", loaded.StockCode);
+                Assert.Equal(2000d, loaded.CommandQty);
+                Assert.Equal(1, loaded.ProductNo);
+            }
+            finally
+            {
+                ConfigCenter.Instance = saved;
+            }
+        }
+
+        [Fact]
+        public void FutuInvestCommandConfirm_FromTheRiskTrial_IssuesTheCommandAndTheFuturesCommandLoadShowsIt()
+        {
+            SignIn(server.Port);
+            var command = new StockCommandInfoRsp
+            {
+                Product_No = 1, Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 5, StockCode = "IF2412",
+                Command_dir = 1, ContrcDir = 1, HedgeType = 1, Command_qty = 3, Limit_price = 3900, Command_oper_way = "92",
+            };
+
+            new RiskModel().FutuInvestCommandConfirm(new List<StockCommandInfoRsp> { command }, null, null, null, 3, true, ConfigType.MultiCommandInputParams, true);
+
+            Assert.True(SpinWait.SpinUntil(() => command.Command_id > 0, 10000));
+            DcService.Ins.Init();
+            new ProgramInitializer().Init();
+            TraderDataCenterManager.Instance.Init();
+            Assert.True(SpinWait.SpinUntil(() => CommandDC.Futu.FastFindFirst(command.Command_id) != null, 10000));
+            Assert.Equal("IF2412", CommandDC.Futu.FastFindFirst(command.Command_id).StockCode);
+        }
+
+        [Fact]
+        public void CommandrConfirm_RefusedByTheServer_MarksTheCommandWithTheServersText()
+        {
+            // The same operator signed in to a server without the command function.
+            string dir = Path.Combine(Path.GetTempPath(), "hcmd-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "functions.txt"), "pubL.1.1 login 1194 1197\n");
+            File.WriteAllText(Path.Combine(dir, "operators.txt"), "8001 123456\n");
+            TradeServer.Server bare = new TradeServer.Server(dir);
+            bare.Start(0);
+            try
+            {
+                SignIn(bare.Port);
+                var command = Command(1000);
+                int before = MessageLogCenter.Instance.GetMessages().Count;
+
+                new RiskModel().CommandrConfirm(new List<StockCommandInfoRsp> { command }, null, null, 1000, true, ConfigType.MultiCommandInputParams);
+
+                Assert.True(SpinWait.SpinUntil(() => command.IsError, 10000));
+                Assert.False(command.ReturnFlag);
+                Assert.Equal(0UL, command.Command_id);
+                Assert.Contains("tdsecuL.3.1", command.OrderMsg);
+                Assert.Contains(MessageLogCenter.Instance.GetMessages().Skip(before), m => m.Text == command.OrderMsg);
+            }
+            finally
+            {
+                bare.Stop();
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
