@@ -1,9 +1,13 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo.batchoperatorcommand
 {
+    /// <summary>
+    /// The confirmation of the standard-account command screen's commands before they are sent:
+    /// the commands (one row each, with their error when IsShowErrorInfo), the buy and sell
+    /// amounts and their difference, the executor and the command time.
+    /// </summary>
     public partial class StandardCommandConfirmViewModel
     {
         public dynamic BuyAmt { get; set; }
@@ -14,6 +18,14 @@ namespace WELVAVEX.Client.TradingInfo.batchoperatorcommand
         public dynamic CommandTime { get; set; }
         public bool IsShowErrorInfo { get; set; }
         public dynamic SellAmt { get; set; }
-        public void ShowCommandInfoRsps(object arg0, int arg1, int arg2) { }
+
+        /// <summary>The commands the dialog lists (the caller's rows: what the dialog marks, the caller reads).</summary>
+        public List<StockCommandInfoRsp> CommandInfos { get; private set; } = new List<StockCommandInfoRsp>();
+
+        /// <summary>Shows the commands to be sent, one row each (success and fail counts start at the given values).</summary>
+        public void ShowCommandInfoRsps(List<StockCommandInfoRsp> infos, int sucessTotal, int failTotal)
+        {
+            CommandInfos = infos ?? new List<StockCommandInfoRsp>();
+        }
     }
 }
