@@ -6,6 +6,7 @@ using WELVAVEX.Client.Bond.Model;
 using TradingFeeDC = WELVAVEX.Client.Commom.Exceptions.TradingFeeDC;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
 using Xunit;
@@ -14,7 +15,8 @@ namespace TelreVik.Tests
 {
     /// <summary>
     /// The centers loaded beside the trading records after sign-in (the code table, the futures
-    /// desk's orders, commands and trades, the products' adjusted assets, the trading fees) answer the look-ups of
+    /// desk's orders, commands and trades, the stock positions by account and per product, the
+    /// strategy summaries, the products' adjusted assets, the trading fees) answer the look-ups of
     /// their screens; the bond screen's account row shows the loaded adjusted asset, and the
     /// reverse repo screen's most units fit an amount with the loaded fee.
     /// </summary>
@@ -49,7 +51,8 @@ namespace TelreVik.Tests
             SignInAndLoad();
             FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
             Assert.True(SpinWait.SpinUntil(() => futu.GetOrderInfos().Any(o => o.OrderId == 900001UL) && futu.GetOrderInfoModel().Count > 0
-                && futu.GetFutuCommandInfo(1).Count > 0 && futu.GetTraderInfo().Count > 0 && ProductAssetChangeDC.Ins.FastFindFirst(1) != null, 10000));
+                && futu.GetFutuCommandInfo(1).Count > 0 && futu.GetTraderInfo().Count > 0 && ProductAssetChangeDC.Ins.FastFindFirst(1) != null
+                && PosiDC.Ins.StockPosi.FastFindFirst(1, 11, 101, 1) != null && ProductPosiDC.Ins.FastFindFirst(1, 1, 1) != null && SumStrategyDC.Ins.FastFindFirst(1) != null, 10000));
 
             // The order screens find a code by exchange and code, or by its number.
             Assert.Equal("浦发银行", CodeDC.Ins.FastFindFirst(1, "600000").CodeInfo.Name);
@@ -62,6 +65,11 @@ namespace TelreVik.Tests
             FutuCommandInfoModel command = futu.GetFutuCommandInfo(1).Single();
             Assert.Equal("IF2412", command.contrc_code);
             Assert.Equal("稳健一号", command.Product_Name);
+            // The switch and order screens' positions: by account, and summed per product.
+            Assert.Equal(1000d, PosiDC.Ins.StockPosi.FastFindFirst(1, 11, 101, 1).CurQty);
+            Assert.Equal(1000d, ProductPosiDC.Ins.FastFindFirst(1, 1, 1).CurQty);
+            // The strategy summary screens: a strategy batch's summary.
+            Assert.Equal("600000", ((CodeData)(object)SumStrategyDC.Ins.FastFindFirst(1).Code).CodeInfo.Code);
             // The order screens' quantity type 27: which asset the product's change is of.
             Assert.Equal(1, ProductAssetChangeDC.Ins.FastFindFirst(1).ProductChangeItem);
         }

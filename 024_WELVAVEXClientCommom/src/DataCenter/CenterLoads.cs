@@ -4,6 +4,7 @@ using System.Linq;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Exceptions;
 using WELVAVEX.Client.Commom.LogHelper;
+using WELVAVEX.Client.Commom.ResourceHelper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Request;
@@ -18,7 +19,10 @@ namespace WELVAVEX.Client.DataCenter
     /// the futures desk's orders of the day (tdfutuL.4.101) as order rows and as order grid rows,
     /// its commands (tdfutuL.3.101) and trades (tdfutuL.5.122), each with its loader for the
     /// screens' Query; the products' adjusted assets (ProductAssetChangeDC, pubL.2.31) and the
-    /// asset accounts' trading fees (TradingFeeDC, pubL.2.32).
+    /// asset accounts' trading fees (TradingFeeDC, pubL.2.32); the stock positions by account
+    /// (PosiDC.StockPosi, tdsecuL.2.1, as the securities desk's) and their sums per product
+    /// (ProductPosiDC), with a loader for the screens' QueryData/Refresh; the strategy summaries,
+    /// one a strategy batch (SumStrategyDC, from the strategies of tdsecuL.11.101).
     /// </summary>
     internal static class CenterLoads
     {
@@ -36,9 +40,101 @@ namespace WELVAVEX.Client.DataCenter
             Load<FutuCommandInfoModel>(new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), rows => futu.ReceiveFutuCommandInfos(rows.Select(WithNames).ToList()));
             Load<TradingRecordLoads.StrikeRow>(new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), rows => futu.UpdateTraderInfos(rows.Select(ToTraderInfo).ToList()));
 
+            StockPosiDC stockPosi = PosiDC.Ins.StockPosi;
+            stockPosi.Loader = () =>
+            {
+                List<StockPosiData> read = Rows<StockPositionInfoModel, StockPosiData>(new ReqFunctdsecuL_2_1DTO(DcService.Ins.CommonDTO), ToStockPosi);
+                if (read != null)
+                {
+                    read = read.Where(p => p != null).ToList();
+                    ProductPosiDC.Ins.Replace(SumPerProduct(read));
+                }
+                return read;
+            };
+            ProductPosiDC.Ins.Loader = () => SumPerProduct(stockPosi.AllData());
+            Load<StockPositionInfoModel>(new ReqFunctdsecuL_2_1DTO(DcService.Ins.CommonDTO), rows =>
+            {
+                List<StockPosiData> positions = rows.Select(ToStockPosi).Where(p => p != null).ToList();
+                stockPosi.Replace(positions);
+                ProductPosiDC.Ins.Replace(SumPerProduct(positions));
+            });
+
+            SumStrategyDC.Ins.Loader = () =>
+            {
+                List<StrategyData> strategies = Rows<TradingRecordLoads.StrategyRow, StrategyData>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), r => r.ToStrategy());
+                return strategies == null ? null : SumPerBatch(strategies);
+            };
+            Load<TradingRecordLoads.StrategyRow>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), rows => SumStrategyDC.Ins.Replace(SumPerBatch(rows.Select(r => r.ToStrategy()).ToList())));
+
             ProductAssetChangeDC.Ins.Loader = () => Rows<ProductAssetChangeDC.Row, ProductAssetChangeData>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), r => r.ToData());
             Load<ProductAssetChangeDC.Row>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), rows => ProductAssetChangeDC.Ins.Replace(rows.Select(r => r.ToData()).ToList()));
             Load<FeeRow>(new ReqFuncpubL_2_32DTO(DcService.Ins.CommonDTO), rows => TradingFeeDC.Ins.Replace(rows.Select(r => r.ToFee()).ToList()));
+        }
+
+        /// <summary>A stock position of a kept account (null for a row without one).</summary>
+        private static StockPosiData ToStockPosi(StockPositionInfoModel p)
+        {
+            AccountData account = TradingRecordLoads.AccountOf(p.Product_No, p.AssetAccoNo, p.Exch_group_No);
+            if (account == null)
+            {
+                return null;
+            }
+            return new StockPosiData
+            {
+                Account = account,
+                codeNo = p.StockCodeNo,
+                Code = CodeDC.Ins.FastFindFirst(p.StockCodeNo) ?? CodeDC.Ins.FastFindFirst(p.Exchange_no, p.Stock_code),
+                ExchangeNo = p.Exchange_no,
+                ExchNo = p.Exchange_no,
+                StockCode = p.Stock_code,
+                InvestType = p.Invest_type,
+                CurQty = p.CurrentQty,
+                HoldQty = p.CurrentQty,
+                BeginQty = p.Begin_qty,
+                BeginHoldQty = p.Begin_qty,
+                OrderAvailableQty = p.Order_available_qty,
+                CommAvailableQty = p.Command_available_qty,
+                CostAmt = (double)p.Current_cost_amt,
+                IsShow = true,
+            };
+        }
+
+        /// <summary>The positions summed per product, code and invest type (the account is the first position's).</summary>
+        private static List<ProductPosiData> SumPerProduct(IEnumerable<StockPosiData> positions)
+        {
+            return positions.GroupBy(p => new { p.PdNo, p.codeNo, p.InvestType }).Select(g => new ProductPosiData
+            {
+                Account = g.First().Account,
+                ProductNo = g.Key.PdNo,
+                codeNo = g.Key.codeNo,
+                InvestType = g.Key.InvestType,
+                Code = g.First().Code,
+                ExchNo = g.First().ExchangeNo,
+                BeginQty = g.Sum(p => p.BeginQty),
+                CurQty = g.Sum(p => p.CurQty),
+                HoldQty = g.Sum(p => p.HoldQty),
+                OrderAvailableQty = g.Sum(p => p.OrderAvailableQty),
+                CommAvailableQty = g.Sum(p => p.CommAvailableQty),
+                CommBeginAvailableQty = g.Sum(p => p.CommBeginAvailableQty),
+                IsShow = true,
+            }).ToList();
+        }
+
+        /// <summary>A strategy batch's summary: the batch's first strategy's operator, command, code, direction, way and status.</summary>
+        private static List<SumStrategyData> SumPerBatch(IEnumerable<StrategyData> strategies)
+        {
+            return strategies.GroupBy(s => s.StrategyBatchNo).Select(g => g.First()).Select(s => new SumStrategyData
+            {
+                StrategyBatchNo = s.StrategyBatchNo,
+                OperatorNo = s.OperatorNo,
+                CommBatchNo = s.CommBatchNo,
+                OrderBatchNo = s.OrderBatchNo,
+                Code = s.Code,
+                StrategyDir = s.StrategyDir,
+                StrategyOperWay = s.StrategyOperWay,
+                StrategyStatus = s.StrategyStatus,
+                StrategyDate = s.StrategyDate,
+            }).ToList();
         }
 
         /// <summary>A row of pubL.2.32: an asset account's fee of a code.</summary>
