@@ -99,7 +99,7 @@ namespace TelreVik.Tests
                 var split = new SplitLevelsOrderParamViewModel();
 
                 split.SetStockCode(new CodeInfo { CodeNo = 700002, ExchangeNo = 1, StockCode = "700002" });
-                split.SplitPriceType = new OrderPriceTypeInfo("买十档", 1) { Price_type = 1 };
+                split.SplitPriceTypeInit();
 
                 Assert.Equal(2, split.PriceDecimal);
                 Assert.Equal(0.01, split.StepPrice, 9);
