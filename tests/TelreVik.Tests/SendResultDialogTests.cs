@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using LDsdkDefineEx;
+using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Helper;
 using WELVAVEX.Client.MessageManager;
 using WELVAVEX.Client.TradingInfo;
 using Xunit;
@@ -9,9 +14,11 @@ namespace TelreVik.Tests
 {
     /// <summary>
     /// The core's send dialogs: the feedback of a send (NewStockOrderHintViewModel, as the order
-    /// screens fill it with after_confirm on) and the confirmation before it (OrderConfirmViewModel).
+    /// screens fill it with after_confirm on), the confirmation before it (OrderConfirmViewModel),
+    /// and the order grids' cancel feedback (LDStockCancelHintViewModel) against the stand-in.
     /// </summary>
-    public class SendResultDialogTests
+    [Collection("Site configuration")]
+    public class SendResultDialogTests : SiteServerTest
     {
         [Fact]
         public void OrderFeedback_HandsTheRowsToTheSend_ThenCountsEachReplyOnTheGivenCounts_AndKeepsTheRefusal()
@@ -62,6 +69,40 @@ namespace TelreVik.Tests
             var cancel = new OrderConfirmViewModel(false);
             cancel.CancelCommand.Execute();
             Assert.Equal(false, cancel.DialogResult);
+        }
+    
+        [Fact]
+        public void GridCancelFeedback_CancelsEachOrder_CountsTakenAndRefused_AndKeepsTheServersMessage()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            var live = new OrderInfo
+            {
+                Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1,
+                VolumeTotalOriginal = 400, LimitPrice = 10.2, PriceType = 1, Batch_no = 7,
+                Command_id = 900001, Command_Batch_no = 1, comm_operator = 8001, Order_oper_way = "81",
+            };
+            bool? sent = null;
+            live.DoOrder((ok, row) => sent = ok);
+            Assert.True(SpinWait.SpinUntil(() => sent != null, 10000));
+            Assert.True(sent.Value, live.OrderMsg);
+            var unknown = new OrderInfo { OrderId = 777777, StockCode = "600000", Exchange_no = 1 };
+            var hint = new LDStockCancelHintViewModel { IsStock = true };
+
+            // As BaseOrderViewModel's cancel: the dialog starts at no counts and cancels the rows.
+            hint.ShowOrderInfoRsps(new List<OrderInfo> { live, unknown }, 0, 0);
+
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 2, 10000));
+            Assert.Equal(1, hint.SuccessCount);
+            Assert.Equal(1, hint.FailCount);
+            Assert.Equal("撤单请求发送成功", live.OrderMsg);
+            Assert.Contains("记录不存在", unknown.OrderMsg);
         }
     }
 }
