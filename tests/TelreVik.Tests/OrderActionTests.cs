@@ -1,10 +1,16 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.CommunicationCenter;
+using WELVAVEX.Client.DataCenter.DB;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.TradingInfo;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -13,7 +19,8 @@ namespace TelreVik.Tests
     /// The order and strategy rows' own actions against the trading-server stand-in: a command
     /// execution sum's order row sent (OrderInfo.DoOrder) and cancelled by an order grid's cancel
     /// button (OrderInfo.DoCancel); a cancel the server refuses; a switch screen's strategy sent and
-    /// cancelled (StrategyInfo.DoOrder, DoCancel).
+    /// cancelled (StrategyInfo.DoOrder, DoCancel); the single order screen's split orders
+    /// (SplitOrderDataCenter.AddSplitOrderInfo).
     /// </summary>
     [Collection("Site configuration")]
     public class OrderActionTests : SiteServerTest
@@ -103,6 +110,30 @@ namespace TelreVik.Tests
             Assert.True(Await(strategy.DoCancel).Item1, strategy.OrderMsg);
             StrategyDC.Ins.Refresh();
             Assert.Null(StrategyDC.Ins.FastFindFirst(strategy.StrategyId));
+        }
+
+        [Fact]
+        public void SplitOrder_SendsEachOrderWithItsTag_AndTheLoadShowsThem()
+        {
+            SignInAndLoad();
+            // As the single order screen hands over a split of 500 into 300 and 200.
+            var split = new SplitOrderModel
+            {
+                IntervalTimeMin = 0, IntervalTimeMax = 20, order_oper_way = "11",
+                SendOrderList = new List<OrderInfoRsp>
+                {
+                    new OrderInfoRsp { Product_No = 1, Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 2, VolumeTotalOriginal = 300, LimitPrice = 10.1, PriceType = 1, Batch_no = 9, Str_Temp = "1" },
+                    new OrderInfoRsp { Product_No = 1, Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 2, VolumeTotalOriginal = 200, LimitPrice = 10.1, PriceType = 1, Batch_no = 9, Str_Temp = "2" },
+                },
+            };
+            var replies = new ConcurrentQueue<string>();
+
+            SplitOrderDataCenter.GetInstance().AddSplitOrderInfo(split, (req, reply) => replies.Enqueue(req.IsSuccess + " " + req.StrTag), null);
+
+            Assert.True(SpinWait.SpinUntil(() => replies.Count == 2, 10000));
+            Assert.Equal(new[] { "True 1", "True 2" }, replies.ToArray());
+            OrderDC.Secu.Refresh();
+            Assert.Equal(new[] { 200d, 300d }, OrderDC.Secu.FindAll(o => o.BatchNo == 9).Select(o => Convert.ToDouble((object)o.OrderQty)).OrderBy(q => q).ToArray());
         }
     }
 }
