@@ -107,7 +107,15 @@ namespace WELVAVEX.Client.DataCenter
                 risk.RiskDetailMsg = string.Join(";", (risk.bRiskStatus ? risk.RiskList : forbidden).Select(r => r.remark_info ?? r.compli_rules_remark));
             }
         }
-        public void CalcRiskBeforeRisk(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int batchno, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> arg2) { }
+        /// <summary>
+        /// The switch screen's trial before its strategies: each row is checked, and the callback
+        /// gets the rows that passed (their Context is the order).
+        /// </summary>
+        public void CalcRiskBeforeRisk(ref global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel> riskCalcModels, int batchno, global::System.Action<global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.RiskCalcModel>> arg2)
+        {
+            CalcRisk(riskCalcModels);
+            arg2?.Invoke((riskCalcModels ?? new List<RiskCalcModel>()).Where(r => r.bRiskStatus).ToList());
+        }
         /// <summary>
         /// Issues the command screens' securities commands (tdsecuL.3.1), after the confirmation
         /// the screen's settings ask for ("befor_confirm"; none when they come from the risk
@@ -287,7 +295,25 @@ namespace WELVAVEX.Client.DataCenter
                 Send(opr, dto, order);
             }
         }
-        public global::WELVAVEX.Client.TradingInfo.RiskCalcModel GetRiskInfo(global::WELVAVEX.Client.DataCenter.OrderInfo item) { return default; }
+        /// <summary>An order's row for the risk trial: its account, code, direction, quantity and price, with the order as Context.</summary>
+        public global::WELVAVEX.Client.TradingInfo.RiskCalcModel GetRiskInfo(global::WELVAVEX.Client.DataCenter.OrderInfo item)
+        {
+            return new RiskCalcModel
+            {
+                Context = item,
+                Product_No = item.Product_No,
+                Exch_group_No = item.Exch_group_No,
+                AssetAccoNo = item.Asset_account_No,
+                Exchange_no = item.Exchange_no,
+                StockCode = item.StockCode,
+                StockName = item.StockName,
+                Direction = item.Direction,
+                PriceType = item.PriceType,
+                OrderQty = item.VolumeTotalOriginal,
+                LimitPrice = item.LimitPrice,
+                OrderAmt = item.VolumeTotalOriginal * item.LimitPrice,
+            };
+        }
         /// <summary>
         /// Sends the securities orders (tdsecuL.4.138), after the confirmation the screen's
         /// settings ask for ("befor_confirm"; none when they come from the risk trial, which the
