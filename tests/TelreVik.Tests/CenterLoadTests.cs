@@ -17,8 +17,9 @@ namespace TelreVik.Tests
     /// The centers loaded beside the trading records after sign-in (the code table, the futures
     /// desk's orders, commands and trades, the stock positions by account and per product, the
     /// strategy summaries, the products' adjusted assets, the trading fees) answer the look-ups of
-    /// their screens; the bond screen's account row shows the loaded adjusted asset, and the
-    /// reverse repo screen's most units fit an amount with the loaded fee.
+    /// their screens; the futures order sums add up a batch with an order sent since; the bond
+    /// screen's account row shows the loaded adjusted asset, and the reverse repo screen's most
+    /// units fit an amount with the loaded fee.
     /// </summary>
     [Collection("Site configuration")]
     public class CenterLoadTests : SiteServerTest
@@ -72,6 +73,33 @@ namespace TelreVik.Tests
             Assert.Equal("600000", ((CodeData)(object)SumStrategyDC.Ins.FastFindFirst(1).Code).CodeInfo.Code);
             // The order screens' quantity type 27: which asset the product's change is of.
             Assert.Equal(1, ProductAssetChangeDC.Ins.FastFindFirst(1).ProductChangeItem);
+        }
+
+        [Fact]
+        public void FutuOrderSumQuery_AddsUpTheBatchWithAnOrderSentSince()
+        {
+            SignInAndLoad();
+            FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
+            Assert.True(SpinWait.SpinUntil(() => futu.GetFutuOrderSumInfo().Any(s => s.order_batch_no == 1 && s.contrc_code == "IF2412")
+                && futu.GetFutuCommandSumInfo().Any(s => s.comm_batch_no == 1), 10000));
+            Assert.Equal(2d, futu.GetFutuCommandSumInfo().Single(s => s.comm_batch_no == 1).comm_qty);
+
+            // A futures order of the same batch, sent as the futures order screens send it, then
+            // the order sum screen's query.
+            Operator op = OperatorManager.Instance.GetOperatorInfo();
+            var req = new WELVAVEX.Client.Contract.ReqFunctdfutuL_4_11DTO(op.CommonDTO)
+            {
+                asset_acco_no = 11, exch_group_no = 101, exch_no = 5, contrc_code = "IF2412", order_batch_no = 1, order_dir = 1, order_oper_way = "1", order_price = 3900, order_qty = 2,
+            };
+            string err = "";
+            LDsdkDefineEx.LDFastMessageAdapter reply = null;
+            Assert.True(op.TradeLogic.SyncSend(req, ref err, ref reply), err);
+            reply.FreeMsg();
+            futu.QueryFutuOrderSumInfo();
+
+            var sum = futu.GetFutuOrderSumInfo().Single(s => s.order_batch_no == 1 && s.contrc_code == "IF2412");
+            Assert.Equal(3d, sum.order_qty);
+            Assert.Equal("稳健一号", sum.Product_Name);
         }
 
         [Fact]

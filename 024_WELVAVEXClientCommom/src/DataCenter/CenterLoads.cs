@@ -10,6 +10,8 @@ using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Request;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.MessageManager;
+using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.ClientPlugin;
 
 namespace WELVAVEX.Client.DataCenter
@@ -17,8 +19,9 @@ namespace WELVAVEX.Client.DataCenter
     /// <summary>
     /// The centers loaded after sign-in beside the trading records (TraderDataCenterManager.Init):
     /// the futures desk's orders of the day (tdfutuL.4.101) as order rows and as order grid rows,
-    /// its commands (tdfutuL.3.101) and trades (tdfutuL.5.122), each with its loader for the
-    /// screens' Query; the products' adjusted assets (ProductAssetChangeDC, pubL.2.31) and the
+    /// its commands (tdfutuL.3.101) and trades (tdfutuL.5.122), and the sums of its commands and
+    /// orders (one a batch, account, contract, direction and hedge type), each with its loader
+    /// for the screens' Query; the products' adjusted assets (ProductAssetChangeDC, pubL.2.31) and the
     /// asset accounts' trading fees (TradingFeeDC, pubL.2.32); the stock positions by account
     /// (PosiDC.StockPosi, tdsecuL.2.1, as the securities desk's) and their sums per product
     /// (ProductPosiDC), with a loader for the screens' QueryData/Refresh; the strategy summaries,
@@ -32,12 +35,28 @@ namespace WELVAVEX.Client.DataCenter
             futu.OrderLoader = () => Rows<TradingRecordLoads.OrderRow, OrderInfo>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), ToOrderInfo);
             futu.OrderModelLoader = () => Rows<TradingRecordLoads.OrderRow, OrderInfoModel>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), ToOrderInfoModel);
             futu.CommandLoader = () => Rows<FutuCommandInfoModel, FutuCommandInfoModel>(new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), WithNames);
+            futu.CommandSumLoader = () =>
+            {
+                List<FutuCommandInfoModel> commands = futu.CommandLoader();
+                return commands == null ? null : SumCommands(commands);
+            };
+            futu.OrderSumLoader = () =>
+            {
+                List<TradingRecordLoads.OrderRow> orders = DcService.Ins.QueryNow<TradingRecordLoads.OrderRow>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO));
+                return orders == null ? null : SumOrders(orders);
+            };
             Load<TradingRecordLoads.OrderRow>(new ReqFunctdfutuL_4_101DTO(DcService.Ins.CommonDTO), rows =>
             {
                 futu.ReceiveOrderInfos(rows.Select(ToOrderInfo).ToList());
                 futu.ReceiveOrderInfoModels(rows.Select(ToOrderInfoModel).ToList());
+                futu.ReceiveFutuOrderSumInfos(SumOrders(rows));
             });
-            Load<FutuCommandInfoModel>(new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), rows => futu.ReceiveFutuCommandInfos(rows.Select(WithNames).ToList()));
+            Load<FutuCommandInfoModel>(new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), rows =>
+            {
+                List<FutuCommandInfoModel> commands = rows.Select(WithNames).ToList();
+                futu.ReceiveFutuCommandInfos(commands);
+                futu.ReceiveFutuCommandSumInfos(SumCommands(commands));
+            });
             Load<TradingRecordLoads.StrikeRow>(new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), rows => futu.UpdateTraderInfos(rows.Select(ToTraderInfo).ToList()));
 
             StockPosiDC stockPosi = PosiDC.Ins.StockPosi;
@@ -224,6 +243,84 @@ namespace WELVAVEX.Client.DataCenter
             c.Asset_account_name = AccountDC.Ins.GetAssetName(c.asset_acco_no);
             c.Exch_group_name = AccountDC.Ins.GetExchGroupName(c.exch_group_no);
             return c;
+        }
+
+        /// <summary>
+        /// The futures commands summed per batch, way of operation, account, contract, direction
+        /// and hedge type: quantities and traded amounts added up, the rest the first command's.
+        /// </summary>
+        private static List<FutuCommandSumInfoModel> SumCommands(IEnumerable<FutuCommandInfoModel> commands)
+        {
+            return commands.GroupBy(c => new { c.comm_batch_no, c.comm_oper_way, c.pd_no, c.exch_group_no, c.asset_acco_no, c.contrc_code, c.comm_dir, c.hedge_type }).Select(g =>
+            {
+                FutuCommandInfoModel c = g.First();
+                int codeNo;
+                int.TryParse(Convert.ToString((object)c.contrc_code_no), out codeNo);
+                return new FutuCommandSumInfoModel
+                {
+                    comm_batch_no = c.comm_batch_no,
+                    comm_oper_way = c.comm_oper_way,
+                    pd_no = c.pd_no,
+                    Product_Name = c.Product_Name,
+                    exch_group_no = c.exch_group_no,
+                    Exch_group_name = c.Exch_group_name,
+                    asset_acco_no = c.asset_acco_no,
+                    Asset_account_name = c.Asset_account_name,
+                    contrc_code = c.contrc_code,
+                    contrc_code_no = codeNo,
+                    contrc_dir = c.contrc_dir,
+                    comm_dir = c.comm_dir,
+                    hedge_type = c.hedge_type,
+                    comm_opor = c.comm_opor,
+                    comm_executor = c.comm_executor,
+                    Command_operator_name = c.Command_operator_name,
+                    Command_executor_name = c.Command_executor_name,
+                    comm_date = c.comm_date,
+                    comm_time = c.comm_time,
+                    comm_end_date = c.comm_end_date,
+                    comm_end_time = c.comm_end_time,
+                    comm_sum_status = c.comm_status,
+                    comm_sum_approve_status = c.comm_appr_status,
+                    strike_status = c.strike_status,
+                    comm_qty = g.Sum(x => x.comm_qty),
+                    order_qty = g.Sum(x => x.order_qty),
+                    strike_qty = g.Sum(x => x.strike_qty),
+                    strike_amt = g.Sum(x => x.strike_amt),
+                    comm_cancel_qty = g.Sum(x => x.comm_cancel_qty),
+                };
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The futures orders summed per batch, way of operation, account, contract and direction:
+        /// quantities and traded amounts added up, the rest the first order's.
+        /// </summary>
+        private static List<FutuOrderSumInfoModel> SumOrders(IEnumerable<TradingRecordLoads.OrderRow> orders)
+        {
+            return orders.Select(r => r.ToOrder()).GroupBy(o => new { o.BatchNo, o.OrderOperWay, o.ProductNo, o.ExchGroupNo, o.AssetAccoNo, o.StockCode, o.OrderDir }).Select(g =>
+            {
+                OrderData o = g.First();
+                return new FutuOrderSumInfoModel
+                {
+                    order_batch_no = o.BatchNo,
+                    order_oper_way = o.OrderOperWay,
+                    opor_no = o.OperatorNo,
+                    pd_no = o.ProductNo,
+                    Product_Name = AccountDC.Ins.GetProductName(o.ProductNo),
+                    exch_group_no = o.ExchGroupNo,
+                    Exch_group_name = AccountDC.Ins.GetExchGroupName(o.ExchGroupNo),
+                    asset_acco_no = o.AssetAccoNo,
+                    Asset_account_name = AccountDC.Ins.GetAssetName(o.AssetAccoNo),
+                    contrc_code = o.StockCode,
+                    order_dir = Convert.ToInt32((object)o.OrderDir ?? 0),
+                    contrc_dir = Convert.ToInt32((object)o.ContrcDir ?? 0),
+                    order_sum_status = o.Status,
+                    order_qty = g.Sum(x => Convert.ToDouble((object)x.OrderQty ?? 0.0)),
+                    strike_qty = g.Sum(x => Convert.ToDouble((object)x.ExecutionQty ?? 0.0)),
+                    strike_amt = g.Sum(x => Convert.ToDouble((object)x.ExecutionAmt ?? 0.0)),
+                    wtdraw_qty = g.Sum(x => Convert.ToDouble((object)x.CancelQty ?? 0.0)),
+                };
+            }).ToList();
         }
 
         /// <summary>A futures trade row from a trade record of tdfutuL.5.122.</summary>
