@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.Commom.Templete
 {
     public partial class QtyType_EnumInt
     {
-        public static int QtyType_Amount { get; set; }
-        public static int QtyType_Volume { get; set; }
+        // The order inputs' quantity types (ORDERQTYTYPE): 1 absolute quantity, 2 absolute amount.
+        public static int QtyType_Amount { get; set; } = 2;
+        public static int QtyType_Volume { get; set; } = 1;
     }
 }
