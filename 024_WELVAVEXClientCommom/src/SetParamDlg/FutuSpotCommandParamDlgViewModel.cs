@@ -1,10 +1,16 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.SetParamDlg
 {
-    public partial class FutuSpotCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the futures and spot hedging command screen (section
+    /// FuturesSpotCommand): OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class FutuSpotCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public FutuSpotCommandParamDlgViewModel()
+            : base(ConfigType.FuturesSpotCommand)
+        {
+        }
     }
 }

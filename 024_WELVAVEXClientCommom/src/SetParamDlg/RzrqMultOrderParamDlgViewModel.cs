@@ -1,10 +1,16 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.SetParamDlg
 {
-    public partial class RzrqMultOrderParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the multi-account margin order screen (section RzrqOrderView): OK
+    /// saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class RzrqMultOrderParamDlgViewModel : TraderParamDlgViewModel
     {
+        public RzrqMultOrderParamDlgViewModel()
+            : base(ConfigType.RzrqOrderView)
+        {
+        }
     }
 }

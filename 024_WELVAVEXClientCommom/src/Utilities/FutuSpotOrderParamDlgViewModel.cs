@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.Utilities
 {
-    public partial class FutuSpotOrderParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the futures and spot hedging order screen (section FutuSpotHedging):
+    /// OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class FutuSpotOrderParamDlgViewModel : TraderParamDlgViewModel
     {
+        public FutuSpotOrderParamDlgViewModel()
+            : base(ConfigType.FutuSpotHedging)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.ClientPlugin.Core
 {
-    public partial class IncomeSwapCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the income swap command screen (section IncomeSwapCommandInputView):
+    /// OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class IncomeSwapCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public IncomeSwapCommandParamDlgViewModel()
+            : base(ConfigType.IncomeSwapCommandInputView)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.Commom.BizException
 {
-    public partial class FutuMultOrderParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the multi-account futures order screen (section MultiFSetInfo): OK
+    /// saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class FutuMultOrderParamDlgViewModel : TraderParamDlgViewModel
     {
+        public FutuMultOrderParamDlgViewModel()
+            : base(ConfigType.MultiFSetInfo)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.Contract.Interface
 {
-    public partial class HighNavOrderParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the high-NAV order screen (section HighNavOrderInputViewConfig): OK
+    /// saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class HighNavOrderParamDlgViewModel : TraderParamDlgViewModel
     {
+        public HighNavOrderParamDlgViewModel()
+            : base(ConfigType.HighNavOrderInputViewConfig)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.Contract.NewResponse
 {
-    public partial class FutuInvestCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the futures command screen (section FutuCommand): OK saves, and the
+    /// screen reloads its settings.
+    /// </summary>
+    public partial class FutuInvestCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public FutuInvestCommandParamDlgViewModel()
+            : base(ConfigType.FutuCommand)
+        {
+        }
     }
 }

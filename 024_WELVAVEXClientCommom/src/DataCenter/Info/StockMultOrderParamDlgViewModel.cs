@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter.Info
 {
-    public partial class StockMultOrderParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the multi-account order screen (section multiOrderInputViewAccF1): OK
+    /// saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class StockMultOrderParamDlgViewModel : TraderParamDlgViewModel
     {
+        public StockMultOrderParamDlgViewModel()
+            : base(ConfigType.multiOrderInputViewAccF1)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter.Manager
 {
-    public partial class CentralizedCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the centralized command screen (section Centralized): OK saves, and
+    /// the screen reloads its settings.
+    /// </summary>
+    public partial class CentralizedCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public CentralizedCommandParamDlgViewModel()
+            : base(ConfigType.Centralized)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.TradandQuery.ViewModel
 {
-    public partial class RzrqMultCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the multi-account margin command screen (section Rzrq): OK saves, and
+    /// the screen reloads its settings.
+    /// </summary>
+    public partial class RzrqMultCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public RzrqMultCommandParamDlgViewModel()
+            : base(ConfigType.Rzrq)
+        {
+        }
     }
 }

@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter.Data.Key
 {
-    public partial class MultiHKLGCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the Hong Kong connect multi-code command screen (section
+    /// StockMultHKLGCommandParamSet): OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class MultiHKLGCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public MultiHKLGCommandParamDlgViewModel()
+            : base(ConfigType.StockMultHKLGCommandParamSet)
+        {
+        }
     }
 }
