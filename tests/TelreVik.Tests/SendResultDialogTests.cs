@@ -15,11 +15,24 @@ namespace TelreVik.Tests
     /// <summary>
     /// The core's send dialogs: the feedback of a send (NewStockOrderHintViewModel, as the order
     /// screens fill it with after_confirm on), the confirmation before it (OrderConfirmViewModel),
-    /// and the order grids' cancel feedback (LDStockCancelHintViewModel) against the stand-in.
+    /// the order grids' cancel feedback (LDStockCancelHintViewModel) and the pre-order confirmation
+    /// and feedback (PreOrderConfirmDlgViewModel, PreOrderHintViewModel) against the stand-in.
     /// </summary>
     [Collection("Site configuration")]
     public class SendResultDialogTests : SiteServerTest
     {
+        private void SignIn()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+        }
+
         [Fact]
         public void OrderFeedback_HandsTheRowsToTheSend_ThenCountsEachReplyOnTheGivenCounts_AndKeepsTheRefusal()
         {
@@ -74,14 +87,7 @@ namespace TelreVik.Tests
         [Fact]
         public void GridCancelFeedback_CancelsEachOrder_CountsTakenAndRefused_AndKeepsTheServersMessage()
         {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            SignIn();
             var live = new OrderInfo
             {
                 Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1,
@@ -103,6 +109,48 @@ namespace TelreVik.Tests
             Assert.Equal(1, hint.FailCount);
             Assert.Equal("撤单请求发送成功", live.OrderMsg);
             Assert.Contains("记录不存在", unknown.OrderMsg);
+        }
+    
+        [Fact]
+        public void PreOrder_OkBuildsARequestPerRow_TheFeedbackSendsThemAndCountsTheReplies()
+        {
+            SignIn();
+            // As SingleOrderViewModel's pre-order: the rows, confirmed, then sent from the feedback.
+            var rows = new List<PreOrderInfo>
+            {
+                new PreOrderInfo
+                {
+                    SendId = 3, pd_no = 1, asset_acco_no = 11, exch_group_no = 101, exch_no = 1, StockCode = "600000",
+                    OrderDirection = 1, price_type = 1, OrderPrice = 10.12345, OrderVolume = 500, pre_batch_no = 9, order_oper_way = "2011",
+                },
+            };
+            var confirm = new PreOrderConfirmDlgViewModel();
+            confirm.LoaderPreOrderInfos(rows, null, 10.1, true, false, false, null);
+
+            confirm.ConfirmCommand.Execute();
+
+            Assert.Equal(true, confirm.DialogResult);
+            var requests = (List<ReqFunctdsecuL_4_42DTO>)(object)confirm.PreOrderList;
+            ReqFunctdsecuL_4_42DTO request = Assert.Single(requests);
+            Assert.Equal("3", request.StrTag);
+            Assert.Equal("600000", request.stock_code);
+            Assert.Equal(10.1235, request.order_price);
+            Assert.Equal(500, request.order_qty);
+
+            var hint = new PreOrderHintViewModel();
+            hint.OnSendOrderInfo += list =>
+            {
+                foreach (ReqFunctdsecuL_4_42DTO req in list)
+                {
+                    string err;
+                    Assert.True(OperatorManager.Instance.GetOperatorInfo().TradeLogic.AsyncSend(req, out err, hint.Instance_OnReceviedCallBack), err);
+                }
+            };
+            hint.ShowOrderInfoRsps(rows, requests);
+
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 1, 10000));
+            Assert.Equal(1, hint.SuccessCount);
+            Assert.Equal("条件单下达成功", rows[0].OrderMsg);
         }
     }
 }

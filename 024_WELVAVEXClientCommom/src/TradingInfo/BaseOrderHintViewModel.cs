@@ -48,12 +48,20 @@ namespace WELVAVEX.Client.TradingInfo
 
         public DelegateCommand ConfirmCommand
         {
-            get { return new DelegateCommand(() => this.Close(true)); }
+            get { return new DelegateCommand(this.DoConfirm); }
         }
 
         public DelegateCommand CancelCommand
         {
             get { return new DelegateCommand(() => this.Close(false)); }
+        }
+
+        /// <summary>
+        /// OK: closes the dialog with true (a dialog that builds its requests first overrides it).
+        /// </summary>
+        protected virtual void DoConfirm()
+        {
+            this.Close(true);
         }
 
         /// <summary>

@@ -1,10 +1,10 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.ClientPlugin.MessageILog
 {
-    public partial class PosiPreOrderConfirmDlgView
+    /// <summary>
+    /// The positions grid's one-click pre-order confirmation: the securities pre-order
+    /// confirmation window.
+    /// </summary>
+    public partial class PosiPreOrderConfirmDlgView : global::WELVAVEX.Client.MessageManager.PreOrderConfirmDlgView
     {
     }
 }

@@ -1,12 +1,10 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.ClientPlugin.MessageILog
 {
-    public partial class PosiPreOrderConfirmDlgViewModel
+    /// <summary>
+    /// The positions grid's one-click pre-order confirmation: the securities pre-order
+    /// confirmation (LoaderPreOrderInfos; OK builds PreOrderList and answers true).
+    /// </summary>
+    public partial class PosiPreOrderConfirmDlgViewModel : global::WELVAVEX.Client.MessageManager.PreOrderConfirmDlgViewModel
     {
-        public dynamic PreOrderList { get; set; }
-        public void LoaderPreOrderInfos(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.PreOrderInfo> list, global::WELVAVEX.Client.DataCenter.SetupTemplateModel setupTemplate, double lastPrice, bool arg3, bool isOTC, bool isBond) { }
     }
 }
