@@ -161,7 +161,12 @@ namespace WELVAVEX.Client.DataCenter
         public double VolumeTraded { get; set; }
         public double SingleParticipationRate { get; set; }
         public void ComputeStrikePrice() { }
-        public void DoDocOrder() { }
+
+        /// <summary>The document-command screen's send of this order (as DoOrder).</summary>
+        public void DoDocOrder()
+        {
+            DoOrder(null);
+        }
         public string RiskRuleAction { get; set; }
         public string CompliRulesRemark { get; set; }
         public bool HasError { get; set; }

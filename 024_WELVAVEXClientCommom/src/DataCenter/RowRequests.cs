@@ -23,5 +23,19 @@ namespace WELVAVEX.Client.DataCenter
                 replied(dto, null);
             }
         }
+
+        /// <summary>Sends the request and waits; then replied gets it and the reply, if one came.</summary>
+        public static void SendAndWait(ReqBaseDTO dto, Action<ReqBaseDTO, LDFastMessageAdapter> replied)
+        {
+            dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(dto.CommonDTO.function_code);
+            string errorMsg = null;
+            LDFastMessageAdapter reply = null;
+            OperatorManager.Instance.GetOperatorInfo().TradeLogic.SyncSend(dto, ref errorMsg, ref reply);
+            replied(dto, reply);
+            if (reply != null)
+            {
+                reply.FreeMsg();
+            }
+        }
     }
 }

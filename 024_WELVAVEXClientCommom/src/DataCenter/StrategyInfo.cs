@@ -99,8 +99,18 @@ namespace WELVAVEX.Client.DataCenter
         public string TargetStrategyType { get; set; }
         public string TargetStrategyParam { get; set; }
         public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend) { }
-        public void DoDocStrategySync() { }
-        public void DoDocStrategy() { }
+
+        /// <summary>The document-command screen's send of this strategy, waiting for the reply (as DoOrder).</summary>
+        public void DoDocStrategySync()
+        {
+            SendStrategy(null, true);
+        }
+
+        /// <summary>The document-command screen's send of this strategy (as DoOrder).</summary>
+        public void DoDocStrategy()
+        {
+            SendStrategy(null, false);
+        }
 
         /// <summary>Writes the strategy about to be sent to the log.</summary>
         public void AddDoOrderLog()
@@ -114,6 +124,11 @@ namespace WELVAVEX.Client.DataCenter
         /// whether it went and this row.
         /// </summary>
         public void DoOrder(Action<bool, object> afterOrder)
+        {
+            SendStrategy(afterOrder, false);
+        }
+
+        private void SendStrategy(Action<bool, object> afterOrder, bool wait)
         {
             var dto = new global::WELVAVEX.Client.MessageManager.ReqFunctdsecuL_11_11DTO(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
             dto.comm_opor = Convert.ToInt32((object)CommandOperNo);
@@ -132,7 +147,7 @@ namespace WELVAVEX.Client.DataCenter
             dto.strategy_exec_broker = StrategyExecBroker;
             dto.strategy_valid_type = StrategyValidType;
             dto.target_strategy_param = TargetStrategyParam;
-            RowRequests.Send(dto, (req, reply) =>
+            Action<global::WELVAVEX.Client.Contract.ReqBaseDTO, global::LDsdkDefineEx.LDFastMessageAdapter> replied = (req, reply) =>
             {
                 ReturnFlag = req.IsSuccess;
                 if (req.IsSuccess)
@@ -145,7 +160,15 @@ namespace WELVAVEX.Client.DataCenter
                     OrderMsg = "策略下达失败" + req.ErrorInfo;
                 }
                 afterOrder?.Invoke(req.IsSuccess, this);
-            });
+            };
+            if (wait)
+            {
+                RowRequests.SendAndWait(dto, replied);
+            }
+            else
+            {
+                RowRequests.Send(dto, replied);
+            }
         }
 
         /// <summary>
