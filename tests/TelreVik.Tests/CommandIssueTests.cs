@@ -19,7 +19,8 @@ namespace TelreVik.Tests
     /// The command input screens' send path: RiskModel.CommandrConfirm issues the commands to the
     /// trading-server stand-in (tdsecuL.3.1) when the screen's settings ask for no confirmation,
     /// and they come back on the desk's command load; a command the server refuses comes back
-    /// marked, with the server's text, which the message log gets too.
+    /// marked, with the server's text, which the message log gets too. The margin command
+    /// screen's repayments go through the shared order send as repayment orders.
     /// </summary>
     [Collection("Site configuration")]
     public class CommandIssueTests : SiteServerTest
@@ -94,6 +95,35 @@ namespace TelreVik.Tests
             TraderDataCenterManager.Instance.Init();
             Assert.True(SpinWait.SpinUntil(() => CommandDC.Futu.FastFindFirst(command.Command_id) != null, 10000));
             Assert.Equal("IF2412", CommandDC.Futu.FastFindFirst(command.Command_id).StockCode);
+        }
+
+        [Fact]
+        public void SendSecuOrders_TheMarginCommandScreensRepayments_GoAsRepaymentOrders()
+        {
+            // A server that takes repayment orders (tdsecuL.4.130) only.
+            string dir = Path.Combine(Path.GetTempPath(), "hrepay-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "functions.txt"), "pubL.1.1 login 1194 1197\ntdsecuL.4.130 create secu_order 1462\n");
+            File.WriteAllText(Path.Combine(dir, "operators.txt"), "8001 123456\n");
+            TradeServer.Server bare = new TradeServer.Server(dir);
+            bare.Start(0);
+            try
+            {
+                SignIn(bare.Port);
+                var repay = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 6, LimitPrice = 10.5, VolumeTotalOriginal = 100 };
+                var buy = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 5, LimitPrice = 10.5, VolumeTotalOriginal = 100 };
+
+                RiskModel.SendSecuOrders(new List<OrderInfo> { repay, buy }, o => o.Direction == 6);
+
+                Assert.True(SpinWait.SpinUntil(() => repay.OrderId > 0 && buy.HasError, 10000));
+                Assert.False(repay.HasError);
+                Assert.Contains("tdsecuL.4.138", buy.OrderMsg);
+            }
+            finally
+            {
+                bare.Stop();
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
