@@ -67,6 +67,7 @@ namespace TelreVik
             this.SourceInitialized += LoginView_SourceInitialized;
             combox.KeyDown += new KeyEventHandler(cbAccount_KeyDown);
             pwd.KeyDown += new KeyEventHandler(edPwd_KeyDown);
+            pwd.PasswordChanged += (s, e) => viewModel.PassWord = pwd.Password;
             checkcode.KeyDown += new KeyEventHandler(edCheckCode_KeyDown);
 
             this.Loaded += LoginView_Loaded;
