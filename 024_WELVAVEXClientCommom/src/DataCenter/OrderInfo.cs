@@ -162,15 +162,53 @@ namespace WELVAVEX.Client.DataCenter
         public double SingleParticipationRate { get; set; }
         public void ComputeStrikePrice() { }
 
-        /// <summary>The document-command screen's send of this order (as DoOrder).</summary>
+        /// <summary>
+        /// The document-command screen's send of this order (as DoOrder); once it is answered, the
+        /// document command it came from gets its number (DoUpdateDocCommand).
+        /// </summary>
         public void DoDocOrder()
         {
-            DoOrder(null);
+            DoOrder((ok, row) => DoUpdateDocCommand());
         }
         public string RiskRuleAction { get; set; }
         public string CompliRulesRemark { get; set; }
         public bool HasError { get; set; }
-        public void DoUpdateDocCommand() { }
+
+        /// <summary>
+        /// Writes this order's outcome to the document command it came from (DocCommandId,
+        /// tdsecuL.3.86): its command, order number and batch, the risk trial's action and remark,
+        /// and its message; what this row doesn't carry stays as the document command has it.
+        /// </summary>
+        public void DoUpdateDocCommand()
+        {
+            global::WELVAVEX.Client.DataCenter.DC.DocumentCommandDC.SendUpdate(DocCommandId, req =>
+            {
+                if (Command_id != 0)
+                {
+                    req.comm_id = Command_id;
+                }
+                if (OrderId != 0)
+                {
+                    req.order_id = OrderId;
+                }
+                if (Batch_no != 0)
+                {
+                    req.order_batch_no = Batch_no;
+                }
+                if (!string.IsNullOrEmpty(RiskRuleAction))
+                {
+                    req.risk_rule_action = RiskRuleAction;
+                }
+                if (!string.IsNullOrEmpty(CompliRulesRemark))
+                {
+                    req.remark_info = CompliRulesRemark;
+                }
+                if (!string.IsNullOrEmpty(OrderMsg))
+                {
+                    req.rsp_info = OrderMsg;
+                }
+            });
+        }
         public void Update(object order, bool IsSelected) { }
 
         /// <summary>

@@ -6,7 +6,46 @@ namespace WELVAVEX.Client.DataCenter
     public partial class StrategyInfo
     {
         public StrategyInfo() { }
-        public StrategyInfo(global::WELVAVEX.Client.DataCenter.MotherOrderModel d) { }
+
+        /// <summary>
+        /// A row made from a strategy grid's row (MotherOrderModel): its id, operators, account
+        /// numbers and names, code and name, direction, quantity and amount, batches, operation
+        /// way, broker, valid type and target strategy.
+        /// </summary>
+        public StrategyInfo(global::WELVAVEX.Client.DataCenter.MotherOrderModel d)
+        {
+            StrategyId = d.strategy_id;
+            OperNo = d.opor_no;
+            CommandOperNo = d.comm_opor;
+            ProductNo = Convert.ToInt32((object)d.pd_no);
+            AssetAccoNo = Convert.ToInt32((object)d.asset_acco_no);
+            Asset_account_No = AssetAccoNo;
+            ExchGroupNo = Convert.ToInt32((object)d.exch_group_no);
+            ProductName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetProductName(ProductNo);
+            AssetAccoName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetAssetName(AssetAccoNo);
+            ExchGroupName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetExchGroupName(ExchGroupNo);
+            ExchangeNo = d.exch_no;
+            ExchangeName = d.Exchange_name;
+            StockCode = Convert.ToString((object)d.stock_code);
+            var code = global::WELVAVEX.Client.DataCenter.DC.CodeDC.Ins.FastFindFirst(ExchangeNo, StockCode);
+            if (code != null && code.CodeInfo != null)
+            {
+                StockName = code.CodeInfo.Name;
+                MinUnit = code.CodeInfo.MinUnit;
+            }
+            Dir = d.strategy_dir;
+            StrategyQty = d.strategy_qty;
+            StrategyAmt = Convert.ToDouble((object)d.strategy_amt);
+            StrategyBatchNo = d.StrategyBatchNo;
+            BatchNo = Convert.ToInt32((object)d.order_batch_no);
+            StrategyOperWay = d.strategy_oper_way;
+            StrategyExecBroker = d.strategy_exec_broker;
+            StrategyValidType = d.strategy_valid_type;
+            TargetStrategyType = d.target_strategy_type;
+            TargetStrategyParam = d.target_strategy_param ?? (d.TargetStrategyParam == null ? null : d.TargetStrategyParam.ToString());
+            AccoConcatInfo = d.Acco_concat_info == null ? null : d.Acco_concat_info.ToString();
+            RemarkInfo = d.remark_info == null ? null : d.remark_info.ToString();
+        }
 
         /// <summary>A row made from a strategy record (StrategyDC): its id, operator, account numbers and names, code and name, direction, quantity, batches, command, operation way, broker and target strategy.</summary>
         public StrategyInfo(global::WELVAVEX.Client.DataCenter.Data.StrategyData d)
@@ -63,7 +102,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic MaxQty { get; set; }
         public double MinStrategyOrderAmt { get; set; }
         public dynamic MinUnit { get; set; }
-        public bool NeedSend { get; set; }
+        public bool NeedSend { get; set; } = true;
         public dynamic OffsetPrice { get; set; }
         public dynamic OperNo { get; set; }
         public dynamic OrderAmt { get; set; }
@@ -98,18 +137,43 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic TargetExchNo { get; set; }
         public string TargetStrategyType { get; set; }
         public string TargetStrategyParam { get; set; }
-        public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend) { }
 
-        /// <summary>The document-command screen's send of this strategy, waiting for the reply (as DoOrder).</summary>
-        public void DoDocStrategySync()
+        /// <summary>
+        /// The document screen's follow-up of a cancelled strategy (info): this row, with the new
+        /// time window the screen gave it, goes as a new strategy (tdsecuL.11.11, as DoOrder) for
+        /// what info left untraded (its quantity less the traded quantity the strategy store
+        /// holds for it; the amount in proportion). afterStrategySend gets whether it went and
+        /// this row.
+        /// </summary>
+        public void DoAdditionalStrategy(global::WELVAVEX.Client.DataCenter.MotherOrderModel info, global::System.Action<bool, object> afterStrategySend)
         {
-            SendStrategy(null, true);
+            var kept = global::WELVAVEX.Client.DataCenter.DC.StrategyDC.Ins.FastFindFirst(info.strategy_id);
+            double traded = kept == null ? 0 : kept.ExecutionQty;
+            double left = info.strategy_qty - traded;
+            if (info.strategy_qty > 0)
+            {
+                StrategyAmt = StrategyAmt * left / info.strategy_qty;
+            }
+            StrategyQty = left;
+            SendStrategy(afterStrategySend, false);
         }
 
-        /// <summary>The document-command screen's send of this strategy (as DoOrder).</summary>
+        /// <summary>
+        /// The document-command screen's send of this strategy, waiting for the reply (as DoOrder);
+        /// then the document command it came from gets its id (DoUpdateDocCommand).
+        /// </summary>
+        public void DoDocStrategySync()
+        {
+            SendStrategy((ok, row) => DoUpdateDocCommand(), true);
+        }
+
+        /// <summary>
+        /// The document-command screen's send of this strategy (as DoOrder); once it is answered,
+        /// the document command it came from gets its id (DoUpdateDocCommand).
+        /// </summary>
         public void DoDocStrategy()
         {
-            SendStrategy(null, false);
+            SendStrategy((ok, row) => DoUpdateDocCommand(), false);
         }
 
         /// <summary>Writes the strategy about to be sent to the log.</summary>
@@ -195,6 +259,50 @@ namespace WELVAVEX.Client.DataCenter
         }
         public string RiskRuleAction { get; set; }
         public string CompliRulesRemark { get; set; }
-        public void DoUpdateDocCommand() { }
+
+        /// <summary>
+        /// Writes this strategy's outcome to the document command it came from (DocCommandId,
+        /// tdsecuL.3.86): its command, strategy id and batch, order batch, the risk trial's action
+        /// and remark, and its message; what this row doesn't carry stays as the document command
+        /// has it.
+        /// </summary>
+        public void DoUpdateDocCommand()
+        {
+            global::WELVAVEX.Client.DataCenter.DC.DocumentCommandDC.SendUpdate(DocCommandId, req =>
+            {
+                if (CommandId != 0)
+                {
+                    req.comm_id = CommandId;
+                }
+                if (CommandBatchNo != 0)
+                {
+                    req.comm_batch_no = CommandBatchNo;
+                }
+                if (StrategyId != 0)
+                {
+                    req.strategy_id = StrategyId;
+                }
+                if (StrategyBatchNo != 0)
+                {
+                    req.strategy_batch_no = StrategyBatchNo;
+                }
+                if (BatchNo != 0)
+                {
+                    req.order_batch_no = BatchNo;
+                }
+                if (!string.IsNullOrEmpty(RiskRuleAction))
+                {
+                    req.risk_rule_action = RiskRuleAction;
+                }
+                if (!string.IsNullOrEmpty(CompliRulesRemark))
+                {
+                    req.remark_info = CompliRulesRemark;
+                }
+                if (!string.IsNullOrEmpty(OrderMsg))
+                {
+                    req.rsp_info = OrderMsg;
+                }
+            });
+        }
     }
 }

@@ -36,6 +36,7 @@ namespace WELVAVEX.Client.DataCenter
             TradingRecordLoads.Init();
             PendOrderLoads.Init();
             CenterLoads.Init();
+            DC.DocumentCommandDC.Init();
         }
     }
 }

@@ -48,16 +48,25 @@ namespace WELVAVEX.Client.TradingInfo
                 info => afterCommand?.Invoke(info.ReturnFlag, info));
         }
 
-        /// <summary>The document-command screen's send of this command, waiting for the reply: true when it was taken (Command_id set).</summary>
+        /// <summary>
+        /// The document-command screen's send of this command, waiting for the reply: true when it
+        /// was taken (Command_id set). Then the document command it came from gets its number
+        /// (DoUpdateDocCommand).
+        /// </summary>
         public bool DoDocCommandSync()
         {
-            return global::WELVAVEX.Client.DataCenter.RiskModel.SendCommandSync(this);
+            bool taken = global::WELVAVEX.Client.DataCenter.RiskModel.SendCommandSync(this);
+            DoUpdateDocCommand();
+            return taken;
         }
 
-        /// <summary>The document-command screen's send of this command (as DoCommand).</summary>
+        /// <summary>
+        /// The document-command screen's send of this command (as DoCommand); once it is answered,
+        /// the document command it came from gets its number (DoUpdateDocCommand).
+        /// </summary>
         public void DoDocCommand()
         {
-            DoCommand(null);
+            DoCommand(new Action<bool, object>((ok, info) => DoUpdateDocCommand()));
         }
 
         public string CompliRulesRemark { get; set; }
@@ -65,6 +74,37 @@ namespace WELVAVEX.Client.TradingInfo
 
         /// <summary>Whether the document-command screen sends this command (a flag here, unlike the grid's int).</summary>
         public new bool NeedSend { get; set; }
-        public void DoUpdateDocCommand() { }
+
+        /// <summary>
+        /// Writes this command's outcome to the document command it came from (DocCommandId,
+        /// tdsecuL.3.86): its number and batch, the risk trial's action and remark, and its
+        /// message; what this row doesn't carry stays as the document command has it.
+        /// </summary>
+        public void DoUpdateDocCommand()
+        {
+            global::WELVAVEX.Client.DataCenter.DC.DocumentCommandDC.SendUpdate(DocCommandId, req =>
+            {
+                if (Command_id != 0)
+                {
+                    req.comm_id = Command_id;
+                }
+                if (Batch_no != 0)
+                {
+                    req.comm_batch_no = (int)Batch_no;
+                }
+                if (!string.IsNullOrEmpty(RiskRuleAction))
+                {
+                    req.risk_rule_action = RiskRuleAction;
+                }
+                if (!string.IsNullOrEmpty(CompliRulesRemark))
+                {
+                    req.remark_info = CompliRulesRemark;
+                }
+                if (!string.IsNullOrEmpty(OrderMsg))
+                {
+                    req.rsp_info = OrderMsg;
+                }
+            });
+        }
     }
 }

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using System.Threading;
+using TradeBase;
+using TradeBase.DocumentCommand.Model;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The document commands against the trading-server stand-in: the one it keeps
+    /// (data/document_command.txt, 800001) is in DocumentCommandDC after the sign-in load, and an
+    /// order the document screen sends for it (DoDocOrder) is linked to it on the server
+    /// (DoUpdateDocCommand).
+    /// </summary>
+    [Collection("Site configuration")]
+    public class DocumentCommandTests : SiteServerTest
+    {
+        private void SignInAndLoad()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            DocumentCommandDC.Ins.Clear();
+            TraderDataCenterManager.Instance.Init();
+        }
+
+        [Fact]
+        public void KeptDocumentCommand_IsLoadedAfterSignIn_AndTheScreensOrderIsLinkedToItOnTheServer()
+        {
+            SignInAndLoad();
+            Assert.True(SpinWait.SpinUntil(() => DocumentCommandDC.Ins.FastFindFirst(800001UL) != null, 10000));
+            DocumentCommandData kept = DocumentCommandDC.Ins.FastFindFirst(800001UL);
+            Assert.Equal("600000", kept.StockCode);
+            Assert.Equal(1000, kept.CommandQty);
+            Assert.Equal("2", kept.ApprStatus);
+            Assert.Equal(0UL, kept.OrderId);
+
+            // As the operator's document screen sends the order stage of an approved row
+            // (DocumentCommandInfoViewModel.OnSendStrategyOrOrder, whose grid base needs WPF): its
+            // orders built by the screen's model, each sent by DoDocOrder.
+            foreach (OrderInfo order in new TradeBaseModel().GenerationDocOrder(new DocumentCommandModel(kept), 9))
+            {
+                order.DoDocOrder();
+            }
+
+            Assert.True(SpinWait.SpinUntil(() => DocumentCommandDC.Ins.FastFindFirst(800001UL).OrderId != 0, 10000));
+            DocumentCommandDC.Ins.Refresh();
+            DocumentCommandData reloaded = DocumentCommandDC.Ins.FastFindFirst(800001UL);
+            Assert.NotEqual(0UL, reloaded.OrderId);
+            Assert.Equal("2", reloaded.ApprStatus);
+            OrderDC.Secu.Refresh();
+            OrderData sent = OrderDC.Secu.FastFindFirst(reloaded.OrderId);
+            Assert.NotNull(sent);
+            Assert.Equal(1000.0, Convert.ToDouble((object)sent.OrderQty));
+            Assert.Equal(9, reloaded.OrderBatchNo);
+        }
+    }
+}
