@@ -86,7 +86,7 @@ namespace TelreVik.Tests
             try
             {
                 ConfigCenter.Instance.SetConfigBool(ConfigType.multiOrderInputViewAccF1, "befor_confirm", false);
-                var order = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 5, StockCode = "IF2412", Direction = 1, LimitPrice = 3900, VolumeTotalOriginal = 2 };
+                var order = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 5, StockCode = "IF2412", Direction = 1, LimitPrice = 3900, VolumeTotalOriginal = 2, Order_oper_way = "13" };
 
                 new RiskModel().FutuOrderConfirm(new List<OrderInfo> { order }, null, null, 2, false, ConfigType.multiOrderInputViewAccF1);
 
@@ -97,6 +97,8 @@ namespace TelreVik.Tests
                 TraderDataCenterManager.Instance.Init();
                 Assert.True(SpinWait.SpinUntil(() => OrderDC.Futu.FastFindFirst(order.OrderId) != null, 10000));
                 Assert.Equal("IF2412", OrderDC.Futu.FastFindFirst(order.OrderId).StockCode);
+                // The screen's way goes with the order, so the grids that filter by it find it.
+                Assert.Equal("13", OrderDC.Futu.FastFindFirst(order.OrderId).OrderOperWay);
             }
             finally
             {

@@ -280,7 +280,7 @@ namespace WELVAVEX.Client.DataCenter
             foreach (OrderInfo order in testInfos)
             {
                 var dto = new ReqFunctdfutuL_4_11DTO(opr.CommonDTO);
-                dto.order_oper_way = OrderOperWay;
+                dto.order_oper_way = string.IsNullOrEmpty(order.Order_oper_way) ? OrderOperWay : order.Order_oper_way;
                 dto.exch_group_no = order.Exch_group_No;
                 dto.asset_acco_no = order.Asset_account_No;
                 dto.exch_no = order.Exchange_no;
@@ -344,7 +344,7 @@ namespace WELVAVEX.Client.DataCenter
                     dto = new ReqFunctdsecuL_4_130DTO(opr.CommonDTO);
                 else
                     dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO) { combo_code = order.ComboCode };
-                dto.order_oper_way = OrderOperWay;
+                dto.order_oper_way = string.IsNullOrEmpty(order.Order_oper_way) ? OrderOperWay : order.Order_oper_way;
                 dto.exch_group_no = order.Exch_group_No;
                 dto.asset_acco_no = order.Asset_account_No;
                 dto.exch_no = order.Exchange_no;
@@ -364,7 +364,7 @@ namespace WELVAVEX.Client.DataCenter
             OrderConfirm(sendList, accounts, calcParam, totalQty, fromRisk, mult_HKOrder_ViewCenter);
         }
 
-        /// <summary>The way of the orders these screens send, as the margin command screen sends its own.</summary>
+        /// <summary>The way of an order that carries none (the screens set their own on the rows), as the margin command screen sends its own.</summary>
         private const string OrderOperWay = "81";
 
         /// <summary>
