@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.Commom.Messages
 {
-    public partial class OptionCommandExeParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the option command execution screen (section
+    /// Deliver_Option_Exercise): OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class OptionCommandExeParamDlgViewModel : TraderParamDlgViewModel
     {
+        public OptionCommandExeParamDlgViewModel()
+            : base(ConfigType.Deliver_Option_Exercise)
+        {
+        }
     }
 }

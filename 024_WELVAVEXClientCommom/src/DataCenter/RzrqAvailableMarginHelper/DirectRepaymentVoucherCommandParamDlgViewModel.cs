@@ -1,10 +1,17 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
 {
-    public partial class DirectRepaymentVoucherCommandParamDlgViewModel
+    /// <summary>
+    /// The settings dialog of the direct repayment command screen (section
+    /// DirectRepaymentVoucherCommand): OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class DirectRepaymentVoucherCommandParamDlgViewModel : TraderParamDlgViewModel
     {
+        public DirectRepaymentVoucherCommandParamDlgViewModel()
+            : base(ConfigType.DirectRepaymentVoucherCommand)
+        {
+        }
     }
 }
