@@ -1,12 +1,41 @@
-// <generated-skeleton/>
-using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using WELVAVEX.Client.TradingInfo;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class LDArithmeticHintViewModel
+    /// <summary>
+    /// The feedback of the order screens' algorithmic strategies (LDArithmeticHintView, shown when
+    /// the screen asks for it): after the risk trial it sends the strategies the trial let through
+    /// (NeedSend; StrategyInfo.DoOrder), lists them all, marks each reply's row (its id, or the
+    /// server's message) and counts it; a stopped strategy keeps the trial's message and counts
+    /// as failed.
+    /// </summary>
+    public partial class LDArithmeticHintViewModel : BaseOrderHintViewModel
     {
-        public string TitilText { get; set; }
-        public void ShowInfos(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.StrategyInfo> confirmList) { }
+        private ObservableCollection<StrategyInfo> strategyInfos = new ObservableCollection<StrategyInfo>();
+
+        public ObservableCollection<StrategyInfo> StrategyInfos
+        {
+            get { return this.strategyInfos; }
+            set { this.SetProperty(ref this.strategyInfos, value); }
+        }
+
+        public void ShowInfos(List<StrategyInfo> confirmList)
+        {
+            this.StrategyInfos = new ObservableCollection<StrategyInfo>(confirmList);
+            this.SuccessCount = 0;
+            this.FailCount = 0;
+            foreach (StrategyInfo strategy in confirmList)
+            {
+                if (!strategy.NeedSend)
+                {
+                    this.CountReply(false);
+                    continue;
+                }
+                strategy.AddDoOrderLog();
+                strategy.DoOrder((sent, row) => this.CountReply(sent));
+            }
+        }
     }
 }
