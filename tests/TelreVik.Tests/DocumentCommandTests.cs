@@ -16,7 +16,8 @@ namespace TelreVik.Tests
     /// The document commands against the trading-server stand-in: the one it keeps
     /// (data/document_command.txt, 800001) is in DocumentCommandDC after the sign-in load, and an
     /// order the document screen sends for it (DoDocOrder) is linked to it on the server
-    /// (DoUpdateDocCommand).
+    /// (DoUpdateDocCommand); an order the risk trial stopped marks it with the rule (action 4,
+    /// which the screen's send loop reads as settled) and leaves its approval and status.
     /// </summary>
     [Collection("Site configuration")]
     public class DocumentCommandTests : SiteServerTest
@@ -65,6 +66,26 @@ namespace TelreVik.Tests
             Assert.NotNull(sent);
             Assert.Equal(1000.0, Convert.ToDouble((object)sent.OrderQty));
             Assert.Equal(9, reloaded.OrderBatchNo);
+        }
+
+        [Fact]
+        public void OrderTheRiskTrialStopped_MarksItsDocumentCommandWithTheRuleAndKeepsTheRest()
+        {
+            SignInAndLoad();
+            Assert.True(SpinWait.SpinUntil(() => DocumentCommandDC.Ins.FastFindFirst(800001UL) != null, 10000));
+            // As the document screen updates an order the risk trial refused (not sent).
+            var order = new OrderInfo { DocCommandId = 800001, RiskRuleAction = "4", CompliRulesRemark = "单笔数量超限", NeedSend = false };
+
+            order.DoUpdateDocCommand();
+
+            Assert.True(SpinWait.SpinUntil(() => DocumentCommandDC.Ins.FastFindFirst(800001UL).RiskRuleAction == "4", 10000));
+            DocumentCommandDC.Ins.Refresh();
+            DocumentCommandData reloaded = DocumentCommandDC.Ins.FastFindFirst(800001UL);
+            Assert.Equal("4", reloaded.RiskRuleAction);
+            Assert.Equal("单笔数量超限", reloaded.RemarkInfo);
+            Assert.Equal("2", reloaded.ApprStatus);
+            Assert.Equal("1", reloaded.CommandStatus);
+            Assert.Equal(0UL, reloaded.OrderId);
         }
     }
 }
