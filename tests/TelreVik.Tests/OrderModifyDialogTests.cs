@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Threading;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Helper;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The order grids' modify feedback (LDStockModifyHintViewModel) against the stand-in: it
+    /// modifies the orders itself (tdsecuL.4.14) and counts the replies.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class OrderModifyDialogTests : SiteServerTest
+    {
+        [Fact]
+        public void GridModifyFeedback_ModifiesEachOrder_CountsTakenAndRefused_AndKeepsTheServersMessage()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            var live = new OrderInfo
+            {
+                Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1,
+                VolumeTotalOriginal = 400, LimitPrice = 10.2, PriceType = 1, Batch_no = 7, Order_oper_way = "81",
+            };
+            bool? sent = null;
+            live.DoOrder((ok, row) => sent = ok);
+            Assert.True(SpinWait.SpinUntil(() => sent != null, 10000));
+            Assert.True(sent.Value, live.OrderMsg);
+            // As the confirmation hands them on: the new price and quantity set, under a new batch.
+            live.NewOrderPrice = 10.5;
+            live.NewOrderVolume = 300;
+            live.Batch_no = 8;
+            var unknown = new OrderInfo { OrderId = 777777, StockCode = "600000", Exchange_no = 1, NewOrderPrice = 9, NewOrderVolume = 100 };
+            var hint = new LDStockModifyHintViewModel { IsStock = true };
+
+            hint.ShowOrderInfoRsps(new List<OrderInfo> { live, unknown }, 0, 0);
+
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 2, 10000));
+            Assert.Equal(1, hint.SuccessCount);
+            Assert.Equal(1, hint.FailCount);
+            Assert.True(live.ReturnFlag);
+            Assert.Equal("改单请求发送成功", live.OrderMsg);
+            Assert.False(unknown.ReturnFlag);
+            Assert.Contains("记录不存在", unknown.OrderMsg);
+        }
+    }
+}
