@@ -1,12 +1,19 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo.NewDialogViewModel
 {
-    public partial class LDIncomeSwapCommandConfirmViewModel
+    /// <summary>
+    /// The income swap commands' dialog before they are issued (top-up) or modified
+    /// (LDIncomeSwapCommandConfirmView): the editable copies of the commands, as the command
+    /// modify dialog shows them, under the operation's name.
+    /// </summary>
+    public partial class LDIncomeSwapCommandConfirmViewModel : LDStockCommandModifyConfirmViewModel<StockCommandInfo>
     {
-        public dynamic GetNewCommandInfo() { return default; }
-        public void ShowCommandInfos(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.StockCommandInfo> operateList, int total, int counts, global::WELVAVEX.Client.TradingInfo.NewDialogViewModel.CommandOperate operate, bool arg4) { }
+        public void ShowCommandInfos(List<StockCommandInfo> operateList, int total, int counts, CommandOperate operate, bool arg4)
+        {
+            this.ShowCommandInfos(operateList, total, counts, arg4);
+            this.TitilText = "收益互换指令" + operate + "确认";
+        }
     }
 }

@@ -1,11 +1,13 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo.NewDialogViewModel
 {
-    public partial class LDProductSwitchCommandConfirmViewModel<T>
+    /// <summary>
+    /// The confirmation of an operation on product switch commands (LDProductSwitchCommandConfirmView),
+    /// as LDStockCommandConfirmViewModel does it for commands.
+    /// </summary>
+    public partial class LDProductSwitchCommandConfirmViewModel<T> : LDStockCommandConfirmViewModel<T>
     {
-        public void ShowConfirm(global::System.Collections.Generic.List<global::WELVAVEX.Client.TradingInfo.ProductSwitchCommandInfo> operateList, string arg1) { }
     }
 }
