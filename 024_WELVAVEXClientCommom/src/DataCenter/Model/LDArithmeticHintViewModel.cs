@@ -34,8 +34,25 @@ namespace WELVAVEX.Client.DataCenter.Model
                     continue;
                 }
                 strategy.AddDoOrderLog();
-                strategy.DoOrder((sent, row) => this.CountReply(sent));
+                strategy.DoOrder((sent, row) =>
+                {
+                    this.ShowOutcome(strategy);
+                    this.CountReply(sent);
+                });
             }
+        }
+
+        /// <summary>Shows a row's new outcome (the row's id and message don't notify): its place in the list is set anew.</summary>
+        private void ShowOutcome(StrategyInfo strategy)
+        {
+            Dispatcher.BeginInvoke(() =>
+            {
+                int i = this.StrategyInfos.IndexOf(strategy);
+                if (i >= 0)
+                {
+                    this.StrategyInfos[i] = strategy;
+                }
+            });
         }
     }
 }

@@ -42,13 +42,28 @@ namespace WELVAVEX.Client.TradingInfo.Dialogs
                 RowRequests.Send(dto, (req, reply) =>
                 {
                     info.OrderMsg = req.IsSuccess ? "条件单取消成功" : "条件单取消失败" + req.ErrorInfo;
+                    this.ShowOutcome(info);
                     this.CountReply(req.IsSuccess);
                     if (System.Threading.Interlocked.Decrement(ref waiting) == 0)
                     {
-                        PreFutuOrderDC.Ins.Refresh();
+                        // Off the reply thread: the reload waits for its own reply.
+                        System.Threading.Tasks.Task.Run(() => PreFutuOrderDC.Ins.Refresh());
                     }
                 });
             }
+        }
+
+        /// <summary>Shows a row's new outcome (the row's message doesn't notify): its place in the list is set anew.</summary>
+        private void ShowOutcome(PreFutuOrderInfo info)
+        {
+            Dispatcher.BeginInvoke(() =>
+            {
+                int i = this.PreOrderInfos.IndexOf(info);
+                if (i >= 0)
+                {
+                    this.PreOrderInfos[i] = info;
+                }
+            });
         }
     }
 }
