@@ -47,6 +47,10 @@ namespace TelreVik.Tests
             Assert.Single(linked);
             Assert.Equal(2.5, row.NewLimitPrice);
             Assert.Equal(2.35, command.Limit_price);
+
+            // From a reply row, which hides the row's NeedSend with its own, it starts at the command too.
+            StockModifyCommandInfo fromReply = new StockModifyCommandInfo(new StockCommandInfoRsp(command) { NeedSend = true }, linked.Add);
+            Assert.Equal(2.35, fromReply.NewLimitPrice);
         }
 
         [Fact]

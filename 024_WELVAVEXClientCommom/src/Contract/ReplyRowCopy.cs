@@ -18,8 +18,8 @@ namespace WELVAVEX.Client.Contract
             }
             foreach (PropertyInfo target in to.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                PropertyInfo source = from.GetType().GetProperty(target.Name, BindingFlags.Public | BindingFlags.Instance);
-                if (!target.CanWrite || source == null || !source.CanRead || source.GetIndexParameters().Length > 0)
+                PropertyInfo source = Find(from.GetType(), target.Name);
+                if (Find(to.GetType(), target.Name).DeclaringType != target.DeclaringType || !target.CanWrite || source == null || !source.CanRead || source.GetIndexParameters().Length > 0)
                 {
                     continue;
                 }
@@ -40,6 +40,23 @@ namespace WELVAVEX.Client.Contract
                     target.SetValue(to, value, null);
                 }
             }
+        }
+
+        /// <summary>
+        /// The property of that name, the most derived one where a class hides its base's with `new`
+        /// (asking the type by name alone finds both and throws).
+        /// </summary>
+        private static PropertyInfo Find(Type type, string name)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                PropertyInfo p = t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (p != null)
+                {
+                    return p;
+                }
+            }
+            return null;
         }
     }
 }
