@@ -11,7 +11,17 @@ namespace WELVAVEX.Client.DataCenter.Helper
         public StockAdditionalConfirmView()
         {
             this.InitializeComponent();
-            this.DataContextChanged += (s, e) => HintDialog.CloseWith(this, e.NewValue);
+            this.DataContextChanged += (s, e) =>
+            {
+                HintDialog.CloseWith(this, e.NewValue);
+                var confirm = e.NewValue as LDStockAdditionalConfirmViewModel;
+                if (confirm != null)
+                {
+                    // The command grids name the number column "指令序号"; the strategy grids hide it.
+                    this.colOrderId.Header = confirm.OrderIdFieldName;
+                    this.colOrderId.Visibility = confirm.ShowOrderId ? Visibility.Visible : Visibility.Collapsed;
+                }
+            };
             this.Loaded += (s, e) => this.btnOK.Focus();
         }
     }
