@@ -57,6 +57,7 @@ namespace WELVAVEX.Client.DataCenter
             Bind(CommandDC.Futu, () => new ReqFunctdfutuL_3_101DTO(DcService.Ins.CommonDTO), (CommandRow r) => r.ToCommand());
             Bind(StrategyDC.Ins, () => new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), (StrategyRow r) => r.ToStrategy());
             Bind(BasketDC.Ins, () => new ReqFunctdsecuL_1_14DTO(DcService.Ins.CommonDTO), (BasketRow r) => r.ToBasket());
+            ProductSwitchCommandDC.Secu.Load();
             Bind((DictionaryDataCollection<FutuPosiKey, FutuPosiData>)PosiDC.Ins.FutuPosi, () => new ReqFunctdfutuL_2_1DTO(DcService.Ins.CommonDTO), (PositionInfoModel p) => ToFutuPosi(p));
             FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
             futu.PositionLoader = () => DcService.Ins.QueryNow<PositionInfoModel>(new ReqFunctdfutuL_2_1DTO(DcService.Ins.CommonDTO));
