@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -96,9 +95,93 @@ namespace WELVAVEX.Client.DataCenter
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode> HoldCodes { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode>();
         public global::System.Action<global::WELVAVEX.Client.DataCenter.AccountModel, double> OnNAVChange;
         public void CalcFutuAmt() { }
-        public void copy(global::WELVAVEX.Client.DataCenter.AccountModel obj) { }
-        public string ToAccouString() { return default; }
-        public void Update(global::WELVAVEX.Client.DataCenter.Data.AccountData newaccountInfo) { }
-        public void UpdateCpital(object capital) { }
+
+        /// <summary>
+        /// Takes every figure of another account row (a pushed or reloaded one), so that grid rows
+        /// and selections keep their object; a changed NAV is announced through OnNAVChange.
+        /// </summary>
+        public void copy(global::WELVAVEX.Client.DataCenter.AccountModel obj)
+        {
+            if (obj == null || obj == this)
+            {
+                return;
+            }
+            double oldNav = NAV;
+            foreach (global::System.Reflection.PropertyInfo property in typeof(AccountModel).GetProperties())
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
+                {
+                    property.SetValue(this, property.GetValue(obj, null), null);
+                }
+            }
+            RaiseNavChange(oldNav);
+        }
+
+        /// <summary>The account as the commands' parameters and the logs name it: product, exchange group and asset account names.</summary>
+        public string ToAccouString()
+        {
+            return AccountString;
+        }
+
+        /// <summary>
+        /// Takes the product, exchange group and asset account of a kept account (its numbers,
+        /// names, net assets, type, limits and shareholder codes); a changed NAV is announced
+        /// through OnNAVChange.
+        /// </summary>
+        public void Update(global::WELVAVEX.Client.DataCenter.Data.AccountData newaccountInfo)
+        {
+            if (newaccountInfo == null)
+            {
+                return;
+            }
+            double oldNav = NAV;
+            if (newaccountInfo.Product != null)
+            {
+                Product_No = (int)newaccountInfo.Product.No;
+                Product_Name = (string)newaccountInfo.Product.Name;
+                ProductName = Product_Name;
+                CoNo = (int)newaccountInfo.Product.CoNo;
+                Pd_Nav = (double)newaccountInfo.Product.NavAsset;
+            }
+            if (newaccountInfo.ExchGroup != null)
+            {
+                Exch_group_No = (int)newaccountInfo.ExchGroup.No;
+                ExchGroupName = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.GetExchGroupName(Exch_group_No);
+                NAV = (double)newaccountInfo.ExchGroup.NavAsset;
+            }
+            if (newaccountInfo.AssetAccount != null)
+            {
+                AssetAccoNo = (int)newaccountInfo.AssetAccount.No;
+                AssetAccoType = (int)newaccountInfo.AssetAccount.Type;
+                AssetAccoName = (string)newaccountInfo.AssetAccount.Name;
+                BusiLimitStr = (string)newaccountInfo.AssetAccount.BusiLimitStr;
+                HoldCodes = new List<global::WELVAVEX.Client.DataCenter.Info.HoldCode>(newaccountInfo.AssetAccount.HoldCodeList ?? new List<global::WELVAVEX.Client.DataCenter.Info.HoldCode>());
+            }
+            RaiseNavChange(oldNav);
+        }
+
+        /// <summary>Takes the available amounts of the account's capital record (a CapitalData).</summary>
+        public void UpdateCpital(object capital)
+        {
+            var data = capital as global::WELVAVEX.Client.DataCenter.Data.CapitalData;
+            if (data == null)
+            {
+                return;
+            }
+            Available = data.Available == null ? 0 : (double)data.Available;
+            AvailableCommand = data.AvailableCommand;
+            BeginAmt = data.BeginAmt;
+            HKAvailable = data.HkAvailable == null ? 0 : (double)data.HkAvailable;
+            MarginAvailable = data.MarginAvailable;
+            MarginAvailableCommand = data.MarginAvailableCommand;
+        }
+
+        private void RaiseNavChange(double oldNav)
+        {
+            if (NAV != oldNav)
+            {
+                OnNAVChange?.Invoke(this, NAV);
+            }
+        }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -47,7 +46,21 @@ namespace WELVAVEX.Client.DataCenter
         public int StockAccountNo { get; set; }
         public int StockCodeNo { get; set; }
         public decimal Unfrozen_qty { get; set; }
-        public void Set_Hold_nav_ratio(double arg0) { }
-        public int Set_Hold_nav_ratio(double nAV, double rate) { return default; }
+        /// <summary>The position's share of the net assets: its market value in yuan over nAV (0 when nAV is 0).</summary>
+        public void Set_Hold_nav_ratio(double arg0)
+        {
+            Set_Hold_nav_ratio(arg0, 0);
+        }
+
+        /// <summary>
+        /// The position's share of the net assets: its market value over nAV (0 when nAV is 0),
+        /// the value turned into yuan at rate, or taken in yuan as kept when rate is 0.
+        /// </summary>
+        public int Set_Hold_nav_ratio(double nAV, double rate)
+        {
+            double value = rate == 0 ? Holding_amt_RMB : Holding_amt * rate;
+            Hold_nav_ratio = nAV == 0 ? 0 : (decimal)(value / nAV);
+            return 0;
+        }
     }
 }
