@@ -1,13 +1,35 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.Commom.Extensions;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
+    /// <summary>
+    /// A stock of a held group on the group trade screens, made from the group's position record
+    /// (or its detail row where nothing is held yet), with the code's details; a quote sets its
+    /// last price and float profit, which the group's sums then take.
+    /// </summary>
     public partial class StockGroupPositionModelForTrade
     {
         public StockGroupPositionModelForTrade() { }
-        public StockGroupPositionModelForTrade(object obj) { }
+        public StockGroupPositionModelForTrade(object obj)
+        {
+            ReplyRowCopy.Copy(obj, this);
+            StockCodeInfo code = DataToNoMap.Instance.GetStockCodeByNo(StockCodeNo);
+            if (code != null)
+            {
+                StockCode = code.StockCode;
+                StockName = code.StockName;
+                StockType = code.StockType;
+                ExchangeNo = code.Exchange_no;
+                ExchangeName = code.Exchange_name;
+                MinUnit = code.MinUnit;
+                Step_price = code.Step_price;
+            }
+        }
+        /// <summary>The position's float profit: its quantity at the last price less its cost.</summary>
+        public double FloatPandl { get; set; }
         public global::WELVAVEX.Client.DataCenter.Model.AccountInfoModel AccountInfo { get; set; }
         public dynamic Asset_account_name { get; set; }
         public dynamic AssetAccoNo { get; set; }
@@ -59,7 +81,40 @@ namespace WELVAVEX.Client.DataCenter.Model
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetRowIdModel> TargetRowIds { get; set; } = new global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.TargetRowIdModel>();
         public global::System.Action HoldingAmtChanged { get; set; }
         public event global::System.Action OrderAmtChanged;
-        public void CalcPosiByQuo(object obj) { }
-        public void UpdateByNewInfo(global::WELVAVEX.Client.DataCenter.Model.StockGroupPositionModel obj) { }
+        /// <summary>A quote of the stock (QuotationData): the last price, then the float profit.</summary>
+        public void CalcPosiByQuo(object obj)
+        {
+            var quote = obj as QuotationData;
+            if (quote == null || quote.stockData == null)
+            {
+                return;
+            }
+            LastPrice = quote.stockData.Get_Last_price();
+            CalcFloatPandl();
+        }
+        /// <summary>A changed position record: the held quantity and open date, then the float profit and the screen's refresh.</summary>
+        public void UpdateByNewInfo(global::WELVAVEX.Client.DataCenter.Model.StockGroupPositionModel obj)
+        {
+            if (obj == null)
+            {
+                return;
+            }
+            bool qtyChanged = PosiQty != obj.PosiQty;
+            PosiQty = obj.PosiQty;
+            OpenPosiDate = obj.OpenPosiDate;
+            CalcFloatPandl();
+            if (qtyChanged)
+            {
+                OnPosiConstChange?.Invoke();
+                HoldingAmtChanged?.Invoke();
+            }
+        }
+        private void CalcFloatPandl()
+        {
+            double lastPrice = LastPrice == null ? 0.0 : (double)LastPrice;
+            double costAmt = CostAmt == null ? 0.0 : (double)CostAmt;
+            FloatPandl = PosiQty * lastPrice - costAmt;
+            OnFloatPandlChange?.Invoke();
+        }
     }
 }
