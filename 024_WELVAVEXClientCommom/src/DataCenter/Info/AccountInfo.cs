@@ -1,6 +1,7 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
 
 namespace WELVAVEX.Client.DataCenter.Info
 {
@@ -8,7 +9,37 @@ namespace WELVAVEX.Client.DataCenter.Info
     {
         /// <summary>The contract number of the account's futures or option holdings.</summary>
         public string ContractNo { get; set; }
-        public AccountInfo(object arg0) { }
+        /// <summary>
+        /// The account row of a kept account (AccountData, as AccountDC keeps it; null gives an empty
+        /// row): its numbers and names, its product and exchange group, and its capital as loaded
+        /// (CapitalDC.Futu for a futures asset account, type 2, else CapitalDC.Secu).
+        /// </summary>
+        public AccountInfo(object arg0)
+        {
+            AccountData account = arg0 as AccountData;
+            if (account == null)
+            {
+                return;
+            }
+            ProductData product = account.Product;
+            ExchGroupData exchGroup = account.ExchGroup;
+            ProductNo = product.No;
+            CoNo = product.CoNo;
+            AssetAccoNo = (int)account.AssetAccount.No;
+            AssetAccoType = (int)account.AssetAccount.Type;
+            AssetAccoName = account.AssetAccount.Name;
+            ExchGroupNo = exchGroup.No;
+            ExchGroupName = AccountDC.Ins.GetExchGroupName(exchGroup.No);
+            UpdatePorduct(product);
+            UpdateExchGroup(exchGroup);
+            CapitalDC store = AssetAccoType == 2 ? CapitalDC.Futu : CapitalDC.Secu;
+            CapitalData capital = store.GetCapital(ProductNo, AssetAccoNo, ExchGroupNo);
+            if (capital != null)
+            {
+                UpdateCapital(capital);
+            }
+        }
+
         public double AllAsset { get; set; }
         public string AssetAccoName { get; set; }
         public int AssetAccoNo { get; set; }

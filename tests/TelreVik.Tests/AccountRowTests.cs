@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Threading;
+using TelreVik;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Info;
+using WELVAVEX.Client.DataCenter.Service;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The order and command screens' account list: after the loads that follow sign-in, the
+    /// account that a row is built on (AccountItem's AccountInfo; AccountItem itself needs WPF
+    /// to load) carries the kept account's names and its loaded capital.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class AccountRowTests : SiteServerTest
+    {
+        [Fact]
+        public void AccountRow_OfAKeptAccount_CarriesItsNamesAndLoadedCapital()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            CapitalDC.Secu.Replace(new List<CapitalData>());
+            ProgramInitializer initializer = new ProgramInitializer();
+            initializer.Init();
+            initializer.InitAfterLogin();
+            Assert.True(SpinWait.SpinUntil(() => CapitalDC.Secu.GetCapital(1, 11, 101) != null, 10000));
+
+            // As AccountItem builds its account from a command's product, asset account and group.
+            AccountInfo account = new AccountInfo(AccountDC.Ins.FastFindFirst(new AccountKey(1, 11, 101)));
+
+            Assert.Equal(11, account.AssetAccoNo);
+            Assert.Equal("稳健一号", account.ProductName);
+            Assert.Equal("稳健一号证券", account.AssetAccoName);
+            Assert.Equal("稳健一号交易组", account.ExchGroupName);
+            Assert.Equal(1000000d, account.Available);
+        }
+    }
+}
