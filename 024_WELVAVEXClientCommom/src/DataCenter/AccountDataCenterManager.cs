@@ -56,12 +56,16 @@ namespace WELVAVEX.Client.DataCenter
                 .Select(g => new ExchGroupData { No = g.exch_group_no, PdNo = g.pd_no, Status = g.exch_group_status })
                 .ToList();
             AccountDC.Ins.ExchGroupDatas = groups;
-            AccountDC.Ins.Update(rows.Select(a => new AccountData
+            AccountDC.Ins.Update(rows.Select(a =>
             {
-                Capital = a,
-                Product = AccountDC.Ins.FindProduct(a.Product_No) ?? new ProductData { No = a.Product_No },
-                AssetAccount = AssetAccountOf(a),
-                ExchGroup = groups.FirstOrDefault(g => g.No == a.Exch_group_No) ?? new ExchGroupData { No = a.Exch_group_No, PdNo = a.Product_No },
+                AccountData account = new AccountData
+                {
+                    Product = AccountDC.Ins.FindProduct(a.Product_No) ?? new ProductData { No = a.Product_No },
+                    AssetAccount = AssetAccountOf(a),
+                    ExchGroup = groups.FirstOrDefault(g => g.No == a.Exch_group_No) ?? new ExchGroupData { No = a.Exch_group_No, PdNo = a.Product_No },
+                };
+                account.Capital = TradingRecordLoads.CapitalOf(a, account);
+                return account;
             }).ToList());
         }
 

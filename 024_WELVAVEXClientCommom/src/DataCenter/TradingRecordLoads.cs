@@ -156,6 +156,15 @@ namespace WELVAVEX.Client.DataCenter
             {
                 return null;
             }
+            return account.Capital = CapitalOf(a, account);
+        }
+
+        /// <summary>
+        /// An account's capital from its pubL.2.5 row: what AccountData.Capital holds, where the
+        /// screens read it (Available, AvailableCommand, HkAvailable…).
+        /// </summary>
+        internal static CapitalData CapitalOf(AccountModel a, AccountData account)
+        {
             return new CapitalData
             {
                 Account = account,
