@@ -1,13 +1,35 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo.Dialogs
 {
-    public partial class DlgRemarkInfoAppendViewModel
+    /// <summary>
+    /// The command summaries' remark dialog (DlgRemarkInfoAppendView): the command's remark so
+    /// far, read-only, and the text to append (RemarkInfoAppend); OK closes it with true, Cancel
+    /// with false. The screen appends the text, with the user and the date, to its commands.
+    /// </summary>
+    public partial class DlgRemarkInfoAppendViewModel : BaseOrderHintViewModel
     {
-        public DlgRemarkInfoAppendViewModel(object remark_Info, bool arg1) { }
-        public DlgRemarkInfoAppendViewModel(object remark_Info) { }
-        public string RemarkInfoAppend { get; set; }
+        private string remarkInfoAppend;
+
+        public DlgRemarkInfoAppendViewModel(object remark_Info, bool arg1)
+        {
+            this.TitilText = "追加备注";
+            this.RemarkInfo = Convert.ToString(remark_Info) ?? "";
+        }
+
+        public DlgRemarkInfoAppendViewModel(object remark_Info)
+            : this(remark_Info, true)
+        {
+        }
+
+        /// <summary>The remark the command carries now.</summary>
+        public string RemarkInfo { get; private set; }
+
+        /// <summary>The text to append.</summary>
+        public string RemarkInfoAppend
+        {
+            get { return this.remarkInfoAppend; }
+            set { this.SetProperty(ref this.remarkInfoAppend, value); }
+        }
     }
 }
