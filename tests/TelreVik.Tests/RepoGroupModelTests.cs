@@ -44,6 +44,18 @@ namespace TelreVik.Tests
         }
 
         [Fact]
+        public void ComboStock_IsValuedAtTheLastQuote_AndKeepsItWhenItsPositionChanges()
+        {
+            var row = new ComboPositionProfitInfoModel(new WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel { combo_code = "C1", curr_qty = 300 }) { cost_amt = 3000 };
+
+            row.UpdateQuot(Quote("600000", 10500));
+            row.Update(new WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel { combo_code = "C1", curr_qty = 200 });
+
+            Assert.Equal(2100.0, System.Convert.ToDouble((object)row.posi_market_value), 6);
+            Assert.Equal(-900.0, System.Convert.ToDouble((object)row.floating_profit), 6);
+        }
+
+        [Fact]
         public void T0Source_MarketValue_IsQuantityAtLastPrice_AndAChangedRecordKeepsPriceAndTick()
         {
             var row = new T0SourceModel();

@@ -1,13 +1,21 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.Commom.Extensions;
+using WELVAVEX.Client.Contract;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
+    /// <summary>
+    /// A stock of a combo on the combo profit screens: the combo position record, valued at the
+    /// last quote (market value, float profit); the screens sum the rows per combo.
+    /// </summary>
     public partial class ComboPositionProfitInfoModel
     {
         public ComboPositionProfitInfoModel() { }
-        public ComboPositionProfitInfoModel(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel obj) { }
+        public ComboPositionProfitInfoModel(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel obj)
+        {
+            Update(obj);
+        }
         public dynamic achieving_profit { get; set; }
         public string asset_acco_name { get; set; }
         public int asset_acco_no { get; set; }
@@ -16,7 +24,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic Children { get; set; }
         public string combo_code { get; set; }
         public dynamic combo_name { get; set; }
-        public int cost_amt { get; set; }
+        public double cost_amt { get; set; }
         public dynamic cost_price { get; set; }
         public int curr_qty { get; set; }
         public string exch_group_name { get; set; }
@@ -24,7 +32,7 @@ namespace WELVAVEX.Client.DataCenter.Model
         public int exch_no { get; set; }
         public dynamic floating_profit { get; set; }
         public dynamic futu_market_value { get; set; }
-        public int hold_nav_ratio { get; set; }
+        public double hold_nav_ratio { get; set; }
         public int hold_qty { get; set; }
         public dynamic last_price { get; set; }
         public string pd_name { get; set; }
@@ -43,7 +51,33 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic volatility_rate { get; set; }
         public dynamic yields { get; set; }
         public void CalcNAVRatio() { }
-        public void Update(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel obj) { }
-        public void UpdateQuot(object q) { }
+        /// <summary>A changed position record: its quantities, then the values at the price already known.</summary>
+        public void Update(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel obj)
+        {
+            ReplyRowCopy.Copy(obj, this);
+            CalcMarketValue();
+        }
+        /// <summary>A quote of the stock (QuotationData): its last price, then the market value and float profit.</summary>
+        public void UpdateQuot(object q)
+        {
+            var quote = q as QuotationData;
+            if (quote == null || quote.stockData == null)
+            {
+                return;
+            }
+            last_price = quote.stockData.Get_Last_price();
+            CalcMarketValue();
+        }
+        private void CalcMarketValue()
+        {
+            if (last_price == null)
+            {
+                return;
+            }
+            double value = curr_qty * (double)last_price;
+            posi_market_value = value;
+            stock_market_value = value;
+            floating_profit = value - cost_amt;
+        }
     }
 }
