@@ -66,6 +66,18 @@ namespace TelreVik.Tests
             Assert.Equal("P-G-A", row.ToAccouString());
         }
 
+        [Fact]
+        public void T0PositionRow_TakesAPushedRecord_AndKeepsItsQuotedPrice()
+        {
+            var row = new T0PositionInfo { row_id = "r1", Holding_qty = 100, Last_price = 10.5 };
+
+            row.Update(new T0PositionInfo { row_id = "r1", Holding_qty = 300, Close_cost_price = 9.8 });
+
+            Assert.Equal(300, row.Holding_qty);
+            Assert.Equal(9.8, row.Close_cost_price);
+            Assert.Equal(10.5, row.Last_price);
+        }
+
         private static AccountModel Account(int productNo, int assetAccoNo)
         {
             var account = new AccountModel

@@ -160,9 +160,20 @@ namespace WELVAVEX.Client.DataCenter
             RaiseNavChange(oldNav);
         }
 
-        /// <summary>Takes the available amounts of the account's capital record (a CapitalData).</summary>
+        /// <summary>Takes the available amounts of the account's capital record (a CapitalData, or the loaded account row itself).</summary>
         public void UpdateCpital(object capital)
         {
+            var row = capital as AccountModel;
+            if (row != null)
+            {
+                Available = row.Available;
+                AvailableCommand = row.AvailableCommand;
+                BeginAmt = row.BeginAmt;
+                HKAvailable = row.HKAvailable;
+                MarginAvailable = row.MarginAvailable;
+                MarginAvailableCommand = row.MarginAvailableCommand;
+                return;
+            }
             var data = capital as global::WELVAVEX.Client.DataCenter.Data.CapitalData;
             if (data == null)
             {

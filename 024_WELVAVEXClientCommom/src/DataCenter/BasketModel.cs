@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -7,7 +6,17 @@ namespace WELVAVEX.Client.DataCenter
     public partial class BasketModel
     {
         public BasketModel() { }
-        public BasketModel(global::WELVAVEX.Client.DataCenter.Data.Basket.BasketData item) { }
+        /// <summary>A basket row of the switch screens' basket list, from a kept basket (its id finds the basket again).</summary>
+        public BasketModel(global::WELVAVEX.Client.DataCenter.Data.Basket.BasketData item)
+        {
+            BasketId = item.Id;
+            BasketName = item.Name;
+            BasketStatus = item.Status == null ? null : item.Status.ToString();
+            CompoCount = item.ComposCount;
+            Ispublic = item.IsPublic;
+            OporNo = item.OporNo;
+            WeightType = item.WeightType;
+        }
         public ulong BasketId { get; set; }
         public string BasketName { get; set; }
         public int BasketNo { get; set; }

@@ -24,6 +24,26 @@ namespace WELVAVEX.Client.DataCenter
         public int StockCodeNo { get; set; }
         public string StockName { get; set; }
         public void CalcPositionPandl() { }
-        public void Update(global::WELVAVEX.Client.DataCenter.T0PositionInfo newPosition) { }
+        /// <summary>
+        /// Takes a pushed record of the same row (row_id): its account, code, quantity, cost and
+        /// opening time. The last price stays, as the screen sets it from the quotes.
+        /// </summary>
+        public void Update(global::WELVAVEX.Client.DataCenter.T0PositionInfo newPosition)
+        {
+            Product_No = newPosition.Product_No;
+            Product_Name = newPosition.Product_Name;
+            Exch_group_No = newPosition.Exch_group_No;
+            Exch_group_name = newPosition.Exch_group_name;
+            AssetAccoNo = newPosition.AssetAccoNo;
+            Asset_account_name = newPosition.Asset_account_name;
+            Exchange_no = newPosition.Exchange_no;
+            StockCodeNo = newPosition.StockCodeNo;
+            StockCode = newPosition.StockCode;
+            StockName = newPosition.StockName;
+            Holding_qty = newPosition.Holding_qty;
+            Close_cost_price = newPosition.Close_cost_price;
+            OpenDate = newPosition.OpenDate;
+            Open_time = newPosition.Open_time;
+        }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -37,7 +36,37 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic Strike_fare { get; set; }
         public dynamic StrikeTotalNavRatio { get; set; }
         public string Strike_No { get; set; }
-        public void Copy(object arg0) { }
-        public void ListItem_AddRange(object argItemDate) { }
+        /// <summary>
+        /// Takes what a group's rows share from its first row: direction, product and exchange
+        /// group names and net values; the sums are the screen's.
+        /// </summary>
+        public void Copy(object arg0)
+        {
+            var row = arg0 as global::WELVAVEX.Client.DataCenter.ComposeTraderInfoModel;
+            if (row == null)
+            {
+                return;
+            }
+            Direction = row.Direction;
+            Product_Name = Convert.ToString(row.Product_Name);
+            Product_Flname = Convert.ToString(row.Product_Flname);
+            Exch_group_name = Convert.ToString(row.Exch_group_name);
+            pd_nav = row.pd_nav;
+            exchgroup_nav = row.exchgroup_nav;
+        }
+
+        /// <summary>Keeps the group's rows (ComposeTraderInfoModel) as the sum's detail list.</summary>
+        public void ListItem_AddRange(object argItemDate)
+        {
+            if (ComposeTraderInfoList == null)
+            {
+                ComposeTraderInfoList = new List<global::WELVAVEX.Client.DataCenter.ComposeTraderInfoModel>();
+            }
+            var rows = argItemDate as IEnumerable<global::WELVAVEX.Client.DataCenter.ComposeTraderInfoModel>;
+            if (rows != null)
+            {
+                ComposeTraderInfoList.AddRange(rows);
+            }
+        }
     }
 }
