@@ -45,6 +45,7 @@ namespace TelreVik.Tests
             Assert.Equal("稳健一号证券", account.AssetAccoName);
             Assert.Equal("稳健一号交易组", account.ExchGroupName);
             Assert.Equal(1000000d, account.Available);
+            Assert.Equal(1000000d, account.ReferAvailable);
 
             // An account update, as the account lists take one, reads the account's capital as kept.
             account.UpdateAccount(AccountDC.Ins.FastFindFirst(new AccountKey(1, 11, 101)));

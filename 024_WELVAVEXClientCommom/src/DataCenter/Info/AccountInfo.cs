@@ -75,7 +75,7 @@ namespace WELVAVEX.Client.DataCenter.Info
         public double TotalReceAmt { get; set; }
         public double TradeCaptAmt { get; set; }
 
-        /// <summary>Takes the pushed capital of this account: its available and command-available amounts.</summary>
+        /// <summary>Takes the pushed capital of this account: its available, order-available and command-available amounts.</summary>
         public void UpdateCapital(global::WELVAVEX.Client.DataCenter.Data.CapitalData capital)
         {
             Available = capital.Available;
@@ -83,6 +83,9 @@ namespace WELVAVEX.Client.DataCenter.Info
             HKAvailable = capital.HkAvailable;
             HKCommandAvailable = capital.HkAvailableCommand;
             BeginAmt = capital.BeginAmt;
+            // What an order may spend (the order screens' available funds, as CommandAvailable is a command's).
+            ReferAvailable = Available;
+            ReferHKAvailable = HKAvailable;
         }
 
         /// <summary>Takes the pushed exchange group: its net asset.</summary>
