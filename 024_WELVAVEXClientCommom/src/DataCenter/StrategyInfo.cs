@@ -79,6 +79,20 @@ namespace WELVAVEX.Client.DataCenter
             TargetStrategyType = d.TargetStrategyType;
             TargetStrategyParam = d.TargetStrategyParam == null ? null : d.TargetStrategyParam.ToString();
         }
+
+        /// <summary>
+        /// A strategy from a strategy grid's confirmed operation row (ModifyStrategyModel): the
+        /// loaded strategy's values, with the quantity, price type, direction and account text set on
+        /// the row.
+        /// </summary>
+        public StrategyInfo(global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel m)
+            : this(m.Strategy ?? new global::WELVAVEX.Client.DataCenter.Data.StrategyData())
+        {
+            StrategyQty = Convert.ToDouble((object)m.StrategyQty);
+            PriceType = m.price_type;
+            Dir = m.Dir;
+            AccoConcatInfo = m.Acco_concat_info == null ? null : m.Acco_concat_info.ToString();
+        }
         public string AccoConcatInfo { get; set; }
         public dynamic After_Hold_nav_ratio { get; set; }
         public dynamic Asset_account_No { get; set; }

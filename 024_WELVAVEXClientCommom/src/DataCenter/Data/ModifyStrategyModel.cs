@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,46 @@ namespace WELVAVEX.Client.DataCenter.Data
 {
     public partial class ModifyStrategyModel
     {
-        public ModifyStrategyModel(object item, object arg1) { }
+        /// <summary>
+        /// A strategy grid's operation row made from a loaded strategy (StrategyData): its id,
+        /// status, accounts, code, quantities, batch, broker and target strategy; arg1 is true for
+        /// a cancel-and-refill, false for a refill or a reversal.
+        /// </summary>
+        public ModifyStrategyModel(object item, object arg1)
+        {
+            var d = item as StrategyData;
+            if (d == null)
+            {
+                return;
+            }
+            Strategy = d;
+            StrategyId = d.StrategyId;
+            strategy_status = d.StrategyStatus;
+            pd_no = d.ProductNo;
+            asset_acco_no = d.AssetAccoNo;
+            exch_group_no = d.ExchGroupNo;
+            exch_no = d.ExchNo;
+            stock_code = d.StockCode;
+            StrategyQty = d.StrategyQty;
+            strike_qty = d.ExecutionQty;
+            StrategyBatchNo = d.StrategyBatchNo;
+            strategy_exec_broker = d.StrategyExecBroker;
+            target_strategy_type = d.TargetStrategyType;
+            Dir = d.StrategyDir != 0 ? d.StrategyDir : d.Dir;
+            IsCancelAndSupplement = arg1 is bool && (bool)arg1;
+        }
+
+        /// <summary>The direction the strategy goes in (1 buy, 2 sell); a reversal turns it.</summary>
+        public int Dir { get; set; }
+
+        /// <summary>A reversal's quantity (StrategyOppositeViewModel).</summary>
+        public double NewOrderVolume { get; set; }
+
+        /// <summary>The loaded strategy this row was made from.</summary>
+        public StrategyData Strategy { get; set; }
+
+        public bool IsCancelAndSupplement { get; set; }
+        public string strategy_status { get; set; }
         public ModifyStrategyModel(global::WELVAVEX.Client.DataCenter.CommunicationCenter.FunctdsecuL_11_107Model item) { }
         public dynamic Acco_concat_info { get; set; }
         public dynamic asset_acco_no { get; set; }

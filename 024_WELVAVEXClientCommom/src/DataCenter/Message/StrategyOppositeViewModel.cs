@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,10 +5,39 @@ namespace WELVAVEX.Client.DataCenter.Message
 {
     public partial class StrategyOppositeViewModel
     {
+        private readonly bool byStrike;
+        private global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> newOrders = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel>();
+
+        /// <summary>
+        /// The strategy grids' confirmation of a reversal: each row becomes a new strategy in the
+        /// other direction, of the strategy's quantity, or of its traded quantity when arg1 (the
+        /// strike reversal) is set; rows with nothing to reverse drop out. OK/Cancel closes with
+        /// the answer; GetNewOrderInfo gives the new strategies' rows.
+        /// </summary>
         public StrategyOppositeViewModel(int ishk) { }
-        public StrategyOppositeViewModel(int ishk, bool arg1) { }
+        public StrategyOppositeViewModel(int ishk, bool arg1)
+        {
+            byStrike = arg1;
+        }
         public string Header { get; set; }
-        public dynamic GetNewOrderInfo() { return default; }
-        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> operateList) { }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> GetNewOrderInfo()
+        {
+            return newOrders;
+        }
+
+        public void ShowOrderInfoRsps(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> operateList)
+        {
+            newOrders = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel>();
+            foreach (var row in operateList)
+            {
+                row.NewOrderVolume = Convert.ToDouble((object)(byStrike ? row.strike_qty : row.StrategyQty) ?? 0);
+                if (row.NewOrderVolume <= 0)
+                {
+                    continue;
+                }
+                row.Dir = row.Dir == 1 ? 2 : 1;
+                newOrders.Add(row);
+            }
+        }
     }
 }

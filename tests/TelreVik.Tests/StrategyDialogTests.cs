@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Message;
+using WELVAVEX.Client.DataCenter.Service;
+using Xunit;
+
+namespace TelreVik.Tests
+{
+    /// <summary>
+    /// The strategy grids' reversal confirmation (StrategyOppositeViewModel): a loaded strategy's
+    /// row goes through the dialog as the grids' OppositeSumStrike does, becomes a strategy in the
+    /// other direction of its traded quantity, and the stand-in keeps it where the strategy load
+    /// reads it.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class StrategyDialogTests : SiteServerTest
+    {
+        [Fact]
+        public void StrikeReversal_ThroughTheDialog_SendsTheTradedQuantityTheOtherWay()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            TraderDataCenterManager.Instance.Init();
+            Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));
+
+            var view = new StrategyOppositeViewModel(0, true);
+            view.ShowOrderInfoRsps(new List<ModifyStrategyModel> { new ModifyStrategyModel(StrategyDC.Ins.FastFindFirst(900001UL), false) });
+            var sent = new List<StrategyInfo>();
+            foreach (var operate in view.GetNewOrderInfo())
+            {
+                var item = new StrategyInfo(operate);
+                item.StrategyQty = operate.NewOrderVolume;
+                sent.Add(item);
+            }
+
+            var strategy = Assert.Single(sent);
+            bool? taken = null;
+            strategy.DoOrder((ok, row) => taken = ok);
+            Assert.True(SpinWait.SpinUntil(() => taken != null, 10000));
+            Assert.True(taken.Value, strategy.OrderMsg);
+            StrategyDC.Ins.Refresh();
+            StrategyData kept = StrategyDC.Ins.FastFindFirst(strategy.StrategyId);
+            Assert.NotNull(kept);
+            Assert.Equal(500, kept.StrategyQty);
+            Assert.Equal(2, kept.StrategyDir != 0 ? kept.StrategyDir : kept.Dir);
+        }
+    }
+}
