@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Message
 {
-    public partial class StrategyModifyViewModel
+    public partial class StrategyModifyViewModel : global::WELVAVEX.Client.TradingInfo.BaseOrderHintViewModel
     {
         /// <summary>
         /// The strategy grids' confirmation of a refill or cancel-and-refill: it shows the rows,
@@ -11,7 +11,12 @@ namespace WELVAVEX.Client.DataCenter.Message
         /// the values set on them, which the screen turns into strategies.
         /// </summary>
         public StrategyModifyViewModel(int ishk, bool arg1) { }
-        public string Header { get; set; }
+        /// <summary>The dialog's title, as the caller sets it.</summary>
+        public string Header
+        {
+            get { return this.TitilText; }
+            set { this.TitilText = value; }
+        }
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> Infos { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel>();
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> SelectedItems { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel>();
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> GetNewOrderInfo()

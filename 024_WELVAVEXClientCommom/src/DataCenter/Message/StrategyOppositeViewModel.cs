@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Message
 {
-    public partial class StrategyOppositeViewModel
+    public partial class StrategyOppositeViewModel : global::WELVAVEX.Client.TradingInfo.BaseOrderHintViewModel
     {
         private readonly bool byStrike;
         private global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> newOrders = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel>();
@@ -19,7 +19,18 @@ namespace WELVAVEX.Client.DataCenter.Message
         {
             byStrike = arg1;
         }
-        public string Header { get; set; }
+        /// <summary>The dialog's title, as the caller sets it.</summary>
+        public string Header
+        {
+            get { return this.TitilText; }
+            set { this.TitilText = value; }
+        }
+        /// <summary>The new strategies' rows the dialog lists.</summary>
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> NewOrders
+        {
+            get { return newOrders; }
+        }
+
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Data.ModifyStrategyModel> GetNewOrderInfo()
         {
             return newOrders;
