@@ -46,10 +46,11 @@ namespace TelreVik.Tests
             }
 
             var strategy = Assert.Single(sent);
-            bool? taken = null;
-            strategy.DoOrder((ok, row) => taken = ok);
-            Assert.True(SpinWait.SpinUntil(() => taken != null, 10000));
-            Assert.True(taken.Value, strategy.OrderMsg);
+            // As the grid then shows its feedback, which sends the reversal.
+            var hint = new LDStrategyOptHintViewModel();
+            hint.ShowOrderInfoRsps(sent, StrategyOperType.STRIKEOPPOSITE);
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 1, 10000));
+            Assert.True(hint.SuccessCount == 1, strategy.OrderMsg);
             StrategyDC.Ins.Refresh();
             StrategyData kept = StrategyDC.Ins.FastFindFirst(strategy.StrategyId);
             Assert.NotNull(kept);
