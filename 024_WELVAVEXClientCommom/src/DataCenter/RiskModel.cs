@@ -229,13 +229,9 @@ namespace WELVAVEX.Client.DataCenter
 
         private static void SendCommand(Operator opr, ReqBaseDTO dto, StockCommandInfoRsp info, Action<StockCommandInfoRsp> replied)
         {
-            Send(opr, dto, (req, reply) =>
+            RowRequests.Send(opr, dto, (req, reply) =>
             {
                 OnCommandReplied(req, reply, info);
-                replied?.Invoke(info);
-            }, error =>
-            {
-                CommandFailed(info, error);
                 replied?.Invoke(info);
             });
         }
@@ -417,26 +413,11 @@ namespace WELVAVEX.Client.DataCenter
 
         /// <summary>
         /// Sends one order; the reply sets its number, or its message when rejected, which goes
-        /// to the message log as a failed send does.
+        /// to the message log, as does a send that did not go (its request carries the error).
         /// </summary>
         private static void Send(Operator opr, ReqBaseDTO dto, OrderInfo order)
         {
-            Send(opr, dto, (req, reply) => OnOrderReplied(req, reply, order), error => OrderFailed(order, error));
-        }
-
-        /// <summary>
-        /// Sends one request of the screens' sends on the operator's trading connection: replied
-        /// gets the reply (the request carries its outcome), failed the text of a send that did
-        /// not go.
-        /// </summary>
-        private static void Send(Operator opr, ReqBaseDTO dto, Action<ReqBaseDTO, LDFastMessageAdapter> replied, Action<string> failed)
-        {
-            dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(dto.CommonDTO.function_code);
-            string errorMsg = null;
-            if (!opr.TradeLogic.AsyncSend(dto, ref errorMsg, replied))
-            {
-                failed(errorMsg);
-            }
+            RowRequests.Send(opr, dto, (req, reply) => OnOrderReplied(req, reply, order));
         }
 
         private static void OnOrderReplied(ReqBaseDTO req, LDFastMessageAdapter reply, OrderInfo order)

@@ -5,8 +5,8 @@ using WELVAVEX.Client.Contract;
 namespace WELVAVEX.Client.DataCenter
 {
     /// <summary>
-    /// The order and strategy rows' own requests (OrderInfo, StrategyInfo: send, cancel), sent on
-    /// the operator's trading connection as RiskModel sends the order screens' orders.
+    /// The core's requests of the screens' sends and the rows' own (RiskModel's orders and commands,
+    /// OrderInfo, StrategyInfo, the dialogs), sent on the operator's trading connection.
     /// </summary>
     internal static class RowRequests
     {
@@ -16,9 +16,15 @@ namespace WELVAVEX.Client.DataCenter
         /// </summary>
         public static void Send(ReqBaseDTO dto, Action<ReqBaseDTO, LDFastMessageAdapter> replied)
         {
+            Send(OperatorManager.Instance.GetOperatorInfo(), dto, replied);
+        }
+
+        /// <summary>As Send, on this operator's connection (a caller sending many fetches it once).</summary>
+        public static void Send(Operator opr, ReqBaseDTO dto, Action<ReqBaseDTO, LDFastMessageAdapter> replied)
+        {
             dto.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(dto.CommonDTO.function_code);
             string errorMsg;
-            if (!OperatorManager.Instance.GetOperatorInfo().TradeLogic.AsyncSend(dto, out errorMsg, replied))
+            if (!opr.TradeLogic.AsyncSend(dto, out errorMsg, replied))
             {
                 replied(dto, null);
             }

@@ -86,13 +86,8 @@ namespace WELVAVEX.Client.TradingInfo.NewDialogViewModel
             foreach (var comm in commands)
             {
                 ReqBaseDTO req = Request(op.CommonDTO, row as StockModifyCommandInfo, comm.Key, comm.Value, operate, isFutu);
-                req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.function_code);
                 req.StrTag = comm.Key.ToString();
-                string msg;
-                if (!op.TradeLogic.AsyncSend(req, out msg, (r, unpacker) => replied(r.IsSuccess, r.ErrorMessage)))
-                {
-                    replied(false, msg);
-                }
+                RowRequests.Send(op, req, (r, unpacker) => replied(r.IsSuccess, r.ErrorMessage));
             }
         }
 
