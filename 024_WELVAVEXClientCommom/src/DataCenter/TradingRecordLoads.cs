@@ -80,7 +80,14 @@ namespace WELVAVEX.Client.DataCenter
             where T : class
             where TRow : new()
         {
-            Func<List<TRow>, List<T>> records = rows => rows.Select(convert).Where(r => r != null).ToList();
+            Bind(store, request, (List<TRow> rows) => rows.Select(convert).Where(r => r != null).ToList());
+        }
+
+        /// <summary>As Bind, where the records are made from all the rows at once (one row may hold several).</summary>
+        internal static void Bind<TKey, T, TRow>(KeyedDC<TKey, T> store, Func<ReqBaseDTO> request, Func<List<TRow>, List<T>> records)
+            where T : class
+            where TRow : new()
+        {
             store.Loader = () =>
             {
                 List<TRow> rows = DcService.Ins.QueryNow<TRow>(request());

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Request;
 using WELVAVEX.Client.DataCenter.Service;
@@ -25,22 +24,7 @@ namespace WELVAVEX.Client.DataCenter.DC
         /// </summary>
         internal void Load()
         {
-            Loader = () =>
-            {
-                List<Row> rows = DcService.Ins.QueryNow<Row>(new ReqFunctdsecuL_3_79DTO(DcService.Ins.CommonDTO));
-                return rows == null ? null : rows.SelectMany(r => r.ToData()).ToList();
-            };
-            DcService.Ins.Query<Row>(new ReqFunctdsecuL_3_79DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
-            {
-                if (ok)
-                {
-                    Replace(rows.SelectMany(r => r.ToData()).ToList());
-                }
-                else
-                {
-                    Logger.Error("调仓指令加载失败(tdsecuL.3.79)：" + error);
-                }
-            });
+            TradingRecordLoads.Bind(this, () => new ReqFunctdsecuL_3_79DTO(DcService.Ins.CommonDTO), (List<Row> rows) => rows.SelectMany(r => r.ToData()).ToList());
         }
 
         /// <summary>
