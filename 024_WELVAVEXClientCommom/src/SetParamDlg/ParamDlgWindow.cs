@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 
 namespace WELVAVEX.Client.SetParamDlg
@@ -25,17 +24,7 @@ namespace WELVAVEX.Client.SetParamDlg
             {
                 return;
             }
-            viewModel.RequestClose += result => this.Dispatcher.Invoke(() =>
-            {
-                try
-                {
-                    this.DialogResult = result;
-                }
-                catch (InvalidOperationException)
-                {
-                    this.Close();
-                }
-            });
+            viewModel.RequestClose += result => global::WELVAVEX.Client.TradingInfo.HintDialog.End(this, result);
         }
     }
 }

@@ -27,7 +27,13 @@ namespace WELVAVEX.Client.TradingInfo
             {
                 return;
             }
-            hint.RequestClose += result => window.Dispatcher.Invoke(() =>
+            hint.RequestClose += result => End(window, result);
+        }
+
+        /// <summary>Ends the window with the answer (ShowDialog hands it back), or closes it when not shown as a dialog.</summary>
+        public static void End(Window window, bool result)
+        {
+            window.Dispatcher.Invoke(() =>
             {
                 try
                 {
