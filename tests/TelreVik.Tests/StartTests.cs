@@ -47,6 +47,27 @@ namespace TelreVik.Tests
         }
 
         [Fact]
+        public void ServerSettings_AsLoginOpensThem_ListTheShippedServersAndMarkTheConfiguredOne()
+        {
+            // ServerConfig.xml is read from the working folder, config.ini from the program's.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            try
+            {
+                var settings = new TelreVik.ClientServerSettingViewModel();
+                var trade = Assert.Single(settings.TraderServerConfigs);
+                Assert.Equal("127.0.0.1", trade.ServerIP);
+                Assert.Same(trade, Assert.Single(settings.SelectedTraderInfos));
+                Assert.Single(settings.MarketServerConfigs);
+                Assert.Single(settings.FutuMarketServerConfigs);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
         public void Menu_FindsEveryScreenOfAMenuNumber_AndNoneForZero()
         {
             var screens = new[]
