@@ -15,7 +15,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using WELVAVEX.Client.MessageManager;
-using WELVAVEX.Client.ContractCode.Stock.Common;
 using LDsdkDefineEx;
 using WELVAVEX.Client.Contract;
 using Telerik.Windows.Controls;
@@ -330,7 +329,7 @@ namespace WELVAVEX.Client.BondCommand
             vm.ShowOrderInfoRsps(commandCancelInfoReps, commandCancelInfoReps.Count());
             // Anything but an explicit true, including a closed dialog (null), stops the cancel
             // before any request is sent.
-            bool? confirmSend = ShowDialog<DlgReverseCommandCancelConfirmView>(vm);
+            bool? confirmSend = ShowDialog<DlgBondCommandCancelConfirmView>(vm);
             if (confirmSend != true) return;
 
             // hintCancelVm is set only while the modal hint dialog is open. Replies that arrive
@@ -339,7 +338,7 @@ namespace WELVAVEX.Client.BondCommand
             hintCancelVm = new DlgReverseCommandCancelHintViewModel();
             hintCancelVm.OnSendCommandInfo += OnSendCancelInfo;
             hintCancelVm.ShowCommandInfoRsps(commandCancelInfoReps, 0, 0);
-            ShowDialog<DlgReverseCommandCancelHintView>(hintCancelVm);
+            ShowDialog<DlgBondCommandCancelHintView>(hintCancelVm);
             hintCancelVm.OnSendCommandInfo -= OnSendCancelInfo;
             hintCancelVm = null;
             RefreshInfo();
@@ -427,7 +426,7 @@ namespace WELVAVEX.Client.BondCommand
                 commandInfo.IsChangeOthers = true;
             }
             vm.ShowCommandInfos(commandModifyInfoReps, commandModifyInfoReps.Count());
-            bool? confirmSend = ShowDialog<DlgReverseCommandModifyConfirmView>(vm);
+            bool? confirmSend = ShowDialog<DlgBondCommandModifyConfirmView>(vm);
             if (confirmSend != true) return;
 
             // What gets sent are the edited entries from the confirm dialog, not
@@ -438,7 +437,7 @@ namespace WELVAVEX.Client.BondCommand
             hintModifyVm = new DlgReverseCommandModifyHintViewModel();
             hintModifyVm.OnSendCommandInfo += OnSendModifyInfo;
             hintModifyVm.ShowOrderInfoRsps(orderInfos, 0, 0);
-            ShowDialog<DlgReverseCommandModifyHintView>(hintModifyVm);
+            ShowDialog<DlgBondCommandModifyHintView>(hintModifyVm);
             hintModifyVm.OnSendCommandInfo -= OnSendModifyInfo;
             hintModifyVm = null;
         }

@@ -15,7 +15,6 @@ using LDsdkDefineEx;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.EventArgs;
-using WELVAVEX.Client.DataCenter.Exception;
 using WELVAVEX.Client.MessageManager;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -1,7 +1,6 @@
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.Group.Dialog;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

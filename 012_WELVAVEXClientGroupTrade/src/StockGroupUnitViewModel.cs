@@ -6,7 +6,7 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
-using WELVAVEX.Client.Group.Dialog;
+using WELVAVEX.Client.ComposeTrade;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Commom.EventArgs;
 using System;
@@ -249,8 +249,8 @@ namespace WELVAVEX.Client.GroupTrade
         {
             // A blank model is passed, so nothing is added here directly; a new row only appears
             // through the data-center events.
-            EditStockGroupDlgViewModel viewmodel = new EditStockGroupDlgViewModel(new StockGroupUnitModel(), OperType.Add);
-            ShowDialog<EditStockGroupDlgView>(viewmodel);
+            EditComposeDlgViewModel viewmodel = new EditComposeDlgViewModel(new StockGroupUnitModel(), OperType.Add);
+            ShowDialog<EditComposeDlgView>(viewmodel);
         }
 
         /// <summary>
@@ -275,8 +275,8 @@ namespace WELVAVEX.Client.GroupTrade
         {
             if(SelectedItem != null)
             {
-                EditStockGroupDlgViewModel viewmodel = new EditStockGroupDlgViewModel(SelectedItem, OperType.Modify);
-                var ret = ShowDialog<EditStockGroupDlgView>(viewmodel);
+                EditComposeDlgViewModel viewmodel = new EditComposeDlgViewModel(SelectedItem, OperType.Modify);
+                var ret = ShowDialog<EditComposeDlgView>(viewmodel);
                 if (ret == true)
                 {
                     // Published only when the dialog returns true, so listeners reread the edited

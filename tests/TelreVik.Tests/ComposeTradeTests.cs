@@ -15,7 +15,7 @@ namespace TelreVik.Tests
         {
             var row = new StockGroupUnitModel { ComboCode = "ZH01", CombName = "Hedge", IsPublic = 2, RowId = 17 };
 
-            var dialog = new EditComposeDlgViewModel(row, OperType._Edit);
+            var dialog = new EditComposeDlgViewModel(row, OperType.Update);
 
             Assert.Equal("组合修改", dialog.WindowHeader);
             Assert.False(dialog.IsMod);

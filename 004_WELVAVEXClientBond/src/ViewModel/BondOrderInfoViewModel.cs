@@ -259,7 +259,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
             {
                 DlgBondOrderCancelConfirmViewModel vm = new DlgBondOrderCancelConfirmViewModel();
                 vm.ShowOrderInfoRsps(orderCancelInfoReps, orderCancelInfoReps.Count());
-                var ret = ShowDialog<DlgBondOrderCancelConfirmView>(vm);
+                var ret = ShowDialog<StockCancelConfirmView>(vm);
                 if (ret != true)
                 {
                     return;
@@ -280,7 +280,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
                         p.OrderStatus == "5"),
                         0, 0
                     );
-            ShowDialog<DlgBondOrderCancelResultView>(_dlgOrderCancelResultViewModel);
+            ShowDialog<StockCancelHintView>(_dlgOrderCancelResultViewModel);
             // The handler is detached right after the modal dialog closes, so cancel sends can
             // only come from that dialog while it is open. The view model is then set to null, and
             // any server reply arriving later skips the forward in the callback.
@@ -410,7 +410,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
             hintModifyVm = new DlgBondOrderModifyHintViewModel();
             hintModifyVm.OnSendOrderInfo += OnSendModifyInfo;
             hintModifyVm.ShowOrderInfoRsps(newOrderInfos, 0, 0);
-            ShowDialog<DlgBondOrderModifyHintView>(hintModifyVm);
+            ShowDialog<StockModifyHintView>(hintModifyVm);
             // As with cancel, replies that come back after the hint dialog closes are dropped
             // because hintModifyVm is null.
             hintModifyVm.OnSendOrderInfo -= OnSendModifyInfo;

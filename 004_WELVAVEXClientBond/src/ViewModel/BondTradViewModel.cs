@@ -11,7 +11,6 @@ using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Commom.CodedUITest;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Util;

@@ -303,7 +303,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
             {
                 DlgRepurchaseOrderCancelConfirmViewMode dlgOrderCancelConfirmModel = new DlgRepurchaseOrderCancelConfirmViewMode();
                 dlgOrderCancelConfirmModel.ShowOrderInfoRsps(orderCancelInfoReps, orderCancelInfoReps.Count());
-                bool? result = ShowDialog<DlgRepurchaseOrderCancelConfirmView>(dlgOrderCancelConfirmModel);
+                bool? result = ShowDialog<StockCancelConfirmView>(dlgOrderCancelConfirmModel);
 
                 // A null result, meaning the dialog closed without a choice, is handled like a
                 // cancel: nothing is sent.
@@ -326,7 +326,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
             _dlgOrderCancelResultViewModel.ShowOrderInfoRsps(orderCancelInfoReps.FindAll(p =>
                p.OrderStatus == "1" || p.OrderStatus == "2" || p.OrderStatus == "5" || p.OrderStatus == "b"), 0, 0);
 
-            ShowDialog<DlgRepurchaseOrderCancelResultView>(_dlgOrderCancelResultViewModel);
+            ShowDialog<StockCancelHintView>(_dlgOrderCancelResultViewModel);
 
             _dlgOrderCancelResultViewModel.OnSendOrderInfo -= OnSendCancelInfo;
             _dlgOrderCancelResultViewModel = null;

@@ -275,7 +275,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
 
             viewModel.ShowOrderInfoRsps(commandCancelInfoReps, commandCancelInfoReps.Count());
             //先弹窗口显示批量撤销指令
-            var result = ShowDialog<DlgRepurchaseCommandCancelConfirmView>(viewModel);
+            var result = ShowDialog<DlgBondCommandCancelConfirmView>(viewModel);
             //如果用户确认则发送撤销指令
             if (result != true)
             {
@@ -288,7 +288,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             hintCancelVm = new DlgRepurchaseCommandCancelHintViewModel();
             hintCancelVm.OnSendCommandInfo += OnSendCancelInfo;
             hintCancelVm.ShowCommandInfoRsps(commandCancelInfoReps, 0, 0);
-            ShowDialog<DlgRepurchaseCommandCancelHintView>(hintCancelVm);
+            ShowDialog<DlgBondCommandCancelHintView>(hintCancelVm);
             hintCancelVm.OnSendCommandInfo -= OnSendCancelInfo;
             hintCancelVm = null;
             // RefreshInfo only asks the data center to query again. The list itself changes when
@@ -388,7 +388,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
 
             viewModel.ShowCommandInfos(commandModifyInfoReps, commandModifyInfoReps.Count);
             //先弹窗口显示批量修改指令
-            var result = ShowDialog<DlgRepurchaseCommandModifyConfirmView>(viewModel);
+            var result = ShowDialog<DlgBondCommandModifyConfirmView>(viewModel);
 
             //如果用户确认则发送修改指令
             if (result != true)
@@ -403,7 +403,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             hintModifyVm = new DlgRepurchaseCommandModifyHintViewModel();
             hintModifyVm.OnSendCommandInfo += OnSendModifyInfo;
             hintModifyVm.ShowOrderInfoRsps(newcommandModifyInfo, 0, 0);
-            ShowDialog<DlgRepurchaseCommandModifyHintView>(hintModifyVm);
+            ShowDialog<DlgBondCommandModifyHintView>(hintModifyVm);
             hintModifyVm.OnSendCommandInfo -= OnSendModifyInfo;
             hintModifyVm = null;
             RefreshInfo();

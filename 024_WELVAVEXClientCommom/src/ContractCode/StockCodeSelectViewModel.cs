@@ -1,13 +1,40 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Model;
 
 namespace WELVAVEX.Client.ContractCode
 {
+    /// <summary>
+    /// Picks the security for a code typed or taken from a position (the bond screens' double
+    /// click on a position): setting Input hands the kept stock with that code (or null) to
+    /// OnSelectCode.
+    /// </summary>
     public partial class StockCodeSelectViewModel
     {
-        public StockCodeSelectViewModel(object stockCode, object stockTrade) { }
-        public dynamic Input { get; set; }
-        public event global::System.Action<global::WELVAVEX.Client.ContractCode.StockCodeSelectViewModel, global::WELVAVEX.Client.DataCenter.StockCodeInfo> OnSelectCode;
+        private string input;
+
+        public StockCodeSelectViewModel(string stockCode, StockCodeType stockTrade)
+        {
+            this.StockCode = stockCode;
+            this.StockType = stockTrade;
+        }
+
+        /// <summary>The code the selection started with.</summary>
+        public string StockCode { get; private set; }
+
+        /// <summary>The kind of securities the screen trades.</summary>
+        public StockCodeType StockType { get; private set; }
+
+        public string Input
+        {
+            get { return this.input; }
+            set
+            {
+                this.input = value;
+                this.OnSelectCode?.Invoke(this, DataToNoMap.Instance.GetStockCodeByCode(value));
+            }
+        }
+
+        public event Action<StockCodeSelectViewModel, StockCodeInfo> OnSelectCode;
     }
 }

@@ -1,10 +1,16 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
-    public partial class StockGroupPosiParamSetViewModel
+    /// <summary>
+    /// The settings dialog of the group position trade screen (section 组合交易, the section its
+    /// orders carry): OK saves, Cancel keeps nothing.
+    /// </summary>
+    public partial class StockGroupPosiParamSetViewModel : TraderParamDlgViewModel
     {
+        public StockGroupPosiParamSetViewModel()
+            : base(ConfigType.组合交易)
+        {
+        }
     }
 }
