@@ -15,9 +15,13 @@ namespace TradeServer
         public string Store;
         /// <summary>
         /// login: operator tag, password tag; create: id tag (optional); modify/delete: key tag;
-        /// limit: value tag, limit tag.
+        /// limit: value tag, limit tag; time: the tag of the time; split: id tag, ids tag.
         /// </summary>
         public int[] Tags;
+        /// <summary>
+        /// split: each list tag of the request with the row tag that takes its entries.
+        /// </summary>
+        public int[][] Lists;
     }
 
     internal sealed class FunctionTable
@@ -49,6 +53,17 @@ namespace TradeServer
                     case "login":
                         entry.Tags = words.Skip(2).Select(w => ParseTag(w, path)).ToArray();
                         Require(entry, entry.Tags.Length == 2, path);
+                        break;
+                    case "time":
+                        entry.Tags = words.Skip(2).Select(w => ParseTag(w, path)).ToArray();
+                        Require(entry, entry.Tags.Length == 1, path);
+                        break;
+                    case "split":
+                        Require(entry, words.Length >= 6, path);
+                        entry.Store = words[2];
+                        entry.Tags = words.Skip(3).Take(2).Select(w => ParseTag(w, path)).ToArray();
+                        entry.Lists = words.Skip(5).Select(w => w.Split(':').Select(t => ParseTag(t, path)).ToArray()).ToArray();
+                        Require(entry, entry.Lists.All(pair => pair.Length == 2), path);
                         break;
                     case "query":
                     case "create":

@@ -199,6 +199,30 @@ namespace TradeServer
                     Group hits = reply.Body.AddGroup(LDSdkTag.LDTAG_NO_RESULTSET);
                     hits.Records.AddRange(store.Query(entry.Store, body, table.CommonTags).Where(row => value > ToNumber(row.ToText(entry.Tags[1]))));
                     break;
+                case "time":
+                    reply.Body.Set(entry.Tags[0], LDSdkTag.TypeInt32, int.Parse(DateTime.Now.ToString("HHmmss"), CultureInfo.InvariantCulture));
+                    break;
+                case "split":
+                    string[][] lists = entry.Lists.Select(pair => body.ToText(pair[0]).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)).ToArray();
+                    List<string> ids = new List<string>();
+                    for (int i = 0; i < lists.Max(list => list.Length); i++)
+                    {
+                        Record row = body.Clone();
+                        for (int j = 0; j < lists.Length; j++)
+                        {
+                            row.Fields.Remove(entry.Lists[j][0]);
+                            if (i < lists[j].Length)
+                            {
+                                row.Set(entry.Lists[j][1], LDSdkTag.TypeString, lists[j][i]);
+                            }
+                        }
+                        ids.Add(store.Create(entry.Store, row, table.CommonTags, entry.Tags[0]).ToText(entry.Tags[0]));
+                    }
+                    if (entry.Tags[1] > 0)
+                    {
+                        reply.Body.Set(entry.Tags[1], LDSdkTag.TypeString, string.Join(";", ids));
+                    }
+                    break;
                 case "create":
                     reply.Body = store.Create(entry.Store, body, table.CommonTags, entry.Tags.Length > 0 ? entry.Tags[0] : 0);
                     break;
