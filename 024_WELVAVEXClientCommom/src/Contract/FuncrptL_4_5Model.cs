@@ -16,11 +16,11 @@ namespace WELVAVEX.Client.Contract
         public double source_stock_qty { get; set; }
         public int stock_code_no { get; set; }
         public double sum_realize_pandl { get; set; }
-        public dynamic total_long_close_posi_value { get; set; }
-        public dynamic total_long_open_posi_value { get; set; }
+        public double total_long_close_posi_value { get; set; }
+        public double total_long_open_posi_value { get; set; }
         public double total_realize_pandl { get; set; }
-        public dynamic total_short_close_posi_value { get; set; }
-        public dynamic total_short_open_posi_value { get; set; }
+        public double total_short_close_posi_value { get; set; }
+        public double total_short_open_posi_value { get; set; }
         public double yield_rate { get; set; }
     }
 }
