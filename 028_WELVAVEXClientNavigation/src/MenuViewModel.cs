@@ -40,7 +40,7 @@ namespace WELVAVEX.Client.Navigation
 
         public void OnImportsSatisfied()
         {
-            this.Entries = this.Screens.Select(s => new MenuEntry(s)).OrderBy(e => e.PluginName).ToList();
+            this.Entries = PluginExports.Entries(this.Screens).Select(s => new MenuEntry(s.Item1, s.Item2)).OrderBy(e => e.PluginName).ToList();
             this.OnPropertyChanged("Entries");
         }
 
@@ -64,7 +64,7 @@ namespace WELVAVEX.Client.Navigation
                 return;
             }
             IRegion region = this.ScreenRegion();
-            PluginBase shown = this.opened.Where(o => o.Value.Entry.PluginName == entry.PluginName).Select(o => o.Key).FirstOrDefault();
+            PluginBase shown = this.opened.Where(o => o.Value.Entry.PluginName == entry.PluginName && o.Value.Entry.ClientType == entry.ClientType).Select(o => o.Key).FirstOrDefault();
             if (shown != null)
             {
                 region.Activate(shown);
@@ -72,6 +72,10 @@ namespace WELVAVEX.Client.Navigation
             }
             ExportLifetimeContext<PluginBase> export = entry.Screen.CreateExport();
             PluginBase screen = export.Value;
+            if (entry.ClientType != null)
+            {
+                screen.ClientType = entry.ClientType.Value;
+            }
             if (!screen.Init())
             {
                 export.Dispose();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using WELVAVEX.Client.Commom.Enums;
 
 namespace WELVAVEX.Client.Navigation
 {
@@ -24,6 +25,39 @@ namespace WELVAVEX.Client.Navigation
         {
             object no;
             return metadata.TryGetValue(MenuNoKey, out no) ? Convert.ToInt32(no) : 0;
+        }
+
+        /// <summary>
+        /// The screens that serve several menu entries and choose their mode by the ClientType that
+        /// the menu sets before Init: the values that each one's code tests, beside its default.
+        /// </summary>
+        public static readonly Dictionary<string, ClientType[]> ClientTypes = new Dictionary<string, ClientType[]>
+        {
+            { "SwitchArithmeticSumStrategyInfoView", new[] { ClientType.BasketBuyOrder, ClientType.BasketSellOrder } },
+            { "SwitchArithmeticStrategyInfoView", new[] { ClientType.BasketBuyOrder, ClientType.BasketSellOrder } },
+            { "SwitchExeOrderView", new[] { ClientType.ClientREPURCHASEORDER_NEW_WINDOW, ClientType.ClientCOMMANDSALE_NEW_WINDOW } },
+            { "SwitchExeOrderBuyListView", new[] { ClientType.BasketOrderBuy, ClientType.BasketOrderSell } },
+            { "SwitchExeOrderOrderInfoView", new[] { ClientType.SwitchExeBasketOrderBuy, ClientType.SwitchExeBasketOrderSell } },
+            { "SwitchExeOrderWaitExeInfoView", new[] { ClientType.ClientREPURCHASEORDER_NEW_WINDOW, ClientType.ClientCOMMANDSALE_NEW_WINDOW } },
+        };
+
+        /// <summary>
+        /// The menu's entries: each screen with its default ClientType (null), and one more for each
+        /// value of ClientTypes that it has.
+        /// </summary>
+        public static List<Tuple<ExportFactory<T, IDictionary<string, object>>, ClientType?>> Entries<T>(IEnumerable<ExportFactory<T, IDictionary<string, object>>> screens)
+        {
+            var entries = new List<Tuple<ExportFactory<T, IDictionary<string, object>>, ClientType?>>();
+            foreach (var screen in screens)
+            {
+                entries.Add(Tuple.Create(screen, (ClientType?)null));
+                ClientType[] types;
+                if (ClientTypes.TryGetValue(PluginName(screen.Metadata), out types))
+                {
+                    entries.AddRange(types.Select(t => Tuple.Create(screen, (ClientType?)t)));
+                }
+            }
+            return entries;
         }
 
         /// <summary>

@@ -76,6 +76,22 @@ namespace TelreVik.Tests
         }
 
         [Fact]
+        public void GroupPositionScreen_Refresh_ListsTheServersHeldGroupWithItsPositions()
+        {
+            SignInAndLoad();
+            var vm = new WELVAVEX.ClientPlugin.StockGroupPosiTradePosiViewModel();
+            vm.Init();
+
+            vm.DoRefreshCommand();
+            vm.UnInit();
+
+            Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos != null && vm.StockGroupInComeInfos.Any(g => g.ComboCode == "G001"), 5000));
+            var group = Assert.Single(vm.StockGroupInComeInfos, g => g.ComboCode == "G001");
+            Assert.Equal("稳健一号", (string)(object)group.Product_Name);
+            Assert.Equal(1000.0, Assert.Single(group.StockGroupPositionInfos).PosiQty);
+        }
+
+        [Fact]
         public void FutuOrderSumQuery_AddsUpTheBatchWithAnOrderSentSince()
         {
             SignInAndLoad();

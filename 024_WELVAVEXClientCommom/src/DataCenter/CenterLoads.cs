@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Exceptions;
 using WELVAVEX.Client.Commom.LogHelper;
@@ -8,6 +9,7 @@ using WELVAVEX.Client.Commom.ResourceHelper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Data.Request;
+using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.MessageManager;
@@ -25,7 +27,9 @@ namespace WELVAVEX.Client.DataCenter
     /// asset accounts' trading fees (TradingFeeDC, pubL.2.32); the stock positions by account
     /// (PosiDC.StockPosi, tdsecuL.2.1, as the securities desk's) and their sums per product
     /// (ProductPosiDC), with a loader for the screens' QueryData/Refresh; the strategy summaries,
-    /// one a strategy batch (SumStrategyDC, from the strategies of tdsecuL.11.101).
+    /// one a strategy batch (SumStrategyDC, from the strategies of tdsecuL.11.101); the securities
+    /// center's loaders of the group trade records (units, their stocks, groups held and their
+    /// positions: GroupRow) and of its trades (tdsecuL.5.122, as trade rows).
     /// </summary>
     internal static class CenterLoads
     {
@@ -88,6 +92,97 @@ namespace WELVAVEX.Client.DataCenter
             ProductAssetChangeDC.Ins.Loader = () => Rows<ProductAssetChangeDC.Row, ProductAssetChangeData>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), r => r.ToData());
             Load<ProductAssetChangeDC.Row>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), rows => ProductAssetChangeDC.Ins.Replace(rows.Select(r => r.ToData()).ToList()));
             Load<FeeRow>(new ReqFuncpubL_2_32DTO(DcService.Ins.CommonDTO), rows => TradingFeeDC.Ins.Replace(rows.Select(r => r.ToFee()).ToList()));
+
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            stock.StockGroupUnitLoader = () => Rows<GroupRow, StockGroupUnitModel>(new ReqFunctdsecuL_1_34DTO(DcService.Ins.CommonDTO), r => r.ToUnit());
+            stock.StockGroupDetailLoader = () => Rows<GroupRow, StockGroupDetailModel>(new ReqFunctdsecuL_1_35DTO(DcService.Ins.CommonDTO), r => r.ToDetail());
+            stock.StockGroupInComeLoader = () => Rows<GroupRow, StockGroupInComeModel>(new ReqFunctdsecuL_2_53DTO(DcService.Ins.CommonDTO), r => r.ToInCome());
+            stock.StockGroupPositionLoader = () => Rows<GroupRow, StockGroupPositionModel>(new ReqFunctdsecuL_2_54DTO(DcService.Ins.CommonDTO), r => r.ToPosition());
+            stock.TraderInfoLoader = () => Rows<TradingRecordLoads.StrikeRow, TraderInfoModel>(new ReqFunctdsecuL_5_122DTO(DcService.Ins.CommonDTO), ToTraderInfo);
+        }
+
+        /// <summary>
+        /// A row of the group trade loads: a group unit (tdsecuL.1.34, as tdsecuL.1.31 adds it, its
+        /// number in combo_id), a unit's stock (tdsecuL.1.35), a group held (tdsecuL.2.53) or a held
+        /// group's stock position (tdsecuL.2.54); each has the fields of its kind.
+        /// </summary>
+        internal sealed class GroupRow
+        {
+            public ulong combo_id { get; set; }
+            public ulong row_id { get; set; }
+            public int co_no { get; set; }
+            public int opor_no { get; set; }
+            public string combo_code { get; set; }
+            public string comb_name { get; set; }
+            public int is_public { get; set; }
+            public string remark_info { get; set; }
+            public int exch_no { get; set; }
+            public string stock_code { get; set; }
+            public long combo_qty { get; set; }
+            public int pd_no { get; set; }
+            public int asset_acco_no { get; set; }
+            public int exch_group_no { get; set; }
+            public int open_posi_date { get; set; }
+            public int posi_qty { get; set; }
+            public double combo_copies { get; set; }
+            public double combo_cost { get; set; }
+            public int combo_status { get; set; }
+            public double realize_pandl { get; set; }
+
+            public StockGroupUnitModel ToUnit()
+            {
+                return new StockGroupUnitModel { RowId = combo_id, CoNo = co_no, OporNo = opor_no, ComboCode = combo_code, CombName = comb_name, IsPublic = is_public, RemarkInfo = remark_info };
+            }
+
+            public StockGroupDetailModel ToDetail()
+            {
+                CodeData code = CodeDC.Ins.FastFindFirst(exch_no, stock_code);
+                return new StockGroupDetailModel
+                {
+                    RowId = row_id,
+                    ComboCode = combo_code,
+                    ExchNo = exch_no,
+                    StockCode = stock_code,
+                    StockCodeNo = code == null ? 0 : code.CodeInfo.CodeNo,
+                    StockName = code == null ? null : code.CodeInfo.Name,
+                    ComboQty = combo_qty,
+                };
+            }
+
+            public StockGroupInComeModel ToInCome()
+            {
+                return new StockGroupInComeModel
+                {
+                    RowId = row_id,
+                    ComboCode = combo_code,
+                    CoNo = co_no,
+                    ProductNo = pd_no,
+                    Product_Name = AccountDC.Ins.GetProductName(pd_no),
+                    ExchGroupNo = exch_group_no,
+                    OpenPosiDate = open_posi_date,
+                    ComboCopies = combo_copies,
+                    ComboCost = combo_cost,
+                    ComboStatus = combo_status,
+                    RealizePandl = realize_pandl,
+                };
+            }
+
+            public StockGroupPositionModel ToPosition()
+            {
+                CodeData code = CodeDC.Ins.FastFindFirst(exch_no, stock_code);
+                return new StockGroupPositionModel
+                {
+                    RowId = row_id,
+                    ComboCode = combo_code,
+                    ProductNo = pd_no,
+                    AssetAccoNo = asset_acco_no,
+                    ExchGroupNo = exch_group_no,
+                    OpenPosiDate = open_posi_date,
+                    StockCodeNo = code == null ? 0 : code.CodeInfo.CodeNo,
+                    PosiQty = posi_qty,
+                    IsShow = true,
+                };
+            }
         }
 
         /// <summary>A stock position of a kept account (null for a row without one).</summary>
