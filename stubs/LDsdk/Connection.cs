@@ -2,6 +2,9 @@
 // The connection object: a plain TCP channel carrying WireCodec frames. Requests get a packet id;
 // replies are matched to their request by it, synchronously (SendAndReceive) or through the
 // Received callback (SendAsync). A closed or broken socket fails every open request and raises Closed.
+// Register sends a frame whose header carries a topic name (LDTAG_TOPIC_NAME); its answer raises
+// Registered. A frame from the server whose header carries a topic name is published on that
+// topic: Published.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,6 +26,7 @@ namespace LDsdk
         private sealed class Pending
         {
             public bool Async;
+            public bool Register;
             public ManualResetEventSlim Done;
             public Timer Timer;
             public FastMessage Reply;
@@ -43,6 +47,8 @@ namespace LDsdk
         internal Action<string> Closed;
         internal Action<int> Sent;
         internal Action<int, FastMessage, int> Received;
+        internal Action<string, FastMessage> Published;
+        internal Action Registered;
 
         /// <summary>
         /// Tries the servers in order until one accepts within the timeout.
@@ -136,6 +142,24 @@ namespace LDsdk
             return id;
         }
 
+        /// <summary>
+        /// Registers for the topic with the request's body (its filters); Registered when the
+        /// server has answered. Returns a negative code when nothing could be sent.
+        /// </summary>
+        internal int Register(string topicName, FastMessage request)
+        {
+            request.Head.Set(LDSdkTag.LDTAG_TOPIC_NAME, LDSdkTag.TypeString, topicName ?? "");
+            Pending p = new Pending { Async = true, Register = true };
+            int id = Interlocked.Increment(ref nextPacketId);
+            pending[id] = p;
+            int result = Write(request, id);
+            if (result != Ok)
+            {
+                pending.TryRemove(id, out p);
+            }
+            return result;
+        }
+
         internal void Close()
         {
             Drop("连接已关闭");
@@ -177,7 +201,15 @@ namespace LDsdk
                 FastMessage message;
                 while ((message = WireCodec.ReadFrame(s)) != null)
                 {
-                    Complete(message.PacketId, message, Ok);
+                    string topic = message.Head.ToText(LDSdkTag.LDTAG_TOPIC_NAME);
+                    if (topic.Length > 0)
+                    {
+                        Raise(() => Published?.Invoke(topic, message));
+                    }
+                    else
+                    {
+                        Complete(message.PacketId, message, Ok);
+                    }
                 }
             }
             catch (Exception ex)
@@ -198,7 +230,14 @@ namespace LDsdk
                 return;
             }
             p.Timer?.Dispose();
-            if (p.Async)
+            if (p.Register)
+            {
+                if (result == Ok)
+                {
+                    Raise(() => Registered?.Invoke());
+                }
+            }
+            else if (p.Async)
             {
                 Raise(() => Received?.Invoke(id, reply, result));
             }

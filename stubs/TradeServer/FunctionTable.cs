@@ -26,6 +26,9 @@ namespace TradeServer
 
         public readonly HashSet<int> CommonTags = new HashSet<int>();
 
+        /// <summary>"publish" lines: a store's topic and, where given, the topic of its rows at registration.</summary>
+        public readonly Dictionary<string, string[]> Topics = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+
         public static FunctionTable Load(string path)
         {
             FunctionTable table = new FunctionTable();
@@ -37,6 +40,12 @@ namespace TradeServer
                     {
                         table.CommonTags.Add(ParseTag(word, path));
                     }
+                    continue;
+                }
+                if (words[0] == "publish")
+                {
+                    Require(new FunctionEntry { FunctionId = words[0] }, words.Length == 3 || words.Length == 4, path);
+                    table.Topics[words[1]] = words.Skip(2).ToArray();
                     continue;
                 }
                 if (words.Length < 2)

@@ -79,14 +79,16 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// Drops the rows whose keyTag equals the request's; returns how many.
+        /// Drops the rows whose keyTag equals the request's; returns them.
         /// </summary>
-        public int Delete(string store, Record request, int keyTag)
+        public List<Record> Delete(string store, Record request, int keyTag)
         {
             string key = request.ToText(keyTag);
             lock (sync)
             {
-                return Rows(store).RemoveAll(row => row.ToText(keyTag) == key);
+                List<Record> dropped = Rows(store).Where(row => row.ToText(keyTag) == key).ToList();
+                Rows(store).RemoveAll(dropped.Contains);
+                return dropped;
             }
         }
 

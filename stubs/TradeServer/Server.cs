@@ -1,6 +1,8 @@
 // Stand-in for the trading server (not available here): answers TelreVik's requests, written from its callers.
 // Listens on 127.0.0.1, reads the client's frames (the same LDsdk wire code as the client), answers
 // each request by its function id from the handler table, with the request's packet id.
+// Publishes a row that a request creates, changes or drops in a store on the store's topic to the
+// connections registered for it (the "publish" lines of functions.txt).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,7 +27,8 @@ namespace TradeServer
         private readonly FunctionTable table;
         private readonly Dictionary<string, string> operators = new Dictionary<string, string>();
         private readonly RowStore store = new RowStore();
-        private readonly List<TcpClient> clients = new List<TcpClient>();
+        /// <summary>The connections, each with its registrations: topic, filters (null: every row).</summary>
+        private readonly Dictionary<TcpClient, Dictionary<string, Group>> clients = new Dictionary<TcpClient, Dictionary<string, Group>>();
         private TcpListener listener;
 
         /// <summary>
@@ -109,7 +112,7 @@ namespace TradeServer
             listener = null;
             lock (clients)
             {
-                foreach (TcpClient client in clients)
+                foreach (TcpClient client in clients.Keys)
                 {
                     client.Close();
                 }
@@ -128,7 +131,7 @@ namespace TradeServer
                     client.NoDelay = true;
                     lock (clients)
                     {
-                        clients.Add(client);
+                        clients.Add(client, new Dictionary<string, Group>());
                     }
                     new Thread(Serve) { IsBackground = true, Name = "TradeServer client" }.Start(client);
                 }
@@ -148,8 +151,14 @@ namespace TradeServer
                 FastMessage request;
                 while ((request = WireCodec.ReadFrame(stream)) != null)
                 {
-                    byte[] frame = WireCodec.Encode(Answer(request));
-                    stream.Write(frame, 0, frame.Length);
+                    if (request.Head.ToText(LDSdkTag.LDTAG_TOPIC_NAME).Length > 0)
+                    {
+                        Register(client, request);
+                    }
+                    else
+                    {
+                        Send(client, Answer(request));
+                    }
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
@@ -201,6 +210,7 @@ namespace TradeServer
                     break;
                 case "create":
                     reply.Body = store.Create(entry.Store, body, table.CommonTags, entry.Tags.Length > 0 ? entry.Tags[0] : 0);
+                    Publish(entry.Store, new[] { reply.Body });
                     break;
                 case "modify":
                     List<Record> changed = store.Modify(entry.Store, body, table.CommonTags, entry.Tags[0]);
@@ -209,15 +219,91 @@ namespace TradeServer
                         return Result(reply, 3, "记录不存在");
                     }
                     reply.Body = changed[0];
+                    Publish(entry.Store, changed);
                     break;
                 case "delete":
-                    if (store.Delete(entry.Store, body, entry.Tags[0]) == 0)
+                    List<Record> dropped = store.Delete(entry.Store, body, entry.Tags[0]);
+                    if (dropped.Count == 0)
                     {
                         return Result(reply, 3, "记录不存在");
                     }
+                    Publish(entry.Store, dropped);
                     break;
             }
             return Result(reply, 0, "");
+        }
+
+        /// <summary>
+        /// A registration (a frame whose header carries the topic name), in place of the
+        /// connection's earlier one of the topic: its filters are the records of the body's group
+        /// LDTAG_NO_FILTERS. After the answer, the rows of the topic's store that it takes go to
+        /// it on the store's second topic, where its publish line names one (quote.init).
+        /// </summary>
+        private void Register(TcpClient client, FastMessage request)
+        {
+            string topic = request.Head.ToText(LDSdkTag.LDTAG_TOPIC_NAME);
+            lock (clients)
+            {
+                clients[client][topic] = request.Body.GetGroup(LDSdkTag.LDTAG_NO_FILTERS);
+            }
+            Send(client, Result(new FastMessage(request.FunctionId, LDSdkTag.ANSWER) { PacketId = request.PacketId }, 0, ""));
+            foreach (KeyValuePair<string, string[]> line in table.Topics.Where(t => t.Value[0] == topic && t.Value.Length > 1))
+            {
+                Publish(topic, line.Value[1], store.Query(line.Key, new Record(), table.CommonTags), client);
+            }
+        }
+
+        private void Publish(string storeName, IEnumerable<Record> rows)
+        {
+            string[] topics;
+            if (table.Topics.TryGetValue(storeName, out topics))
+            {
+                Publish(topics[0], topics[0], rows, null);
+            }
+        }
+
+        /// <summary>
+        /// Sends each row, as the body of a frame whose header carries the topic name publishedAs,
+        /// to the connections registered for the topic (or to the one given) whose filters it
+        /// meets: a filter's every field equal in the row.
+        /// </summary>
+        private void Publish(string topic, string publishedAs, IEnumerable<Record> rows, TcpClient only)
+        {
+            List<KeyValuePair<TcpClient, Group>> registered;
+            lock (clients)
+            {
+                registered = clients.Where(c => (only == null || c.Key == only) && c.Value.ContainsKey(topic))
+                    .Select(c => new KeyValuePair<TcpClient, Group>(c.Key, c.Value[topic])).ToList();
+            }
+            foreach (Record row in rows)
+            {
+                foreach (KeyValuePair<TcpClient, Group> r in registered)
+                {
+                    if (r.Value == null || r.Value.Records.Any(f => f.Fields.Keys.All(tag => f.ToText(tag) == row.ToText(tag))))
+                    {
+                        FastMessage message = new FastMessage("", LDSdkTag.ANSWER) { Body = row.Clone() };
+                        message.Head.Set(LDSdkTag.LDTAG_TOPIC_NAME, LDSdkTag.TypeString, publishedAs);
+                        try
+                        {
+                            Send(r.Key, message);
+                        }
+                        catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
+                        {
+                            // That client went away; its own thread drops it.
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>One frame to the client (answers and publications come from several threads).</summary>
+        private static void Send(TcpClient client, FastMessage message)
+        {
+            byte[] frame = WireCodec.Encode(message);
+            lock (client)
+            {
+                client.GetStream().Write(frame, 0, frame.Length);
+            }
         }
 
         private static double ToNumber(string text)

@@ -25,6 +25,15 @@ public class CConnectionIAdapter : IDisposable
 
     public event RspOnSent OnSent;
 
+    /// <summary>
+    /// A message the server published on a topic this connection registered for (the receiver
+    /// frees it with FreeMsg).
+    /// </summary>
+    public event RspOnPublish OnPublish;
+
+    /// <summary>The server has taken a registration (Register).</summary>
+    public event RspOnRegister OnRegister;
+
     public CConnectionIAdapter(string serverKind)
     {
         this.serverKind = serverKind;
@@ -33,6 +42,8 @@ public class CConnectionIAdapter : IDisposable
         connection.Sent = hSend => OnSent?.Invoke(hSend);
         connection.Received = (hSend, reply, result) =>
             OnReceivedEx?.Invoke(hSend, reply == null ? null : new LDFastMessageAdapter(reply), result);
+        connection.Published = (topic, message) => OnPublish?.Invoke(topic, new LDFastMessageAdapter(message));
+        connection.Registered = () => OnRegister?.Invoke();
     }
 
     public ConnectionStatus Status
@@ -91,6 +102,17 @@ public class CConnectionIAdapter : IDisposable
     public int AsyncSend(string funcId, LDFastMessageAdapter msgSend, int timeoutMs)
     {
         return connection.SendAsync(Prepare(funcId, msgSend), timeoutMs);
+    }
+
+    /// <summary>
+    /// Registers for the topic, in place of an earlier registration of it: the server then
+    /// publishes on it the records that meet one of the filters, the records of the group
+    /// LDTAG_NO_FILTERS of filters' body (each of a filter's fields equal in the record), or every
+    /// record without filters. 0, or a negative result when nothing could be sent.
+    /// </summary>
+    public int Register(string topicName, LDFastMessageAdapter filters = null)
+    {
+        return connection.Register(topicName, filters == null ? new LDsdk.FastMessage("", MelviZo.LDSdkTag.REQUEST) : Prepare("", filters));
     }
 
     public void Close()

@@ -232,7 +232,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>A futures command with the names of its product, asset account, exchange group and operators.</summary>
-        private static FutuCommandInfoModel WithNames(FutuCommandInfoModel c)
+        internal static FutuCommandInfoModel WithNames(FutuCommandInfoModel c)
         {
             AccountData account = TradingRecordLoads.AccountOf(c.pd_no, c.asset_acco_no, c.exch_group_no);
             if (c.pd_no == 0 && account != null && account.Product != null)
@@ -324,7 +324,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>A futures trade row from a trade record of tdfutuL.5.122.</summary>
-        private static TraderInfoModel ToTraderInfo(TradingRecordLoads.StrikeRow s)
+        internal static TraderInfoModel ToTraderInfo(TradingRecordLoads.StrikeRow s)
         {
             AccountData account = TradingRecordLoads.AccountOf(s.pd_no, s.asset_acco_no, s.exch_group_no);
             int productNo = account == null || account.Product == null ? s.pd_no : (int)account.Product.No;

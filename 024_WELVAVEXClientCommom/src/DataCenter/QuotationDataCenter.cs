@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MelviZo;
+using WELVAVEX.Client.Connection;
+using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.Commom.Interface;
 using QuotationData = WELVAVEX.Client.Commom.Extensions.QuotationData;
 
@@ -11,6 +13,8 @@ namespace WELVAVEX.Client.DataCenter
     /// The last quotation of each code (by exchange and code), and the codes each screen
     /// (IQuotaCallBack) subscribed: a quotation pushed on the market feeds (TopicType.QUOTE_INIT,
     /// QUOTE_UPDATE, QUOTE_REALTIME) is kept and handed to every screen subscribed to its code.
+    /// Each change of the screens' codes sends them all to the market connections
+    /// (MarketConnectionManager): a futures contract's to the futures one, the others to the stock one.
     /// </summary>
     public partial class QuotationDataCenter
     {
@@ -60,6 +64,7 @@ namespace WELVAVEX.Client.DataCenter
             {
                 subscriptions.Remove(callBack);
             }
+            SendSubscriptions();
         }
 
         /// <summary>The screen's codes become exactly these.</summary>
@@ -149,6 +154,20 @@ namespace WELVAVEX.Client.DataCenter
                 }
                 set.UnionWith(keys);
             }
+            SendSubscriptions();
+        }
+
+        private void SendSubscriptions()
+        {
+            List<SubQuotationCode> codes;
+            lock (quotations)
+            {
+                codes = subscriptions.Values.SelectMany(s => s).Distinct().Select(k => k.Split(new[] { '|' }, 2))
+                    .Select(k => new SubQuotationCode { ExchangeNo = int.Parse(k[0]), Code = k[1] }).ToList();
+            }
+            Func<SubQuotationCode, bool> isFutu = c => CodeDC.Ins.FastFindFirst(c.ExchangeNo, c.Code)?.CodeInfo.IsFutu == true;
+            MarketConnectionManager.Instance.MarketConnection.Subscribe(codes.Where(c => !isFutu(c)));
+            MarketConnectionManager.Instance.FutuMarketConnection.Subscribe(codes.Where(isFutu));
         }
     }
 }

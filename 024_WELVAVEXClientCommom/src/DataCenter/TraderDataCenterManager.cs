@@ -11,7 +11,8 @@ namespace WELVAVEX.Client.DataCenter
     /// desk's center, InFutuTradingDataCenter the futures desk's, both typed, so that the screens
     /// subscribe their events with their handlers. Init (after sign-in) gives the securities desk
     /// its position loader (tdsecuL.2.1) and loads the positions once, and loads the trading
-    /// records the screens list (TradingRecordLoads) and the centers beside them (CenterLoads).
+    /// records the screens list (TradingRecordLoads) and the centers beside them (CenterLoads); first
+    /// it registers the trading server's pushes for the centers (TradePushes).
     /// </summary>
     public partial class TraderDataCenterManager
     {
@@ -20,6 +21,7 @@ namespace WELVAVEX.Client.DataCenter
         public StockTradingDataCenter InStockTradingDataCenter { get; set; } = new StockTradingDataCenter();
         public void Init()
         {
+            global::WELVAVEX.Client.Connection.TradePushes.Register(OperatorManager.Instance.GetOperatorInfo().TradeConnect.Adapter);
             StockTradingDataCenter stock = InStockTradingDataCenter;
             stock.PositionLoader = () => DcService.Ins.QueryNow<StockPositionInfoModel>(new ReqFunctdsecuL_2_1DTO(DcService.Ins.CommonDTO));
             DcService.Ins.Query<StockPositionInfoModel>(new ReqFunctdsecuL_2_1DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
