@@ -13,13 +13,15 @@ namespace WELVAVEX.Client.Connection
     /// operator's trading connection: each topic that a trading center keeps, whose published
     /// record is read as the loads read their rows and handed to that center's OnPush (the
     /// securities desk's orders and positions, the futures desk's orders, commands, trades and
-    /// positions, the desks' capital); an order also goes to its desk's OrderDC, as the loads keep it.
+    /// positions, the desks' capital); an order also goes to its desk's OrderDC, and a securities
+    /// trade (secu.rptstrike, which no center's OnPush takes) to StrikeDC.Secu, as the loads keep them.
     /// </summary>
     internal static class TradePushes
     {
         private static readonly Dictionary<string, Action<string, LDFastMessageAdapter>> Handlers = new Dictionary<string, Action<string, LDFastMessageAdapter>>
         {
             { TopicType.SECU_ORDER, (t, m) => Hand<TradingRecordLoads.OrderRow>(m, r => Order(OrderDC.Secu, Stock.OnPush, t, r.ToOrder())) },
+            { TopicType.SECU_RPTSTRIKE, (t, m) => Hand<TradingRecordLoads.StrikeRow>(m, r => StrikeDC.Secu.Update(r.ToStrike())) },
             { TopicType.SECU_ASACPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
             { TopicType.SECU_EXGPPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
             { TopicType.SECU_ASACCAPITAL, (t, m) => Hand<AccountModel>(m, r => AccountDataCenterManager.Instance.InStockAccountDataCenter.OnPush(t, r)) },
