@@ -297,7 +297,7 @@ namespace WELVAVEX.Client.CommandOrder
             //确认撤销委托
             var viewModel = new DirectRepaymentVoucherCommandExeOrderCancelViewModel();
             viewModel.ShowOrderInfoRsps(OrderCancelModels);
-            ShowDialog<DirectRepaymentVoucherCommandExeOrderCancelView>(viewModel);       
+            ShowDialog<WELVAVEX.Client.SetParamDlg.DirectRepaymentVoucherOrderCancelView>(viewModel);       
         }
 
         //撤销还券订单
@@ -378,7 +378,7 @@ namespace WELVAVEX.Client.CommandOrder
             //确认撤销委托
             var viewModel = new DirectRepaymentVoucherCommandExeOrderCancelViewModel();
             viewModel.ShowOrderInfoRsps(OrderCancelModels);
-            ShowDialog<DirectRepaymentVoucherCommandExeOrderCancelView>(viewModel);                             
+            ShowDialog<WELVAVEX.Client.SetParamDlg.DirectRepaymentVoucherOrderCancelView>(viewModel);                             
         }
 
         #endregion

@@ -783,7 +783,7 @@ namespace WELVAVEX.Client.CommandOrder
                 // With confirmation on, the dialog view model receives the preview lists, and no
                 // request is sent from this method.
                 FutuAndStockOrderCancelDlgViewModel fukuVm = new FutuAndStockOrderCancelDlgViewModel(futuOrderCancels, spotOrderCancels);
-                this.ShowDialog<FutuAndStockOrderCancelDlgView>(fukuVm);
+                this.ShowDialog<FutuSpotOrderCancelDlgView>(fukuVm);
             }
             else
             {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.LogHelper;
-using WELVAVEX.Client.Commom.Metadata;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.MessageManager;
@@ -1374,7 +1373,7 @@ namespace WELVAVEX.Client.CommandOrder
             if (ConfigCenter.Instance.GetConfigBool(ConfigType.OrderConfirm, "befor_cancel_confirm", true))
             {
                 FutuAndStockOrderCancelDlgViewModel cancelDlg = new FutuAndStockOrderCancelDlgViewModel(futuCancelList, spotCancelList);
-                ShowDialog<FutuAndStockOrderCancelDlgView>(cancelDlg, null);
+                ShowDialog<FutuSpotOrderCancelDlgView>(cancelDlg, null);
                 return;
             }
             // The direct send matches orders by Batch_no only, not by command batch. Each
@@ -1513,7 +1512,7 @@ namespace WELVAVEX.Client.CommandOrder
                 return;
             }
             FutuAndStockOrderModifyDlgViewModel modifyDlg = new FutuAndStockOrderModifyDlgViewModel(futuModifyList, spotModifyList);
-            ShowDialog<FutuAndStockOrderModifyDlgView>(modifyDlg, null);
+            ShowDialog<FutuSpotOrderModifyDlgView>(modifyDlg, null);
         }
 
         /// <summary>

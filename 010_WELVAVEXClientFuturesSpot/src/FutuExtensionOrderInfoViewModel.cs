@@ -495,7 +495,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 return;
             }
             var vm = new FutuSpotOrderAdditionalDlgViewModel(lst, new List<FutuSpotOrderAdditionalModel>(), "43");
-            ShowDialog<FutuSpotOrderAdditionalDlgView>(vm);
+            ShowDialog<FutuSpotOrderModifyDlgView>(vm);
 
         }
         private ICommand _CancelAddCommand;

@@ -801,7 +801,7 @@ namespace WELVAVEX.Client.FuturesSpot
             // The "36" matches the Oper_Kind filter that limits this window's lists to one kind of
             // order.
             FutuSpotOrderAdditionalDlgViewModel VM = new FutuSpotOrderAdditionalDlgViewModel(FutuCancelFailedModels, SpotCancelFailedModels,"36");
-            ShowDialog<FutuSpotOrderAdditionalDlgView>(VM);
+            ShowDialog<FutuSpotOrderModifyDlgView>(VM);
         }
         #endregion
         #region 易盛改单

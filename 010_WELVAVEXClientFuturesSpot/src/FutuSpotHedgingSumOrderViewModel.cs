@@ -1187,7 +1187,7 @@ namespace WELVAVEX.Client.FuturesSpot
             // The re-place dialog receives both leg lists and operation kind "36", and it does the
             // sending.
             FutuSpotOrderAdditionalDlgViewModel dlgViewModel = new FutuSpotOrderAdditionalDlgViewModel(futuaddorders, spotaddorders, "36");
-            ShowDialog<FutuSpotOrderAdditionalDlgView>(dlgViewModel);
+            ShowDialog<FutuSpotOrderModifyDlgView>(dlgViewModel);
         }
         #endregion
 

@@ -603,7 +603,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
             FutuSpotOrderAdditionalDlgViewModel vm =
                 new FutuSpotOrderAdditionalDlgViewModel(listadditionalmodel, new List<FutuSpotOrderAdditionalModel>(), "42");
-            ShowDialog<FutuSpotOrderAdditionalDlgView>(vm);
+            ShowDialog<FutuSpotOrderModifyDlgView>(vm);
         }
 
         private ICommand _CancelAddCommand;

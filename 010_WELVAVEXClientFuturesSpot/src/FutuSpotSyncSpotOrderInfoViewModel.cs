@@ -618,7 +618,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
             // The "42" passed here matches the Oper_Kind filter that this view applies.
             FutuSpotOrderAdditionalDlgViewModel vm = new FutuSpotOrderAdditionalDlgViewModel(new List<FutuSpotOrderAdditionalModel>(), lists, "42");
-            ShowDialog<FutuSpotOrderAdditionalDlgView>(vm);
+            ShowDialog<FutuSpotOrderModifyDlgView>(vm);
         }
         #endregion
 

@@ -340,7 +340,7 @@ namespace WELVAVEX.Client.Rzrq
             }
             MultiRzrqCommandCancelViewModel model = new MultiRzrqCommandCancelViewModel();
             model.ShowOrderInfoRsps(models);
-            ShowDialog<MultiRzrqCommandCancelView>(model);
+            ShowDialog<DirectRepaymentVoucherCommandCancelView>(model);
         }
 
         /// <summary>

@@ -638,7 +638,7 @@ namespace WELVAVEX.Client.Rzrq
 
             MultiRzrqCommandCancelViewModel viewModel = new MultiRzrqCommandCancelViewModel();
             viewModel.ShowOrderInfoRsps(cancelOrderInfoModels);
-            ShowDialog<MultiRzrqCommandCancelView>(viewModel);
+            ShowDialog<DirectRepaymentVoucherCommandCancelView>(viewModel);
         }
 
         /// <summary>
