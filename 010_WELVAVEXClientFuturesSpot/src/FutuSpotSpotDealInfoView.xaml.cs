@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WELVAVEX.ClientPlugin;
 using WELVAVEX.Client.Contract;
-using WELVAVEX.Client.Contract.Service;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Util;
 using System.Windows.Threading;

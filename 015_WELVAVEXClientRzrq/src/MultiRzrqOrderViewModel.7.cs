@@ -2,7 +2,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Message;
-using WELVAVEX.Client.Contract.Service;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;

@@ -5,7 +5,6 @@ using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Resources;
 using WELVAVEX.Client.Contract;
-using WELVAVEX.Client.Contract.Service;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;

@@ -12,7 +12,6 @@ using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.DataCenter.CommandComments;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract;
-using WELVAVEX.Client.Contract.Service;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using WELVAVEX.Client.GroupTrade;

@@ -7,7 +7,6 @@ using Microsoft.Practices.Prism.Commands;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.Util;
-using WELVAVEX.Client.Contract.Service;
 using WELVAVEX.Client.Commom.Const;
 using System.Collections.Generic;
 using WELVAVEX.Client.Commom.Helper;
@@ -355,7 +354,7 @@ namespace TradeBase
             strategyVm.ShowInfos(strategyInfoList, dir);
             if (afterConfirm)
             {
-                ShowDialog<DlgSwitchStrategyHintView>(strategyVm);
+                ShowDialog<DlgSwitchOrderHintView>(strategyVm);
             }
             return true;
         }

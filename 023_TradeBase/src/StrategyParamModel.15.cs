@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using WELVAVEX.Client.Commom;
-using WELVAVEX.Client.Contract.Service;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;

@@ -1225,7 +1225,7 @@ namespace WELVAVEX.Client.T0Trade
             // The feedback dialog receives every row from the edit dialog's StockOrderHints, not
             // only a selection.
             hintoptHintVM.ShowOrderInfoRsps(confirmVM.StockOrderHints.ToList());
-            ShowDialog<T0StrategyOptHintView>(hintoptHintVM);
+            ShowDialog<StrategyOptHintView>(hintoptHintVM);
 
             hintoptHintVM.OnSendOrderInfo -= new Action<List<MotherOrderModel>>(OnModifyStrategyInfo);
             hintoptHintVM = null;

@@ -406,7 +406,7 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
 
             CommandDistributingViewModel vm = new CommandDistributingViewModel(ProductSwitchCenter.GetInstance().GetParam(), leaf_infos, VolumeUnit);
 
-            ShowDialog<CommandDistributingView>(vm);
+            ShowDialog<View.CommandDistributingView>(vm);
         }
 
         #region QtyInfo

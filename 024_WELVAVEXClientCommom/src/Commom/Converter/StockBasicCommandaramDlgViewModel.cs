@@ -1,10 +1,16 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.Commom.Converter
 {
-    public partial class StockBasicCommandaramDlgViewModel
+    /// <summary>
+    /// The settings dialog of the single command screen (section SingleComm): OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class StockBasicCommandaramDlgViewModel : TraderParamDlgViewModel
     {
+        public StockBasicCommandaramDlgViewModel()
+            : base(ConfigType.SingleComm)
+        {
+        }
     }
 }

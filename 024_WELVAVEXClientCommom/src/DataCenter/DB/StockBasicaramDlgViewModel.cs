@@ -1,10 +1,16 @@
-// <generated-skeleton/>
-using System;
-using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.SetParamDlg;
 
 namespace WELVAVEX.Client.DataCenter.DB
 {
-    public partial class StockBasicaramDlgViewModel
+    /// <summary>
+    /// The settings dialog of the single order screen (section SingleOrder): OK saves, and the screen reloads its settings.
+    /// </summary>
+    public partial class StockBasicaramDlgViewModel : TraderParamDlgViewModel
     {
+        public StockBasicaramDlgViewModel()
+            : base(ConfigType.SingleOrder)
+        {
+        }
     }
 }
