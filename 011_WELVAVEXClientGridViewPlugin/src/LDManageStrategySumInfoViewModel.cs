@@ -640,7 +640,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             }
             StrategySumModifyHintViewModel viewModel = new StrategySumModifyHintViewModel();
             viewModel.ShowOrderInfoRsps(module.GetNewOrderInfo());
-            var ret = ShowDialog<StrategySumModifyHintView>(viewModel);
+            var ret = ShowDialog<WELVAVEX.Client.SetParamDlg.StrategyOptHintView>(viewModel);
         }
         #endregion 批量改单
         #endregion

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using WELVAVEX.Client.Commom.Command;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Message;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.TradingInfo;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -56,6 +58,42 @@ namespace TelreVik.Tests
             Assert.NotNull(kept);
             Assert.Equal(500, kept.StrategyQty);
             Assert.Equal(2, kept.StrategyDir != 0 ? kept.StrategyDir : kept.Dir);
+        }
+
+        /// <summary>
+        /// The strategy summaries' batch modify (LDManageStrategySumInfoViewModel.DoModifyDateCommand):
+        /// the date dialog takes the running strategies of the chosen batch and gives them the new
+        /// validity; the feedback modifies each (tdsecuL.11.18) and marks its row.
+        /// </summary>
+        [Fact]
+        public void BatchModify_OfASummary_ModifiesItsRunningStrategies()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            TraderDataCenterManager.Instance.Init();
+            Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));
+
+            var dates = new StrategySumModifyDateViewModel();
+            dates.ShowOrderInfoRsps(new List<StrategySumInfo> { new StrategySumInfo { StrategyBatchNo = 1 } });
+            dates.ValidType = 3;
+            dates.ConfirmCommand.Execute();
+            Assert.True(dates.DialogResult);
+            List<MotherOrderModel> rows = dates.GetNewOrderInfo();
+            MotherOrderModel row = Assert.Single(rows, r => r.strategy_id == 900001UL);
+            Assert.Equal(3, row.strategy_valid_type);
+
+            var hint = new StrategySumModifyHintViewModel();
+            hint.ShowOrderInfoRsps(rows);
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == rows.Count, 10000));
+            Assert.True(hint.SuccessCount == rows.Count, row.OrderMsg);
+            Assert.Equal("策略修改成功", row.OrderMsg);
         }
     }
 }
