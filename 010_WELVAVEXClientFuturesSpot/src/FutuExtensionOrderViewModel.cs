@@ -435,7 +435,7 @@ namespace WELVAVEX.Client.FuturesSpot
         private void DoSetParam()
         {
 
-            FutuSpotSyncParamDlgViewModel vm = new FutuSpotSyncParamDlgViewModel();
+            FutuSpotSyncParamDlgViewModel vm = new FutuSpotSyncParamDlgViewModel(configtype);
             ShowDialog<FutuSpotSyncParamDlgView>(vm);
         }
 

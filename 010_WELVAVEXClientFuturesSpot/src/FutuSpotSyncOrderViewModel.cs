@@ -1507,7 +1507,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
         private void DoSetParam()
         {
-            var dialogViewModel = new FutuSpotSyncParamDlgViewModel();
+            var dialogViewModel = new FutuSpotSyncParamDlgViewModel(configtype);
             base.ShowDialog<FutuSpotSyncParamDlgView>(dialogViewModel);
         }
         #endregion

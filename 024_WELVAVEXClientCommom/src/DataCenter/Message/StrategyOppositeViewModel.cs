@@ -14,7 +14,7 @@ namespace WELVAVEX.Client.DataCenter.Message
         /// strike reversal) is set; rows with nothing to reverse drop out. OK/Cancel closes with
         /// the answer; GetNewOrderInfo gives the new strategies' rows.
         /// </summary>
-        public StrategyOppositeViewModel(int ishk) { }
+        public StrategyOppositeViewModel(int ishk) : this(ishk, false) { }
         public StrategyOppositeViewModel(int ishk, bool arg1)
         {
             byStrike = arg1;
