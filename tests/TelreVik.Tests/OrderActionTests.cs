@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.Commom.PubEvents;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.DataCenter.DB;
@@ -20,7 +21,7 @@ namespace TelreVik.Tests
     /// execution sum's order row sent (OrderInfo.DoOrder) and cancelled by an order grid's cancel
     /// button (OrderInfo.DoCancel); a cancel the server refuses; a switch screen's strategy sent and
     /// cancelled (StrategyInfo.DoOrder, DoCancel); the single order screen's split orders
-    /// (SplitOrderDataCenter.AddSplitOrderInfo).
+    /// (SplitOrderDataCenter.AddSplitOrderInfo), a split stopped from the split management.
     /// </summary>
     [Collection("Site configuration")]
     public class OrderActionTests : SiteServerTest
@@ -134,6 +135,31 @@ namespace TelreVik.Tests
             Assert.Equal(new[] { "True 1", "True 2" }, replies.ToArray());
             OrderDC.Secu.Refresh();
             Assert.Equal(new[] { 200d, 300d }, OrderDC.Secu.FindAll(o => o.BatchNo == 9).Select(o => Convert.ToDouble((object)o.OrderQty)).OrderBy(q => q).ToArray());
+        }
+        [Fact]
+        public void SplitManager_StoppingASplit_LeavesItsUnsentOrdersUnsent()
+        {
+            SignInAndLoad();
+            var split = new SplitOrderModel
+            {
+                IntervalTimeMin = 500, IntervalTimeMax = 500, order_oper_way = "11",
+                SendOrderList = new List<OrderInfoRsp>
+                {
+                    new OrderInfoRsp { Product_No = 1, Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 2, VolumeTotalOriginal = 300, LimitPrice = 10.1, PriceType = 1, Batch_no = 10, Str_Temp = "1" },
+                    new OrderInfoRsp { Product_No = 1, Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 2, VolumeTotalOriginal = 200, LimitPrice = 10.1, PriceType = 1, Batch_no = 10, Str_Temp = "2" },
+                },
+            };
+            var replies = new ConcurrentQueue<string>();
+            SplitOrderDataCenter.GetInstance().AddSplitOrderInfo(split, (req, reply) => replies.Enqueue(req.StrTag), null);
+
+            // As the single order screen's split management stops it before its second order.
+            var manager = new SplitOrderInfoManangeViewModel(false);
+            manager.SelectedSplitOrder = Assert.Single(manager.SplitOrders, s => s == split);
+            manager.StopCommand.Execute();
+
+            Assert.DoesNotContain(split, manager.SplitOrders);
+            Thread.Sleep(1000);
+            Assert.DoesNotContain("2", replies);
         }
     }
 }

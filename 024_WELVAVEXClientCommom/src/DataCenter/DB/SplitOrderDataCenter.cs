@@ -12,13 +12,43 @@ namespace WELVAVEX.Client.DataCenter.DB
 {
     /// <summary>
     /// Sends the split orders of the single order screen: the orders a split made go one after
-    /// another, a random pause of IntervalTimeMin to IntervalTimeMax milliseconds between two.
+    /// another, a random pause of IntervalTimeMin to IntervalTimeMax milliseconds between two; a
+    /// split still sending is listed (GetSendingSplits) until its last order went or it is stopped
+    /// (Stop: its orders not yet sent stay unsent).
     /// </summary>
     public partial class SplitOrderDataCenter
     {
         private static readonly SplitOrderDataCenter instance = new SplitOrderDataCenter();
 
         public static SplitOrderDataCenter GetInstance() { return instance; }
+
+        private readonly List<SplitOrderModel> sending = new List<SplitOrderModel>();
+
+        /// <summary>The splits whose orders are still being sent.</summary>
+        public List<SplitOrderModel> GetSendingSplits()
+        {
+            lock (this.sending)
+            {
+                return new List<SplitOrderModel>(this.sending);
+            }
+        }
+
+        /// <summary>Stops a split: the orders it has not sent yet are not sent.</summary>
+        public void Stop(SplitOrderModel splitOrder)
+        {
+            lock (this.sending)
+            {
+                this.sending.Remove(splitOrder);
+            }
+        }
+
+        private bool IsSending(SplitOrderModel splitOrder)
+        {
+            lock (this.sending)
+            {
+                return this.sending.Contains(splitOrder);
+            }
+        }
 
         /// <summary>
         /// Sends the split's orders (SendOrderList) in the background as the order screens send
@@ -31,6 +61,10 @@ namespace WELVAVEX.Client.DataCenter.DB
             List<OrderInfoRsp> orders = new List<OrderInfoRsp>(splitOrder.SendOrderList);
             int min = Math.Min(splitOrder.IntervalTimeMin, splitOrder.IntervalTimeMax);
             int max = Math.Max(splitOrder.IntervalTimeMin, splitOrder.IntervalTimeMax);
+            lock (this.sending)
+            {
+                this.sending.Add(splitOrder);
+            }
             Task.Run(() =>
             {
                 var random = new Random();
@@ -39,6 +73,10 @@ namespace WELVAVEX.Client.DataCenter.DB
                     if (i > 0)
                     {
                         Thread.Sleep(random.Next(min, max + 1));
+                    }
+                    if (!this.IsSending(splitOrder))
+                    {
+                        return;
                     }
                     OrderInfoRsp order = orders[i];
                     var dto = new ReqFunctdsecuL_4_138DTO(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
@@ -58,6 +96,7 @@ namespace WELVAVEX.Client.DataCenter.DB
                     dto.HintViewModel = hintViewModel;
                     RowRequests.Send(dto, callback);
                 }
+                this.Stop(splitOrder);
             });
         }
     }
