@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.PubEvents;
 using WELVAVEX.Client.DataCenter;
@@ -21,7 +22,8 @@ namespace TelreVik.Tests
     /// execution sum's order row sent (OrderInfo.DoOrder) and cancelled by an order grid's cancel
     /// button (OrderInfo.DoCancel); a cancel the server refuses; a switch screen's strategy sent and
     /// cancelled (StrategyInfo.DoOrder, DoCancel); the single order screen's split orders
-    /// (SplitOrderDataCenter.AddSplitOrderInfo), a split stopped from the split management.
+    /// (SplitOrderDataCenter.AddSplitOrderInfo), a split stopped from the split management; the
+    /// command execution screen's margin repayment order cancel.
     /// </summary>
     [Collection("Site configuration")]
     public class OrderActionTests : SiteServerTest
@@ -160,6 +162,24 @@ namespace TelreVik.Tests
             Assert.DoesNotContain(split, manager.SplitOrders);
             Thread.Sleep(1000);
             Assert.DoesNotContain("2", replies);
+        }
+        [Fact]
+        public void RepaymentOrderCancel_OfTheCommandExecutionScreen_CancelsOnTheFirstOkAndClosesOnTheSecond()
+        {
+            SignInAndLoad();
+            var known = new MultiRzrqOrderModel { Order_Id = 900001UL, Order_Date = 20261213, Order_dir = 15 };
+            var unknown = new MultiRzrqOrderModel { Order_Id = 123UL, Order_Date = 20261213, Order_dir = 15 };
+            var dialog = new DirectRepaymentVoucherCommandExeOrderCancelViewModel();
+            dialog.ShowOrderInfoRsps(new List<MultiRzrqOrderModel> { known, unknown });
+
+            dialog.ConfirmCommand.Execute();
+
+            Assert.True(SpinWait.SpinUntil(() => dialog.SuccessCount + dialog.FailCount == 2, 10000));
+            Assert.Equal(1, dialog.SuccessCount);
+            Assert.Equal("撤单成功", known.OrderMsg);
+            Assert.Null(dialog.DialogResult);
+            dialog.ConfirmCommand.Execute();
+            Assert.True(dialog.DialogResult);
         }
     }
 }
