@@ -3,7 +3,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.Commom.PubEvents;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.CommunicationCenter;
 using WELVAVEX.Client.DataCenter.DB;
@@ -20,7 +22,8 @@ namespace TelreVik.Tests
     /// execution sum's order row sent (OrderInfo.DoOrder) and cancelled by an order grid's cancel
     /// button (OrderInfo.DoCancel); a cancel the server refuses; a switch screen's strategy sent and
     /// cancelled (StrategyInfo.DoOrder, DoCancel); the single order screen's split orders
-    /// (SplitOrderDataCenter.AddSplitOrderInfo).
+    /// (SplitOrderDataCenter.AddSplitOrderInfo), a split stopped from the split management; the
+    /// command execution screen's margin repayment order cancel.
     /// </summary>
     [Collection("Site configuration")]
     public class OrderActionTests : SiteServerTest
@@ -134,6 +137,49 @@ namespace TelreVik.Tests
             Assert.Equal(new[] { "True 1", "True 2" }, replies.ToArray());
             OrderDC.Secu.Refresh();
             Assert.Equal(new[] { 200d, 300d }, OrderDC.Secu.FindAll(o => o.BatchNo == 9).Select(o => Convert.ToDouble((object)o.OrderQty)).OrderBy(q => q).ToArray());
+        }
+        [Fact]
+        public void SplitManager_StoppingASplit_LeavesItsUnsentOrdersUnsent()
+        {
+            SignInAndLoad();
+            var split = new SplitOrderModel
+            {
+                IntervalTimeMin = 500, IntervalTimeMax = 500, order_oper_way = "11",
+                SendOrderList = new List<OrderInfoRsp>
+                {
+                    new OrderInfoRsp { Product_No = 1, Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 2, VolumeTotalOriginal = 300, LimitPrice = 10.1, PriceType = 1, Batch_no = 10, Str_Temp = "1" },
+                    new OrderInfoRsp { Product_No = 1, Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 2, VolumeTotalOriginal = 200, LimitPrice = 10.1, PriceType = 1, Batch_no = 10, Str_Temp = "2" },
+                },
+            };
+            var replies = new ConcurrentQueue<string>();
+            SplitOrderDataCenter.GetInstance().AddSplitOrderInfo(split, (req, reply) => replies.Enqueue(req.StrTag), null);
+
+            // As the single order screen's split management stops it before its second order.
+            var manager = new SplitOrderInfoManangeViewModel(false);
+            manager.SelectedSplitOrder = Assert.Single(manager.SplitOrders, s => s == split);
+            manager.StopCommand.Execute();
+
+            Assert.DoesNotContain(split, manager.SplitOrders);
+            Thread.Sleep(1000);
+            Assert.DoesNotContain("2", replies);
+        }
+        [Fact]
+        public void RepaymentOrderCancel_OfTheCommandExecutionScreen_CancelsOnTheFirstOkAndClosesOnTheSecond()
+        {
+            SignInAndLoad();
+            var known = new MultiRzrqOrderModel { Order_Id = 900001UL, Order_Date = 20261213, Order_dir = 15 };
+            var unknown = new MultiRzrqOrderModel { Order_Id = 123UL, Order_Date = 20261213, Order_dir = 15 };
+            var dialog = new DirectRepaymentVoucherCommandExeOrderCancelViewModel();
+            dialog.ShowOrderInfoRsps(new List<MultiRzrqOrderModel> { known, unknown });
+
+            dialog.ConfirmCommand.Execute();
+
+            Assert.True(SpinWait.SpinUntil(() => dialog.SuccessCount + dialog.FailCount == 2, 10000));
+            Assert.Equal(1, dialog.SuccessCount);
+            Assert.Equal("撤单成功", known.OrderMsg);
+            Assert.Null(dialog.DialogResult);
+            dialog.ConfirmCommand.Execute();
+            Assert.True(dialog.DialogResult);
         }
     }
 }
