@@ -31,6 +31,15 @@ namespace TelreVik.Tests
 
         private void SignInAndLoad()
         {
+            SignIn();
+            AccountDataCenterManager.Instance.IsLogined = false;
+            new ProgramInitializer().Init();
+            Assert.True(AccountDataCenterManager.Instance.IsLogined);
+            TraderDataCenterManager.Instance.Init();
+        }
+
+        private void SignIn()
+        {
             WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
             Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
             operatorInfo.OperatorAccount = "8001";
@@ -39,10 +48,6 @@ namespace TelreVik.Tests
             string err;
             Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
             DcService.Ins.Init();
-            AccountDataCenterManager.Instance.IsLogined = false;
-            new ProgramInitializer().Init();
-            Assert.True(AccountDataCenterManager.Instance.IsLogined);
-            TraderDataCenterManager.Instance.Init();
         }
 
         [Fact]
@@ -119,6 +124,36 @@ namespace TelreVik.Tests
             Assert.Equal(990, TradingFeeDC.Ins.CalcSecuBondMaxQty(11, 1, "204001", 100000.5, 10));
             // Without a fee of the code, the amount alone counts.
             Assert.Equal(1000, TradingFeeDC.Ins.CalcSecuBondMaxQty(11, 1, "204002", 100000.5, 10));
+        }
+
+        [Fact]
+        public void T0Summary_SumsTheOperatorsT0AccountsAndTheirCapital()
+        {
+            SignIn();
+            T0QueryOporTsholdSetDataCenter.Instance.QuerT0OperateExchangeCapital();
+            Assert.True(SpinWait.SpinUntil(() => T0QueryOporTsholdSetDataCenter.Instance.Capitals.Any(), 10000));
+            var center = new WELVAVEX.Client.Commom.Extensions.T0SourceSumDataCenter();
+            bool? loaded = null;
+            center.OnAction_Add += info => loaded = true;
+
+            // The cash bar's Init loads the summary once.
+            center.Init();
+
+            Assert.True(SpinWait.SpinUntil(() => loaded == true, 10000));
+            var sum = center.InfoData;
+            Assert.Equal(200000, sum.avail_amt);
+            Assert.Equal(120000, sum.trade_amt);
+            Assert.Equal(1500, sum.realize_pandl);
+            Assert.Equal(90, sum.all_fee);
+            // The yield is the realised profit over the closing value.
+            Assert.Equal(0.025, sum.yield_rate, 6);
+            // A source market value published since stays on the summary through a reload.
+            center.PublishSourceMarketValue(5000);
+            bool? queried = null;
+            center.OnAction_Query += (ok, error) => queried = ok;
+            center.QueryInfos(false);
+            Assert.True(SpinWait.SpinUntil(() => queried == true, 10000));
+            Assert.Equal(5000, center.InfoData.Holding_amt);
         }
     }
 }

@@ -220,6 +220,25 @@ namespace TelreVik.Tests
             Assert.Equal("", JSONHelper.ReadValueFromJSON("方向", "not json"));
         }
 
+        [Fact]
+        public void CommandRemarkAndCopyTextAreReadBackUnderTheReadersKeys()
+        {
+            // The single command screen's remark: the command rows read a target command's ratio.
+            string remark = JSONHelper.CommandParamToJSON("NULL", "稳健一号", 1000000d, 1000d, 800d, 5000d, "目标", "持仓比例", "50", "%", "", 10.5, 10.2);
+            Assert.Equal("目标", JSONHelper.ReadValueFromJSON("方向", remark));
+            Assert.Equal("50", JSONHelper.ReadValueFromJSON("数量参数", remark));
+            // The grids' command parameter column, with a custom list of keys.
+            Assert.Equal("数量参数:50,方向:目标", JSONHelper.ReadValueFromJSON(true, new[] { "数量参数", "方向" }, remark));
+            // The risk list finds the whole-account group's commands by the literal pair.
+            Assert.Contains("\"账户组\":\"全部账号\"", JSONHelper.CommandAccountGroupParamToJSON("全部账号"));
+            // The command summary's copy strips quotes and braces and splits on ',' and ':'.
+            string copy = JSONHelper.CommandParamToJSONStringForCopyCommInfo("3", "买入", "绝对数量", 1000, "按净值", 10.5);
+            var pairs = copy.Replace("\"", "").Replace("{", "").Replace("}", "").Split(',').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
+            Assert.Equal("3", pairs["账户组"]);
+            Assert.Equal("1000", pairs["数量参数"]);
+            Assert.Equal("10.5", pairs["指令限价"]);
+        }
+
         private enum RiskState
         {
             [System.ComponentModel.Description("待审批")]

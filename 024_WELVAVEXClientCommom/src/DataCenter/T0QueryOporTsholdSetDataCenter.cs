@@ -21,6 +21,8 @@ namespace WELVAVEX.Client.DataCenter
         public static global::WELVAVEX.Client.DataCenter.T0QueryOporTsholdSetDataCenter Instance { get; set; } = new global::WELVAVEX.Client.DataCenter.T0QueryOporTsholdSetDataCenter();
         public FunctdsecuL_6_31Model SetInfo { get; set; }
         public FunctdsecuL_6_31Model T0MAXPositionMarketValue { get; set; }
+        /// <summary>The accounts' T0 operating capital as loaded.</summary>
+        public IEnumerable<FunctdsecuL_6_33Model> Capitals { get { return capitals; } }
         public event global::System.Action<bool> OnFinancingBuySetAction;
         public event global::System.Action<bool> OnT0OperateExchangeCapitalChangedAction;
 

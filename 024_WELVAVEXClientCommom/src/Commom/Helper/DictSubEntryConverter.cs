@@ -1,11 +1,15 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using WELVAVEX.Client.DataCenter;
 
 namespace WELVAVEX.Client.Commom.Helper
 {
+    /// <summary>A value's name in the data dictionary under the field named by the parameter (the value itself when none).</summary>
     public partial class DictSubEntryConverter
     {
-        public dynamic Convert(object arg0, object arg1, string key, object arg3) { return default; }
+        public dynamic Convert(object value, object targetType, string key, object culture)
+        {
+            return DataDictionaryCenter.Instance.GetNameByFieldValue(key, value);
+        }
     }
 }

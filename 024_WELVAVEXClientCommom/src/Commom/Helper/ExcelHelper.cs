@@ -28,7 +28,33 @@ namespace WELVAVEX.Client.Commom.Helper
         /// <summary>What CreateExcelTemplet returns when the template could not be made.</summary>
         public static string FailedResult { get; set; } = "failed";
 
-        public string CreateExcelTemplet(string text, int num) { return default; }
+        /// <summary>
+        /// Asks where to save the switch screens' import template (starting in the folder text)
+        /// and writes its header row on Sheet1, with the account column first when num is 1 (no
+        /// account chosen on the screen); returns the file's path, CancelResult or FailedResult.
+        /// </summary>
+        public string CreateExcelTemplet(string text, int num)
+        {
+            var dialog = new Microsoft.Win32.SaveFileDialog { FileName = fileName, DefaultExt = "xls", Filter = "Excel files (*.xls)|*.xls", InitialDirectory = text };
+            if (dialog.ShowDialog() != true)
+            {
+                return CancelResult;
+            }
+            var titles = new List<string> { "证券代码", "市场", "方向", "导入数量", "产品净值比例(%)", "导入价格" };
+            if (num == 1)
+            {
+                titles.Insert(0, "产品+资产账户+交易组");
+            }
+            try
+            {
+                new ExcelHelper(dialog.FileName).Write(new DataTable(), "Sheet1", titles);
+                return dialog.FileName;
+            }
+            catch (IOException)
+            {
+                return FailedResult;
+            }
+        }
 
         /// <summary>
         /// Writes dt to sheetName, with the column names as the first row when

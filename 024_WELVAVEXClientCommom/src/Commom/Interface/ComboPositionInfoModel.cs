@@ -1,10 +1,11 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
+using Microsoft.Practices.Prism.Mvvm;
 
 namespace WELVAVEX.Client.Commom.Interface
 {
-    public partial class ComboPositionInfoModel
+    /// <summary>A combo's stock position (the combo position screens' row).</summary>
+    public partial class ComboPositionInfoModel : BindableBase
     {
         public int asset_acco_no { get; set; }
         public int available_qty { get; set; }
@@ -18,6 +19,14 @@ namespace WELVAVEX.Client.Commom.Interface
         public dynamic row_id { get; set; }
         public dynamic stock_code { get; set; }
         public dynamic stock_code_no { get; set; }
-        public void Update(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel newPosition) { }
+
+        /// <summary>Takes a pushed change of the same row (its quantities) and has the grid show it.</summary>
+        public void Update(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel newPosition)
+        {
+            available_qty = newPosition.available_qty;
+            curr_qty = newPosition.curr_qty;
+            hold_qty = newPosition.hold_qty;
+            OnPropertyChanged(string.Empty);
+        }
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.Utility
 {
     public partial class SystemOperateNo
     {
-        public static bool isSystemOpNo(object operatorNo) { return default; }
+        /// <summary>Always false: no record or setting names the system's operator numbers.</summary>
+        public static bool isSystemOpNo(object operatorNo) { return false; }
     }
 }
