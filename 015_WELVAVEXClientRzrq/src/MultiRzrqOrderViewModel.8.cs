@@ -4,7 +4,6 @@ using WELVAVEX.Client.Commom.Controls.KeyBoard;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Commom.Notify;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.SetParamDlg;

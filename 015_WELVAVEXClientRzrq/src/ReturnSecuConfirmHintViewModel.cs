@@ -20,7 +20,6 @@ using WELVAVEX.Client.Commom.Model;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.Controls;
 using WELVAVEX.Client.TradingInfo;
-using WELVAVEX.Client.Commom.Notify;
 
 
 namespace WELVAVEX.Client.Rzrq

@@ -4,7 +4,6 @@ using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Commom.LogHelper;
 using WELVAVEX.Client.Commom.Model;
-using WELVAVEX.Client.Commom.Notify;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;

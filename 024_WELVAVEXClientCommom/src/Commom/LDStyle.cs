@@ -1,9 +1,9 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Commom
 {
+    /// <summary>The basket screens' direction styles; no view shows them (their views bind no BackgroundBrush), so they stay null.</summary>
     public partial class LDStyle
     {
         public static global::System.Windows.Style BuyBorderStock { get; set; }

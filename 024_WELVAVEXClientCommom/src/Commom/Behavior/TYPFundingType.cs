@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,11 +5,11 @@ namespace WELVAVEX.Client.Commom.Behavior
 {
     public enum TYPFundingType
     {
-        产品期初净值,
-        期初净值,
-        期初总值,
-        绝对数量,
-        绝对金额,
-        配资产品期初净值,
+        产品期初净值 = 10,
+        期初净值 = 9,
+        期初总值 = 8,
+        绝对数量 = 1,
+        绝对金额 = 2,
+        配资产品期初净值 = 11,
     }
 }

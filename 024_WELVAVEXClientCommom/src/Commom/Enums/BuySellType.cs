@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,13 +5,13 @@ namespace WELVAVEX.Client.Commom.Enums
 {
     public enum BuySellType
     {
-        BuyClose,
-        BuyCloseToday,
-        BuyOpen,
-        LongAimClose,
-        SellClose,
-        SellCloseToday,
-        SellOpen,
-        ShortAimClose,
+        BuyClose = 2,
+        BuyCloseToday = 3,
+        BuyOpen = 1,
+        LongAimClose = 7,
+        SellClose = 5,
+        SellCloseToday = 6,
+        SellOpen = 4,
+        ShortAimClose = 8,
     }
 }

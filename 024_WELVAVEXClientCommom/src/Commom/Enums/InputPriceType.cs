@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,12 +5,12 @@ namespace WELVAVEX.Client.Commom.Enums
 {
     public enum InputPriceType
     {
-        BestBuy,
-        BestSell,
-        Floordown,
-        Floorup,
-        Newest,
-        Settlement,
-        SpecifiedPrice,
+        BestBuy = 1,
+        BestSell = 3,
+        Floordown = 5,
+        Floorup = 6,
+        Newest = 4,
+        Settlement = 7,
+        SpecifiedPrice = 2,
     }
 }

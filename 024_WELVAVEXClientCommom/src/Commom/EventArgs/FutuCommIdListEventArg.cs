@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.EventArgs
 {
     public partial class FutuCommIdListEventArg
     {
-        public global::System.Collections.Generic.List<ulong> CommIdList { get; set; }
+        public global::System.Collections.Generic.List<ulong> CommIdList { get; set; } = new global::System.Collections.Generic.List<ulong>();
     }
 }

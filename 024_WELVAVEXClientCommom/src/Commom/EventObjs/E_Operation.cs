@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,11 +5,11 @@ namespace WELVAVEX.Client.Commom.EventObjs
 {
     public enum E_Operation
     {
-        BUKH,
-        DBPBuy,
-        DBPSell,
-        FinaBuy,
-        LoanSell,
-        SRKH,
+        BUKH = 8,
+        DBPBuy = 1,
+        DBPSell = 2,
+        FinaBuy = 5,
+        LoanSell = 6,
+        SRKH = 7,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,8 @@ namespace WELVAVEX.Client.Commom.EventObjs
 {
     public enum E_Qty_Type
     {
-        Amount,
-        Proportion,
-        Volume,
+        Amount = 2,
+        Proportion = 28,
+        Volume = 1,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,8 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public enum OrderQtyTypeEnum
     {
-        Amt,
-        SpecialQuantity,
-        Vol,
+        Amt = 2,
+        SpecialQuantity = 100,
+        Vol = 1,
     }
 }

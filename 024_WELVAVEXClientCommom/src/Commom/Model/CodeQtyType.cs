@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,13 +5,13 @@ namespace WELVAVEX.Client.Commom.Model
 {
     public enum CodeQtyType
     {
-        ABSOLUTE_VALUE,
-        AVAILABLE_RATIO,
-        GR_CUR_ASSET,
-        GR_EST_W,
-        PF_ADJ_RATIO,
-        PF_BEG_AVAIL,
-        PF_CUR_ASSET,
-        POSITION_RATIO,
+        ABSOLUTE_VALUE = 2,
+        AVAILABLE_RATIO = 5,
+        GR_CUR_ASSET = 3,
+        GR_EST_W = 9,
+        PF_ADJ_RATIO = 27,
+        PF_BEG_AVAIL = 23,
+        PF_CUR_ASSET = 11,
+        POSITION_RATIO = 4,
     }
 }

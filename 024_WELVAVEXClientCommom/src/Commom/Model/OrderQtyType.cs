@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,19 +5,19 @@ namespace WELVAVEX.Client.Commom.Model
 {
     public enum OrderQtyType
     {
-        Amount,
-        Bond_ConvertAmount,
-        Bond_PriceAmount,
-        ConvertibleBondAmount,
-        FAST_INPUT,
-        ProductNetAssetValueAmount,
-        ProductNetAssetValuePercent,
-        QTY_DATE,
-        QTY_MONEY,
-        QTY_PC,
-        QTY_PRO,
-        QYT_INTEREST_PROPORTION,
-        StockSellAll,
-        Volume,
+        Amount = 2,
+        Bond_ConvertAmount = 100,
+        Bond_PriceAmount = 101,
+        ConvertibleBondAmount = 102,
+        FAST_INPUT = 103,
+        ProductNetAssetValueAmount = 104,
+        ProductNetAssetValuePercent = 11,
+        QTY_DATE = 1,
+        QTY_MONEY = 2,
+        QTY_PC = 105,
+        QTY_PRO = 3,
+        QYT_INTEREST_PROPORTION = 4,
+        StockSellAll = 106,
+        Volume = 1,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.NetAdapter
 {
     public enum OrderQuantityType
     {
-        None,
-        ProductClsAssetPct,
+        None = 0,
+        ProductClsAssetPct = 19,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,13 +5,13 @@ namespace WELVAVEX.Client.Commom.TradeModel
 {
     public enum BasketStrategyNumTypeEnum
     {
-        AssetChange,
-        DailyFundShare,
-        FixedAmt,
-        FundShare,
-        PositionNum,
-        ProductFundShare,
-        SellerPosition,
-        T2Position,
+        AssetChange = 27,
+        DailyFundShare = 9,
+        FixedAmt = 2,
+        FundShare = 3,
+        PositionNum = 4,
+        ProductFundShare = 11,
+        SellerPosition = 5,
+        T2Position = 23,
     }
 }

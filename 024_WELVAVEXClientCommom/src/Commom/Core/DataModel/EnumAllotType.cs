@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,10 +5,10 @@ namespace WELVAVEX.Client.Commom.Core.DataModel
 {
     public enum EnumAllotType
     {
-        AllotType_Avg,
-        AllotType_Capit,
-        AllotType_Net,
-        AllotType_Pos,
-        AllotType_Weight,
+        AllotType_Avg = 1,
+        AllotType_Capit = 5,
+        AllotType_Net = 3,
+        AllotType_Pos = 4,
+        AllotType_Weight = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,24 +5,24 @@ namespace WELVAVEX.Client.Commom.Core.DataModel
 {
     public enum EnumQtyType
     {
-        QtyType_Abs,
-        QtyType_AbsMargin,
-        QtyType_AbsVal,
-        QtyType_AllAsset,
-        QtyType_AssetAdjust,
-        QtyType_BeginEvalu,
-        QtyType_BeginHold,
-        QtyType_BeginNav,
-        QtyType_BeginValid,
-        QtyType_Debt,
-        QtyType_Margin,
-        QtyType_Nav,
-        QtyType_PerTime,
-        QtyType_PerTimeTotal,
-        QtyType_PorAllAsset,
-        QtyType_PorNav,
-        QtyType_Postion,
-        QtyType_ProEvalu,
-        QtyType_Valid,
+        QtyType_Abs = 1,
+        QtyType_AbsMargin = 14,
+        QtyType_AbsVal = 2,
+        QtyType_AllAsset = 17,
+        QtyType_AssetAdjust = 27,
+        QtyType_BeginEvalu = 9,
+        QtyType_BeginHold = 7,
+        QtyType_BeginNav = 8,
+        QtyType_BeginValid = 23,
+        QtyType_Debt = 12,
+        QtyType_Margin = 28,
+        QtyType_Nav = 3,
+        QtyType_PerTime = 31,
+        QtyType_PerTimeTotal = 32,
+        QtyType_PorAllAsset = 19,
+        QtyType_PorNav = 11,
+        QtyType_Postion = 4,
+        QtyType_ProEvalu = 10,
+        QtyType_Valid = 5,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.Core.DataModel
 {
     public partial class EnumTranDirect
     {
-        public static int CollReturn { get; set; }
+        /// <summary>Selling collateral to repay financing (卖券还款, direction 7 as E_Operation.SRKH).</summary>
+        public const int CollReturn = 7;
     }
 }
