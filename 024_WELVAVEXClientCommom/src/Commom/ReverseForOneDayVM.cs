@@ -1,3 +1,4 @@
+// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
