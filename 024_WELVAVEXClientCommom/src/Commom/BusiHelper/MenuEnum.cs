@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.BusiHelper
 {
     public enum MenuEnum
     {
-        _11001000上海银期个股期权行权平仓及期权对锁,
+        _11001000上海银期个股期权行权平仓及期权对锁 = 11001000,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,11 +5,11 @@ namespace WELVAVEX.Client.Commom.NetAdapter
 {
     public enum OrderDirection
     {
-        Buy,
-        CollateralBuy,
-        CollateralSell,
-        ForcingSell,
-        NO,
-        Sell,
+        Buy = 1,
+        CollateralBuy = 100,
+        CollateralSell = 101,
+        ForcingSell = 102,
+        NO = 0,
+        Sell = 2,
     }
 }
