@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.CodeCenter
 {
     public enum BondPriceType
     {
-        Clean,
-        Full,
+        Clean = 1,
+        Full = 2,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.Enums
 {
     public enum PriceType
     {
-        Slide,
+        // The limit price way (price type 1), which the auction limit check is for.
+        Slide = 1,
     }
 }

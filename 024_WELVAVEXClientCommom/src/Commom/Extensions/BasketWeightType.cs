@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public enum BasketWeightType
     {
-        BasketQty,
-        HaveCash,
+        BasketQty = 1,
+        HaveCash = 100,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,8 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public enum EnumFutuPriceType
     {
-        BUYSELLPRICE,
-        NEWPRICE,
-        SELLBUYPRICE,
+        BUYSELLPRICE = 1,
+        NEWPRICE = 2,
+        SELLBUYPRICE = 3,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.Extensions
 {
     public enum EnumOFFFlagType
     {
-        OFF_CLOSE,
-        OFF_OPEN,
+        OFF_CLOSE = 2,
+        OFF_OPEN = 1,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.Realize
 {
     public enum FutuPriceTypeEnum
     {
-        Order_Opponent,
-        Order_Own,
+        Order_Opponent = 1,
+        Order_Own = 3,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.TradeModel
 {
     public enum OrderInvestTypeEnum
     {
-        OptionMarket,
-        Speculate,
+        OptionMarket = 100,
+        Speculate = 1,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,6 @@ namespace WELVAVEX.Client.Commom.TradeModel
 {
     public enum TQOrderSubTypeEnum
     {
-        MarginTrade,
+        MarginTrade = 5,
     }
 }

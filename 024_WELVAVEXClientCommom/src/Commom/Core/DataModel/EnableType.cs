@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,7 @@ namespace WELVAVEX.Client.Commom.Core.DataModel
 {
     public enum EnableType
     {
-        Reset,
-        Restrict,
+        Reset = 2,
+        Restrict = 1,
     }
 }
