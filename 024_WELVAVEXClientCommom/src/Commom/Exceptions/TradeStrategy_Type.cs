@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +5,8 @@ namespace WELVAVEX.Client.Commom.Exceptions
 {
     public enum TradeStrategy_Type
     {
-        产品净值比例,
-        产品调整资产比例,
-        净资产比例,
+        产品净值比例 = 11,
+        产品调整资产比例 = 27,
+        净资产比例 = 3,
     }
 }

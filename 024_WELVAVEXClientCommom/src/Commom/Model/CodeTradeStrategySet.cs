@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.Model
 {
     public partial class CodeTradeStrategySet
     {
-        public static int ADJUST_ASSET_RATIO { get; set; }
+        /// <summary>The adjusted-asset quantity way (27) as the operator's trade strategies list it.</summary>
+        public const int ADJUST_ASSET_RATIO = 27;
     }
 }
