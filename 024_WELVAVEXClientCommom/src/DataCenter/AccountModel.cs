@@ -94,7 +94,19 @@ namespace WELVAVEX.Client.DataCenter
         /// <summary>The shareholder codes of the account's asset account.</summary>
         public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode> HoldCodes { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Info.HoldCode>();
         public global::System.Action<global::WELVAVEX.Client.DataCenter.AccountModel, double> OnNAVChange;
-        public void CalcFutuAmt() { }
+        /// <summary>
+        /// A futures account's figures after its profits changed: the balance (previous balance,
+        /// deposits less withdrawals, close profit, less commission), the floating balance (with the
+        /// position profit), its change, and the available amount (floating balance less the margin
+        /// held and frozen).
+        /// </summary>
+        public void CalcFutuAmt()
+        {
+            Balance = PreBalance + Deposit - Withdraw + CloseProfit - Commission;
+            FloatBalance = Balance + PositionProfit;
+            BalanceChange = FloatBalance - PreBalance;
+            Available = FloatBalance - CurrMargin - FrozenMargin;
+        }
 
         /// <summary>
         /// Takes every figure of another account row (a pushed or reloaded one), so that grid rows

@@ -24,7 +24,8 @@ namespace WELVAVEX.Client.DataCenter
         public bool IsShowPriceType { get; set; }
         public bool IsShowSplitLevelsOrder { get; set; }
         public bool IsShowSplitOrder { get; set; }
-        public ulong MAX_INDEX_VALUE { get; set; }
+        /// <summary>The index of an account that the user's account order does not list (int.MaxValue, as some screens read it as an int).</summary>
+        public ulong MAX_INDEX_VALUE { get; set; } = int.MaxValue;
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_309Model> OrganStrategyAuthInfo { get; set; }
         public static string RESULT_FIRST { get; set; }
         public static string RESULT_SECOND { get; set; }
@@ -33,23 +34,135 @@ namespace WELVAVEX.Client.DataCenter
         public global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model> StrategyCodeInfo { get; set; }
         public bool UseNewDc { get; set; }
         public event global::System.Action<bool, string> OnRecevied;
-        public string GetAccountBuyDiviConfigStr() { return default; }
-        public string GetAccountConfigStr() { return default; }
-        public dynamic GetAccountDefaultOper(string arg0) { return default; }
-        public string GetAccountDiviConfigStr() { return default; }
-        public ulong GetAccountIndex(object acct, int arg1, string accountKey) { return default; }
-        public string GetAccountSellDiviConfigStr() { return default; }
-        public string GetAccountTargetBuyDiviConfigStr() { return default; }
-        public string GetAccountTargetDiviConfigStr() { return default; }
-        public string GetAccountTargetSellDiviConfigStr() { return default; }
-        public int GetLastTradingDay(ref bool isYesterday) { return default; }
+        // ---- The account order settings of the user (section User): the accounts in the order
+        // they are to be sent, "/"-joined entries "product-exchange group-asset account", and the
+        // broker split settings (the same entries with broker and split order after them), one for
+        // every direction; the default operator of an account under "default_oper_<account>".
+
+        private Dictionary<string, ulong> accountIndexes;
+
+        public string GetAccountConfigStr() { return GetConfigStr(ConfigType.User, "account_config_str"); }
+        public string GetAccountDiviConfigStr() { return GetConfigStr(ConfigType.User, "account_divi_config_str"); }
+        public string GetAccountBuyDiviConfigStr() { return GetConfigStr(ConfigType.User, "account_buy_divi_config_str"); }
+        public string GetAccountSellDiviConfigStr() { return GetConfigStr(ConfigType.User, "account_sell_divi_config_str"); }
+        public string GetAccountTargetDiviConfigStr() { return GetConfigStr(ConfigType.User, "account_target_divi_config_str"); }
+        public string GetAccountTargetBuyDiviConfigStr() { return GetConfigStr(ConfigType.User, "account_target_buy_divi_config_str"); }
+        public string GetAccountTargetSellDiviConfigStr() { return GetConfigStr(ConfigType.User, "account_target_sell_divi_config_str"); }
+
+        /// <summary>The operator number kept as the account's default ("" when none is).</summary>
+        public string GetAccountDefaultOper(string arg0)
+        {
+            return GetConfigStr(ConfigType.User, "default_oper_" + arg0);
+        }
+
+        /// <summary>
+        /// The account's place (from 1) in the user's account order, by "product-exchange
+        /// group-asset account"; MAX_INDEX_VALUE for an account the order does not list (it goes last).
+        /// </summary>
+        public ulong GetAccountIndex(object acct, int arg1, string accountKey)
+        {
+            lock (configLock)
+            {
+                if (accountIndexes == null)
+                {
+                    accountIndexes = ReadAccountIndexes();
+                }
+                ulong index;
+                return accountKey != null && accountIndexes.TryGetValue(accountKey, out index) ? index : MAX_INDEX_VALUE;
+            }
+        }
+
+        /// <summary>Reads the user's account order again (after it changed), for GetAccountIndex.</summary>
+        public void SetAccountIndex()
+        {
+            ReflashConfig(ConfigType.User);
+            lock (configLock)
+            {
+                accountIndexes = ReadAccountIndexes();
+            }
+        }
+
+        private Dictionary<string, ulong> ReadAccountIndexes()
+        {
+            var indexes = new Dictionary<string, ulong>();
+            foreach (string entry in GetAccountConfigStr().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] fields = entry.Split('-');
+                string key = fields.Length >= 3 ? fields[0] + "-" + fields[1] + "-" + fields[2] : entry;
+                if (!indexes.ContainsKey(key))
+                {
+                    indexes.Add(key, (ulong)indexes.Count + 1);
+                }
+            }
+            return indexes;
+        }
+
+        /// <summary>
+        /// The last trading day before the trade date (yyyyMMdd: weekdays that no exchange list
+        /// leaves out); isYesterday is set when there is one to show for "yesterday".
+        /// </summary>
+        public int GetLastTradingDay(ref bool isYesterday)
+        {
+            DateTime day = ConfigDataCenter.InitDate.Date.AddDays(-1);
+            for (int i = 0; i < 30; i++, day = day.AddDays(-1))
+            {
+                if (IsTradeDay(day, 1))
+                {
+                    isYesterday = true;
+                    return int.Parse(day.ToString("yyyyMMdd", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>Whether the trade date is a trading day of the exchange.</summary>
+        public bool isTradeDate(int arg0)
+        {
+            return IsTradeDay(ConfigDataCenter.InitDate.Date, arg0);
+        }
+
+        private bool IsTradeDay(DateTime day, int exchangeNo)
+        {
+            return day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday
+                && !GetNoTradeDateInfos(exchangeNo).Any(d => d.Date == day);
+        }
+
         /// <summary>The exchange's non-trading dates (none are configured here: an empty list).</summary>
         public global::System.Collections.Generic.List<global::System.DateTime> GetNoTradeDateInfos(int arg0) { return new global::System.Collections.Generic.List<global::System.DateTime>(); }
-        public static dynamic GetOrderFee(object assetAccoNo, object exchangeNo, object stockCode, int arg3, double qty, double arg5, int arg6) { return default; }
-        public bool isTradeDate(int arg0) { return default; }
-        public static dynamic NewBatchGetOrderFee(string arg0, string arg1, string arg2, string arg3, string arg4, string stockCode, int exchangeNo) { return default; }
-        public static dynamic NewGetOrderFee(object asset_account_No, object exchange_no, object stockCode, object direction, double arg4, object limitPrice, object price_type) { return default; }
-        public void SetAccountIndex() { }
+
+        /// <summary>What a buy of qty at the price takes with its fee (TradingFeeDC).</summary>
+        public static double GetOrderFee(object assetAccoNo, object exchangeNo, object stockCode, int arg3, double qty, double arg5, int arg6)
+        {
+            return global::WELVAVEX.Client.Commom.Exceptions.TradingFeeDC.Ins.AmountWithFee(Convert.ToInt32(assetAccoNo), Convert.ToInt32(exchangeNo), Convert.ToString(stockCode), qty, arg5);
+        }
+
+        /// <summary>What an order of qty at its limit price takes with its fee (TradingFeeDC).</summary>
+        public static double NewGetOrderFee(object asset_account_No, object exchange_no, object stockCode, object direction, double arg4, object limitPrice, object price_type)
+        {
+            return GetOrderFee(asset_account_No, exchange_no, stockCode, Convert.ToInt32(direction), arg4, Convert.ToDouble(limitPrice), Convert.ToInt32(price_type));
+        }
+
+        /// <summary>
+        /// The frozen amounts (amount with fee) of a batch of orders of one code, given as
+        /// ";"-joined lists in the same order (number, direction, quantity, price, asset account):
+        /// one row each, its number in corrsp_id.
+        /// </summary>
+        public static List<global::WELVAVEX.Client.CommonPop.CommonPopParamSet.FuncprodL_1_118Model> NewBatchGetOrderFee(string arg0, string arg1, string arg2, string arg3, string arg4, string stockCode, int exchangeNo)
+        {
+            Func<string, string[]> split = text => (text ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] ids = split(arg0), qtys = split(arg2), prices = split(arg3), accounts = split(arg4);
+            var rows = new List<global::WELVAVEX.Client.CommonPop.CommonPopParamSet.FuncprodL_1_118Model>();
+            for (int i = 0; i < ids.Length && i < qtys.Length && i < prices.Length && i < accounts.Length; i++)
+            {
+                rows.Add(new global::WELVAVEX.Client.CommonPop.CommonPopParamSet.FuncprodL_1_118Model
+                {
+                    corrsp_id = ulong.Parse(ids[i], CultureInfo.InvariantCulture),
+                    order_frozen_amt = GetOrderFee(int.Parse(accounts[i], CultureInfo.InvariantCulture), exchangeNo, stockCode, 1,
+                        double.Parse(qtys[i], CultureInfo.InvariantCulture), double.Parse(prices[i], CultureInfo.InvariantCulture), 0),
+                });
+            }
+            return rows;
+        }
 
         // ---- The user's settings: sections of key=value pairs, one section per ConfigType, kept
         // in UserData\<user>\UserConfig.ini; the grid column settings in GridField.xml beside it.

@@ -6,7 +6,8 @@ namespace WELVAVEX.Client.DataCenter
 {
     /// <summary>
     /// Numbers to records: stock and contract codes (indexed from ContractCodeCenter's tables),
-    /// operator names, asset accounts and exchange groups, as the screens look them up.
+    /// operator names, asset accounts, exchange groups, products and their workflows, as the screens
+    /// look them up.
     /// </summary>
     public partial class DataToNoMap
     {
@@ -19,6 +20,8 @@ namespace WELVAVEX.Client.DataCenter
         private Dictionary<int, string> operatorNames = new Dictionary<int, string>();
         private Dictionary<int, AssetInfoModel> assetAccounts = new Dictionary<int, AssetInfoModel>();
         private Dictionary<int, ExchGroupInfoDatasModel> exchGroups = new Dictionary<int, ExchGroupInfoDatasModel>();
+        private Dictionary<int, global::WELVAVEX.Client.Contract.ProductInfoDataModel> products = new Dictionary<int, global::WELVAVEX.Client.Contract.ProductInfoDataModel>();
+        private Dictionary<string, global::WELVAVEX.Client.Commom.ProductWorkFlowModel> workFlows = new Dictionary<string, global::WELVAVEX.Client.Commom.ProductWorkFlowModel>();
 
         public static global::WELVAVEX.Client.DataCenter.DataToNoMap Instance { get; set; } = new DataToNoMap();
 
@@ -126,7 +129,54 @@ namespace WELVAVEX.Client.DataCenter
             }
         }
 
-        public bool CanSeeOperatorByOperatorNo(int opno) { return default; }
+        /// <summary>Keeps the products by product number (ProductInfoDataCenter calls it).</summary>
+        public void SetProducts(IEnumerable<global::WELVAVEX.Client.DataCenter.Data.Request.FuncpubL_2_2Model> rows)
+        {
+            var map = new Dictionary<int, global::WELVAVEX.Client.Contract.ProductInfoDataModel>();
+            foreach (var r in rows)
+            {
+                map[r.pd_no] = new global::WELVAVEX.Client.Contract.ProductInfoDataModel { pd_name = r.pd_name, pd_flname = r.pd_flname, pd_status = r.pd_status, busi_config_str = r.busi_config_str ?? "" };
+            }
+            lock (sync)
+            {
+                products = map;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the products' workflows: a product's own row (node 0) under "product", each node
+        /// under "product-node", as the command screens look them up.
+        /// </summary>
+        public void SetWorkFlows(IEnumerable<global::WELVAVEX.Client.DataCenter.Data.Request.FuncpubL_2_7Model> rows)
+        {
+            var map = new Dictionary<string, global::WELVAVEX.Client.Commom.ProductWorkFlowModel>();
+            foreach (var r in rows)
+            {
+                var operators = new List<int>();
+                foreach (string no in (r.opor_no_str ?? "").Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int? opno = NumberOf(no.Trim());
+                    if (opno.HasValue)
+                    {
+                        operators.Add(opno.Value);
+                    }
+                }
+                map[r.workflow_node == 0 ? r.pd_no.ToString() : r.pd_no + "-" + r.workflow_node] = new global::WELVAVEX.Client.Commom.ProductWorkFlowModel { workflow_type = r.workflow_type, opor_noList = operators.ToArray() };
+            }
+            lock (sync)
+            {
+                workFlows = map;
+            }
+        }
+
+        /// <summary>Whether the operator is one the signed-in operator sees (one of its exchange groups' operators).</summary>
+        public bool CanSeeOperatorByOperatorNo(int opno)
+        {
+            lock (sync)
+            {
+                return operatorNames.ContainsKey(opno);
+            }
+        }
 
         public AssetInfoModel GetAssetAccountByNo(object asset_acco_no)
         {
@@ -171,9 +221,35 @@ namespace WELVAVEX.Client.DataCenter
             }
         }
 
-        public global::WELVAVEX.Client.Contract.ProductInfoDataModel GetProductInfoByNo(object pd_no) { return default; }
-        public global::WELVAVEX.Client.Commom.ProductWorkFlowModel GetProductWorkFlowByNo(object productNo) { return default; }
-        public global::WELVAVEX.Client.Commom.ProductWorkFlowModel GetProductWorkFlowByStr(string pownm) { return default; }
+        public global::WELVAVEX.Client.Contract.ProductInfoDataModel GetProductInfoByNo(object pd_no)
+        {
+            lock (sync)
+            {
+                return Find(products, pd_no);
+            }
+        }
+
+        /// <summary>The product's workflow (its type); null for a product with none.</summary>
+        public global::WELVAVEX.Client.Commom.ProductWorkFlowModel GetProductWorkFlowByNo(object productNo)
+        {
+            int? no = NumberOf(productNo);
+            return no.HasValue ? GetProductWorkFlowByStr(no.Value.ToString()) : null;
+        }
+
+        /// <summary>A workflow node by "product-node" (its operators); a node not loaded has none.</summary>
+        public global::WELVAVEX.Client.Commom.ProductWorkFlowModel GetProductWorkFlowByStr(string pownm)
+        {
+            lock (sync)
+            {
+                global::WELVAVEX.Client.Commom.ProductWorkFlowModel model = Find(workFlows, pownm);
+                if (model == null && pownm != null && pownm.Contains("-"))
+                {
+                    model = new global::WELVAVEX.Client.Commom.ProductWorkFlowModel { opor_noList = new int[0] };
+                }
+                return model;
+            }
+        }
+
         public dynamic GetStockAccountByNo(dynamic stock_acco_no) { return default; }
 
         /// <summary>The first stock with this code, whatever its exchange.</summary>
@@ -207,7 +283,10 @@ namespace WELVAVEX.Client.DataCenter
             return GetExchGroupByNo(exch_group_no);
         }
 
-        public global::WELVAVEX.Client.Contract.ProductInfoDataModel GetTotalProductInfoByNo(object pd_no) { return default; }
+        public global::WELVAVEX.Client.Contract.ProductInfoDataModel GetTotalProductInfoByNo(object pd_no)
+        {
+            return GetProductInfoByNo(pd_no);
+        }
 
         public StockCodeInfo GetTradeStockCodeByCode(string stockcode)
         {

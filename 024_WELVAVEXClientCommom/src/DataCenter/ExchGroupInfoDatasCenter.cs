@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using WELVAVEX.Client.DataCenter.Data.Request;
 using WELVAVEX.Client.DataCenter.Service;
 
@@ -28,7 +29,31 @@ namespace WELVAVEX.Client.DataCenter
             });
         }
 
-        /// <summary>Nothing more to load after the sign-in: Init loaded every exchange group.</summary>
-        public void InitAfterLogin() { }
+        /// <summary>
+        /// Loads the exchange groups' operators (pubL.2.6) into each group's OperatorInfoDatas and
+        /// DataToNoMap's operator names (the operators the signed-in operator sees).
+        /// </summary>
+        public void InitAfterLogin()
+        {
+            DcService.Ins.Query<FuncpubL_2_6Model>(new ReqFuncpubL_2_6DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
+            {
+                if (!ok)
+                {
+                    global::WELVAVEX.Client.Commom.LogHelper.Logger.Error("交易组操作员加载失败：" + error);
+                    return;
+                }
+                foreach (ExchGroupInfoDatasModel g in ExchGroupDatas)
+                {
+                    g.OperatorInfoDatas = rows.Where(r => r.exch_group_no == g.exch_group_no)
+                        .Select(r => new global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel { OperatorNo = r.opor_no, Operator_name = r.opor_name }).ToList();
+                }
+                var names = new Dictionary<int, string>();
+                foreach (FuncpubL_2_6Model r in rows)
+                {
+                    names[r.opor_no] = r.opor_name;
+                }
+                DataToNoMap.Instance.SetOperatorNames(names);
+            });
+        }
     }
 }

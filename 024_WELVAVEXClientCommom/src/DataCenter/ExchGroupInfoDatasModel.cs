@@ -3,13 +3,14 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter
 {
-    /// <summary>An exchange group (a row of pubL.2.4): its number, name, status and product.</summary>
+    /// <summary>An exchange group (a row of pubL.2.4): its number, name, status and product;
+    /// its operators as loaded after sign-in (ExchGroupInfoDatasCenter.InitAfterLogin).</summary>
     public partial class ExchGroupInfoDatasModel
     {
         public string exch_group_name { get; set; }
         public int exch_group_no { get; set; }
         public int pd_no { get; set; }
         public string exch_group_status { get; set; }
-        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel> OperatorInfoDatas { get; set; }
+        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel> OperatorInfoDatas { get; set; } = new global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel>();
     }
 }

@@ -43,8 +43,17 @@ namespace WELVAVEX.Client.DataCenter
         public string OperatorPwd { get; set; }
         public TradeConnection TradeConnect { get; set; }
         public TradeLogic TradeLogic { get; set; }
-        public bool CheckValidStrategyAmt() { return default; }
-        public bool CheckValidStrategyPosi() { return default; }
+        /// <summary>Whether an algorithmic trade's buy is held to the available amount: always (no operator setting turns it off).</summary>
+        public bool CheckValidStrategyAmt()
+        {
+            return true;
+        }
+
+        /// <summary>Whether an algorithmic trade's sell is held to the available position: always (no operator setting turns it off).</summary>
+        public bool CheckValidStrategyPosi()
+        {
+            return true;
+        }
 
         /// <summary>
         /// Connects to the trading server of the site configuration (kept open once up).
@@ -91,10 +100,47 @@ namespace WELVAVEX.Client.DataCenter
             return true;
         }
 
-        public int GetMaxCommandBatchNo() { return default; }
-        public int GetMaxStrategyBatchNo() { return default; }
-        public int GetOrderBatchNo() { return default; }
-        public ulong GetPreOrderBatchNo() { return default; }
+        private readonly object batchLock = new object();
+        private int lastBatchNo;
+
+        /// <summary>
+        /// A new batch number of the operator's, above every one it handed out before: the time of
+        /// day (HHmmss) times 1000 or the last one plus one, whichever is greater, so that a later
+        /// sign-in of the same day goes on above the numbers of an earlier one.
+        /// </summary>
+        private int NextBatchNo()
+        {
+            int floor = int.Parse(DateTime.Now.ToString("HHmmss", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture) * 1000;
+            lock (batchLock)
+            {
+                lastBatchNo = Math.Max(lastBatchNo + 1, floor);
+                return lastBatchNo;
+            }
+        }
+
+        /// <summary>A new command batch number (one batch of commands issued together).</summary>
+        public int GetMaxCommandBatchNo()
+        {
+            return NextBatchNo();
+        }
+
+        /// <summary>A new strategy batch number.</summary>
+        public int GetMaxStrategyBatchNo()
+        {
+            return NextBatchNo();
+        }
+
+        /// <summary>A new order batch number.</summary>
+        public int GetOrderBatchNo()
+        {
+            return NextBatchNo();
+        }
+
+        /// <summary>A new pre-order batch number.</summary>
+        public ulong GetPreOrderBatchNo()
+        {
+            return (ulong)NextBatchNo();
+        }
 
         /// <summary>
         /// The sign-in request (function pubL.1.1): the operator number and password travel in

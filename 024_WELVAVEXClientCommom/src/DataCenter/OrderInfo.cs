@@ -160,7 +160,11 @@ namespace WELVAVEX.Client.DataCenter
         public long VolumeTotalOriginal { get; set; }
         public double VolumeTraded { get; set; }
         public double SingleParticipationRate { get; set; }
-        public void ComputeStrikePrice() { }
+        /// <summary>The average traded price: the traded amount over the traded quantity (0 before a trade).</summary>
+        public void ComputeStrikePrice()
+        {
+            AvgPrice = VolumeTraded == 0 ? 0.0 : Execution_amt / VolumeTraded;
+        }
 
         /// <summary>
         /// The document-command screen's send of this order (as DoOrder); once it is answered, the
@@ -209,7 +213,12 @@ namespace WELVAVEX.Client.DataCenter
                 }
             });
         }
-        public void Update(object order, bool IsSelected) { }
+        /// <summary>Takes the values of another order row (members of the same name) and sets the check box as given.</summary>
+        public void Update(object order, bool IsSelected)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(order, this);
+            MultiChangeIsSelected(IsSelected);
+        }
 
         /// <summary>
         /// Sends the order under its command (tdsecuL.4.11 with the command id and the command's

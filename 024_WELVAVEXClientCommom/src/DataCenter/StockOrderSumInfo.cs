@@ -33,7 +33,110 @@ namespace WELVAVEX.Client.DataCenter
         public string StockCode { get; set; }
         public dynamic StockName { get; set; }
         public int Waste_qty { get; set; }
-        public dynamic NewGetCopyHKOrderInfo(ref string msg) { return default; }
-        public dynamic NewGetCopyOrderInfo(ref string msg) { return default; }
+        /// <summary>
+        /// The order screen's copy of this summary for the Hong Kong order screens: as
+        /// NewGetCopyOrderInfo, its batch number as HKOrderBatchNo and IsSHMarket for the Shanghai
+        /// connect (exchange 3); null with the reason in msg when the summary carries no order settings.
+        /// </summary>
+        public global::WELVAVEX.Client.DataCenter.Helper.CopyStockSumHKOrderToDoHKOrderArgs NewGetCopyHKOrderInfo(ref string msg)
+        {
+            Dictionary<string, string> info = ParseConcatInfo(Acco_concat_info);
+            if (info == null)
+            {
+                msg = "该订单汇总不支持订单复制！请检查参数定制中是否开启该功能。";
+                return null;
+            }
+            return new global::WELVAVEX.Client.DataCenter.Helper.CopyStockSumHKOrderToDoHKOrderArgs
+            {
+                StockCode = StockCode,
+                IsSHMarket = Exchange_no == 3,
+                OrderDir = Order_dir,
+                OrderPrice = Order_price,
+                HKOrderBatchNo = Batch_no,
+                GroupId = NumberOf(info, "账户组"),
+                QtyType = TextOf(info, "数量策略"),
+                AllotType = TextOf(info, "分配策略"),
+                OrderPriceTypeInfo = TextOf(info, "价格类型"),
+                DeclareTypeInfo = TextOf(info, "申报类型"),
+                Voluem = VolumeOf(info),
+            };
+        }
+
+        /// <summary>
+        /// The order screen's copy of this summary (code, direction, price, batch, and the account
+        /// group, quantity, allotment and price types and quantity from the summary's order settings,
+        /// "key:value" items); null with the reason in msg when the summary carries none.
+        /// </summary>
+        public global::WELVAVEX.Client.Commom.Helper.CopySumOrderDoOrderEventArgs NewGetCopyOrderInfo(ref string msg)
+        {
+            Dictionary<string, string> info = ParseConcatInfo(Acco_concat_info);
+            if (info == null)
+            {
+                msg = "该订单汇总不支持订单复制！请检查参数定制中是否开启该功能。";
+                return null;
+            }
+            return new global::WELVAVEX.Client.Commom.Helper.CopySumOrderDoOrderEventArgs
+            {
+                StockCode = StockCode,
+                ExchangeNo = Exchange_no,
+                OrderDir = Order_dir,
+                OrderPrice = Order_price,
+                OrderBatchNo = Batch_no,
+                GroupId = NumberOf(info, "账户组"),
+                QtyType = TextOf(info, "数量策略"),
+                AllotType = TextOf(info, "分配策略"),
+                OrderPriceTypeInfo = TextOf(info, "价格类型"),
+                Volume = VolumeOf(info),
+            };
+        }
+
+        /// <summary>
+        /// The order settings a summary carries (acco_concat_info), "key:value" items joined by ","
+        /// (quotes and braces dropped, as the command summaries read theirs); null when it has none.
+        /// </summary>
+        internal static Dictionary<string, string> ParseConcatInfo(object concatInfo)
+        {
+            string text = Convert.ToString(concatInfo);
+            if (string.IsNullOrEmpty(text))
+            {
+                return null;
+            }
+            var items = new Dictionary<string, string>();
+            foreach (string item in text.Replace("\"", "").Replace("{", "").Replace("}", "").Split(','))
+            {
+                int colon = item.IndexOf(':');
+                if (colon > 0)
+                {
+                    items[item.Substring(0, colon)] = item.Substring(colon + 1);
+                }
+            }
+            return items;
+        }
+
+        internal static string TextOf(Dictionary<string, string> info, string key)
+        {
+            string value;
+            return info.TryGetValue(key, out value) ? value : "";
+        }
+
+        internal static int NumberOf(Dictionary<string, string> info, string key)
+        {
+            int value;
+            int.TryParse(TextOf(info, key), out value);
+            return value;
+        }
+
+        /// <summary>The direction item: 买入 1, 卖出 2, else its number (as the command summaries read theirs).</summary>
+        internal static int DirOf(Dictionary<string, string> info)
+        {
+            string dir = TextOf(info, "方向");
+            return dir == "买入" ? 1 : dir == "卖出" ? 2 : NumberOf(info, "方向");
+        }
+
+        internal static double? VolumeOf(Dictionary<string, string> info)
+        {
+            double value;
+            return double.TryParse(TextOf(info, "数量参数"), global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out value) ? value : (double?)null;
+        }
     }
 }

@@ -30,7 +30,17 @@ namespace WELVAVEX.Client.DataCenter
             }
         }
 
-        public StockPositionInfo(object data, bool displayPinYin) : this(data) { }
+        /// <summary>As StockPositionInfo(data); with displayPinYin the stock is named by its name's first letters (the system setting IsDisplayPinYin).</summary>
+        public StockPositionInfo(object data, bool displayPinYin) : this(data)
+        {
+            if (displayPinYin)
+            {
+                StockName = global::WELVAVEX.Client.Commom.Behavior.PingYinHelper.GetFirstSpell(StockName);
+            }
+        }
+
+        /// <summary>The float profit: the market value at the last price less the cost.</summary>
+        public double Float_pandl { get; set; }
         public string Asset_account_name { get; set; }
         public int AssetAccoNo { get; set; }
         public int AssetAccoType { get; set; }
@@ -81,10 +91,36 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic Today_pandl { get; set; }
         public dynamic TodayCostAmt { get; set; }
         public double Up_price { get; set; }
-        public void CalculateHoldPandl() { }
-        public void CalculateHoldPandlHK() { }
-        public void NewCalculateHoldPandl() { }
-        public void NewUpdateHolding() { }
+        /// <summary>The values at Last_price: market value (quantity × price) and float profit (value − cost).</summary>
+        public void CalculateHoldPandl()
+        {
+            Holding_amt = Current_qty * Last_price;
+            NewCalculateHoldPandl();
+            OnPropertyChanged(nameof(Holding_amt));
+        }
+
+        /// <summary>As CalculateHoldPandl, and the market value in RMB at the Hong Kong connect middle rate (HKRateDC) of the account.</summary>
+        public void CalculateHoldPandlHK()
+        {
+            CalculateHoldPandl();
+            double rate = global::WELVAVEX.Client.DataCenter.DC.HKRateDC.Ins.GetRate(Exchange_no, CurrencyType, Product_No);
+            Holding_amt_RMB = rate == 0 ? Holding_amt : Holding_amt * rate;
+            OnPropertyChanged(nameof(Holding_amt_RMB));
+        }
+
+        /// <summary>The float profit of the market value already set (a sum row's summed values): value − cost.</summary>
+        public void NewCalculateHoldPandl()
+        {
+            Float_pandl = Holding_amt - Current_cost_amt;
+            OnPropertyChanged(nameof(Float_pandl));
+        }
+
+        /// <summary>UpdateHolding, then today's profit (the position grids' timer).</summary>
+        public void NewUpdateHolding()
+        {
+            UpdateHolding();
+            CalcTodayPandl();
+        }
         public void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new global::System.ComponentModel.PropertyChangedEventArgs(propertyName));
@@ -143,8 +179,35 @@ namespace WELVAVEX.Client.DataCenter
             Cur_execution_capture_qty = position.StrikeCaptQty;
             Execution_release_qty = position.StrikeReleasQty;
         }
-        public void UpdateHolding() { }
-        public void CalcTodayPandl() { }
+        /// <summary>
+        /// Takes the last price and previous close of the kept quote of the stock
+        /// (QuotationDataCenter), then the values at that price; without a quote the row keeps its values.
+        /// </summary>
+        public void UpdateHolding()
+        {
+            var quote = global::WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.GetLastQuotation(StockCodeNo, Exchange_no, StockCode);
+            if (quote == null || quote.stockData == null)
+            {
+                return;
+            }
+            var stock = quote.stockData;
+            Last_price = global::WELVAVEX.Client.Commom.Extensions.QuotationExtensions.Get_Last_price(stock);
+            Pre_close_price = stock.PriceUnit == 0 ? 0.0 : (double)stock.PrevClose / stock.PriceUnit;
+            OnPropertyChanged(nameof(Last_price));
+            CalculateHoldPandl();
+        }
+
+        /// <summary>
+        /// Today's profit: the market value less what the position was worth at the previous close
+        /// (begin quantity × previous close) and less today's cost.
+        /// </summary>
+        public void CalcTodayPandl()
+        {
+            double preClose = Pre_close_price == null ? 0.0 : (double)Pre_close_price;
+            double todayCost = TodayCostAmt == null ? 0.0 : (double)TodayCostAmt;
+            Today_pandl = Holding_amt - Begin_qty * preClose - todayCost;
+            OnPropertyChanged(nameof(Today_pandl));
+        }
         public bool IsSumByCode { get; set; }
         public string IsExistPreOrder { get; set; }
     }

@@ -22,7 +22,11 @@ namespace WELVAVEX.Client.DataCenter
         public List<FuncpubL_3_1Model> SystemFunctionModels { get; set; } = new List<FuncpubL_3_1Model>();
         public global::System.Collections.Generic.List<int> TradeStrategySetList { get; set; } = new global::System.Collections.Generic.List<int>();
         public event global::System.Action OnSystemFunctionRecevied;
-        public dynamic GetFinaLoanVaildList(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> qtyTypeInfos, bool arg1) { return default; }
+        /// <summary>The margin screens' quantity or allotment types that the operator may use: all of them (no function limits one).</summary>
+        public List<OrderQtyTypeInfo> GetFinaLoanVaildList(List<OrderQtyTypeInfo> qtyTypeInfos, bool arg1)
+        {
+            return GetVaildList(qtyTypeInfos);
+        }
         /// <summary>The menu number of the function code's menu function, 0 when the operator has none.</summary>
         public int GetMenuNoByFunction(dynamic function_code)
         {
@@ -30,8 +34,16 @@ namespace WELVAVEX.Client.DataCenter
             FuncpubL_3_1Model model = SystemFunctionModels.FirstOrDefault(m => m.Function_code == code);
             return model == null ? 0 : model.Menu_no;
         }
-        public dynamic GetVaildList(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> list, bool arg1) { return default; }
-        public global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> GetVaildList(global::System.Collections.Generic.List<global::WELVAVEX.Client.DataCenter.OrderQtyTypeInfo> temp1) { return default; }
+        /// <summary>The order screens' quantity or allotment types that the operator may use: all of them (no function limits one).</summary>
+        public List<OrderQtyTypeInfo> GetVaildList(List<OrderQtyTypeInfo> list, bool arg1)
+        {
+            return GetVaildList(list);
+        }
+
+        public List<OrderQtyTypeInfo> GetVaildList(List<OrderQtyTypeInfo> temp1)
+        {
+            return new List<OrderQtyTypeInfo>(temp1 ?? new List<OrderQtyTypeInfo>());
+        }
         public void Init()
         {
             DcService.Ins.Query<FuncpubL_3_1Model>(new ReqFuncpubL_3_1DTO(DcService.Ins.CommonDTO), (ok, error, rows) =>
@@ -45,6 +57,16 @@ namespace WELVAVEX.Client.DataCenter
         {
             return SystemFunctionModels.Any(m => m.Menu_no == arg0);
         }
-        public bool StrategyTypeIsVaild(object tYPE_VWAPPlus) { return default; }
+        /// <summary>
+        /// Whether the operator may use the algorithm strategy type: its system parameter
+        /// strategy_type lists it (";"-joined type numbers or StrategyTypeEnum names).
+        /// </summary>
+        public bool StrategyTypeIsVaild(object tYPE_VWAPPlus)
+        {
+            string type = Convert.ToString(tYPE_VWAPPlus);
+            return global::WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper.OperSysParamsDataCenter.Instance.OperSysParams
+                .Where(p => p.param_code == "strategy_type")
+                .Any(p => (p.param_value ?? "").Split(';').Any(v => v.Trim() == type));
+        }
     }
 }

@@ -22,7 +22,13 @@ namespace WELVAVEX.Client.DataCenter
         public string StockCode { get; set; }
         public int StockCodeNo { get; set; }
         public string StockName { get; set; }
-        public void CalcPositionPandl() { }
+        /// <summary>The position's profit at the last price: (last price − closing cost price) × quantity.</summary>
+        public double Position_pandl { get; set; }
+
+        public void CalcPositionPandl()
+        {
+            Position_pandl = (Last_price - Close_cost_price) * Holding_qty;
+        }
         /// <summary>
         /// Takes a pushed record of the same row (row_id): its account, code, quantity, cost and
         /// opening time. The last price stays, as the screen sets it from the quotes.

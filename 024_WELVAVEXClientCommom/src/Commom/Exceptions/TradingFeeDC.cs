@@ -41,6 +41,16 @@ namespace WELVAVEX.Client.Commom.Exceptions
             return steps * stepQty;
         }
 
+        /// <summary>
+        /// What a buy of qty at price takes: its amount with the kept fee of the code (none kept: no fee).
+        /// </summary>
+        public double AmountWithFee(int assetAccoNo, int exchNo, string stockCode, double qty, double price)
+        {
+            TradingFeeData fee = FastFindFirst(KeyOf(assetAccoNo, exchNo, stockCode));
+            double amount = qty * price;
+            return fee == null ? amount : amount + Math.Max(amount * fee.FeeRatio, fee.MinFee);
+        }
+
         private static double Cost(long qty, TradingFeeData fee)
         {
             double amount = qty * BondUnitAmount;

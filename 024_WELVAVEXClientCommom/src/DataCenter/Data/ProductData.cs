@@ -15,7 +15,16 @@ namespace WELVAVEX.Client.DataCenter.Data
         public global::WELVAVEX.Client.DataCenter.Data.NavData Nav { get; set; } = new global::WELVAVEX.Client.DataCenter.Data.NavData();
         public string Status { get; set; }
         public bool Visiable { get; set; }
-        public bool CheckValidCommandCapitl(object busi_config_str) { return default; }
-        public bool CheckValidCommandPosi(object busi_config_str) { return default; }
+        /// <summary>Whether the product's commands are held to the command-available capital: always (no setting turns it off).</summary>
+        public bool CheckValidCommandCapitl(object busi_config_str)
+        {
+            return true;
+        }
+
+        /// <summary>Whether the product's commands are held to the command-available position: always (no setting turns it off).</summary>
+        public bool CheckValidCommandPosi(object busi_config_str)
+        {
+            return true;
+        }
     }
 }

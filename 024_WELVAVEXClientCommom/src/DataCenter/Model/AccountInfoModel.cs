@@ -1,9 +1,9 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
 namespace WELVAVEX.Client.DataCenter.Model
 {
+    /// <summary>An order or command screen's account (product, exchange group, asset account, its capital).</summary>
     public partial class AccountInfoModel
     {
         public dynamic AssetAccoName { get; set; }
@@ -22,7 +22,16 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic Product_Name { get; set; }
         public int Product_No { get; set; }
         public dynamic TradeCodes { get; set; }
-        public void SetPinYin() { }
-        public string ToAccouString() { return default; }
+        /// <summary>The product name's first letters, which the account lists sort by.</summary>
+        public void SetPinYin()
+        {
+            PinYin = global::WELVAVEX.Client.Commom.Behavior.PingYinHelper.GetFirstSpell(Product_Name);
+        }
+
+        /// <summary>The account as "product-exchange group-asset account", the key of the user's account settings.</summary>
+        public string ToAccouString()
+        {
+            return Product_No + "-" + Exch_group_No + "-" + AssetAccoNo;
+        }
     }
 }

@@ -50,7 +50,13 @@ namespace WELVAVEX.Client.DataCenter.Model
         public dynamic sum_realize_pandl { get; set; }
         public dynamic volatility_rate { get; set; }
         public dynamic yields { get; set; }
-        public void CalcNAVRatio() { }
+        /// <summary>The holding's share of its product's NAV (market value over the kept product's NAV; 0 without one).</summary>
+        public void CalcNAVRatio()
+        {
+            var product = global::WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.FindProduct(pd_no);
+            double nav = product == null ? 0 : product.NavAsset;
+            hold_nav_ratio = nav == 0 || posi_market_value == null ? 0 : (double)posi_market_value / nav;
+        }
         /// <summary>A changed position record: its quantities, then the values at the price already known.</summary>
         public void Update(global::WELVAVEX.Client.Commom.Interface.ComboPositionInfoModel obj)
         {

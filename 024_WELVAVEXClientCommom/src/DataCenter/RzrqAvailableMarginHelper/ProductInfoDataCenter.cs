@@ -10,8 +10,8 @@ namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
 {
     /// <summary>
     /// The products the operator may trade (pubL.2.2), kept as loaded and in the account store
-    /// (AccountDC.Ins.Prodc / ProductDatas). Init loads them and raises
-    /// OnProductInfoRecevied(success, error text).
+    /// (AccountDC.Ins.Prodc / ProductDatas) and by DataToNoMap, then their workflows (pubL.2.7, into
+    /// DataToNoMap). Init loads them and raises OnProductInfoRecevied(success, error text).
     /// </summary>
     public partial class ProductInfoDataCenter
     {
@@ -31,8 +31,22 @@ namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
                     List<ProductData> products = rows.Select(r => new ProductData { No = r.pd_no, Name = r.pd_name, CoNo = r.co_no, Status = r.pd_status, Visiable = true }).ToList();
                     AccountDC.Ins.ProductDatas = products;
                     AccountDC.Ins.Prodc.Update(products);
+                    DataToNoMap.Instance.SetProducts(rows);
+                    DcService.Ins.Query<FuncpubL_2_7Model>(new ReqFuncpubL_2_7DTO(DcService.Ins.CommonDTO), (flowOk, flowError, flows) =>
+                    {
+                        if (flowOk)
+                        {
+                            DataToNoMap.Instance.SetWorkFlows(flows);
+                        }
+                        else
+                        {
+                            global::WELVAVEX.Client.Commom.LogHelper.Logger.Error("产品流程加载失败：" + flowError);
+                        }
+                        OnProductInfoRecevied?.Invoke(true, "产品信息加载完成");
+                    });
+                    return;
                 }
-                OnProductInfoRecevied?.Invoke(ok, ok ? "产品信息加载完成" : "产品信息加载失败：" + error);
+                OnProductInfoRecevied?.Invoke(ok, "产品信息加载失败：" + error);
             });
         }
     }

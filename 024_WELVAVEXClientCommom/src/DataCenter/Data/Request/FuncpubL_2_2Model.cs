@@ -3,7 +3,8 @@ using System;
 namespace WELVAVEX.Client.DataCenter.Data.Request
 {
     /// <summary>
-    /// A product: number, name, company and status.
+    /// A product: number, name, full name, company, status and its business settings (a string of
+    /// '0'/'1' flags by position).
     /// </summary>
     public class FuncpubL_2_2Model
     {
@@ -11,5 +12,7 @@ namespace WELVAVEX.Client.DataCenter.Data.Request
         public string pd_name { get; set; }
         public int co_no { get; set; }
         public string pd_status { get; set; }
+        public string pd_flname { get; set; }
+        public string busi_config_str { get; set; }
     }
 }
