@@ -38,7 +38,7 @@ namespace TelreVik.Tests
             initializer.Init();
             Assert.True(AccountDataCenterManager.Instance.IsLogined);
             initializer.InitAfterLogin();
-            Assert.True(SpinWait.SpinUntil(() => DataToNoMap.Instance.CanSeeOperatorByOperatorNo(8002), 10000));
+            Assert.True(SpinWait.SpinUntil(() => ExchGroupInfoDatasCenter.Instance.ExchGroupDatas.Single(g => g.exch_group_no == 101).OperatorInfoDatas.Count == 2, 10000));
 
             Assert.Equal("稳健一号", DataToNoMap.Instance.GetProductInfoByNo(1).pd_name);
             Assert.Equal("深交所", WELVAVEX.Client.DataCenter.DictSubEntryConverter.GetDictByFiled("exch_no", "2"));
@@ -47,7 +47,7 @@ namespace TelreVik.Tests
             Assert.Equal(new[] { 8001, 8002 }, DataToNoMap.Instance.GetProductWorkFlowByStr("1-2").opor_noList);
             Assert.False(DataToNoMap.Instance.CanSeeOperatorByOperatorNo(8003));
             Assert.Equal("交易员二", DataToNoMap.Instance.GetOperatorNameByOperatorNo(8002));
-            Assert.Equal(2, ExchGroupInfoDatasCenter.Instance.ExchGroupDatas.Single(g => g.exch_group_no == 101).OperatorInfoDatas.Count);
+            Assert.True(DataToNoMap.Instance.CanSeeOperatorByOperatorNo(8002));
         }
 
         [Fact]
@@ -74,6 +74,19 @@ namespace TelreVik.Tests
             {
                 TradingFeeDC.Ins.Clear();
             }
+        }
+
+        [Fact]
+        public void Position_IsValuedAtItsLastPrice()
+        {
+            var position = new StockPositionInfo { Current_qty = 1000, Current_cost_amt = 9000, Last_price = 10.5, Begin_qty = 800, Pre_close_price = 10.0, TodayCostAmt = 1900.0 };
+            position.CalculateHoldPandl();
+            position.CalcTodayPandl();
+            Assert.Equal(10500d, position.Holding_amt, 6);
+            Assert.Equal(1500d, position.Float_pandl, 6);
+            // Today: 10500 − 800 × 10 − 1900 bought today.
+            object today = position.Today_pandl;
+            Assert.Equal(600d, (double)today, 6);
         }
     }
 }

@@ -132,7 +132,38 @@ namespace WELVAVEX.Client.DataCenter
                 || (ExchangeOf(exchangeNo) == ShenzhenExchangeNo && (code.StartsWith("300") || code.StartsWith("301")));
         }
 
-        public static void QueryBondCodeInfo() { }
+        /// <summary>
+        /// Loads the bond codes that the bond screens list (pubL.1.84) and raises
+        /// OnBondCodeInfoRecevied with them (numbered from the code table; a failed load is logged).
+        /// </summary>
+        public static void QueryBondCodeInfo()
+        {
+            var req = new global::WELVAVEX.Client.ContractCode.ReqFuncpubL_1_84DTO(DcService.Ins.CommonDTO);
+            DcService.Ins.Query<global::WELVAVEX.Client.Contract.FuncpubL_1_84Model>(req, (ok, error, rows) =>
+            {
+                if (!ok)
+                {
+                    global::WELVAVEX.Client.Commom.LogHelper.Logger.Error("债券代码加载失败：" + error);
+                    return;
+                }
+                var bonds = new List<global::WELVAVEX.Client.Commom.Interface.BondCodeInfo>();
+                foreach (var r in rows)
+                {
+                    int exchangeNo = ExchangeOf(r.exch_no);
+                    string code = Convert.ToString(r.stock_code);
+                    StockCodeInfo stock = DataToNoMap.Instance.GetStockCodeByStr(exchangeNo, code);
+                    bonds.Add(new global::WELVAVEX.Client.Commom.Interface.BondCodeInfo
+                    {
+                        Exchange_no = exchangeNo,
+                        Exchange_name = DataDictionaryCenter.Instance.GetNameByFieldValue("exch_no", exchangeNo),
+                        StockCode = code,
+                        StockCodeNo = stock == null ? 0 : stock.StockCodeNo,
+                        StockName = r.stock_name,
+                    });
+                }
+                OnBondCodeInfoRecevied?.Invoke(bonds);
+            });
+        }
 
         /// <summary>
         /// Keeps the code tables as loaded (either may be null to keep the kept one), has

@@ -42,17 +42,17 @@ namespace WELVAVEX.Client.DataCenter
                     global::WELVAVEX.Client.Commom.LogHelper.Logger.Error("交易组操作员加载失败：" + error);
                     return;
                 }
-                foreach (ExchGroupInfoDatasModel g in ExchGroupDatas)
-                {
-                    g.OperatorInfoDatas = rows.Where(r => r.exch_group_no == g.exch_group_no)
-                        .Select(r => new global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel { OperatorNo = r.opor_no, Operator_name = r.opor_name }).ToList();
-                }
                 var names = new Dictionary<int, string>();
                 foreach (FuncpubL_2_6Model r in rows)
                 {
                     names[r.opor_no] = r.opor_name;
                 }
                 DataToNoMap.Instance.SetOperatorNames(names);
+                foreach (ExchGroupInfoDatasModel g in ExchGroupDatas)
+                {
+                    g.OperatorInfoDatas = rows.Where(r => r.exch_group_no == g.exch_group_no)
+                        .Select(r => new global::WELVAVEX.Client.DataCenter.Model.OperatorInfoDataModel { OperatorNo = r.opor_no, Operator_name = r.opor_name }).ToList();
+                }
             });
         }
     }

@@ -63,6 +63,10 @@ namespace WELVAVEX.Client.DataCenter
             });
         }
 
-        public void ReSetFinancingBuy() { }
+        /// <summary>The T0 algorithm settings were saved: the T0 windows check their financing buy again (OnFinancingBuySetAction).</summary>
+        public void ReSetFinancingBuy()
+        {
+            OnFinancingBuySetAction?.Invoke(true);
+        }
     }
 }

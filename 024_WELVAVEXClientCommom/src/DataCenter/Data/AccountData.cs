@@ -23,6 +23,10 @@ namespace WELVAVEX.Client.DataCenter.Data
                     && Product.Status == "1" && AssetAccount.Status == "1" && ExchGroup.Status == "1";
             }
         }
-        public dynamic GetPosis() { return default; }
+        /// <summary>The account's kept stock positions (PosiDC.StockPosi).</summary>
+        public PosiSet GetPosis()
+        {
+            return new PosiSet(global::WELVAVEX.Client.DataCenter.DC.PosiDC.Ins.StockPosi.FindAll(p => p.Account == this));
+        }
     }
 }

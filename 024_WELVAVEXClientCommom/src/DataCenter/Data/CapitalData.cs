@@ -16,6 +16,10 @@ namespace WELVAVEX.Client.DataCenter.Data
         public double HkAvailableCommand { get; set; }
         public double MarginAvailable { get; set; }
         public double MarginAvailableCommand { get; set; }
-        public dynamic GetAccount() { return default; }
+        /// <summary>The capital's account (Account).</summary>
+        public AccountData GetAccount()
+        {
+            return Account;
+        }
     }
 }

@@ -8,6 +8,11 @@ namespace WELVAVEX.Client.DataCenter.Data
     {
         public global::WELVAVEX.Client.DataCenter.Data.CodeInfo CodeInfo { get; set; }
         public global::WELVAVEX.Client.DataCenter.Info.StockMarketData Maket { get; set; }
-        public dynamic GetPosis() { return default; }
+        /// <summary>The kept stock positions of the code (PosiDC.StockPosi).</summary>
+        public PosiSet GetPosis()
+        {
+            int codeNo = CodeInfo == null ? 0 : CodeInfo.CodeNo;
+            return new PosiSet(global::WELVAVEX.Client.DataCenter.DC.PosiDC.Ins.StockPosi.FindAll(p => p.codeNo == codeNo));
+        }
     }
 }

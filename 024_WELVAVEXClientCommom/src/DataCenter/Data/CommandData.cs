@@ -77,6 +77,5 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string target_strategy_type { get; set; }
         public int TargetType { get; set; }
         public dynamic ThirdAccInfo { get; set; }
-        public dynamic GetAccount() { return default; }
     }
 }

@@ -45,7 +45,19 @@ namespace WELVAVEX.Client.DataCenter.Data
 
         public bool IsCancelAndSupplement { get; set; }
         public string strategy_status { get; set; }
-        public ModifyStrategyModel(global::WELVAVEX.Client.DataCenter.CommunicationCenter.FunctdsecuL_11_107Model item) { }
+        /// <summary>A strategy grid's refill row made from a strategy record of an earlier day (tdsecuL.11.107).</summary>
+        public ModifyStrategyModel(global::WELVAVEX.Client.DataCenter.CommunicationCenter.FunctdsecuL_11_107Model item)
+        {
+            StrategyId = item.strategy_id;
+            pd_no = item.pd_no;
+            asset_acco_no = item.asset_acco_no;
+            exch_group_no = item.exch_group_no;
+            exch_no = item.exch_no;
+            stock_code = item.stock_code;
+            StrategyQty = item.strategy_qty;
+            strike_qty = item.strike_qty;
+            StrategyBatchNo = item.strategy_batch_no;
+        }
         public dynamic Acco_concat_info { get; set; }
         public dynamic asset_acco_no { get; set; }
         public dynamic exch_group_no { get; set; }

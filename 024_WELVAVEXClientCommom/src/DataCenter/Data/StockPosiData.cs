@@ -27,7 +27,11 @@ namespace WELVAVEX.Client.DataCenter.Data
         public dynamic StrikeCaptQty { get; set; }
         public dynamic StrikeReleasQty { get; set; }
         public dynamic TodayCostAmt { get; set; }
-        public dynamic GetCode() { return default; }
+        /// <summary>The position's code (Code), else the code table's entry of its code number.</summary>
+        public CodeData GetCode()
+        {
+            return (Code as CodeData) ?? global::WELVAVEX.Client.DataCenter.DC.CodeDC.Ins.FastFindFirst(codeNo);
+        }
         public double BeginHoldQty { get; set; }
 
         /// <summary>The position's account (Account).</summary>

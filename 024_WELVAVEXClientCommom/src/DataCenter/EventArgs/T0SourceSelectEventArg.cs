@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,12 @@ namespace WELVAVEX.Client.DataCenter.EventArgs
 {
     public partial class T0SourceSelectEventArg
     {
-        public T0SourceSelectEventArg(global::WELVAVEX.Client.SetParamDlg.T0SourceModel source, object arg1) { }
+        /// <summary>The T0 source picked on the source grid, published to the T0 order panels; the second argument is the order book's skin.</summary>
+        public T0SourceSelectEventArg(global::WELVAVEX.Client.SetParamDlg.T0SourceModel source, object arg1)
+        {
+            T0Source = source;
+            PKSkins = arg1;
+        }
         public bool IsBuy { get; set; }
         public bool IsClassIn { get; set; }
         public bool IsPing { get; set; }

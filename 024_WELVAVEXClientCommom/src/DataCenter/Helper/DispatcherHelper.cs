@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,15 @@ namespace WELVAVEX.Client.DataCenter.Helper
 {
     public partial class DispatcherHelper
     {
-        public static void Invoke(dynamic dispatcher, global::System.Action arg1) { }
+        /// <summary>Runs the action through the screen's dispatcher (its Invoke), or at once without one.</summary>
+        public static void Invoke(dynamic dispatcher, global::System.Action arg1)
+        {
+            if (dispatcher == null)
+            {
+                arg1();
+                return;
+            }
+            dispatcher.Invoke(arg1);
+        }
     }
 }

@@ -5,8 +5,17 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public partial class StrategyBrokerInfoModel
     {
-        public StrategyBrokerInfoModel(global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model item) { }
-        public StrategyBrokerInfoModel(global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model item, global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.Commom.Data.FuncpubL_3_323Model> allowInfo) { }
+        /// <summary>An algorithm broker of the strategy codes (pubL.3.305; members of the same name).</summary>
+        public StrategyBrokerInfoModel(global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model item)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(item, this);
+        }
+
+        /// <summary>As StrategyBrokerInfoModel(item); the broker's allowed types (pubL.3.323) carry no security types to add to allow_types.</summary>
+        public StrategyBrokerInfoModel(global::WELVAVEX.Client.DataCenter.Model.FuncpubL_3_305Model item, global::System.Collections.ObjectModel.ObservableCollection<global::WELVAVEX.Client.Commom.Data.FuncpubL_3_323Model> allowInfo)
+            : this(item)
+        {
+        }
         public StrategyBrokerInfoModel() { }
         /// <summary>Per exchange number, the security types the broker's strategy takes.</summary>
         public global::System.Collections.Generic.List<global::System.Collections.Generic.Dictionary<int, string>> allow_types { get; set; } = new global::System.Collections.Generic.List<global::System.Collections.Generic.Dictionary<int, string>>();

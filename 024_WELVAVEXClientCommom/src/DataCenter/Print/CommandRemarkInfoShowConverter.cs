@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,10 @@ namespace WELVAVEX.Client.DataCenter.Print
 {
     public partial class CommandRemarkInfoShowConverter
     {
-        public object Convert(object value, global::System.Type targetType, object parameter, global::System.Globalization.CultureInfo culture) { return default; }
+        /// <summary>A command's remark as the command grids show it: its text ("" for none).</summary>
+        public object Convert(object value, global::System.Type targetType, object parameter, global::System.Globalization.CultureInfo culture)
+        {
+            return global::System.Convert.ToString(value, culture) ?? "";
+        }
     }
 }
