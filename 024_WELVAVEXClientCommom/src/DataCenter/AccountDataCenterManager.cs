@@ -58,11 +58,16 @@ namespace WELVAVEX.Client.DataCenter
             AccountDC.Ins.ExchGroupDatas = groups;
             AccountDC.Ins.Update(rows.Select(a =>
             {
+                // The exchange group's and the product's NAV are the account record's (NAV, Pd_Nav).
+                ProductData product = AccountDC.Ins.FindProduct(a.Product_No) ?? new ProductData { No = a.Product_No };
+                ExchGroupData group = groups.FirstOrDefault(g => g.No == a.Exch_group_No) ?? new ExchGroupData { No = a.Exch_group_No, PdNo = a.Product_No };
+                product.NavAsset = a.Pd_Nav;
+                group.NavAsset = a.NAV;
                 AccountData account = new AccountData
                 {
-                    Product = AccountDC.Ins.FindProduct(a.Product_No) ?? new ProductData { No = a.Product_No },
+                    Product = product,
                     AssetAccount = AssetAccountOf(a),
-                    ExchGroup = groups.FirstOrDefault(g => g.No == a.Exch_group_No) ?? new ExchGroupData { No = a.Exch_group_No, PdNo = a.Product_No },
+                    ExchGroup = group,
                 };
                 account.Capital = TradingRecordLoads.CapitalOf(a, account);
                 return account;

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -20,7 +19,11 @@ namespace WELVAVEX.Client.DataCenter
         public string Qty_Unit { get; set; }
         public double Step_price { get; set; }
         public string StockCode { get; set; }
-        public string StockCodeAndStockName { get; set; }
+        /// <summary>The code and the name, as the basket screens' messages name a stock.</summary>
+        public string StockCodeAndStockName
+        {
+            get { return StockCode + " " + StockName; }
+        }
         public int StockCodeNo { get; set; }
         public string StockName { get; set; }
         public int StockType { get; set; }

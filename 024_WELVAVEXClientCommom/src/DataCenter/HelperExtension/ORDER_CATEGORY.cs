@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,9 @@ namespace WELVAVEX.Client.DataCenter.HelperExtension
 {
     public partial class ORDER_CATEGORY
     {
-        public static int OrderCategoryNom { get; set; }
-        public static int OrderCategorySmart { get; set; }
+        // An order risk trial's category: 1 ordinary (the command screen passes 1); the algorithmic one is
+        // stated nowhere: 100.
+        public static int OrderCategoryNom { get; set; } = 1;
+        public static int OrderCategorySmart { get; set; } = 100;
     }
 }

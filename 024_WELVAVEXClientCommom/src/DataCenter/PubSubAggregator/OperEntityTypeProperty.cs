@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +5,8 @@ namespace WELVAVEX.Client.DataCenter.PubSubAggregator
 {
     public partial class OperEntityTypeProperty
     {
-        public static int Account { get; set; }
-        public static int ApplyUser { get; set; }
+        // The operated entity kinds a position list offers; no code states their numbers: numbered from 100.
+        public static int Account { get; set; } = 100;
+        public static int ApplyUser { get; set; } = 101;
     }
 }
