@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using TelreVik;
+using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Exceptions;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
@@ -87,6 +88,32 @@ namespace TelreVik.Tests
             // Today: 10500 − 800 × 10 − 1900 bought today.
             object today = position.Today_pandl;
             Assert.Equal(600d, (double)today, 6);
+        }
+
+        [Fact]
+        public void AccountOrder_ListedAccountsGoFirstInTheUsersOrder()
+        {
+            string savedUser = ConfigDataCenter.CurrentUserName;
+            ConfigDataCenter.CurrentUserName = "test" + Guid.NewGuid().ToString("N");
+            try
+            {
+                var config = new ConfigCenter();
+                config.Init();
+                config.SetConfigStr(ConfigType.User, "account_config_str", "1-101-12/1-101-11");
+                config.SaveConfig(ConfigType.User);
+                config.SetAccountIndex();
+                Assert.Equal(1UL, config.GetAccountIndex(null, 0, "1-101-12"));
+                Assert.Equal(2UL, config.GetAccountIndex(null, 0, "1-101-11"));
+                Assert.Equal(config.MAX_INDEX_VALUE, config.GetAccountIndex(null, 0, "1-101-13"));
+            }
+            finally
+            {
+                if (System.IO.Directory.Exists(ConfigDataCenter.UserDir))
+                {
+                    System.IO.Directory.Delete(ConfigDataCenter.UserDir, true);
+                }
+                ConfigDataCenter.CurrentUserName = savedUser;
+            }
         }
     }
 }
