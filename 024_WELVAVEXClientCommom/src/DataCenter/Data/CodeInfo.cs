@@ -15,7 +15,11 @@ namespace WELVAVEX.Client.DataCenter.Data
         public double ExecPrice { get; set; }
         /// <summary>An option code's kind: 1 a call, 2 a put.</summary>
         public int OptionType { get; set; }
-        public bool IsBond { get; set; }
+        /// <summary>A bond: its security type lies in the bond types (StockCodeType.StockBondStart to StockBondEnd).</summary>
+        public bool IsBond
+        {
+            get { return StockType >= (int)global::WELVAVEX.Client.DataCenter.Model.StockCodeType.StockBondStart && StockType <= (int)global::WELVAVEX.Client.DataCenter.Model.StockCodeType.StockBondEnd; }
+        }
         public bool IsFutu { get; set; }
         public bool IsHK { get; set; }
         public bool ISSTARMarket { get; set; }
