@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +15,10 @@ namespace WELVAVEX.Client.DataCenter.Data
         public double HkAvailableCommand { get; set; }
         public double MarginAvailable { get; set; }
         public double MarginAvailableCommand { get; set; }
-        public dynamic GetAccount() { return default; }
+        /// <summary>The capital's account (Account).</summary>
+        public AccountData GetAccount()
+        {
+            return Account;
+        }
     }
 }
