@@ -26,6 +26,11 @@ namespace TradeBase
             get { return ClientType.RzrqComm; }
         }
 
+        protected override string[] ExeOperWays
+        {
+            get { return OrderOperKindConstType.RZRQCommandOrderView; }
+        }
+
         protected override bool IsBuyDir(int dir)
         {
             return dir == (int)RZRQDirection.融资买入 || dir == (int)RZRQDirection.买券还券;
@@ -60,6 +65,7 @@ namespace TradeBase
                 LimitPrice = item.Order_price,
                 Batch_no = item.OrderBatchNo,
                 Acco_concat_info = item.Acco_Concat_Info,
+                Order_oper_way = _calcParam.OrderOperWay,
             }).ToList();
             RiskModel.SendSecuOrders(orders, o => o.Direction != (int)RZRQDirection.融资买入 && o.Direction != (int)RZRQDirection.融券卖出);
         }

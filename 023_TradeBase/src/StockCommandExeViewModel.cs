@@ -54,6 +54,15 @@ namespace TradeBase
             get { return ClientType.CommandOrder; }
         }
 
+        /// <summary>
+        /// The ways of the screen's orders and strategies, which its order and strategy grids list
+        /// (the order way is the one its command summary's single execution sends with, "15").
+        /// </summary>
+        protected virtual string[] ExeOperWays
+        {
+            get { return OrderOperKindConstType.CommandOrderView; }
+        }
+
         /// <summary>Whether a command direction buys (limit is a ceiling) rather than sells (limit is a floor).</summary>
         protected virtual bool IsBuyDir(int dir)
         {
@@ -160,6 +169,8 @@ namespace TradeBase
             _calcParam.AccountCount = selected.Count(p => p.CommandStatus != "7");
             _calcParam.DeclareType = PriceTypeInfo == null ? 0 : PriceTypeInfo.Price_type;
             _calcParam.IsCommandTrade = true;
+            _calcParam.OrderOperWay = ExeOperWays[0];
+            _calcParam.StrategyOperWay = ExeOperWays[1];
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using LDsdk;
+using MelviZo;
 
 namespace TradeServer
 {
@@ -18,6 +20,29 @@ namespace TradeServer
         /// limit: value tag, limit tag.
         /// </summary>
         public int[] Tags;
+        /// <summary>
+        /// modify: the row tags that take the value of another request tag too
+        /// (<tag>=<request tag>), and those that take a fixed text (<tag>:<text>).
+        /// </summary>
+        public readonly Dictionary<int, int> CopiedTags = new Dictionary<int, int>();
+        public readonly Dictionary<int, string> FixedTexts = new Dictionary<int, string>();
+
+        /// <summary>
+        /// The request with the values that the modify sets added, as the rows are to take them.
+        /// </summary>
+        public Record WithSettings(Record request)
+        {
+            Record copy = request.Clone();
+            foreach (KeyValuePair<int, int> copied in CopiedTags.Where(c => request.Fields.ContainsKey(c.Value)))
+            {
+                copy.Fields[copied.Key] = request.Fields[copied.Value];
+            }
+            foreach (KeyValuePair<int, string> text in FixedTexts)
+            {
+                copy.Set(text.Key, LDSdkTag.TypeString, text.Value);
+            }
+            return copy;
+        }
     }
 
     internal sealed class FunctionTable
@@ -25,6 +50,8 @@ namespace TradeServer
         private readonly Dictionary<string, FunctionEntry> entries = new Dictionary<string, FunctionEntry>(StringComparer.OrdinalIgnoreCase);
 
         public readonly HashSet<int> CommonTags = new HashSet<int>();
+
+        private static readonly char[] SettingMarks = { '=', ':' };
 
         public static FunctionTable Load(string path)
         {
@@ -57,7 +84,21 @@ namespace TradeServer
                     case "limit":
                         Require(entry, words.Length >= 3, path);
                         entry.Store = words[2];
-                        entry.Tags = words.Skip(3).Select(w => ParseTag(w, path)).ToArray();
+                        foreach (string word in words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) > 0))
+                        {
+                            Require(entry, entry.Kind == "modify", path);
+                            int mark = word.IndexOfAny(SettingMarks);
+                            int tag = ParseTag(word.Substring(0, mark), path);
+                            if (word[mark] == '=')
+                            {
+                                entry.CopiedTags[tag] = ParseTag(word.Substring(mark + 1), path);
+                            }
+                            else
+                            {
+                                entry.FixedTexts[tag] = word.Substring(mark + 1);
+                            }
+                        }
+                        entry.Tags = words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) <= 0).Select(w => ParseTag(w, path)).ToArray();
                         Require(entry, entry.Kind == "query" ? entry.Tags.Length == 0
                             : entry.Kind == "create" ? entry.Tags.Length <= 1
                             : entry.Kind == "limit" ? entry.Tags.Length == 2 : entry.Tags.Length == 1, path);

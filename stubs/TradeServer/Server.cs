@@ -203,7 +203,7 @@ namespace TradeServer
                     reply.Body = store.Create(entry.Store, body, table.CommonTags, entry.Tags.Length > 0 ? entry.Tags[0] : 0);
                     break;
                 case "modify":
-                    List<Record> changed = store.Modify(entry.Store, body, table.CommonTags, entry.Tags[0]);
+                    List<Record> changed = store.Modify(entry.Store, entry.WithSettings(body), table.CommonTags, entry.Tags[0]);
                     if (changed.Count == 0)
                     {
                         return Result(reply, 3, "记录不存在");

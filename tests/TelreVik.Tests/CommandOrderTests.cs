@@ -1,5 +1,10 @@
+using System.Threading;
 using WELVAVEX.Client.CommandOrder;
+using WELVAVEX.Client.Commom.Enums;
+using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.Client.DataCenter.Service;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -34,6 +39,45 @@ namespace TelreVik.Tests
 
             Assert.Equal("6", row.comm_status);
             Assert.Equal("400/600/1000", row.StrTemp);
+        }
+    }
+
+    /// <summary>
+    /// The stock command execution screen's order lists (OrderOperKindConstType.CommandOrderView,
+    /// which its order grids filter by): an order that its command summary sends under a command
+    /// (LDStockExeCommandSumInfoViewModel.ExecuteOneCommand, whose grid base needs WPF: the way
+    /// "15" that the screen gives it, OrderInfo.DoOrder) comes back from the server with a way that
+    /// the lists hold.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class CommandExeOrderListTests : SiteServerTest
+    {
+        [Fact]
+        public void AnOrderTheScreenSendsUnderItsCommand_ComesBackWithAWayItsOrderListsHold()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            TraderDataCenterManager.Instance.Init();
+            var order = new OrderInfo
+            {
+                Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1, VolumeTotalOriginal = 100,
+                LimitPrice = 10.2, PriceType = 1, Batch_no = 3, Command_id = 900001, comm_operator = 8001, Order_oper_way = "15",
+            };
+            bool? sent = null;
+
+            order.DoOrder((ok, row) => sent = ok);
+
+            Assert.True(SpinWait.SpinUntil(() => sent != null, 10000));
+            Assert.True(sent.Value, order.OrderMsg);
+            OrderDC.Secu.Refresh();
+            Assert.Contains(OrderDC.Secu.FastFindFirst(order.OrderId).OrderOperWay, OrderOperKindConstType.CommandOrderView);
         }
     }
 }

@@ -1,22 +1,27 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Data;
+using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Helper;
+using WELVAVEX.Client.DataCenter.Service;
 using Xunit;
 
 namespace TelreVik.Tests
 {
     /// <summary>
     /// The order grids' modify feedback (LDStockModifyHintViewModel) against the stand-in: it
-    /// modifies the orders itself (tdsecuL.4.14) and counts the replies.
+    /// modifies the orders itself (tdsecuL.4.14) and counts the replies; the order's reload shows
+    /// its new price and quantity.
     /// </summary>
     [Collection("Site configuration")]
     public class OrderModifyDialogTests : SiteServerTest
     {
         [Fact]
-        public void GridModifyFeedback_ModifiesEachOrder_CountsTakenAndRefused_AndKeepsTheServersMessage()
+        public void GridModifyFeedback_ModifiesEachOrder_CountsTakenAndRefused_AndTheReloadShowsTheNewPrice()
         {
             OperatorManager.Instance = new OperatorManager();
             WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
@@ -26,6 +31,8 @@ namespace TelreVik.Tests
             Assert.True(operatorInfo.DoConnection("42", "1.0"));
             string err;
             Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            DcService.Ins.Init();
+            TraderDataCenterManager.Instance.Init();
             var live = new OrderInfo
             {
                 Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 1, StockCode = "600000", Direction = 1,
@@ -51,6 +58,10 @@ namespace TelreVik.Tests
             Assert.Equal("改单请求发送成功", live.OrderMsg);
             Assert.False(unknown.ReturnFlag);
             Assert.Contains("记录不存在", unknown.OrderMsg);
+            OrderDC.Secu.Refresh();
+            OrderData modified = OrderDC.Secu.FastFindFirst(live.OrderId);
+            Assert.Equal(10.5, modified.LimitPrice);
+            Assert.Equal(300.0, Convert.ToDouble((object)modified.OrderQty));
         }
     }
 }

@@ -15,13 +15,13 @@ namespace TelreVik.Tests
     /// The strategy grids' reversal confirmation (StrategyOppositeViewModel): a loaded strategy's
     /// row goes through the dialog as the grids' OppositeSumStrike does, becomes a strategy in the
     /// other direction of its traded quantity, and the stand-in keeps it where the strategy load
-    /// reads it.
+    /// reads it. The grids' pause and restart, through the same feedback, leave the strategy paused,
+    /// then running.
     /// </summary>
     [Collection("Site configuration")]
     public class StrategyDialogTests : SiteServerTest
     {
-        [Fact]
-        public void StrikeReversal_ThroughTheDialog_SendsTheTradedQuantityTheOtherWay()
+        private void SignInAndLoad()
         {
             OperatorManager.Instance = new OperatorManager();
             WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
@@ -34,7 +34,12 @@ namespace TelreVik.Tests
             DcService.Ins.Init();
             TraderDataCenterManager.Instance.Init();
             Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));
+        }
 
+        [Fact]
+        public void StrikeReversal_ThroughTheDialog_SendsTheTradedQuantityTheOtherWay()
+        {
+            SignInAndLoad();
             var view = new StrategyOppositeViewModel(0, true);
             view.ShowOrderInfoRsps(new List<ModifyStrategyModel> { new ModifyStrategyModel(StrategyDC.Ins.FastFindFirst(900001UL), false) });
             var sent = new List<StrategyInfo>();
@@ -56,6 +61,28 @@ namespace TelreVik.Tests
             Assert.NotNull(kept);
             Assert.Equal(500, kept.StrategyQty);
             Assert.Equal(2, kept.StrategyDir != 0 ? kept.StrategyDir : kept.Dir);
+        }
+
+        [Fact]
+        public void PauseAndRestart_ThroughTheFeedback_TheReloadShowsTheStrategyPausedThenRunning()
+        {
+            SignInAndLoad();
+            // As the grids' Stop hands a running strategy to the feedback.
+            var row = new StrategyInfo(StrategyDC.Ins.FastFindFirst(900001UL));
+            var hint = new LDStrategyOptHintViewModel();
+
+            hint.ShowOrderInfoRsps(new List<StrategyInfo> { row }, StrategyOperType.STOP);
+
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 1, 10000));
+            Assert.True(hint.SuccessCount == 1, row.OrderMsg);
+            StrategyDC.Ins.Refresh();
+            Assert.Equal(TradeStrategyStatus.STATUS_PAUSE, StrategyDC.Ins.FastFindFirst(900001UL).StrategyStatus);
+
+            // The grids' Start hands the paused strategy back.
+            hint.ShowOrderInfoRsps(new List<StrategyInfo> { row }, StrategyOperType.RESTART);
+            Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 1, 10000));
+            StrategyDC.Ins.Refresh();
+            Assert.Equal(TradeStrategyStatus.STATUS_RUN, StrategyDC.Ins.FastFindFirst(900001UL).StrategyStatus);
         }
     }
 }

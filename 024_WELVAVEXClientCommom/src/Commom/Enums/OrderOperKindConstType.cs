@@ -9,7 +9,7 @@ namespace WELVAVEX.Client.Commom.Enums
     /// (ExecPendOrder.Start). Each list holds the ways that the screen's own code sends with: its
     /// orders, its strategies (1xxx), its pre-orders (2xxx) and its strategy pre-orders (3xxx). A
     /// Normal list holds the screen's order way alone, as the high-nav order grid's own list
-    /// ({ "120" }): the orders that no strategy placed. A list whose screen states no way is empty.
+    /// ({ "120" }): the orders that no strategy placed.
     /// </summary>
     public static class OrderOperKindConstType
     {
@@ -32,10 +32,10 @@ namespace WELVAVEX.Client.Commom.Enums
         public static readonly string[] CentralizedOrderView = { "121", "1121", "2121", "3121" };
 
         /// <summary>
-        /// The stock command execution screen: its code sets no order way (only the command input
-        /// screen's command way "13", which the command grids list).
+        /// The stock command execution screen (StockCommandExeViewModel, and its command summary's
+        /// single execution, LDStockExeCommandSumInfoViewModel): orders "15", strategies "1015".
         /// </summary>
-        public static readonly string[] CommandOrderView = new string[0];
+        public static readonly string[] CommandOrderView = { "15", "1015" };
 
         /// <summary>The document command screen's orders alone ("88").</summary>
         public static readonly string[] DocOrderNormalView = { "88" };
@@ -76,10 +76,11 @@ namespace WELVAVEX.Client.Commom.Enums
         public static readonly string[] MultRZRQOrderView = { "81", "1081", "2081", "3081" };
 
         /// <summary>
-        /// The margin command execution screen: its code sets no order way (its commands are "77",
-        /// which the command grids list).
+        /// The margin command execution screen (MarginCommandExeViewModel, and its command
+        /// summary's single execution, MarginExeCommandSumInfoViewModel): orders "82", strategies
+        /// "1082".
         /// </summary>
-        public static readonly string[] RZRQCommandOrderView = new string[0];
+        public static readonly string[] RZRQCommandOrderView = { "82", "1082" };
 
         /// <summary>The single order screen (SingleOrderViewModel): orders "11", pre-orders "2011".</summary>
         public static readonly string[] SingleView = { "11", "2011" };
