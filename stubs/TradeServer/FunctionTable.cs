@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using LDsdk;
+using MelviZo;
 
 namespace TradeServer
 {
@@ -22,6 +24,28 @@ namespace TradeServer
         /// split: each list tag of the request with the row tag that takes its entries.
         /// </summary>
         public int[][] Lists;
+        /// modify: the row tags that take the value of another request tag too
+        /// (<tag>=<request tag>), and those that take a fixed text (<tag>:<text>).
+        /// </summary>
+        public readonly Dictionary<int, int> CopiedTags = new Dictionary<int, int>();
+        public readonly Dictionary<int, string> FixedTexts = new Dictionary<int, string>();
+
+        /// <summary>
+        /// The request with the values that the modify sets added, as the rows are to take them.
+        /// </summary>
+        public Record WithSettings(Record request)
+        {
+            Record copy = request.Clone();
+            foreach (KeyValuePair<int, int> copied in CopiedTags.Where(c => request.Fields.ContainsKey(c.Value)))
+            {
+                copy.Fields[copied.Key] = request.Fields[copied.Value];
+            }
+            foreach (KeyValuePair<int, string> text in FixedTexts)
+            {
+                copy.Set(text.Key, LDSdkTag.TypeString, text.Value);
+            }
+            return copy;
+        }
     }
 
     internal sealed class FunctionTable
@@ -32,6 +56,7 @@ namespace TradeServer
 
         /// <summary>"publish" lines: a store's topic and, where given, the topic of its rows at registration.</summary>
         public readonly Dictionary<string, string[]> Topics = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+        private static readonly char[] SettingMarks = { '=', ':' };
 
         public static FunctionTable Load(string path)
         {
@@ -81,7 +106,21 @@ namespace TradeServer
                     case "limit":
                         Require(entry, words.Length >= 3, path);
                         entry.Store = words[2];
-                        entry.Tags = words.Skip(3).Select(w => ParseTag(w, path)).ToArray();
+                        foreach (string word in words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) > 0))
+                        {
+                            Require(entry, entry.Kind == "modify", path);
+                            int mark = word.IndexOfAny(SettingMarks);
+                            int tag = ParseTag(word.Substring(0, mark), path);
+                            if (word[mark] == '=')
+                            {
+                                entry.CopiedTags[tag] = ParseTag(word.Substring(mark + 1), path);
+                            }
+                            else
+                            {
+                                entry.FixedTexts[tag] = word.Substring(mark + 1);
+                            }
+                        }
+                        entry.Tags = words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) <= 0).Select(w => ParseTag(w, path)).ToArray();
                         Require(entry, entry.Kind == "query" ? entry.Tags.Length == 0
                             : entry.Kind == "create" ? entry.Tags.Length <= 1
                             : entry.Kind == "limit" ? entry.Tags.Length == 2 : entry.Tags.Length == 1, path);

@@ -237,7 +237,7 @@ namespace TradeServer
                     Publish(entry.Store, new[] { reply.Body });
                     break;
                 case "modify":
-                    List<Record> changed = store.Modify(entry.Store, body, table.CommonTags, entry.Tags[0]);
+                    List<Record> changed = store.Modify(entry.Store, entry.WithSettings(body), table.CommonTags, entry.Tags[0]);
                     if (changed.Count == 0)
                     {
                         return Result(reply, 3, "记录不存在");

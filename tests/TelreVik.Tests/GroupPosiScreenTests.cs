@@ -35,6 +35,9 @@ namespace TelreVik.Tests
             // The rows are set on the UI context (Dispatcher.BeginInvoke), which posts them.
             Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos.Any(g => g.ComboCode == "H22G"), 5000));
 
+            // The rows are set on the UI context, which an earlier test may have left in place.
+            Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos != null && vm.StockGroupInComeInfos.Any(g => g.ComboCode == "H22G"), 10000));
+
             var group = Assert.Single(vm.StockGroupInComeInfos.Where(g => g.ComboCode == "H22G"));
             Assert.Equal(new[] { 200.0, 100.0 }, group.StockGroupPositionInfos.Select(p => p.PosiQty).ToArray());
         }
