@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.Commom.EntityEnum
 {
     public partial class DealOperEntity
     {
-        public static int FundMerge { get; set; }
+        // The order operation way of the Hong Kong leasing-member order screen: 93, the way its
+        // orders are sent with (MulitOrderHKLGViewModel), which its order grids list.
+        public static int FundMerge { get; set; } = 93;
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.Commom.Exceptions
 {
     public partial class OrderOperateWayConstant
     {
-        public static int Back_Opera_Enter { get; set; }
+        // The order operation way (order_oper_way) of the reverse repo screen's orders: 18, the way
+        // that the repurchase order grid (ReverseRepoOrderInfoView) lists and the reverse repo commands carry.
+        public static int Back_Opera_Enter { get; set; } = 18;
     }
 }

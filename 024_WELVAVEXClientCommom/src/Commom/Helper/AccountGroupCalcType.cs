@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.Commom.Helper
 {
     public enum AccountGroupCalcType
     {
-        GGRZ,
+        // An account group type. No code states the number: numbered from 100, so that it matches
+        // no group type a record carries (the margin screen lists its ordinary groups).
+        GGRZ = 100,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.Commom.Helper
 {
     public enum MenuIdEnum
     {
-        GGRZ,
+        // The menu number of the margin order screen's strategy settings (its StrategyParamModel's
+        // 10110011), which the settings' lock change names.
+        GGRZ = 10110011,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.Commom.Model
 {
     public enum CommndTrdType
     {
-        conditional_orders,
+        // The hedge record's trade type (comm_trd_type) of a futures-and-spot command: 1, as the
+        // command confirm keeps it (the order confirm keeps its orders' records under 2).
+        conditional_orders = 1,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,8 @@ namespace WELVAVEX.Client.Commom.Model
 {
     public enum DealType
     {
-        SuperAdmin_or_fundmanager_Authority,
+        // Compared with a command's operator number. No code or record states the number: numbered
+        // from 100, so that it matches no operator a record carries.
+        SuperAdmin_or_fundmanager_Authority = 100,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.TradeModel
 {
     public enum TradingStockTypeEnum
     {
-        RepurchaseStock,
+        // Security type (StockType) 27, the repurchase codes that the position grids and bond screens leave out.
+        RepurchaseStock = 27,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.UI
 {
     public enum AccountGroupTypeEnum
     {
-        普通组,
+        // Account group type 1, the ordinary account group (the order screens' "1, 3 //普通账户组&基础帐户组").
+        普通组 = 1,
     }
 }

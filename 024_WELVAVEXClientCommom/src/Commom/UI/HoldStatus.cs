@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Commom.UI
 {
     public enum HoldStatus
     {
-        正常,
+        // A shareholder code's status (HoldCode.Status): 1 normal, as the switch screens test the connect codes.
+        正常 = 1,
     }
 }
