@@ -286,6 +286,25 @@ namespace WELVAVEX.Client.FuturesSpot
             }
         }
 
+        /// <summary>
+        /// The futures and the spot account picked here, for the position manager screen (an
+        /// account not picked yet is not linked: its side shows every position).
+        /// </summary>
+        private void PublishChangedAccount()
+        {
+            EventAggregator.GetEvent<PubSubEvent<ChangedCommandAccountEventArg>>().Publish(new ChangedCommandAccountEventArg
+            {
+                FutuProductNo = SelectedFuturesAccount == null ? 0 : SelectedFuturesAccount.Product_No,
+                FutuExchangeGroupNo = SelectedFuturesAccount == null ? 0 : SelectedFuturesAccount.Exch_group_No,
+                FutuAccountNo = SelectedFuturesAccount == null ? 0 : SelectedFuturesAccount.AssetAccoNo,
+                IsFutuNotLinkHold = SelectedFuturesAccount == null,
+                SpotProductNo = SelectedSpotAccount == null ? 0 : SelectedSpotAccount.Product_No,
+                SpotExchangeGroupNo = SelectedSpotAccount == null ? 0 : SelectedSpotAccount.Exch_group_No,
+                SpotAccountNo = SelectedSpotAccount == null ? 0 : SelectedSpotAccount.AssetAccoNo,
+                IsSpotNotLinkHold = SelectedSpotAccount == null,
+            });
+        }
+
         private AccountModel _SelectedFuturesAccount;
         /// <summary>
         /// A futures account change re-requests the margin ratio and rechecks whether close mode is
@@ -299,6 +318,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (_SelectedFuturesAccount != value)
                 {
                     SetProperty(ref _SelectedFuturesAccount, value);
+                    PublishChangedAccount();
 
                     GetMarginLevel();
 
@@ -509,6 +529,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (_SelectedSpotAccount != value)
                 {
                     SetProperty(ref _SelectedSpotAccount, value);
+                    PublishChangedAccount();
 
                     if (ConfigDataCenter.IsCommandNeedTrader)
                     {

@@ -356,6 +356,25 @@ namespace WELVAVEX.Client.FuturesSpot
             }
         }
 
+        /// <summary>
+        /// The futures and the spot account picked here, for the position manager screen (an
+        /// account not picked yet is not linked: its side shows every position).
+        /// </summary>
+        private void PublishChangedAccount()
+        {
+            EventAggregator.GetEvent<PubSubEvent<ChangedOrderAccountEventArg>>().Publish(new ChangedOrderAccountEventArg
+            {
+                FutuProductNo = SelectedFuturesAccount == null ? 0 : SelectedFuturesAccount.Product_No,
+                FutuExchangeGroupNo = SelectedFuturesAccount == null ? 0 : SelectedFuturesAccount.Exch_group_No,
+                FutuAccountNo = SelectedFuturesAccount == null ? 0 : SelectedFuturesAccount.AssetAccoNo,
+                IsFutuNotLinkHold = SelectedFuturesAccount == null,
+                SpotProductNo = SelectedSpotAccount == null ? 0 : SelectedSpotAccount.Product_No,
+                SpotExchangeGroupNo = SelectedSpotAccount == null ? 0 : SelectedSpotAccount.Exch_group_No,
+                SpotAccountNo = SelectedSpotAccount == null ? 0 : SelectedSpotAccount.AssetAccoNo,
+                IsSpotNotLinkHold = SelectedSpotAccount == null,
+            });
+        }
+
         private AccountModel _SelectedFuturesAccount;
         public AccountModel SelectedFuturesAccount
         {
@@ -368,6 +387,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (_SelectedFuturesAccount != value)
                 {
                     this.SetProperty(ref this._SelectedFuturesAccount, value, "SelectedFuturesAccount");
+                    PublishChangedAccount();
                     GetMarginLevel();
                     // Switching the futures account on the sell side falls back to buy when the
                     // new account has nothing closable for this contract.
@@ -575,6 +595,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (_SelectedSpotAccount != value)
                 {
                     this.SetProperty(ref this._SelectedSpotAccount, value, "SelectedSpotAccount");
+                    PublishChangedAccount();
                 }
             }
         }

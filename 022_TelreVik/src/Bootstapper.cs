@@ -137,6 +137,8 @@ namespace TelreVik
                             Application.Current.Windows[i].Hide();
                         }
                     }
+                    // The screens stop work (save their layouts) before the lock screen shows.
+                    EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Publish(new StopWorkEventArg());
                     LockView lockview = new LockView();
                     Application.Current.MainWindow = lockview;
                     // Closing the lock view without success shuts the application down.

@@ -2,6 +2,9 @@ using System;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Threading;
+using Microsoft.Practices.Prism.PubSubEvents;
+using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.DataCenter;
 
 namespace LD.BoostCore
@@ -22,6 +25,8 @@ namespace LD.BoostCore
             this.clock.Tick += (s, e) => this.ShowTime();
             // Hidden windows (dialogs, the login) would keep the process alive after the shell
             // closes.
+            // The screens stop work (save their layouts) before the program exits.
+            this.Closing += (s, e) => EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Publish(new StopWorkEventArg());
             this.Closed += (s, e) => Application.Current.Shutdown();
         }
 

@@ -170,6 +170,27 @@ namespace TelreVik.Tests
             center.QueryInfos(false);
             Assert.True(SpinWait.SpinUntil(() => queried == true, 10000));
             Assert.Equal(5000, center.InfoData.Holding_amt);
+            // A reload of the T0 capital sets the summary's capital available anew.
+            center.InfoData.avail_amt = 0;
+            WELVAVEX.Client.Commom.Extensions.T0SourceSumModel updated = null;
+            center.OnAction_Update += info => updated = info;
+            T0QueryOporTsholdSetDataCenter.Instance.QuerT0OperateExchangeCapital();
+            Assert.True(SpinWait.SpinUntil(() => updated != null, 10000));
+            Assert.Equal(200000, updated.avail_amt);
+        }
+
+        [Fact]
+        public void HKLimits_TheLoadAnnouncesEachExchangesLimit()
+        {
+            SignIn();
+            var center = new HKLimitDataCenter();
+            var told = new System.Collections.Concurrent.ConcurrentBag<int>();
+            center.OnHKLimitInfoUpdate += limit => told.Add(limit.exch_no);
+
+            center.Init();
+
+            Assert.True(SpinWait.SpinUntil(() => told.Count == 2, 10000));
+            Assert.Equal(new[] { 3, 4 }, told.OrderBy(n => n));
         }
     }
 }

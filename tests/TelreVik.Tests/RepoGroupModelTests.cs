@@ -95,5 +95,33 @@ namespace TelreVik.Tests
             Assert.False(row.IsSelect);
             Assert.Equal(5L, row.comm_qty);
         }
+
+        [Fact]
+        public void HeldGroupStock_OrderAmountIsPriceTimesQuantity_AndTellsTheScreenOnEachChange()
+        {
+            var posi = new StockGroupPositionModelForTrade();
+            int told = 0;
+            posi.OrderAmtChanged += () => told++;
+
+            posi.OrderPrice = 10.5;
+            posi.OrderQty = 200;
+
+            Assert.Equal(2100, posi.OrderAmt);
+            Assert.Equal(2, told);
+        }
+
+        [Fact]
+        public void ComboBoxItem_TellsItsTickOnlyWhenItChanges()
+        {
+            var item = new WELVAVEX.Client.Commom.Controls.MultiComboBox.MultiCbxBaseData();
+            var told = new System.Collections.Generic.List<bool>();
+            item.CheckChangedHandler += (sender, isCheck) => { Assert.Same(item, sender); told.Add(isCheck); };
+
+            item.IsCheck = true;
+            item.IsCheck = true;
+            item.IsCheck = false;
+
+            Assert.Equal(new[] { true, false }, told);
+        }
     }
 }

@@ -476,6 +476,8 @@ namespace WELVAVEX.Client.T0Order
                         {
                             Commom.Utility.SendQuoQuestUtils.SendMessage(value.StockCode);
                         }
+                        // The T0 quote panel follows the code picked here.
+                        EventAggregator.GetEvent<PubSubEvent<SubNewSelectedCodeT0Args>>().Publish(new SubNewSelectedCodeT0Args { StockCodeNo = value.StockCodeNo, Stock_code = value.StockCode, Exchange_no = value.Exchange_no, Stock_name = value.StockName });
                     }
                     else
                     {

@@ -9,7 +9,8 @@ namespace WELVAVEX.Client.DataCenter
 {
     /// <summary>
     /// The Hong Kong connect limits by exchange (pubL.1.5). Init loads them into InfoDatas (the
-    /// same collection, which the screens keep).
+    /// same collection, which the screens keep) and announces each (OnHKLimitInfoUpdate), so that
+    /// a screen opened before the load shows its exchange's limit.
     /// </summary>
     public partial class HKLimitDataCenter
     {
@@ -30,6 +31,7 @@ namespace WELVAVEX.Client.DataCenter
                 foreach (HKLimitModel row in rows)
                 {
                     InfoDatas.Add(row);
+                    OnHKLimitInfoUpdate?.Invoke(row);
                 }
             });
         }

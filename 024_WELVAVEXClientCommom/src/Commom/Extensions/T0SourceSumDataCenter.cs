@@ -15,7 +15,8 @@ namespace WELVAVEX.Client.Commom.Extensions
     /// over closing value (as the T0 account report sums it), the T0 capital available as the sum
     /// of the loaded accounts' (T0QueryOporTsholdSetDataCenter); the source list's market value
     /// (Holding_amt) comes from the source screens (PublishSourceMarketValue) and is kept across
-    /// loads. Init loads it once; the first load is announced as added, a reload as queried.
+    /// loads. Init loads it once; the first load is announced as added, a reload as queried; a
+    /// reload of the T0 capital sets the loaded summary's capital available anew (OnAction_Update).
     /// </summary>
     public partial class T0SourceSumDataCenter
     {
@@ -27,6 +28,21 @@ namespace WELVAVEX.Client.Commom.Extensions
         public event global::System.Action<double> UpdateSourceMarketValue;
 
         private bool loading;
+
+        public T0SourceSumDataCenter()
+        {
+            T0QueryOporTsholdSetDataCenter.Instance.OnT0OperateExchangeCapitalChangedAction += OnCapitalChanged;
+        }
+
+        private void OnCapitalChanged(bool ok)
+        {
+            T0SourceSumModel info = InfoData;
+            if (ok && info != null)
+            {
+                info.avail_amt = T0QueryOporTsholdSetDataCenter.Instance.Capitals.Sum(c => c.avail_amt);
+                OnAction_Update?.Invoke(info);
+            }
+        }
 
         public void Init()
         {

@@ -28,6 +28,15 @@ namespace WELVAVEX.Client.DataCenter.Model
                 Step_price = code.Step_price;
             }
         }
+        private double? orderPrice;
+        private long? orderQty;
+
+        /// <summary>The amount of the order (price × quantity), set anew, with OrderAmtChanged, when either changes.</summary>
+        private void CalcOrderAmt()
+        {
+            OrderAmt = (orderPrice ?? 0) * (orderQty ?? 0);
+            OrderAmtChanged?.Invoke();
+        }
         /// <summary>The position's float profit: its quantity at the last price less its cost.</summary>
         public double FloatPandl { get; set; }
         public global::WELVAVEX.Client.DataCenter.Model.AccountInfoModel AccountInfo { get; set; }
@@ -60,10 +69,26 @@ namespace WELVAVEX.Client.DataCenter.Model
         public double? OrderAmt { get; set; }
         public string OrderDir { get; set; }
         public int OrderPart { get; set; }
-        public double? OrderPrice { get; set; }
+        public double? OrderPrice
+        {
+            get { return orderPrice; }
+            set
+            {
+                orderPrice = value;
+                CalcOrderAmt();
+            }
+        }
         public bool OrderPriceChangeByIn { get; set; }
         public bool OrderPriceChangeByOut { get; set; }
-        public long? OrderQty { get; set; }
+        public long? OrderQty
+        {
+            get { return orderQty; }
+            set
+            {
+                orderQty = value;
+                CalcOrderAmt();
+            }
+        }
         public double PosiQty { get; set; }
         public dynamic Product_Name { get; set; }
         public dynamic ProductNo { get; set; }
