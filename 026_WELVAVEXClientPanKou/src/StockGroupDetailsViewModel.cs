@@ -11,7 +11,7 @@ namespace WELVAVEX.Client.PanKou
     /// <summary>
     /// The group securities screen (StockGroupDetailsView): the groups' stocks (StockGroupDetailModel)
     /// kept by the securities desk, loaded at Init and updated by a load or a pushed stock.
-    /// DoAddCommand is still empty: the view's stock and quantity boxes bind nothing yet.
+    /// DoAddCommand does nothing: the view's stock and quantity boxes bind no value to add.
     /// </summary>
     public partial class StockGroupDetailsViewModel : ViewModelBase
     {

@@ -47,9 +47,10 @@ namespace TelreVik.Tests
             DcService.Ins.Init();
             new ProgramInitializer().Init();
             TraderDataCenterManager.Instance.Init();
-            Assert.True(SpinWait.SpinUntil(() => CommandDC.Secu.FastFindFirst(issued.Command_id) != null, 10000));
+            // The desk's store outlives a test's server: wait for this server's command.
+            Assert.True(SpinWait.SpinUntil(() => CommandDC.Secu.FastFindFirst(issued.Command_id)?.BatchNo == 35, 10000));
             var row = new StockCommandInfo(CommandDC.Secu.FastFindFirst(issued.Command_id)) { Remark_Info = "8001 备注;" };
-            Assert.Equal(35L, row.Batch_no);
+            Assert.Equal(issued.Command_id, row.Command_id);
             bool? remarked = null;
             row.DoModifyRemark((ok, o) => remarked = ok);
             Assert.True(SpinWait.SpinUntil(() => remarked.HasValue, 10000));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
 using WELVAVEX.ClientPlugin;
@@ -32,6 +33,8 @@ namespace TelreVik.Tests
             vm.Init();
             vm.UnInit();
 
+            // The rows are set on the UI dispatcher, which may have been taken by an earlier test.
+            Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos.Any(g => g.ComboCode == "H22G"), 10000));
             var group = Assert.Single(vm.StockGroupInComeInfos.Where(g => g.ComboCode == "H22G"));
             Assert.Equal(new[] { 200.0, 100.0 }, group.StockGroupPositionInfos.Select(p => p.PosiQty).ToArray());
         }

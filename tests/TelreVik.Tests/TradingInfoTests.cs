@@ -87,5 +87,35 @@ namespace TelreVik.Tests
             Assert.Equal(8, row.Current_qty);
             Assert.Equal(5, row.CanCloseVolume);
         }
+
+        [Fact]
+        public void ResultRowOfAnOrderRecord_CarriesTheOrder_AndItsModifyRowTheSameValues()
+        {
+            var order = new WELVAVEX.Client.DataCenter.Data.OrderData
+            {
+                OrderId = 5301UL, ProductNo = 1, AssetAccoNo = 11, ExchGroupNo = 101, ExchNo = 1, StockCode = "600000",
+                OrderDir = 1, LimitPrice = 10.5, OrderQty = 300.0, CommandId = 900001UL,
+            };
+
+            var rsp = new OrderInfoRsp(order);
+            var modify = new ModifyOrderInfo(rsp, null);
+
+            Assert.Equal(5301UL, rsp.OrderId);
+            Assert.Equal(900001L, rsp.Command_id);
+            Assert.Equal(5301UL, modify.OrderId);
+            Assert.Equal(101, modify.Exch_group_No);
+            Assert.Equal(10.5, modify.NewOrderPrice);
+        }
+
+        [Fact]
+        public void ProductCommandChecks_AreOnOnlyWhereProductAndOperatorBothSetThem()
+        {
+            var product = new WELVAVEX.Client.Contract.ProductInfoDataModel { busi_config_str = new string('0', 45) + "10" };
+
+            Assert.True(product.CheckValidCommandCapit(new string('0', 45) + "11"));
+            Assert.False(product.CheckValidCommandPosi(new string('0', 45) + "11"));
+            Assert.False(product.CheckValidCommandCapit(new string('0', 45) + "0"));
+            Assert.False(product.CheckValidCommandCapit(""));
+        }
     }
 }

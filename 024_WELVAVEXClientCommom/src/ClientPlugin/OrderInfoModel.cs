@@ -42,6 +42,11 @@ namespace WELVAVEX.ClientPlugin
         public ulong Strategy_id { get; set; }
         public long VolumeTotalOriginal { get; set; }
         public int VolumeTraded { get; set; }
-        public void Copy(object arg0) { }
+
+        /// <summary>Takes every member of the other order row of the same name (a summary row starts as a copy of its group's first order).</summary>
+        public void Copy(object arg0)
+        {
+            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(arg0, this);
+        }
     }
 }

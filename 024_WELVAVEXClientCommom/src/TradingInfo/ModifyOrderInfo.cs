@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace WELVAVEX.Client.TradingInfo
 {
@@ -42,24 +43,19 @@ namespace WELVAVEX.Client.TradingInfo
             }
         }
 
-        public dynamic Asset_account_No { get; set; }
-        public dynamic Batch_no { get; set; }
-        public dynamic Exch_group_No { get; set; }
-        public int Exchange_no { get; set; }
         public bool IsChangeOthers { get; set; }
-        public dynamic MinUnit { get; set; }
         public double? NewOrderVolume { get; set; }
-        public dynamic OperatorID { get; set; }
-        public dynamic Order_Date { get; set; }
-        public string OrderMsg { get; set; }
-        public int Precision { get; set; }
-        public dynamic PriceType { get; set; }
-        public dynamic Product_No { get; set; }
-        public dynamic ReturnFlag { get; set; }
-        public double Step_price { get; set; }
-        public dynamic StockCode { get; set; }
-        public dynamic StockType { get; set; }
-        public int VolumeTraded { get; set; }
-        public dynamic GetAccount() { return default; }
+
+        /// <summary>
+        /// The order's account as the securities desk keeps it (product, exchange group, asset
+        /// account), for the modify dialogs' available checks; one with only those numbers when
+        /// none is kept.
+        /// </summary>
+        public global::WELVAVEX.Client.DataCenter.AccountModel GetAccount()
+        {
+            var account = global::WELVAVEX.Client.DataCenter.AccountDataCenterManager.Instance.InStockAccountDataCenter.GetAccounts()
+                .FirstOrDefault(a => a.Product_No == Product_No && a.Exch_group_No == Exch_group_No && a.AssetAccoNo == Asset_account_No);
+            return account ?? new global::WELVAVEX.Client.DataCenter.AccountModel { Product_No = Product_No, Exch_group_No = Exch_group_No, AssetAccoNo = Asset_account_No };
+        }
     }
 }

@@ -3,10 +3,48 @@ using System.Collections.Generic;
 
 namespace WELVAVEX.Client.TradingInfo
 {
+    /// <summary>
+    /// A pre-order (条件单) as the pre-order screens build it and the confirm dialog sends it, with
+    /// the pre-order price types (pre_price_type) its dialog offers.
+    /// </summary>
     public partial class PreOrderInfo
     {
-        public PreOrderInfo(bool isSHKC, bool isCredit) { }
-        public PreOrderInfo(bool isOTC, bool isBond, bool arg2, object arg3, bool arg4) { }
+        private static readonly string[] Levels = { "一", "二", "三", "四", "五" };
+
+        public PreOrderInfo(bool isSHKC, bool isCredit)
+            : this(isSHKC, isCredit, false, null, false)
+        {
+        }
+
+        /// <summary>
+        /// OrderPriceTypeInfos: the price types a pre-order's price is taken from, numbered as the
+        /// switch screens turn an order's price type into one (SwitchOrderBaseViewModel.GetPriceType):
+        /// last 1, average 2, previous close 3, the limits 4 and 5, buy levels 11–15, sell levels
+        /// 21–25. A Hong Kong connect order (isOTC) takes only the first level and no limits, a
+        /// bond (isBond) no limits. The first is selected.
+        /// </summary>
+        public PreOrderInfo(bool isOTC, bool isBond, bool arg2, object arg3, bool arg4)
+        {
+            OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("最新价", 1));
+            OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("均价", 2));
+            OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("昨收价", 3));
+            if (!isOTC && !isBond)
+            {
+                OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("涨停价", 4));
+                OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("跌停价", 5));
+            }
+            int levels = isOTC ? 1 : Levels.Length;
+            for (int i = 0; i < levels; i++)
+            {
+                OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("买" + Levels[i] + "价", 11 + i));
+            }
+            for (int i = 0; i < levels; i++)
+            {
+                OrderPriceTypeInfos.Add(new global::WELVAVEX.Client.DataCenter.DC.PreParamModel("卖" + Levels[i] + "价", 21 + i));
+            }
+            SelectedOrderPriceType = OrderPriceTypeInfos[0];
+        }
+
         public PreOrderInfo() { }
         public dynamic asset_acco_no { get; set; }
         public dynamic AssetAccoName { get; set; }
