@@ -1,12 +1,27 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace WELVAVEX.Client.Connection
 {
-    public partial class MINMAXINFO
+    /// <summary>
+    /// Win32's MINMAXINFO (WM_GETMINMAXINFO's lParam), as the login window reads and writes it to
+    /// keep a maximized window inside the monitor's work area.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct MINMAXINFO
     {
-        public dynamic ptMaxPosition { get; set; }
-        public dynamic ptMaxSize { get; set; }
+        public POINT ptReserved;
+        public POINT ptMaxSize;
+        public POINT ptMaxPosition;
+        public POINT ptMinTrackSize;
+        public POINT ptMaxTrackSize;
+    }
+
+    /// <summary>Win32's POINT.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct POINT
+    {
+        public int x;
+        public int y;
     }
 }

@@ -1,12 +1,15 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace WELVAVEX.Client.Connection
 {
-    public partial class MONITORINFO
+    /// <summary>Win32's MONITORINFO, filled by GetMonitorInfo (the login window's work area).</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class MONITORINFO
     {
-        public global::WELVAVEX.Client.Connection.RECT rcMonitor { get; set; }
-        public global::WELVAVEX.Client.Connection.RECT rcWork { get; set; }
+        public int cbSize = Marshal.SizeOf(typeof(MONITORINFO));
+        public RECT rcMonitor;
+        public RECT rcWork;
+        public int dwFlags;
     }
 }

@@ -1,14 +1,15 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace WELVAVEX.Client.Connection
 {
-    public partial class RECT
+    /// <summary>Win32's RECT.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct RECT
     {
-        public dynamic bottom { get; set; }
-        public dynamic left { get; set; }
-        public dynamic right { get; set; }
-        public dynamic top { get; set; }
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
     }
 }

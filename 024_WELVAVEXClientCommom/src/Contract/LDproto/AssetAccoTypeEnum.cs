@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Contract.LDproto
 {
     public enum AssetAccoTypeEnum
     {
-        信用账户,
+        // The margin (credit) account: asset account type 5, as the margin screens compare it.
+        信用账户 = 5,
     }
 }

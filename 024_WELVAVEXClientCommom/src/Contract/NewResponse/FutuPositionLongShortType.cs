@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Contract.NewResponse
 {
     public enum FutuPositionLongShortType
     {
-        ShortActionType,
+        // A futures position's long/short type: 2 short (1 long).
+        ShortActionType = 2,
     }
 }

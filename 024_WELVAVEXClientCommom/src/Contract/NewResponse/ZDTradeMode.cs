@@ -1,12 +1,11 @@
-// <generated-skeleton/>
 using System;
-using System.Collections.Generic;
 
 namespace WELVAVEX.Client.Contract.NewResponse
 {
+    /// <summary>The margin screens' repayment directions (DirectionConst): 7 sell to repay, 8 buy to return.</summary>
     public enum ZDTradeMode
     {
-        BUYANDRETURN,
-        SELLANDRETURN,
+        SELLANDRETURN = 7,
+        BUYANDRETURN = 8,
     }
 }

@@ -1,4 +1,3 @@
-// <generated-skeleton/>
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +5,7 @@ namespace WELVAVEX.Client.Contract.SDK
 {
     public enum OrgType
     {
-        Rzrq,
+        // The margin desk's accounts: asset account type 5.
+        Rzrq = 5,
     }
 }
