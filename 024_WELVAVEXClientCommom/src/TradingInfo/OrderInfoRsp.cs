@@ -10,8 +10,15 @@ namespace WELVAVEX.Client.TradingInfo
     /// </summary>
     public partial class OrderInfoRsp : global::WELVAVEX.Client.DataCenter.OrderInfo
     {
-        public OrderInfoRsp(object arg0) : base(arg0) { }
-        public OrderInfoRsp() : base(null) { }
+        public OrderInfoRsp(object arg0)
+            : base(arg0)
+        {
+        }
+
+        public OrderInfoRsp()
+            : base(null)
+        {
+        }
 
         /// <summary>The order's command, as the dialogs' callers write it (a signed number); the row's Command_id.</summary>
         public new long Command_id

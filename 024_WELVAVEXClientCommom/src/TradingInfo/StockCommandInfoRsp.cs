@@ -5,7 +5,7 @@ namespace WELVAVEX.Client.TradingInfo
 {
     /// <summary>
     /// A command as a send dialog lists it with the outcome of its request (OrderMsg,
-    /// ReturnFlag): it starts as a copy of the command row it was made from.
+    /// ReturnFlag): it starts as the command row or kept command it was made from (StockCommandInfo(object)).
     /// </summary>
     public partial class StockCommandInfoRsp : StockCommandInfo
     {
@@ -14,8 +14,8 @@ namespace WELVAVEX.Client.TradingInfo
         }
 
         public StockCommandInfoRsp(object item)
+            : base(item)
         {
-            global::WELVAVEX.Client.Contract.ReplyRowCopy.Copy(item, this);
         }
 
         public double After_Hold_nav_ratio { get; set; }
