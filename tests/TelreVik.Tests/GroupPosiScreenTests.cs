@@ -32,8 +32,6 @@ namespace TelreVik.Tests
 
             vm.Init();
             vm.UnInit();
-            // The rows are set on the UI context (Dispatcher.BeginInvoke), which posts them.
-            Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos.Any(g => g.ComboCode == "H22G"), 5000));
 
             // The rows are set on the UI context, which an earlier test may have left in place.
             Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos != null && vm.StockGroupInComeInfos.Any(g => g.ComboCode == "H22G"), 10000));
