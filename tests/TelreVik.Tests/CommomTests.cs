@@ -239,6 +239,27 @@ namespace TelreVik.Tests
             Assert.Equal("10.5", pairs["指令限价"]);
         }
 
+        [Fact]
+        public void StrategySummaryCopy_ReadsTheCopyTextTheOrderScreenWrote()
+        {
+            // The algorithm order screen keeps its inputs on the strategy batch; the summary's copy
+            // hands them back to the order screen.
+            var sum = new WELVAVEX.Client.DataCenter.Data.StrategySumInfo
+            {
+                Acco_concat_info = JSONHelper.MultiStrategyParamToJSONStringForCopyCommInfo("3", "600000", "最新价", "买入", "绝对数量", 1000, "平均", 10.5,
+                    "时间段", "", "09:30:00", "14:57:00", "TWAP", "限价", "", 0.2, "", "", 0, false, null, 0, ""),
+            };
+            string error = null;
+
+            var copy = sum.NewGetCopyStrategyInfo(ref error);
+
+            Assert.Equal(3, (int)(object)copy.GroupId);
+            Assert.Equal(1, copy.OrderDir);
+            Assert.Equal("绝对数量", (string)(object)copy.QtyType);
+            Assert.Equal(1000d, copy.Volume);
+            Assert.Equal("09:30:00", copy.StartTimeSpan);
+        }
+
         private enum RiskState
         {
             [System.ComponentModel.Description("待审批")]

@@ -53,11 +53,11 @@ namespace WELVAVEX.Client.DataCenter
                 OrderDir = Order_dir,
                 OrderPrice = Order_price,
                 HKOrderBatchNo = Batch_no,
-                GroupId = NumberOf(info, "账户组"),
-                QtyType = TextOf(info, "数量策略"),
-                AllotType = TextOf(info, "分配策略"),
-                OrderPriceTypeInfo = TextOf(info, "价格类型"),
-                DeclareTypeInfo = TextOf(info, "申报类型"),
+                GroupId = NumberOf(info, "AccountGroup"),
+                QtyType = TextOf(info, "QtyType"),
+                AllotType = TextOf(info, "AllotType"),
+                OrderPriceTypeInfo = TextOf(info, "OrderPriceType"),
+                DeclareTypeInfo = TextOf(info, "DeclareType"),
                 Voluem = VolumeOf(info),
             };
         }
@@ -82,17 +82,18 @@ namespace WELVAVEX.Client.DataCenter
                 OrderDir = Order_dir,
                 OrderPrice = Order_price,
                 OrderBatchNo = Batch_no,
-                GroupId = NumberOf(info, "账户组"),
-                QtyType = TextOf(info, "数量策略"),
-                AllotType = TextOf(info, "分配策略"),
-                OrderPriceTypeInfo = TextOf(info, "价格类型"),
+                GroupId = NumberOf(info, "AccountGroup"),
+                QtyType = TextOf(info, "QtyType"),
+                AllotType = TextOf(info, "AllotType"),
+                OrderPriceTypeInfo = TextOf(info, "OrderPriceType"),
                 Volume = VolumeOf(info),
             };
         }
 
         /// <summary>
-        /// The order settings a summary carries (acco_concat_info), "key:value" items joined by ","
-        /// (quotes and braces dropped, as the command summaries read theirs); null when it has none.
+        /// The order settings a summary carries (acco_concat_info: the order screen's inputs as
+        /// JSONHelper's …ForCopyCommInfo writes them, "AccountGroup", "QtyType", "Volume"…), read as
+        /// "key:value" items joined by "," (quotes and braces dropped); null when it has none.
         /// </summary>
         internal static Dictionary<string, string> ParseConcatInfo(object concatInfo)
         {
@@ -129,14 +130,14 @@ namespace WELVAVEX.Client.DataCenter
         /// <summary>The direction item: 买入 1, 卖出 2, else its number (as the command summaries read theirs).</summary>
         internal static int DirOf(Dictionary<string, string> info)
         {
-            string dir = TextOf(info, "方向");
-            return dir == "买入" ? 1 : dir == "卖出" ? 2 : NumberOf(info, "方向");
+            string dir = TextOf(info, "OrderDir");
+            return dir == "买入" ? 1 : dir == "卖出" ? 2 : NumberOf(info, "OrderDir");
         }
 
         internal static double? VolumeOf(Dictionary<string, string> info)
         {
             double value;
-            return double.TryParse(TextOf(info, "数量参数"), global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out value) ? value : (double?)null;
+            return double.TryParse(TextOf(info, "Volume"), global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out value) ? value : (double?)null;
         }
     }
 }
