@@ -14,16 +14,18 @@ namespace WELVAVEX.Client.DataCenter.Data
         public global::WELVAVEX.Client.DataCenter.Data.NavData Nav { get; set; } = new global::WELVAVEX.Client.DataCenter.Data.NavData();
         public string Status { get; set; }
         public bool Visiable { get; set; }
-        /// <summary>Whether the product's commands are held to the command-available capital: always (no setting turns it off).</summary>
+        /// <summary>Whether the product's commands are held to the command-available capital, as its command screens' look-up (ProductInfoDataModel) says.</summary>
         public bool CheckValidCommandCapitl(object busi_config_str)
         {
-            return true;
+            var product = DataToNoMap.Instance.GetProductInfoByNo(No);
+            return product != null && product.CheckValidCommandCapit(busi_config_str);
         }
 
-        /// <summary>Whether the product's commands are held to the command-available position: always (no setting turns it off).</summary>
+        /// <summary>Whether the product's commands are held to the command-available position, as CheckValidCommandCapitl.</summary>
         public bool CheckValidCommandPosi(object busi_config_str)
         {
-            return true;
+            var product = DataToNoMap.Instance.GetProductInfoByNo(No);
+            return product != null && product.CheckValidCommandPosi(busi_config_str);
         }
     }
 }
