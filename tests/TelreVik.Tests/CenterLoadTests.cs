@@ -31,22 +31,16 @@ namespace TelreVik.Tests
 
         private void SignInAndLoad()
         {
-            SignIn();
+            SignInWithService();
             AccountDataCenterManager.Instance.IsLogined = false;
             new ProgramInitializer().Init();
             Assert.True(AccountDataCenterManager.Instance.IsLogined);
             TraderDataCenterManager.Instance.Init();
         }
 
-        private void SignIn()
+        private void SignInWithService()
         {
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            SignIn();
             DcService.Ins.Init();
         }
 
@@ -145,7 +139,7 @@ namespace TelreVik.Tests
         [Fact]
         public void T0Summary_SumsTheOperatorsT0AccountsAndTheirCapital()
         {
-            SignIn();
+            SignInWithService();
             T0QueryOporTsholdSetDataCenter.Instance.QuerT0OperateExchangeCapital();
             Assert.True(SpinWait.SpinUntil(() => T0QueryOporTsholdSetDataCenter.Instance.Capitals.Any(), 10000));
             var center = new WELVAVEX.Client.Commom.Extensions.T0SourceSumDataCenter();
@@ -182,7 +176,7 @@ namespace TelreVik.Tests
         [Fact]
         public void HKLimits_TheLoadAnnouncesEachExchangesLimit()
         {
-            SignIn();
+            SignInWithService();
             var center = new HKLimitDataCenter();
             var told = new System.Collections.Concurrent.ConcurrentBag<int>();
             center.OnHKLimitInfoUpdate += limit => told.Add(limit.exch_no);

@@ -26,17 +26,6 @@ namespace TelreVik.Tests
             OperatorManager.Instance = new OperatorManager();
         }
 
-        private static Operator SignIn()
-        {
-            Operator op = OperatorManager.Instance.GetOperatorInfo();
-            op.OperatorAccount = "8001";
-            op.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(op.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(op.DoLogin(out err, "42", "1.0(64位)"), err);
-            return op;
-        }
-
         private static LDFastMessageAdapter Send(Operator op, ReqBaseDTO req)
         {
             LDFastMessageAdapter reply = null;

@@ -21,14 +21,7 @@ namespace TelreVik.Tests
         [Fact]
         public void Backfill_TheOrderIsRecordedAsACommand_ThatComesBackOnTheCommandLoad()
         {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            SignIn();
 
             var kept = new OrderInfo { OrderId = 9101, Product_No = 1, Asset_account_No = 11, Exch_group_No = 101, Exchange_no = 1, StockCode = "600000", Direction = 1, VolumeTotalOriginal = 300, LimitPrice = 10.5 };
             var hint = new LDOrderConvertCommandHintViewModel();

@@ -22,14 +22,7 @@ namespace TelreVik.Tests
         [Fact]
         public void OrderSent_ReachesAnotherScreenOfTheCenterAsAPush()
         {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            SignIn();
             DcService.Ins.Init();
             TraderDataCenterManager.Instance.Init();
             StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using LDsdkDefineEx;
+using WELVAVEX.Client.Commom.Helper;
+using WELVAVEX.Client.DataCenter;
 using Xunit;
 
 // The core keeps its data in static centers (stock codes, accounts) that several test classes set:
@@ -30,6 +32,20 @@ namespace TelreVik.Tests
             File.WriteAllText(configPath, ini);
             Assert.Equal(0, config.Load(configPath));
             Assert.Equal(0, config.Init());
+        }
+
+        /// <summary>Signs in to the stand-in as its test operator (8001), as the login window does.</summary>
+        protected Operator SignIn()
+        {
+            OperatorManager.Instance = new OperatorManager();
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+            operatorInfo.OperatorAccount = "8001";
+            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+            Assert.True(operatorInfo.DoConnection("42", "1.0"));
+            string err;
+            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            return operatorInfo;
         }
 
         public void Dispose()

@@ -25,14 +25,7 @@ namespace TelreVik.Tests
     {
         private void SignInAndLoad()
         {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            SignIn();
             DcService.Ins.Init();
             TraderDataCenterManager.Instance.Init();
             Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));

@@ -26,16 +26,9 @@ namespace TelreVik.Tests
             public ulong pre_order_id { get; set; }
         }
 
-        private Operator SignIn()
+        private Operator SignInWithService()
         {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            Operator operatorInfo = SignIn();
             DcService.Ins.Init();
             return operatorInfo;
         }
@@ -43,7 +36,7 @@ namespace TelreVik.Tests
         [Fact]
         public void FutuPreOrderCancel_Confirmed_IsGoneFromTheServer_AnUnknownOneKeepsTheRefusal()
         {
-            Operator op = SignIn();
+            Operator op = SignInWithService();
             var create = new global::WELVAVEX.Client.DataCenter.DC.ReqFunctdfutuL_4_47DTO(op.CommonDTO) { pd_no = 1, asset_acco_no = 11, exch_group_no = 101, exch_no = 5, contrc_code = "IF2412", order_dir = 1, contrc_dir = 1, order_price = 3900, order_qty = 1, pre_batch_no = 3 };
             string err = "";
             LDFastMessageAdapter reply = null;
@@ -75,7 +68,7 @@ namespace TelreVik.Tests
         [Fact]
         public void ArithmeticFeedback_SendsWhatTheRiskTrialLetThrough_AndCountsTheStoppedOneFailed()
         {
-            SignIn();
+            SignInWithService();
             var passed = new StrategyInfo { CommandOperNo = 8001, CoNo = 1, ProductNo = 1, ExchGroupNo = 101, AssetAccoNo = 11, ExchangeNo = 1, StockCode = "600036", Dir = 1, StrategyQty = 1000, StrategyBatchNo = 8, StrategyOperWay = "2", TargetStrategyType = "TWAP", OrderMsg = "策略下达中..." };
             // As StrategyParamModel's risk callback marks a strategy that a rule forbids.
             var stopped = new StrategyInfo { CommandOperNo = 8001, CoNo = 1, ProductNo = 1, ExchGroupNo = 101, AssetAccoNo = 11, ExchangeNo = 1, StockCode = "600000", Dir = 1, StrategyQty = 200000, StrategyBatchNo = 8, StrategyOperWay = "2", TargetStrategyType = "TWAP", NeedSend = false, OrderMsg = "单笔委托数量超限" };
