@@ -432,7 +432,7 @@ namespace WELVAVEX.Client.CommandOrder
         /// </summary>
         public void ExecuteOneCommand(StockCommandSumInfo obj)
         {
-            List<StockCommandInfoModel> infoList = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetCommandInfo((int)obj.Batch_no, obj.Command_executor);
+            List<StockCommandInfoModel> infoList = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetCommandInfo(obj.Command_executor, (int)obj.Batch_no);
             if (infoList == null || infoList.Count <= 0)
             {
                 Alert("未找到指令明细");

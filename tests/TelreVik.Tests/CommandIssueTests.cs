@@ -144,7 +144,8 @@ namespace TelreVik.Tests
 
                 new RiskModel().CommandrConfirm(new List<StockCommandInfoRsp> { command }, null, null, 1000, true, ConfigType.MultiCommandInputParams);
 
-                Assert.True(SpinWait.SpinUntil(() => command.IsError, 10000));
+                // The command is marked before its message is logged: wait for both.
+                Assert.True(SpinWait.SpinUntil(() => command.IsError && MessageLogCenter.Instance.GetMessages().Count > before, 10000));
                 Assert.False(command.ReturnFlag);
                 Assert.Equal(0UL, command.Command_id);
                 Assert.Contains("tdsecuL.3.1", command.OrderMsg);

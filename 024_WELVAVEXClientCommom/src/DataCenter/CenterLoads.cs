@@ -99,6 +99,18 @@ namespace WELVAVEX.Client.DataCenter
             stock.StockGroupInComeLoader = () => Rows<GroupRow, StockGroupInComeModel>(new ReqFunctdsecuL_2_53DTO(DcService.Ins.CommonDTO), r => r.ToInCome());
             stock.StockGroupPositionLoader = () => Rows<GroupRow, StockGroupPositionModel>(new ReqFunctdsecuL_2_54DTO(DcService.Ins.CommonDTO), r => r.ToPosition());
             stock.TraderInfoLoader = () => Rows<TradingRecordLoads.StrikeRow, TraderInfoModel>(new ReqFunctdsecuL_5_122DTO(DcService.Ins.CommonDTO), ToTraderInfo);
+            stock.CommandLoader = () => Rows<TradingRecordLoads.CommandRow, StockCommandInfoModel>(new ReqFunctdsecuL_3_101DTO(DcService.Ins.CommonDTO), ToStockCommandInfo);
+            stock.CommandSumLoader = () =>
+            {
+                List<StockCommandInfoModel> commands = stock.CommandLoader();
+                return commands == null ? null : SumStockCommands(commands);
+            };
+            Load<TradingRecordLoads.CommandRow>(new ReqFunctdsecuL_3_101DTO(DcService.Ins.CommonDTO), rows =>
+            {
+                List<StockCommandInfoModel> commands = rows.Select(ToStockCommandInfo).ToList();
+                stock.ReceiveStockCommandInfos(commands);
+                stock.ReceiveStockCommandSumInfos(SumStockCommands(commands));
+            });
         }
 
         /// <summary>
@@ -384,6 +396,73 @@ namespace WELVAVEX.Client.DataCenter
                     strike_qty = g.Sum(x => x.strike_qty),
                     strike_amt = g.Sum(x => x.strike_amt),
                     comm_cancel_qty = g.Sum(x => x.comm_cancel_qty),
+                };
+            }).ToList();
+        }
+
+        /// <summary>A securities command (tdsecuL.3.101) under the names of the command screens' rows.</summary>
+        private static StockCommandInfoModel ToStockCommandInfo(TradingRecordLoads.CommandRow row)
+        {
+            CommandData c = row.ToCommand();
+            CodeInfo code = c.Code as CodeInfo;
+            return new StockCommandInfoModel
+            {
+                Command_id = c.CommandId,
+                Batch_no = c.BatchNo,
+                Command_operator = c.OperatorNo,
+                OperatorID = c.OperatorNo,
+                Command_executor = c.CommExecutor,
+                Product_No = c.ProductNo,
+                Product_Name = c.ProductName,
+                AssetAccoNo = c.AssetAccoNo,
+                Asset_account_name = c.AssetAccountName,
+                Exch_group_No = c.ExchGroupNo,
+                Exch_group_name = AccountDC.Ins.GetExchGroupName(c.ExchGroupNo),
+                Exchange_no = c.ExchNo,
+                StockCode = c.StockCode,
+                StockCodeNo = code == null ? 0 : code.CodeNo,
+                StockName = code == null ? null : code.StockName,
+                Command_dir = c.CommDir,
+                Command_qty = (long)c.CommandQty,
+                CommandQty = (long)c.CommandQty,
+                Limit_price = c.LimitPrice,
+                Command_status = c.CommandStatus,
+                Command_oper_way = c.CommOperWay,
+                Order_qty = (long)c.OrderQty,
+                Execution_qty = (long)c.ExecutionQty,
+                Execution_amt = c.ExecutionAmt,
+                Remain_Qty = (long)(c.CommandQty - c.OrderQty),
+            };
+        }
+
+        /// <summary>
+        /// The securities commands summed per batch, way of operation, account and executor:
+        /// quantities and traded amounts added up, the rest the first command's.
+        /// </summary>
+        private static List<StockCommandSumInfoModel> SumStockCommands(IEnumerable<StockCommandInfoModel> commands)
+        {
+            return commands.GroupBy(c => new { c.Batch_no, c.Command_oper_way, P = (int)c.Product_No, G = (int)c.Exch_group_No, A = (int)c.AssetAccoNo, c.Command_executor }).Select(g =>
+            {
+                StockCommandInfoModel c = g.First();
+                return new StockCommandSumInfoModel
+                {
+                    Batch_no = (int)c.Batch_no,
+                    Command_oper_way = c.Command_oper_way,
+                    Product_No = g.Key.P,
+                    Product_Name = c.Product_Name,
+                    Exch_group_No = g.Key.G,
+                    Exch_group_name = c.Exch_group_name,
+                    AssetAccoNo = g.Key.A,
+                    Asset_account_name = c.Asset_account_name,
+                    Command_dir = c.Command_dir,
+                    Command_operator = (int)c.Command_operator,
+                    Command_executor = c.Command_executor,
+                    Command_sum_status = c.Command_status,
+                    Command_qty = g.Sum(x => (double)x.Command_qty),
+                    Order_qty = g.Sum(x => (double)x.Order_qty),
+                    Execution_qty = g.Sum(x => (double)x.Execution_qty),
+                    Execution_amt = g.Sum(x => x.Execution_amt),
+                    Cancel_qty = g.Sum(x => (double)x.Cancel_qty),
                 };
             }).ToList();
         }

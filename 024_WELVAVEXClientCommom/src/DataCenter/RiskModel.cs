@@ -339,7 +339,7 @@ namespace WELVAVEX.Client.DataCenter
                 if (isRepayment != null && isRepayment(order))
                     dto = new ReqFunctdsecuL_4_130DTO(opr.CommonDTO);
                 else
-                    dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO) { combo_code = order.ComboCode };
+                    dto = new ReqFunctdsecuL_4_138DTO(opr.CommonDTO) { combo_code = order.ComboCode, comm_id = order.Command_id };
                 dto.order_oper_way = string.IsNullOrEmpty(order.Order_oper_way) ? OrderOperWay : order.Order_oper_way;
                 dto.exch_group_no = order.Exch_group_No;
                 dto.asset_acco_no = order.Asset_account_No;

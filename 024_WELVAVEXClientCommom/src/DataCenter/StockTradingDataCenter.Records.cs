@@ -2,8 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.Commom.Helper;
@@ -29,7 +27,7 @@ namespace WELVAVEX.Client.DataCenter
     /// </summary>
     public partial class StockTradingDataCenter
     {
-        private readonly Kept<StockCommandSumInfoModel> commandSums = new Kept<StockCommandSumInfoModel>(IdOf);
+        private readonly Kept<StockCommandSumInfoModel> commandSums = new Kept<StockCommandSumInfoModel>(s => Kept.Key(s.Batch_no, s.Command_oper_way, s.Product_No, s.Exch_group_No, s.AssetAccoNo, s.Command_executor));
         private readonly Kept<StockOrderSumInfo> orderSums = new Kept<StockOrderSumInfo>(s => Kept.Key(s.Batch_no, s.Oper_Kind, s.Exchange_no, s.StockCodeNo, s.Order_dir));
         private readonly Kept<StockOrderSumInfoModel> orderSumModels = new Kept<StockOrderSumInfoModel>(s => Kept.Key(s.Batch_no, s.Oper_kind, s.Product_No, s.Exch_group_No, s.asset_acco_no, s.Order_dir));
         private readonly Kept<OrderInfoModel> orderModels = new Kept<OrderInfoModel>(o => Kept.Key(o.OrderId));
@@ -140,7 +138,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>The kept commands of a batch that an operator executes.</summary>
-        public List<StockCommandInfoModel> GetCommandInfo(int batchNo, int executor)
+        public List<StockCommandInfoModel> GetCommandInfo(int executor, int batchNo)
         {
             return GetCommandInfo().Where(c => c.Batch_no == batchNo && c.Command_executor == executor).ToList();
         }
@@ -441,15 +439,6 @@ namespace WELVAVEX.Client.DataCenter
         private static double ToDouble(object value)
         {
             return value == null ? 0 : Convert.ToDouble(value);
-        }
-
-        private static readonly ConditionalWeakTable<object, string> ids = new ConditionalWeakTable<object, string>();
-        private static long lastId;
-
-        /// <summary>A key for rows that carry none of their own: the row itself.</summary>
-        private static string IdOf(object row)
-        {
-            return ids.GetValue(row, r => Interlocked.Increment(ref lastId).ToString());
         }
     }
 

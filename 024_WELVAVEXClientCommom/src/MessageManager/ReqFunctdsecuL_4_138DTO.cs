@@ -16,6 +16,7 @@ namespace WELVAVEX.Client.MessageManager
         public string acco_concat_info { get; set; }
         public int asset_acco_no { get; set; }
         public string combo_code { get; set; }
+        public ulong comm_id { get; set; }
         public int exch_group_no { get; set; }
         public int exch_no { get; set; }
         public int order_batch_no { get; set; }

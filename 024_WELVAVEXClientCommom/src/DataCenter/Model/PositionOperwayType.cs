@@ -5,6 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public enum PositionOperwayType
     {
-        FlowDown,
+        // The way of a futures/spot hedging command (comm_oper_way "76"), as its screens compare it.
+        FlowDown = 76,
     }
 }
