@@ -25,6 +25,15 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
 
             this.DataContext = viewModel;
             viewModel.SetRadGridView(stockOrderDataGrid);
+            // The grid's chosen rows can't be bound; the batch cancel and modify read them from SelectOrderInfos.
+            stockOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectOrderInfos.Clear();
+                foreach (var item in stockOrderDataGrid.SelectedItems)
+                {
+                    viewModel.SelectOrderInfos.Add((WELVAVEX.Client.DataCenter.OrderInfo)item);
+                }
+            };
 
             // Init is called only after the grid has been handed to the view model, so any setup
             // that needs the grid can find it.

@@ -29,6 +29,15 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
             DataContext = viewModel;
             // The view model needs the grid itself so its timer can recalculate the grid totals.
             viewModel.SetRadGridView(AccountDataGrid);
+            // The grid's chosen rows can't be bound; they reach SelectedAccountInfos before SelectionChangedCommand reads it.
+            AccountDataGrid.SelectedItems.CollectionChanged += (s, e) =>
+            {
+                viewModel.SelectedAccountInfos.Clear();
+                foreach (var item in AccountDataGrid.SelectedItems)
+                {
+                    viewModel.SelectedAccountInfos.Add((AccountModel)item);
+                }
+            };
             Title = "目标账户列表";
         }
 

@@ -29,6 +29,15 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
             // The binding in the XAML resolves against this view model, so the DataContext must be
             // set after InitializeComponent.
             this.DataContext = viewModel;
+            // The grid's chosen rows can't be bound; they reach SelectedAccountInfos before SelectionChangedCommand reads it.
+            AccountDataGrid.SelectedItems.CollectionChanged += (s, e) =>
+            {
+                viewModel.SelectedAccountInfos.Clear();
+                foreach (var item in AccountDataGrid.SelectedItems)
+                {
+                    viewModel.SelectedAccountInfos.Add((AccountModel)item);
+                }
+            };
             this.Title = "目标账户列表";
         }
     }
