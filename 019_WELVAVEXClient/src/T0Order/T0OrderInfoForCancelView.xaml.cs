@@ -55,6 +55,15 @@ namespace WELVAVEX.Client.T0Order
             // Must run before Init, because Init's push handlers call UpdateCalculateAggregates on
             // this grid.
             viewModel.SetRadGridView(stockOrderDataGrid);
+            // The grid's chosen rows can't be bound; the batch cancel reads them from SelectOrderInfos.
+            stockOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectOrderInfos.Clear();
+                foreach (var item in stockOrderDataGrid.SelectedItems)
+                {
+                    viewModel.SelectOrderInfos.Add((OrderInfo)item);
+                }
+            };
             viewModel.Init();
             InitShortKey();
             // Lets the shortcut keys be changed at runtime without reopening the panel. Every

@@ -25,6 +25,15 @@ namespace WELVAVEX.Client.T0Order
             // The grid must be handed over before Init, because Init loads orders and the column
             // and export commands work on this grid.
             viewModel.SetRadGridView(stockOrderDataGrid);
+            // The grid's chosen rows can't be bound; the order convert reads them from SelectedInfoList.
+            stockOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedInfoList.Clear();
+                foreach (var item in stockOrderDataGrid.SelectedItems)
+                {
+                    viewModel.SelectedInfoList.Add((WELVAVEX.Client.DataCenter.OrderInfo)item);
+                }
+            };
             viewModel.Init();
         }
 

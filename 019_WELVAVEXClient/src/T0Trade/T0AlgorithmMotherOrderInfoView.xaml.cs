@@ -26,6 +26,16 @@ namespace WELVAVEX.Client.T0Trade
             this.Title = "策略监控";
             DataContext = viewModel;
             viewModel.SetRadGridView(MotherOrderDataGrid);
+            // The grid's chosen rows can't be bound; they reach SelectedStrategyInfos before SelectionChangedCommand publishes them.
+            MotherOrderDataGrid.SelectedItems.CollectionChanged += (s, e) =>
+            {
+                var selected = new System.Collections.ObjectModel.ObservableCollection<WELVAVEX.Client.DataCenter.MotherOrderModel>();
+                foreach (var item in MotherOrderDataGrid.SelectedItems)
+                {
+                    selected.Add((WELVAVEX.Client.DataCenter.MotherOrderModel)item);
+                }
+                viewModel.SelectedStrategyInfos = selected;
+            };
             // Init runs on a pool thread so the plug-in can open without waiting for it. The grid
             // is attached before that, so Init can already use it.
             System.Threading.Tasks.Task.Factory.StartNew(() =>

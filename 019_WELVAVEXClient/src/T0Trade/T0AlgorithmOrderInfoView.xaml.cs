@@ -35,6 +35,15 @@ namespace WELVAVEX.Client.T0Trade
 
             // The grid is handed to the view model before Init so Init can use it.
             viewModel.SetRadGridView(this.stockOrderDataGrid);
+            // The grid's chosen rows can't be bound; the cancel of the chosen orders reads them from SelectOrderInfos.
+            this.stockOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectOrderInfos.Clear();
+                foreach (var item in this.stockOrderDataGrid.SelectedItems)
+                {
+                    viewModel.SelectOrderInfos.Add((WELVAVEX.Client.DataCenter.OrderInfo)item);
+                }
+            };
 
             // Init runs on a background thread so the constructor returns without waiting for it.
             Task.Run(() =>
