@@ -31,7 +31,10 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
                 viewModel.SelectOrderInfos.Clear();
                 foreach (var item in stockOrderDataGrid.SelectedItems)
                 {
-                    viewModel.SelectOrderInfos.Add((WELVAVEX.Client.DataCenter.OrderInfo)item);
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                    {
+                        viewModel.SelectOrderInfos.Add(order);
+                    }
                 }
             };
 

@@ -35,7 +35,10 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                 viewModel.SelectedAccountInfos.Clear();
                 foreach (var item in AccountDataGrid.SelectedItems)
                 {
-                    viewModel.SelectedAccountInfos.Add((AccountModel)item);
+                    if (item is AccountModel account)
+                    {
+                        viewModel.SelectedAccountInfos.Add(account);
+                    }
                 }
             };
             this.Title = "目标账户列表";

@@ -61,7 +61,10 @@ namespace WELVAVEX.Client.T0Order
                 viewModel.SelectOrderInfos.Clear();
                 foreach (var item in stockOrderDataGrid.SelectedItems)
                 {
-                    viewModel.SelectOrderInfos.Add((OrderInfo)item);
+                    if (item is OrderInfo order)
+                    {
+                        viewModel.SelectOrderInfos.Add(order);
+                    }
                 }
             };
             viewModel.Init();

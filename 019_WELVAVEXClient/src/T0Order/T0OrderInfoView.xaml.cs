@@ -31,7 +31,10 @@ namespace WELVAVEX.Client.T0Order
                 viewModel.SelectedInfoList.Clear();
                 foreach (var item in stockOrderDataGrid.SelectedItems)
                 {
-                    viewModel.SelectedInfoList.Add((WELVAVEX.Client.DataCenter.OrderInfo)item);
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                    {
+                        viewModel.SelectedInfoList.Add(order);
+                    }
                 }
             };
             viewModel.Init();

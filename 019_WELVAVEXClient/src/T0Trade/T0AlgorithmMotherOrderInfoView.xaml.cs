@@ -32,7 +32,10 @@ namespace WELVAVEX.Client.T0Trade
                 var selected = new System.Collections.ObjectModel.ObservableCollection<WELVAVEX.Client.DataCenter.MotherOrderModel>();
                 foreach (var item in MotherOrderDataGrid.SelectedItems)
                 {
-                    selected.Add((WELVAVEX.Client.DataCenter.MotherOrderModel)item);
+                    if (item is WELVAVEX.Client.DataCenter.MotherOrderModel order)
+                    {
+                        selected.Add(order);
+                    }
                 }
                 viewModel.SelectedStrategyInfos = selected;
             };

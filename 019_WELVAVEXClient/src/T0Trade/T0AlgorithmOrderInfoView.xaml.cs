@@ -41,7 +41,10 @@ namespace WELVAVEX.Client.T0Trade
                 viewModel.SelectOrderInfos.Clear();
                 foreach (var item in this.stockOrderDataGrid.SelectedItems)
                 {
-                    viewModel.SelectOrderInfos.Add((WELVAVEX.Client.DataCenter.OrderInfo)item);
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                    {
+                        viewModel.SelectOrderInfos.Add(order);
+                    }
                 }
             };
 
