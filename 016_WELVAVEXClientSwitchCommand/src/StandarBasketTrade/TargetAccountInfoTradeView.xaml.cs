@@ -29,6 +29,18 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
             DataContext = viewModel;
             // The view model needs the grid itself so its timer can recalculate the grid totals.
             viewModel.SetRadGridView(AccountDataGrid);
+            // The grid's chosen rows can't be bound; they reach SelectedAccountInfos before SelectionChangedCommand reads it.
+            AccountDataGrid.SelectedItems.CollectionChanged += (s, e) =>
+            {
+                viewModel.SelectedAccountInfos.Clear();
+                foreach (var item in AccountDataGrid.SelectedItems)
+                {
+                    if (item is AccountModel account)
+                    {
+                        viewModel.SelectedAccountInfos.Add(account);
+                    }
+                }
+            };
             Title = "目标账户列表";
         }
 

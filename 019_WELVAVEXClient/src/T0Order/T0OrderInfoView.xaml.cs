@@ -25,6 +25,18 @@ namespace WELVAVEX.Client.T0Order
             // The grid must be handed over before Init, because Init loads orders and the column
             // and export commands work on this grid.
             viewModel.SetRadGridView(stockOrderDataGrid);
+            // The grid's chosen rows can't be bound; the order convert reads them from SelectedInfoList.
+            stockOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedInfoList.Clear();
+                foreach (var item in stockOrderDataGrid.SelectedItems)
+                {
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                    {
+                        viewModel.SelectedInfoList.Add(order);
+                    }
+                }
+            };
             viewModel.Init();
         }
 
