@@ -99,7 +99,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
             RadAutoCompleteBoxStock.PreviewKeyUp += RadAutoCompleteBoxStock_PreviewKeyUp;
 
-            this.TxtFilter.TextChanged += TxtFilter_TextChanged;
         }
 
 

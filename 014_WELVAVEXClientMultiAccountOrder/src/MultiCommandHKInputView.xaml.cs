@@ -95,7 +95,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
             rbtnHKKJ4.Click += rbtnHKKJ_Click;
             rbtnHKKJ5.Click += rbtnHKKJ_Click;
 
-            TxtFilter.TextChanged += TxtFilter_TextChanged;
         }
 
         /// <summary>

@@ -92,7 +92,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
             this.rbtnKJ4.Click += NewRbtnKJ_Click;
             this.rbtnKJ5.Click += NewRbtnKJ_Click;
             this.RadAutoCompleteBoxStock.PreviewKeyUp += NewRadAutoCompleteBoxStock_PreviewKeyUp;
-            this.TxtFilter.TextChanged += NewTxtFilter_TextChanged;
         }
 
         /// <summary>

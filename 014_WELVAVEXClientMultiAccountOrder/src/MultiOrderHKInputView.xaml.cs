@@ -45,7 +45,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
             this.DataContext = NewViewModel;
             // Subscribed in code rather than in XAML, so filtering starts only once the view model
             // exists.
-            TxtFilter.TextChanged += NewTxtFilter_TextChanged;
             // These three controls bind to the account sub-model rather than to the panel's view
             // model set just above.
             cbxAccount.DataContext = NewViewModel.AccountViewModel;

@@ -207,7 +207,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
             RadAutoCompleteBoxStock.PreviewKeyUp += NewRadAutoCompleteBoxStock_PreviewKeyUp;
            
-            this.TxtFilter.TextChanged += NewTxtFilter_TextChanged;
 
             // Volume updates are pushed on each property change rather than on lost focus, so a
             // hotkey or click sees the typed value.

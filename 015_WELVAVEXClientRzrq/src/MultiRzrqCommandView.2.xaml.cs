@@ -85,7 +85,6 @@ namespace WELVAVEX.Client.Rzrq
             {
                 viewModel.Init();
             }));
-            this.TxtFilter.TextChanged += TxtFilter_TextChanged;
         }
 
         private void TxtFilter_TextChanged(object sender, TextChangedEventArgs e)

@@ -121,7 +121,6 @@ namespace WELVAVEX.Client.Rzrq
 				this.cbxAccount.DataContext = viewModel.AccountViewModel;
 			}));
 
-			TxtFilter.TextChanged += TxtFilter_TextChanged;
 		}
 
 		/// <summary>

@@ -27,6 +27,18 @@ namespace WELVAVEX.Client.DataCenter.DC
             get { return ContractCodeCenter.StockCodeInfos; }
         }
 
+        /// <summary>The stock codes, as the order and command screens' code boxes offer them.</summary>
+        public List<CodeInfo> StockCodes
+        {
+            get { return FindAll(c => !c.CodeInfo.IsFutu).Select(c => c.CodeInfo).ToList(); }
+        }
+
+        /// <summary>The futures contracts, as the futures screens' code boxes offer them.</summary>
+        public List<CodeInfo> FutuCodes
+        {
+            get { return FindAll(c => c.CodeInfo.IsFutu).Select(c => c.CodeInfo).ToList(); }
+        }
+
         /// <summary>The codes of the Shanghai Hong Kong connect market.</summary>
         public List<CodeInfo> SHHKCode
         {

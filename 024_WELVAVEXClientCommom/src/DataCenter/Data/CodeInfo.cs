@@ -38,5 +38,11 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string StopStatus { get; set; }
         public int WarnFlag { get; set; }
         public int Weight { get; set; }
+
+        /// <summary>The code and its name, as the code boxes list and search them.</summary>
+        public override string ToString()
+        {
+            return StockCode + " " + StockName;
+        }
     }
 }
