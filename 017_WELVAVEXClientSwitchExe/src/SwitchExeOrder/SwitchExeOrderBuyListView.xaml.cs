@@ -32,7 +32,6 @@ namespace WELVAVEX.Client.SwitchExe.SwitchExeOrder
             InitializeComponent();
             Title = "新清单";
             Loaded += SwitchExeOrderBuyListView_Loaded;
-            TxtFilter.TextChanged += TxtFilter_TextChanged;
             cbxAccount.GotFocus += CbxAccount_GotFocus;
             cbxAccount.Loaded += CbxAccount_Loaded;
         }
