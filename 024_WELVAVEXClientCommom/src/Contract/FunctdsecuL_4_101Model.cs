@@ -9,6 +9,8 @@ namespace WELVAVEX.Client.Contract
         public int comm_opor { get; set; }
         public int exch_group_no { get; set; }
         public int opor_no { get; set; }
+        /// <summary>The order's operator as the desk's order rows carry it (tag 1194): the same as opor_no, which the T0 reports read.</summary>
+        public int operator_no { get { return opor_no; } set { opor_no = value; } }
         public int order_date { get; set; }
         public string order_oper_way { get; set; }
         public int pd_no { get; set; }

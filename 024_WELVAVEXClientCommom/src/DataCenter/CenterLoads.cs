@@ -31,7 +31,7 @@ namespace WELVAVEX.Client.DataCenter
     /// center's loaders of the group trade records (units, their stocks, groups held and their
     /// positions: GroupRow) and of its trades (tdsecuL.5.122, as trade rows).
     /// </summary>
-    internal static class CenterLoads
+    internal static partial class CenterLoads
     {
         public static void Init()
         {
@@ -62,6 +62,7 @@ namespace WELVAVEX.Client.DataCenter
                 futu.ReceiveFutuCommandSumInfos(SumCommands(commands));
             });
             Load<TradingRecordLoads.StrikeRow>(new ReqFunctdfutuL_5_122DTO(DcService.Ins.CommonDTO), rows => futu.UpdateTraderInfos(rows.Select(ToTraderInfo).ToList()));
+            InitRecordLoaders();
 
             StockPosiDC stockPosi = PosiDC.Ins.StockPosi;
             stockPosi.Loader = () =>

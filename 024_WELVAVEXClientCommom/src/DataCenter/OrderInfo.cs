@@ -126,7 +126,8 @@ namespace WELVAVEX.Client.DataCenter
         public double NewOrderVolume { get; set; }
         public double NewOrderVolumeForAdditional { get; set; }
         public double OffsetPrice { get; set; }
-        public string Oper_Kind { get; set; }
+        /// <summary>The way of operation, under the name the order lists filter on (the same as Order_oper_way).</summary>
+        public string Oper_Kind { get { return Order_oper_way; } set { Order_oper_way = value; } }
         public int Operator_no { get; set; }
         public int OperatorID { get; set; }
         public dynamic Order_amt { get; set; }

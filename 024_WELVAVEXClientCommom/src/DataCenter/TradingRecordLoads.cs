@@ -267,6 +267,7 @@ namespace WELVAVEX.Client.DataCenter
             public double strike_qty { get; set; }
             public double strike_amt { get; set; }
             public int comm_date { get; set; }
+            public int exter_comm_flag { get; set; }
 
             public CommandData ToCommand()
             {
@@ -297,6 +298,7 @@ namespace WELVAVEX.Client.DataCenter
                     ExecutionQty = strike_qty,
                     ExecutionAmt = strike_amt,
                     CommandDate = comm_date,
+                    ExterCommFlag = exter_comm_flag,
                     ProductName = AccountDC.Ins.GetProductName(productNo),
                     AssetAccountName = AccountDC.Ins.GetAssetName(asset_acco_no),
                 };

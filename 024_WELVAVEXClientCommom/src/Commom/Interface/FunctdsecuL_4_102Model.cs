@@ -9,6 +9,8 @@ namespace WELVAVEX.Client.Commom.Interface
         public object comm_opor { get; set; }
         public int exch_group_no { get; set; }
         public int opor_no { get; set; }
+        /// <summary>The order's operator as the desk's order rows carry it (tag 1194): the same as opor_no, which the T0 reports read.</summary>
+        public int operator_no { get { return opor_no; } set { opor_no = value; } }
         public int order_batch_no { get; set; }
         public int order_date { get; set; }
         public int order_dir { get; set; }
