@@ -28,6 +28,8 @@ namespace WELVAVEX.Client.CommandOrder
             txtEntrustVolume.PreviewKeyDown += txtEntrustVolume_PreviewKeyDown;
             AllotTypeBox.PreviewKeyDown += AllotTypeBox_PreviewKeyDown;
             btnOK.KeyDown += OkButton_KeyDown;
+            // The view model sends through DoOK and has no command for it.
+            btnOK.Click += (s, e) => viewModel.DoOK();
             SetParamCommand.PreviewKeyDown += SetParamCommand_PreviewKeyDown;
             // Init runs on a worker thread, so the constructor returns before the lists load.
             // ApplyQtys and AllotTypes can still be empty when the first key arrives, which is why
