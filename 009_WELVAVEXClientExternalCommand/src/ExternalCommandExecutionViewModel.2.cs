@@ -204,6 +204,22 @@ namespace WELVAVEX.Client.ExternalCommand
             }
         }
 
+        ICommand refreshCommand;
+        /// <summary>
+        /// 刷新: the screen's refresh button rebuilds the list for the selected instructions.
+        /// </summary>
+        public ICommand RefreshCommand
+        {
+            get
+            {
+                if (refreshCommand == null)
+                {
+                    refreshCommand = new DelegateCommand(GetTraderInfo);
+                }
+                return refreshCommand;
+            }
+        }
+
         /// <summary>
         /// Requests a replay of the selected fill; the reply is handled in Req_OnReceviedCallBack
         /// off the UI thread.

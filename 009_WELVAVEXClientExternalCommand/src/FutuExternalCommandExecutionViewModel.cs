@@ -157,6 +157,22 @@ namespace WELVAVEX.Client.ExternalCommand
             }
         }
 
+        private ICommand refreshCommand;
+        /// <summary>
+        /// 刷新: the screen's refresh button rebuilds the list for the selected instruction.
+        /// </summary>
+        public ICommand RefreshCommand
+        {
+            get
+            {
+                if (refreshCommand == null)
+                {
+                    refreshCommand = new DelegateCommand(GetTraderInfo);
+                }
+                return refreshCommand;
+            }
+        }
+
         private void DoBackCommand()
         {
             if (SelectTraderInfos.Count <= 0 || IsNull)
