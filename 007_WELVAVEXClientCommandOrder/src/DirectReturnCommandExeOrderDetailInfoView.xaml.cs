@@ -25,6 +25,17 @@ namespace WELVAVEX.Client.CommandOrder
             // The grid must be handed over before Init, because the first GetOrderInfos path and
             // aggregate updates use it.
             viewModel.SetRadGridView(stockOrderDataGrid);
+            // The grid's chosen rows cannot be bound (SelectedItems is read-only), so the cancel
+            // commands get them here.
+            stockOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectOrderInfos.Clear();
+                foreach (var item in stockOrderDataGrid.SelectedItems)
+                {
+                    if (item is OrderInfo order)
+                        viewModel.SelectOrderInfos.Add(order);
+                }
+            };
 
             viewModel.Init();
         }

@@ -20,6 +20,14 @@ namespace WELVAVEX.Client.CommandOrder
             // The grid exists only after InitializeComponent has run, so this call has to follow
             // it.
             viewModel.SetRadGridView(commandDataGrid);
+            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
+            // the view model before its selection command publishes their batches.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedFutuSpotSumCommands = new System.Collections.ObjectModel.ObservableCollection<FutuSpotCommandSumModel>(
+                    System.Linq.Enumerable.OfType<FutuSpotCommandSumModel>(commandDataGrid.SelectedItems));
+                viewModel.SelectionChangedCommand.Execute(null);
+            };
         }
 
         /// <summary>

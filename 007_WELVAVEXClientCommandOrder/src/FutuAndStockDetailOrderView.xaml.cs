@@ -23,6 +23,20 @@ namespace WELVAVEX.Client.CommandOrder
             viewModel.SetRadGridView(FutuCommandDataGrid, SpotCommandDataGrid);
             this.DataContext = viewModel;
             this.Title = "订单明细";
+            // The chosen rows cannot be bound (SelectedItems is read-only), so the cancel commands
+            // get them here.
+            FutuCommandDataGrid.SelectionChanged += (s, e) => CopySelected(FutuCommandDataGrid, viewModel.SelectedFutuOrders);
+            SpotCommandDataGrid.SelectionChanged += (s, e) => CopySelected(SpotCommandDataGrid, viewModel.SelectedSpotOrders);
+        }
+
+        private static void CopySelected(Telerik.Windows.Controls.RadGridView grid, System.Collections.ObjectModel.ObservableCollection<WELVAVEX.Client.DataCenter.OrderInfo> selected)
+        {
+            selected.Clear();
+            foreach (var item in grid.SelectedItems)
+            {
+                if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                    selected.Add(order);
+            }
         }
 
         /// <summary>

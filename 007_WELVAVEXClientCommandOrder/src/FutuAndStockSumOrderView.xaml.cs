@@ -18,6 +18,14 @@ namespace WELVAVEX.Client.CommandOrder
             this.DataContext = this.viewModel;
 
             Title = "订单汇总";
+            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
+            // the view model before its selection command publishes their batches.
+            orderSumDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedFutuSpotSumOrders = new System.Collections.ObjectModel.ObservableCollection<FutuAndStockOrderSumModel>(
+                    System.Linq.Enumerable.OfType<FutuAndStockOrderSumModel>(orderSumDataGrid.SelectedItems));
+                viewModel.SelectionChangedCommand.Execute(null);
+            };
         }
 
         /// <summary>

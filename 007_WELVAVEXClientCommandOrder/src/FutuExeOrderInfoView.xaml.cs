@@ -30,6 +30,17 @@ namespace WELVAVEX.Client.CommandOrder
             // The grid is handed over before Init starts, so the view model has it when work
             // begins.
             viewModel.SetRadGridView(this.futuOrderDataGrid);
+            // The grid's chosen rows cannot be bound (SelectedItems is read-only), so the cancel
+            // command gets them here.
+            this.futuOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectOrderInfos.Clear();
+                foreach (var item in futuOrderDataGrid.SelectedItems)
+                {
+                    if (item is OrderInfo order)
+                        viewModel.SelectOrderInfos.Add(order);
+                }
+            };
             // Init runs on a pool thread so the constructor does not block while the view model
             // starts up.
             Task.Run(() =>
