@@ -27,6 +27,17 @@ namespace WELVAVEX.Client.FuturesSpot
             this.InitializeComponent();
 
             viewModel.SetFutuRadGridView(FutuCommandDataGrid);
+            // The grid's chosen rows cannot be bound (SelectedItems is read-only), so the cancel,
+            // resend and cancel-and-resend commands get them here.
+            FutuCommandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedFutuOrders.Clear();
+                foreach (var item in FutuCommandDataGrid.SelectedItems)
+                {
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                        viewModel.SelectedFutuOrders.Add(order);
+                }
+            };
 
             this.DataContext = viewModel;
             this.Title = "订单信息";

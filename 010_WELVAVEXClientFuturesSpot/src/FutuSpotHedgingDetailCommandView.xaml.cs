@@ -19,8 +19,22 @@ namespace WELVAVEX.Client.FuturesSpot
             viewModel.SetFutuRadGridView(FutuCommandDataGrid);
             viewModel.SetSpotRadGridView(SpotCommandDataGrid);
             this.DataContext = viewModel;
+            // The grids' chosen rows cannot be bound (SelectedItems is read-only), so the
+            // cancel command gets them here.
+            FutuCommandDataGrid.SelectionChanged += (s, e) => CopySelected(FutuCommandDataGrid, viewModel.SelectedFutuCommands);
+            SpotCommandDataGrid.SelectionChanged += (s, e) => CopySelected(SpotCommandDataGrid, viewModel.SelectedSpotCommands);
             this.Title = "指令明细";
         }
+        private static void CopySelected<T>(Telerik.Windows.Controls.RadGridView grid, System.Collections.ObjectModel.ObservableCollection<T> selected)
+        {
+            selected.Clear();
+            foreach (var item in grid.SelectedItems)
+            {
+                if (item is T row)
+                    selected.Add(row);
+            }
+        }
+
         public override void F5Refresh()
         {
             // F5 reloads both the futures and the spot detail grids through the view model.

@@ -20,6 +20,18 @@ namespace WELVAVEX.Client.FuturesSpot
             // when the bindings first read.
             viewModel.SetRadGridView(this.commandDataGrid);
             this.DataContext = this.viewModel;
+            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
+            // the view model before its selection command publishes them.
+            this.commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedFutuSpotSumCommands.Clear();
+                foreach (var item in commandDataGrid.SelectedItems)
+                {
+                    if (item is FutuSpotCommandSumModel row)
+                        viewModel.SelectedFutuSpotSumCommands.Add(row);
+                }
+                viewModel.SelectionChangedCommand.Execute(null);
+            };
             this.Title = "指令汇总";
         }
 

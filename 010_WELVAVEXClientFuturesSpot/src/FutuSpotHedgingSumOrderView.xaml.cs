@@ -20,6 +20,14 @@ namespace WELVAVEX.Client.FuturesSpot
             // when the bindings first read.
             viewModel.SetRadGridView(this.commandDataGrid);
             this.DataContext = this.viewModel;
+            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
+            // the view model before its selection command publishes them.
+            this.commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedFutuSpotSumOrders = new System.Collections.ObjectModel.ObservableCollection<FutuSpotOrderSumModel>(
+                    System.Linq.Enumerable.OfType<FutuSpotOrderSumModel>(commandDataGrid.SelectedItems));
+                viewModel.SelectionChangedCommand.Execute(null);
+            };
             this.Title = "订单汇总";
         }
 

@@ -22,6 +22,17 @@ namespace WELVAVEX.Client.FuturesSpot
             viewModel.SetSpotRadGridView(SpotCommandDataGrid);
 
             this.DataContext = viewModel;
+            // The grid's chosen rows cannot be bound (SelectedItems is read-only), so the cancel,
+            // resend and cancel-and-resend commands get them here.
+            SpotCommandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedSpotOrders.Clear();
+                foreach (var item in SpotCommandDataGrid.SelectedItems)
+                {
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                        viewModel.SelectedSpotOrders.Add(order);
+                }
+            };
             this.Title = "现货订单信息";
         }
 
