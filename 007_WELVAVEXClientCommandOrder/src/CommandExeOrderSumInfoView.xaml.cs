@@ -44,6 +44,18 @@ namespace WELVAVEX.Client.CommandOrder
             // The grid is handed over before Init so the view model can apply its layout and data
             // to this control during initialisation.
             _newViewModel.SetRadGridView(commandDataGrid);
+            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
+            // the view model before its selection command publishes their batches.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                _newViewModel.SelectedOrderInfos.Clear();
+                foreach (var item in commandDataGrid.SelectedItems)
+                {
+                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
+                        _newViewModel.SelectedOrderInfos.Add(order);
+                }
+                _newViewModel.SelectionChangedCommand.Execute(null);
+            };
             _newViewModel.Init();
             return base.Init();
         }
