@@ -46,6 +46,10 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("IsDropDownOpen", typeof(bool), typeof(RadAutoCompleteBox),
                 new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
+        public static readonly DependencyProperty TextSearchPathProperty =
+            DependencyProperty.Register("TextSearchPath", typeof(string), typeof(RadAutoCompleteBox),
+                new FrameworkPropertyMetadata(null, (d, e) => ((RadAutoCompleteBox)d).Filter()));
+
         private static readonly DependencyPropertyKey FilteredItemsPropertyKey =
             DependencyProperty.RegisterReadOnly("FilteredItems", typeof(IEnumerable), typeof(RadAutoCompleteBox),
                 new FrameworkPropertyMetadata(null));
@@ -100,6 +104,15 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
+        /// The member of the items whose text is searched and shown (an item's own text when empty).
+        /// </summary>
+        public string TextSearchPath
+        {
+            get { return (string)this.GetValue(TextSearchPathProperty); }
+            set { this.SetValue(TextSearchPathProperty, value); }
+        }
+
+        /// <summary>
         /// The items of ItemsSource whose text contains SearchText (all of them for an empty text).
         /// </summary>
         public IEnumerable FilteredItems
@@ -128,6 +141,7 @@ namespace Telerik.Windows.Controls
             this.listBox = this.GetTemplateChild("PART_ListBox") as ListBox;
             if (this.listBox != null)
             {
+                this.listBox.DisplayMemberPath = this.TextSearchPath;
                 this.listBox.PreviewMouseLeftButtonUp += this.OnListClicked;
                 this.listBox.KeyDown += this.OnListKeyDown;
             }
@@ -196,7 +210,7 @@ namespace Telerik.Windows.Controls
         {
             this.choosing = true;
             this.SetCurrentValue(SelectedItemProperty, item);
-            this.SetCurrentValue(SearchTextProperty, Convert.ToString(item) ?? string.Empty);
+            this.SetCurrentValue(SearchTextProperty, this.TextOf(item));
             this.SetCurrentValue(IsDropDownOpenProperty, false);
             this.choosing = false;
         }
@@ -208,9 +222,16 @@ namespace Telerik.Windows.Controls
             if (!string.IsNullOrWhiteSpace(text))
             {
                 var wanted = text.Trim();
-                items = items.Where(i => (Convert.ToString(i) ?? string.Empty).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
+                items = items.Where(i => this.TextOf(i).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
             }
             this.SetValue(FilteredItemsPropertyKey, items.ToList());
+        }
+
+        private string TextOf(object item)
+        {
+            var path = this.TextSearchPath;
+            var value = string.IsNullOrEmpty(path) || item == null ? item : item.GetType().GetProperty(path)?.GetValue(item);
+            return Convert.ToString(value) ?? string.Empty;
         }
     }
 }
