@@ -16,7 +16,7 @@ namespace TradeServer
         public string Kind;
         public string Store;
         /// <summary>
-        /// login: operator tag, password tag; create: id tag (optional); modify/delete: key tag;
+        /// login: operator tag, password tag; create: id tag (optional); modify/mark/delete: key tag;
         /// limit: value tag, limit tag; time: the tag of the time; split: id tag, ids tag.
         /// </summary>
         public int[] Tags;
@@ -24,7 +24,8 @@ namespace TradeServer
         /// split: each list tag of the request with the row tag that takes its entries.
         /// </summary>
         public int[][] Lists;
-        /// modify: the row tags that take the value of another request tag too
+        /// <summary>
+        /// modify, mark: the row tags that take the value of another request tag too
         /// (<tag>=<request tag>), and those that take a fixed text (<tag>:<text>).
         /// </summary>
         public readonly Dictionary<int, int> CopiedTags = new Dictionary<int, int>();
@@ -35,7 +36,26 @@ namespace TradeServer
         /// </summary>
         public Record WithSettings(Record request)
         {
-            Record copy = request.Clone();
+            return Settle(request, request.Clone());
+        }
+
+        /// <summary>
+        /// The request's key with the values that the mark sets, as the rows are to take them (the
+        /// rest of the request is not written on the rows).
+        /// </summary>
+        public Record Marks(Record request)
+        {
+            Record marks = new Record();
+            Field key;
+            if (request.TryGet(Tags[0], out key))
+            {
+                marks.Fields[Tags[0]] = key;
+            }
+            return Settle(request, marks);
+        }
+
+        private Record Settle(Record request, Record copy)
+        {
             foreach (KeyValuePair<int, int> copied in CopiedTags.Where(c => request.Fields.ContainsKey(c.Value)))
             {
                 copy.Fields[copied.Key] = request.Fields[copied.Value];
@@ -48,11 +68,69 @@ namespace TradeServer
         }
     }
 
+    /// <summary>
+    /// What the server fills in on a row that a request creates in a store ("fill" lines): a fixed
+    /// text (<tag>:<text>), the row's own value of another tag (<tag>=<tag>), the value of a tag
+    /// of the row of another store whose key equals the row's (<tag>=<store>.<tag>@<key tag>), or
+    /// the number of rows of another store whose key equals the row's (<tag>#<store>@<key tag>;
+    /// counted whenever the row is read).
+    /// </summary>
+    internal sealed class Fill
+    {
+        public int Tag;
+        public string Text;
+        public int SourceTag;
+        public string Store;
+        public int KeyTag;
+        public bool Counts;
+
+        private static readonly char[] Marks = { ':', '=', '#' };
+
+        public static Fill Parse(string word, string path)
+        {
+            int mark = word.IndexOfAny(Marks);
+            if (mark <= 0)
+            {
+                throw new InvalidDataException(path + ": not a fill: " + word);
+            }
+            Fill fill = new Fill { Tag = FunctionTable.ParseTag(word.Substring(0, mark), path) };
+            string rest = word.Substring(mark + 1);
+            if (word[mark] == ':')
+            {
+                fill.Text = rest;
+                return fill;
+            }
+            int at = rest.LastIndexOf('@');
+            if (word[mark] == '#' || at > 0)
+            {
+                if (at <= 0)
+                {
+                    throw new InvalidDataException(path + ": no key tag: " + word);
+                }
+                fill.KeyTag = FunctionTable.ParseTag(rest.Substring(at + 1), path);
+                rest = rest.Substring(0, at);
+                fill.Counts = word[mark] == '#';
+                int dot = rest.LastIndexOf('.');
+                fill.Store = fill.Counts || dot < 0 ? rest : rest.Substring(0, dot);
+                if (fill.Counts)
+                {
+                    return fill;
+                }
+                rest = dot < 0 ? "" : rest.Substring(dot + 1);
+            }
+            fill.SourceTag = FunctionTable.ParseTag(rest, path);
+            return fill;
+        }
+    }
+
     internal sealed class FunctionTable
     {
         private readonly Dictionary<string, FunctionEntry> entries = new Dictionary<string, FunctionEntry>(StringComparer.OrdinalIgnoreCase);
 
         public readonly HashSet<int> CommonTags = new HashSet<int>();
+
+        /// <summary>"fill" lines: what a row created in the store takes (store "*": every store).</summary>
+        public readonly Dictionary<string, List<Fill>> Fills = new Dictionary<string, List<Fill>>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>"publish" lines: a store's topic and, where given, the topic of its rows at registration.</summary>
         public readonly Dictionary<string, string[]> Topics = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
@@ -69,6 +147,18 @@ namespace TradeServer
                     {
                         table.CommonTags.Add(ParseTag(word, path));
                     }
+                    continue;
+                }
+                if (words[0] == "fill")
+                {
+                    Require(new FunctionEntry { FunctionId = words[0] }, words.Length >= 3, path);
+                    List<Fill> fills;
+                    if (!table.Fills.TryGetValue(words[1], out fills))
+                    {
+                        fills = new List<Fill>();
+                        table.Fills[words[1]] = fills;
+                    }
+                    fills.AddRange(words.Skip(2).Select(w => Fill.Parse(w, path)));
                     continue;
                 }
                 if (words[0] == "publish")
@@ -102,13 +192,14 @@ namespace TradeServer
                     case "query":
                     case "create":
                     case "modify":
+                    case "mark":
                     case "delete":
                     case "limit":
                         Require(entry, words.Length >= 3, path);
                         entry.Store = words[2];
                         foreach (string word in words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) > 0))
                         {
-                            Require(entry, entry.Kind == "modify", path);
+                            Require(entry, entry.Kind == "modify" || entry.Kind == "mark", path);
                             int mark = word.IndexOfAny(SettingMarks);
                             int tag = ParseTag(word.Substring(0, mark), path);
                             if (word[mark] == '=')
@@ -154,7 +245,7 @@ namespace TradeServer
             }
         }
 
-        private static int ParseTag(string word, string path)
+        internal static int ParseTag(string word, string path)
         {
             int tag;
             if (!int.TryParse(word, NumberStyles.Integer, CultureInfo.InvariantCulture, out tag))

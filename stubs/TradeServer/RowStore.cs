@@ -13,10 +13,20 @@ namespace TradeServer
         private readonly object sync = new object();
         private readonly Dictionary<string, List<Record>> stores = new Dictionary<string, List<Record>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, long> lastIds = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, List<Fill>> fills;
 
         /// <summary>
-        /// Keeps the request fields (less the common ones) as a new row; a new id goes into idTag.
-        /// Returns a copy of the row.
+        /// fills: what a created row of a store takes (FunctionTable.Fills).
+        /// </summary>
+        public RowStore(Dictionary<string, List<Fill>> fills)
+        {
+            this.fills = fills;
+        }
+
+        /// <summary>
+        /// Keeps the request fields (less the common ones) as a new row; a new id, after the
+        /// largest one that the store holds, goes into idTag. The row takes the store's fills where
+        /// the request left the field out, empty or 0. Returns a copy of the row.
         /// </summary>
         public Record Create(string store, Record request, ISet<int> common, int idTag)
         {
@@ -26,12 +36,27 @@ namespace TradeServer
                 if (idTag > 0)
                 {
                     long id;
-                    lastIds.TryGetValue(store, out id);
+                    if (!lastIds.TryGetValue(store, out id))
+                    {
+                        id = Rows(store).Select(r => r.ToInt64(idTag)).DefaultIfEmpty(0).Max();
+                    }
                     lastIds[store] = ++id;
                     row.Set(idTag, LDSdkTag.TypeInt64, id);
                 }
+                foreach (Fill fill in FillsOf(store).Where(f => !f.Counts && IsEmpty(row, f.Tag)))
+                {
+                    Field value;
+                    if (fill.Text != null)
+                    {
+                        row.Set(fill.Tag, LDSdkTag.TypeString, fill.Text);
+                    }
+                    else if ((fill.Store == null ? row : Source(fill, row)) is Record source && source.TryGet(fill.SourceTag, out value))
+                    {
+                        row.Fields[fill.Tag] = value;
+                    }
+                }
                 Rows(store).Add(row);
-                return row.Clone();
+                return Read(store, row);
             }
         }
 
@@ -53,7 +78,7 @@ namespace TradeServer
         {
             lock (sync)
             {
-                return Rows(store).Where(row => Matches(row, request, common)).Select(row => row.Clone()).ToList();
+                return Rows(store).Where(row => Matches(row, request, common)).Select(row => Read(store, row)).ToList();
             }
         }
 
@@ -74,7 +99,7 @@ namespace TradeServer
                         row.Fields[field.Key] = field.Value;
                     }
                 }
-                return changed.Select(row => row.Clone()).ToList();
+                return changed.Select(row => Read(store, row)).ToList();
             }
         }
 
@@ -90,6 +115,42 @@ namespace TradeServer
                 Rows(store).RemoveAll(dropped.Contains);
                 return dropped;
             }
+        }
+
+        /// <summary>
+        /// A copy of the row as it is read: with the counts that the store's fills keep.
+        /// </summary>
+        private Record Read(string store, Record row)
+        {
+            Record copy = row.Clone();
+            foreach (Fill fill in FillsOf(store).Where(f => f.Counts))
+            {
+                string key = row.ToText(fill.KeyTag);
+                copy.Set(fill.Tag, LDSdkTag.TypeInt32, IsEmpty(row, fill.KeyTag) ? 0 : Rows(fill.Store).Count(r => r.ToText(fill.KeyTag) == key));
+            }
+            return copy;
+        }
+
+        /// <summary>The row of the fill's store whose key equals the row's (null: none, or no key).</summary>
+        private Record Source(Fill fill, Record row)
+        {
+            string key = row.ToText(fill.KeyTag);
+            return IsEmpty(row, fill.KeyTag) ? null : Rows(fill.Store).FirstOrDefault(r => r.ToText(fill.KeyTag) == key);
+        }
+
+        private IEnumerable<Fill> FillsOf(string store)
+        {
+            List<Fill> own;
+            List<Fill> every;
+            fills.TryGetValue(store, out own);
+            fills.TryGetValue("*", out every);
+            return (own ?? new List<Fill>()).Concat(every ?? new List<Fill>());
+        }
+
+        private static bool IsEmpty(Record row, int tag)
+        {
+            string text = row.ToText(tag);
+            return text.Length == 0 || text == "0";
         }
 
         private List<Record> Rows(string store)

@@ -1,7 +1,7 @@
 // Stand-in for the trading server (not available here): answers TelreVik's requests, written from its callers.
 // Listens on 127.0.0.1, reads the client's frames (the same LDsdk wire code as the client), answers
 // each request by its function id from the handler table, with the request's packet id.
-// Publishes a row that a request creates, changes or drops in a store on the store's topic to the
+// Publishes a row that a request creates, changes, marks or drops in a store on the store's topic to the
 // connections registered for it (the "publish" lines of functions.txt).
 using System;
 using System.Collections.Generic;
@@ -26,7 +26,7 @@ namespace TradeServer
 
         private readonly FunctionTable table;
         private readonly Dictionary<string, string> operators = new Dictionary<string, string>();
-        private readonly RowStore store = new RowStore();
+        private readonly RowStore store;
         /// <summary>The connections, each with its registrations: topic, filters (null: every row).</summary>
         private readonly Dictionary<TcpClient, Dictionary<string, Group>> clients = new Dictionary<TcpClient, Dictionary<string, Group>>();
         private TcpListener listener;
@@ -42,6 +42,7 @@ namespace TradeServer
         public Server(string dataDirectory)
         {
             table = FunctionTable.Load(Path.Combine(dataDirectory, "functions.txt"));
+            store = new RowStore(table.Fills);
             foreach (string[] words in FunctionTable.ReadLines(Path.Combine(dataDirectory, "operators.txt")))
             {
                 operators[words[0]] = words.Length > 1 ? words[1] : "";
@@ -213,7 +214,7 @@ namespace TradeServer
                     break;
                 case "split":
                     string[][] lists = entry.Lists.Select(pair => body.ToText(pair[0]).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)).ToArray();
-                    List<string> ids = new List<string>();
+                    List<Record> created = new List<Record>();
                     for (int i = 0; i < lists.Max(list => list.Length); i++)
                     {
                         Record row = body.Clone();
@@ -225,12 +226,13 @@ namespace TradeServer
                                 row.Set(entry.Lists[j][1], LDSdkTag.TypeString, lists[j][i]);
                             }
                         }
-                        ids.Add(store.Create(entry.Store, row, table.CommonTags, entry.Tags[0]).ToText(entry.Tags[0]));
+                        created.Add(store.Create(entry.Store, row, table.CommonTags, entry.Tags[0]));
                     }
                     if (entry.Tags[1] > 0)
                     {
-                        reply.Body.Set(entry.Tags[1], LDSdkTag.TypeString, string.Join(";", ids));
+                        reply.Body.Set(entry.Tags[1], LDSdkTag.TypeString, string.Join(";", created.Select(row => row.ToText(entry.Tags[0]))));
                     }
+                    Publish(entry.Store, created);
                     break;
                 case "create":
                     reply.Body = store.Create(entry.Store, body, table.CommonTags, entry.Tags.Length > 0 ? entry.Tags[0] : 0);
@@ -244,6 +246,14 @@ namespace TradeServer
                     }
                     reply.Body = changed[0];
                     Publish(entry.Store, changed);
+                    break;
+                case "mark":
+                    List<Record> marked = store.Modify(entry.Store, entry.Marks(body), table.CommonTags, entry.Tags[0]);
+                    if (marked.Count == 0)
+                    {
+                        return Result(reply, 3, "记录不存在");
+                    }
+                    Publish(entry.Store, marked);
                     break;
                 case "delete":
                     List<Record> dropped = store.Delete(entry.Store, body, entry.Tags[0]);

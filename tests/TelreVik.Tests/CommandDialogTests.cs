@@ -14,7 +14,7 @@ namespace TelreVik.Tests
     /// <summary>
     /// The command grids' operation dialogs run the operation themselves against the
     /// trading-server stand-in: a modify made in the modify dialog is kept and comes back on the
-    /// desk's command load; a cancel drops the command, and a cancel the server refuses keeps the
+    /// desk's command load; a cancel marks the command cancelled, and a cancel the server refuses keeps the
     /// server's message on its row.
     /// </summary>
     [Collection("Site configuration")]
@@ -63,12 +63,12 @@ namespace TelreVik.Tests
             Assert.True(SpinWait.SpinUntil(() => hint.SuccessCount + hint.FailCount == 1, 10000));
             Assert.Equal(1, hint.SuccessCount);
             LoadCommands();
-            Assert.True(SpinWait.SpinUntil(() => CommandDC.Secu.FastFindFirst(command.Command_id) != null, 10000));
+            CommandDC.Secu.Refresh();
             Assert.Equal(1500d, CommandDC.Secu.FastFindFirst(command.Command_id).CommandQty);
         }
 
         [Fact]
-        public void CancelDialog_DropsTheCommand_AndARefusedCancelKeepsTheServersMessage()
+        public void CancelDialog_MarksTheCommandCancelled_AndARefusedCancelKeepsTheServersMessage()
         {
             SignIn();
             StockCommandInfoRsp command = Issue(1000);
@@ -82,8 +82,9 @@ namespace TelreVik.Tests
             Assert.Equal("记录不存在", unknown.CommandMsg);
             StockCommandInfoRsp later = Issue(500);
             LoadCommands();
-            Assert.True(SpinWait.SpinUntil(() => CommandDC.Secu.FastFindFirst(later.Command_id) != null, 10000));
-            Assert.Null(CommandDC.Secu.FastFindFirst(command.Command_id));
+            CommandDC.Secu.Refresh();
+            Assert.Equal("1", CommandDC.Secu.FastFindFirst(later.Command_id).CommandStatus);
+            Assert.Equal("6", CommandDC.Secu.FastFindFirst(command.Command_id).CommandStatus);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace TelreVik.Tests
         }
 
         [Fact]
-        public void CommandOrder_SentThenCancelled_IsGoneOnTheNextLoad()
+        public void CommandOrder_SentThenCancelled_IsCancelledOnTheNextLoad()
         {
             SignInAndLoad();
             // As a command execution sum builds a command's order row.
@@ -64,13 +64,16 @@ namespace TelreVik.Tests
             OrderData loaded = OrderDC.Secu.FastFindFirst(order.OrderId);
             Assert.NotNull(loaded);
             Assert.Equal(900001UL, Convert.ToUInt64((object)loaded.CommandId));
+            // The server gives it its command's batch and a live status.
+            Assert.Equal(1, loaded.CommandBatchNo);
+            Assert.Equal(enumOrderRemainStatus.New, loaded.Status);
 
             // As an order grid's cancel button cancels the row it shows.
             var row = new OrderInfo((object)loaded);
             Tuple<bool, object> cancelled = Await(row.DoCancel);
             Assert.True(cancelled.Item1, row.OrderMsg);
             OrderDC.Secu.Refresh();
-            Assert.Null(OrderDC.Secu.FastFindFirst(order.OrderId));
+            Assert.Equal("4", OrderDC.Secu.FastFindFirst(order.OrderId).Status);
         }
 
         [Fact]
@@ -87,7 +90,7 @@ namespace TelreVik.Tests
         }
 
         [Fact]
-        public void Strategy_SentThenCancelled_ShowsInTheLoadThenIsGone()
+        public void Strategy_SentThenCancelled_ShowsInTheLoadThenIsCancelled()
         {
             SignInAndLoad();
             // As the switch screens build a strategy row from an order.
@@ -105,7 +108,7 @@ namespace TelreVik.Tests
 
             Assert.True(Await(strategy.DoCancel).Item1, strategy.OrderMsg);
             StrategyDC.Ins.Refresh();
-            Assert.Null(StrategyDC.Ins.FastFindFirst(strategy.StrategyId));
+            Assert.Equal("b", StrategyDC.Ins.FastFindFirst(strategy.StrategyId).StrategyStatus);
         }
 
         [Fact]

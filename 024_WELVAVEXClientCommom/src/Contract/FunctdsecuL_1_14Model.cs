@@ -8,10 +8,10 @@ namespace WELVAVEX.Client.Contract
         public ulong basket_id { get; set; }
         public dynamic basket_name { get; set; }
         public string basket_status { get; set; }
-        public dynamic cash_replace_amt { get; set; }
-        public dynamic compos_count { get; set; }
+        public double cash_replace_amt { get; set; }
+        public int compos_count { get; set; }
         public int is_public { get; set; }
-        public dynamic opor_no { get; set; }
+        public int opor_no { get; set; }
         public int weight_type { get; set; }
     }
 }

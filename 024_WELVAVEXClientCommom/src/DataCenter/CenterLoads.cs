@@ -118,6 +118,7 @@ namespace WELVAVEX.Client.DataCenter
             public string combo_code { get; set; }
             public string comb_name { get; set; }
             public int is_public { get; set; }
+            public int is_delete { get; set; }
             public string remark_info { get; set; }
             public int exch_no { get; set; }
             public string stock_code { get; set; }
@@ -134,7 +135,7 @@ namespace WELVAVEX.Client.DataCenter
 
             public StockGroupUnitModel ToUnit()
             {
-                return new StockGroupUnitModel { RowId = combo_id, CoNo = co_no, OporNo = opor_no, ComboCode = combo_code, CombName = comb_name, IsPublic = is_public, RemarkInfo = remark_info };
+                return new StockGroupUnitModel { RowId = combo_id, CoNo = co_no, OporNo = opor_no, ComboCode = combo_code, CombName = comb_name, IsPublic = is_public, IsDelete = is_delete == 1, RemarkInfo = remark_info };
             }
 
             public StockGroupDetailModel ToDetail()
