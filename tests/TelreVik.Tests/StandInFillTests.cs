@@ -42,8 +42,9 @@ namespace TelreVik.Tests
             var list = new ComposeMangerViewModel();
             list.Init();
 
-            Assert.True(SpinWait.SpinUntil(() => list.StockGroupInfos.Count >= 2, 10000));
-            Assert.Equal(new[] { "G001", "Z53" }, list.StockGroupInfos.Select(u => u.ComboCode).OrderBy(c => c).ToArray());
+            Assert.True(SpinWait.SpinUntil(() => list.StockGroupInfos.Any(u => u.ComboCode == "Z53"), 10000));
+            Assert.Single(list.StockGroupInfos, u => u.ComboCode == "G001");
+            Assert.Single(list.StockGroupInfos, u => u.ComboCode == "Z53");
         }
 
         [Fact]

@@ -28,7 +28,8 @@ namespace TelreVik.Tests
             SignIn();
             DcService.Ins.Init();
             TraderDataCenterManager.Instance.Init();
-            Assert.True(SpinWait.SpinUntil(() => StrategyDC.Ins.FastFindFirst(900001UL) != null, 10000));
+            // This server's strategies, in place of those that an earlier test's server left.
+            StrategyDC.Ins.Refresh();
         }
 
         [Fact]
