@@ -59,12 +59,18 @@ namespace TradeServer
         /// <summary>
         /// The rows of a store at start: the first line lists the tags, each further line one
         /// row's values (as text) in that order.
+        /// A line "tags ..." lists the tags of the rows after it in place of the first line's.
         /// </summary>
         private void Seed(string storeName, string path)
         {
             int[] tags = null;
             foreach (string[] words in FunctionTable.ReadLines(path))
             {
+                if (words[0] == "tags")
+                {
+                    tags = words.Skip(1).Select(w => int.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    continue;
+                }
                 if (tags == null)
                 {
                     tags = words.Select(w => int.Parse(w, CultureInfo.InvariantCulture)).ToArray();

@@ -100,8 +100,8 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>
-        /// Loads the stock codes (pubL.1.2) into StockCodeInfos and raises OnRecevied(success,
-        /// error text).
+        /// Loads the stock codes (pubL.1.2) into StockCodeInfos, then the futures contracts
+        /// (pubL.1.6) into ContractCodeInfos, and raises OnRecevied(success, error text).
         /// </summary>
         public static void Init()
         {
@@ -109,12 +109,17 @@ namespace WELVAVEX.Client.DataCenter
             {
                 if (ok)
                 {
-                    SetCodeInfos(rows, null);
+                    DcService.Ins.Query<ContractCodeInfo>(new ReqFuncpubL_1_6DTO(DcService.Ins.CommonDTO), (futuOk, futuError, contracts) =>
+                    {
+                        SetCodeInfos(rows, futuOk ? contracts : null);
+                        OnRecevied?.Invoke(futuOk, futuOk ? "证券代码加载完成" : "期货合约加载失败：" + futuError);
+                    });
+                    return;
                 }
                 OnRecevied?.Invoke(ok, ok ? "证券代码加载完成" : "证券代码加载失败：" + error);
             });
         }
-        /// <summary>Nothing more to load after the sign-in: Init loaded every stock code.</summary>
+        /// <summary>Nothing more to load after the sign-in: Init loaded every stock code and futures contract.</summary>
         public static void InitAfterLogin() { }
 
         /// <summary>A STAR-market code: Shanghai 688xxx or 689xxx.</summary>

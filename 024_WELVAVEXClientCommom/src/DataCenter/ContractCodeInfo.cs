@@ -9,11 +9,12 @@ namespace WELVAVEX.Client.DataCenter
         public string Contract_name { get; set; }
         public int Contract_unit { get; set; }
         public int Contrc_code_no { get; set; }
-        public dynamic Contrc_type { get; set; }
-        public dynamic EndDeliDate { get; set; }
-        public dynamic Exchange_name { get; set; }
+        public int Contrc_type { get; set; }
+        public int EndDeliDate { get; set; }
+        public string Exchange_name { get; set; }
         public int Exchange_no { get; set; }
         public bool IsTipsCloseToday { get; set; }
+        public long MaxQty { get; set; }
         public int Precision { get; set; }
         public double Step_price { get; set; }
     }

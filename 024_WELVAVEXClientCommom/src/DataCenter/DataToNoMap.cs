@@ -195,7 +195,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>The contract with this code on this exchange.</summary>
-        public dynamic GetContractCodeInfo(object exchangeNo, string contractCode)
+        public ContractCodeInfo GetContractCodeInfo(object exchangeNo, string contractCode)
         {
             lock (sync)
             {

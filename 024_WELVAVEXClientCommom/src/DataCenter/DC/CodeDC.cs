@@ -83,6 +83,8 @@ namespace WELVAVEX.Client.DataCenter.DC
                         StockName = c.Contract_name,
                         ExchangeNo = c.Exchange_no,
                         ExchangeName = c.Exchange_name,
+                        MinUnit = c.Contract_unit,
+                        MaxQty = c.MaxQty,
                         Precision = c.Precision,
                         StepPrice = (float)c.Step_price,
                         IsTipsCloseToday = c.IsTipsCloseToday,
