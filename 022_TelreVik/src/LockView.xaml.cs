@@ -48,6 +48,7 @@ namespace TelreVik
             this.DataContext = viewModel;
             this.Closed += LockView_Closed;
             pwd.KeyDown += edPwd_KeyDown;
+            pwd.PasswordChanged += (s, e) => viewModel.PassWord = pwd.Password;
             // The subscription is released in LockView_Closed, so a closed lock window no longer
             // reacts to unlock events.
             EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<WELVAVEX.Client.Commom.EventArgs.UnLockSuccessEventArg>>().Subscribe(ProcesUnLockSuccessed);
