@@ -27,6 +27,7 @@ namespace WELVAVEX.Client.Basket.View
 
             this.Title = "指令成交汇总";
             this.DataContext = viewModel;
+            viewModel.SetRadGridView(stockTraderDataGrid);
             // Unlike the sibling summary views, Init runs synchronously here, so the constructor
             // does not return until it finishes.
             viewModel.Init();

@@ -26,6 +26,7 @@ namespace WELVAVEX.Client.Basket.View
 
             this.Title = "指令成交汇总";
             this.DataContext = viewModel;
+            viewModel.SetRadGridView(stockTraderDataGrid);
 
             // Init runs off the UI thread, so the view model must marshal collection or property
             // updates that the bindings depend on.
