@@ -1,3 +1,4 @@
+using System.Linq;
 using System.ComponentModel.Composition;
 
 using WELVAVEX.Client.Bond.ViewModel;
@@ -23,6 +24,15 @@ namespace WELVAVEX.Client.Bond.View
             // loaded.
             viewmodel.SetRadGridView(dataGrid);
             DataContext = viewmodel;
+            // The grid's chosen rows are the rows that the view model acts on.
+            dataGrid.SelectionChanged += (s, e) =>
+            {
+                viewmodel.SelectOrderInfos.Clear();
+                foreach (var item in viewmodel.OrderInfos.Where(o => dataGrid.SelectedItems.Contains(o)))
+                {
+                    viewmodel.SelectOrderInfos.Add(item);
+                }
+            };
             Title = "订单信息";
             // Init runs synchronously on the UI thread, so the panel is not returned until loading
             // finishes.

@@ -1,3 +1,4 @@
+using System.Linq;
 using Telerik.Windows.Controls;
 using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;
@@ -26,6 +27,15 @@ namespace WELVAVEX.Client.Bond.View
             // model earlier would pass null.
             InitializeComponent();
             this.DataContext = vm;
+            // The grid's chosen rows are the rows that the view model acts on.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                vm.SelectedImpawnInfos.Clear();
+                foreach (var item in vm.Impawninfos.Where(o => commandDataGrid.SelectedItems.Contains(o)))
+                {
+                    vm.SelectedImpawnInfos.Add(item);
+                }
+            };
             vm.SetRadGridView(commandDataGrid);
             Title = "可质押债券";
             vm.Init();

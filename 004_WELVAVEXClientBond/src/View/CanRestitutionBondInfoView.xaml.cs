@@ -1,3 +1,4 @@
+using System.Linq;
 using Telerik.Windows.Controls;
 using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;
@@ -25,6 +26,15 @@ namespace WELVAVEX.Client.Bond.View
             // the view model would receive null.
             InitializeComponent();
             this.DataContext = vm;
+            // The grid's chosen rows are the rows that the view model acts on.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                vm.SelectedReImpawnInfos.Clear();
+                foreach (var item in vm.Restitutioninfos.Where(o => commandDataGrid.SelectedItems.Contains(o)))
+                {
+                    vm.SelectedReImpawnInfos.Add(item);
+                }
+            };
             vm.SetRadGridView(commandDataGrid);
             Title = "可转回债券";
             vm.Init();

@@ -1,3 +1,4 @@
+using System.Linq;
 using Telerik.Windows.Controls;
 using System.ComponentModel.Composition;
 using WELVAVEX.ClientPlugin;
@@ -26,6 +27,15 @@ namespace WELVAVEX.Client.Bond.View
             InitializeComponent();
             viewmodel.SetRadGridView(commandDataGrid);
             this.DataContext = viewmodel;
+            // The grid's chosen rows are the rows that the view model acts on.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewmodel.SelectOrderInfos.Clear();
+                foreach (var item in viewmodel.OrderInfos.Where(o => commandDataGrid.SelectedItems.Contains(o)))
+                {
+                    viewmodel.SelectOrderInfos.Add(item);
+                }
+            };
             Title = "正回购订单信息";
             viewmodel.Init();
         }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using System.Windows;
@@ -28,6 +29,15 @@ namespace WELVAVEX.Client.Bond.View
             InitializeComponent();
             Title = "订单信息";
             DataContext = viewModel;
+            // The grid's chosen rows are the rows that the view model acts on.
+            bondOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedOrderInfos.Clear();
+                foreach (var item in viewModel.OrderInfos.Where(o => bondOrderDataGrid.SelectedItems.Contains(o)))
+                {
+                    viewModel.SelectedOrderInfos.Add(item);
+                }
+            };
             viewModel.SetRadGridView(bondOrderDataGrid);
             // Init runs on a pool thread so the constructor returns at once. Any grid or
             // bound-property update it makes must therefore reach the UI thread by another route.
