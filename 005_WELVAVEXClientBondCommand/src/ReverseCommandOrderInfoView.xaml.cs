@@ -1,3 +1,4 @@
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,6 +21,15 @@ namespace WELVAVEX.Client.BondCommand
             this.Title = "指令信息";
 
             this.DataContext = viewModel;
+            // The grid's chosen rows are the rows that the view model acts on.
+            bondOrderDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewModel.SelectedOrderInfos.Clear();
+                foreach (var item in viewModel.OrderInfos.Where(o => bondOrderDataGrid.SelectedItems.Contains(o)))
+                {
+                    viewModel.SelectedOrderInfos.Add(item);
+                }
+            };
 
             // The grid must be handed over before Init, which may fill it.
             viewModel.SetRadGridView(this.bondOrderDataGrid);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
@@ -32,6 +33,15 @@ namespace WELVAVEX.Client.BondCommand.View
             // after that call.
             this.viewmodel.SetRadGridView(this.dataGrid);
             this.DataContext = this.viewmodel;
+            // The grid's chosen rows are the rows that the view model acts on.
+            dataGrid.SelectionChanged += (s, e) =>
+            {
+                this.viewmodel.SelectOrderInfos.Clear();
+                foreach (var item in this.viewmodel.OrderInfos.Where(o => dataGrid.SelectedItems.Contains(o)))
+                {
+                    this.viewmodel.SelectOrderInfos.Add(item);
+                }
+            };
 
             this.Title = "指令信息";
             // Loads data once the grid and DataContext are set, so the first results have a grid

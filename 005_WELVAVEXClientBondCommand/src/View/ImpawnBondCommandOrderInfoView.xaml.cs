@@ -1,3 +1,4 @@
+using System.Linq;
 using WELVAVEX.Client.BondCommand.ViewModel;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
@@ -23,6 +24,15 @@ namespace WELVAVEX.Client.BondCommand.View
         {
             this.InitializeComponent();
             this.DataContext = vm;
+            // The grid's chosen rows are the rows that the view model acts on.
+            DataGrid.SelectionChanged += (s, e) =>
+            {
+                vm.SelectOrderInfos.Clear();
+                foreach (var item in vm.OrderInfos.Where(o => DataGrid.SelectedItems.Contains(o)))
+                {
+                    vm.SelectOrderInfos.Add(item);
+                }
+            };
             // DataGrid only exists after InitializeComponent, so the grid is handed over after it.
             vm.SetRadGridView(DataGrid);
             this.Title = "指令查询";

@@ -1,3 +1,4 @@
+using System.Linq;
 using WELVAVEX.Client.BondCommand.ViewModel;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
@@ -23,6 +24,15 @@ namespace WELVAVEX.Client.BondCommand.View
         {
             this.InitializeComponent();
             this.DataContext = vm;
+            // The grid's chosen rows are the rows that the view model acts on.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                vm.SelectedImpawnInfos.Clear();
+                foreach (var item in vm.Impawninfos.Where(o => commandDataGrid.SelectedItems.Contains(o)))
+                {
+                    vm.SelectedImpawnInfos.Add(item);
+                }
+            };
             // commandDataGrid is created by InitializeComponent, so this call has to come after
             // it.
             vm.SetRadGridView(commandDataGrid);

@@ -1,3 +1,4 @@
+using System.Linq;
 using WELVAVEX.Client.BondCommand.ViewModel;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
@@ -24,6 +25,15 @@ namespace WELVAVEX.Client.BondCommand.View
         {
             this.InitializeComponent();
             this.DataContext = vm;
+            // The grid's chosen rows are the rows that the view model acts on.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                vm.SelectedReImpawnInfos.Clear();
+                foreach (var item in vm.Restitutioninfos.Where(o => commandDataGrid.SelectedItems.Contains(o)))
+                {
+                    vm.SelectedReImpawnInfos.Add(item);
+                }
+            };
             // The grid comes from InitializeComponent and must be passed on before Init uses it.
             vm.SetRadGridView(commandDataGrid);
             this.Title = "可转回债券指令";

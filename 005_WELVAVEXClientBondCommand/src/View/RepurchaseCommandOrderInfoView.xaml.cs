@@ -1,3 +1,4 @@
+using System.Linq;
 using WELVAVEX.Client.BondCommand.ViewModel;
 using WELVAVEX.ClientPlugin;
 using System.ComponentModel.Composition;
@@ -26,6 +27,15 @@ namespace WELVAVEX.Client.BondCommand.View
             // created it.
             viewmodel.SetRadGridView(commandDataGrid);
             this.DataContext = viewmodel;
+            // The grid's chosen rows are the rows that the view model acts on.
+            commandDataGrid.SelectionChanged += (s, e) =>
+            {
+                viewmodel.SelectOrderInfos.Clear();
+                foreach (var item in viewmodel.OrderInfos.Where(o => commandDataGrid.SelectedItems.Contains(o)))
+                {
+                    viewmodel.SelectOrderInfos.Add(item);
+                }
+            };
             this.Title = "指令信息";
             // Init runs synchronously, after the grid and data context are in place.
             viewmodel.Init();
