@@ -46,7 +46,6 @@ namespace WELVAVEX.Client.BondStockOrder
           
             this.KeyUp += new KeyEventHandler(BasicOrderView_KeyUp);
             this.txtEntrustPrice.PreviewKeyDown += new KeyEventHandler(TxtEntrustPrice_KeyDown);
-            this.TxtFilter.TextChanged += new TextChangedEventHandler(NewTxtFilter_TextChanged);
             this.QtyTypeBox.PreviewKeyDown += new KeyEventHandler(QtyTypeBox_KeyDown);
             this.txtEntrustVolume.PreviewKeyDown += new KeyEventHandler(TxtEntrustVolume_KeyDown);
             PanKouStock.PriceSelected += new Action<double>(PriceSelected);

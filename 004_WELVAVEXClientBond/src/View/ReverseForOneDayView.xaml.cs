@@ -43,7 +43,6 @@ namespace WELVAVEX.Client.Bond.View
             btnOK.PreviewKeyDown += BtnOK_PreviewKeyDown;
             btnSetParam.PreviewKeyDown += BtnSetParam_PreviewKeyDown;
             calcButton.PreviewKeyDown += CalcButton_PreviewKeyDown;
-            TxtFilter.TextChanged += NewTxtFilter_TextChanged;
             viewModel.ControlFocusEvent += ViewModel_ControlFocusEvent;
             rbtnKJ1.PreviewKeyDown += RbtnKJ1_KeyDown;
             rbtnKJ2.PreviewKeyDown += RbtnKJ2_KeyDown;
