@@ -5,6 +5,7 @@ using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.TradingInfo;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -45,6 +46,39 @@ namespace TelreVik.Tests
                 OrderData reloaded = OrderDC.Secu.FastFindFirst(order.OrderId);
                 Assert.NotNull(reloaded);
                 Assert.Equal(900001UL, System.Convert.ToUInt64((object)reloaded.CommandId));
+                Assert.Equal(1, reloaded.CommandBatchNo);
+            }
+        }
+
+        [Fact]
+        public void AnIssuedCommand_ReachesTheDesksCommandsByItsPush()
+        {
+            SignIn();
+            DcService.Ins.Init();
+            new ProgramInitializer().Init();
+            TraderDataCenterManager.Instance.Init();
+            ConfigCenter saved = ConfigCenter.Instance;
+            ConfigCenter.Instance = new ConfigCenter();
+            try
+            {
+                ConfigCenter.Instance.SetConfigBool(ConfigType.MultiCommandInputParams, "befor_confirm", false);
+                var command = new StockCommandInfoRsp
+                {
+                    Product_No = 1, Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 1, StockCode = "600036",
+                    Command_dir = 1, Command_qty = 800, Limit_price = 35.5, Batch_no = 9, Command_oper_way = "13",
+                };
+
+                new RiskModel().CommandrConfirm(new List<StockCommandInfoRsp> { command }, null, null, 800, false, ConfigType.MultiCommandInputParams, false);
+
+                Assert.True(SpinWait.SpinUntil(() => command.Command_id > 0, 10000));
+                StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+                Assert.True(SpinWait.SpinUntil(() => stock.GetCommandInfo(command.Command_id) != null, 10000));
+                Assert.Equal("600036", stock.GetCommandInfo(command.Command_id).StockCode);
+                Assert.NotNull(CommandDC.Secu.FastFindFirst(command.Command_id));
+            }
+            finally
+            {
+                ConfigCenter.Instance = saved;
             }
         }
     }

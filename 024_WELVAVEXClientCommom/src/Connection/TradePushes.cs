@@ -14,13 +14,17 @@ namespace WELVAVEX.Client.Connection
     /// record is read as the loads read their rows and handed to that center's OnPush (the
     /// securities desk's orders and positions, the futures desk's orders, commands, trades and
     /// positions, the desks' capital); an order also goes to its desk's OrderDC, and a securities
-    /// trade (secu.rptstrike, which no center's OnPush takes) to StrikeDC.Secu, as the loads keep them.
+    /// trade (secu.rptstrike, which no center's OnPush takes) to StrikeDC.Secu, as the loads keep them;
+    /// a securities command (secu.comm) to CommandDC.Secu and the desk's commands, a strategy
+    /// (secu.strategyupdate) to StrategyDC.
     /// </summary>
     internal static class TradePushes
     {
         private static readonly Dictionary<string, Action<string, LDFastMessageAdapter>> Handlers = new Dictionary<string, Action<string, LDFastMessageAdapter>>
         {
             { TopicType.SECU_ORDER, (t, m) => Hand<TradingRecordLoads.OrderRow>(m, r => Order(OrderDC.Secu, Stock.OnPush, t, r.ToOrder())) },
+            { TopicType.SECU_COMM, (t, m) => Hand<TradingRecordLoads.CommandRow>(m, r => Command(r)) },
+            { TopicType.SECU_STRATEGYUPDATE, (t, m) => Hand<TradingRecordLoads.StrategyRow>(m, r => StrategyDC.Ins.Update(r.ToStrategy())) },
             { TopicType.SECU_RPTSTRIKE, (t, m) => Hand<TradingRecordLoads.StrikeRow>(m, r => StrikeDC.Secu.Update(r.ToStrike())) },
             { TopicType.SECU_ASACPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
             { TopicType.SECU_EXGPPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
@@ -69,6 +73,12 @@ namespace WELVAVEX.Client.Connection
         private static void Hand<TRow>(LDFastMessageAdapter message, Action<TRow> push) where TRow : new()
         {
             MessageMapping.Parse<TRow>(message).ForEach(push);
+        }
+
+        private static void Command(TradingRecordLoads.CommandRow row)
+        {
+            CommandDC.Secu.Update(row.ToCommand());
+            Stock.UpdateStockCommandInfo(CenterLoads.ToStockCommandInfo(row));
         }
 
         private static void Order(OrderDC store, Func<string, object, bool> push, string topic, OrderData order)

@@ -403,7 +403,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>A securities command (tdsecuL.3.101) under the names of the command screens' rows.</summary>
-        private static StockCommandInfoModel ToStockCommandInfo(TradingRecordLoads.CommandRow row)
+        internal static StockCommandInfoModel ToStockCommandInfo(TradingRecordLoads.CommandRow row)
         {
             CommandData c = row.ToCommand();
             CodeInfo code = c.Code as CodeInfo;
