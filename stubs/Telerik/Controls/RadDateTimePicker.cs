@@ -82,13 +82,35 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// A picker of the time of day.
+    /// A picker of the time of day: SelectedTime is the time of SelectedValue.
     /// </summary>
     public class RadTimePicker : RadDateTimePicker
     {
+        public static readonly DependencyProperty SelectedTimeProperty =
+            DependencyProperty.Register("SelectedTime", typeof(TimeSpan?), typeof(RadTimePicker),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedTimeChanged));
+
         static RadTimePicker()
         {
             InputModeProperty.OverrideMetadata(typeof(RadTimePicker), new FrameworkPropertyMetadata(InputMode.TimePicker));
+            SelectedValueProperty.OverrideMetadata(typeof(RadTimePicker), new FrameworkPropertyMetadata(null,
+                (d, e) => d.SetCurrentValue(SelectedTimeProperty, ((DateTime?)e.NewValue)?.TimeOfDay)));
+        }
+
+        public TimeSpan? SelectedTime
+        {
+            get { return (TimeSpan?)this.GetValue(SelectedTimeProperty); }
+            set { this.SetValue(SelectedTimeProperty, value); }
+        }
+
+        private static void OnSelectedTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var picker = (RadTimePicker)d;
+            var time = (TimeSpan?)e.NewValue;
+            if (time != picker.SelectedValue?.TimeOfDay)
+            {
+                picker.SetCurrentValue(SelectedValueProperty, time.HasValue ? (picker.SelectedValue ?? DateTime.Today).Date + time.Value : (DateTime?)null);
+            }
         }
     }
 }
