@@ -23,6 +23,7 @@ namespace TradeBase
             this.Loaded += MultiRiskCalcView_Loaded;
 
             this.btnOk.PreviewKeyDown += BtnOk_PreviewKeyDown;
+            this.btnOk.Click += (s, e) => this.DialogResult = true;
             this.btnCancel.PreviewKeyDown += BtnCancel_PreviewKeyDown;
 
             this.cbxAccount.PreviewMouseUp += CbxAccount_PreviewMouseUp;
