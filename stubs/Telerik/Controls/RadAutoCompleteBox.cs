@@ -46,6 +46,14 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("IsDropDownOpen", typeof(bool), typeof(RadAutoCompleteBox),
                 new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
+        public static readonly DependencyProperty TextSearchPathProperty =
+            DependencyProperty.Register("TextSearchPath", typeof(string), typeof(RadAutoCompleteBox),
+                new FrameworkPropertyMetadata(null, (d, e) => ((RadAutoCompleteBox)d).Filter()));
+
+        public static readonly DependencyProperty DisplayMemberPathProperty =
+            DependencyProperty.Register("DisplayMemberPath", typeof(string), typeof(RadAutoCompleteBox),
+                new FrameworkPropertyMetadata(null));
+
         private static readonly DependencyPropertyKey FilteredItemsPropertyKey =
             DependencyProperty.RegisterReadOnly("FilteredItems", typeof(IEnumerable), typeof(RadAutoCompleteBox),
                 new FrameworkPropertyMetadata(null));
@@ -91,6 +99,25 @@ namespace Telerik.Windows.Controls
         {
             get { return (string)this.GetValue(SearchTextProperty); }
             set { this.SetValue(SearchTextProperty, value); }
+        }
+
+        /// <summary>
+        /// The member of an item whose text the search matches and the box shows once chosen (the
+        /// item's own text when unset).
+        /// </summary>
+        public string TextSearchPath
+        {
+            get { return (string)this.GetValue(TextSearchPathProperty); }
+            set { this.SetValue(TextSearchPathProperty, value); }
+        }
+
+        /// <summary>
+        /// The member of an item that the drop-down list shows.
+        /// </summary>
+        public string DisplayMemberPath
+        {
+            get { return (string)this.GetValue(DisplayMemberPathProperty); }
+            set { this.SetValue(DisplayMemberPathProperty, value); }
         }
 
         public bool IsDropDownOpen
@@ -196,9 +223,16 @@ namespace Telerik.Windows.Controls
         {
             this.choosing = true;
             this.SetCurrentValue(SelectedItemProperty, item);
-            this.SetCurrentValue(SearchTextProperty, Convert.ToString(item) ?? string.Empty);
+            this.SetCurrentValue(SearchTextProperty, this.TextOf(item));
             this.SetCurrentValue(IsDropDownOpenProperty, false);
             this.choosing = false;
+        }
+
+        private string TextOf(object item)
+        {
+            var path = this.TextSearchPath;
+            var property = item == null || string.IsNullOrEmpty(path) ? null : item.GetType().GetProperty(path);
+            return Convert.ToString(property != null ? property.GetValue(item, null) : item) ?? string.Empty;
         }
 
         private void Filter()
@@ -208,7 +242,7 @@ namespace Telerik.Windows.Controls
             if (!string.IsNullOrWhiteSpace(text))
             {
                 var wanted = text.Trim();
-                items = items.Where(i => (Convert.ToString(i) ?? string.Empty).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
+                items = items.Where(i => this.TextOf(i).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
             }
             this.SetValue(FilteredItemsPropertyKey, items.ToList());
         }
