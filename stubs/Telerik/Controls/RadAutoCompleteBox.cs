@@ -50,6 +50,10 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("TextSearchPath", typeof(string), typeof(RadAutoCompleteBox),
                 new FrameworkPropertyMetadata(null, (d, e) => ((RadAutoCompleteBox)d).Filter()));
 
+        public static readonly DependencyProperty DisplayMemberPathProperty =
+            DependencyProperty.Register("DisplayMemberPath", typeof(string), typeof(RadAutoCompleteBox),
+                new FrameworkPropertyMetadata(null));
+
         private static readonly DependencyPropertyKey FilteredItemsPropertyKey =
             DependencyProperty.RegisterReadOnly("FilteredItems", typeof(IEnumerable), typeof(RadAutoCompleteBox),
                 new FrameworkPropertyMetadata(null));
@@ -97,19 +101,29 @@ namespace Telerik.Windows.Controls
             set { this.SetValue(SearchTextProperty, value); }
         }
 
-        public bool IsDropDownOpen
-        {
-            get { return (bool)this.GetValue(IsDropDownOpenProperty); }
-            set { this.SetValue(IsDropDownOpenProperty, value); }
-        }
-
         /// <summary>
-        /// The member of the items whose text is searched and shown (an item's own text when empty).
+        /// The member of an item whose text the search matches and the box shows once chosen (the
+        /// item's own text when unset).
         /// </summary>
         public string TextSearchPath
         {
             get { return (string)this.GetValue(TextSearchPathProperty); }
             set { this.SetValue(TextSearchPathProperty, value); }
+        }
+
+        /// <summary>
+        /// The member of an item that the drop-down list shows.
+        /// </summary>
+        public string DisplayMemberPath
+        {
+            get { return (string)this.GetValue(DisplayMemberPathProperty); }
+            set { this.SetValue(DisplayMemberPathProperty, value); }
+        }
+
+        public bool IsDropDownOpen
+        {
+            get { return (bool)this.GetValue(IsDropDownOpenProperty); }
+            set { this.SetValue(IsDropDownOpenProperty, value); }
         }
 
         /// <summary>
@@ -141,7 +155,6 @@ namespace Telerik.Windows.Controls
             this.listBox = this.GetTemplateChild("PART_ListBox") as ListBox;
             if (this.listBox != null)
             {
-                this.listBox.DisplayMemberPath = this.TextSearchPath;
                 this.listBox.PreviewMouseLeftButtonUp += this.OnListClicked;
                 this.listBox.KeyDown += this.OnListKeyDown;
             }
@@ -215,6 +228,13 @@ namespace Telerik.Windows.Controls
             this.choosing = false;
         }
 
+        private string TextOf(object item)
+        {
+            var path = this.TextSearchPath;
+            var property = item == null || string.IsNullOrEmpty(path) ? null : item.GetType().GetProperty(path);
+            return Convert.ToString(property != null ? property.GetValue(item, null) : item) ?? string.Empty;
+        }
+
         private void Filter()
         {
             var items = (this.ItemsSource ?? new object[0]).Cast<object>();
@@ -225,13 +245,6 @@ namespace Telerik.Windows.Controls
                 items = items.Where(i => this.TextOf(i).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
             }
             this.SetValue(FilteredItemsPropertyKey, items.ToList());
-        }
-
-        private string TextOf(object item)
-        {
-            var path = this.TextSearchPath;
-            var value = string.IsNullOrEmpty(path) || item == null ? item : item.GetType().GetProperty(path)?.GetValue(item);
-            return Convert.ToString(value) ?? string.Empty;
         }
     }
 }
