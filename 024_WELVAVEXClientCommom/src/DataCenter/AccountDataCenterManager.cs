@@ -53,7 +53,7 @@ namespace WELVAVEX.Client.DataCenter
             InStockAccountDataCenter.ReceiveAccounts(rows.Where(a => a.AssetAccoType != FutuAssetAccountType).ToList());
             InAccountDataCenter.ReceiveAccounts(rows.Where(a => a.AssetAccoType == FutuAssetAccountType).ToList());
             List<ExchGroupData> groups = ExchGroupInfoDatasCenter.Instance.ExchGroupDatas
-                .Select(g => new ExchGroupData { No = g.exch_group_no, PdNo = g.pd_no, Status = g.exch_group_status })
+                .Select(g => new ExchGroupData { No = g.exch_group_no, PdNo = g.pd_no, Status = g.exch_group_status, Name = g.exch_group_name, Code = g.exch_group_code, FirstAsset = g.first_asset })
                 .ToList();
             AccountDC.Ins.ExchGroupDatas = groups;
             AccountDC.Ins.Update(rows.Select(a =>

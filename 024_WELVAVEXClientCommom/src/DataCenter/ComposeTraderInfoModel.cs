@@ -9,7 +9,7 @@ namespace WELVAVEX.Client.DataCenter
         public global::WELVAVEX.Client.DataCenter.Data.AccountData Account { get; set; }
         public dynamic All_fare { get; set; }
         public dynamic AssetInfo { get; set; }
-        public dynamic CodeInfo { get; set; }
+        public global::WELVAVEX.Client.DataCenter.StockCodeInfo CodeInfo { get; set; }
         public string combo_code { get; set; }
         public dynamic combo_name { get; set; }
         public int Direction { get; set; }

@@ -6,9 +6,9 @@ namespace WELVAVEX.Client.DataCenter.Data
     public partial class AccountData
     {
         public AssetAccountData AssetAccount { get; set; }
-        public dynamic Capital { get; set; }
-        public dynamic ExchGroup { get; set; }
-        public dynamic Product { get; set; }
+        public CapitalData Capital { get; set; }
+        public ExchGroupData ExchGroup { get; set; }
+        public ProductData Product { get; set; }
         public bool IsFrozen { get; set; }
 
         /// <summary>Whether the account is shown to the signed-in operator.</summary>

@@ -15,7 +15,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string ApprStatus { get; set; }
         public int AssetAccoNo { get; set; }
         public int AssetAccoType { get; set; }
-        public dynamic AssetAccount { get; set; }
+        public AssetAccountData AssetAccount { get; set; }
         public string AssetAccountName { get; set; }
         public int Available { get; set; }
         public int BatchNo { get; set; }
@@ -46,7 +46,7 @@ namespace WELVAVEX.Client.DataCenter.Data
         public int DispOpor { get; set; }
         public int DispStatus { get; set; }
         public int EndTime { get; set; }
-        public dynamic ExchGroup { get; set; }
+        public ExchGroupData ExchGroup { get; set; }
         public string ExchGroupName { get; set; }
         public int ExchGroupNo { get; set; }
         public double ExecutionAmt { get; set; }

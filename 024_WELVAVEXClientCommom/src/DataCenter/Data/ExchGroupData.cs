@@ -11,5 +11,9 @@ namespace WELVAVEX.Client.DataCenter.Data
         public string Status { get; set; }
         public int No { get; set; }
         public int PdNo { get; set; }
+        /// <summary>The group's name, code and first asset, as its exchange group row (pubL.2.4) carries them.</summary>
+        public string Name { get; set; }
+        public string Code { get; set; }
+        public double FirstAsset { get; set; }
     }
 }

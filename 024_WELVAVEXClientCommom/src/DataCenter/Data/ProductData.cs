@@ -14,6 +14,11 @@ namespace WELVAVEX.Client.DataCenter.Data
         public global::WELVAVEX.Client.DataCenter.Data.NavData Nav { get; set; } = new global::WELVAVEX.Client.DataCenter.Data.NavData();
         public string Status { get; set; }
         public bool Visiable { get; set; }
+        /// <summary>The product's code, first asset, commands' no-limit price ratio and business settings, as its product row (pubL.2.2) carries them.</summary>
+        public string Code { get; set; }
+        public double FirstAsset { get; set; }
+        public double CommNoLimitPriceRatio { get; set; }
+        public string BusiConfigStr { get; set; }
         /// <summary>Whether the product's commands are held to the command-available capital, as its command screens' look-up (ProductInfoDataModel) says.</summary>
         public bool CheckValidCommandCapitl(object busi_config_str)
         {

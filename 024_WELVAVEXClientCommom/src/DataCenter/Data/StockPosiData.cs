@@ -41,17 +41,17 @@ namespace WELVAVEX.Client.DataCenter.Data
         }
 
         /// <summary>The position's account's product, asset account and exchange group (null without an account).</summary>
-        public dynamic Product
+        public ProductData Product
         {
             get { return Account == null ? null : Account.Product; }
         }
 
-        public dynamic AssetAccount
+        public AssetAccountData AssetAccount
         {
             get { return Account == null ? null : Account.AssetAccount; }
         }
 
-        public dynamic ExchGroup
+        public ExchGroupData ExchGroup
         {
             get { return Account == null ? null : Account.ExchGroup; }
         }

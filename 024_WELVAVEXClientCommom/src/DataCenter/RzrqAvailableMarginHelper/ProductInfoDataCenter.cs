@@ -28,7 +28,7 @@ namespace WELVAVEX.Client.DataCenter.RzrqAvailableMarginHelper
                 if (ok)
                 {
                     ProductInfos = rows;
-                    List<ProductData> products = rows.Select(r => new ProductData { No = r.pd_no, Name = r.pd_name, CoNo = r.co_no, Status = r.pd_status, Visiable = true }).ToList();
+                    List<ProductData> products = rows.Select(r => new ProductData { No = r.pd_no, Name = r.pd_name, CoNo = r.co_no, Status = r.pd_status, Visiable = true, Code = r.pd_code, FirstAsset = r.first_asset, CommNoLimitPriceRatio = r.comm_no_limit_price_ratio, BusiConfigStr = r.busi_config_str }).ToList();
                     AccountDC.Ins.ProductDatas = products;
                     AccountDC.Ins.Prodc.Update(products);
                     DataToNoMap.Instance.SetProducts(rows);
