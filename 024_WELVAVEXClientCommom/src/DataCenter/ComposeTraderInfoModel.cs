@@ -8,7 +8,7 @@ namespace WELVAVEX.Client.DataCenter
     {
         public global::WELVAVEX.Client.DataCenter.Data.AccountData Account { get; set; }
         public dynamic All_fare { get; set; }
-        public dynamic AssetInfo { get; set; }
+        public global::WELVAVEX.Client.SetParamDlg.AssetInfoModel AssetInfo { get; set; }
         public global::WELVAVEX.Client.DataCenter.StockCodeInfo CodeInfo { get; set; }
         public string combo_code { get; set; }
         public dynamic combo_name { get; set; }
@@ -20,7 +20,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic Execution_price { get; set; }
         public dynamic Execution_qty { get; set; }
         public double exchgroup_nav { get; set; }
-        public dynamic GroupInfo { get; set; }
+        public global::WELVAVEX.Client.DataCenter.ExchGroupInfoDatasModel GroupInfo { get; set; }
         public global::System.Windows.Visibility navShowNone { get; set; }
         public global::System.Windows.Visibility navShowNormal { get; set; }
         public dynamic Order_no { get; set; }
@@ -28,7 +28,7 @@ namespace WELVAVEX.Client.DataCenter
         public dynamic PD_Nav { get; set; }
         public dynamic PD_TotalNav { get; set; }
         public double pd_nav { get; set; }
-        public dynamic PdInfo { get; set; }
+        public global::WELVAVEX.Client.Contract.ProductInfoDataModel PdInfo { get; set; }
         public dynamic Product_Flname { get; set; }
         public dynamic Product_Name { get; set; }
         public dynamic Product_No { get; set; }
