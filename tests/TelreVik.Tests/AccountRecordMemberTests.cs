@@ -10,9 +10,10 @@ using Xunit;
 namespace TelreVik.Tests
 {
     /// <summary>
-    /// The accounts' records after sign-in: the exchange group and the product that an account
-    /// holds carry the names, codes, first assets, no-limit price ratio and business settings of
-    /// their rows (pubL.2.4, pubL.2.2), as the product switch screens read them.
+    /// The accounts' records after sign-in: the exchange group, product and asset account that an
+    /// account holds carry the names, codes, first assets, no-limit price ratio, business settings,
+    /// external trading flag and business limits of their rows (pubL.2.4, pubL.2.2, pubL.2.3), as
+    /// the product switch and order screens read them.
     /// </summary>
     [Collection("Site configuration")]
     public class AccountRecordMemberTests : SiteServerTest
@@ -37,6 +38,8 @@ namespace TelreVik.Tests
             Assert.Equal(10000000d, account.ExchGroup.FirstAsset);
             Assert.Equal(0.01, account.Product.CommNoLimitPriceRatio);
             Assert.Equal(64, account.Product.BusiConfigStr.Length);
+            Assert.Equal(1, (object)account.AssetAccount.ExterComm_flag);
+            Assert.Equal("0", (object)account.AssetAccount.BusiLimitStr);
         }
     }
 }

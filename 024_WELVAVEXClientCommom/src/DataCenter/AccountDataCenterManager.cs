@@ -78,8 +78,8 @@ namespace WELVAVEX.Client.DataCenter
         {
             FuncpubL_2_3Model row = AssetInfoDatasCenter.Instance.AssetInfos.FirstOrDefault(r => r.asset_acco_no == account.AssetAccoNo);
             return row == null
-                ? new AssetAccountData { No = account.AssetAccoNo, Type = account.AssetAccoType, Name = account.AssetAccoName, AccoCode = account.AssetAcco }
-                : new AssetAccountData { No = row.asset_acco_no, Type = row.asset_acco_type, Status = row.asset_acco_status, Name = row.asset_acco_name, AccoCode = row.asset_acco };
+                ? new AssetAccountData { No = account.AssetAccoNo, Type = account.AssetAccoType, Name = account.AssetAccoName, AccoCode = account.AssetAcco, ExterComm_flag = account.Exter_Comm_Flag, BusiLimitStr = account.BusiLimitStr }
+                : new AssetAccountData { No = row.asset_acco_no, Type = row.asset_acco_type, Status = row.asset_acco_status, Name = row.asset_acco_name, AccoCode = row.asset_acco, ExterComm_flag = row.exter_comm_flag, BusiLimitStr = row.busi_limit_str };
         }
     }
 }

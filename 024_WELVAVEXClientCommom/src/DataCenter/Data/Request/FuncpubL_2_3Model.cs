@@ -3,7 +3,8 @@ using System;
 namespace WELVAVEX.Client.DataCenter.Data.Request
 {
     /// <summary>
-    /// An asset account of a product: number, name, type (2 futures), status and account code.
+    /// An asset account of a product: number, name, type (2 futures), status, account code, external
+    /// trading flag and business limits.
     /// </summary>
     public class FuncpubL_2_3Model
     {
@@ -13,5 +14,7 @@ namespace WELVAVEX.Client.DataCenter.Data.Request
         public int asset_acco_type { get; set; }
         public string asset_acco_status { get; set; }
         public string asset_acco { get; set; }
+        public int exter_comm_flag { get; set; }
+        public string busi_limit_str { get; set; }
     }
 }
