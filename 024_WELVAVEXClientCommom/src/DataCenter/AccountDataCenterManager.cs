@@ -53,7 +53,7 @@ namespace WELVAVEX.Client.DataCenter
             InStockAccountDataCenter.ReceiveAccounts(rows.Where(a => a.AssetAccoType != FutuAssetAccountType).ToList());
             InAccountDataCenter.ReceiveAccounts(rows.Where(a => a.AssetAccoType == FutuAssetAccountType).ToList());
             List<ExchGroupData> groups = ExchGroupInfoDatasCenter.Instance.ExchGroupDatas
-                .Select(g => new ExchGroupData { No = g.exch_group_no, PdNo = g.pd_no, Status = g.exch_group_status })
+                .Select(g => new ExchGroupData { No = g.exch_group_no, PdNo = g.pd_no, Status = g.exch_group_status, Name = g.exch_group_name, Code = g.exch_group_code, FirstAsset = g.first_asset })
                 .ToList();
             AccountDC.Ins.ExchGroupDatas = groups;
             AccountDC.Ins.Update(rows.Select(a =>
@@ -78,8 +78,8 @@ namespace WELVAVEX.Client.DataCenter
         {
             FuncpubL_2_3Model row = AssetInfoDatasCenter.Instance.AssetInfos.FirstOrDefault(r => r.asset_acco_no == account.AssetAccoNo);
             return row == null
-                ? new AssetAccountData { No = account.AssetAccoNo, Type = account.AssetAccoType, Name = account.AssetAccoName, AccoCode = account.AssetAcco }
-                : new AssetAccountData { No = row.asset_acco_no, Type = row.asset_acco_type, Status = row.asset_acco_status, Name = row.asset_acco_name, AccoCode = row.asset_acco };
+                ? new AssetAccountData { No = account.AssetAccoNo, Type = account.AssetAccoType, Name = account.AssetAccoName, AccoCode = account.AssetAcco, ExterComm_flag = account.Exter_Comm_Flag, BusiLimitStr = account.BusiLimitStr }
+                : new AssetAccountData { No = row.asset_acco_no, Type = row.asset_acco_type, Status = row.asset_acco_status, Name = row.asset_acco_name, AccoCode = row.asset_acco, ExterComm_flag = row.exter_comm_flag, BusiLimitStr = row.busi_limit_str };
         }
     }
 }
