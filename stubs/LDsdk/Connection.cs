@@ -2,6 +2,8 @@
 // The connection object: a plain TCP channel carrying WireCodec frames. Requests get a packet id;
 // replies are matched to their request by it, synchronously (SendAndReceive) or through the
 // Received callback (SendAsync). A closed or broken socket fails every open request and raises Closed.
+// The callbacks come on the reader thread; a callback that sends and waits (SendAndReceive) hands
+// the reading on to a new reader thread, which takes the reply, and its own thread reads no more.
 // Register sends a frame whose header carries a topic name (LDTAG_TOPIC_NAME); its answer raises
 // Registered. A frame from the server whose header carries a topic name is published on that
 // topic: Published.
@@ -40,6 +42,7 @@ namespace LDsdk
         private NetworkStream stream;
         private SiteConfig config;
         private int nextPacketId;
+        private volatile Thread reader;
 
         internal string Name = "";
         internal ConnectionStatus Status = ConnectionStatus.Disconnected;
@@ -90,8 +93,7 @@ namespace LDsdk
                 }
             }
             config?.Track(this);
-            Thread reader = new Thread(ReadLoop) { IsBackground = true, Name = "LDsdk reader " + Name };
-            reader.Start(stream);
+            StartReader(stream);
             Raise(() => Connected?.Invoke());
             return Ok;
         }
@@ -99,6 +101,12 @@ namespace LDsdk
         internal int SendAndReceive(FastMessage request, int timeoutMs, out FastMessage reply)
         {
             reply = null;
+            if (Thread.CurrentThread == reader)
+            {
+                // A callback waits here: the reply comes on the frames that this thread would read
+                // only once the callback returns.
+                StartReader(stream);
+            }
             Pending p = new Pending { Done = new ManualResetEventSlim(false) };
             int id = Interlocked.Increment(ref nextPacketId);
             pending[id] = p;
@@ -192,6 +200,18 @@ namespace LDsdk
             return Ok;
         }
 
+        /// <summary>Starts the thread that reads the stream in place of the one that read it.</summary>
+        private void StartReader(NetworkStream s)
+        {
+            if (s == null)
+            {
+                return;
+            }
+            Thread next = new Thread(ReadLoop) { IsBackground = true, Name = "LDsdk reader " + Name };
+            reader = next;
+            next.Start(s);
+        }
+
         private void ReadLoop(object state)
         {
             NetworkStream s = (NetworkStream)state;
@@ -199,7 +219,7 @@ namespace LDsdk
             try
             {
                 FastMessage message;
-                while ((message = WireCodec.ReadFrame(s)) != null)
+                while (Thread.CurrentThread == reader && (message = WireCodec.ReadFrame(s)) != null)
                 {
                     string topic = message.Head.ToText(LDSdkTag.LDTAG_TOPIC_NAME);
                     if (topic.Length > 0)
@@ -216,7 +236,7 @@ namespace LDsdk
             {
                 reason = "连接中断：" + ex.Message;
             }
-            if (stream == s)
+            if (stream == s && Thread.CurrentThread == reader)
             {
                 Drop(reason);
             }

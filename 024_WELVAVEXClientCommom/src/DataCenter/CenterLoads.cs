@@ -96,7 +96,12 @@ namespace WELVAVEX.Client.DataCenter
             StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
             stock.StockGroupUnitLoader = () => Rows<GroupRow, StockGroupUnitModel>(new ReqFunctdsecuL_1_34DTO(DcService.Ins.CommonDTO), r => r.ToUnit());
             stock.StockGroupDetailLoader = () => Rows<GroupRow, StockGroupDetailModel>(new ReqFunctdsecuL_1_35DTO(DcService.Ins.CommonDTO), r => r.ToDetail());
-            stock.StockGroupInComeLoader = () => Rows<GroupRow, StockGroupInComeModel>(new ReqFunctdsecuL_2_53DTO(DcService.Ins.CommonDTO), r => r.ToInCome());
+            stock.StockGroupInComeLoader = () =>
+            {
+                // The screens take a held group only with its kept positions, which they read when the group comes.
+                stock.QueryStockGroupPositionInfo();
+                return Rows<GroupRow, StockGroupInComeModel>(new ReqFunctdsecuL_2_53DTO(DcService.Ins.CommonDTO), r => r.ToInCome());
+            };
             stock.StockGroupPositionLoader = () => Rows<GroupRow, StockGroupPositionModel>(new ReqFunctdsecuL_2_54DTO(DcService.Ins.CommonDTO), r => r.ToPosition());
             stock.TraderInfoLoader = () => Rows<TradingRecordLoads.StrikeRow, TraderInfoModel>(new ReqFunctdsecuL_5_122DTO(DcService.Ins.CommonDTO), ToTraderInfo);
             stock.CommandLoader = () => Rows<TradingRecordLoads.CommandRow, StockCommandInfoModel>(new ReqFunctdsecuL_3_101DTO(DcService.Ins.CommonDTO), ToStockCommandInfo);
