@@ -1,8 +1,8 @@
 using System.Linq;
-using System.Threading;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.GroupTrade;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -24,14 +24,13 @@ namespace TelreVik.Tests
             // A securities center that holds no group rows yet, as after sign-in.
             TraderDataCenterManager.Instance.InStockTradingDataCenter = new StockTradingDataCenter();
             TraderDataCenterManager.Instance.Init();
-            var vm = new StockGroupBuyTradePosiViewModel();
+            // No UI thread here: the screen sets its rows at once.
+            var vm = new StockGroupBuyTradePosiViewModel { Dispatcher = new UIDispatcher(null) };
             vm.Init();
 
             vm.DoRefreshCommand();
             vm.UnInit();
 
-            // The rows are set on the view model's UI context, which an earlier test may have left in place.
-            Assert.True(SpinWait.SpinUntil(() => vm.StockGroupInComeInfos.Any(g => g.ComboCode == "G001" && g.StockGroupPositionInfos != null && g.StockGroupPositionInfos.Count > 0), 10000));
             var group = Assert.Single(vm.StockGroupInComeInfos.Where(g => g.ComboCode == "G001"));
             Assert.Equal(new[] { 1000.0 }, group.StockGroupPositionInfos.Select(p => p.PosiQty).ToArray());
         }

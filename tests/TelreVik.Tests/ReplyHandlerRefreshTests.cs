@@ -3,6 +3,7 @@ using WELVAVEX.Client.Basket.ViewModel;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -22,7 +23,9 @@ namespace TelreVik.Tests
             DcService.Ins.Init();
             new ProgramInitializer().Init();
             TraderDataCenterManager.Instance.Init();
-            var dialog = new EditBasketDlgViewModel { BasketName = "i54 新篮子" };
+            // No UI thread here: the dialog's close after the reply runs at once, on the reply's thread
+            // (without WPF it fails there, after the refresh), not on the test's context.
+            var dialog = new EditBasketDlgViewModel { BasketName = "i54 新篮子", Dispatcher = new UIDispatcher(null) };
 
             dialog.SaveOrderCommand.Execute(null);
 
