@@ -20,6 +20,8 @@ namespace TelreVik.Tests
         {
             SignIn();
             DcService.Ins.Init();
+            // The loads after sign-in run anew (another test's may have left the code table of another server).
+            AccountDataCenterManager.Instance.IsLogined = false;
             new ProgramInitializer().Init();
             // A securities center that holds no group rows yet, as after sign-in.
             TraderDataCenterManager.Instance.InStockTradingDataCenter = new StockTradingDataCenter();
