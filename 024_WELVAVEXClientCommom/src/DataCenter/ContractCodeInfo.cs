@@ -17,5 +17,11 @@ namespace WELVAVEX.Client.DataCenter
         public long MaxQty { get; set; }
         public int Precision { get; set; }
         public double Step_price { get; set; }
+
+        /// <summary>The contract's code and name, as the code boxes list and search them.</summary>
+        public override string ToString()
+        {
+            return Contract_code + " " + Contract_name;
+        }
     }
 }

@@ -28,5 +28,11 @@ namespace WELVAVEX.Client.DataCenter
         public string StockName { get; set; }
         public int StockType { get; set; }
         public string StopStatus { get; set; }
+
+        /// <summary>The code and its name, as the code boxes list and search them.</summary>
+        public override string ToString()
+        {
+            return StockCodeAndStockName;
+        }
     }
 }
