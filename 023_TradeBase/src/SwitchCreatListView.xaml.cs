@@ -130,7 +130,6 @@ namespace TradeBase
             SellDataGrid.CellEditEnded += SellDataGrid_CellEditEnded;
             BuyDataGrid.CellEditEnded += BuyDataGrid_CellEditEnded;
 
-            TxtFilter.TextChanged += TxtFilter_TextChanged;
         }
 
         private void TxtFilter_TextChanged(object sender, TextChangedEventArgs e)

@@ -233,7 +233,6 @@ namespace TradeBase.CentralizedCommand
 
 
             RadAutoCompleteBoxStock.PreviewKeyUp += NewRadAutoCompleteBoxStock_PreviewKeyUp;
-            this.TxtFilter.TextChanged += NewTxtFilter_TextChanged;
 
             // Pushes Value to the binding while typing rather than on focus loss. Volume is
             // therefore already current when Enter moves focus or a calculation reads it.

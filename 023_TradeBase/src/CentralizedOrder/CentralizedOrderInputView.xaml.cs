@@ -234,7 +234,6 @@ namespace TradeBase.CentralizedOrder
             this.rbtnKJ9.Click += this.RbtnKJ_Click;
             this.rbtnKJ10.Click += this.RbtnKJ_Click;
             this.RadAutoCompleteBoxStock.PreviewKeyUp += this.RadAutoCompleteBoxStock_PreviewKeyUp;
-            this.TxtFilter.TextChanged += TxtFilter_TextChanged;
             // With PropertyChanged, the bound volume updates on every edit rather than only when
             // the box loses focus.
             this.txtEntrustVolume.UpdateValueEvent = UpdateValueEvent.PropertyChanged;

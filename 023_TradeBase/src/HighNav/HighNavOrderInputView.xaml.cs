@@ -195,7 +195,6 @@ namespace TradeBase.HighNav
 			rbtnKJ10.Click += NewRbtnKJ_Click;
 			RadAutoCompleteBoxStock.PreviewKeyUp += NewRadAutoCompleteBoxStock_PreviewKeyUp;
 
-			TxtFilter.TextChanged += NewTxtFilter_TextChanged;
 			#endregion
 
 			//设定输入框是否刷新,非Grid下单始终=1，Grid下单可以更改

@@ -115,7 +115,6 @@ namespace TradeBase.IncomeSwapCommand.View
             rbtnKJ5.Click += NewRbtnKJ_Click;
 
             RadAutoCompleteBoxStock.PreviewKeyUp += NewRadAutoCompleteBoxStock_PreviewKeyUp;
-            TxtFilter.TextChanged += NewTxtFilter_TextChanged;
         }
         void BtnSetParam_PreviewKeyDown(object sender, KeyEventArgs e)
         {

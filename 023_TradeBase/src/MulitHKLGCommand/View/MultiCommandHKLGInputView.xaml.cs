@@ -61,7 +61,6 @@ namespace TradeBase.MulitHKLGCommand.View
             cmbOperator.PreviewKeyDown += CmbOperator_PreviewKeyDown;
             EffectTimePicker.PreviewKeyDown += EffectTimePicker_PreviewKeyDown;
 
-            TxtFilter.TextChanged += NewTxtFilter_TextChanged;
 
             NewViewModel.ControlFocusEvent += View_ControlFocus;
         }

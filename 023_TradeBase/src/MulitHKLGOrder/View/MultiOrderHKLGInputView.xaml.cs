@@ -67,7 +67,6 @@ namespace TradeBase.MulitHKLGOrder.View
 
             txtEntrustPrice.PreviewKeyDown += TxtEntrustPrice_PreviewKeyDown;
 
-            this.TxtFilter.TextChanged += NewTxtFilter_TextChanged;
 
             // The view model requests focus changes by control name through this event, so a
             // renamed control needs a matching case in View_ControlFocus.
