@@ -83,7 +83,7 @@ namespace TelreVik.Tests
             SignIn(server.Port);
             var command = new StockCommandInfoRsp
             {
-                Product_No = 1, Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 5, StockCode = "IF2412",
+                Product_No = 1, Exch_group_No = 101, AssetAccoNo = 11, Exchange_no = 11, StockCode = "IF2412",
                 Command_dir = 1, ContrcDir = 1, HedgeType = 1, Command_qty = 3, Limit_price = 3900, Command_oper_way = "92",
             };
 

@@ -42,7 +42,7 @@ namespace TelreVik.Tests
             new ProgramInitializer().Init();
             Assert.True(AccountDataCenterManager.Instance.IsLogined);
 
-            ContractCodeInfo contract = DataToNoMap.Instance.GetContractCodeInfo(5, "IF2412");
+            ContractCodeInfo contract = DataToNoMap.Instance.GetContractCodeInfo(11, "IF2412");
             Assert.Equal(9001, contract.Contrc_code_no);
             Assert.Equal(300, contract.Contract_unit);
             Assert.Equal(20L, contract.MaxQty);
@@ -57,7 +57,7 @@ namespace TelreVik.Tests
             var screen = new QuoteScreen();
             try
             {
-                QuotationDataCenter.Instance.SubQuotation(contract.Contrc_code_no, 5, "IF2412", screen);
+                QuotationDataCenter.Instance.SubQuotation(contract.Contrc_code_no, 11, "IF2412", screen);
 
                 Assert.True(SpinWait.SpinUntil(() => { lock (screen.Received) return screen.Received.Count > 0; }, 10000));
                 QuotationData quote = screen.Received[0];

@@ -75,7 +75,7 @@ namespace TelreVik.Tests
             try
             {
                 ConfigCenter.Instance.SetConfigBool(ConfigType.multiOrderInputViewAccF1, "befor_confirm", false);
-                var order = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 5, StockCode = "IF2412", Direction = 1, LimitPrice = 3900, VolumeTotalOriginal = 2, Order_oper_way = "13" };
+                var order = new OrderInfo { Exch_group_No = 101, Asset_account_No = 11, Exchange_no = 11, StockCode = "IF2412", Direction = 1, LimitPrice = 3900, VolumeTotalOriginal = 2, Order_oper_way = "13" };
 
                 new RiskModel().FutuOrderConfirm(new List<OrderInfo> { order }, null, null, 2, false, ConfigType.multiOrderInputViewAccF1);
 

@@ -37,7 +37,7 @@ namespace TelreVik.Tests
         public void FutuPreOrderCancel_Confirmed_IsGoneFromTheServer_AnUnknownOneKeepsTheRefusal()
         {
             Operator op = SignInWithService();
-            var create = new global::WELVAVEX.Client.DataCenter.DC.ReqFunctdfutuL_4_47DTO(op.CommonDTO) { pd_no = 1, asset_acco_no = 11, exch_group_no = 101, exch_no = 5, contrc_code = "IF2412", order_dir = 1, contrc_dir = 1, order_price = 3900, order_qty = 1, pre_batch_no = 3 };
+            var create = new global::WELVAVEX.Client.DataCenter.DC.ReqFunctdfutuL_4_47DTO(op.CommonDTO) { pd_no = 1, asset_acco_no = 11, exch_group_no = 101, exch_no = 11, contrc_code = "IF2412", order_dir = 1, contrc_dir = 1, order_price = 3900, order_qty = 1, pre_batch_no = 3 };
             string err = "";
             LDFastMessageAdapter reply = null;
             Assert.True(op.TradeLogic.SyncSend(create, ref err, ref reply), err);

@@ -60,7 +60,7 @@ namespace TelreVik.Tests
             {
                 AssetAccoNo = 3101,
                 Exch_group_No = 7,
-                Exchange_no = 5,
+                Exchange_no = 11,
                 Contract_code = "IF2612",
                 Contract_code_no = 410,
                 Longshort_type = 1,

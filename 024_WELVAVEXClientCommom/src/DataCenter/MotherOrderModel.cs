@@ -83,6 +83,7 @@ namespace WELVAVEX.Client.DataCenter
             strategy_id = d.StrategyId;
             StrategyId = d.StrategyId.ToString();
             opor_no = d.OperatorNo;
+            comm_opor = d.OperatorNo;
             OperatorID = d.OperatorNo;
             orig_strategy_id = d.OrigStrategyId;
             pd_no = d.ProductNo;

@@ -268,6 +268,7 @@ namespace WELVAVEX.Client.DataCenter
             public double strike_amt { get; set; }
             public int comm_date { get; set; }
             public int exter_comm_flag { get; set; }
+            public string comm_appr_status { get; set; }
 
             public CommandData ToCommand()
             {
@@ -299,6 +300,7 @@ namespace WELVAVEX.Client.DataCenter
                     ExecutionAmt = strike_amt,
                     CommandDate = comm_date,
                     ExterCommFlag = exter_comm_flag,
+                    ApprStatus = comm_appr_status,
                     ProductName = AccountDC.Ins.GetProductName(productNo),
                     AssetAccountName = AccountDC.Ins.GetAssetName(asset_acco_no),
                 };
