@@ -208,14 +208,6 @@ namespace TradeBase
         }
 
         /// <summary>
-        /// 代码表：代码框查找的代码（CodeDC 所存）
-        /// </summary>
-        public List<CodeInfo> CodeInfos
-        {
-            get { return DC.CodeDC.Ins.AllData().Select(c => c.CodeInfo).ToList(); }
-        }
-
-        /// <summary>
         /// 当前选中代码
         /// </summary>
         BondBaseInfo _selectStockBaseInfo = new BondBaseInfo();

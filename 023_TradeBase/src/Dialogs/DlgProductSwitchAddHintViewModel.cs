@@ -181,14 +181,6 @@ namespace TradeBase.Dialogs
 
 
         /// <summary>
-        /// 代码表：代码框查找的代码（CodeDC 所存）
-        /// </summary>
-        public List<CodeInfo> CodeInfos
-        {
-            get { return CodeDC.Ins.AllData().Select(c => c.CodeInfo).ToList(); }
-        }
-
-        /// <summary>
         /// 选中的合约代码
         /// </summary>
         public CodeInfo SelectedContractCode

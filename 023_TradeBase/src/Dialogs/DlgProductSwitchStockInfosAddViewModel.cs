@@ -26,14 +26,6 @@ namespace TradeBase.Dialogs
 
         #region 属性
 
-        /// <summary>
-        /// 代码表：代码框查找的代码（CodeDC 所存）
-        /// </summary>
-        public List<CodeInfo> CodeInfos
-        {
-            get { return DC.CodeDC.Ins.AllData().Select(c => c.CodeInfo).ToList(); }
-        }
-
         private ObservableCollection<ProductSwitchStockAddModel> stockInfos;
         public ObservableCollection<ProductSwitchStockAddModel> StockInfos
         {

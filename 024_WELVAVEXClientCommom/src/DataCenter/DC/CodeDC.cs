@@ -27,6 +27,12 @@ namespace WELVAVEX.Client.DataCenter.DC
             get { return ContractCodeCenter.StockCodeInfos; }
         }
 
+        /// <summary>All the codes, stocks and futures contracts, for the code boxes that offer both.</summary>
+        public List<CodeInfo> CodeInfos
+        {
+            get { return AllData().Select(c => c.CodeInfo).ToList(); }
+        }
+
         /// <summary>The stock codes, as the order and command screens' code boxes offer them.</summary>
         public List<CodeInfo> StockCodes
         {
