@@ -23,7 +23,7 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty SelectedValueProperty =
             DependencyProperty.Register("SelectedValue", typeof(DateTime?), typeof(RadDateTimePicker),
-                new FrameworkPropertyMetadata(null, OnSelectedValueChanged));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedValueChanged));
 
         public static readonly DependencyProperty InputModeProperty =
             DependencyProperty.Register("InputMode", typeof(InputMode), typeof(RadDateTimePicker),
