@@ -220,6 +220,23 @@ namespace WELVAVEX.Client.ExternalCommand
             }
         }
 
+        ICommand selectCommand;
+        /// <summary>
+        /// The grid's row selection (its Selected trigger): the grid's chosen rows become
+        /// SelectTraderInfos, which 回溯 needs.
+        /// </summary>
+        public ICommand SelectCommand
+        {
+            get
+            {
+                if (selectCommand == null)
+                {
+                    selectCommand = new DelegateCommand<object>(obj => SelectTraderInfos = new ObservableCollection<TraderInfo>(gridView.SelectedItems.OfType<TraderInfo>()));
+                }
+                return selectCommand;
+            }
+        }
+
         /// <summary>
         /// Requests a replay of the selected fill; the reply is handled in Req_OnReceviedCallBack
         /// off the UI thread.

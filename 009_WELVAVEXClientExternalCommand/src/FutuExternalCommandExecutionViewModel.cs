@@ -173,6 +173,23 @@ namespace WELVAVEX.Client.ExternalCommand
             }
         }
 
+        private ICommand selectCommand;
+        /// <summary>
+        /// The grid's row selection (its Selected trigger): the grid's chosen rows become
+        /// SelectTraderInfos, which 回溯 needs.
+        /// </summary>
+        public ICommand SelectCommand
+        {
+            get
+            {
+                if (selectCommand == null)
+                {
+                    selectCommand = new DelegateCommand<object>(obj => SelectTraderInfos = new ObservableCollection<TraderInfo>(gridView.SelectedItems.OfType<TraderInfo>()));
+                }
+                return selectCommand;
+            }
+        }
+
         private void DoBackCommand()
         {
             if (SelectTraderInfos.Count <= 0 || IsNull)
