@@ -317,6 +317,58 @@ namespace TradeBase
             return base.ValidateControl();
         }
 
+        #region 下达条件单
+        private PreOrderViewModel _preOrderViewModel = new PreOrderViewModel();
+        ICommand _okPreOrderCommand;
+        public ICommand OKPreOrderCommand
+        {
+            get
+            {
+                if (_okPreOrderCommand == null)
+                {
+                    _okPreOrderCommand = new Telerik.Windows.Controls.DelegateCommand(DoPreOrderOK);
+                }
+                return _okPreOrderCommand;
+            }
+        }
+        /// <summary>
+        /// Before handing off to the conditional-order model, this checks, in order, the
+        /// conditional-order permission, the price when one is needed, and the volume unless the
+        /// direction is target. ValidateControl returning true aborts the order and focuses the
+        /// passed text box. Only selected rows with a nonzero order quantity are sent.
+        /// </summary>
+        private void DoPreOrderOK(object obj)
+        {
+            this.GetCalcParam();
+
+            if (!WELVAVEX.Client.Commom.ConfigDataCenter.IsPreOrder)
+            {
+                this.Alert("当前没有下达条件单的权限，请联系管理员开启！");
+                return;
+            }
+            if (this.Price < 0.000001 && this.NeedPrice())
+            {
+                this.Alert("请输入" + this._calcParam.PriceText + "！");
+                return;
+            }
+            if (this._calcParam.Volume == 0 && this._calcParam.Dir != Direction.TARGET)
+            {
+                this.Alert("请输入数量参数！");
+                return;
+            }
+            if (this.ValidateControl() == true)
+            {
+                if (obj != null)
+                {
+                    (obj as Telerik.Windows.Controls.RadWatermarkTextBox).Focus();
+                }
+                return;
+            }
+
+            _preOrderViewModel.DoPreOrderOK(obj, this._calcParam, StockCommandInfos.Where(p => p.IsSelect && p.OrderQty != 0).ToList());
+        }
+        #endregion
+
         protected abstract void Subscribe();
         protected abstract void UnSubscribe();
     }

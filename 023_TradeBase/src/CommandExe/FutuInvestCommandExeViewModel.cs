@@ -41,7 +41,6 @@ namespace TradeBase.CommandExe
         /// stays in the map with 0, so it still counts as a member of the batch but adds nothing.
         /// </summary>
         public ConcurrentDictionary<ulong, double> _commRemainQtyDic = new ConcurrentDictionary<ulong, double>();
-        private PreOrderViewModel _preOrderViewModel = new PreOrderViewModel();
 
         private TradeBaseModel _model = new TradeBaseModel();
         private RiskModel _riskModel = new RiskModel(ConfigType.期货指令交易);
@@ -978,57 +977,6 @@ namespace TradeBase.CommandExe
         {
             this.SaveViewConfig(_configType);
             this.SaveConfig(_configType);
-        }
-        #endregion
-
-        #region 下达条件单
-        ICommand _okPreOrderCommand;
-        public ICommand OKPreOrderCommand
-        {
-            get
-            {
-                if (_okPreOrderCommand == null)
-                {
-                    _okPreOrderCommand = new Telerik.Windows.Controls.DelegateCommand(DoPreOrderOK);
-                }
-                return _okPreOrderCommand;
-            }
-        }
-        /// <summary>
-        /// Before handing off to the conditional-order model, this checks, in order, the
-        /// conditional-order permission, the price when one is needed, and the volume unless the
-        /// direction is target. ValidateControl returning true aborts the order and focuses the
-        /// passed text box. Only selected rows with a nonzero order quantity are sent.
-        /// </summary>
-        private void DoPreOrderOK(object obj)
-        {
-            this.GetCalcParam();
-
-            if (!WELVAVEX.Client.Commom.ConfigDataCenter.IsPreOrder)
-            {
-                this.Alert("当前没有下达条件单的权限，请联系管理员开启！");
-                return;
-            }
-            if (this.Price < 0.000001 && this.NeedPrice())
-            {
-                this.Alert("请输入" + this._calcParam.PriceText + "！");
-                return;
-            }
-            if (this._calcParam.Volume == 0 && this._calcParam.Dir != Direction.TARGET)
-            {
-                this.Alert("请输入数量参数！");
-                return;
-            }
-            if (this.ValidateControl() == true)
-            {
-                if (obj != null)
-                {
-                    (obj as Telerik.Windows.Controls.RadWatermarkTextBox).Focus();
-                }
-                return;
-            }
-
-            _preOrderViewModel.DoPreOrderOK(obj, this._calcParam, StockCommandInfos.Where(p => p.IsSelect && p.OrderQty != 0).ToList());
         }
         #endregion
     }
