@@ -1,11 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using LDsdkDefineEx;
+using Microsoft.Practices.Prism.PubSubEvents;
+using WELVAVEX.Client.Basket.EventArgs;
+using WELVAVEX.Client.Basket.ViewModel;
+using WELVAVEX.Client.Commom.Interface;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.TradingInfo;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -14,7 +20,8 @@ namespace TelreVik.Tests
     /// The command execution screens: the securities desk's commands load after sign-in (the
     /// basket screens look them up by executor and batch), and the orders that a screen sends
     /// under a command (RiskModel.SendSecuOrders, tdsecuL.4.138) come back on the order reload
-    /// with the command's number.
+    /// with the command's number. A basket command (003's file import) is listed on the basket
+    /// command summary, and the basket command screen shows its lines.
     /// </summary>
     [Collection("Site configuration")]
     public class CommandExecutionTests : SiteServerTest
@@ -48,6 +55,40 @@ namespace TelreVik.Tests
                 Assert.Equal(900001UL, System.Convert.ToUInt64((object)reloaded.CommandId));
                 Assert.Equal(1, reloaded.CommandBatchNo);
             }
+        }
+
+        [Fact]
+        public void ABasketCommandIssuedByFileImport_IsListedOnTheSummary_AndItsLinesShow()
+        {
+            SignIn();
+            DcService.Ins.Init();
+            new ProgramInitializer().Init();
+            TraderDataCenterManager.Instance.Init();
+            // The request of 003's file import (FileImportBasketCommandViewModel.DoOrders): the basket "外部导入", way 12.
+            Operator op = OperatorManager.Instance.GetOperatorInfo();
+            var basket = new ReqFunctdsecuL_3_6DTO(op.CommonDTO)
+            {
+                pd_no = 1, exch_group_no = 101, asset_acco_no = 11, exch_no_str = "1;1;", stock_code_str = "600000;600036;", comm_batch_no = 58,
+                comm_executor = 8001, comm_dir_str = "1;1;", limit_price_str = "0;0;", comm_qty_str = "100;200;", comm_amt_str = "1000;7000;",
+                basket_id = 0X8AC7230489E80001, comm_oper_way = "12",
+            };
+            string error = "";
+            LDFastMessageAdapter reply = null;
+            Assert.True(op.TradeLogic.SyncSend(basket, ref error, ref reply), error);
+
+            // As 003's basket command summary lists it (TradeOfBasketCommandSumViewModel.UpdateOldOrderInfo: a basket, way 12).
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            stock.QueryStockCommandSumInfo();
+            StockCommandSumInfoModel sum = stock.GetStockCommandSumInfo().Single(s => s.Batch_no == 58);
+            Assert.Equal(0X8AC7230489E80001, sum.BasketId);
+            Assert.Equal("12", sum.Command_oper_way);
+            var row = new StockCommandSumInfo(sum);
+            Assert.Equal(8001, row.OperatorID);
+
+            // The basket command screen shows the lines of the batch chosen on the summary.
+            var lines = new TradeOfBasketCommandViewModel();
+            lines.EventAggregator.GetEvent<PubSubEvent<TradeOfBasketCommandOrderSumViewModelArgs>>().Publish(new TradeOfBasketCommandOrderSumViewModelArgs { SelectedStockCommandSum = row });
+            Assert.Equal(new[] { 1, 2 }, lines.OrderPreviewInfos.Select(l => l.StockCodeNo).OrderBy(n => n).ToArray());
         }
 
         [Fact]

@@ -411,7 +411,7 @@ namespace WELVAVEX.Client.DataCenter
         internal static StockCommandInfoModel ToStockCommandInfo(TradingRecordLoads.CommandRow row)
         {
             CommandData c = row.ToCommand();
-            CodeInfo code = c.Code as CodeInfo;
+            CodeData code = c.Code as CodeData;
             return new StockCommandInfoModel
             {
                 Command_id = c.CommandId,
@@ -427,8 +427,8 @@ namespace WELVAVEX.Client.DataCenter
                 Exch_group_name = AccountDC.Ins.GetExchGroupName(c.ExchGroupNo),
                 Exchange_no = c.ExchNo,
                 StockCode = c.StockCode,
-                StockCodeNo = code == null ? 0 : code.CodeNo,
-                StockName = code == null ? null : code.StockName,
+                StockCodeNo = code == null ? 0 : code.CodeInfo.CodeNo,
+                StockName = code == null ? null : code.CodeInfo.Name,
                 Command_dir = c.CommDir,
                 Command_qty = (long)c.CommandQty,
                 CommandQty = (long)c.CommandQty,
@@ -439,6 +439,7 @@ namespace WELVAVEX.Client.DataCenter
                 Execution_qty = (long)c.ExecutionQty,
                 Execution_amt = c.ExecutionAmt,
                 Remain_Qty = (long)(c.CommandQty - c.OrderQty),
+                BasketId = row.basket_id,
             };
         }
 
@@ -464,6 +465,8 @@ namespace WELVAVEX.Client.DataCenter
                     Command_dir = c.Command_dir,
                     Command_operator = (int)c.Command_operator,
                     Command_executor = c.Command_executor,
+                    OperatorID = c.Command_executor,
+                    BasketId = c.BasketId,
                     Command_sum_status = c.Command_status,
                     Command_qty = g.Sum(x => (double)x.Command_qty),
                     Order_qty = g.Sum(x => (double)x.Order_qty),

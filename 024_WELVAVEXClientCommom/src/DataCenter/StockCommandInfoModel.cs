@@ -11,6 +11,7 @@ namespace WELVAVEX.Client.DataCenter
         public int Command_end_time { get; set; }
         public dynamic AssetAccoNo { get; set; }
         public long Batch_no { get; set; }
+        public ulong BasketId { get; set; }
         public long Cancel_qty { get; set; }
         public string Comm_appr_status { get; set; }
         public int Command_approver { get; set; }

@@ -269,6 +269,7 @@ namespace WELVAVEX.Client.DataCenter
             public int comm_date { get; set; }
             public int exter_comm_flag { get; set; }
             public string comm_appr_status { get; set; }
+            public ulong basket_id { get; set; }
 
             public CommandData ToCommand()
             {
