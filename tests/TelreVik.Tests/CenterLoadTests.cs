@@ -104,7 +104,7 @@ namespace TelreVik.Tests
             Operator op = OperatorManager.Instance.GetOperatorInfo();
             var req = new WELVAVEX.Client.Contract.ReqFunctdfutuL_4_11DTO(op.CommonDTO)
             {
-                asset_acco_no = 11, exch_group_no = 101, exch_no = 11, contrc_code = "IF2412", order_batch_no = 1, order_dir = 1, order_oper_way = "1", order_price = 3900, order_qty = 2,
+                asset_acco_no = 12, exch_group_no = 101, exch_no = 11, contrc_code = "IF2412", order_batch_no = 1, order_dir = 1, order_oper_way = "1", order_price = 3900, order_qty = 2,
             };
             string err = "";
             LDsdkDefineEx.LDFastMessageAdapter reply = null;

@@ -61,7 +61,7 @@ namespace TelreVik.Tests
             Assert.Equal(1000000d, Convert.ToDouble((object)CapitalDC.Secu.GetCapital(1, 11, 101).Available));
             Assert.Null(CapitalDC.Futu.GetCapital(1, 11, 101));
             // The futures position as the futures order screen finds it.
-            FutuPosiData posi = futuPosi.FastFindFirst(new FutuPosiKey(1, 11, 101, 9001, 11, 1, 1));
+            FutuPosiData posi = futuPosi.FastFindFirst(new FutuPosiKey(1, 12, 101, 9001, 12, 1, 1));
             Assert.Equal(2, posi.CurQty);
 
             // An order sent as the order screens send it, then the order grid's refresh.
