@@ -73,7 +73,8 @@ namespace TradeServer
     /// text (<tag>:<text>), the row's own value of another tag (<tag>=<tag>), the value of a tag
     /// of the row of another store whose key equals the row's (<tag>=<store>.<tag>@<key tag>), or
     /// the number of rows of another store whose key equals the row's (<tag>#<store>@<key tag>;
-    /// counted whenever the row is read).
+    /// counted whenever the row is read). A key may be several tags joined by ',', each a tag of
+    /// both stores or the row's tag and the other store's (<tag>/<tag>).
     /// </summary>
     internal sealed class Fill
     {
@@ -81,7 +82,8 @@ namespace TradeServer
         public string Text;
         public int SourceTag;
         public string Store;
-        public int KeyTag;
+        /// <summary>The key: each pair a tag of the row and the tag of the other store's row that must equal it.</summary>
+        public int[][] Keys;
         public bool Counts;
 
         private static readonly char[] Marks = { ':', '=', '#' };
@@ -107,7 +109,7 @@ namespace TradeServer
                 {
                     throw new InvalidDataException(path + ": no key tag: " + word);
                 }
-                fill.KeyTag = FunctionTable.ParseTag(rest.Substring(at + 1), path);
+                fill.Keys = rest.Substring(at + 1).Split(',').Select(k => k.Split('/').Select(t => FunctionTable.ParseTag(t, path)).ToArray()).Select(k => new[] { k[0], k[k.Length - 1] }).ToArray();
                 rest = rest.Substring(0, at);
                 fill.Counts = word[mark] == '#';
                 int dot = rest.LastIndexOf('.');
@@ -120,6 +122,12 @@ namespace TradeServer
             }
             fill.SourceTag = FunctionTable.ParseTag(rest, path);
             return fill;
+        }
+
+        /// <summary>Whether the other store's row has the row's key (never where the row's key is empty or 0).</summary>
+        public bool Joins(Record row, Record other)
+        {
+            return Keys.All(k => row.ToText(k[0]).Length > 0 && row.ToText(k[0]) != "0" && other.ToText(k[1]) == row.ToText(k[0]));
         }
     }
 

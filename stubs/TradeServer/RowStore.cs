@@ -125,8 +125,7 @@ namespace TradeServer
             Record copy = row.Clone();
             foreach (Fill fill in FillsOf(store).Where(f => f.Counts))
             {
-                string key = row.ToText(fill.KeyTag);
-                copy.Set(fill.Tag, LDSdkTag.TypeInt32, IsEmpty(row, fill.KeyTag) ? 0 : Rows(fill.Store).Count(r => r.ToText(fill.KeyTag) == key));
+                copy.Set(fill.Tag, LDSdkTag.TypeInt32, Rows(fill.Store).Count(r => fill.Joins(row, r)));
             }
             return copy;
         }
@@ -134,8 +133,7 @@ namespace TradeServer
         /// <summary>The row of the fill's store whose key equals the row's (null: none, or no key).</summary>
         private Record Source(Fill fill, Record row)
         {
-            string key = row.ToText(fill.KeyTag);
-            return IsEmpty(row, fill.KeyTag) ? null : Rows(fill.Store).FirstOrDefault(r => r.ToText(fill.KeyTag) == key);
+            return Rows(fill.Store).FirstOrDefault(r => fill.Joins(row, r));
         }
 
         private IEnumerable<Fill> FillsOf(string store)

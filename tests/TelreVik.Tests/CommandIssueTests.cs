@@ -20,7 +20,8 @@ namespace TelreVik.Tests
     /// trading-server stand-in (tdsecuL.3.1) when the screen's settings ask for no confirmation,
     /// and they come back on the desk's command load; a command the server refuses comes back
     /// marked, with the server's text, which the message log gets too. The margin command
-    /// screen's repayments go through the shared order send as repayment orders.
+    /// screen's repayments go through the shared order send as repayment orders. A futures command
+    /// issued on the futures desk's account comes back with its contract's number.
     /// </summary>
     [Collection("Site configuration")]
     public class CommandIssueTests : SiteServerTest
@@ -95,6 +96,30 @@ namespace TelreVik.Tests
             TraderDataCenterManager.Instance.Init();
             Assert.True(SpinWait.SpinUntil(() => CommandDC.Futu.FastFindFirst(command.Command_id) != null, 10000));
             Assert.Equal("IF2412", CommandDC.Futu.FastFindFirst(command.Command_id).StockCode);
+        }
+
+        [Fact]
+        public void AFuturesCommandOnTheFuturesDesksAccount_ReloadsWithItsContractNumber()
+        {
+            SignIn(server.Port);
+            DcService.Ins.Init();
+            new ProgramInitializer().Init();
+            TraderDataCenterManager.Instance.Init();
+            AccountModel account = Assert.Single(AccountDataCenterManager.Instance.InAccountDataCenter.GetAccounts());
+            Assert.Equal(12, account.AssetAccoNo);
+            var command = new StockCommandInfoRsp
+            {
+                Product_No = account.Product_No, Exch_group_No = account.Exch_group_No, AssetAccoNo = account.AssetAccoNo, Exchange_no = 11, StockCode = "IC2412",
+                Command_dir = 1, ContrcDir = 1, HedgeType = 1, Command_qty = 2, Limit_price = 5600, Batch_no = 58, Command_oper_way = "92",
+            };
+
+            new RiskModel().FutuInvestCommandConfirm(new List<StockCommandInfoRsp> { command }, null, null, null, 2, true, ConfigType.MultiCommandInputParams, true);
+
+            Assert.True(SpinWait.SpinUntil(() => command.Command_id > 0, 10000));
+            FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
+            futu.QueryFutuCommandSumInfo();
+            // 007's futures and spot execution takes the contract of the batch's sum.
+            Assert.Equal(9003, futu.GetFutuCommandSumInfo().Single(s => s.comm_batch_no == 58).contrc_code_no);
         }
 
         [Fact]
