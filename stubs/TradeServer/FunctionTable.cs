@@ -17,7 +17,8 @@ namespace TradeServer
         public string Store;
         /// <summary>
         /// login: operator tag, password tag; create: id tag (optional); modify/mark/delete: key tag;
-        /// limit: value tag, limit tag; time: the tag of the time; split: id tag, ids tag.
+        /// limit: value tag, limit tag; history: date tag, begin tag, end tag; time: the tag of the
+        /// time; split: id tag, ids tag.
         /// </summary>
         public int[] Tags;
         /// <summary>
@@ -195,6 +196,7 @@ namespace TradeServer
                     case "mark":
                     case "delete":
                     case "limit":
+                    case "history":
                         Require(entry, words.Length >= 3, path);
                         entry.Store = words[2];
                         foreach (string word in words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) > 0))
@@ -214,7 +216,8 @@ namespace TradeServer
                         entry.Tags = words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) <= 0).Select(w => ParseTag(w, path)).ToArray();
                         Require(entry, entry.Kind == "query" ? entry.Tags.Length == 0
                             : entry.Kind == "create" ? entry.Tags.Length <= 1
-                            : entry.Kind == "limit" ? entry.Tags.Length == 2 : entry.Tags.Length == 1, path);
+                            : entry.Kind == "limit" ? entry.Tags.Length == 2
+                            : entry.Kind == "history" ? entry.Tags.Length == 3 : entry.Tags.Length == 1, path);
                         break;
                     default:
                         throw new InvalidDataException(path + ": unknown kind " + words[1]);

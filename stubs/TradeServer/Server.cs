@@ -215,6 +215,18 @@ namespace TradeServer
                     Group hits = reply.Body.AddGroup(LDSdkTag.LDTAG_NO_RESULTSET);
                     hits.Records.AddRange(store.Query(entry.Store, body, table.CommonTags).Where(row => value > ToNumber(row.ToText(entry.Tags[1]))));
                     break;
+                case "history":
+                    int today = int.Parse(DateTime.Now.ToString("yyyyMMdd"), CultureInfo.InvariantCulture);
+                    double from = ToNumber(body.ToText(entry.Tags[1]));
+                    double to = ToNumber(body.ToText(entry.Tags[2]));
+                    Group dated = reply.Body.AddGroup(LDSdkTag.LDTAG_NO_RESULTSET);
+                    dated.Records.AddRange(store.Query(entry.Store, body, table.CommonTags).Where(row =>
+                    {
+                        string text = row.ToText(entry.Tags[0]);
+                        double date = text.Length == 0 ? today : ToNumber(text);
+                        return date >= from && date <= to;
+                    }));
+                    break;
                 case "time":
                     reply.Body.Set(entry.Tags[0], LDSdkTag.TypeInt32, int.Parse(DateTime.Now.ToString("HHmmss"), CultureInfo.InvariantCulture));
                     break;
