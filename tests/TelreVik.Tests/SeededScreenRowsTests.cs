@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using LDsdkDefineEx;
+using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.BondModel;
+using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.TradingInfo;
 using Xunit;
@@ -15,7 +17,8 @@ namespace TelreVik.Tests
     /// <summary>
     /// What the stand-in's seeds give the screens that list them: 019's algorithm mother orders
     /// (a strategy of way 91 of the signed-in operator), 009's external commands (a command whose
-    /// external flag is 2, approved) and the bond repo screens' open repos (004, 005).
+    /// external flag is 2, approved), the bond repo screens' open repos (004, 005) and 011's trade
+    /// summary (a trade of way 11).
     /// </summary>
     [Collection("Site configuration")]
     public class SeededScreenRowsTests : SiteServerTest
@@ -46,6 +49,29 @@ namespace TelreVik.Tests
             Assert.Equal(900002UL, mother.strategy_id);
             Assert.Equal((object)operatorNo, (object)mother.comm_opor);
             Assert.Equal(operatorNo, mother.opor_no);
+        }
+
+        [Fact]
+        public void TradeSummary_ListsTheWay11Trade_SummedBySecurity()
+        {
+            SignIn();
+            DcService.Ins.Init();
+            new TelreVik.ProgramInitializer().Init();
+            TraderDataCenterManager.Instance.Init();
+            Assert.True(SpinWait.SpinUntil(() => StrikeDC.Secu.FastFindFirst("S900002") != null, 10000));
+
+            // As the trade summary screen (StockTraderInfoView, LDTradeSumViewModel.GetInfo) lists
+            // the trades of its ways by security ("证券代码"), a row each, with the account group
+            // of the row's order batch (GetAccountGroupInfo); the view model holds a grid control
+            // and loads only with WPF.
+            var strike = Assert.Single(StrikeDC.Secu.GetSumStrike(TradeSumGroupTypeEnum.StockCodeNo, p => OrderOperKindConstType.SingleView.Contains(p.OperKind)));
+            var row = new TraderInfo(strike);
+            Assert.Null(SumOrderDC.Secu.FastFindFirst((int)(object)row.Order_batch_no));
+
+            Assert.Equal("S900002", (object)row.Strike_ID);
+            Assert.Equal("600036", (object)row.StockCode);
+            Assert.Equal(1, row.Direction);
+            Assert.Equal("11", (object)row.OperKind);
         }
 
         [Fact]

@@ -340,6 +340,7 @@ namespace WELVAVEX.Client.DataCenter
                     Code = CodeDC.Ins.FastFindFirst(exch_no, stock_code),
                     OrderDir = order_dir,
                     OrderOperWay = order_oper_way,
+                    OperKind = order_oper_way,
                     ExecutionAmt = strike_amt,
                     AllFare = all_fee,
                     CommandId = comm_id,
