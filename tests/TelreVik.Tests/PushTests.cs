@@ -6,6 +6,7 @@ using WELVAVEX.Client.Connection;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.T0Order;
 using Xunit;
 
@@ -14,7 +15,8 @@ namespace TelreVik.Tests
     /// <summary>
     /// The stand-in's pushes through the program's connections: an order sent on the order
     /// screens' send path comes back as a push to another screen of the securities center; a
-    /// quote panel's code gets its quote over the market connection.
+    /// strategy paused comes back to the mother orders; a quote panel's code gets its quote over
+    /// the market connection.
     /// </summary>
     [Collection("Site configuration")]
     public class PushTests : SiteServerTest
@@ -48,6 +50,41 @@ namespace TelreVik.Tests
             {
                 stock.OnOrderInfoRecevied -= screen;
                 ConfigCenter.Instance = saved;
+            }
+        }
+
+        [Fact]
+        public void StrategyPaused_ReachesTheMotherOrdersAsAPush()
+        {
+            SignIn();
+            DcService.Ins.Init();
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            List<MotherOrderModel> loaded = null;
+            var updated = new List<MotherOrderModel>();
+            System.Action<List<MotherOrderModel>> load = orders => loaded = orders;
+            System.Action<MotherOrderModel> screen = m => { lock (updated) updated.Add(m); };
+            stock.OnMotherOrderInfoQuery += load;
+            stock.OnMotherOrderInfoUpdate += screen;
+            try
+            {
+                TraderDataCenterManager.Instance.Init();
+
+                // The T0 algorithm mother order screen opens on the way-91 strategy the center
+                // keeps (T0AlgorithmMotherOrderInfoViewModel.Init); the screen holds a grid control
+                // and loads only with WPF.
+                Assert.True(SpinWait.SpinUntil(() => loaded != null, 10000));
+                Assert.Equal("2", loaded.Single(m => m.strategy_id == 900002UL && m.strategy_oper_way == "91").strategy_status);
+
+                // Its pause (OnStopStrategyInfo), and no F5.
+                Assert.NotNull(DcService.Ins.QueryNow<object>(new ReqFunctdsecuL_11_12DTO(DcService.Ins.CommonDTO) { strategy_id = 900002UL, strategy_contr_comm = "Pause" }));
+
+                Assert.True(SpinWait.SpinUntil(() => updated.ToList().Any(m => m.strategy_id == 900002UL && m.strategy_status == "4"), 10000));
+                Assert.Equal("4", stock.GeMotherOrderInfos().Single(m => m.strategy_id == 900002UL).strategy_status);
+            }
+            finally
+            {
+                stock.OnMotherOrderInfoQuery -= load;
+                stock.OnMotherOrderInfoUpdate -= screen;
             }
         }
 

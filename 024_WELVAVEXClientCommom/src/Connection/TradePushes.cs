@@ -16,7 +16,7 @@ namespace WELVAVEX.Client.Connection
     /// positions, the desks' capital); an order also goes to its desk's OrderDC, and a securities
     /// trade (secu.rptstrike, which no center's OnPush takes) to StrikeDC.Secu, as the loads keep them;
     /// a securities command (secu.comm) to CommandDC.Secu and the desk's commands, a strategy
-    /// (secu.strategyupdate) to StrategyDC.
+    /// (secu.strategyupdate) to StrategyDC and the desk's mother orders.
     /// </summary>
     internal static class TradePushes
     {
@@ -24,7 +24,7 @@ namespace WELVAVEX.Client.Connection
         {
             { TopicType.SECU_ORDER, (t, m) => Hand<TradingRecordLoads.OrderRow>(m, r => Order(OrderDC.Secu, Stock.OnPush, t, r.ToOrder())) },
             { TopicType.SECU_COMM, (t, m) => Hand<TradingRecordLoads.CommandRow>(m, r => Command(r)) },
-            { TopicType.SECU_STRATEGYUPDATE, (t, m) => Hand<TradingRecordLoads.StrategyRow>(m, r => StrategyDC.Ins.Update(r.ToStrategy())) },
+            { TopicType.SECU_STRATEGYUPDATE, (t, m) => Hand<TradingRecordLoads.StrategyRow>(m, r => Strategy(r)) },
             { TopicType.SECU_RPTSTRIKE, (t, m) => Hand<TradingRecordLoads.StrikeRow>(m, r => StrikeDC.Secu.Update(r.ToStrike())) },
             { TopicType.SECU_ASACPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
             { TopicType.SECU_EXGPPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
@@ -79,6 +79,12 @@ namespace WELVAVEX.Client.Connection
         {
             CommandDC.Secu.Update(row.ToCommand());
             Stock.UpdateStockCommandInfo(CenterLoads.ToStockCommandInfo(row));
+        }
+
+        private static void Strategy(TradingRecordLoads.StrategyRow row)
+        {
+            StrategyDC.Ins.Update(row.ToStrategy());
+            Stock.UpdateMotherOrder(CenterLoads.ToMotherOrder(row));
         }
 
         private static void Order(OrderDC store, Func<string, object, bool> push, string topic, OrderData order)

@@ -92,7 +92,7 @@ namespace WELVAVEX.Client.DataCenter
         }
 
         /// <summary>A mother order row: the strategy's values as the strategy grids' rows take them.</summary>
-        private static MotherOrderModel ToMotherOrder(TradingRecordLoads.StrategyRow row)
+        internal static MotherOrderModel ToMotherOrder(TradingRecordLoads.StrategyRow row)
         {
             var order = new MotherOrderModel();
             order.Create(row.ToStrategy());
