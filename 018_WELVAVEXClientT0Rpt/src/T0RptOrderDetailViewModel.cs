@@ -627,7 +627,6 @@ namespace WELVAVEX.Client.T0Rpt
         private void QueryHisDataInfo()
         {
             // History fetching starts at BeginDate and advances one day at a time in the callback.
-            // The first request still carries the full begin and end range.
             OrderQuerydt = BeginDate;
             var currentOperator = OperatorManager.Instance.GetOperatorInfo();
             ReqFunctdsecuL_4_102DTO dto = new ReqFunctdsecuL_4_102DTO(currentOperator.CommonDTO);
@@ -653,7 +652,7 @@ namespace WELVAVEX.Client.T0Rpt
             dto.ReqCount = dto.row_count;
 
             dto.begin_date = Convert.ToInt32(BeginDate.ToString("yyyyMMdd"));
-            dto.end_date = Convert.ToInt32(EndDate.ToString("yyyyMMdd"));
+            dto.end_date = Convert.ToInt32(BeginDate.ToString("yyyyMMdd"));
             if (!currentOperator.TradeLogic.AsyncSend(dto, out string msg, this.Instance_OnReceviedHisDataInfo, 5000))
             {
                 this.IsBusy = false;
