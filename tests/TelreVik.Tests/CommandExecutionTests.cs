@@ -6,10 +6,13 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.Basket.EventArgs;
 using WELVAVEX.Client.Basket.ViewModel;
 using WELVAVEX.Client.Commom.Interface;
+using WELVAVEX.Client.Contract;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.Client.MessageManager;
+using WELVAVEX.Client.SetParamDlg;
 using WELVAVEX.Client.TradingInfo;
 using WELVAVEX.ClientPlugin;
 using Xunit;
@@ -21,7 +24,8 @@ namespace TelreVik.Tests
     /// basket screens look them up by executor and batch), and the orders that a screen sends
     /// under a command (RiskModel.SendSecuOrders, tdsecuL.4.138) come back on the order reload
     /// with the command's number. A basket command (003's file import) is listed on the basket
-    /// command summary, and the basket command screen shows its lines.
+    /// command summary, and the basket command screen shows its lines. A futures-spot hedging
+    /// command's basket reads with its copies, and its stocks find the batch's spot commands.
     /// </summary>
     [Collection("Site configuration")]
     public class CommandExecutionTests : SiteServerTest
@@ -89,6 +93,38 @@ namespace TelreVik.Tests
             var lines = new TradeOfBasketCommandViewModel();
             lines.EventAggregator.GetEvent<PubSubEvent<TradeOfBasketCommandOrderSumViewModelArgs>>().Publish(new TradeOfBasketCommandOrderSumViewModelArgs { SelectedStockCommandSum = row });
             Assert.Equal(new[] { 1, 2 }, lines.OrderPreviewInfos.Select(l => l.StockCodeNo).OrderBy(n => n).ToArray());
+        }
+
+        [Fact]
+        public void AHedgingCommandsBasket_ReadsWithItsCopies_AndItsStocksFindTheBatchsSpotCommands()
+        {
+            SignIn();
+            DcService.Ins.Init();
+            new ProgramInitializer().Init();
+            TraderDataCenterManager.Instance.Init();
+            FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
+            StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
+            Assert.True(SpinWait.SpinUntil(() => futu.GetFutuCommandSumInfo().Any(s => s.comm_oper_way == "76") && stock.GetCommandInfo().Count > 0, 10000));
+            int batch = futu.GetFutuCommandSumInfo().Single(s => s.comm_oper_way == "76").comm_batch_no;
+
+            // As 007's futures and spot command summary asks for the batch's basket (FutuAndStockCommandOrderSumViewModel).
+            Operator op = OperatorManager.Instance.GetOperatorInfo();
+            var hedge = new ReqFuncpubL_17_126DTO(op.CommonDTO) { record_batch_no = batch, comm_trd_type = (int)CommandTradeType.FutuStockHedging, row_count = -1 };
+            string error = "";
+            LDFastMessageAdapter reply = null;
+            Assert.True(op.TradeLogic.SyncSend(hedge, ref error, ref reply), error);
+            FuncpubL_17_126Model basket = BaseClient.GetFuncpubL_17_126Models(hedge, reply).Single();
+            Assert.Equal(1d, basket.remain_copies);
+
+            // The execution screen lists the basket (tdsecuL.1.14); its stocks (tdsecuL.1.24) find their commands of the batch by security number.
+            var baskets = new ReqFunctdsecuL_1_14DTO(op.CommonDTO) { row_count = -1 };
+            Assert.True(op.TradeLogic.SyncSend(baskets, ref error, ref reply), error);
+            Assert.Contains(TrdSecuPublic.GetFunctdsecuL_1_14Models(baskets, reply), b => b.basket_id == basket.basket_id);
+            var stocks = new ReqFunctdsecuL_1_24DTO(op.CommonDTO) { basket_id = basket.basket_id, row_count = -1 };
+            Assert.True(op.TradeLogic.SyncSend(stocks, ref error, ref reply), error);
+            List<FunctdsecuL_1_24Model> compos = TrdSecuPublic.GetFunctdsecuL_1_24Models(stocks, reply);
+            Assert.NotEmpty(compos);
+            Assert.All(compos, c => Assert.Contains(stock.GetCommandInfo(), s => s.Batch_no == batch && s.StockCodeNo == c.stock_code_no));
         }
 
         [Fact]

@@ -67,7 +67,8 @@ namespace TelreVik.Tests
             LDFastMessageAdapter reply = Send(op, list);
             List<FunctdsecuL_1_14Model> baskets = TrdSecuPublic.GetFunctdsecuL_1_14Models(list, reply);
 
-            FunctdsecuL_1_14Model basket = Assert.Single(baskets);
+            // Beside the seeded basket 900001.
+            FunctdsecuL_1_14Model basket = Assert.Single(baskets, b => b.basket_id != 900001UL);
             Assert.Equal((object)"Dividend 50", (object)basket.basket_name);
             Assert.Equal("1", basket.basket_status);
             Assert.Equal(2, basket.is_public);

@@ -48,7 +48,7 @@ namespace TelreVik.Tests
         }
 
         [Fact]
-        public void Basket_AddedToAnEmptyStore_Lists_WithTheCountOfItsStocks()
+        public void Basket_Added_Lists_WithTheCountOfItsStocks()
         {
             SignInAndLoad();
             // The request of 003's new-basket dialog (EditBasketDlgViewModel.Saving), with its defaults.
@@ -62,8 +62,7 @@ namespace TelreVik.Tests
             var screen = new ManagementOfBasketViewModel();
 
             Assert.True(SpinWait.SpinUntil(() => screen.BasketInfos.Count > 0, 10000));
-            BasketModel basket = Assert.Single(screen.BasketInfos);
-            Assert.Equal("篮子53", basket.BasketName);
+            BasketModel basket = Assert.Single(screen.BasketInfos, b => b.BasketName == "篮子53");
             Assert.Equal(0, basket.CompoCount);
 
             // The request of 003's constituent screen (ManagementOfBasketComposViewModel) adding a stock.
@@ -71,7 +70,7 @@ namespace TelreVik.Tests
             Assert.True(op.TradeLogic.SyncSend(stock, ref error, ref reply), error);
             screen.Init();
 
-            Assert.True(SpinWait.SpinUntil(() => screen.BasketInfos.Count == 1 && screen.BasketInfos[0].CompoCount == 1, 10000));
+            Assert.True(SpinWait.SpinUntil(() => screen.BasketInfos.Any(b => b.BasketId == basket.BasketId && b.CompoCount == 1), 10000));
         }
     }
 }
