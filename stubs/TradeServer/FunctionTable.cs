@@ -17,8 +17,8 @@ namespace TradeServer
         public string Store;
         /// <summary>
         /// login: operator tag, password tag; create: id tag (optional); modify/mark/delete: key tag;
-        /// limit: value tag, limit tag; history: date tag, begin tag, end tag; time: the tag of the
-        /// time; split: id tag, ids tag.
+        /// limit: value tag, limit tag; history: date tag, begin tag, end tag; today: date tag; time:
+        /// the tag of the time; split: id tag, ids tag.
         /// </summary>
         public int[] Tags;
         /// <summary>
@@ -205,6 +205,7 @@ namespace TradeServer
                     case "delete":
                     case "limit":
                     case "history":
+                    case "today":
                         Require(entry, words.Length >= 3, path);
                         entry.Store = words[2];
                         foreach (string word in words.Skip(3).Where(w => w.IndexOfAny(SettingMarks) > 0))

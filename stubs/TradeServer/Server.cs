@@ -216,9 +216,10 @@ namespace TradeServer
                     hits.Records.AddRange(store.Query(entry.Store, body, table.CommonTags).Where(row => value > ToNumber(row.ToText(entry.Tags[1]))));
                     break;
                 case "history":
+                case "today":
                     int today = int.Parse(DateTime.Now.ToString("yyyyMMdd"), CultureInfo.InvariantCulture);
-                    double from = ToNumber(body.ToText(entry.Tags[1]));
-                    double to = ToNumber(body.ToText(entry.Tags[2]));
+                    double from = entry.Kind == "today" ? today : ToNumber(body.ToText(entry.Tags[1]));
+                    double to = entry.Kind == "today" ? today : ToNumber(body.ToText(entry.Tags[2]));
                     Group dated = reply.Body.AddGroup(LDSdkTag.LDTAG_NO_RESULTSET);
                     dated.Records.AddRange(store.Query(entry.Store, body, table.CommonTags).Where(row =>
                     {

@@ -207,10 +207,10 @@ namespace TelreVik.Tests
             ulong orderId = SendT0Order();
 
             // T0RptOrderDetailViewModel's query of the day's orders and the rows it keeps: the
-            // T0 operation kinds, the signed-in operator's own (the sent order and the seeded 900003).
+            // T0 operation kinds, the signed-in operator's own (the sent order; the seeded 900003 is of 20261211).
             List<FunctdsecuL_4_101Model> rows = DcService.Ins.QueryNow<FunctdsecuL_4_101Model>(new WELVAVEX.Client.DataCenter.Framework.Attribute.ReqFunctdsecuL_4_101DTO(DcService.Ins.CommonDTO));
             int operatorNo = OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no;
-            Assert.Equal(new[] { operatorNo, operatorNo }, rows.Where(o => o.order_oper_way == "14").Select(o => o.opor_no));
+            Assert.Equal(new[] { operatorNo }, rows.Where(o => o.order_oper_way == "14").Select(o => o.opor_no));
         }
 
         /// <summary>A T0 order (operation kind 14) sent as the T0 order screen's rows send one; its new number.</summary>

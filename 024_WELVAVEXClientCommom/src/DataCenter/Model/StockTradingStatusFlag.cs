@@ -5,6 +5,7 @@ namespace WELVAVEX.Client.DataCenter.Model
 {
     public enum StockTradingStatusFlag
     {
-        Normal,
+        /// <summary>Trading: a code's StopStatus "1", as the spot lists read it ("2" is halted).</summary>
+        Normal = 1,
     }
 }
