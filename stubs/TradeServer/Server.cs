@@ -2,7 +2,7 @@
 // Listens on 127.0.0.1, reads the client's frames (the same LDsdk wire code as the client), answers
 // each request by its function id from the handler table, with the request's packet id.
 // Publishes a row that a request creates, changes, marks or drops in a store on the store's topic to the
-// connections registered for it (the "publish" lines of functions.txt).
+// connections registered for it (the "publish" lines of functions.txt), a dropped one with is_delete 1.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +23,8 @@ namespace TradeServer
         public const int ErrorNoTag = 1359;
         /// <summary>Body tag of the error text of a reply.</summary>
         public const int ErrorInfoTag = 1365;
+        /// <summary>Tag of is_delete, set to 1 on a dropped row as it is published.</summary>
+        public const int IsDeleteTag = 2040193961;
 
         private readonly FunctionTable table;
         private readonly Dictionary<string, string> operators = new Dictionary<string, string>();
@@ -279,6 +281,7 @@ namespace TradeServer
                     {
                         return Result(reply, 3, "记录不存在");
                     }
+                    dropped.ForEach(row => row.Set(IsDeleteTag, LDSdkTag.TypeInt32, 1));
                     Publish(entry.Store, dropped);
                     break;
             }

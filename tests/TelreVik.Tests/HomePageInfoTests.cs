@@ -15,7 +15,8 @@ namespace TelreVik.Tests
     /// <summary>
     /// The home page's information aggregation (013) after sign-in: its figures sum the report
     /// rows of the operator's loaded accounts only (the stand-in's product 2 is not among them).
-    /// The reminders (013) open with those loaded after sign-in and list added ones after F5.
+    /// The reminders (013) open with those loaded after sign-in and list added ones after F5; a
+    /// deleted one leaves them as the server publishes its drop.
     /// </summary>
     [Collection("Site configuration")]
     public class HomePageInfoTests : SiteServerTest
@@ -37,8 +38,8 @@ namespace TelreVik.Tests
             Assert.Equal(35500d, view.TotalBuyAmt);
         }
 
-        [Fact]
-        public void Reminders_OpenWithTheLoadedOnes_AndListAddedOnesWithTheirTextAfterF5()
+        /// <summary>Signs in, waits for the reminders loaded after sign-in, and opens the reminder screen (BusiRemindMagView) on those the center keeps.</summary>
+        private BusiRemindMagViewModel OpenReminders()
         {
             SignIn();
             DcService.Ins.Init();
@@ -56,10 +57,16 @@ namespace TelreVik.Tests
                 stock.OnOptTaskInfosRecevied -= told;
             }
 
-            // The reminder screen (BusiRemindMagView) opens on the reminders the center keeps.
             var view = new BusiRemindMagViewModel();
             view.Init();
             Assert.True(SpinWait.SpinUntil(() => view.OptTaskInfos.Any(r => r.MarkInfo == "开盘检查"), 5000));
+            return view;
+        }
+
+        [Fact]
+        public void Reminders_OpenWithTheLoadedOnes_AndListAddedOnesWithTheirTextAfterF5()
+        {
+            BusiRemindMagViewModel view = OpenReminders();
 
             // Two reminders added as its add sends them, then its F5.
             foreach (string text in new[] { "午间复盘", "收盘对账" })
@@ -70,6 +77,21 @@ namespace TelreVik.Tests
 
             Assert.True(SpinWait.SpinUntil(() => view.OptTaskInfos.Count(r => r.MarkInfo == "午间复盘" || r.MarkInfo == "收盘对账") == 2, 5000));
             Assert.Contains(view.OptTaskInfos, r => r.MarkInfo == "开盘检查");
+        }
+
+        [Fact]
+        public void Reminders_ADeletedOneLeavesTheCenterAndTheScreen_WithoutF5AndAfterIt()
+        {
+            BusiRemindMagViewModel view = OpenReminders();
+
+            // The screen's 删除 of the seeded reminder (pubL.11.33 by its row_id); the server publishes the drop.
+            Assert.NotNull(DcService.Ins.QueryNow<object>(new ReqFuncpubL_11_33DTO(DcService.Ins.CommonDTO) { row_id = 900001 }));
+
+            Assert.True(SpinWait.SpinUntil(() => view.OptTaskInfos.All(r => r.RowId != 900001), 5000));
+            Assert.DoesNotContain(TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOptTaskInfo(), t => t.RowId == 900001);
+            view.RefreshBusiData();
+            Assert.DoesNotContain(view.OptTaskInfos, r => r.RowId == 900001);
+            Assert.DoesNotContain(TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOptTaskInfo(), t => t.RowId == 900001);
         }
     }
 }

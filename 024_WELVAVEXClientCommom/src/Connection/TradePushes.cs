@@ -16,7 +16,8 @@ namespace WELVAVEX.Client.Connection
     /// positions, the desks' capital); an order also goes to its desk's OrderDC, and a securities
     /// trade (secu.rptstrike, which no center's OnPush takes) to StrikeDC.Secu, as the loads keep them;
     /// a securities command (secu.comm) to CommandDC.Secu and the desk's commands, a strategy
-    /// (secu.strategyupdate) to StrategyDC and the desk's mother orders.
+    /// (secu.strategyupdate) to StrategyDC and the desk's mother orders, a task reminder
+    /// (pub.operatortask, a dropped one marked is_delete) to the desk's kept reminders.
     /// </summary>
     internal static class TradePushes
     {
@@ -25,6 +26,7 @@ namespace WELVAVEX.Client.Connection
             { TopicType.SECU_ORDER, (t, m) => Hand<TradingRecordLoads.OrderRow>(m, r => Order(OrderDC.Secu, Stock.OnPush, t, r.ToOrder())) },
             { TopicType.SECU_COMM, (t, m) => Hand<TradingRecordLoads.CommandRow>(m, r => Command(r)) },
             { TopicType.SECU_STRATEGYUPDATE, (t, m) => Hand<TradingRecordLoads.StrategyRow>(m, r => Strategy(r)) },
+            { TopicType.PUB_OPERATORTASK, (t, m) => Hand<CenterLoads.OptTaskRow>(m, r => Stock.UpdateOptTaskInfo(r.ToTask())) },
             { TopicType.SECU_RPTSTRIKE, (t, m) => Hand<TradingRecordLoads.StrikeRow>(m, r => StrikeDC.Secu.Update(r.ToStrike())) },
             { TopicType.SECU_ASACPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },
             { TopicType.SECU_EXGPPOSI, (t, m) => Hand<StockPositionInfoModel>(m, r => Stock.OnPush(t, r)) },

@@ -148,7 +148,7 @@ namespace WELVAVEX.Client.DataCenter
             }).ToList();
         }
 
-        /// <summary>A task reminder row (pubL.11.34): the reminder request's fields (pubL.11.31) and its new number.</summary>
+        /// <summary>A task reminder row (pubL.11.34, pub.operatortask): the reminder request's fields (pubL.11.31), its new number and, published for a delete, is_delete 1.</summary>
         internal sealed class OptTaskRow
         {
             public ulong row_id { get; set; }
@@ -161,6 +161,7 @@ namespace WELVAVEX.Client.DataCenter
             public string mark_info { get; set; }
             public int comple_date { get; set; }
             public int comple_time { get; set; }
+            public int is_delete { get; set; }
 
             public OptTaskInfoModel ToTask()
             {
@@ -177,6 +178,7 @@ namespace WELVAVEX.Client.DataCenter
                     RealMakrInfo = mark_info,
                     CompleDate = comple_date,
                     CompleTime = comple_time,
+                    IsDelete = is_delete == 1,
                 };
             }
         }

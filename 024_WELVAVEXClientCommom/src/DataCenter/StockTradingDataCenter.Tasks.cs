@@ -66,7 +66,7 @@ namespace WELVAVEX.Client.DataCenter
             OnOptTaskInfosRecevied?.Invoke(received);
         }
 
-        /// <summary>A changed task reminder: kept in place of the one with its RowId; OnOptOptTaskInfoUpdate.</summary>
+        /// <summary>A changed task reminder: kept in place of the one with its RowId (a deleted one dropped); OnOptOptTaskInfoUpdate.</summary>
         public void UpdateOptTaskInfo(OptTaskInfoModel task)
         {
             if (task == null)
@@ -75,7 +75,14 @@ namespace WELVAVEX.Client.DataCenter
             }
             lock (optTasks)
             {
-                optTasks[task.RowId] = task;
+                if (task.IsDelete)
+                {
+                    optTasks.Remove(task.RowId);
+                }
+                else
+                {
+                    optTasks[task.RowId] = task;
+                }
             }
             OnOptOptTaskInfoUpdate?.Invoke(task);
         }
