@@ -51,17 +51,8 @@ namespace WELVAVEX.Client.CommandOrder
 
             _newViewModel.SetRadGridView(commandDataGrid);
             // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
-            // the view model before its selection command publishes their batches.
-            commandDataGrid.SelectionChanged += (s, e) =>
-            {
-                _newViewModel.SelectedOrderInfos.Clear();
-                foreach (var item in commandDataGrid.SelectedItems)
-                {
-                    if (item is WELVAVEX.Client.DataCenter.OrderInfo order)
-                        _newViewModel.SelectedOrderInfos.Add(order);
-                }
-                _newViewModel.SelectionChangedCommand.Execute(null);
-            };
+            // the view model, which publishes their batches.
+            commandDataGrid.SelectionChanged += (s, e) => _newViewModel.SelectOrders(commandDataGrid.SelectedItems);
             _newViewModel.Init();
 
             // Requests command totals after the grid is ready; the command-sum screen issues the

@@ -245,6 +245,20 @@ namespace WELVAVEX.Client.GridViewPlugin
             PubSelectedInfo();
         }
 
+        /// <summary>
+        /// The grid's chosen rows (its SelectedItems, which cannot be bound) become
+        /// SelectedOrderInfos, whose batches are then published.
+        /// </summary>
+        public void SelectOrders(System.Collections.IEnumerable rows)
+        {
+            SelectedOrderInfos.Clear();
+            foreach (OrderInfo order in rows.OfType<OrderInfo>())
+            {
+                SelectedOrderInfos.Add(order);
+            }
+            PubSelectedInfo();
+        }
+
         public override void GetInfo()
         {
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(PluginID,
