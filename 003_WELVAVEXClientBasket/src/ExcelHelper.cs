@@ -113,7 +113,7 @@ namespace WELVAVEX.Client.Basket
                     builder.DataSource = filePath;
                     builder["Extended Properties"] = string.Format("Excel {0}.0;HDR={1};IMEX=1;", extension == ".xls" ? 8 : 12, hasTitle ? "Yes" : "NO");
                     string strConn = builder.ConnectionString;
-                    string strExcel = " SELECT * FROM [Sheet1$]";
+                    string strExcel = string.Format(" SELECT * FROM [{0}$]", pagename);
                     using (OleDbConnection conn = new OleDbConnection(strConn))
                     {
                         using (OleDbDataAdapter adapter = new OleDbDataAdapter(strExcel, conn))
