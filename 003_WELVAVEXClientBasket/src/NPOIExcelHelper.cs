@@ -223,6 +223,10 @@ namespace WELVAVEX.Client.Basket
                     }
                     else
                     {
+                        for (int j = 0; j < cellCount; j++)
+                        {
+                            data.Columns.Add(new DataColumn());
+                        }
                         startRow = sheet.FirstRowNum;
                     }
 
@@ -237,7 +241,7 @@ namespace WELVAVEX.Client.Basket
                         IRow row = sheet.GetRow(i);
                         if (row == null) continue;
                         DataRow dataRow = data.NewRow();
-                        for (int j = row.FirstCellNum; j < cellCount; j++)
+                        for (int j = Math.Max((int)row.FirstCellNum, 0); j < cellCount; j++)
                         {
                             if (row.GetCell(j) != null)
                             {
@@ -275,7 +279,7 @@ namespace WELVAVEX.Client.Basket
             int count = 0;
             ISheet sheet = null;
 
-            fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             // ".xlsx" is tested first because ".xls" is contained in it. A name without either
             // extension returns -1.
             if (fileName.IndexOf(".xlsx") > 0) // 2007版本 
@@ -444,7 +448,7 @@ namespace WELVAVEX.Client.Basket
             {
                 // On success the directory of the saved file is returned, and on any write error
                 // FailedResult is returned.
-                FileStream file = System.IO.File.OpenWrite(filePath);
+                FileStream file = System.IO.File.Create(filePath);
                 wk.Write(file);
                 file.Close();
                 desdir = Path.GetDirectoryName(filePath);
