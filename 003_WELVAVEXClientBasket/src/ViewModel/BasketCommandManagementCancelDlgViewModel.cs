@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using LDsdkDefineEx;
 using Telerik.Windows.Controls;
@@ -201,16 +202,17 @@ namespace WELVAVEX.Client.Basket.ViewModel
         private static int record = 0;
         /// <summary>
         /// Polls every 100 ms until every reply has come back (record at or below zero), then
-        /// signals the waiting caller and stops.
+        /// signals the waiting caller and stops; it stops early once its run is over or a newer
+        /// run has started.
         /// </summary>
         private static void WorkMethod(object stateInfo)
         {
-            while (isWork)
+            while (isWork && ReferenceEquals(stateInfo, autoEvent))
             {
-                if (record <= 0)
+                if (Thread.VolatileRead(ref record) <= 0)
                 {
                     ((AutoResetEvent)stateInfo).Set();
-                    isWork = false;
+                    break;
                 }
                 else
                 {
@@ -218,21 +220,25 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 }
             }
         }
-        private void DoModify()
+        private async void DoModify()
         {
+            if (this.IsBusy)
+            {
+                return;
+            }
             this.IsBusy = true;
             modifysuccess.Clear();
             modifyerr.Clear();
-            // The counters and the event are reset before sending, so leftover values from an
+            // The counters and a fresh event are set before sending, so leftover values from an
             // earlier run cannot release the wait early.
             record = 0;
             isWork = true;
-            autoEvent.Reset();
+            autoEvent = new AutoResetEvent(false);
             foreach (var item in this.OrderInfos)
             {
                 // Counted before sending, and given back on a send failure, so record tracks only
                 // the replies still expected.
-                record++;
+                Interlocked.Increment(ref record);
                 Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
                 var req = new WELVAVEX.Client.Contract.ReqFunctdsecuL_3_2DTO(operatorInfo.CommonDTO);
                 req.CommonDTO.menu_no = WELVAVEX.Client.DataCenter.SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
@@ -246,24 +252,35 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 // reply.
                 if (!operatorInfo.TradeLogic.AsyncSend(req, out SendSeqNo, Instance_OnModifyReceviedCallBack, 5000))
                 {
-                    record--;
-                    modifyerr.Add("撤销指令" + item.Command_id + "时发包失败");
+                    lock (_lock)
+                    {
+                        modifyerr.Add("撤销指令" + item.Command_id + "时发包失败");
+                    }
+                    Interlocked.Decrement(ref record);
                     continue;
                 }
             }
             // The poller starts only after all sends have been made; if every send failed it
             // signals right away.
-            ThreadPool.QueueUserWorkItem(new WaitCallback(WorkMethod), autoEvent);
-            // Blocks the calling thread for up to 20 seconds, and after that the results are
+            var runEvent = autoEvent;
+            ThreadPool.QueueUserWorkItem(new WaitCallback(WorkMethod), runEvent);
+            // Waits off the UI thread for up to 20 seconds, and after that the results are
             // reported even if replies are still outstanding.
-            autoEvent.WaitOne(20000);
+            await Task.Run(() => runEvent.WaitOne(20000));
+            if (ReferenceEquals(runEvent, autoEvent))
+            {
+                isWork = false;
+            }
             this.IsBusy = false;
             if (modifyerr.Count > 0)
             {
                 string msg = "错误信息为:\n\r";
-                foreach (var item in modifyerr)
+                lock (_lock)
                 {
-                    msg += item + "\n\r";
+                    foreach (var item in modifyerr)
+                    {
+                        msg += item + "\n\r";
+                    }
                 }
                 Alert(msg);
             }
@@ -287,15 +304,18 @@ namespace WELVAVEX.Client.Basket.ViewModel
         private void Instance_OnModifyReceviedCallBack(ReqBaseDTO req, LDFastMessageAdapter unpacker)
         {
             req.OnReceviedCallBack -= Instance_OnModifyReceviedCallBack;
-            if (req.IsSuccess == true)
+            lock (_lock)
             {
-                modifysuccess.Add(req.IsSuccess.ToString());
+                if (req.IsSuccess == true)
+                {
+                    modifysuccess.Add(req.IsSuccess.ToString());
+                }
+                else
+                {
+                    modifyerr.Add("撤销指令时发生错误" + req.ErrorCode + " " + req.ErrorInfo);
+                }
             }
-            else
-            {
-                modifyerr.Add("撤销指令时发生错误" + req.ErrorCode + " " + req.ErrorInfo);
-            }
-            record--;
+            Interlocked.Decrement(ref record);
         }
     }
 }
