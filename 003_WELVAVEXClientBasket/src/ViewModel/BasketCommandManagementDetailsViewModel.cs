@@ -121,25 +121,27 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 // shown.
                 if (obj.Command_oper_way == "12" && obj.Batch_no == CommandSumInfo.Batch_no)
                 {
-                    var p = CommandInfos.FirstOrDefault(p1 => p1.Command_id == obj.Command_id);
-                    if (p != null)
+                    // Lookup, update and insert all run in order on the UI thread, so a later
+                    // message for the same Command_id sees the row added by an earlier one.
+                    Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        // An existing row is updated in place from the worker thread; only new
-                        // rows go through the dispatcher.
-                        p.Update(obj);
-                    }
-                    else
-                    {
-                        var p1 = new StockCommandInfo(obj);
-                        // The insert is queued on the UI thread, so a second message for the same
-                        // Command_id arriving before it runs is not found and adds a duplicate
-                        // row.
-                        Dispatcher.BeginInvoke(new Action(() =>
+                        try
                         {
-                            CommandInfos.Insert(0, p1);
-                        }), "UpdateOldOrderInfo");
-
-                    }
+                            var p = CommandInfos.FirstOrDefault(p1 => p1.Command_id == obj.Command_id);
+                            if (p != null)
+                            {
+                                p.Update(obj);
+                            }
+                            else
+                            {
+                                CommandInfos.Insert(0, new StockCommandInfo(obj));
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.Logger.Debug("篮子指令" + ex.Message);
+                        }
+                    }), "UpdateOldOrderInfo");
                 }
             }
             catch(Exception ex)
