@@ -114,11 +114,17 @@ namespace WELVAVEX.Client.Basket.ViewModel
 
             if (obj.Command_Batch_no == selectedStockCommandSum.Batch_no)
             {
-                // New orders for the selected batch are inserted at the top on the UI thread; two
-                // messages for one order arriving before the insert runs can both be added.
+                // New orders for the selected batch are inserted at the top on the UI thread; the
+                // insert checks again under the lock, so a second message for one order is skipped.
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    OrderInfos.Insert(0, obj);
+                    lock (orderLock)
+                    {
+                        if (!OrderInfos.Any(p => p.OrderId == obj.OrderId && p.Exchange_no == obj.Exchange_no))
+                        {
+                            OrderInfos.Insert(0, obj);
+                        }
+                    }
                 }), "UpdateOldOrderInfo");
 
             }
