@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using LDsdkDefineEx;
 using Telerik.Windows.Controls;
@@ -179,23 +180,28 @@ namespace WELVAVEX.Client.Basket.ViewModel
         private static bool isWork = true;
         private static int record = 0;
         /// <summary>
-        /// Polls every 10 ms until every reply has arrived, then signals the waiting caller.
+        /// Polls every 10 ms until every reply has arrived, then signals the waiting caller; it
+        /// stops early once its run is over or a newer run has started.
         /// </summary>
         private static void WorkMethod(object stateInfo)
         {
-            while (isWork)
+            while (isWork && ReferenceEquals(stateInfo, autoEvent))
             {
                 if (record <= 0)
                 {
                     ((AutoResetEvent)stateInfo).Set();
-                    isWork = false;
+                    break;
                 }
                 else
                     Thread.Sleep(10);
             }
         }
-        private void DoModify()
+        private async void DoModify()
         {
+            if (this.IsBusy)
+            {
+                return;
+            }
             this.IsBusy = true;
             modifysuccess.Clear();
             modifyerr.Clear();
@@ -236,9 +242,14 @@ namespace WELVAVEX.Client.Basket.ViewModel
                     continue;
                 }
             }
-            ThreadPool.QueueUserWorkItem(new WaitCallback(WorkMethod), autoEvent);
+            var runEvent = autoEvent;
+            ThreadPool.QueueUserWorkItem(new WaitCallback(WorkMethod), runEvent);
             // Waits at most 10 seconds, and after that reports whatever results have arrived.
-            autoEvent.WaitOne(10000);
+            await Task.Run(() => runEvent.WaitOne(10000));
+            if (ReferenceEquals(runEvent, autoEvent))
+            {
+                isWork = false;
+            }
             this.IsBusy = false;
             if (modifyerr.Count > 0)
             {
