@@ -88,19 +88,20 @@ namespace WELVAVEX.Client.Basket.ViewModel
 
         void Instance_OnTraderInfoRecevied(DataCenter.TraderInfoModel obj)
         {
-            // The lock serialises the duplicate check against other pushes, but the insert itself
-            // is queued to the dispatcher, so two pushes of the same trade close together can both
-            // pass the check.
-            lock (traderLock)
+            // The duplicate check and the insert both run on the UI thread, one push at a time.
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                // A trade is identified by its exchange number together with its strike number; a
-                // match on either alone is not a duplicate.
-                var trader = TraderInfos.FirstOrDefault(p => p.Exchange_no == obj.Exchange_no && p.Strike_No == obj.Strike_No);
-                if (trader == null && FiliterInfos(obj))
+                lock (traderLock)
                 {
-                    AddNewTraderInfo(obj);
+                    // A trade is identified by its exchange number together with its strike number; a
+                    // match on either alone is not a duplicate.
+                    var trader = TraderInfos.FirstOrDefault(p => p.Exchange_no == obj.Exchange_no && p.Strike_No == obj.Strike_No);
+                    if (trader == null && FiliterInfos(obj))
+                    {
+                        AddNewTraderInfo(obj);
+                    }
                 }
-            }                       
+            }), "OnTraderInfoRecevied");
         }
 
         /// <summary>
@@ -108,25 +109,28 @@ namespace WELVAVEX.Client.Basket.ViewModel
         /// </summary>
         void Instance_OnTraderInfosUpdated(Tuple<int, List<DataCenter.TraderInfoModel>> obj)
         {
-            lock (traderLock)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                foreach (var item in obj.Item2)
+                lock (traderLock)
                 {
-                    var target = TraderInfos.FirstOrDefault(p => p.Exchange_no == item.Exchange_no && p.Strike_No == item.Strike_No);
-
-                    // Trades that are already shown are skipped, never updated, so later changes
-                    // to a listed trade do not show up through this path.
-                    if (target == null && FiliterInfos(item))
+                    foreach (var item in obj.Item2)
                     {
-                        AddNewTraderInfo(item);
+                        var target = TraderInfos.FirstOrDefault(p => p.Exchange_no == item.Exchange_no && p.Strike_No == item.Strike_No);
+
+                        // Trades that are already shown are skipped, never updated, so later changes
+                        // to a listed trade do not show up through this path.
+                        if (target == null && FiliterInfos(item))
+                        {
+                            AddNewTraderInfo(item);
+                        }
                     }
                 }
-            }
+            }), "OnTraderInfosUpdated");
             
         }
 
         /// <summary>
-        /// The collection is bound to the grid, so the insert is posted to the UI thread; index 0
+        /// The collection is bound to the grid, so callers run this on the UI thread; index 0
         /// keeps the newest trade at the top.
         /// </summary>
         private void AddNewTraderInfo(DataCenter.TraderInfoModel obj)
@@ -134,12 +138,7 @@ namespace WELVAVEX.Client.Basket.ViewModel
             TraderInfo info = new TraderInfo(obj);
             lock (traderLock)
             {
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    // This runs later on the UI thread, outside the lock taken around the
-                    // BeginInvoke call.
-                    TraderInfos.Insert(0, info);
-                }), "AddNewTraderInfo");
+                TraderInfos.Insert(0, info);
             }
         }
 
