@@ -423,6 +423,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
         }
         private void DoOrders()
         {
+            if (OperatorInfo == null)
+            {
+                Alert("请选择操作员!");
+                return;
+            }
             IsBusy = true;
             ///下达批次指令
 
@@ -500,8 +505,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
             var dispatcher = OperatorManager.Instance.GetOperatorInfo().TradeLogic;
             string token;
             // The reply arrives on another thread with a 5000 timeout. IsBusy stays true until
-            // Instance_OnReceviedCallBack runs and resets it.
-            dispatcher.AsyncSend(basketdto, out token, Instance_OnReceviedCallBack, 5000);
+            // Instance_OnReceviedCallBack runs and resets it; a send that fails gets no callback.
+            if (!dispatcher.AsyncSend(basketdto, out token, Instance_OnReceviedCallBack, 5000))
+            {
+                IsBusy = false;
+            }
         }
 
         void Instance_OnReceviedCallBack(ReqBaseDTO req, LDFastMessageAdapter unpacker)
@@ -778,6 +786,16 @@ namespace WELVAVEX.Client.Basket.ViewModel
                         {
                             model.LimitUpDownStatus = "1";
                         }
+                    }
+                    if (KickUpDownStatus && model.IsSelected && (model.StopStatus == "2" || model.LimitUpDownStatus == "3" || model.LimitUpDownStatus == "4"))
+                    {
+                        this.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            if (KickUpDownStatus && SelectedItems.Contains(model))
+                            {
+                                OptOutSelectedItems(model);
+                            }
+                        }));
                     }
                 }
                 if ((double)model.pre_close_price < 0.00001)
