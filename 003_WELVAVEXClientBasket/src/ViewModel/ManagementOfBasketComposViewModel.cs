@@ -1363,16 +1363,22 @@ namespace WELVAVEX.Client.Basket.ViewModel
                     {
                         foreach (var item in ComposStockInfos_exist)
                         {
-                            // Matching here uses StockCode only, so the same code on two markets
-                            // can match the wrong row; the new row is added as add and keeps no
-                            // row_id.
-                            this.ComposStockInfos.Remove(this.ComposStockInfos.FirstOrDefault(o => o.StockModel.StockCode == item.StockModel.StockCode));
+                            // Matching here uses StockCodeNo; a replaced row that is already saved
+                            // passes its row_id on and the new row is sent as an update.
+                            var existing = this.ComposStockInfos.FirstOrDefault(o => o.StockModel.StockCodeNo == item.StockModel.StockCodeNo);
+                            if (existing != null && existing.editstyle != EditStyle.add)
+                            {
+                                item.row_id = existing.row_id;
+                                item.editstyle = EditStyle.update;
+                            }
+                            this.ComposStockInfos.Remove(existing);
                             this.ComposStockInfos.Add(item);
                             cnt++;
                         }
                     }
                 }
-                // Imported rows are only marked add in the list; nothing is sent until Save.
+                // Imported rows are only marked add (or update) in the list; nothing is sent until
+                // Save.
                 if (cnt > 0)
                 {
                     AlertSucceed("成功导入 " + cnt + " 个证券，请点保存按钮进行确认。");
