@@ -328,6 +328,7 @@ namespace WELVAVEX.Client.Basket.ViewModel
 				count = 0;
 				delsuccess = new List<string>();
 				delerr = new List<string>();
+				errorInfo = string.Empty;
 				List<BasketModel> sItemList = SelectedItems.ToList();
 				foreach (BasketModel item in sItemList)
 				{
@@ -370,7 +371,7 @@ namespace WELVAVEX.Client.Basket.ViewModel
 			}
 			// If every selected basket was deleted, they are removed locally; on partial success
 			// the whole list is reloaded from the server and the messages are shown. If no basket
-			// was deleted, the list is left as it is.
+			// was deleted, the list is left as it is and the errors are shown.
 			if (delsuccess.Count == SelectedItems.Count)
 			{
 				List<BasketModel> sItemList2 = SelectedItems.ToList();
@@ -385,6 +386,10 @@ namespace WELVAVEX.Client.Basket.ViewModel
 				Init();
 				DoSendAsync();
 				base.Alert(message);
+			}
+			else
+			{
+				base.Alert((errorInfo + "\n\r" + message).Trim());
 			}
 			base.IsBusy = false;
 		}
