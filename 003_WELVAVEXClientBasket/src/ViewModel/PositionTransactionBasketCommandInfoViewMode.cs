@@ -405,9 +405,9 @@ namespace WELVAVEX.Client.Basket.ViewModel
                     }
                 }), "GetInfos");
             }
-            // Runs right after the adds are queued, so rows still waiting on the Dispatcher may
-            // not be in BasketComposModelInfos yet and are not subscribed here.
-            GetHangQing();
+            // Queued after the adds, so every new row is in BasketComposModelInfos when the
+            // subscription runs on the Dispatcher.
+            Dispatcher.BeginInvoke(new Action(GetHangQing), "GetInfos");
         }
         #endregion
 
@@ -650,9 +650,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
                     }
                     else if (item.order_dir == 2)
                     {
-                        // A percentage sell is not capped at trade_avail_qty, unlike the other two
+                        // A percentage sell is capped at trade_avail_qty, like the other two
                         // sell cases.
                         item.order_qty = Math.Round((decimal)((item.posi_qty * BasketCommand.Volume) / 100) / 100) * 100;
+                        if (item.order_qty > item.trade_avail_qty)
+                            item.order_qty = item.trade_avail_qty;
                         item.order_value = item.order_qty * item.price * show_type;
                         item.posi_qty_after_changed = item.posi_qty - item.order_qty;
                         item.posi_market_value_after_changed = item.posi_qty_after_changed * item.price;
