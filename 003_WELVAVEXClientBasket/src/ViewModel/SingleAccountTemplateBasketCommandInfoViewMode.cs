@@ -176,7 +176,13 @@ namespace WELVAVEX.Client.Basket.ViewModel
             string outmsg;
             // Sends with a 5000 timeout. The reply is handled on a non-UI thread, so every UI
             // change in the callback goes through the Dispatcher.
-            model.TradeLogic.AsyncSend(req, out outmsg, Instance_OnReceviedCallBack, 5000);
+            if (!model.TradeLogic.AsyncSend(req, out outmsg, Instance_OnReceviedCallBack, 5000))
+            {
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    IsBusy = false;
+                }));
+            }
         }
 
         private void Instance_OnReceviedCallBack(ReqBaseDTO req, LDFastMessageAdapter unpacker)
@@ -606,10 +612,9 @@ namespace WELVAVEX.Client.Basket.ViewModel
                         }
                     }));
                 }
-                // Called on the callback thread right after the adds were queued. It walks
-                // BasketComposModelInfos, which holds only rows whose queued adds have already
-                // run.
-                GetHangQing();
+                // Queued on the Dispatcher after the adds, so it walks BasketComposModelInfos on
+                // the UI thread once all queued adds have run.
+                Dispatcher.BeginInvoke(new Action(GetHangQing));
             }
             else
             {
