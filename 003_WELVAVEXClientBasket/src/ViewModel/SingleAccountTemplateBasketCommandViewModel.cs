@@ -355,8 +355,8 @@ namespace WELVAVEX.Client.Basket.ViewModel
             get { return commandAmount; }
             set
             {
-                // The check uses the current value, before the assignment.
-                if (CommandAmount.HasValue)
+                // Only a non-null new value is stored and checked.
+                if (value.HasValue)
                 {
                     SetProperty(ref commandAmount, value, "CommandAmount");
                     CheckCommandAmountSurpassAvailable((double)value); 
