@@ -153,7 +153,10 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     // Inserts at index 0 so the newest fill is shown at the top.
-                    this.TraderInfos.Insert(0, newInfo);
+                    lock (traderLock)
+                    {
+                        this.TraderInfos.Insert(0, newInfo);
+                    }
                 }));
             }
         }
