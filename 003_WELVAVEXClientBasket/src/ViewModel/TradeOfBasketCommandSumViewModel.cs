@@ -326,8 +326,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
         private void DoFiltration()
         {
             // Rows are cleared and then queried again, so the filter checks run over all current
-            // rows.
-            OrderInfos.Clear();
+            // rows. The clear takes the lock that the update handlers hold while they look rows up.
+            lock (orderLock)
+            {
+                OrderInfos.Clear();
+            }
             TraderDataCenterManager.Instance.InStockTradingDataCenter.QueryStockCommandSumInfo();
         }
 
