@@ -122,9 +122,9 @@ namespace WELVAVEX.Client.Bond.Model
                 if (value > MaxValue)
                     value = MaxValue;
                 // Rounds down to a whole lot rather than up, so the result never exceeds MaxValue.
-                // Example: MinStep 100 and value 3050 give 3000. A MinStep of zero throws here,
+                // Example: MinStep 100 and value 3050 give 3000. A MinStep of zero skips the rounding,
                 // and MinStep stays zero when no StockCodeInfo was supplied.
-                if (value % MinStep != 0)
+                if (MinStep > 0 && value % MinStep != 0)
                 {
                     value = (value - value % MinStep);
                 }
