@@ -23,14 +23,23 @@ namespace WELVAVEX.Client.Bond.ParamDialog.View
         }
 
         /// <summary>
-        /// Runs when the grid loads. It blocks until a DataContext is assigned, then passes the
+        /// Runs when the grid loads. It waits until a DataContext is assigned, then passes the
         /// view model's OrderinfoResul to OnSend, so results are reported only once data exists.
         /// </summary>
         private void Grid_Loaded(object sender, RoutedEventArgs e)
         {
-            while (this.DataContext == null)
+            if (this.DataContext == null)
             {
-                Thread.Sleep(1);
+                DependencyPropertyChangedEventHandler handler = null;
+                handler = (s, args) =>
+                {
+                    if (this.DataContext == null)
+                        return;
+                    this.DataContextChanged -= handler;
+                    Grid_Loaded(sender, e);
+                };
+                this.DataContextChanged += handler;
+                return;
             }
             // The DataContext must be a DlgImpwanOrderResultInfoViewModel here; any other type
             // gives null.
