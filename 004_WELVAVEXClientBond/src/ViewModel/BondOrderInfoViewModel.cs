@@ -211,10 +211,9 @@ namespace WELVAVEX.Client.Bond.ViewModel
             foreach (var item in SelectOrderInfos)
             {
                 var orderInfo = item;
-                // One selected row can match several data-center records with the same OrderId,
-                // for instance the same id on different exchanges, and each match becomes its own
-                // cancel entry.
-                var lstOrderInfos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos().Where(p => p.OrderId == orderInfo.OrderId).ToList();
+                // One selected row matches the data-center records with the same OrderId and
+                // Exchange_no, and each match becomes its own cancel entry.
+                var lstOrderInfos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos().Where(p => p.OrderId == orderInfo.OrderId && p.Exchange_no == orderInfo.Exchange_no).ToList();
                 foreach (var lstOrderInfo in lstOrderInfos)
                 {
                     OrderInfoRsp tmp = new OrderInfoRsp(lstOrderInfo);
