@@ -1266,9 +1266,8 @@ namespace WELVAVEX.Client.Bond.ViewModel
             {
                 if ((newPosition != null) && (this.clientType == clientType))
                 {
-                    // This handler assumes SelectedContractCode is set while a query is
-                    // outstanding.
-                    if (newPosition.Stock_code == SelectedContractCode.StockCode)
+                    // Replies are ignored while no code is selected.
+                    if (SelectedContractCode != null && newPosition.Stock_code == SelectedContractCode.StockCode)
                     {
                         CalcPositon = newPosition;
                         CalcEnableDatav();
@@ -2385,6 +2384,8 @@ namespace WELVAVEX.Client.Bond.ViewModel
 
         private void SendOrderInfo(List<OrderInfoRsp> sendOrderInfos, object HintViewModel = null)
         {
+            lock (orderLock)
+            {
             foreach (var orderInfo in sendOrderInfos)
             {
                 var op1 = OperatorManager.Instance.GetOperatorInfo();
@@ -2410,6 +2411,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
                     TotalSendCount++;
 
                 }
+            }
             }
         }
 
@@ -2446,17 +2448,22 @@ namespace WELVAVEX.Client.Bond.ViewModel
                 }
             }
 
-            if (req.IsSuccess)
+            bool allAnswered;
+            lock (orderLock)
             {
-                SuceessCount++;
-            }
-            else
-            {
-                FailCount++;
+                if (req.IsSuccess)
+                {
+                    SuceessCount++;
+                }
+                else
+                {
+                    FailCount++;
+                }
+                allAnswered = FailCount + SuceessCount == TotalSendCount;
             }
 
             // Once every dispatched batch has answered, the input fields are reset once.
-            if (FailCount + SuceessCount == TotalSendCount)
+            if (allAnswered)
             {
                 this.ResetParam();
             }
