@@ -378,7 +378,11 @@ namespace WELVAVEX.Client.Bond.ViewModel
             {
                 orderinfo.OrderMsg = req.ErrorMessage;
             }
-            returnVM.UpDateView(orderinfo);
+            var vm = returnVM;
+            if (vm != null)
+            {
+                vm.UpDateView(orderinfo);
+            }
         }
 
         public void SetRadGridView(RadGridView grid)
