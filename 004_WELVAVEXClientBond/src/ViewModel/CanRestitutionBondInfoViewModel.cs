@@ -572,8 +572,10 @@ namespace WELVAVEX.Client.Bond.ViewModel
 
 
         //刷新线程
+        ManualResetEvent stopPolling = new ManualResetEvent(false);
         private void UpdateReImpawnQtyThreadStart()
         {
+            stopPolling = new ManualResetEvent(false);
             new Thread(UpdateReImpawnQty) { IsBackground = true }.Start();
         }
         /// <summary>
@@ -581,9 +583,9 @@ namespace WELVAVEX.Client.Bond.ViewModel
         /// </summary>
         private void UpdateReImpawnQty()
         {
-            while (true)
+            ManualResetEvent stop = stopPolling;
+            while (!stop.WaitOne(30 * 1000))
             {
-                Thread.Sleep(30 * 1000);
                 GetReImpawnQtyForThread();
             }
         }
@@ -753,13 +755,13 @@ namespace WELVAVEX.Client.Bond.ViewModel
         #endregion
 
         /// <summary>
-        /// Detaches both position events. The polling thread is not stopped here; it is a
-        /// background thread, so it does not keep the process alive on exit.
+        /// Detaches both position events and signals the polling thread to end.
         /// </summary>
         public override void UnInit()
         {
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockPositionUpdate -= Instance_OnPositionUpdated;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockPositionReceviedForImpawn -= Instance_OnPositionsUpdated;
+            stopPolling.Set();
 
             base.UnInit();
 
