@@ -175,9 +175,9 @@ namespace WELVAVEX.Client.Bond.ViewModel
         {
             try
             {
-                // Only Oper_Kind "22" belongs on this screen; unlike the initial load, pushed
-                // orders are not also filtered by Direction 21 or 22.
-                if (obj.Oper_Kind != "22")
+                // Only Oper_Kind "22" with Direction 21 or 22 belongs on this screen, as in the
+                // initial load.
+                if (obj.Oper_Kind != "22" || (obj.Direction != 21 && obj.Direction != 22))
                     return;
                 int[] Oporlist = DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
                 // With IsShowOrther set, the order's operator must be in the allowed list;
