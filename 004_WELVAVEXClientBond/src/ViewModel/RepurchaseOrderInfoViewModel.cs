@@ -259,11 +259,11 @@ namespace WELVAVEX.Client.Bond.ViewModel
 
             foreach (OrderInfo orderInfo in SelectOrderInfos)
             {
-                // An order is looked up again in the data center by OrderId, so the status checked
-                // is the data center's, not the grid row's. Every matching entry is added, so one
-                // id can give more than one row.
+                // An order is looked up again in the data center by OrderId and Exchange_no, so the
+                // status checked is the data center's, not the grid row's. Every matching entry is
+                // added.
                 IEnumerable<OrderInfo> stockOrders = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos().
-                    Where(p => p.OrderId == orderInfo.OrderId);
+                    Where(p => p.OrderId == orderInfo.OrderId && p.Exchange_no == orderInfo.Exchange_no);
                 foreach (OrderInfo item in stockOrders)
                 {
                     OrderInfoRsp rsp = new OrderInfoRsp(item)
