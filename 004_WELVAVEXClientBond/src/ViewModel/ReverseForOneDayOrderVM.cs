@@ -316,9 +316,9 @@ namespace WELVAVEX.Client.Bond.ViewModel
             orderCancelInfoReps.Clear();
             foreach (var orderInfo in SelectedOrderInfos)
             {
-                // One selected row can match several data-center records with the same OrderId,
-                // and each of them is added.
-                foreach (var orderInfoRep in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos().Where(p => p.OrderId == orderInfo.OrderId))
+                // A selected row is matched to data-center records by OrderId together with
+                // Exchange_no, and each match is added.
+                foreach (var orderInfoRep in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos().Where(p => p.OrderId == orderInfo.OrderId && p.Exchange_no == orderInfo.Exchange_no))
                 {
                     var info2 = new OrderInfoRsp(orderInfoRep);
                     info2.OrderMsg = "撤单发送中";
@@ -843,6 +843,8 @@ namespace WELVAVEX.Client.Bond.ViewModel
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfoRecevied -= Instance_OnOrderInfoRecevied;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosUpdated -= Instance_OnOrderInfosUpdated;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosLoad -= Instance_OnOrderInfosLoad;
+            autotime.Stop();
+            autotime.Tick -= autotime_Tick;
 
             // Filter choices are saved after unsubscribing and before the base cleanup, with a
             // null event argument, which ForceToSave never reads.
