@@ -42,8 +42,11 @@ namespace WELVAVEX.Client.BondCommand.Model
         private void InAccountDataCenter_OnAccountUpdated(AccountModel obj)
         {
             // Live updates go through the same product filter as the initial load. AssetAccoType 6
-            // is skipped only in InitAccountInfo.
+            // is skipped here as in InitAccountInfo.
             if (!FilterAccountHelper.filterCommandAccountByPdNo(obj.Product_No))
+                return;
+
+            if (obj.AssetAccoType == 6)
                 return;
 
             if (_filiterOTC)
@@ -52,38 +55,34 @@ namespace WELVAVEX.Client.BondCommand.Model
                     return;
             }
 
-            //账户是否已经存在
-            var addAccount = Accounts.FirstOrDefault(p => p.AccountInfo.Product_No == obj.Product_No && p.AccountInfo.Exch_group_No == obj.Exch_group_No && p.AccountInfo.AssetAccoNo == obj.AssetAccoNo);
-
-            if (addAccount != null)
+            // The lookup and the add are marshalled to the UI dispatcher because this event arrives
+            // off the UI thread and Accounts is bound to the view.
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                addAccount.UpDateInfo(obj);
-                return;
-            }
+                //账户是否已经存在
+                var addAccount = Accounts.FirstOrDefault(p => p.AccountInfo.Product_No == obj.Product_No && p.AccountInfo.Exch_group_No == obj.Exch_group_No && p.AccountInfo.AssetAccoNo == obj.AssetAccoNo);
 
-            // The account is added at most once, on the first trade code whose limit string, and
-            // whose account limit string, does not contain limit. With no trade codes the account
-            // is never added.
-            foreach (var t in obj.TradeCodes)
-            {
-                // Because && binds tighter than ||, this reads as: obj is null, or (the trade code
-                // lacks limit and the account lacks limit).
-                if (obj == null || !t.busi_limit_str.Contains(limit) && !obj.BusiLimitStr.Contains(limit))
+                if (addAccount != null)
                 {
-                    var accountInfo = new AccountExpand(obj);
-
-                    // The add is marshalled to the UI dispatcher because this event arrives off
-                    // the UI thread and Accounts is bound to the view. The existence check above
-                    // runs before the queued add takes effect.
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        Accounts.Add(accountInfo);
-                    }), "InAccountDataCenter_OnAccountUpdated");
-                    break;
+                    addAccount.UpDateInfo(obj);
+                    return;
                 }
 
-
-            }
+                // The account is added at most once, on the first trade code whose limit string, and
+                // whose account limit string, does not contain limit. With no trade codes the account
+                // is never added.
+                foreach (var t in obj.TradeCodes)
+                {
+                    // Because && binds tighter than ||, this reads as: obj is null, or limit is null,
+                    // or (the trade code lacks limit and the account lacks limit).
+                    if (obj == null || limit == null || !t.busi_limit_str.Contains(limit) && !obj.BusiLimitStr.Contains(limit))
+                    {
+                        var accountInfo = new AccountExpand(obj);
+                        Accounts.Add(accountInfo);
+                        break;
+                    }
+                }
+            }), "InAccountDataCenter_OnAccountUpdated");
         }
 
         ObservableCollection<AccountExpand> accounts;
@@ -134,9 +133,9 @@ namespace WELVAVEX.Client.BondCommand.Model
 
                     foreach (var t in info.TradeCodes)
                     {
-                        // When obj is null the first trade code qualifies. Otherwise the same
-                        // limit-exclusion rule as the live update applies.
-                        if (obj == null || !t.busi_limit_str.Contains(obj as string) && !info.BusiLimitStr.Contains(obj as string))
+                        // When obj is null or not a string the first trade code qualifies. Otherwise
+                        // the same limit-exclusion rule as the live update applies.
+                        if (obj == null || !(obj is string) || !t.busi_limit_str.Contains(obj as string) && !info.BusiLimitStr.Contains(obj as string))
                         {
                             var accountInfo = new AccountExpand(info);
                             Accounts.Add(accountInfo);
