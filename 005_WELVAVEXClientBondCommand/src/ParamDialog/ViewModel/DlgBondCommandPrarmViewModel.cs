@@ -46,7 +46,7 @@ namespace WELVAVEX.Client.BondCommand.ParamDialog.ViewModel
                 IsBuyStock = ConfigCenter.Instance.GetConfigInt(ConfigType.Stock, "double_click_opt", 0) == 0,
                 IsSaleStock = ConfigCenter.Instance.GetConfigInt(ConfigType.Stock, "double_click_opt", 0) != 0,
                 OrderDirBuy = ConfigCenter.Instance.GetConfigInt(ConfigType.Stock, "def_order_dir", 1) == 1,
-                OrderDirSale = ConfigCenter.Instance.GetConfigInt(ConfigType.Stock, "def_order_dir", 0) != 0,
+                OrderDirSale = ConfigCenter.Instance.GetConfigInt(ConfigType.Stock, "def_order_dir", 1) != 1,
                 ChangePriceUint = ConfigCenter.Instance.GetConfigDouble(ConfigType.Stock, "change_price_uint", 0.1),
                 AffterOrderEmpCode = ConfigCenter.Instance.GetConfigBool(ConfigType.Stock, "clean_code", false),
                 AffterOrderEmpPrice = ConfigCenter.Instance.GetConfigBool(ConfigType.Stock, "clean_price", false),
