@@ -112,9 +112,11 @@ namespace WELVAVEX.Client.BondCommand.ParamDialog.ViewModel
                {
                    // Matches on SendID and takes the first entry with that ID.
                    var v = OrderinfoResul.Find(o => o.SendID == resultinfo.SendID);
+                   if (v == null)
+                       return;
                    v.OrderMsg = resultinfo.OrderMsg;
                    v.ReturnFlag = resultinfo.ReturnFlag;
-                   // Each call adds exactly one to either SuccessCount or FailCount. For example,
+                   // Each matched call adds exactly one to either SuccessCount or FailCount. For example,
                    // 10 orders with 7 true and 3 false replies end at 7 and 3, and a repeated
                    // reply is counted again.
                    if (v.ReturnFlag)
