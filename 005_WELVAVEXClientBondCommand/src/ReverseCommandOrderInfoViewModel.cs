@@ -123,11 +123,11 @@ namespace WELVAVEX.Client.BondCommand
 
         #endregion 保存方案设置
         /// <summary>
-        /// This constructor runs none of the default constructor's work: st stays a fresh
-        /// SetupTemplateModel, the checkboxes stay false and ForceToSave is not subscribed. UnInit
-        /// still saves st under configtype.
+        /// This constructor first runs the default constructor, so st and the checkboxes are
+        /// loaded and ForceToSave is subscribed before isSelectDetail is set. UnInit saves st
+        /// under configtype.
         /// </summary>
-        public ReverseCommandOrderInfoViewModel(bool isDetail = false)
+        public ReverseCommandOrderInfoViewModel(bool isDetail = false) : this()
         {
             this.isSelectDetail = isDetail;
         }
@@ -609,12 +609,13 @@ namespace WELVAVEX.Client.BondCommand
         /// </summary>
         private void UpdateOldOrderInfo(StockCommandInfoModel obj)
         {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
             try
             {
                 if (obj.Command_oper_way == "18" && obj.Command_dir == 4)
                 {
-                    // OrderInfos is read off the UI thread here, while changes to it are posted to
-                    // the dispatcher.
+                    // This body runs on the UI thread, where every change to OrderInfos is made.
                     StockCommandInfo findinfo = OrderInfos.FirstOrDefault(p => p.Command_id == obj.Command_id);
                     if (findinfo != null)
                     {
@@ -638,9 +639,9 @@ namespace WELVAVEX.Client.BondCommand
                         if (FilterOrderInfo(obj))
                         {
                             findinfo = new StockCommandInfo(obj);
-                            // Uses Invoke rather than BeginInvoke, so the row is in the list
-                            // before the lock is released. A second push for the same id then
-                            // finds it and does not add a duplicate.
+                            // Invoke runs at once on the UI thread, so the row is in the list
+                            // before a later push for the same id looks it up, and no duplicate
+                            // is added.
                             Dispatcher.Invoke(new Action(() =>
                             {
                                 OrderInfos.Insert(0, findinfo);
@@ -653,6 +654,7 @@ namespace WELVAVEX.Client.BondCommand
             {
                 LogHelper.Logger.Error(ex.Message);
             }
+            }));
         }
 
         #region 过滤实时推送过来的委托单
