@@ -135,7 +135,7 @@ namespace WELVAVEX.Client.BondCommand.View
         {
             RadComboBox QTbox = ((RadComboBox)sender);
             int maxCount = QTbox.Items.Count;
-            if (e.Key == Key.Right)
+            if (e.Key == Key.Right && maxCount > 0)
             {
                 // Right steps forward and wraps to the first item. With 3 items, index 2 goes to
                 // 0, and an unselected box (-1) goes to 0. The box needs at least one item,
