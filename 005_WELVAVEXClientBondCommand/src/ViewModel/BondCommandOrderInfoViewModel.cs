@@ -563,11 +563,19 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     findinfo = new StockCommandInfo(obj);
 
                     // New instructions go to the top, which matches the descending command-id
-                    // order used on a full load. Invoke waits for the insert while orderLock is
-                    // still held.
-                    Dispatcher.Invoke(new Action(() =>
+                    // order used on a full load. The insert is queued to the UI thread, and a row
+                    // already queued for the same command id is updated instead.
+                    this.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        OrderInfos.Insert(0, findinfo);
+                        StockCommandInfo shown = OrderInfos.FirstOrDefault(p => p.Command_id == obj.Command_id);
+                        if (shown == null)
+                        {
+                            OrderInfos.Insert(0, findinfo);
+                        }
+                        else
+                        {
+                            shown.Update(obj);
+                        }
                     }), "UpdateOldOrderInfo");
                 }
             }
