@@ -178,7 +178,11 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             // once, so quotes can arrive before the new collection is in place.
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                PositionInfos = new ObservableCollection<StockPositionInfo>(listtemp);
+                foreach (StockPositionInfo p in PositionInfos)
+                {
+                    listtemp.RemoveAll(o => o.Exch_group_No == p.Exch_group_No && o.AssetAccoNo == p.AssetAccoNo && o.StockCodeNo == p.StockCodeNo);
+                }
+                PositionInfos = new ObservableCollection<StockPositionInfo>(PositionInfos.Concat(listtemp));
             }), "GetPositions");
             QuotationDataCenter.Instance.SubQuotation(subCodes, this);
         }
