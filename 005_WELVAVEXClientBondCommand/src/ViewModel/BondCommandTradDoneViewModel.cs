@@ -83,9 +83,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         }
 
         /// <summary>
-        /// Called under _dataLock. The match check reads TraderInfoList here, but the add or
-        /// replace runs later on the dispatcher, so two reports for the same key queued close
-        /// together can both see no match and add two rows.
+        /// Called under _dataLock. The match check and the add or replace both run together on
+        /// the dispatcher, so reports for the same key are applied one after another.
         /// </summary>
         private void UpdateInfoList(DataCenter.TraderInfoModel obj)
         {
@@ -96,6 +95,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
 
                     // A row is identified by all six fields together; a report that differs in any
                     // of them becomes a new row instead of replacing one.
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
                     var trderinfo = TraderInfoList.FirstOrDefault(o => o.Order_no == obj.Order_no &&
                         o.Strike_ID == obj.Strike_ID && o.Execution_date == obj.Execution_date &&
                         o.Strike_No == obj.Strike_No && o.Direction == obj.Direction &&
@@ -103,27 +104,22 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
 
                     if (trderinfo == null)
                     {
-                        // The filter applies only to new rows. An existing row is replaced even if
-                        // the incoming report would now fail FiliterInfos, for example when
-                        // Record_valid_flag is no longer 1.
+                        // The filter applies to new rows and to replacements; an existing row whose
+                        // incoming report fails FiliterInfos is removed.
                         if (FiliterInfos(obj))
                         {
-                            Dispatcher.BeginInvoke(new Action(() =>
-                            {
                                 TraderInfoList.Add(new TraderInfo(obj));
-                            }));
                         }
                     }
                     else
                     {
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
                             // Remove then Add moves the replaced row to the end of the collection,
                             // so it loses the Strike_No descending position set by GetTradeInfos.
                             TraderInfoList.Remove(trderinfo);
-                            TraderInfoList.Add(new TraderInfo(obj));
-                        }));
+                            if (FiliterInfos(obj))
+                                TraderInfoList.Add(new TraderInfo(obj));
                     }
+                    }));
 
                 }
         }
