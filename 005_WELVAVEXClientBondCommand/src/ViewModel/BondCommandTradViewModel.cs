@@ -1509,10 +1509,10 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         private void InAccountDataCenter_OnAccountUpdated(AccountModel obj)
         {
             // Only accounts whose product passes the command filter are handled, and T0 accounts
-            // are ignored.
+            // and asset type 6, which AccountHelper leaves out, are ignored.
             if (!FilterAccountHelper.filterCommandAccountByPdNo(obj.Product_No))
                 return;
-            if (obj.AssetAccoType == (int)AccountType.T0)
+            if (obj.AssetAccoType == (int)AccountType.T0 || obj.AssetAccoType == 6)
             {
                 return;
             }
@@ -1530,10 +1530,12 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 accountInfo.Exch_group_No = obj.Exch_group_No; accountInfo.AssetAccoName = obj.AssetAccoName;
 
                 AccountExpand NewAccount = new AccountExpand(accountInfo);
-                // The account is added on the UI thread because the list is bound to the view.
+                // The account is added on the UI thread because the list is bound to the view. It
+                // is looked up again there, so an add already queued for it is not repeated.
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    AccountHelper.Accounts.Add(NewAccount);
+                    if (!AccountHelper.Accounts.Any(p => p.AccountInfo.Product_No == obj.Product_No && p.AccountInfo.Exch_group_No == obj.Exch_group_No && p.AccountInfo.AssetAccoNo == obj.AssetAccoNo))
+                        AccountHelper.Accounts.Add(NewAccount);
                 }));
             }
 
@@ -2124,9 +2126,13 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 {
                     // Picks the row matching the current code and exchange. A failed or empty
                     // reply leaves an empty BondBaseInfo, so the full price falls back to Price.
-                    FuncpubL_1_84Model infomodel = InfoModels.Find(o => o.stock_code == selectedContractCode.StockCode && o.exch_no == selectedContractCode.Exchange_no);
-                    SelectStockBaseInfo = new BondBaseInfo(infomodel);
-                    return;
+                    StockCodeInfo code = selectedContractCode;
+                    FuncpubL_1_84Model infomodel = code == null ? null : InfoModels.Find(o => o.stock_code == code.StockCode && o.exch_no == code.Exchange_no);
+                    if (infomodel != null)
+                    {
+                        SelectStockBaseInfo = new BondBaseInfo(infomodel);
+                        return;
+                    }
                 }
             }
             SelectStockBaseInfo = new BondBaseInfo();
@@ -2263,10 +2269,10 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 }
                 else { calcqty1 = this.CalcCommQty((long)Volume); }
                 string strTips = string.Empty;
-                // allamt is already in 元. It is not divided by 10000 for a 万元 display, unlike
+                // allamt is in 元. It is divided by 10000 for a 万元 display, as in
                 // BeforOrderConfirm.
                 double allamt = calcqty1 * Convert.ToDouble(AllAMT);
-                string amt = this.OrderAMTUint.Equals("元") ? string.Format("{0:N2}{1}", allamt, this.OrderAMTUint) : string.Format("{0:N6}{1}", allamt, this.OrderAMTUint);
+                string amt = this.OrderAMTUint.Equals("元") ? string.Format("{0:N2}{1}", allamt, this.OrderAMTUint) : string.Format("{0:N6}{1}", allamt / 10000, this.OrderAMTUint);
                 strTips = strTips + AccountModelInfo.ToString() + "\t\n";
                 strTips = strTips + (this.IsSelectBuy ? "买入" : "卖出") + "：" + this.SelectedContractCode.StockCode + " " + this.SelectedContractCode.StockName + "\t\n";
                 strTips = strTips + "价格：" + Price + "\t\n";
@@ -2320,6 +2326,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             dto.comm_end_date = ConfigDataCenter.IsPBSystem ? OperatorManager.Instance.GetOperatorInfo().InitDate : Convert.ToInt32(this.CommandEndDate.ToString("yyyyMMdd"));
             dto.comm_end_time = Convert.ToInt32(this.CommandEndDate.ToString("HHmmss"));
             dto.comm_oper_way = "17";
+            dto.remark_info = string.IsNullOrWhiteSpace(RemarkInfo) ? "" : ConfigDataCenter.CurrentUserName + System.DateTime.Now.ToString("yyyyMMdd") + RemarkInfo + ";" + System.Environment.NewLine;
 
             operatorInfo.TradeLogic.AsyncSend(dto, out string MessageID,
                 Instance_OnReceviedCallBack);
