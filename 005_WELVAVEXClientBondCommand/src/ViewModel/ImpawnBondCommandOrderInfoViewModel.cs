@@ -553,8 +553,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             try
             {
                 // This runs on the data-center thread and reads OrderInfos without the dispatcher,
-                // while changes to the collection itself are marshalled through Dispatcher.Invoke.
-                // Invoke blocks the caller under orderLock until the UI thread finishes.
+                // while changes to the collection itself are marshalled through Dispatcher.BeginInvoke.
+                // BeginInvoke queues the change, so the caller does not wait on the UI thread under orderLock.
                 StockCommandInfo commandInfo = OrderInfos.FirstOrDefault<StockCommandInfo>(p => p.Command_id == obj.Command_id);
                 if (commandInfo != null)
                 {
@@ -566,7 +566,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     }
                     else
                     {
-                        Dispatcher.Invoke(new Action(() =>
+                        Dispatcher.BeginInvoke(new Action(() =>
                         {
                             OrderInfos.Remove(commandInfo);
                         }), "UpdateOldOrderInfo");
@@ -577,11 +577,16 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     if (FilterOrderInfo(obj))
                     {
                         commandInfo = new StockCommandInfo(obj);
-                        Dispatcher.Invoke(new Action(() =>
+                        Dispatcher.BeginInvoke(new Action(() =>
                         {
                             // New instructions go to the top, matching the descending Command_id
-                            // order used by GetCommandInfos.
-                            OrderInfos.Insert(0, commandInfo);
+                            // order used by GetCommandInfos. A row already queued for the same
+                            // command id is updated instead.
+                            StockCommandInfo shown = OrderInfos.FirstOrDefault(p => p.Command_id == obj.Command_id);
+                            if (shown == null)
+                                OrderInfos.Insert(0, commandInfo);
+                            else
+                                shown.Update(obj);
                         }), "UpdateOldOrderInfo");
                     }
                 }
