@@ -325,7 +325,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         private void GetPositions()
         {
             // Only stock types 21–49, excluding 27, and assets whose type is not 4 are offered.
-            // UpdatePosition checks the same type range but does not check asset type.
+            // UpdatePosition applies the same checks.
             var pos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockPositionInfo().FindAll(o => o.Stock_type >= 21 &&
                                 o.Stock_type <= 49 &&
                                 o.Stock_type != 27 &&
@@ -430,7 +430,9 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         {
             if (newPosition.Stock_type >= 21 &&
                     newPosition.Stock_type <= 49 &&
-                    newPosition.Stock_type != 27)
+                    newPosition.Stock_type != 27 &&
+                    newPosition.Asset_type != 4 &&
+                    FilterAccountHelper.filterCommandAccountByPdNo(newPosition.Product_No))
             {
 
                 // An existing row is identified by exchange group, asset account and stock code
@@ -682,8 +684,12 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 tempInfo.OrderMsg = req.ErrorMessage;
             }
             // returnVM is set to null once the result dialog closes. A reply that arrives after
-            // that point reaches this line with no dialog.
-            returnVM.UpDateView(tempInfo);
+            // that point is not shown.
+            var vm = returnVM;
+            if (vm != null)
+            {
+                vm.UpDateView(tempInfo);
+            }
         }
 
         #endregion
