@@ -557,6 +557,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         }
 
 
+        private readonly ManualResetEvent stopRefresh = new ManualResetEvent(false);
+
         /// <summary>
         /// 定时执行
         /// </summary>
@@ -571,11 +573,10 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         }
         void UpdateReImpawnQty()
         {
-            while (true)
+            // The first periodic refresh happens 30 seconds after Init, and the thread runs
+            // until UnInit signals it to stop.
+            while (!stopRefresh.WaitOne(30 * 1000))
             {
-                // The first periodic refresh happens 30 seconds after Init, and the thread runs
-                // until the process exits because it is a background thread that never stops.
-                Thread.Sleep(30 * 1000);
                 GetReImpawnQtyForThread();
             }
         }
@@ -956,8 +957,10 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 OrderInfo.OrderMsg = req.ErrorMessage;
             }
             // returnVM is set to null once the result dialog closes, so a reply that arrives after
-            // that point hits a null reference here.
-            returnVM.UpDateView(OrderInfo);
+            // that point has no view to update.
+            DlgImpwanCommandResultInfoViewModel resultVM = returnVM;
+            if (resultVM != null)
+                resultVM.UpDateView(OrderInfo);
         }
 
         void Instance_OnPositionsUpdated(string exchGroupNo, List<StockPositionInfoModel> newPositions)
@@ -1048,6 +1051,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
 
         void AddNewDate(StockPositionInfoModel newPosition)
         {
+            if (!FilterAccountHelper.filterCommandAccountByPdNo(newPosition.Product_No) || AccountDC.Ins.GetAssetAccountType(newPosition.AssetAccoNo) == 4)//剔除信用账户
+                return;
             StockCodeInfo scin = DataToNoMap.Instance.GetStockCodeByNo(newPosition.StockCodeNo);
             if (scin != null && scin.ImpawnCode != null && scin.ImpawnCode.Trim().Length > 0 && scin.ImpawnRatio > 0)
             {
@@ -1079,6 +1084,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         {
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockPositionUpdate -= Instance_OnPositionUpdated;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockPositionReceviedForImpawn -= Instance_OnPositionsUpdated;
+            stopRefresh.Set();
             // Settings are saved on close, after the position handlers are detached.
             ForceToSave();
             base.UnInit();
