@@ -42,7 +42,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         {
             // The saved checkbox choices are loaded before the subscription, so the first filter
             // already uses them. If nothing is loaded, st is null; IntSetConfig then leaves every
-            // box unchecked, and ForceToSave would throw.
+            // box unchecked, and ForceToSave starts from a new model.
             st = SetupTemplateHelper.LoadFromServer(configtype);
             IntSetConfig();
             EventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Subscribe(ForceToSave);
@@ -534,46 +534,36 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         {
             if (obj.Command_oper_way == "19")
             {
-                // This reads OrderInfos on the pushing thread. GetCommandInfos may still have a
-                // replacement collection queued on the dispatcher, so the lookup can run against
-                // the collection that is about to be swapped out.
-                var findinfo = OrderInfos.FirstOrDefault(p => p.Command_id == obj.Command_id);
-                if (findinfo != null)
+                // The lookup and the change both run on the UI thread, queued after any
+                // replacement collection that GetCommandInfos has already queued.
+                Dispatcher.BeginInvoke(() =>
                 {
-                    if (!FilterOrderInfo(obj))
+                    var findinfo = OrderInfos.FirstOrDefault(p => p.Command_id == obj.Command_id);
+                    if (findinfo != null)
                     {
-                        Dispatcher.BeginInvoke(() =>
+                        if (!FilterOrderInfo(obj))
                         {
                             OrderInfos.Remove(findinfo);
-                        });
+                        }
+                        else
+                        {
+                            findinfo.Update(obj);
+                        }
+
                     }
                     else
                     {
-                        Dispatcher.BeginInvoke(() =>
+                        if (FilterOrderInfo(obj))
                         {
-                            findinfo.Update(obj);
-                        });
-                    }
-
-                }
-                else
-                {
-                    if (FilterOrderInfo(obj))
-                    {
-                        findinfo = new StockCommandInfo(obj);
-                        // This uses a blocking Invoke, unlike the removal and update paths. The
-                        // insert therefore lands on the UI thread before this method returns,
-                        // while the caller still holds orderLock.
-                        Dispatcher.Invoke(() =>
-                        {
+                            findinfo = new StockCommandInfo(obj);
                             OrderInfos.Insert(0, findinfo);
-                        });
+                        }
                     }
-                }
+                });
                 // Totals are recalculated after every matching push, even when the command was
                 // neither shown nor added. gridView must already be set by SetRadGridView before
                 // any push arrives.
-                Dispatcher.InvokeUI(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     gridView.CalculateAggregates();
                 });
