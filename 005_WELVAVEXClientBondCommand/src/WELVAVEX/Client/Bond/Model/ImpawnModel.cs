@@ -120,9 +120,9 @@ namespace WELVAVEX.Client.Bond.Model
                 // 1125. When rounding follows, the nested set recomputes it from the rounded
                 // value.
                 this.ConversionStandardStock = PutImpawnQty.Value * this.ImpawnRatio;
-                // MinStep must be nonzero here, or the modulo throws. If no code info was found in
-                // the constructor, MinStep stays 0.
-                if (PutImpawnQty % MinStep != 0)
+                // Rounding is skipped while MinStep is 0, as when no code info was found in
+                // the constructor.
+                if (MinStep != 0 && PutImpawnQty % MinStep != 0)
                 {
                     // Rounds down by re-entering this setter, e.g. 1250 with MinStep 100 becomes
                     // 1200. The nested call sees no remainder, so the recursion stops after one
