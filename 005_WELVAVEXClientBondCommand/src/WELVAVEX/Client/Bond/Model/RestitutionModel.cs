@@ -81,7 +81,7 @@ namespace WELVAVEX.Client.Bond.Model
                 this.StockCode = stinfo == null ? "" : stinfo.StockCode;
                 this.StockType = stinfo == null ? 0 : stinfo.StockType;
                 // Inside this block stinfo is never null, so the 10 fallback does not apply.
-                // Without stinfo, MinStep stays 0 and the modulo in PutImpawnQty throws.
+                // Without stinfo, MinStep stays 0 and PutImpawnQty skips the step rounding.
                 this.MinStep = stinfo == null ? 10 : stinfo.MinUnit;
             }
             CalcImpawnQty();
@@ -379,7 +379,7 @@ namespace WELVAVEX.Client.Bond.Model
                     // MaxValue. E.g. MaxValue 1055 with MinStep 10 gives 1050.
                     value = MaxValue;
                 }
-                if (value % MinStep != 0)
+                if (MinStep != 0 && value % MinStep != 0)
                 {
                     value = value - value % MinStep;
 
