@@ -55,13 +55,13 @@ namespace WELVAVEX.Client.CommandOrder
         }
 
         /// <summary>
-        /// Focuses OK first, then moves to Cancel only when focus_type is 0. A value other than 0
-        /// or 1 focuses OK here, but focuses Cancel in the constructor.
+        /// Focuses OK first, then moves to Cancel when focus_type is not 1, matching the
+        /// constructor.
         /// </summary>
         private void ViewLoaded(object sender, RoutedEventArgs e)
         {
             btnOk.Focus();
-            if (ConfigCenter.Instance.GetConfigInt(ConfigType.RzrqDialog, "focus_type", 1) == 0)
+            if (ConfigCenter.Instance.GetConfigInt(ConfigType.RzrqDialog, "focus_type", 1) != 1)
             {
                 btnCancel.Focus();
             }
