@@ -429,10 +429,12 @@ namespace WELVAVEX.Client.CommandOrder
                 else //本没有现有
                 {
                     // A row seen for the first time is added only if its status is not "5" or "6",
-                    // whatever IsTradCancelCheck says, and it is not added to
-                    // ListStockCommandInfos, so a later filter toggle drops it.
+                    // whatever IsTradCancelCheck says, and it is also added to
+                    // ListStockCommandInfos, so a later filter toggle keeps it.
                     if (obj.CommAccount.Command_status != "5" && obj.CommAccount.Command_status != "6")
                     {
+                        obj.CommAccount.OnIsSelectedChanged += model_OnIsSelectedChanged;
+                        ListStockCommandInfos.Add(obj.CommAccount);
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             StockCommandInfos.Add(obj.CommAccount);
