@@ -191,7 +191,11 @@ namespace WELVAVEX.Client.CommandOrder
                         // This short wait lets the removal posted to the dispatcher land before
                         // the remaining selected rows are collected.
                         Thread.Sleep(10);
-                        List<StockCommandSumInfo> list = OrderInfos.Where(o => o.IsSelect).ToList();
+                        List<StockCommandSumInfo> list = null;
+                        Dispatcher.Invoke(new Action(() =>
+                        {
+                            list = OrderInfos.Where(o => o.IsSelect).ToList();
+                        }));
                         SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
                         DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
                         selectEventArg.StockCode = (list.Count > 0 ? list[0].StockCode : "");
@@ -683,7 +687,11 @@ namespace WELVAVEX.Client.CommandOrder
                     // The wait lets the grid settle after the collection is replaced before
                     // selected rows are read and published.
                     Thread.Sleep(100);
-                    List<StockCommandSumInfo> list = OrderInfos.Where(o => o.IsSelect).ToList();
+                    List<StockCommandSumInfo> list = null;
+                    Dispatcher.Invoke(new Action(() =>
+                    {
+                        list = OrderInfos.Where(o => o.IsSelect).ToList();
+                    }));
                     SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
                     DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
                     selectEventArg.StockCode = (list.Count > 0 ? list[0].StockCode : "");
