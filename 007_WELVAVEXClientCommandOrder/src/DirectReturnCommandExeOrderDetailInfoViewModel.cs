@@ -250,9 +250,9 @@ namespace WELVAVEX.Client.CommandOrder
 
             foreach (OrderInfo o in (from p in SelectOrderInfos where p.Direction == 14 select p).ToList())
             {
-                // The operator number is compared with OperatorAccount parsed as an integer; a
-                // non-numeric account throws here.
-                if (o.Operator_no != int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount))
+                // The operator number is compared with the logged-in operator's number, as in
+                // GetOrderInfos.
+                if (o.Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
                 { notMeOrderCount++; continue; }
 
                 if (o.OrderStatus == "1" || o.OrderStatus == "2" || o.OrderStatus == "3" || o.OrderStatus == "5" || o.OrderStatus == "b")
@@ -331,7 +331,7 @@ namespace WELVAVEX.Client.CommandOrder
 
             foreach (OrderInfo o in (from p in SelectOrderInfos where p.Direction == 15 select p).ToList())
             {
-                if (o.Operator_no != int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount))
+                if (o.Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
                 { notMeOrderCount++; continue; }
 
                 if (o.OrderStatus == "1" || o.OrderStatus == "2" || o.OrderStatus == "3" || o.OrderStatus == "5" || o.OrderStatus == "b")
@@ -488,7 +488,7 @@ namespace WELVAVEX.Client.CommandOrder
                 }
                 else
                 {
-                    if (FilterOrderInfo(obj))
+                    if (FilterOrderInfo(obj) && obj.Operator_no == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
                     {
                         Dispatcher.Invoke(new Action(() =>
                         {
