@@ -1236,6 +1236,9 @@ namespace WELVAVEX.Client.CommandOrder
                 // The remainder is set before FuturesQtyNum so that the FuturesNum cap uses this
                 // instruction's remainder. Percentage modes default to 100%.
                 FutuRemainNum = arg.ContractNum;
+                // totalFuturesNum is assigned before FuturesQtyNum so that a percentage-of-total
+                // mode uses this instruction's total.
+                totalFuturesNum = arg.TotalContractNum;
                 if (SelectedFuturesAccount != null)
                 {
                     SelectedFuturesAccount.CalcFutuAmt();
@@ -1248,12 +1251,10 @@ namespace WELVAVEX.Client.CommandOrder
                 {
                     FuturesQtyNum = 100;
                 }
-                // totalFuturesNum is assigned after FuturesQtyNum. A percentage-of-total mode
-                // would therefore use the previous instruction's total at this point.
-                totalFuturesNum = arg.TotalContractNum;
 
                 SpotBasket = SpotBasketList.FirstOrDefault(o => o.BasketId == arg.SpotBasket);
                 SpotRemainNum = arg.BasketNum;
+                totalSpotNum = arg.TotalBasketNum;
                 if (SpotQtyTypeInfo.Qty_type == 1)
                 {
                     SpotQtyNum = arg.BasketNum;
@@ -1262,7 +1263,6 @@ namespace WELVAVEX.Client.CommandOrder
                 {
                     SpotQtyNum = 100;
                 }
-                totalSpotNum = arg.TotalBasketNum;
 
 
                 HedgeType = arg.HedgeType;
@@ -1567,6 +1567,9 @@ namespace WELVAVEX.Client.CommandOrder
             AccountDataCenterManager.Instance.InStockAccountDataCenter.OnAccountUpdated -= InStockAccountDataCenter_OnAccountUpdated;
             TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionUpdated -= InFutuTradingDataCenter_OnPositionUpdated;
             TraderDataCenterManager.Instance.InFutuTradingDataCenter.OnPositionRecevied -= InFutuTradingDataCenter_OnPositionRecevied;
+
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockCommandSumInfoRecevied -= Instance_OnSpotCommandSumInfoRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockCommandSumInfoUpdate -= Instance_OnSpotCommandSumInfoUpdate;
 
             this.EventAggregator.GetEvent<PubSubEvent<DoubleClickCommandEventArg>>().Unsubscribe(SelectionDoubleClick);
 
@@ -1957,7 +1960,7 @@ namespace WELVAVEX.Client.CommandOrder
             // Guards run in order: something must be selected, some quantity must be non-zero, and
             // a spot account needs basket information. Basis figures are refreshed before either
             // path uses them.
-            if (this.SelectedSpotBasket == null && this.SelectedFuturesAccount == null && this.SelectedSpotAccount == null)
+            if (this.SelectedFuturesAccount == null && this.SelectedSpotAccount == null)
             {
                 Alert("请选择指令下单！");
                 return;
@@ -1967,7 +1970,7 @@ namespace WELVAVEX.Client.CommandOrder
                 Alert("下达数量为零！");
                 return;
             }
-            if (this.SelectedSpotAccount != null && this.SelectedSpotBasket == null)
+            if (this.SelectedSpotAccount != null && this.SpotBasket == null)
             {
                 Alert("篮子信息异常！");
                 return;
@@ -2455,7 +2458,7 @@ namespace WELVAVEX.Client.CommandOrder
             OrderReq.order_qty = this.FuturesNum;
             OrderReq.order_price = this.FuturesPrice.Value;
             OrderReq.order_batch_no = BatchNo;
-            OrderReq.comm_id = CommandInfo.comm_id;
+            OrderReq.comm_id = CommandInfo == null ? 0 : CommandInfo.comm_id;
             string ErrorInfo;
             if (!item.TradeLogic.AsyncSend(OrderReq, out ErrorInfo, req_OnFutuOrderReceviedCallBack, 5000))
             {
@@ -2541,6 +2544,7 @@ namespace WELVAVEX.Client.CommandOrder
         {
             Operator item = OperatorManager.Instance.GetOperatorInfo();
             var res = SelectedSpotBasket.ChooseSpotBaskets.Where(o => o.OrderNumber > 0 && o.OrderPrice > 0 && o.IsSelected);
+            spotNum = this.SpotNum;
             // checkedNum counts down so that isModify is raised while the last order is being
             // built. The first successful spot response after that triggers a single basket-record
             // update.
