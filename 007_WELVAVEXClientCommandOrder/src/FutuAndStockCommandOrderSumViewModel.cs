@@ -804,9 +804,9 @@ namespace WELVAVEX.Client.CommandOrder
             {
                 if (orderSumInfo.CommandState == "3")
                 {
-                    // Under status "3", a row is hidden only when filled quantity exceeds the
+                    // Under status "3", a row is hidden while filled quantity is still below the
                     // command quantity on a leg.
-                    if (orderSumInfo.ContractNum < orderSumInfo.FutuStrikeQty ||  orderSumInfo.SpotCommandQty < orderSumInfo.SpotStrikeQty)
+                    if (orderSumInfo.ContractNum > orderSumInfo.FutuStrikeQty ||  orderSumInfo.SpotCommandQty > orderSumInfo.SpotStrikeQty)
                     {
                         return true;
                     }
