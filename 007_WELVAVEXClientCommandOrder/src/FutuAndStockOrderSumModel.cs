@@ -355,10 +355,10 @@ namespace WELVAVEX.Client.CommandOrder
                              orderStockPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
                          }
                      }
-                     // In the setters the open order values are added unscaled, not divided by
-                     // Contract_unit. ConsultPanKou is DealPanKou plus the open futures value
-                     // minus the open stock value.
-                     ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou;
+                     // In the setters the open futures value is added unscaled, while the open
+                     // stock value is divided by Contract_unit. ConsultPanKou is DealPanKou plus
+                     // the open futures value minus the scaled open stock value.
+                     ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
 
                 }
             }
@@ -407,7 +407,7 @@ namespace WELVAVEX.Client.CommandOrder
                             orderStockPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
                         }
                     }
-                    ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou;
+                    ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
                 }
             }
         }
@@ -472,7 +472,7 @@ namespace WELVAVEX.Client.CommandOrder
                             orderStockPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
                         }
                     }
-                    ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou;
+                    ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
                 }
             }
         }
