@@ -219,7 +219,7 @@ namespace WELVAVEX.Client.CommandOrder
        
         /// <summary>
         /// Refreshes only when at least one changed order belongs to a selected command. The batch
-        /// lists are not recomputed here.
+        /// lists are recomputed before the rebuild.
         /// </summary>
         private void Instance_OnFutuOrderInfosUpdated(List<OrderInfoModel> obj)
         {
@@ -234,11 +234,12 @@ namespace WELVAVEX.Client.CommandOrder
             }
             if (update)
             {
+                GetBatchNo();
                 GetAllSumOrderList();
             }
         }
         /// <summary>
-        /// The only handler here that recomputes the batch lists before rebuilding. It is not
+        /// Recomputes the batch lists before rebuilding. It is not
         /// subscribed in the constructor.
         /// </summary>
         private void Instance_OnSpotOrderInfoRecevied(OrderInfoModel obj)
@@ -262,6 +263,7 @@ namespace WELVAVEX.Client.CommandOrder
             }
             if (update)
             {
+                GetBatchNo();
                 GetAllSumOrderList();
             }
         }
@@ -890,10 +892,10 @@ namespace WELVAVEX.Client.CommandOrder
                 }
                 // The spot loop runs after the futures loop. A command that has both legs
                 // therefore already has a row here, and only its spot leg is refreshed. This
-                // lookup has no oper kind check.
+                // lookup excludes "38" rows, as in the futures loop.
                 foreach (StockOrderSumInfoModel find in newStockFindAll)
                 {
-                    FutuAndStockOrderSumModel orderSumInfo = (FutuAndStockOrderSumModel)FutuSpotSumOrderList.FirstOrDefault(p => p.OrderBatchNo == find.Batch_no);
+                    FutuAndStockOrderSumModel orderSumInfo = (FutuAndStockOrderSumModel)FutuSpotSumOrderList.FirstOrDefault(p => p.OrderBatchNo == find.Batch_no && p.OperKind != "38");
                     if (orderSumInfo != null)
                     {
                         //更新
@@ -1376,13 +1378,14 @@ namespace WELVAVEX.Client.CommandOrder
                 ShowDialog<FutuSpotOrderCancelDlgView>(cancelDlg, null);
                 return;
             }
-            // The direct send matches orders by Batch_no only, not by command batch. Each
+            // The direct send matches orders the same way as above. Each
             // request's reply goes to a callback that logs failures.
             foreach (FutuAndStockOrderSumModel sumOrder in SelectedFutuSpotSumOrders)
             {
+                bool isCommand = CommandBatchNos.Contains(sumOrder.OrderBatchNo);
                 foreach (OrderInfoModel order in TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetOrderInfoModel())
                 {
-                    if ((order.Oper_kind == "38" || order.Oper_kind == "40") && sumOrder.OrderBatchNo == order.Batch_no && IsOwnOpenOrder(order))
+                    if ((order.Oper_kind == "38" || order.Oper_kind == "40") && sumOrder.OrderBatchNo == (isCommand ? order.Command_batch_no : order.Batch_no) && IsOwnOpenOrder(order))
                     {
                         ReqFunctdfutuL_4_12DTO futuCancel = new ReqFunctdfutuL_4_12DTO(OptInfo.CommonDTO);
                         futuCancel.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(futuCancel.CommonDTO.function_code);
@@ -1395,7 +1398,7 @@ namespace WELVAVEX.Client.CommandOrder
                 }
                 foreach (OrderInfoModel order in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfoModel())
                 {
-                    if ((order.Oper_kind == "38" || order.Oper_kind == "40") && sumOrder.OrderBatchNo == order.Batch_no && IsOwnOpenOrder(order))
+                    if ((order.Oper_kind == "38" || order.Oper_kind == "40") && sumOrder.OrderBatchNo == (isCommand ? order.Command_batch_no : order.Batch_no) && IsOwnOpenOrder(order))
                     {
                         ReqFunctdsecuL_4_12DTO spotCancel = new ReqFunctdsecuL_4_12DTO(OptInfo.CommonDTO);
                         spotCancel.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(spotCancel.CommonDTO.function_code);
