@@ -98,9 +98,9 @@ namespace WELVAVEX.Client.CommandOrder
 
         public void RefreshInfos()
         {
-            // Clears the grid at once; rows come back only through the stock query's own handling.
+            // Clears the grid at once; rows come back through the fill query's reply.
             TraderInfos = new ObservableCollection<WELVAVEX.Client.TradingInfo.TraderInfo>();
-            TraderDataCenterManager.Instance.InStockTradingDataCenter.QueryStockTraderDetailInfo();
+            this.QueryExecution();
         }
 
         public override void UnInit()
