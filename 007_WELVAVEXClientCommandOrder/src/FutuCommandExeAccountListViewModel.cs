@@ -154,8 +154,10 @@ namespace WELVAVEX.Client.CommandOrder
                 Dispatcher.Invoke(new Action(() =>
                 {         
                     //本地如果存在
-                    if (FutuCommandAccuntInfoList.FirstOrDefault(p => p.comm_id == obj.comm_id) != null)
+                    var local = FutuCommandAccuntInfoList.FirstOrDefault(p => p.comm_id == obj.comm_id);
+                    if (local != null)
                     {
+                        local.Update(obj);
                         var item = FutuCommandInfos.FirstOrDefault(p => p.comm_id == obj.comm_id);
                         //临时区域也存在 则更新临时区域
                         if (item != null)
