@@ -269,7 +269,7 @@ namespace WELVAVEX.Client.CommandOrder
             {
                 if (futuCommandInfoModel.comm_batch_no == args.BatchNo)
                 {
-                    var data = DataToNoMap.Instance.GetContractCodeInfo(futuCommandInfoModel.exch_no, this.CodeText);
+                    var data = DataToNoMap.Instance.GetContractCodeInfo(futuCommandInfoModel.exch_no, futuCommandInfoModel.contrc_code);
                     if (data != null)
                     {
                         int OrderQty = (int)data.MaxQty;
@@ -996,11 +996,14 @@ namespace WELVAVEX.Client.CommandOrder
             CalOrderQty();
             if (IsBeforConfirm)
             {
-                // orderInfoRsps is rebuilt only inside OrderConfirm. With confirmation turned off,
-                // the loop below sends whatever rows were built last time.
+                // orderInfoRsps is rebuilt inside OrderConfirm, which also shows the dialog.
                 bool? ok = OrderConfirm();
                 if (ok != true)
                     return;
+            }
+            else if (OrderConfirm() != true)
+            {
+                return;
             }
 
             foreach (HintOrderInfo hintOrderInfo in orderInfoRsps)
@@ -1064,8 +1067,8 @@ namespace WELVAVEX.Client.CommandOrder
             orderConfirm.ContrcCode = this.CodeText;
             orderConfirm.ContrcName = this.Contrc_name;
             orderConfirm.ExchangeName = DictSubEntryConverter.GetDictByFiled("exch_no", exch_no.ToString());
-            orderConfirm.OrderQty = this.Volume.ToString();
-            orderConfirm.OrderAmt = this.Volume * Price * Contract_unit;
+            orderConfirm.OrderQty = futuCommandInfoModels.Sum(a => a.CalcelOrderQty).ToString();
+            orderConfirm.OrderAmt = futuCommandInfoModels.Sum(a => a.CalcelOrderQty) * Price * Contract_unit;
             orderConfirm.CallType = ConfigType.CTFUTU_QUICKORDER;
             orderInfoRsps.Clear();
             foreach (var item in futuCommandInfoModels)
@@ -1128,6 +1131,10 @@ namespace WELVAVEX.Client.CommandOrder
                 return false;
             }
             orderConfirm.SetHintOrderInfo(orderInfoRsps);
+            if (!IsBeforConfirm)
+            {
+                return true;
+            }
             WELVAVEX.Client.Commom.LogHelper.Logger.Debug("期货确认下达");
             return base.ShowDialog<TradingInfo.FutuOrderConfirmView>(orderConfirm);
         }
@@ -1190,9 +1197,9 @@ namespace WELVAVEX.Client.CommandOrder
                         futuCommandInfoModel.CalcelOrderQty = (long)(futuCommandInfoModel.comm_qty - futuCommandInfoModel.comm_cancel_qty - futuCommandInfoModel.order_qty);
                     }
                 }
-                // Rounding down can leave the sum short. This pass adds at most one lot to each
-                // account, in list order, until the sum reaches volume. If one lot each is not
-                // enough, the sum stays short.
+                // Rounding down can leave the sum short. These passes add one lot to each
+                // account, in list order, until the sum reaches volume or no account has room left.
+                while (futuCommandInfoModels.Any(a => a.CalcelOrderQty < (a.comm_qty - a.comm_cancel_qty - a.order_qty)))
                 foreach (FutuCommandAccuntInfo futuCommandInfoModel in futuCommandInfoModels)
                 {
                     //补足差额，如若满足直接返回
