@@ -554,7 +554,8 @@ namespace WELVAVEX.Client.CommandOrder
                     Thread thread = new Thread(new ThreadStart(() =>
                        {
                            System.Threading.Thread.Sleep(10);
-                           var selected = SumCommandInfos.Where(o => o.IsSelect).ToList();
+                           List<FutuCommandSumInfo> selected = null;
+                           this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
                            var commandInfos = new SelectFutuCommandSumEventArg(selected);
                            FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
                            foreach (var sum in selected)
@@ -576,7 +577,8 @@ namespace WELVAVEX.Client.CommandOrder
 
                     Thread thread = new Thread(new ThreadStart(() =>
                        {
-                           var selected = SumCommandInfos.Where(o => o.IsSelect).ToList();
+                           List<FutuCommandSumInfo> selected = null;
+                           this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
                            var commandInfos = new SelectFutuCommandSumEventArg(selected);
                            FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
                            foreach (var sum in selected)
@@ -611,7 +613,8 @@ namespace WELVAVEX.Client.CommandOrder
                     Thread thread = new Thread(new ThreadStart(() =>
                     {
                         System.Threading.Thread.Sleep(10);
-                        var selected = SumCommandInfos.Where(o => o.IsSelect).ToList();
+                        List<FutuCommandSumInfo> selected = null;
+                        this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
                         var commandInfos = new SelectFutuCommandSumEventArg(selected);
                         FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
                         foreach (var sum in selected)
