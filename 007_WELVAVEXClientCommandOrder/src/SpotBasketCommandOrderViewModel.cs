@@ -593,7 +593,7 @@ namespace WELVAVEX.Client.CommandOrder
                 futuCode = null;
                 return;
             }
-            if (futuCode == null || (futuCode.Contract_code == arg.CodeInfo.Contract_code && futuCode.Exchange_no == arg.CodeInfo.Exchange_no))
+            if (futuCode == null || !(futuCode.Contract_code == arg.CodeInfo.Contract_code && futuCode.Exchange_no == arg.CodeInfo.Exchange_no))
             {
                 // Adds the contract to the current subscription list and resends the whole list,
                 // keeping the stock subscriptions in place.
