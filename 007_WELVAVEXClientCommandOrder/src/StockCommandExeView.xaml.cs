@@ -129,8 +129,8 @@ namespace WELVAVEX.Client.CommandOrder
         private void QtyTypeBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             var QTbox = sender as Telerik.Windows.Controls.RadComboBox;
-            // Items.Count is read before any key test. If the box is empty, Right and Left compute
-            // a modulo by zero and throw.
+            // Items.Count is read before any key test. Right changes the selection only when the
+            // box has items.
             int c = QTbox.Items.Count;
             if (e.Key == Key.Up)
             {
@@ -142,7 +142,7 @@ namespace WELVAVEX.Client.CommandOrder
                 txtEntrustVolume.Focus();
                 e.Handled = true;
             }
-            if (e.Key == Key.Right)
+            if (e.Key == Key.Right && c > 0)
             {
                 // Right wraps from the last item to the first. For example, with 3 items, index 2
                 // goes to 0.
