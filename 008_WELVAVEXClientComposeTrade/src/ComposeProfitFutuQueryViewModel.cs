@@ -155,6 +155,8 @@ namespace WELVAVEX.Client.ComposeTrade
         private void Instance_OnPositionRecevied(PositionInfoModel newPosition)
         {
             var totalVolume = CalculateTotalVolume(newPosition);
+            myDispatachInvoke(() =>
+            {
             // A position is identified by exchange group, asset account, contract, direction and
             // hedge flag; all five must match for an update rather than an insert.
             var info = PositionInfos.FirstOrDefault(p => p.Exch_group_No == newPosition.Exch_group_No && p.AssetAccoNo == newPosition.AssetAccoNo
@@ -198,6 +200,7 @@ namespace WELVAVEX.Client.ComposeTrade
 
                 }
             }
+            }, "Instance_OnPositionRecevied");
         }
         private void Instance_OnPositionUpdated(string exchGroupNo, List<PositionInfoModel> newPositions)
         {
