@@ -559,16 +559,16 @@ namespace WELVAVEX.Client.ComposeTrade
             {
                 if (obj != null)//有数据
                 {
-                    // In grouped mode, amounts are summed over every profit record of the combo.
-                    // In per-account mode, they are summed only over records with the same four
-                    // keys.
+                    // In grouped mode, amounts are summed over the combo's profit records of the
+                    // filtered product (of every product without a filter). In per-account mode,
+                    // they are summed only over records with the same four keys.
                     if (isgroupbycombo)
                     {
                         foreach (var item in ComposeProfitInfos)
                         {
                             if (item.combo_code == obj.combo_code)
                             {
-                                var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == item.combo_code);
+                                var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == item.combo_code && (pd_no == 0 || o.pd_no == pd_no));
                                 item.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                                 item.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值
                                 // The rate is only recomputed when the previous value is above
@@ -622,7 +622,7 @@ namespace WELVAVEX.Client.ComposeTrade
                     {
                         if (obj.FirstOrDefault(o => o.combo_code == item.combo_code) != null)
                         {
-                            var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == item.combo_code);
+                            var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == item.combo_code && (pd_no == 0 || o.pd_no == pd_no));
                             item.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                             item.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值                        
                             if (item.pre_posi_market_value > 0)
@@ -683,7 +683,7 @@ namespace WELVAVEX.Client.ComposeTrade
                         tmpgroup.stock_market_value = tmp.Sum(o => o.stock_market_value);
                         tmpgroup.futu_market_value = tmp.Sum(o => o.futu_market_value);
                         tmpgroup.pre_posi_market_value = tmp.Sum(o => o.pre_posi_market_value);
-                        var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == tmpgroup.combo_code);
+                        var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == tmpgroup.combo_code && (pd_no == 0 || o.pd_no == pd_no));
                         tmpgroup.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                         tmpgroup.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值
                         if (tmpgroup.pre_posi_market_value > 0)
@@ -859,7 +859,7 @@ namespace WELVAVEX.Client.ComposeTrade
                             info.futu_market_value = tmp.Sum(o => o.futu_market_value);
                             info.pre_posi_market_value = tmp.Sum(o => o.pre_posi_market_value);
 
-                            var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == info.combo_code);
+                            var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == info.combo_code && (pd_no == 0 || o.pd_no == pd_no));
                             info.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                             info.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值                        
                             {
