@@ -506,8 +506,8 @@ namespace WELVAVEX.Client.ComposeTrade
                 all.cost_amt = info.Sum(o => o.cost_amt);
                 // Average cost per merged row is total cost over total held quantity, e.g. cost
                 // 10500 over 1000 shares gives 10.5. Both are sums of decimal or double fields, so
-                // a merged row whose hold_qty sums to zero divides by zero here.
-                all.cost_price = all.cost_amt / all.hold_qty;
+                // a merged row whose hold_qty sums to zero gets a cost price of 0.
+                all.cost_price = all.hold_qty == 0 ? 0 : all.cost_amt / all.hold_qty;
                 all.floating_profit = info.Sum(o => o.floating_profit);
                 all.stock_type = info[0].stock_type;
                 all.exch_no = info[0].exch_no;
@@ -600,7 +600,7 @@ namespace WELVAVEX.Client.ComposeTrade
                         oldmodel.cost_amt = info.Sum(o => o.cost_amt);
                         // The same cost over quantity rule applies here as in ReLoadSource, with
                         // the same zero-quantity case.
-                        oldmodel.cost_price = oldmodel.cost_amt / oldmodel.hold_qty;
+                        oldmodel.cost_price = oldmodel.hold_qty == 0 ? 0 : oldmodel.cost_amt / oldmodel.hold_qty;
                         oldmodel.floating_profit = info.Sum(o => o.floating_profit);
                         // Rows with neither curr_qty nor hold_qty are dropped from the grid, and
                         // new rows like that are never added.
@@ -623,7 +623,7 @@ namespace WELVAVEX.Client.ComposeTrade
                         all.last_price = info[0].last_price;
                         all.posi_market_value = info.Sum(o => o.posi_market_value);
                         all.cost_amt = info.Sum(o => o.cost_amt);
-                        all.cost_price = all.cost_amt / all.hold_qty;
+                        all.cost_price = all.hold_qty == 0 ? 0 : all.cost_amt / all.hold_qty;
                         all.floating_profit = info.Sum(o => o.floating_profit);
                         all.stock_type = info[0].stock_type;
                         all.exch_no = info[0].exch_no;
