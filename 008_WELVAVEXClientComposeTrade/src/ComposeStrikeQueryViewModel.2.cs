@@ -404,10 +404,10 @@ namespace WELVAVEX.Client.ComposeTrade
                 {
                     foreach (var info in UnitGroupInfos)
                     {
-                        // This check ignores the loop variable and repeats for each info, so a
-                        // missing operator group adds one "全部账号" entry per item.
+                        // This check ignores the loop variable, so a missing operator group adds
+                        // one "全部账号" entry, on the first item only.
                         var e = UnitGroupInfos.Where(p => p.pd_account_group_type == 0 && p.opor_no == int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount));
-                        if (e == null || e.Count() == 0)
+                        if ((e == null || e.Count() == 0) && ReferenceEquals(info, UnitGroupInfos.First()))
                         {
                             var accinfo = new AccountGroupInfoModel()
                             {
@@ -632,8 +632,10 @@ namespace WELVAVEX.Client.ComposeTrade
                 if (value != null && value.DetailInfoDatas != null && IsAccountGroupInfoUpdate)
                 {
                     // AccountInfos must not be null here. Init creates it, but
-                    // InitAccountsInfosList replaces it with AccountsInfosList, so Clear here also
-                    // empties that list.
+                    // InitAccountsInfosList replaces it with AccountsInfosList, so a separate list
+                    // is made first and Clear here leaves that list whole.
+                    if (ReferenceEquals(accountInfos, AccountsInfosList))
+                        accountInfos = new List<AccountInfoViewModel>();
                     AccountInfos.Clear();
 
                     var productAccounts = AccountsInfosList;
