@@ -124,7 +124,12 @@ namespace WELVAVEX.Client.ComposeTrade
 
             // Matching is by account string, so two traders sharing an account resolve to the
             // first one.
-            int traderId = AccountList.FirstOrDefault(it=>it.TraderAccount == SelectAccount).TraderId;
+            var trader = AccountList.FirstOrDefault(it=>it.TraderAccount == SelectAccount);
+            if (trader == null)
+            {
+                return;
+            }
+            int traderId = trader.TraderId;
             _ComposeStrikeList.TryGetValue(traderId.ToString(), out ComposeStrikeEntity composeStrikeEntity);
 
             // A trader with no combined trades sets the list to null, which empties the grid.
