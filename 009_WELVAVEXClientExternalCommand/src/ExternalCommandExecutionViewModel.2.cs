@@ -243,7 +243,7 @@ namespace WELVAVEX.Client.ExternalCommand
         /// </summary>
         private void DoBackCommand()
         {
-            if (SelectTraderInfos.Count <= 0 || IsNull)
+            if (SelectTraderInfos.Count <= 0 || IsNull || TraderInfo == null)
             {
                 Alert("请选择一条成交记录");
                 return;
@@ -306,8 +306,8 @@ namespace WELVAVEX.Client.ExternalCommand
 
         private void DoSelectCommand(SelectExternalCommandEventArg obj)
         {
-            // An empty selection clears the grid and sets TraderInfo to null, so DoBackCommand's
-            // exchange check is skipped until a new row is bound.
+            // An empty selection clears the grid and sets TraderInfo to null, so DoBackCommand
+            // asks for a fill until a new row is bound.
             if (obj.IsNull)
             {
                 TraderInfos = new ObservableCollection<TraderInfo>();
