@@ -572,7 +572,7 @@ namespace WELVAVEX.Client.ExternalCommand
             {
                 // On success the list is rebuilt, so a hidden instruction disappears unless "show
                 // hidden" is checked.
-                GetCommandInfos();
+                this.myDispatachInvoke(() => { GetCommandInfos(); });
             }
             else
             {
