@@ -192,7 +192,7 @@ namespace WELVAVEX.Client.ExternalCommand
 
         private void DoBackCommand()
         {
-            if (SelectTraderInfos.Count <= 0 || IsNull)
+            if (SelectTraderInfos.Count <= 0 || IsNull || TraderInfo == null)
             {
                 Alert("请选择一条成交记录");
                 return;
