@@ -328,7 +328,7 @@ namespace WELVAVEX.Client.ExternalCommand
         {
             if (req.IsSuccess)
             {
-                GetCommandInfos();
+                myDispatachInvoke(() => { GetCommandInfos(); });
             }
             else
             {
@@ -385,7 +385,7 @@ namespace WELVAVEX.Client.ExternalCommand
             if (frontCommandinfo != null)
             {
                 //对于在的数据，判断是否需要过滤
-                if (FilterOrderInfo(obj) && !FilterHidedCommand(orderInfo))
+                if (FilterOrderInfo(obj) && !FilterHidedCommand(new StockCommandInfo(obj)))
                 {
                     frontCommandinfo.Update(obj);
                     // Aggregates are recalculated asynchronously so that the totals reflect the
