@@ -336,7 +336,7 @@ namespace WELVAVEX.Client.ExternalCommand
                 {
                     // Dividing only when volume and amount are both positive avoids division by
                     // zero and a derived price of 0.
-                    if (Volume > 0 && Amt > 0)
+                    if (Volume > 0 && Amt > 0 && CommandDir != 3 && CommandDir != 4)
                     {
                         isAmtChangePrice = true;
 
