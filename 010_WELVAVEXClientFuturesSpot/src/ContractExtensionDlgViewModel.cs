@@ -514,7 +514,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 order_dir = FutuPosi.PosiDirection == 1 ? 2 : 1,//1买，2卖
                 contrc_dir = 2,//1开仓 2平仓
                 hedge_type = this.SelectedCloseHedgeTypeFlag.PriceTypeNo,//期货客户类型
-                order_qty = FutuPosi.CanCloseVolume,
+                order_qty = ExtensionNum,
                 order_price = ClosePrice,
                 order_batch_no = OrderBatchNo//为串单申报部分成交部分取消时，填写被串单申报的那一笔的订单批号，非串单填写0
             };
