@@ -559,7 +559,10 @@ namespace WELVAVEX.Client.FuturesSpot
 
             // The side is set before the account and contract so the quantity types and styles
             // exist before the first calculation.
-            IsSelectBuy = isBuy;
+            if (isBuy)
+                IsSelectBuy = true;
+            else
+                IsSelectSell = true;
             if (AccountInfos.Count() != 0)
             {
                 if (exchangeGroup != 0)
@@ -615,10 +618,8 @@ namespace WELVAVEX.Client.FuturesSpot
                 return false;
             }
 
-            // Without a live quote the order passes here, skipping both the limit check and the
-            // quantity checks below it.
-            if (RealTimeData == null)
-                return true;
+            // Without a live quote only the limit check is skipped; the quantity checks below
+            // still apply.
             if (RealTimeData != null)
             {
                 // The price-limit check is skipped for stock types 21 to 49, and a zero limit
