@@ -455,9 +455,9 @@ namespace WELVAVEX.Client.FuturesSpot
         }
         private void DoOK()
         {
-            // A plan must be chosen first. The account and both contracts are read below without
+            // A plan and its account must be chosen first. Both contracts are read below without
             // further null checks.
-            if(projectMonitor==null)
+            if(projectMonitor==null || SelectedFuturesAccount==null)
             {
                 Alert("请选择期货展期任务");
                 return;
