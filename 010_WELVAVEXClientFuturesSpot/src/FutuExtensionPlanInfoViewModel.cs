@@ -207,10 +207,9 @@ namespace WELVAVEX.Client.FuturesSpot
             // Only status "6" triggers a trade-cost update.
             if (obj != null && obj.OrderStatus == "6")
             {
-                // A semicolon is appended and one is placed around the batch number, so "12"
-                // matches "…;12;" but not "112". The first number in the list has no leading
-                // semicolon.
-                var item = FutuExtensionPlanInfoList.FirstOrDefault(o => (o.OrderBatchNoStr + ";").Contains(";" + obj.Batch_no + ";"));
+                // A semicolon is placed on both sides of the list and around the batch number, so
+                // "12" matches "…;12;" but not "112", including the first number in the list.
+                var item = FutuExtensionPlanInfoList.FirstOrDefault(o => (";" + o.OrderBatchNoStr + ";").Contains(";" + obj.Batch_no + ";"));
                 //更新交易成本，累加
                 if (item != null)
                 {
@@ -794,7 +793,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 foreach (FutuExtensionWaitOrderDoOrderModel item in lists.Where(o => o.model.order_qty > o.model.ordered_qty
                     && o.model.ordered_qty == o.model.far_strike_qty && o.model.ordered_qty == o.model.near_strike_qty))
                 {
-                    FutuExtensionPlanInfoModel model = FutuExtensionPlanInfoList.FirstOrDefault(o => o.TaskNo == item.model.task_no);
+                    FutuExtensionPlanInfoModel model = FutuExtensionPlanInfoList.ToList().FirstOrDefault(o => o.TaskNo == item.model.task_no);
                     if (model != null)
                     {
                         ContractCodeInfo SelectedCodeNear = DataToNoMap.Instance.GetContractCodeInfo(model.NearContractCodeNo);
@@ -825,7 +824,7 @@ namespace WELVAVEX.Client.FuturesSpot
                                         {
                                             item.IsDialog = true;
                                             FutuSpotSyncConfirmDlgModel confirm = new FutuSpotSyncConfirmDlgModel();
-                                            confirm.RowId = (ulong)model.TaskNo;
+                                            confirm.RowId = (ulong)item.model.row_id;
                                             confirm.WarnType = (int)EnumSyncType.FUTUEXTENSIONPLANORDERRESTART;
                                             confirm.WarnTime = DateTime.Now.ToString("HH:mm:ss");
                                             confirm.WarnInfo = "期货移仓下单恢复，方案序号：" + model.TaskNo;
@@ -907,7 +906,7 @@ namespace WELVAVEX.Client.FuturesSpot
             Operator oper = OperatorManager.Instance.GetOperatorInfo();
             while (NeedRunning)
             {
-                var lists = new List<FutuExtensionPlanInfoModel>(FutuExtensionPlanInfoList.Where(o => o.IsTrace == (int)EnumIsTraceType.IS_TRACE));
+                var lists = new List<FutuExtensionPlanInfoModel>(FutuExtensionPlanInfoList.ToList().Where(o => o.IsTrace == (int)EnumIsTraceType.IS_TRACE));
                 foreach (FutuExtensionPlanInfoModel item in lists)
                 {
                     // Each batch in the task's list is checked for live orders that have stood
