@@ -274,9 +274,9 @@ namespace WELVAVEX.Client.FuturesSpot
             }
 
             // Seeds sit outside any real yyyyMMdd value so the first command always replaces them:
-            // 30000101 for the minimum begin date, 10000101 for the maximum end date.
+            // 30000101 for the minimum begin date, 0 for the maximum end date.
             int minBeginDate = 30000101;
-            int maxEndDate = 10000101;
+            int maxEndDate = 0;
             // Begin and end times are folded independently of their dates, so the window pairs the
             // earliest date with the earliest time-of-day even when they come from different
             // commands.
@@ -310,8 +310,8 @@ namespace WELVAVEX.Client.FuturesSpot
             var op = OperatorManager.Instance.GetOperatorInfo();
 
             // A stored zero date takes the operator's init date, and zero begin or end times
-            // become 090000 and 150000; this only fires if some command actually holds a zero,
-            // because the minimum or maximum keeps it.
+            // become 090000 and 150000; the begin check fires if some command holds a zero, the
+            // end check if no command holds a nonzero end date.
             if (minBeginDate == 0)
             {
                 minBeginDate = op.InitDate;
@@ -343,8 +343,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
 
             // Splits packed integers into parts, e.g. 20240315 gives 2024, 3, 15 and 93000 gives
-            // 9, 30, 0. If both lists are empty the seed 10000101 stays as the end date and
-            // becomes year 1000, month 1, day 1.
+            // 9, 30, 0. If both lists are empty the end date takes the operator's init date.
             CommandBeginDate = new DateTime(minBeginDate / 10000, (minBeginDate % 10000) / 100, (minBeginDate % 10000) % 100,
                 minBegintime / 10000, (minBegintime % 10000) / 100, (minBegintime % 10000) % 100);
 
