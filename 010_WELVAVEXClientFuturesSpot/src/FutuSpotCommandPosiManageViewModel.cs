@@ -119,9 +119,9 @@ namespace WELVAVEX.Client.FuturesSpot
 
             foreach (var posi in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockPositionInfo())
             {
-                // These stock-type, code, exchange and invest-type conditions are checked only in
-                // the initial load. The live spot handlers only call FiliterSpotPosi, so a row
-                // they add can fail these conditions.
+                // These stock-type, code and invest-type conditions are also checked in
+                // FiliterSpotPosi, which the live spot handlers call, and the exchange
+                // condition is covered by its exchange check.
                 if (posi.Stock_type != 27 //默认股票不能包含ETF期权
                     && posi.Stock_code != "888880" //默认股票不能包含权证净头寸
                     && posi.Exchange_no != 3 && posi.Exchange_no != 4 //默认股票或ETF不能包含港股和美股
@@ -182,6 +182,10 @@ namespace WELVAVEX.Client.FuturesSpot
 
         private Boolean FiliterSpotPosi(StockPositionInfoModel posi)
         {
+            if (posi.Stock_type == 27 || posi.Stock_code == "888880" || posi.Invest_type != 1)
+            {
+                return false;
+            }
             // Only exchange numbers 1 and 2 pass, so every other exchange is excluded from the
             // spot list.
             if (posi.Exchange_no != 1 && posi.Exchange_no != 2)
@@ -266,10 +270,9 @@ namespace WELVAVEX.Client.FuturesSpot
                 {
                     PositionInfo newvm = new PositionInfo(newPosition);
 
-                    // The insert is queued behind the current dispatcher work, so a second message
-                    // for the same key arriving before it runs does not find the row and adds a
-                    // duplicate.
-                    Dispatcher.BeginInvoke(new Action(() =>
+                    // The insert runs synchronously, so a second message for the same key
+                    // finds the row instead of adding a duplicate.
+                    Dispatcher.Invoke(new Action(() =>
                     {
                         FutuPosiList.Insert(0, newvm);
                     }));
@@ -311,7 +314,7 @@ namespace WELVAVEX.Client.FuturesSpot
                         {
                             tmpList.Add(new SubQuotationCode() { ExchangeNo = newPosition.Exchange_no, Code = newPosition.Contract_code, StockCodeNo = newPosition.Contract_code_no });
                         }
-                        Dispatcher.BeginInvoke(new Action(() =>
+                        Dispatcher.Invoke(new Action(() =>
                         {
                             FutuPosiList.Insert(0, newvm);
                         }));
@@ -344,7 +347,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 else
                 {
                     StockPositionInfo newvm = new StockPositionInfo(newPosition);
-                    // Spot inserts use a synchronous Invoke, unlike the futures handlers, so the
+                    // Spot inserts use a synchronous Invoke, like the futures handlers, so the
                     // row exists before the next message is looked up.
                     Dispatcher.Invoke(new Action(() =>
                     {
