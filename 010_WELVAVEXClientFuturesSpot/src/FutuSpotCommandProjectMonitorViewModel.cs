@@ -238,7 +238,7 @@ namespace WELVAVEX.Client.FuturesSpot
                         SpotBasket = item.basket_id,
                         SpotBasketName = SpotBasketList.FirstOrDefault(o => o.BasketId == item.basket_id) == null ? "" : SpotBasketList.FirstOrDefault(o => o.BasketId == item.basket_id).BasketName, // 股票篮子
                         FuturesContract = item.contrc_code_no, //期货合约码
-                        ContractCode = DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no).Contract_code,
+                        ContractCode = DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no) == null ? "" : DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no).Contract_code,
                         ContractNum = item.futu_qty, // 合约数量
                         HedgingCombination = item.hedg_no,
                         HedgingCombinationName = HedgingCombinationList.FirstOrDefault(o => o.HedgingCombinationNo == item.hedg_no) == null ? "" : HedgingCombinationList.FirstOrDefault(o => o.HedgingCombinationNo == item.hedg_no).HedgingCombinationName, // 对冲组合
@@ -372,7 +372,7 @@ namespace WELVAVEX.Client.FuturesSpot
             {
                 if (!isFirst)
                 {
-                    CalcProject();
+                    this.Dispatcher.Invoke(() => CalcProject());
                 }
                 isFirst = false;
             }
@@ -469,9 +469,11 @@ namespace WELVAVEX.Client.FuturesSpot
                     //涨停跌停停牌
                     if (Q != null)
                     {
-                        // The flags are set only in the branch that matches and are cleared only
-                        // in the else branch. A stock that goes from limit-up straight to halted
-                        // therefore keeps IsUp as well, and the ratios below can count it twice.
+                        // All three flags are cleared first, and then only the branch that
+                        // matches sets one of them, so a stock is counted in one ratio at most.
+                        i.IsStop = false;
+                        i.IsUp = false;
+                        i.IsDown = false;
                         if (Q.stockData.StopFlag == 1)
                         {
                             i.IsStop = true;
@@ -554,14 +556,17 @@ namespace WELVAVEX.Client.FuturesSpot
                     }
                 }
 
-                //开仓盘口套利
-                item.OpenPanKou = item.ContractNum * (item.ContractBuyPrice == 0 ? item.ContractLastPrice : item.ContractBuyPrice) - item.SpotBasketStockList.Sum(o => o.OpenMarketValue) / Contact.Contract_unit - (item.CashReplaceAmt * item.BasketNum) / Contact.Contract_unit;
-                //平仓盘口套利
-                item.ClosePanKou = item.ContractNum * (item.ContractSellPrice == 0 ? item.ContractLastPrice : item.ContractSellPrice) - item.SpotBasketStockList.Sum(o => o.CloseMarketValue) / Contact.Contract_unit - (item.CashReplaceAmt * item.BasketNum) / Contact.Contract_unit;
-                //开仓价差
-                item.OpenDiff = item.NominalBaseDiff - item.OpenPanKou;
-                //股票篮子最新价
-                item.BasketLastPrice = item.SpotBasketStockList.Sum(o => o.LastPrice * o.ParNum) / Contact.Contract_unit;
+                if (Contact != null)
+                {
+                    //开仓盘口套利
+                    item.OpenPanKou = item.ContractNum * (item.ContractBuyPrice == 0 ? item.ContractLastPrice : item.ContractBuyPrice) - item.SpotBasketStockList.Sum(o => o.OpenMarketValue) / Contact.Contract_unit - (item.CashReplaceAmt * item.BasketNum) / Contact.Contract_unit;
+                    //平仓盘口套利
+                    item.ClosePanKou = item.ContractNum * (item.ContractSellPrice == 0 ? item.ContractLastPrice : item.ContractSellPrice) - item.SpotBasketStockList.Sum(o => o.CloseMarketValue) / Contact.Contract_unit - (item.CashReplaceAmt * item.BasketNum) / Contact.Contract_unit;
+                    //开仓价差
+                    item.OpenDiff = item.NominalBaseDiff - item.OpenPanKou;
+                    //股票篮子最新价
+                    item.BasketLastPrice = item.SpotBasketStockList.Sum(o => o.LastPrice * o.ParNum) / Contact.Contract_unit;
+                }
 
                 // Ratios divide by BasketLastPrice, so they are computed only when it is nonzero.
                 // Otherwise they keep their previous values rather than being reset.
@@ -727,9 +732,10 @@ namespace WELVAVEX.Client.FuturesSpot
         private void DoRefresh()
         {
             // A full refresh reloads both lists, so two replies are needed before the plans are
-            // queried. SpotBasketList is not cleared first, so the baskets accumulate on each
+            // queried. SpotBasketList is emptied first, so the baskets are replaced on each
             // refresh.
             count = 2;
+            SpotBasketList = new List<BasketModel>();
             GetHedgingCombinationList();
             GetSpotBasketList();
         }
