@@ -140,9 +140,9 @@ namespace WELVAVEX.Client.FuturesSpot
         {
             myDispatachInvoke(() =>
             {
-                // The update is matched only on Strike_No and is not filtered. A record from
-                // another operator that shares a Strike_No would overwrite the price and quantity
-                // of the visible row.
+                // The update is filtered first and then matched on Strike_No, so records from
+                // other operators or kinds never touch the visible rows.
+                if (!FiliterInfos(obj)) return;
                 FutuSpotFutuDealInfoModel updateobj = TraderInfos.FirstOrDefault(p => p.Strike_No == obj.Strike_No);
                 if (updateobj == null)
                 { 
@@ -166,6 +166,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 {
                     // Item1 of the tuple is ignored; only the list is applied, one record at a
                     // time.
+                    if (!FiliterInfos(item)) continue;
                     FutuSpotFutuDealInfoModel updateobj = TraderInfos.FirstOrDefault(p => p.Strike_No == item.Strike_No);
                     if (updateobj == null)
                     {
