@@ -29,6 +29,7 @@ namespace WELVAVEX.Client.FuturesSpot
             cmbHedgingCombination.PreviewKeyDown += CmbHedgingCombination_PreviewKeyDown;
             btnHedgingCombination.PreviewKeyDown += BtnHedgingCombination_PreviewKeyDown;
             cmbFutuPriceType.PreviewKeyDown += CmbFutuPriceType_PreviewKeyDown;
+            txtContractCode.PreviewKeyDown += TxtContractCode_PreviewKeyDown;
             txtContractCode.PreviewKeyUp += TxtContractCode_PreviewKeyUp;
             rbtBuy.KeyDown += RbtBuy_KeyDown;
             rbtSell.KeyDown += RbtSell_KeyDown;
@@ -99,6 +100,17 @@ namespace WELVAVEX.Client.FuturesSpot
                 cmbHedgingCombination.Focus();
                 e.Handled = true;
                 return;
+            }
+        }
+        /// <summary>
+        /// Keeps Tab inside the contract code box while no contract is selected, before WPF's
+        /// default key-down navigation can move focus.
+        /// </summary>
+        private void TxtContractCode_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Tab && viewModel.SelectedContractCode == null)
+            {
+                e.Handled = true;
             }
         }
         /// <summary>
