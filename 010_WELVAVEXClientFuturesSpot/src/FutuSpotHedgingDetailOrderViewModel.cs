@@ -199,9 +199,9 @@ namespace WELVAVEX.Client.FuturesSpot
             SpotPriceTypeList.Add(new ContractPriceType() { PriceTypeNo = 10, PriceTypeName = "本方盘4" });
             SpotPriceTypeList.Add(new ContractPriceType() { PriceTypeNo = 11, PriceTypeName = "本方盘5" });
 
-            // If the saved number matches no entry, SpotPriceType becomes null, and both its
-            // setter and DoCancelAdd read PriceTypeNo from it.
-            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType);
+            // If the saved number matches no entry, the first entry is used, because both the
+            // setter and DoCancelAdd read PriceTypeNo from SpotPriceType.
+            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType) ?? SpotPriceTypeList.First();
             SpotPriceDeviation = st.SpotPriceDeviation;
         }
         #endregion
@@ -753,7 +753,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 }
                 if (order.OrderStatus != "4" && order.OrderStatus != "7" && order.OrderStatus != "8")
                     continue;
-                var data = QuotationDataCenter.Instance.GetLastQuotation(order.StockCodeNo, order.Exchange_no, order.InstrumentID);
+                var data = QuotationDataCenter.Instance.GetLastQuotation(order.StockCodeNo, order.Exchange_no, order.StockCode);
                 double MaxPrice = 0;
                 double MinPrice = 0;
                 if (data != null && data.stockData != null)
