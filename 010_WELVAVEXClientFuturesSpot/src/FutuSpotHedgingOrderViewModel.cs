@@ -1738,7 +1738,7 @@ namespace WELVAVEX.Client.FuturesSpot
             SpotPriceTypeList.Add(new ContractPriceType() { PriceTypeNo = (int)StockPriceType.BP5, PriceTypeName = "买五价" });
             SpotPriceTypeList.Add(new ContractPriceType() { PriceTypeNo = (int)StockPriceType.BestPrice, PriceTypeName = "盘口价" });
 
-            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType);
+            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType) ?? SpotPriceTypeList.FirstOrDefault();
         }
 
         private void GetHedgeTypeFlagList()
@@ -1747,7 +1747,7 @@ namespace WELVAVEX.Client.FuturesSpot
             HedgeTypeFlagList.Add(new ContractPriceType() { PriceTypeNo = 2, PriceTypeName = "套保" });
             HedgeTypeFlagList.Add(new ContractPriceType() { PriceTypeNo = 3, PriceTypeName = "套利" });
 
-            SelectedHedgeTypeFlag = HedgeTypeFlagList.FirstOrDefault(o => o.PriceTypeNo == st.HedgeTypeFlag);
+            SelectedHedgeTypeFlag = HedgeTypeFlagList.FirstOrDefault(o => o.PriceTypeNo == st.HedgeTypeFlag) ?? HedgeTypeFlagList.FirstOrDefault();
         }
 
         public void SaveSetConfig()
@@ -2537,6 +2537,9 @@ namespace WELVAVEX.Client.FuturesSpot
                 QuotationData md = QuotationDataCenter.Instance.GetLastQuotation(item.StockCodeNo, item.ExchangeNo, item.StockCode);
                 if (md != null)
                 {
+                    item.IsStop = false;
+                    item.IsUp = false;
+                    item.IsDown = false;
                     if (md.stockData.StopFlag == 1)
                     {
                         item.IsStop = true;
@@ -2818,7 +2821,7 @@ namespace WELVAVEX.Client.FuturesSpot
             ReqFunctdfutuL_4_11DTO reqFunc = new ReqFunctdfutuL_4_11DTO(curoperator.CommonDTO);
             reqFunc.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(reqFunc.CommonDTO.function_code);
             reqFunc.order_oper_way = "36";
-            reqFunc.hedge_type = SelectedHedgeTypeFlag.PriceTypeNo;
+            reqFunc.hedge_type = SelectedHedgeTypeFlag == null ? 1 : SelectedHedgeTypeFlag.PriceTypeNo;
             reqFunc.exch_group_no = SelectedFuturesAccount.Exch_group_No;
             reqFunc.asset_acco_no = SelectedFuturesAccount.AssetAccoNo;
             reqFunc.exch_no = SelectedContractCode.Exchange_no;
