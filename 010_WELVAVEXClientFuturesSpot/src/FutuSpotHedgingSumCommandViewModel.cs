@@ -587,9 +587,10 @@ namespace WELVAVEX.Client.FuturesSpot
             {
                 if (orderSumInfo.CommandState == CommandStatus.strikeDone.GetHashCode().ToString())
                 {
-                    // Only reached for rows whose combined state equals strikeDone. The row is
-                    // dropped when either side reports more filled than commanded.
-                    if (orderSumInfo.ContractNum < orderSumInfo.FutuStrikeQty || orderSumInfo.SpotCommandQty < orderSumInfo.SpotStrikeQty)
+                    // Only reached for rows whose combined state equals strikeDone (3, the code of
+                    // submitSuccess). The row is dropped when either side has filled less than
+                    // commanded.
+                    if (orderSumInfo.ContractNum > orderSumInfo.FutuStrikeQty || orderSumInfo.SpotCommandQty > orderSumInfo.SpotStrikeQty)
                     {
                         return true;
                     }
