@@ -597,6 +597,8 @@ namespace WELVAVEX.Client.FuturesSpot
                 return;
             }
 
+            myDispatachInvoke(() =>
+            {
             FutuSpotOrderSumModel orderSumInfo = FutuSpotSumOrderList.FirstOrDefault(o => o.OrderBatchNo == obj.record_batch_no);
             if (orderSumInfo != null)
             {
@@ -634,6 +636,7 @@ namespace WELVAVEX.Client.FuturesSpot
                     orderSumInfo.ShowTrackingDeviation = obj.track_base_diff.ToString("N2");
                 }
             }
+            });
         }
         #endregion
 
