@@ -287,6 +287,7 @@ namespace WELVAVEX.Client.FuturesSpot
         /// listed orders.
         /// </summary>
         private ReqFuncpubL_19_409DTO AddOrder;
+        private bool AddOrderSent = false;
         #endregion
 
         #region
@@ -467,6 +468,11 @@ namespace WELVAVEX.Client.FuturesSpot
             // reply arrives.
             if (AddOrder != null)
             {
+                if (AddOrderSent)
+                {
+                    return;
+                }
+                AddOrderSent = true;
                 DoAddNewProjectMonitorOrder();
                 return;
             }
