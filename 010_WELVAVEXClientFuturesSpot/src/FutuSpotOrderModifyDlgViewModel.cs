@@ -259,6 +259,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (ConfigCenter.Instance.GetConfigBool(ConfigType.SysConfig, "IsModifyOrderAvaiCheck", false) && !CheckAvail(out errmsg))
                 {
                     Alert(errmsg);
+                    HaveConfirm = false;
                     return;
                 }
                 // These properties switch the dialog into its result view before any sending
@@ -492,9 +493,9 @@ namespace WELVAVEX.Client.FuturesSpot
             {
                 return "";
             }
-            // This is the remaining quantity after executions. Example: NewOrder_qty 1000,
-            // Execution_amt 5000, Order_price 10 gives 1000 - 500 = 500.
-            double tranfAmt = orders.Sum(o => o.NewOrder_qty - o.Execution_amt / o.Order_price);
+            // This is the amount of the remaining quantity after executions at the new price. Example: NewOrder_qty 1000,
+            // Execution_amt 5000, Order_price 10, NewOrder_price 10 gives (1000 - 500) * 10 = 5000.
+            double tranfAmt = orders.Sum(o => (o.NewOrder_qty - o.Execution_amt / o.Order_price) * o.NewOrder_price);
             // When the total is zero, no funds are needed and the check passes.
             if (tranfAmt == 0)
             {
@@ -536,7 +537,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
             if (orders != null && orders.Count() > 0)
             {
-                double tranfAmt = orders.Sum(o => o.NewOrder_qty - o.Execution_amt / o.Order_price);
+                double tranfAmt = orders.Sum(o => (o.NewOrder_qty - o.Execution_amt / o.Order_price) * o.NewOrder_price);
                 double orderAmt = orders.Sum(o => o.Order_qty * o.Order_price);
                 // The same formula as the stock check is used, but it compares against
                 // Capital.HkAvailable instead of acco.Available.
