@@ -353,10 +353,9 @@ namespace WELVAVEX.Client.FuturesSpot
                             });
                         }
 
-                        // The insert is queued after the current dispatcher work. The
-                        // FirstOrDefault lookup above cannot see the queued row, so a second
-                        // record with the same key in this batch adds a second row.
-                        Dispatcher.BeginInvoke(new Action(() =>
+                        // The insert runs at once, so the FirstOrDefault lookup above sees the
+                        // new row and a second record with the same key in this batch updates it.
+                        Dispatcher.Invoke(new Action(() =>
                         {
                             this.FutuPosiList.Insert(0, info);
                         }));
