@@ -119,7 +119,7 @@ namespace WELVAVEX.Client.FuturesSpot
         private void GetHedgingCombinationList()
         {
             // A new list replaces the old one, so names from a deleted combination do not survive
-            // a reload. SpotBasketList is not reset this way, so each basket reply appends to it.
+            // a reload. SpotBasketList is replaced the same way when its reply succeeds.
             HedgingCombinationList = new List<HedgingCombinationModel>();
             Operator opertator = OperatorManager.Instance.GetOperatorInfo();
             ReqFuncpubL_19_304DTO fundForWithdrawalRequest = new ReqFuncpubL_19_304DTO(opertator.CommonDTO);
@@ -188,6 +188,7 @@ namespace WELVAVEX.Client.FuturesSpot
             req.OnReceviedCallBack -= req_OnSpotBasketReceviedCallBack;
 
             if (req.IsSuccess) {
+                SpotBasketList = new List<BasketModel>();
                 List<FunctdsecuL_1_14Model> list = TrdSecuPublic.GetFunctdsecuL_1_14Models(req, unpacker);
                 Operator opertator = OperatorManager.Instance.GetOperatorInfo();
                 foreach (var item in list) {
@@ -257,7 +258,7 @@ namespace WELVAVEX.Client.FuturesSpot
                     model.SpotBasket = item.basket_id;
                     model.SpotBasketName = SpotBasketList.FirstOrDefault(o => o.BasketId == item.basket_id) == null ? "" : SpotBasketList.FirstOrDefault(o => o.BasketId == item.basket_id).BasketName;
                     model.FuturesContract = item.contrc_code_no;
-                    model.ContractCode = DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no).Contract_code;
+                    model.ContractCode = DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no) == null ? "" : DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no).Contract_code;
                     model.ContractNum = item.futu_qty;
                     model.HedgingCombination = item.hedg_no;
                     model.HedgingCombinationName = HedgingCombinationList.FirstOrDefault(o => o.HedgingCombinationNo == item.hedg_no) == null ? "" : HedgingCombinationList.FirstOrDefault(o => o.HedgingCombinationNo == item.hedg_no).HedgingCombinationName;
@@ -498,9 +499,11 @@ namespace WELVAVEX.Client.FuturesSpot
                     if (quota != null)
                     {
                         #region 是否停牌
-                        // Suspension has priority over limit-up, and limit-up over limit-down. A
-                        // flag set here stays set until a quote falls into the final branch, which
-                        // clears all three.
+                        // Suspension has priority over limit-up, and limit-up over limit-down. All
+                        // three flags are cleared first, so at most one is set per quote.
+                        basket.IsStop = false;
+                        basket.IsUp = false;
+                        basket.IsDown = false;
                         if (quota.stockData.StopFlag == 1)
                         {
                             basket.IsStop = true;
