@@ -147,8 +147,15 @@ namespace WELVAVEX.Client.FuturesSpot
             myDispatachInvoke(() =>
             {
 
-                // Updated records go through the same path as single receipts, so each one either
-                // refreshes its summary row or inserts a new one.
+                // In ungrouped mode the list is re-read so updated trades replace their rows.
+                if (selectedOrderSumType == "无")
+                {
+                    GetTraderInfos();
+                    return;
+                }
+
+                // Otherwise updated records go through the same path as single receipts, so each
+                // one either refreshes its summary row or inserts a new one.
                 foreach (var o in obj.Item2)
                 {
                     AddNewTraderInfo(o);
@@ -194,7 +201,7 @@ namespace WELVAVEX.Client.FuturesSpot
                     // The summary row is looked up by the same key in both the data center and the
                     // grid: kind, code, group number and direction; the two predicates must stay
                     // identical or rows get duplicated.
-                    curTraderModel = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTradeSumInfos(groupTypeEnum, "36").FirstOrDefault(p => p.OperKind.Equals(obj.OperKind) && p.StockCodeNo == obj.StockCodeNo && p.Exch_group_No == obj.Exch_group_No && p.Direction == obj.Direction);
+                    curTraderModel = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTradeSumInfos(groupTypeEnum, "36", obj.Operator_no).FirstOrDefault(p => p.OperKind.Equals(obj.OperKind) && p.StockCodeNo == obj.StockCodeNo && p.Exch_group_No == obj.Exch_group_No && p.Direction == obj.Direction);
                     curTraderInfo = TraderInfos.FirstOrDefault(p => p.OperKind.Equals(obj.OperKind) && p.StockCodeNo == obj.StockCodeNo && p.Exch_group_No == obj.Exch_group_No && p.Direction == obj.Direction);
                     break;
                 case "订单编号":
@@ -204,7 +211,7 @@ namespace WELVAVEX.Client.FuturesSpot
                     break;
                 case "证券代码":
                     groupTypeEnum = TradeSumGroupTypeEnum.证券代码;
-                    curTraderModel = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTradeSumInfos(groupTypeEnum, "36").FirstOrDefault(p => p.OperKind.Equals(obj.OperKind) && p.StockCodeNo == obj.StockCodeNo && p.Direction == obj.Direction);
+                    curTraderModel = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTradeSumInfos(groupTypeEnum, "36", obj.Operator_no).FirstOrDefault(p => p.OperKind.Equals(obj.OperKind) && p.StockCodeNo == obj.StockCodeNo && p.Direction == obj.Direction);
                     curTraderInfo = TraderInfos.FirstOrDefault(p => p.OperKind.Equals(obj.OperKind) && p.StockCodeNo == obj.StockCodeNo && p.Direction == obj.Direction);
 
                     break;
@@ -255,9 +262,8 @@ namespace WELVAVEX.Client.FuturesSpot
             }
 
             var tempTraderInfos = new List<TraderInfo>();
-            // Records for all operators arrive here; FiliterInfos keeps only this operator's kind
-            // "36" valid ones.
-            foreach (var o in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTradeSumInfos(groupTypeEnum, "36"))
+            // Only this operator's trades are summed; FiliterInfos keeps the kind "36" valid ones.
+            foreach (var o in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTradeSumInfos(groupTypeEnum, "36", OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no))
             {
                 if (!FiliterInfos(o))
                 {
