@@ -67,31 +67,30 @@ namespace WELVAVEX.Client.FuturesSpot
                     // holds 7. WarnType values outside 1 to 8 are ignored.
                     case 1:
                         if (arg.FutuSpotSyncOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuSpotSyncOrderConfirmRowIdList.Remove(item.RowId);
+                            arg.FutuSpotSyncOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 2:
                         // Add does not check for duplicates, so two type 2 warnings for one RowId
-                        // put it in the list twice, and a later type 1 removes only one of the
-                        // two.
+                        // put it in the list twice, and a later type 1 removes every copy.
                         arg.FutuSpotSyncOrderConfirmRowIdList.Add(item.RowId);
                         break;
                     case 3:
                         if (arg.FutuSpotSyncCancelOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuSpotSyncCancelOrderConfirmRowIdList.Remove(item.RowId);
+                            arg.FutuSpotSyncCancelOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 4:
                         arg.FutuSpotSyncCancelOrderConfirmRowIdList.Add(item.RowId);
                         break;
                     case 5:
                         if (arg.FutuExtensionOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuExtensionOrderConfirmRowIdList.Remove(item.RowId);
+                            arg.FutuExtensionOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 6:
                         arg.FutuExtensionOrderConfirmRowIdList.Add(item.RowId);
                         break;
                     case 7:
                         if (arg.FutuExtensionCancelOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuExtensionCancelOrderConfirmRowIdList.Remove(item.RowId);
+                            arg.FutuExtensionCancelOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 8:
                         arg.FutuExtensionCancelOrderConfirmRowIdList.Add(item.RowId);
