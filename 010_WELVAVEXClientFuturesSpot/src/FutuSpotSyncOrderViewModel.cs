@@ -853,7 +853,7 @@ namespace WELVAVEX.Client.FuturesSpot
                     var stock = ContractCodeCenter.StockCodeInfos.FirstOrDefault(o => o.StockCodeNo == item.StockCodeNo);
                     if (stock != null)
                     {
-                        var spotPosition = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockPositionInfo().FirstOrDefault(o => o.AssetAccoNo == SelectedSpotAccount.AssetAccoNo
+                        var spotPosition = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockPositionInfo().FirstOrDefault(o => SelectedSpotAccount != null && o.AssetAccoNo == SelectedSpotAccount.AssetAccoNo
                         && o.Exch_group_No == SelectedSpotAccount.Exch_group_No && o.Product_No == SelectedSpotAccount.Product_No && o.Stock_code == item.StockCode && o.Exchange_no == item.ExchangeNo);
                         BasketStockList.Add(new FutuSpotSyncOrderModel()
                         {
@@ -1139,8 +1139,14 @@ namespace WELVAVEX.Client.FuturesSpot
         {
             if (System.Threading.Interlocked.Exchange(ref intTimer, 1) == 0)
             {
-                UpdateBasketQout();
-                System.Threading.Interlocked.Exchange(ref intTimer, 0);
+                try
+                {
+                    UpdateBasketQout();
+                }
+                finally
+                {
+                    System.Threading.Interlocked.Exchange(ref intTimer, 0);
+                }
             }
         }
 
@@ -1637,11 +1643,11 @@ namespace WELVAVEX.Client.FuturesSpot
             }
             // Only short positions (Longshort_type 2) of the selected contract count as existing
             // futures exposure.
-            var poss = TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetPositionInfo().Where(o => o.AssetAccoNo == SelectedFuturesAccount.AssetAccoNo && o.Product_No == SelectedFuturesAccount.Product_No
+            var poss = TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetPositionInfo().Where(o => SelectedFuturesAccount != null && o.AssetAccoNo == SelectedFuturesAccount.AssetAccoNo && o.Product_No == SelectedFuturesAccount.Product_No
                 && o.Exch_group_No == SelectedFuturesAccount.Exch_group_No && o.Contract_code_no == SelectedContractCode.Contrc_code_no && o.Longshort_type == 2).ToList();
             var orders = TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetOrderInfoModel().Where(o =>
             {
-                if (o.Asset_account_No == SelectedFuturesAccount.AssetAccoNo && o.Exch_group_No == SelectedFuturesAccount.Exch_group_No &&
+                if (SelectedFuturesAccount != null && o.Asset_account_No == SelectedFuturesAccount.AssetAccoNo && o.Exch_group_No == SelectedFuturesAccount.Exch_group_No &&
                      o.Product_No == SelectedFuturesAccount.Product_No && o.InstrumentID == SelectedContractCode.Contract_code && o.Exchange_no == SelectedContractCode.Exchange_no)
                 {
                     // Only opening orders with direction 2 and closing orders with direction 1 in
