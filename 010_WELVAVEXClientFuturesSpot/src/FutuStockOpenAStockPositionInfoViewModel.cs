@@ -353,6 +353,10 @@ namespace WELVAVEX.Client.FuturesSpot
                             StockPosiInfos = new ObservableCollection<FutuStockOpenAStockPositionModel>(hisStockPosiLists);
                         }
                     }
+                    else
+                    {
+                        StockPosiInfos = new ObservableCollection<FutuStockOpenAStockPositionModel>(hisStockPosiLists);
+                    }
                 }
             }
         }
@@ -512,12 +516,14 @@ namespace WELVAVEX.Client.FuturesSpot
 
         #region 销毁资源
         /// <summary>
-        /// Unsubscribing stops selection events from reaching a closed view. The timer is not
+        /// Unsubscribing stops selection events from reaching a closed view. The timer is
         /// stopped here.
         /// </summary>
         public override void UnInit()
         {
             EventAggregator.GetEvent<PubSubEvent<FutuStockOpenInfoSelectedChangeAStockArgs>>().Unsubscribe(UpdateShowInfo);
+            timer.Stop();
+            timer.Elapsed -= Timer_Elapsed;
             base.UnInit();
         }
 
