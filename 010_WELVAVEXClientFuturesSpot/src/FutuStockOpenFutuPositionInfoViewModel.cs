@@ -277,11 +277,15 @@ namespace WELVAVEX.Client.FuturesSpot
 					}
 					else
 					{
-						// Paging stops on an empty reply without publishing, so rows already
-						// collected are not shown.
+						// A short page is the last one, so the collected rows are shown.
 						FutuPosiInfos = new ObservableCollection<FutuStockOpenFutuPositionModel>(hisFutuPosiLists);
 					}
 
+				}
+				else
+				{
+					// An empty reply ends paging; the rows collected so far are shown.
+					FutuPosiInfos = new ObservableCollection<FutuStockOpenFutuPositionModel>(hisFutuPosiLists);
 				}
 
 			}
