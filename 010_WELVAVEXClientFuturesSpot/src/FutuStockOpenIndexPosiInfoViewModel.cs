@@ -306,7 +306,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 && req.IntTag == hisFutuPosiSendTime) //如果查询成功
             {
                 List<FuncrptL_4_44Model> ret = RptAsset.GetFuncrptL_4_44Models(req, unpack);
-                if (ret != null && ret.Count > 0)
+                if (ret != null)
                 {
                     ulong minQueryId = 0;
                     foreach (var model in ret)
@@ -483,6 +483,9 @@ namespace WELVAVEX.Client.FuturesSpot
             // The subscription set up in the constructor is removed here so that a closed view
             // gets no more selection changes.
             EventAggregator.GetEvent<PubSubEvent<FutuIndexOpenInfoSelectedChangeArgs>>().Unsubscribe(UpdateShowInfo);
+            timer.Stop();
+            timer.Elapsed -= Timer_Elapsed;
+            timer.Dispose();
             base.UnInit();
         }
     }
