@@ -266,7 +266,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 {
                     var lSub = RptAsset.GetFuncrptL_4_38Models(req, unpack);
 
-                    if (lSub != null && lSub.Count > 0)
+                    if (lSub != null)
                     {
                         ulong queryId = 0;
                         foreach (var item in lSub)
@@ -476,6 +476,8 @@ namespace WELVAVEX.Client.FuturesSpot
             // The handler is unsubscribed here so that a closed view no longer receives selection
             // changes.
             this.EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<FutuIndexStockOpenInfoSelectedChangeArgs>>().Unsubscribe(UpdateShowInfo);//更新视图
+            timer.Stop();
+            timer.Elapsed -= Timer_Elapsed;
             base.UnInit();
         }
 
