@@ -1005,6 +1005,9 @@ namespace WELVAVEX.Client.FuturesSpot
         /// </summary>
         public override void UnInit()
         {
+            timer.Stop();
+            timer.Elapsed -= Timer_Elapsed;
+            timer.Dispose();
             base.UnInit();
         }
     }
