@@ -26,6 +26,7 @@ namespace WELVAVEX.Client.FuturesSpot
             // The code box uses KeyUp, not KeyDown, so SelectStockCode sees the text with the key
             // already applied.
             txtFutuCode.PreviewKeyUp += TxtFutuCode_PreviewKeyUp;
+            txtFutuCode.PreviewKeyDown += (s, e) => { if (e.Key == Key.Tab) e.Handled = true; };
             RNUDFutuNum.PreviewKeyDown += RNUDFutuNum_PreviewKeyDown;
             cmbSpotBasket.PreviewKeyDown += CmbSpotBasket_PreviewKeyDown;
             RNUDSpotNum.PreviewKeyDown += RNUDSpotNum_PreviewKeyDown;
@@ -89,8 +90,8 @@ namespace WELVAVEX.Client.FuturesSpot
             if (e.Key == Key.Tab || e.Key == Key.Down || e.Key == Key.Return)
             {
                 RNUDFutuNum.Focus();
-                // Setting Handled on KeyUp cannot stop the matching KeyDown, which already fired,
-                // so default Tab handling may also have run.
+                // Setting Handled on KeyUp cannot stop the matching KeyDown, so default Tab
+                // handling is suppressed on KeyDown instead.
                 e.Handled = true;
             }
             else if (e.Key == Key.Up)
