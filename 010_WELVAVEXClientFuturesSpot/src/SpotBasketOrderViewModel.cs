@@ -243,12 +243,13 @@ namespace WELVAVEX.Client.FuturesSpot
             isLoad = true;
             foreach (SpotBasketModel item in SpotStockList)
             {
-                // Rows that meet an enabled exclusion are left with their incoming selection and
-                // get no selection or quantity handlers, so they never trigger the count or
-                // aggregate refresh below.
+                // Rows that meet an enabled exclusion start deselected. Every row gets the
+                // selection and quantity handlers, so later toggles refresh the count and
+                // aggregates.
                 if (IsEliminateHaltCheck && item.IsStop || IsEliminateUpCheck && item.IsUp || IsEliminateDownCheck && item.IsDown)
-                    continue;
-                item.IsSelected = true;
+                    item.IsSelected = false;
+                else
+                    item.IsSelected = true;
                 item.SelectedChangeEvent += Item_SelectedChangeEvent;
                 item.NumChangeEvent += Item_NumChangeEvent;
             }
