@@ -787,9 +787,10 @@ namespace WELVAVEX.Client.GridViewPlugin
                 List<TInfo> newList = new List<TInfo>();
                 foreach (var data in obj.Datas)
                 {
-                    // Finding an existing row is a linear scan of InfoList for each incoming item.
+                    // Finding an existing row is a linear scan of InfoList, then of the rows new in
+                    // this batch, for each incoming item.
                     // A batch of n items against m rows costs n×m comparisons.
-                    var exInfo = InfoList.FirstOrDefault(p => CompareInfo(p, data));
+                    var exInfo = InfoList.FirstOrDefault(p => CompareInfo(p, data)) ?? newList.FirstOrDefault(p => CompareInfo(p, data));
                     if (exInfo == null)
                     {
                         // _currentFresh is SelectChanged only while a row is being built or
@@ -830,6 +831,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                 // An existing row that no longer passes Filter is dropped. The
                                 // handler is unhooked and OnRemovedInfoEx is called before the row
                                 // leaves InfoList, so an override still sees the row as present.
+                                newList.Remove(exInfo);
                                 Dispatcher.Invoke(() =>
                                 {
                                     exInfo.IsSelected_ChangedHandler -= InfoIsSelectedChanged;
