@@ -148,9 +148,9 @@ namespace WELVAVEX.Client.GridViewPlugin
             bool hasHntTwap = false;
             foreach (var strategy in infos)
             {
-                // This loop matches batch members on BatchNo, while the other summary overloads
-                // match on StrategyBatchNo.
-                foreach (var item in StrategyDC.Ins.GetStrategyDatas().Where(p => p.BatchNo == strategy.StrategyBatchNo))
+                // This loop matches batch members on StrategyBatchNo, like the other summary
+                // overloads.
+                foreach (var item in StrategyDC.Ins.GetStrategyDatas().Where(p => p.StrategyBatchNo == strategy.StrategyBatchNo))
                 {
                     if (!CanOperate(item)) continue;
                     //恒投PB策略暂停或恢复处理
@@ -806,10 +806,9 @@ namespace WELVAVEX.Client.GridViewPlugin
                 }
                 else
                 {
-                    // The amount is computed from the StrategyQty copied from the confirmed row,
-                    // before the next line replaces it with NewOrderVolume. Moving that assignment
-                    // above this line changes the amount.
-                    item.StrategyAmt = item.StrategyPrice * item.StrategyQty;
+                    // The amount is computed from NewOrderVolume, the same quantity assigned to
+                    // StrategyQty on the next line.
+                    item.StrategyAmt = item.StrategyPrice * operate.NewOrderVolume;
                 }
                 item.StrategyQty = operate.NewOrderVolume;
                 strategyInfos.Add(item);
