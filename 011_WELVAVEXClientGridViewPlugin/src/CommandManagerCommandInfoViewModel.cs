@@ -634,6 +634,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                sci_obj1.Command_status = GetCommStatus(sci_obj1, tempcommandinfo.ToList());//需要汇总指令算出指令状态
                                sci_obj1.Execution_status = (sci_obj1.Execution_qty < 0.000001) ? "1" : ((sci_obj1.Command_qty - sci_obj1.Execution_qty) > 0.000001 ? "2" : "3");
                                double qty2 = 0;
+                               sci_obj1.CommandidList = new List<ulong>();
                                foreach (var ii in tempcommandinfo)
                                {
                                    if (ii.Command_qty != 0)
@@ -651,11 +652,9 @@ namespace WELVAVEX.Client.GridViewPlugin
                                {
                                    sci_obj1.DealRatioAmt = sci_obj1.Order_qty / (double)sci_obj1.Command_qty;
                                }
-                               // CommandidList is replaced with an empty list after the loop above
-                               // filled it. As written, this merged row ends up with no
-                               // instruction ids.
+                               // The merged row keeps its instruction ids in CommandidList, filled
+                               // by the loop above.
                                sci_obj1.Command_id = 0;
-                               sci_obj1.CommandidList = new List<ulong>();
                                sci_obj1.AssetAccoType = tempcommandinfo.All(o => o.AssetAccoType == tempcommandinfo.FirstOrDefault().AssetAccoType) ? tempcommandinfo.FirstOrDefault().AssetAccoType : -1;
                                sci_obj1.Comm_appr_status_str = DataDictionaryCenter.Instance.GetNameByFieldValue("comm_appr_status", sci_obj1.Comm_appr_status);
                                sci_obj1.Remark_Info = string.Join(Environment.NewLine, tempcommandinfo.Where(p => !string.IsNullOrWhiteSpace(p.Remark_Info)).Select(p => "{" + p.Command_id + "}" + commandRemarkInfoShowConverter.Convert(p.Remark_Info, null, null, CultureInfo.CurrentCulture)));
@@ -681,11 +680,11 @@ namespace WELVAVEX.Client.GridViewPlugin
                                var firstCommandInfo = tempcommandinfo.FirstOrDefault();
                                var sChangeData = DataCenter.DC.SumCommandDC.Secu.Find(p => p.BatchNo == firstCommandInfo.Batch_no && p.CommandQty != 0);
                                // Without a summary instruction that has a non-zero quantity, this
-                               // returns from the whole update batch. The remaining items and the
-                               // aggregate refresh are skipped.
+                               // item is skipped. The remaining items and the aggregate refresh
+                               // still run.
                                if (sChangeData == null)
                                {
-                                   return;
+                                   continue;
                                }
                                sci_obj1.Batch_no = firstCommandInfo.Batch_no;
                                sci_obj1.StockCodeNo = tempcommandinfo.Where(p => p.StockCodeNo != firstCommandInfo.StockCodeNo).FirstOrDefault() != null ? 0 : firstCommandInfo.StockCodeNo;
@@ -738,10 +737,10 @@ namespace WELVAVEX.Client.GridViewPlugin
                                            order3 += ii.Order_qty / (double)ii.Command_qty * ii.Command_amt;
                                        }
                                    }
-                                   // Only ids whose security matches the merged row's StockCodeNo
-                                   // are collected. When a batch mixes securities, that
-                                   // StockCodeNo is 0.
-                                   if (ii.StockCodeNo == sci_obj1.StockCodeNo)
+                                   // Ids whose security matches the merged row's StockCodeNo are
+                                   // collected. When a batch mixes securities, that StockCodeNo is
+                                   // 0 and every id is collected.
+                                   if (sci_obj1.StockCodeNo == 0 || ii.StockCodeNo == sci_obj1.StockCodeNo)
                                    {
                                        sci_obj1.CommandidList.Add(ii.Command_id);
                                    }
@@ -765,7 +764,6 @@ namespace WELVAVEX.Client.GridViewPlugin
                                // A batch not yet shown starts as a one-instruction row with id 0.
                                // The id is kept only in CommandidList.
                                sci_obj1 = new StockCommandInfo(item);
-                               RealCommandInfos.Add(sci_obj1);
                                sci_obj1.Comm_appr_status_str = DataDictionaryCenter.Instance.GetNameByFieldValue("comm_sum_approve_status", item.ApprStatus);
                                sci_obj1.Command_oper_way_Name = "/";
                                double qty2 = 0;
@@ -904,7 +902,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                    var sChangeData = DataCenter.DC.SumCommandDC.Secu.Find(p => p.BatchNo == firstCommandInfo.Batch_no && p.CommandQty != 0);
                                    if (sChangeData == null)
                                    {
-                                       return;
+                                       continue;
                                    }
                                    sci_obj1.Batch_no = firstCommandInfo.Batch_no;
                                    sci_obj1.StockCodeNo = tempcommandinfo.Where(p => p.StockCodeNo != firstCommandInfo.StockCodeNo).FirstOrDefault() != null ? 0 : firstCommandInfo.StockCodeNo;
@@ -957,7 +955,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                                order3 += ii.Order_qty / (double)ii.Command_qty * ii.Command_amt;
                                            }
                                        }
-                                       if (ii.StockCodeNo == sci_obj1.StockCodeNo)
+                                       if (sci_obj1.StockCodeNo == 0 || ii.StockCodeNo == sci_obj1.StockCodeNo)
                                        {
                                            sci_obj1.CommandidList.Add(ii.Command_id);
                                        }
@@ -1039,6 +1037,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                }
                                Dispatcher.Invoke(() =>
                                {
+                                   commandInfo.IsSelected_ChangedHandler += InfoIsSelectedChanged;
                                    commandInfo.Comm_appr_status_str = DataDictionaryCenter.Instance.GetNameByFieldValue("comm_appr_status", commandInfo.Comm_appr_status);
                                    commandInfo.Remark_Info = commandRemarkInfoShowConverter.Convert(commandInfo.Remark_Info, null, null, CultureInfo.CurrentCulture).ToString();
                                    InfoList.Insert(0, commandInfo);
