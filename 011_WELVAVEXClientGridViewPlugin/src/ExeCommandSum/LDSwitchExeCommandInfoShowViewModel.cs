@@ -296,10 +296,11 @@ namespace WELVAVEX.Client.GridViewPlugin.ExeCommandSum
 
             BuyDealRatioAmt = (0 == buyDenominatorAmt) ? 0 : buyDealAmt/ buyDenominatorAmt ;
             SellDealRatioAmt = (0 == sellDenominatorAmt) ? 0 : sellDealAmt / sellDenominatorAmt ;
-            // The overall base is the command amount minus cancelled quantity valued at the limit
-            // price, without the rate; the numerator is rate-converted, so the two sides use
-            // different units when the rate is not 1.
-            DealRatioAmt = (sumCommand.CommandAmt - sumCommand.CancelQty * sumCommand.LimitPrice < 0.000001) ? 0 : ((buyDealAmt + sellDealAmt) / (sumCommand.CommandAmt - sumCommand.CancelQty * sumCommand.LimitPrice));
+            // The overall base is the rate-converted amount of the counted commands, scaled by the
+            // share of command amount left after cancelled quantity valued at the limit price, so
+            // numerator and base use the same units.
+            double baseAmt = sumCommand.CommandAmt - sumCommand.CancelQty * sumCommand.LimitPrice;
+            DealRatioAmt = (baseAmt < 0.000001 || 0 == buyDenominatorAmt + sellDenominatorAmt) ? 0 : ((buyDealAmt + sellDealAmt) / ((buyDenominatorAmt + sellDenominatorAmt) * baseAmt / sumCommand.CommandAmt));
         }
         private void SetDealRatioAmt(List<SumCommandData> sumCommand)
         {
@@ -348,9 +349,11 @@ namespace WELVAVEX.Client.GridViewPlugin.ExeCommandSum
 
             BuyDealRatioAmt = (0 == buyDenominatorAmt) ? 0 : buyDealAmt / buyDenominatorAmt;
             SellDealRatioAmt = (0 == sellDenominatorAmt) ? 0 : sellDealAmt / sellDenominatorAmt ;
-            // Base is summed across batches as command amount minus cancelled quantity times limit
-            // price; totals below 0.000001 give 0.
-            DealRatioAmt = sumCommand.Sum(o => o.CommandAmt - o.CancelQty * o.LimitPrice)< 0.000001 ? 0 : (buyDealAmt + sellDealAmt) / sumCommand.Sum(o => o.CommandAmt - o.CancelQty * o.LimitPrice);
+            // Base is the rate-converted amount of the counted commands, scaled by the summed share
+            // of command amount left after cancelled quantity times limit price; totals below
+            // 0.000001 give 0.
+            double baseAmt = sumCommand.Sum(o => o.CommandAmt - o.CancelQty * o.LimitPrice);
+            DealRatioAmt = (baseAmt < 0.000001 || 0 == buyDenominatorAmt + sellDenominatorAmt) ? 0 : (buyDealAmt + sellDealAmt) / ((buyDenominatorAmt + sellDenominatorAmt) * baseAmt / sumCommand.Sum(o => o.CommandAmt));
         }
 
         /// <summary>
