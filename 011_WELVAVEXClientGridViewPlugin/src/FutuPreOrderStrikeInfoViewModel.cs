@@ -71,7 +71,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                     }
                 }
 
-                Dispatcher.BeginInvoke(() =>
+                Dispatcher.Invoke(() =>
                 {
                     TraderInfos =
                         new ObservableCollection<TraderInfo>(list);
