@@ -66,20 +66,23 @@ namespace WELVAVEX.Client.GridViewPlugin
         /// </summary>
         public override void GetInfo()
         {
-            // Grouping and filtering run on this plugin's work dispatcher. Only the final
-            // assignment goes to the UI thread.
+            // Grouping and filtering run on this plugin's work dispatcher. Only the clearing of
+            // the old list and the final assignment go to the UI thread.
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(PluginID, () =>
             {
-                if (InfoList != null && InfoList.Count > 0)
+                Dispatcher.Invoke(new Action(() =>
                 {
-                    foreach (PreFutuOrderInfo item in InfoList)
+                    if (InfoList != null && InfoList.Count > 0)
                     {
-                        // Handlers are detached before clearing so the dropped rows can no longer
-                        // trigger selection recounts or broadcasts.
-                        item.IsSelected_ChangedHandler -= InfoIsSelectedChanged;
+                        foreach (PreFutuOrderInfo item in InfoList)
+                        {
+                            // Handlers are detached before clearing so the dropped rows can no
+                            // longer trigger selection recounts or broadcasts.
+                            item.IsSelected_ChangedHandler -= InfoIsSelectedChanged;
+                        }
+                        InfoList.Clear();
                     }
-                    InfoList.Clear();
-                }
+                }));
 
                 var list = DC.PreFutuOrderDC.Ins.AllData();
 
