@@ -217,10 +217,10 @@ namespace WELVAVEX.Client.GridViewPlugin
                     if (Filter(data))
                     {
                         // A row is identified by exchange group, asset account, product and code
-                        // number; a change that matches one updates that row rather than adding a
-                        // new one.
+                        // number; a change that matches one, shown or new in this batch, updates
+                        // that row rather than adding a new one.
                         var oInfo =
-                            PositionInfos.FirstOrDefault(
+                            PositionInfos.Concat(needInsert).FirstOrDefault(
                                 p =>
                                     p.Exch_group_No == data.Account.ExchGroup.No &&
                                     p.AssetAccoNo == data.Account.AssetAccount.No &&
@@ -280,11 +280,11 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void CalcSumHoldNavRatio()
         {
             double totalNav = 0;
-            IEnumerable<StockPositionInfo> gridViewPositionInfos =
-                PositionInfos.Where(o => _gridView.Items.Contains(o));
+            IEnumerable<StockPositionInfo> gridViewPositionInfos = null;
+            Dispatcher.Invoke(() => gridViewPositionInfos = PositionInfos.Where(o => _gridView.Items.Contains(o)).ToList());
             if (_linkHold)
             {
-                if (_selectedAccountInfo == null)
+                if (_selectedAccountInfo == null || _selectedAccountInfo.AccountInfoList == null)
                 {
                     SumHoldNavRatioText = "";
                     return;
