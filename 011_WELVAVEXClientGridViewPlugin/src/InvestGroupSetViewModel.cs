@@ -702,6 +702,10 @@ namespace WELVAVEX.Client.GridViewPlugin
                 while (InvestGroupDetails.Count > 0)
                 {
                     DoSelecDetail(InvestGroupDetails[0]);
+                    if (SelectInvestGroup == null)
+                    {
+                        break;
+                    }
                 }
             }
         }
@@ -868,7 +872,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                     {
                         // On failure no detail requests are sent, so the expected count is zeroed
                         // and the group is reported done at once.
-                        ChangedCount[item.Key] = 0;
+                        ChangDoneCount[item.Key] = 0;
                         IsSendDone(item.Key, ObjType.Group, false);
                     }
                 }
