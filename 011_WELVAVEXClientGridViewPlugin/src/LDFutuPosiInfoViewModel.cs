@@ -53,6 +53,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         public override void Init()
         {
             base.Init();
+            _timer.Start();
         }
 
         protected override void Subscribe()
@@ -114,6 +115,7 @@ namespace WELVAVEX.Client.GridViewPlugin
 
         public override void UnInit()
         {
+            _timer.Stop();
             base.UnInit();
         }
 
