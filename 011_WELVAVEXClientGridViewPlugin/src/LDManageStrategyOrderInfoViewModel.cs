@@ -104,7 +104,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             if (args.ClientType != this._clientType)
                 return;
             ClearSelection();
-            _strategyids = args.StrategyIds;
+            _strategyids = args.StrategyIds ?? new List<ulong>();
             _minDate = args.MinDate;
             this.GetInfo();
         }
@@ -201,7 +201,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                 foreach (var order in orders)
                 {
                     var tempInfo = new OrderInfo(order);
-                    tempInfo.IsSelected_ChangedHandler -= InfoIsSelectedChanged;
+                    tempInfo.IsSelected_ChangedHandler += InfoIsSelectedChanged;
                     tempOrderInfos.Add(tempInfo);
                 }
                 if (_minDate != 0 && IsShowHis)
@@ -250,7 +250,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                 if(Filter(o.order_batch_no,o.strategy_id))
                                 {
                                     OrderInfo temp = new OrderInfo(o);
-                                    temp.IsSelected_ChangedHandler -= InfoIsSelectedChanged;
+                                    temp.IsSelected_ChangedHandler += InfoIsSelectedChanged;
                                     tempOrderInfos.Add(temp);
                                 }
                             }
