@@ -58,6 +58,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         private double _viewUpdateMinutes;
         private int _priceOffset;
         private DateTime _updateViewTime;
+        private ConcurrentDictionary<int, DateTime> _updateViewTimes = new ConcurrentDictionary<int, DateTime>();
         private Microsoft.Practices.Prism.PubSubEvents.SubscriptionToken _avgPriceSubsriToken;
 
         private ObservableCollectionEx<StockCommandSumInfo> _infoList= new ObservableCollectionEx<StockCommandSumInfo>();
@@ -292,6 +293,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             _subsriToken = DataChangedHelper.Subscribe<SumCommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, SumCommandChanged);
             
             //注册指令明细主推
+            DataChangedHelper.Unsubscribe<CommandData>(_commandSubsriToken);
             _commandSubsriToken = DataChangedHelper.Subscribe<CommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, UpdateCommandData);
             _avgPriceSubsriToken = DataChangedHelper.Subscribe<CommandAvgPriceData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, AvgPriceChanged);
 
@@ -913,15 +915,18 @@ namespace WELVAVEX.Client.GridViewPlugin
         private void UpdateViewInfosByMarketPrice(LDsdkDefineEx.StockLevelRealTimeData obj,int StockCodeNo,int ExchangeNo)
         {
             // Only the time of day is compared, so the gap is measured within one day. After
-            // midnight the span turns negative and passes the check at once. _updateViewTime
-            // starts at its default value, so the first quote always passes.
-            TimeSpan span = DateTime.Now.TimeOfDay - _updateViewTime.TimeOfDay;
+            // midnight the span turns negative and passes the check at once. Each code number's
+            // time starts at its default value, so its first quote always passes.
+            DateTime lastViewTime;
+            _updateViewTimes.TryGetValue(StockCodeNo, out lastViewTime);
+            TimeSpan span = DateTime.Now.TimeOfDay - lastViewTime.TimeOfDay;
             // Hiding and showing by market price is re-evaluated at most once per scann_interval
-            // minutes, which defaults to 5. Quotes arriving in between are ignored, including
-            // their price.
+            // minutes per code number, which defaults to 5. Quotes arriving in between are
+            // ignored, including their price.
             if (span.TotalMinutes < _viewUpdateMinutes)
                 return;
             _updateViewTime = DateTime.Now;
+            _updateViewTimes[StockCodeNo] = _updateViewTime;
 
             foreach (var item in _realCommandInfos)
             {
