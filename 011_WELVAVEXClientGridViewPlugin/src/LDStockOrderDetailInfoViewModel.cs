@@ -94,7 +94,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                 // Clearing first means a strategy selection drops any batch numbers, so only
                 // orders of the chosen strategies pass the filter.
                 ClearSelection();
-                _strategyids = args.StrategyIds;
+                _strategyids = args.StrategyIds ?? new List<ulong>();
                 GetInfo();
             }
         }
