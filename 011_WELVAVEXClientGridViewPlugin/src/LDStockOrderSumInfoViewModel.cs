@@ -466,7 +466,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             }
             // For this client type, orders on exchanges 3 and 4 are shown only when the matching
             // aggregated-order menu right exists.
-            if (this._clientType == ClientType.ClientType_STKOPT)
+            if (this._clientType == ClientType.ClientType_STKOPT && orderInfo.Code?.CodeInfo != null)
             {
                 if (!SystemFunctionCenter.Instance.IsExistMenuNo((int)MenuType.ClientMenu_TradingPannerSHSumOrder))
                 {
@@ -484,7 +484,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                 }
             }
             // For this client type, orders on exchanges 3 and 4 are always hidden.
-            if (this._clientType == ClientType.ClientType_STDARB)
+            if (this._clientType == ClientType.ClientType_STDARB && orderInfo.Code?.CodeInfo != null)
             {
                 if (orderInfo.Code.CodeInfo.ExchangeNo == 3)
                 {
@@ -495,7 +495,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                     return false;
                 }
             }
-            if (this._clientType == ClientType.Client_PLEDGE_TD)
+            if (this._clientType == ClientType.Client_PLEDGE_TD && orderInfo.Code?.CodeInfo != null)
             {
                 //沪A股质押式报价回购
                 if (orderInfo.Code.CodeInfo.ExchangeNo == 1)
