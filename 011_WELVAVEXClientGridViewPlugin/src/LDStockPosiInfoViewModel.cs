@@ -479,7 +479,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                                 if (avaibleQty % minQty == 0)//可用数量为0或者能整除最小数量，则不显示
                                 {
                                     this._realPositionInfos.Remove(model);
-                                    PositionInfos.Remove(model);
+                                    Dispatcher.Invoke(() => PositionInfos.Remove(model));
                                     continue;
                                 }
                             }
@@ -536,6 +536,14 @@ namespace WELVAVEX.Client.GridViewPlugin
                             if (info != null)
                             {
 
+                                if (IsOnlyShowLGCheck)
+                                {
+                                    double avaibleQty = ClientType.HKHASTOCKS == _clientType ? data.OrderAvailableQty : data.CommAvailableQty;
+                                    if (avaibleQty % data.Code.CodeInfo.MinQty == 0)//可用数量为0或者能整除最小数量，则不显示
+                                    {
+                                        continue;
+                                    }
+                                }
                                 // New positions always go to the front of the raw list, whatever
                                 // the merge mode.
                                 _realPositionInfos.Insert(0, info);
@@ -566,10 +574,9 @@ namespace WELVAVEX.Client.GridViewPlugin
                                 {
                                     if (IsCheckByExch)
                                     {
-                                        // The lookup matches on code number, but the sums are
-                                        // rebuilt from rows matched on code text, the key GetInfo
-                                        // used in this mode.
-                                        var sumInfo = PositionInfos.FirstOrDefault(p => p.StockCodeNo == data.Code.CodeInfo.CodeNo);
+                                        // The lookup and the sums both match on code text, the
+                                        // key GetInfo used in this mode.
+                                        var sumInfo = PositionInfos.FirstOrDefault(p => p.StockCode == data.Code.CodeInfo.Code);
                                         if (sumInfo != null)
                                         {
                                             var tmpdata = _realPositionInfos.Where(p => p.StockCode == data.Code.CodeInfo.Code);
@@ -664,7 +671,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             IEnumerable<StockPositionInfo> models = PositionInfos.Where(o => _gridView.Items.Contains(o));
             if (_linkHold)
             {
-                if (_selectedAccountInfo == null)
+                if (_selectedAccountInfo == null || _selectedAccountInfo.AccountInfoList == null)
                 {
                     SumHoldNavRatioText = "";
                     return;
