@@ -471,16 +471,16 @@ namespace WELVAVEX.Client.GridViewPlugin
                 }
             }
 
-            // Per client type, certain exchange numbers are excluded. This path reads
-            // data.Code.CodeInfo without a null check.
-            if (_clientType == ClientType.Client_Hk)
+            // Per client type, certain exchange numbers are excluded. Rows without
+            // data.Code.CodeInfo skip this exchange check.
+            if (_clientType == ClientType.Client_Hk && data.Code != null && data.Code.CodeInfo != null)
             {
                 if (data.Code.CodeInfo.ExchangeNo == 3)
                     return false;
                 if (data.Code.CodeInfo.ExchangeNo == 4)
                     return false;
             }
-            if (_clientType == ClientType.Client_SZHKHB)
+            if (_clientType == ClientType.Client_SZHKHB && data.Code != null && data.Code.CodeInfo != null)
             {
                 if (data.Code.CodeInfo.ExchangeNo == 1)
                     return false;
