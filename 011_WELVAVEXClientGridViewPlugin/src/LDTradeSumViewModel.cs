@@ -133,7 +133,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                         infoList.Add(ti);
                     }
                 }
-                Dispatcher.BeginInvoke(() =>
+                Dispatcher.Invoke(() =>
                 {
                     TraderInfos = new ObservableCollection<TraderInfo>(infoList);
                 });
@@ -197,6 +197,10 @@ namespace WELVAVEX.Client.GridViewPlugin
                         // incoming trade, so it includes the new trade; find is set to the visible
                         // row with the same key, or stays null.
                         StrikeData sumStrikeData = GetSumStrikeData(stratey, ref find);
+                        if (sumStrikeData == null)
+                        {
+                            continue;
+                        }
 
                         // A matching row already on screen is updated in place and the grid
                         // aggregates are recalculated; otherwise a new row is built from the
@@ -281,19 +285,19 @@ namespace WELVAVEX.Client.GridViewPlugin
                 case "产品+代码+方向":
                     groupType = TradeSumGroupTypeEnum.ProductNoCodeNoDir;
                     strikeDatas = DC.StrikeDC.Secu.GetSumStrike(groupType, p => OperWayList.Contains(p.OperKind));
-                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.ExchGroupNo == strike.ExchGroupNo && p.OrderDir == strike.OrderDir);
+                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.ProductNo == strike.ProductNo && p.OrderDir == strike.OrderDir);
                     find = TraderInfos.FirstOrDefault(p => p.StockCodeNo == strike.Code.CodeInfo.CodeNo && p.Product_No == strike.ProductNo && p.Direction == strike.OrderDir);
                     break;
                 case "代码+方向":
                     groupType = TradeSumGroupTypeEnum.StockCodeNo;
                     strikeDatas = DC.StrikeDC.Secu.GetSumStrike(groupType, p => OperWayList.Contains(p.OperKind));
-                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.ExchGroupNo == strike.ExchGroupNo && p.OrderDir == strike.OrderDir);
+                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.OrderDir == strike.OrderDir);
                     find = TraderInfos.FirstOrDefault(p => p.StockCodeNo == strike.Code.CodeInfo.CodeNo && p.Direction == strike.OrderDir);
                     break;
                 case "资产账户+代码+方向":
                     groupType = TradeSumGroupTypeEnum.AccountStockCodeDir;
                     strikeDatas = DC.StrikeDC.Secu.GetSumStrike(groupType, p => OperWayList.Contains(p.OperKind));
-                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.ExchGroupNo == strike.ExchGroupNo && p.OrderDir == strike.OrderDir);
+                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.AssetAccoNo == strike.AssetAccoNo && p.OrderDir == strike.OrderDir);
                     find = TraderInfos.FirstOrDefault(p => p.StockCodeNo == strike.Code.CodeInfo.CodeNo && p.AssetAccoNo == strike.AssetAccoNo && p.Direction == strike.OrderDir);
                     break;
             }
