@@ -132,9 +132,9 @@ namespace WELVAVEX.Client.GridViewPlugin
                         // floating-point remainder near zero still shows 否.
                         info.IsExistPreOrder = info.PreOrderSellQty > 0.000001 ? "是" : "否";
 
-                        // Every position of the stock is listed, including those with no
+                        // Every position of the stock that passes Filter is listed, including those with no
                         // reservation; those get 0 and 否.
-                        var posis = code.GetPosis().StockPosiList();
+                        var posis = code.GetPosis().StockPosiList().Where(Filter);
                         foreach (var data in posis)
                         {
                             StockPositionInfo prePosi = new StockPositionInfo(data);
@@ -257,7 +257,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                         {
                             subInfo.Update(data);
                         }
-                        else
+                        else if (Filter(data))
                         {
                             // A position that is new under an existing row gets its reserved
                             // quantity from the full reservation set, filtered to this stock and
@@ -389,7 +389,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                         }).Sum(o => o.OrderQty - o.ExecutionQty);
                         info.IsExistPreOrder = info.PreOrderSellQty > 0.000001 ? "是" : "否";
 
-                        var posis = code.GetPosis().StockPosiList();
+                        var posis = code.GetPosis().StockPosiList().Where(Filter);
                         foreach (var d in posis)
                         {
                             StockPositionInfo prePosi = new StockPositionInfo(d);
