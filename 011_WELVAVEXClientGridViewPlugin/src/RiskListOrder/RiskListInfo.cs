@@ -258,7 +258,7 @@ namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
         public override void Create(RiskOrderData newInfo)
         {
             var orderInfo = new RiskListInfo();
-            orderInfo.Update(newInfo);
+            this.Update(newInfo);
         }
         public string oper_way_name
         {
