@@ -722,7 +722,7 @@ namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
 
         /// <summary>
         /// Live updates go through the same group, product and status filters as a query. A row
-        /// whose risk_exempt_id is already shown is updated in place; otherwise it is added to
+        /// whose risk_exempt_id is already in _allInfos is updated in place; otherwise it is added to
         /// _allInfos and, when the pending-only view is on, it appears on screen only if its remark
         /// is still pending.
         /// </summary>
@@ -749,10 +749,9 @@ namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
 
             foreach (var item in items)
             {
-                // Matching is done against OrderInfos, the displayed list, not against _allInfos.
-                // A row hidden by the pending-only view is therefore treated as new every time it
-                // changes.
-                var exInfo = OrderInfos.FirstOrDefault(p => p.risk_exempt_id == item.risk_exempt_id);
+                // Matching is done against _allInfos, which holds the same row objects as the
+                // displayed list, so a row hidden by the pending-only view is updated in place too.
+                var exInfo = _allInfos.FirstOrDefault(p => p.risk_exempt_id == item.risk_exempt_id);
                 if (exInfo == null)
                 {
                     var risk = new RiskListInfo(item);
@@ -786,6 +785,10 @@ namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
                     this.Dispatcher.Invoke(() =>
                     {
                         exInfo.Update(item);
+                        if (IsOnlyDisplayWaitRemarkRecord && exInfo.Risk_exempt_remark == WaitRemarkStr && !OrderInfos.Contains(exInfo))
+                        {
+                            OrderInfos.Add(exInfo);
+                        }
                     });
                 }
             }
