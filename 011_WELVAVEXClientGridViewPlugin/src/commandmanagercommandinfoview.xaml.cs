@@ -28,9 +28,10 @@ namespace WELVAVEX.Client.GridViewPlugin
             // inheritance, so it gets its context directly.
             ALLCheckBox.DataContext = _viewModel;
             _viewModel.SetRadGridView(stockCommandDataGrid);
-            // Init runs once here; View_Loaded skips its own Init only after it has set
-            // _viewLoaded to true.
+            // Init runs once here; setting _viewLoaded makes View_Loaded skip its own Init
+            // until View_Unloaded resets it.
             _viewModel.Init();
+            _viewLoaded = true;
         }
 
         private void View_Unloaded(object sender, RoutedEventArgs e)
