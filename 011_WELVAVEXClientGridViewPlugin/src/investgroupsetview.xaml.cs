@@ -19,6 +19,8 @@ namespace WELVAVEX.Client.GridViewPlugin
     {
         private InvestGroupSetViewModel _viewModel;
 
+        private static readonly object InitLock = new object();
+
         public InvestGroupSetView()
         {
             // Shared singleton view model, so every open instance of this view shows the same
@@ -26,7 +28,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             _viewModel = InvestGroupSetViewModel.Instance;
             // Init runs on a worker thread so the constructor does not block; the view is bound
             // before loading finishes.
-            Task.Run(() => { _viewModel.Init(); });
+            Task.Run(() => { lock (InitLock) { _viewModel.Init(); } });
             InitializeComponent();
             Title = "投资组管理";
             DataContext = _viewModel;
@@ -48,8 +50,9 @@ namespace WELVAVEX.Client.GridViewPlugin
 
         public override void F5Refresh()
         {
-            // Refreshes by running Init again on the calling thread.
-            _viewModel.Init();
+            // Refreshes by running Init again on a worker thread, after any Init still running;
+            // waiting for the lock here would block the UI thread that Init dispatches to.
+            Task.Run(() => { lock (InitLock) { _viewModel.Init(); } });
         }
 
         public override bool UnInit()
