@@ -201,7 +201,10 @@ namespace WELVAVEX.Client.GroupTrade
         {
             TraderInfo traderInfo = new TraderInfo(obj);
             // New fills go to the top so the newest appear first.
-            TraderInfos.Insert(0,traderInfo);
+            Dispatcher.Invoke(() =>
+            {
+                TraderInfos.Insert(0,traderInfo);
+            });
         }
 
         private void GetTraderInfos()
@@ -210,7 +213,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 // Clearing happens under the lock so a pushed fill cannot be inserted between the
                 // clear and the reload.
-                TraderInfos.Clear();
+                Dispatcher.Invoke(() =>
+                {
+                    TraderInfos.Clear();
+                });
                 //一日成交
                 foreach (var item in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTraderInfo())
                 {
