@@ -589,43 +589,34 @@ namespace WELVAVEX.Client.GroupTrade
         }
 
         /// <summary>
-        /// The return value is true only when a new order is inserted. An order already in the grid
-        /// that still passes the filter is left untouched, and one that no longer passes is
-        /// removed.
+        /// The return value is true when the order passes the filter. A new order that passes is
+        /// inserted, an order already in the grid that still passes is left untouched, and one
+        /// that no longer passes is removed.
         /// </summary>
         bool UpdateOldOrderInfo(OrderInfo obj)
         {
             bool bUpdate = false;
             try
             {
-                //当前表格中有这笔委托,不需要再查找了
-                var item = OrderInfos.FirstOrDefault(p => p.OrderId == obj.OrderId);
-                if (item != null)
+                bUpdate = FilterOrderInfo(obj);
+                // OrderInfos is bound to the grid, so it is read and changed only on the UI thread.
+                // BeginInvoke queues the lookup and the change without waiting while orderLock is
+                // held; queued in push order, a later push for the same order finds the row.
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (!FilterOrderInfo(obj))
+                    //当前表格中有这笔委托,不需要再查找了
+                    var item = OrderInfos.FirstOrDefault(p => p.OrderId == obj.OrderId);
+                    if (item != null && !bUpdate)
                     {
-                        // OrderInfos is bound to the grid, so it is changed only on the UI thread.
-                        // Invoke blocks while orderLock is held by the caller.
-                        Dispatcher.Invoke(() =>
-                        {
-                            OrderInfos.Remove(item);
-                        });
+                        OrderInfos.Remove(item);
                     }
-                }
-                else
-                {
-                    if (FilterOrderInfo(obj))
+                    else if (item == null && bUpdate)
                     {
-                        Dispatcher.Invoke(() =>
-                        {
-                            // The order is inserted at the top, matching the descending OrderId
-                            // order used by a full reload.
-                            OrderInfos.Insert(0, obj);
-                        });
-
-                        bUpdate = true;
+                        // The order is inserted at the top, matching the descending OrderId
+                        // order used by a full reload.
+                        OrderInfos.Insert(0, obj);
                     }
-                }
+                }));
             }
             catch (Exception ex)
             {
