@@ -119,7 +119,7 @@ namespace WELVAVEX.Client.GroupTrade
                     Dispatcher.BeginInvoke(new Action(() =>
                        {
                            this.StockGroupInComeInfos = new ObservableCollection<StockGroupInComeModel>(_stockgroupincomeInfos.OrderByDescending(p => p.RowId));
-                           QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                           QuotationDataCenter.Instance.SubQuotation(GetSubListsSnapshot(), this);
 
                        }), "GetStockGroupInComeInfos", 100);
                 }
@@ -141,7 +141,7 @@ namespace WELVAVEX.Client.GroupTrade
 
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(GetSubListsSnapshot(), this);
             }), "InStockTradingDataCenter_OnStockGroupInComeUpdate", 116);           
         }
 
@@ -158,7 +158,7 @@ namespace WELVAVEX.Client.GroupTrade
 
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(GetSubListsSnapshot(), this);
             }), "InStockTradingDataCenter_OnStockGroupInComeRecevied", 128); 
         }
 
@@ -214,12 +214,19 @@ namespace WELVAVEX.Client.GroupTrade
                        // only appears once a later push or refresh rebuilds it.
                        if (GetStockGroupPosiInfosByInCome(newInfo))
                        {
-                           // Blocking on the UI thread while holding the lock keeps two pushes for
-                           // the same new RowId from both missing the lookup at 164 and adding the
-                           // basket twice.
-                           Dispatcher.Invoke(new Action(() =>
+                           // Two pushes for the same new RowId can both miss the lookup at 164, so
+                           // the queued add checks again and updates the row already added.
+                           Dispatcher.BeginInvoke(new Action(() =>
                            {
-                               StockGroupInComeInfos.Add(newInfo);
+                               var existing = StockGroupInComeInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                               if (existing == null)
+                               {
+                                   StockGroupInComeInfos.Add(newInfo);
+                               }
+                               else
+                               {
+                                   existing.UpDateByNewInfo(obj);
+                               }
                            }), "UpDateStockGroupInComeInfo", 179);
                        }
                    }
@@ -239,6 +246,14 @@ namespace WELVAVEX.Client.GroupTrade
             return result;
         }
 
+
+        private List<SubQuotationCode> GetSubListsSnapshot()
+        {
+            lock (stockgroupincomeinfoLock)
+            {
+                return new List<SubQuotationCode>(subLists);
+            }
+        }
 
         /// <summary>
         /// 初始化组合成交统计持仓明细
@@ -287,8 +302,8 @@ namespace WELVAVEX.Client.GroupTrade
 
                                 _stockgroupposiInfos.Add(newInfo);
 
-                                // subLists is also changed on the UI thread at 368 while this runs
-                                // under the lock on the caller's thread.
+                                // subLists is only changed or read under stockgroupincomeinfoLock,
+                                // which the caller holds here.
                                 if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
                                 {
                                     subLists.Add(new SubQuotationCode { Code = newInfo.StockCode, ExchangeNo = newInfo.ExchangeNo, StockCodeNo = newInfo.StockCodeNo });
@@ -328,7 +343,7 @@ namespace WELVAVEX.Client.GroupTrade
 
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(GetSubListsSnapshot(), this);
             }), "InStockTradingDataCenter_OnStockGroupPositionUpdate", 261);           
         }
 
@@ -341,7 +356,7 @@ namespace WELVAVEX.Client.GroupTrade
 
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(GetSubListsSnapshot(), this);
             }), "InStockTradingDataCenter_OnStockGroupPositionRecevied", 273);            
         }
 
@@ -398,19 +413,29 @@ namespace WELVAVEX.Client.GroupTrade
                             newInfo.OnFloatPandlChange += findincomeinfo.CalcTotalFloatPandl;
                             newInfo.OnPosiConstChange += findincomeinfo.CalcTotalComboCost;
 
-                            // Invoke rather than BeginInvoke, so the row is in the collection
-                            // before the lock is released; a second update for the same RowId in
-                            // the same batch then finds it and doesn't add a duplicate.
-                            Dispatcher.Invoke(new Action(() =>
+                            // A second update for the same RowId in the same batch can also miss
+                            // the lookup, so the queued add checks again and updates that row.
+                            Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                findincomeinfo.StockGroupPositionInfos.Add(newInfo);
+                                var existing = findincomeinfo.StockGroupPositionInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                                if (existing == null)
+                                {
+                                    findincomeinfo.StockGroupPositionInfos.Add(newInfo);
+                                }
+                                else
+                                {
+                                    existing.UpdateByNewInfo(obj);
+                                }
 
                                 // A quote subscription is added once per StockCodeNo, however many
                                 // baskets hold that stock. The callers resubscribe afterwards so
                                 // the new code starts receiving quotes.
-                                if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
+                                lock (stockgroupincomeinfoLock)
                                 {
-                                    subLists.Add(new SubQuotationCode { Code = newInfo.StockCode, ExchangeNo = newInfo.ExchangeNo, StockCodeNo = newInfo.StockCodeNo });
+                                    if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
+                                    {
+                                        subLists.Add(new SubQuotationCode { Code = newInfo.StockCode, ExchangeNo = newInfo.ExchangeNo, StockCodeNo = newInfo.StockCodeNo });
+                                    }
                                 }
                             }), "UpDateStockGroupPosiInfo", 314);                          
                         }
