@@ -474,7 +474,7 @@ namespace WELVAVEX.Client.GroupTrade
                         newInfo.OnSelectedDetailChange += GetQuotationByDetail;
 
 
-                        Dispatcher.Invoke(new Action(() =>
+                        Dispatcher.BeginInvoke(new Action(() =>
                         {
                             StockGroupUnitInfos.Add(newInfo);
                         }));
@@ -593,7 +593,7 @@ namespace WELVAVEX.Client.GroupTrade
                 if (findunitinfo != null)
                 {
                     // This runs under the lock while the UI thread may be changing the
-                    // collections. Removals and additions are pushed through Dispatcher.Invoke.
+                    // collections. Removals and additions are pushed through Dispatcher.BeginInvoke.
                     var findinfo = findunitinfo.StockGroupDetailInfos.FirstOrDefault(o => o.RowId == obj.RowId);
                     if (findinfo != null)
                     {
@@ -606,7 +606,7 @@ namespace WELVAVEX.Client.GroupTrade
                         }
                         else
                         {
-                            Dispatcher.Invoke(new Action(() =>
+                            Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 findunitinfo.StockGroupDetailInfos.Remove(findinfo);
                             }));
@@ -619,7 +619,7 @@ namespace WELVAVEX.Client.GroupTrade
                         if (FilterDetailSourceInfo(findunitinfo, obj))
                         {
                             StockGroupDetailModelForTrade newInfo = new StockGroupDetailModelForTrade(obj);
-                            Dispatcher.Invoke(new Action(() =>
+                            Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 findunitinfo.StockGroupDetailInfos.Add(newInfo);
                                 if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
@@ -662,7 +662,12 @@ namespace WELVAVEX.Client.GroupTrade
         #endregion
         public override void UnInit()
         {
-
+            SelectedItems.CollectionChanged -= SelectedItems_CollectionChanged;
+            AccountDataCenterManager.Instance.InStockAccountDataCenter.OnAccountForQueryUpdated -= InStockAccountDataCenter_OnAccountForQueryUpdated;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupUnitRecevied -= InStockTradingDataCenter_OnStockGroupUnitRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupUnitUpdate -= InStockTradingDataCenter_OnStockGroupUnitUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailRecevied -= InStockTradingDataCenter_OnStockGroupDetailRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailUpdate -= InStockTradingDataCenter_OnStockGroupDetailUpdate;
             base.UnInit();
         }
 
@@ -716,9 +721,8 @@ namespace WELVAVEX.Client.GroupTrade
             //更新价格
             if (PriceType == null)
                 return;
-            // The price is computed with the selected member's ExchNo even when the quote belongs
-            // to another stock. SelectedDetailInfo must not be null when this line runs.
-            double Price = ContractCodeCenter.GetQutationPriceByPriceType(int.Parse(PriceType.ParamValue), obj.stockData, SelectedDetailInfo.ExchNo);
+            // The price type is read once; each member's price is computed with its own ExchNo.
+            int priceTypeValue = int.Parse(PriceType.ParamValue);
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 foreach (var unititem in SelectedItems)
@@ -731,7 +735,7 @@ namespace WELVAVEX.Client.GroupTrade
                         // OrderPriceChangeByOut is raised around the assignment so that the member
                         // model can tell a quote-driven price from one the user typed.
                         detail.OrderPriceChangeByOut = true;
-                        detail.OrderPrice = Price;
+                        detail.OrderPrice = ContractCodeCenter.GetQutationPriceByPriceType(priceTypeValue, obj.stockData, detail.ExchNo);
                         detail.OrderPriceChangeByOut = false;
                     }
                 }
@@ -801,6 +805,11 @@ namespace WELVAVEX.Client.GroupTrade
             }
             Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (AccountInfo == null)
+                {
+                    Alert("请选择资金账户!");
+                    return;
+                }
                 // ExcessAmt is seeded from Available only the first time, while it is still null.
                 AccountInfo.ExcessAmt = AccountInfo.ExcessAmt ?? AccountInfo.Available;
                 // "1" sizes baskets by a fixed number of copies and "2" sizes them by amount.
@@ -843,7 +852,7 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                     //统计所有报价的金额
                                     double sum1 = unititem.StockGroupDetailInfos.Sum(o => o.ComboQty * o.OrderPrice).Value;
-                                int values = (int)(comparevalue / sum1);
+                                int values = sum1 > 0 ? (int)(comparevalue / sum1) : 0;
                                     unititem.ComboPart = values;
                             }
                         }
@@ -943,7 +952,7 @@ namespace WELVAVEX.Client.GroupTrade
                                 rspInfo.LimitPrice = (double)detailitem.OrderPrice.Value;
                                 rspInfo.Direction = Direction;
                                 rspInfo.ComboPart = detailitem.ComboPart;
-                                rspInfo.VolumeTotalOriginal = currentordersnumber <= stockunitqty ? currentordersnumber : currentordersnumber;
+                                rspInfo.VolumeTotalOriginal = currentordersnumber <= stockunitqty ? currentordersnumber : (long)stockunitqty;
                                 rspInfo.Execution_amt = detailitem.OrderAmt;
                                 
                                 rspInfo.Asset_Account_Name = AccountInfo.AssetAccoName;
@@ -958,7 +967,7 @@ namespace WELVAVEX.Client.GroupTrade
                                 rspInfo.Str_Temp = sendCount.ToString();
                                 orderConfirmInfos.Add(rspInfo);//下达的所有委托信息
                                 totalqty -= rspInfo.VolumeTotalOriginal;
-                            } while (totalqty >= stockunitqty);
+                            } while (totalqty > 0);
 
                         }
 
@@ -984,13 +993,14 @@ namespace WELVAVEX.Client.GroupTrade
             try
             {
                 // The dialog must return true before anything is sent. If showing it throws, the
-                // exception is logged and execution falls through to sending.
+                // exception is logged and nothing is sent.
                 if (ShowDialog<StockGroupOrderConfirmDlgView>(vm) != true)
                     return;
             }
             catch (Exception ex)
             {
                 LogHelper.Logger.Error(ex.ToString());
+                return;
             }
 
 
