@@ -29,6 +29,7 @@ namespace WELVAVEX.Client.GroupTrade
         private int OptCount;
         private int OptSuccCount;
         private int OptFailCount;
+        private readonly object resultLock = new object();
         private ICommand customColumnsCommand;
         private ICommand _exportDataCommand;
         private ICommand refreshCommand;
@@ -150,13 +151,15 @@ namespace WELVAVEX.Client.GroupTrade
         }
 
         /// <summary>
-        /// Holds the same lock as DoOkCommand, so a push cannot change the list while requests are
-        /// being built. Updates and removals are queued with BeginInvoke, but an add uses Invoke
-        /// and blocks until the row is in the collection; a second push for the same RowId then
-        /// finds it instead of adding a duplicate.
+        /// Runs on the UI thread and holds the same lock as DoOkCommand, so a push cannot change
+        /// the list while requests are being built. Lookup, update, removal and add all run in one
+        /// queued action, so a second push for the same RowId finds the row added by the first
+        /// instead of adding a duplicate.
         /// </summary>
         private void UpDateStockGroupPosiInfo(StockGroupPositionModel obj)
         {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
             lock (stockgroupposiinfoLock)
             {
                 var findinfo = StockGroupPositionInfos.FirstOrDefault(o => o.RowId == obj.RowId);
@@ -166,12 +169,12 @@ namespace WELVAVEX.Client.GroupTrade
                     // 0) is removed rather than updated.
                     if (FilterPosiSourceInfo(obj))
                     {
-                        Dispatcher.BeginInvoke(new Action(() => { findinfo.UpdateByNewInfo(obj); }), "UpDateStockGroupPosiInfo");
+                        findinfo.UpdateByNewInfo(obj);
 
                     }
                     else
                     {
-                        Dispatcher.BeginInvoke(new Action(() => { StockGroupPositionInfos.Remove(findinfo); }), "UpDateStockGroupPosiInfo");
+                        StockGroupPositionInfos.Remove(findinfo);
                     }
                 }
                 else
@@ -180,10 +183,11 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         var newInfo = new StockGroupPositionModelForTrade(obj);
 
-                        Dispatcher.Invoke(new Action(() => { StockGroupPositionInfos.Add(newInfo); }), "UpDateStockGroupPosiInfo");
+                        StockGroupPositionInfos.Add(newInfo);
                     }
                 }
             }
+            }), "UpDateStockGroupPosiInfo");
         }
 
         /// <summary>
@@ -314,7 +318,7 @@ namespace WELVAVEX.Client.GroupTrade
 
                 // Counters are reset before sending because callbacks from each request update
                 // them through ShowResult.
-                OptCount = 0;
+                OptCount = data.Count();
                 OptFailCount = 0;
                 OptSuccCount = 0;
 
@@ -330,18 +334,16 @@ namespace WELVAVEX.Client.GroupTrade
                     newreq.exch_group_no = curinfo.ExchGroupNo;
                     newreq.exch_no = curinfo.ExchangeNo;
                     newreq.occur_cost_amt = (double)curinfo.NewCost;
-                    // NewPosiQty is read with .Value, so a changed row needs a quantity value even
-                    // when only the cost was edited.
-                    newreq.occur_qty = curinfo.NewPosiQty.Value;
+                    // An empty NewPosiQty is sent as 0, so a row where only the cost was edited
+                    // can still be sent.
+                    newreq.occur_qty = curinfo.NewPosiQty.GetValueOrDefault();
                     newreq.open_posi_date = curinfo.OpenPosiDate;
                     newreq.pd_no = curinfo.ProductNo;
                     newreq.stock_acco_no = curinfo.StockAccoNo;
                     newreq.stock_code_no = curinfo.StockCodeNo;
 
-                    // The count goes up before each send, so ShowResult can reach the total early
-                    // if a fast reply or a failed send comes before the later requests are
-                    // counted.
-                    OptCount++;
+                    // The count is set to the number of changed rows before any send, so
+                    // ShowResult reaches the total only after every request has answered.
                     string sRequestNo;
                     // A send that fails at once counts as a failure right away; otherwise the
                     // result comes through the callback. The timeout argument is 5000.
@@ -366,6 +368,8 @@ namespace WELVAVEX.Client.GroupTrade
         /// </summary>
         void ShowResult(bool result)
         {
+            lock (resultLock)
+            {
             if (result)
                 OptSuccCount++;
             else
@@ -379,6 +383,7 @@ namespace WELVAVEX.Client.GroupTrade
                         base.Alert("成本调整完成\n成功：" + OptSuccCount + "\n失败：" + OptFailCount);
                     }), "ShowResult");
 
+            }
             }
         }
         #endregion
