@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using LDsdkDefineEx;
 using WELVAVEX.Client.Basket.Model;
+using WELVAVEX.Client.Basket.ViewModel;
+using WELVAVEX.Client.Commom.Extensions;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -23,6 +27,32 @@ namespace TelreVik.Tests
 
             Assert.Contains(refreshedRow, selected, new BasketComposModelComparer());
             Assert.DoesNotContain(otherRow, selected, new BasketComposModelComparer());
+        }
+    }
+
+    /// <summary>
+    /// The file import screen (003) with its filter on (the default): a row that the first quote
+    /// shows limit-locked leaves the selection, so it is not sent.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class FileImportBasketTests : SiteServerTest
+    {
+        [Fact]
+        public void ARowThatTheFirstQuoteShowsLimitUp_LeavesTheSelection()
+        {
+            SignIn();
+            var screen = new FileImportBasketCommandViewModel { Dispatcher = new UIDispatcher(null) };
+            var row = new BasketComposModel { StockCodeNo = 1, StockCode = "600000", Exchange_no = 1, StopStatus = "1", IsSelected = true, order_qty = 100 };
+            screen.BasketComposModelInfos.Add(row);
+            screen.SelectedItems.Add(row);
+
+            // At the upper limit (11.00) with no sellers.
+            var quote = new StockLevelRealTimeData { PriceUnit = 1000, PrevClose = 10000, NewPrice = 11000, UpPrice = 11000, DownPrice = 9000, BuyCount1 = 500, SellCount1 = 0 };
+            screen.OnQuotationRecevied(new QuotationData { ExchangeNo = 1, Code = "600000", stockData = quote });
+
+            Assert.Equal("3", row.LimitUpDownStatus);
+            Assert.DoesNotContain(row, screen.SelectedItems);
+            Assert.Equal(0m, row.order_qty);
         }
     }
 }
