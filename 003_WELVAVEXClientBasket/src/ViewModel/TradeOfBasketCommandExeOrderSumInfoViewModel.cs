@@ -229,7 +229,13 @@ namespace WELVAVEX.Client.Basket.ViewModel
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            OrderInfos.Insert(0, obj);
+                            lock (orderLock)
+                            {
+                                if (!OrderInfos.Any(p => p.OrderId == obj.OrderId && p.Exchange_no == obj.Exchange_no))
+                                {
+                                    OrderInfos.Insert(0, obj);
+                                }
+                            }
                         }));
             }
         }
