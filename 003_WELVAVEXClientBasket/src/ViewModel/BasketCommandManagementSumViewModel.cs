@@ -457,7 +457,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
             //filter
             if (CommandSumInfoList != null)
             {
-                CommandSumInfoList.Clear();
+                // The update handlers look rows up under this lock.
+                lock (orderLock)
+                {
+                    CommandSumInfoList.Clear();
+                }
             }
 
             TraderDataCenterManager.Instance.InStockTradingDataCenter.QueryStockCommandSumInfo();
