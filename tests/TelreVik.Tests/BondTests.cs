@@ -30,5 +30,16 @@ namespace TelreVik.Tests
             Assert.Equal(3300, row.PutImpawnQty);
             Assert.Equal(3300 * 0.9, row.ConversionStandardStock, 6);
         }
+
+        [Fact]
+        public void ReturnQuantity_OfARowWithoutCodeInfo_CanBeEntered()
+        {
+            var position = new StockPositionInfoModel { StockAccountNo = 1, Exep_Put_Impawn = 5000.0 };
+            var row = new RestitutionModel(position, null);
+
+            Assert.Null(Record.Exception(() => row.PutImpawnQty = 300));
+            Assert.Equal(0, row.MinStep);
+            Assert.InRange(row.PutImpawnQty.Value, 0, 300);
+        }
     }
 }
