@@ -104,8 +104,8 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 TraderInfo info = TraderInfoList.FirstOrDefault(o => o.Order_no == obj.Order_no && o.Strike_ID==obj.Strike_ID && o.Execution_date == obj.Execution_date && o.Strike_No==obj.Strike_No && o.Direction == obj.Direction && o.Product_No == obj.Product_No);
                 if (info == null)
                 {
-                    // The operator and valid-flag filter is applied only to new rows; an existing
-                    // row is updated even if the incoming record would now fail the filter.
+                    // The operator and valid-flag filter is applied to new rows here; an existing
+                    // row whose incoming record fails it is removed below.
                     if (FiliterInfos(obj))
                     {
                         // The add uses a synchronous Invoke, so the row is in the collection
@@ -123,7 +123,10 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                     // is released and after later events are handled.
                     base.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        info.Update(obj);
+                        if (FiliterInfos(obj))
+                            info.Update(obj);
+                        else
+                            TraderInfoList.Remove(info);
                     }));
                 }
             }
