@@ -4,6 +4,7 @@ using WELVAVEX.Client.Bond.Model;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Data;
 using WELVAVEX.Client.DataCenter.DC;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -37,6 +38,29 @@ namespace TelreVik.Tests
             finally
             {
                 AccountDC.Ins.Prodc.Remove(new[] { 9181 });
+            }
+        }
+
+        [Fact]
+        public void BondCommandAccountList_LeavesOutAssetType6_AlsoWhenItIsPushed()
+        {
+            AccountDC.Ins.Prodc.Update(new ProductData { No = 9183, Name = "Fund 9183", Visiable = true });
+            try
+            {
+                // As the bond command screen makes it.
+                var helper = new WELVAVEX.Client.BondCommand.Model.AccountHelper("3", true) { Dispatcher = new UIDispatcher(null) };
+                var center = AccountDataCenterManager.Instance.InStockAccountDataCenter;
+                AccountModel type6 = Account(9183, 91831);
+                type6.AssetAccoType = 6;
+                center.UpdateAccount(type6);
+                center.UpdateAccount(Account(9183, 91832));
+
+                var pushed = helper.Accounts.Where(a => a.AccountInfo.Product_No == 9183).ToList();
+                Assert.Equal(91832, Assert.Single(pushed).AccountInfo.AssetAccoNo);
+            }
+            finally
+            {
+                AccountDC.Ins.Prodc.Remove(new[] { 9183 });
             }
         }
 

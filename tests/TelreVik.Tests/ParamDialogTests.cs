@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using WELVAVEX.Client.BondCommand.ParamDialog.ViewModel;
 using WELVAVEX.Client.Commom;
 using WELVAVEX.Client.Commom.Extend;
 using WELVAVEX.Client.DataCenter;
@@ -64,6 +65,21 @@ namespace TelreVik.Tests
             ConfigCenter.Instance = new ConfigCenter();
             Assert.False(SetupTemplateHelper.LoadTraderConfig(null, ConfigType.MultiCommandInputParams).BeforConfirm);
             Assert.True(ConfigCenter.Instance.GetConfigBool(ConfigType.MultiCommandInputParams, "price_model"));
+        }
+
+        [Fact]
+        public void BondCommandSettings_TheKeptDirection_ChecksOneRadioOfThePair()
+        {
+            // OK keeps buy as 1 and sale as 2.
+            ConfigCenter.Instance.SetConfigInt(ConfigType.Stock, "def_order_dir", 1);
+            var buy = new DlgBondCommandPrarmViewModel();
+            Assert.True(buy.Params.OrderDirBuy);
+            Assert.False(buy.Params.OrderDirSale);
+
+            ConfigCenter.Instance.SetConfigInt(ConfigType.Stock, "def_order_dir", 2);
+            var sale = new DlgBondCommandPrarmViewModel();
+            Assert.False(sale.Params.OrderDirBuy);
+            Assert.True(sale.Params.OrderDirSale);
         }
     }
 }
