@@ -1,10 +1,14 @@
+using System.Collections.Generic;
 using System.Threading;
+using Microsoft.Practices.Prism.PubSubEvents;
 using WELVAVEX.Client.CommandOrder;
+using WELVAVEX.Client.Commom.EventArgs;
 using WELVAVEX.Client.Commom.Enums;
 using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.DC;
 using WELVAVEX.Client.DataCenter.Service;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -39,6 +43,75 @@ namespace TelreVik.Tests
 
             Assert.Equal("6", row.comm_status);
             Assert.Equal("400/600/1000", row.StrTemp);
+        }
+
+        [Fact]
+        public void HedgeBatchReferenceSpread_ScalesTheOpenStockOrdersByTheContractUnit()
+        {
+            List<ContractCodeInfo> contracts = ContractCodeCenter.ContractCodeInfos;
+            TraderDataCenterManager centers = TraderDataCenterManager.Instance;
+            FutuTradingDataCenter futu = centers.InFutuTradingDataCenter;
+            StockTradingDataCenter stock = centers.InStockTradingDataCenter;
+            try
+            {
+                ContractCodeCenter.SetCodeInfos(null, new List<ContractCodeInfo> { new ContractCodeInfo { Contrc_code_no = 9, Exchange_no = 11, Contract_code = "IF2612", Contract_unit = 300 } });
+                centers.InFutuTradingDataCenter = new FutuTradingDataCenter();
+                centers.InStockTradingDataCenter = new StockTradingDataCenter();
+                // 3000 shares still open at 10 in the batch: 30000, or 100 a contract unit.
+                centers.InStockTradingDataCenter.UpdateOrderInfo(new OrderInfo { OrderId = 1, Batch_no = 5, LimitPrice = 10, VolumeTotalOriginal = 3000 });
+                var row = new FutuAndStockOrderSumModel { OrderBatchNo = 5, ContractCode = "IF2612" };
+
+                row.FutuDealMarketValue = 1200000;
+
+                Assert.Equal(4000, row.DealPanKou, 6);
+                Assert.Equal(3900, row.ConsultPanKou, 6);
+            }
+            finally
+            {
+                ContractCodeCenter.SetCodeInfos(null, contracts);
+                centers.InFutuTradingDataCenter = futu;
+                centers.InStockTradingDataCenter = stock;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The futures command account list keeps its own copy of the batch's commands, from which a
+    /// toggle of the cancel box rebuilds the rows: a pushed status reaches that copy too.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class FutuCommandAccountListTests : SiteServerTest
+    {
+        [Fact]
+        public void ACommandCancelledByAPush_StaysHiddenWhenTheCancelBoxIsToggled()
+        {
+            SignIn();
+            TraderDataCenterManager centers = TraderDataCenterManager.Instance;
+            FutuTradingDataCenter futu = centers.InFutuTradingDataCenter;
+            centers.InFutuTradingDataCenter = new FutuTradingDataCenter();
+            var list = new FutuCommandExeAccountListViewModel { Dispatcher = new UIDispatcher(null) };
+            try
+            {
+                var command = new FutuCommandInfoModel { comm_id = 7, comm_batch_no = 5, comm_appr_status = "2", comm_status = "2", comm_qty = 10 };
+                list.EventAggregator.GetEvent<PubSubEvent<List<FutuCommandAccuntInfo>>>().Publish(new List<FutuCommandAccuntInfo> { new FutuCommandAccuntInfo(command) });
+                list.EventAggregator.GetEvent<PubSubEvent<FutuCommBatchNoListEventArg>>().Publish(new FutuCommBatchNoListEventArg { BatchNoList = { 5 } });
+                Assert.Single(list.FutuCommandInfos);
+
+                centers.InFutuTradingDataCenter.UpdateFutuCommandInfo(new FutuCommandInfoModel { comm_id = 7, comm_batch_no = 5, comm_appr_status = "2", comm_status = "6", comm_qty = 10 });
+                Assert.Empty(list.FutuCommandInfos);
+                list.IsTradCancelCheck = true;
+                list.CheckStatusCmd.Execute(null);
+                Assert.Equal("6", Assert.Single(list.FutuCommandInfos).comm_status);
+                list.IsTradCancelCheck = false;
+                list.CheckStatusCmd.Execute(null);
+
+                Assert.Empty(list.FutuCommandInfos);
+            }
+            finally
+            {
+                list.UnInit();
+                centers.InFutuTradingDataCenter = futu;
+            }
         }
     }
 
