@@ -442,7 +442,7 @@ namespace WELVAVEX.Client.GroupTrade
                         // baskets with no shares are never added.
                         if (newInfo.StockGroupPositionInfos.FirstOrDefault(o => { return o.PosiQty > 0; }) != null)//有持仓才行
                         {
-                            Dispatcher.Invoke(new Action(() =>
+                            Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 StockGroupInComeInfos.Add(newInfo);
                             }));
@@ -519,12 +519,9 @@ namespace WELVAVEX.Client.GroupTrade
                             }
                         }
                     }
-                    // The holdings are replaced on the UI thread and the caller waits for this, so
-                    // the held-shares check right after sees the new list.
-                    Dispatcher.Invoke(new Action(() =>
-                    {
-                        item.StockGroupPositionInfos = new ObservableCollection<StockGroupPositionModelForTrade>(_stockgroupposiInfos.OrderByDescending(p => p.RowId));
-                    }));
+                    // The basket is not listed yet, so its holdings are set at once, without waiting
+                    // for the UI thread under the lock; the held-shares check right after sees them.
+                    item.StockGroupPositionInfos = new ObservableCollection<StockGroupPositionModelForTrade>(_stockgroupposiInfos.OrderByDescending(p => p.RowId));
                 }
                 catch (Exception dt)
                 {
@@ -592,7 +589,7 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                 newInfo.ComboQty = (long)detail.ComboQty.Value;
                             }
-                            Dispatcher.Invoke(new Action(() =>
+                            Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 findincomeinfo.StockGroupPositionInfos.Add(newInfo);
                                 if (subLists.FirstOrDefault(o => { return o.StockCodeNo == newInfo.StockCodeNo; }) == null)
@@ -740,10 +737,8 @@ namespace WELVAVEX.Client.GroupTrade
             // With no price type chosen, quotes still update the chart but leave order prices as
             // they are.
             if (PriceType == null) { return; }
-            // The price is worked out from the incoming quote, but the exchange comes from the
-            // selected holding; that holding is used without a null check, while the check above
-            // only guards the chart update.
-            double Price = ContractCodeCenter.GetQutationPriceByPriceType(int.Parse(PriceType.ParamValue), obj.stockData, SelectedStockGroupPositionInfo.ExchangeNo);
+            // The price type is read once; each holding's price is computed with its own exchange.
+            int priceTypeValue = int.Parse(PriceType.ParamValue);
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 foreach (var item in SelectedItems)
@@ -753,7 +748,7 @@ namespace WELVAVEX.Client.GroupTrade
                         // Set and reset around the assignment so only this change is marked as
                         // coming from quotes.
                         posi.OrderPriceChangeByOut = true;//下单价格改变通知
-                        posi.OrderPrice = Price;
+                        posi.OrderPrice = ContractCodeCenter.GetQutationPriceByPriceType(priceTypeValue, obj.stockData, posi.ExchangeNo);
                         posi.LastPrice = obj.stockData.NewPrice;
                         posi.OrderPriceChangeByOut = false;
                     }
@@ -932,11 +927,11 @@ namespace WELVAVEX.Client.GroupTrade
                             actiontype = 10;//卖其他
                         }
                         long leftOrderQty = item.OrderQty.Value;//剩余数量
-                        // A max of zero or below is read as 1000000, so a holding with no
-                        // configured ceiling is treated as one order.
+                        // A max of zero or below is read as 1000000, the per-order ceiling of a
+                        // holding with none configured.
                         double maxQty = item.MaxQty <= 0 ? 1000000 : item.MaxQty;//最大量
-                        // The loop always runs at least once per holding and repeats while the
-                        // remaining quantity is still at or above the ceiling.
+                        // The loop always runs at least once per holding and repeats while some
+                        // quantity remains, each order taking at most the ceiling.
                         do
                         {
                             // The count runs across all baskets and goes into Str_Temp, so each
@@ -955,7 +950,7 @@ namespace WELVAVEX.Client.GroupTrade
                                 LimitPrice = item.OrderPrice.Value,
                                 Direction = actiontype,
                                 ComboPart = item.OrderPart,
-                                VolumeTotalOriginal = leftOrderQty <= maxQty ? leftOrderQty : leftOrderQty,
+                                VolumeTotalOriginal = leftOrderQty <= maxQty ? leftOrderQty : (long)maxQty,
                                 Execution_amt = item.OrderAmt.Value,
                                 Asset_Account_Name = AccountInfo.AssetAccoName,
                                 Asset_account_No = AccountInfo.AssetAccoNo,
@@ -968,7 +963,7 @@ namespace WELVAVEX.Client.GroupTrade
                             };
                             orderConfirmInfos.Add(Info);
                             leftOrderQty -= Info.VolumeTotalOriginal;
-                        } while (leftOrderQty >= maxQty);
+                        } while (leftOrderQty > 0);
                     }
                 }
             }
@@ -994,6 +989,7 @@ namespace WELVAVEX.Client.GroupTrade
             catch (Exception dt)
             {
                 LogHelper.Logger.Error(dt.ToString());
+                return;
             }
             #region 打乱发送
             // Seeded from the clock ticks, so two presses in quick succession can produce
@@ -1126,6 +1122,14 @@ namespace WELVAVEX.Client.GroupTrade
 
         public override void UnInit()
         {
+            SelectedItems.CollectionChanged -= SelectedItems_CollectionChanged;
+            AccountDataCenterManager.Instance.InStockAccountDataCenter.OnAccountForQueryUpdated -= InStockAccountDataCenter_OnAccountForQueryUpdated;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeRecevied -= InStockTradingDataCenter_OnStockGroupInComeRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeUpdate -= InStockTradingDataCenter_OnStockGroupInComeUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupPositionRecevied -= InStockTradingDataCenter_OnStockGroupPositionRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupPositionUpdate -= InStockTradingDataCenter_OnStockGroupPositionUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailRecevied -= InStockTradingDataCenter_OnStockGroupDetailRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailUpdate -= InStockTradingDataCenter_OnStockGroupDetailUpdate;
             base.UnInit();
         }
 
