@@ -223,7 +223,10 @@ namespace WELVAVEX.Client.GroupTrade
         private void AddNewTraderInfo(TraderInfoModel obj)
         {
             TraderInfo traderInfo = new TraderInfo(obj);
-            TraderInfos.Insert(0, traderInfo);
+            Dispatcher.Invoke(() =>
+            {
+                TraderInfos.Insert(0, traderInfo);
+            });
         }
         /// <summary>
         /// Rebuilds the list from the data centre's current snapshot. It runs off the UI thread
@@ -233,7 +236,10 @@ namespace WELVAVEX.Client.GroupTrade
         {
             lock (traderLock)
             {
-                TraderInfos.Clear();
+                Dispatcher.Invoke(() =>
+                {
+                    TraderInfos.Clear();
+                });
                 foreach (var obj in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTraderInfo())
                 {
                     if (obj.OperKind != "28")
