@@ -270,7 +270,10 @@ namespace WELVAVEX.Client.GroupTrade
         private void AddNewTraderInfo(TraderInfoModel obj)
         {
             TraderInfo traderInfo = new TraderInfo(obj);
-            TraderInfos.Insert(0, traderInfo);
+            Dispatcher.Invoke(() =>
+            {
+                TraderInfos.Insert(0, traderInfo);
+            });
         }
         /// <summary>
         /// Clears the list and refills it from the data centre's snapshot. Called from Init on a
@@ -280,7 +283,10 @@ namespace WELVAVEX.Client.GroupTrade
         {
             lock (traderLock)
             {
-                TraderInfos.Clear();
+                Dispatcher.Invoke(() =>
+                {
+                    TraderInfos.Clear();
+                });
                 foreach (var obj in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetTraderInfo())
                 {
                     if (obj.OperKind != "27")
