@@ -506,39 +506,32 @@ namespace WELVAVEX.Client.GroupTrade
 
             try
             {
+                hasUpdate = FilterOrderInfo(obj);
                 // Matching is by OrderId only. An order already in the list is never replaced or
                 // refreshed here; it is only removed when it no longer passes the filter, and a
                 // new order that passes is inserted at the top.
-                var orderInfo = OrderInfos.FirstOrDefault(p => p.OrderId == obj.OrderId);
-                if (orderInfo != null)
+                // The lookup and the change are queued to the UI thread, where the grid is bound
+                // to OrderInfos, without waiting while orderLock is held; queued in push order, a
+                // later push for the same order finds the row.
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    // Collection changes go through Dispatcher.Invoke because this runs on the
-                    // data center's thread while the grid is bound to OrderInfos.
-                    if (FilterOrderInfo(obj) == false)
-                        Dispatcher.Invoke(() =>
-                        {
-                            OrderInfos.Remove(orderInfo);
-                        });
-                }
-                else
-                {
-                    if (FilterOrderInfo(obj))
+                    var orderInfo = OrderInfos.FirstOrDefault(p => p.OrderId == obj.OrderId);
+                    if (orderInfo != null && !hasUpdate)
                     {
-                        Dispatcher.Invoke(() =>
-                        {
-                            OrderInfos.Insert(0, obj);
-                        });
-                        hasUpdate = true;
+                        OrderInfos.Remove(orderInfo);
                     }
-                }
+                    else if (orderInfo == null && hasUpdate)
+                    {
+                        OrderInfos.Insert(0, obj);
+                    }
+                }));
             }
             catch (Exception e)
             {
                 LogHelper.Logger.Error("界面主推处理异常：" + e.Message);
             }
 
-            // True only when an order was inserted; removals return false. Neither caller reads
-            // the result.
+            // True when the order passes the filter. Neither caller reads the result.
             return hasUpdate;
         }
         /// <summary>
@@ -548,7 +541,7 @@ namespace WELVAVEX.Client.GroupTrade
         {
             // The list is rebuilt off the UI thread and swapped in with BeginInvoke, so the new
             // collection can appear after the lock is released; a live update that arrives in
-            // between is applied to the old collection and then lost on the swap.
+            // between is queued after the swap and applied to the new collection.
             lock (orderLock)
             {
                 List<OrderInfo> _orderInfos = new List<OrderInfo>();
