@@ -613,31 +613,22 @@ namespace WELVAVEX.Client.GroupTrade
             var isInsert = false;
             try
             {
-                var order_OLD = this.OrderInfos.FirstOrDefault(p => p.OrderId == obj.OrderId);
-                if (order_OLD != null)
+                isInsert = FilterOrderInfo(obj);
+                // The collection is bound to the grid, so it is read and changed on the UI thread.
+                // BeginInvoke queues the lookup and the change without waiting while the lock is
+                // held; queued in push order, a later push for the same order finds the row.
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (!FilterOrderInfo(obj))
+                    var order_OLD = this.OrderInfos.FirstOrDefault(p => p.OrderId == obj.OrderId);
+                    if (order_OLD != null && !isInsert)
                     {
-                        // The collection is bound to the grid, so changes must run on the UI
-                        // thread. Invoke is synchronous, so the lock is still held while the UI
-                        // applies the change.
-                        Dispatcher.Invoke(() =>
-                        {
-                            this.OrderInfos.Remove(order_OLD);
-                        });
+                        this.OrderInfos.Remove(order_OLD);
                     }
-                }
-                else
-                {
-                    if (FilterOrderInfo(obj))
+                    else if (order_OLD == null && isInsert)
                     {
-                        Dispatcher.Invoke(() =>
-                        {
-                            this.OrderInfos.Insert(0, obj);
-                        });
-                        isInsert = true;
+                        this.OrderInfos.Insert(0, obj);
                     }
-                }
+                }));
             }
             catch (Exception ex)
             {
@@ -668,8 +659,8 @@ namespace WELVAVEX.Client.GroupTrade
                     }
                 }
                 // BeginInvoke returns before the swap runs, so the lock is released before
-                // OrderInfos is replaced. A push arriving in that gap updates the old collection,
-                // which is then replaced.
+                // OrderInfos is replaced. A push arriving in that gap is queued after the swap and
+                // applies to the new collection.
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     this.OrderInfos = new ObservableCollection<OrderInfo>(_orderInfos.OrderByDescending(p => p.OrderId));
