@@ -62,6 +62,7 @@ namespace WELVAVEX.Client.GroupTrade
         private int OptCount;
         private int OptSuccCount;
         private int OptFailCount;
+        private readonly object resultLock = new object();
         #endregion
 
         public void Init()
@@ -214,8 +215,11 @@ namespace WELVAVEX.Client.GroupTrade
         private static readonly object stockgroupposiinfoLock = new object();
         private void UpDateStockGroupPosiInfo(StockGroupPositionModel obj)
         {
-            // The lock only covers the lookup and the decision. The changes themselves are queued
-            // to the dispatcher and run after the lock is released.
+            // Lookup and change run together in one queued action on the UI thread, under the
+            // lock that DoOkCommand takes there, so a push never waits for the UI thread while
+            // holding it, and a second push for the same row id finds the row the first added.
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
             lock (stockgroupposiinfoLock)
             {
                 StockGroupPositionModelForTrade findinfo = StockGroupPositionInfos.FirstOrDefault(o => o.RowId == obj.RowId);
@@ -224,18 +228,13 @@ namespace WELVAVEX.Client.GroupTrade
                 {
                     if (FilterPosiSourceInfo(obj))
                     {
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            findinfo.UpdateByNewInfo(obj);
-                        })
-                        );
+                        findinfo.UpdateByNewInfo(obj);
                     }
                     else
                     {
                         // A row that no longer passes the filter is removed. Its row id is also
                         // removed from the target lists of its sibling rows, so it cannot be
                         // picked as a target any more.
-                        Dispatcher.BeginInvoke(new Action(() =>
                         {
                             StockGroupPositionInfos.Remove(findinfo);
                             // 有可能当前这个行号为某个行号的目标
@@ -252,8 +251,7 @@ namespace WELVAVEX.Client.GroupTrade
                                     }
                                 }
                             }
-                        })
-                        );
+                        }
                     }
                 }
                 else
@@ -262,10 +260,6 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         StockGroupPositionModelForTrade newInfo = new StockGroupPositionModelForTrade(obj);
                         
-                        // Invoke (synchronous) is used here instead of BeginInvoke. The row is
-                        // therefore in the collection before the lock is released, so a second
-                        // update for the same row id finds it and does not add it twice.
-                        Dispatcher.Invoke(new Action(() =>
                         {
                             StockGroupPositionInfos.Add(newInfo);
 
@@ -304,11 +298,11 @@ namespace WELVAVEX.Client.GroupTrade
                                     }
                                 }
                             }
-                        })
-                        );
+                        }
                     }
                 }
             }
+            }));
         }
 
         /// <summary>
@@ -454,7 +448,7 @@ namespace WELVAVEX.Client.GroupTrade
                 // The counters are reset for each batch, and IsBusy stays on until every result
                 // has been counted in ShowResult.
                 IsBusy = true;
-                OptCount = 0;
+                OptCount = optrowids.Count();
                 OptFailCount = 0;
                 OptSuccCount = 0;
 
@@ -476,9 +470,10 @@ namespace WELVAVEX.Client.GroupTrade
                     // id is sent as 0.
                     ulong.TryParse(item.SelectedTargetRowId.TartegRowId, out ulong targetrowid);
                     req.target_combo_posi_id = targetrowid;
-                    // NewCost and NewPosiQty are nullable; .Value throws if either is null.
+                    // NewCost is read with .Value; an empty NewPosiQty is sent as 0, so a row where
+                    // only the cost was edited can still be sent.
                     req.occur_cost_amt = (double)item.NewCost.Value;
-                    req.occur_qty = item.NewPosiQty.Value; ;
+                    req.occur_qty = item.NewPosiQty.GetValueOrDefault(); ;
                     req.pd_no = item.ProductNo;
                     req.stock_acco_no = item.StockAccoNo;
                     req.stock_code_no = item.StockCodeNo;
@@ -486,10 +481,8 @@ namespace WELVAVEX.Client.GroupTrade
                     req.target_combo_code = item.SelectedTargetRowId.ComboCode;
                     req.target_date = item.SelectedTargetRowId.OpenDate;
 
-                    // OptCount grows while requests are still being sent, so an early callback
-                    // compares against a partial total; ShowResult ends the batch once successes
-                    // plus failures reach the count so far.
-                    OptCount++;
+                    // OptCount is set to the number of rows before any send, so ShowResult ends
+                    // the batch only after every request has answered.
                     string errinfo;
                     // The result arrives through req_OnReceviedCallBack after the 5000 timeout
                     // value given here; a send that fails immediately is counted as a failure at
@@ -512,6 +505,8 @@ namespace WELVAVEX.Client.GroupTrade
 
         private void ShowResult(bool result)
         {
+            lock (resultLock)
+            {
             if (result)
                 OptSuccCount++;
             else
@@ -528,6 +523,7 @@ namespace WELVAVEX.Client.GroupTrade
                 {
                     Alert("零股划转完成\n成功："+OptSuccCount.ToString() + "\n失败：" + OptFailCount.ToString());
                 }));
+            }
             }
         }
         #endregion
