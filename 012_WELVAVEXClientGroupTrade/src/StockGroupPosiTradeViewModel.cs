@@ -1219,6 +1219,11 @@ namespace WELVAVEX.Client.GroupTrade
                 //1、暂时先不区分卖出买入了，卖出时接口返回数量超过实际持仓时，计算结果为复数
                 //2、整手采用的min_unit
                 double volume = 0;
+                if (AccountInfo == null)
+                {
+                    Alert("请选择资金账户!");
+                    return;
+                }
                 // ExcessAmt starts from the available cash the first time a calculation runs and
                 // is kept after that.
                 AccountInfo.ExcessAmt = AccountInfo.ExcessAmt == null ? AccountInfo.Available : AccountInfo.ExcessAmt;
@@ -1333,7 +1338,7 @@ namespace WELVAVEX.Client.GroupTrade
                                     // gives 15000 / 12.34 = 1215, which rounds down to 1200. This
                                     // depends on OrderPrice having been filled by UpdateOrderPrice
                                     // first.
-                                    posi.OrderQty = ((long)((CalcTypeInfo.Volume*10000) / posi.OrderPrice))/posi.MinUnit *posi.MinUnit;
+                                    posi.OrderQty = posi.OrderPrice > 0 ? ((long)((CalcTypeInfo.Volume*10000) / posi.OrderPrice))/posi.MinUnit *posi.MinUnit : 0;
                                     posi.IsDirEnable = false;
                                 }
                             }
@@ -1348,7 +1353,7 @@ namespace WELVAVEX.Client.GroupTrade
                                     posi.OrderDir = "卖出";
                                     // The sell amount is converted the same way as the buy amount:
                                     // 万元 × 10000 / OrderPrice, rounded down to MinUnit.
-                                    posi.OrderQty = ((long)(CalcTypeInfo.Volume*10000/ posi.OrderPrice)) / posi.MinUnit * posi.MinUnit;
+                                    posi.OrderQty = posi.OrderPrice > 0 ? ((long)(CalcTypeInfo.Volume*10000/ posi.OrderPrice)) / posi.MinUnit * posi.MinUnit : 0;
                                     posi.IsDirEnable = false;
                                 }
                             }
@@ -1485,8 +1490,8 @@ namespace WELVAVEX.Client.GroupTrade
                         // A MaxQty of 0 or below is read as a per-order cap of 1,000,000.
                         double maxpositionqty = posi.MaxQty<=0 ? 1000000 : posi.MaxQty;
 
-                        // Each pass adds one confirmation row with a running index. The loop runs
-                        // again while the remaining quantity is still at least the cap.
+                        // Each pass adds one confirmation row with a running index, of at most the
+                        // cap. The loop runs again while some quantity remains.
                         do
                         {
                             index++;
@@ -1504,7 +1509,7 @@ namespace WELVAVEX.Client.GroupTrade
                                 LimitPrice = (double)posi.OrderPrice,
                                 Direction = posi.OrderDir == "买入" ? 9 : 10,
                                 ComboPart = posi.OrderPart,                                
-                                VolumeTotalOriginal = orderdqty <= maxpositionqty ? orderdqty : orderdqty,
+                                VolumeTotalOriginal = orderdqty <= maxpositionqty ? orderdqty : (long)maxpositionqty,
 
                                 Execution_amt = (double)posi.OrderAmt,
                                 Asset_Account_Name = AccountInfo.AssetAccoName,
@@ -1521,7 +1526,7 @@ namespace WELVAVEX.Client.GroupTrade
 
                             orderConfirmInfos.Add(newInfo);
                             orderdqty = orderdqty - newInfo.VolumeTotalOriginal;
-                        } while (orderdqty >= maxpositionqty);
+                        } while (orderdqty > 0);
                     }
                 }
             }
@@ -1551,6 +1556,7 @@ namespace WELVAVEX.Client.GroupTrade
             catch (Exception e)
             {
                 Commom.LogHelper.Logger.Error(e.ToString());
+                return;
             }
 
             //下单信息打乱
@@ -1686,6 +1692,14 @@ namespace WELVAVEX.Client.GroupTrade
 
         public override void UnInit()
         {
+            SelectedItems.CollectionChanged -= SelectedItems_CollectionChanged;
+            AccountDataCenterManager.Instance.InStockAccountDataCenter.OnAccountForQueryUpdated -= InStockAccountDataCenter_OnAccountForQueryUpdated;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeRecevied -= InStockTradingDataCenter_OnStockGroupInComeRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeUpdate -= InStockTradingDataCenter_OnStockGroupInComeUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupPositionRecevied -= InStockTradingDataCenter_OnStockGroupPositionRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupPositionUpdate -= InStockTradingDataCenter_OnStockGroupPositionUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailRecevied -= InStockTradingDataCenter_OnStockGroupDetailRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailUpdate -= InStockTradingDataCenter_OnStockGroupDetailUpdate;
  	        base.UnInit();
         }
     }
