@@ -631,11 +631,20 @@ namespace WELVAVEX.Client.GroupTrade
                         //持仓
                         GetStockGroupPosiInfosByInCome(newInfo);
 
-                        // Invoke is synchronous, so the add is finished before the lock is
-                        // released and the next update looks the row up.
-                        Dispatcher.Invoke((Action)(() =>
+                        // The add is queued without waiting under the lock, which DoOK takes on the
+                        // UI thread; a second push for the same RowId can miss the lookup above,
+                        // so the queued add checks again and updates the row already added.
+                        Dispatcher.BeginInvoke((Action)(() =>
                         {
-                            StockGroupInComeInfos.Add(newInfo);
+                            var existing = StockGroupInComeInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                            if (existing == null)
+                            {
+                                StockGroupInComeInfos.Add(newInfo);
+                            }
+                            else
+                            {
+                                existing.UpDateByNewInfo(obj);
+                            }
                         }));
                     }
                 }
@@ -777,7 +786,7 @@ namespace WELVAVEX.Client.GroupTrade
                             }
                         }
                     }
-                    Dispatcher.Invoke((Action)(() =>
+                    Dispatcher.BeginInvoke((Action)(() =>
                     {
                         // Rows are sorted by StockGroupDetailRowId in descending order, so
                         // IsDelete rows, which have row id 0, come last.
@@ -856,7 +865,7 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                 newInfo.ComboQty = dt.ComboQty.Value;
                             }
-                            Dispatcher.Invoke((Action)(() =>
+                            Dispatcher.BeginInvoke((Action)(() =>
                             {
                                 // An entry with the same stock is replaced in place, so a code
                                 // never shows twice in one combination.
@@ -997,9 +1006,14 @@ namespace WELVAVEX.Client.GroupTrade
                         newInfo.OnPosiConstChange += incomeinfo.CalcTotalComboCost;
                         newInfo.OnHoltNVARatioChange += incomeinfo.CalcTotalHoldNVARatio;
 
-                        Dispatcher.Invoke((Action)(() =>
+                        Dispatcher.BeginInvoke((Action)(() =>
                         {
-  
+                            // A second push for the same stock can miss the lookup above while
+                            // this add is queued; the stock is not added twice.
+                            if (incomeinfo.StockGroupPositionInfos.Any(o => o.ComboCode == newInfo.ComboCode && o.StockCodeNo == newInfo.StockCodeNo))
+                            {
+                                return;
+                            }
                             incomeinfo.StockGroupPositionInfos.Add(newInfo);
                             if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
                             {
