@@ -167,8 +167,7 @@ namespace WELVAVEX.Client.GroupTrade
                     }
                     else
                     {
-                        // Removal is queued without waiting, while additions below wait for the UI
-                        // thread to finish.
+                        // Removal is queued without waiting, as are additions below.
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
                             StockGroupInfos.Remove(findinfo);
@@ -181,11 +180,20 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         StockGroupUnitModel newInfo = new StockGroupUnitModel();
                         ClassHelper<StockGroupUnitModel>.CopyTProperty(obj, ref newInfo);
-                        // Invoke blocks while infoLock is held, so the UI thread must not take
-                        // infoLock itself or the two would wait on each other.
-                        Dispatcher.Invoke(new Action(() =>
+                        // Queued without waiting while infoLock is held, which a refresh on the UI
+                        // thread takes too; a second push for the same RowId can miss the lookup
+                        // above, so the queued add checks again and updates the row already added.
+                        Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            StockGroupInfos.Add(newInfo);
+                            var existing = StockGroupInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                            if (existing == null)
+                            {
+                                StockGroupInfos.Add(newInfo);
+                            }
+                            else
+                            {
+                                ClassHelper<StockGroupUnitModel>.CopyTProperty(newInfo, ref existing);
+                            }
                         }));
                     }
                 }
