@@ -36,6 +36,7 @@ namespace WELVAVEX.Client.FuturesSpot
             // 期货价格类型
             this.cmbFutuPriceType.PreviewKeyDown += this.CmbFutuPriceType_PreviewKeyDown;
             // 期货代码
+            this.txtContractCode.PreviewKeyDown += this.TxtContractCode_PreviewKeyDown;
             this.txtContractCode.PreviewKeyUp += this.TxtContractCode_PreviewKeyUp;
             // 期货买入卖出
             this.rbtBuy.KeyDown += this.RbtBuy_KeyDown;
@@ -118,6 +119,18 @@ namespace WELVAVEX.Client.FuturesSpot
             else if (e.Key == Key.Up)
             {
                 this.cmbHedgingCombination.Focus();
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Keeps Tab inside the contract code box while no contract is selected, before the
+        /// default key-down navigation can move focus.
+        /// </summary>
+        private void TxtContractCode_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Tab && this.viewModel.SelectedContractCode == null)
+            {
                 e.Handled = true;
             }
         }
