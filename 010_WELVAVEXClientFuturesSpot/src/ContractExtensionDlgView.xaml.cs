@@ -17,6 +17,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
             cmbClosePrice.PreviewKeyDown += CmbClosePrice_PreviewKeyDown;
             cmbClosePriceMigration.PreviewKeyDown += CmbClosePriceMigration_PreviewKeyDown;
+            txtOpenCode.PreviewKeyDown += TxtOpenCode_PreviewKeyDown;
             txtOpenCode.PreviewKeyUp += TxtOpenCode_PreviewKeyUp;
             cmbOpenPrice.PreviewKeyDown += CmbOpenPrice_PreviewKeyDown;
             cmbOpenPriceMigration.PreviewKeyDown += CmbOpenPriceMigration_PreviewKeyDown;
@@ -48,6 +49,18 @@ namespace WELVAVEX.Client.FuturesSpot
             else if (e.Key == Key.Up)
             {
                 cmbClosePrice.Focus();
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Keeps Tab inside the open contract box while no contract is picked, before the default
+        /// key-down navigation can move focus.
+        /// </summary>
+        private void TxtOpenCode_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Tab && ((ContractExtensionDlgViewModel)DataContext).SelectedOpenContractCode == null)
+            {
                 e.Handled = true;
             }
         }
