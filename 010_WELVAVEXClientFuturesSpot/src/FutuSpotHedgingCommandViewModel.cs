@@ -1743,7 +1743,7 @@ namespace WELVAVEX.Client.FuturesSpot
             SpotPriceTypeList.Add(new ContractPriceType { PriceTypeNo = (int)SpotPriceType5.VPurchase5, PriceTypeName = "买五价" });
             SpotPriceTypeList.Add(new ContractPriceType { PriceTypeNo = (int)SpotPriceTypeSimple.VMarket, PriceTypeName = "盘口价" });
 
-            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType);
+            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType) ?? SpotPriceTypeList.FirstOrDefault();
         }
         /// <summary>
         /// Adds every operator of the account's exchange group, skipping numbers already listed, so
@@ -1854,7 +1854,7 @@ namespace WELVAVEX.Client.FuturesSpot
             HedgeTypeFlagList.Add(new ContractPriceType { PriceTypeNo = (int)HedgeFlagType.Speculation, PriceTypeName = "投机" });
             HedgeTypeFlagList.Add(new ContractPriceType { PriceTypeNo = (int)HedgeFlagType.Hedging, PriceTypeName = "套保" });
             HedgeTypeFlagList.Add(new ContractPriceType { PriceTypeNo = (int)HedgeFlagType.Arbitrage, PriceTypeName = "套利" });
-            SelectedHedgeTypeFlag = HedgeTypeFlagList.FirstOrDefault(o => o.PriceTypeNo == st.HedgeTypeFlag);
+            SelectedHedgeTypeFlag = HedgeTypeFlagList.FirstOrDefault(o => o.PriceTypeNo == st.HedgeTypeFlag) ?? HedgeTypeFlagList.FirstOrDefault();
         }
         /// <summary>
         /// Persists the current selections to the server. Null selections keep their previous saved
