@@ -1137,6 +1137,8 @@ namespace WELVAVEX.Client.FuturesSpot
 
         public override void UnInit()
         {
+            timer.Stop();
+            timer.Elapsed -= Timer_Elapsed;
             base.UnInit();
         }
 
