@@ -233,9 +233,9 @@ namespace WELVAVEX.Client.FuturesSpot
             isLoad = true;
             foreach (var item in SpotStockList)
             {
-                // A stock is preselected and hooked to the change events only if none of its
-                // halted, limit-up or limit-down flags is excluded; excluded stocks keep their
-                // incoming IsSelected and are never subscribed to.
+                // A stock is preselected only if none of its halted, limit-up or limit-down flags
+                // is excluded; excluded stocks keep their incoming IsSelected. Every stock is
+                // hooked to the change events, so later toggles refresh the count.
                 if ((!item.IsStop) || (item.IsStop && !IsEliminateHaltCheck))
                 {
                     if ((!item.IsUp) || (item.IsUp && !IsEliminateUpCheck))
@@ -243,11 +243,11 @@ namespace WELVAVEX.Client.FuturesSpot
                         if ((!item.IsDown) || (item.IsDown && !IsEliminateDownCheck))
                         {
                             item.IsSelected = true;
-                            item.SelectedChangeEvent += Item_SelectedChangeEvent;
-                            item.NumChangeEvent += Item_NumChangeEvent;
                         }
                     }
                 }
+                item.SelectedChangeEvent += Item_SelectedChangeEvent;
+                item.NumChangeEvent += Item_NumChangeEvent;
             }
 
             // The futures contract goes first, followed by every basket stock, selected or not.
