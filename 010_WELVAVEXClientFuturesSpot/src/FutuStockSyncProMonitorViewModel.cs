@@ -588,7 +588,7 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         HedgingCombination = item.hedg_no,   //（对冲组合号）
                         HedgingCombinationName = HedgingCombinationList.FirstOrDefault(o => o.HedgingCombinationNo == item.hedg_no) == null ? "" : HedgingCombinationList.FirstOrDefault(o => o.HedgingCombinationNo == item.hedg_no).HedgingCombinationName,   //（对冲组合号）
                         ContractCodeNo = item.contrc_code_no,   //（合约代码编号）
-                        ContractCode = DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no).Contract_code,   //（合约代码编号）
+                        ContractCode = DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no) == null ? "" : DataToNoMap.Instance.GetContractCodeInfo(item.contrc_code_no).Contract_code,   //（合约代码编号）
                         HedgingType = item.hedg_type,   //套保类型（1：数量套 2：市值套）
                         HedgingValue = item.hedg_value,   //套保数值（1：数量套（股） 2：市值套（元））
                         SpotBasket = item.basket_no, //（组合篮子号）
