@@ -2641,8 +2641,11 @@ namespace WELVAVEX.Client.FuturesSpot
                 QuotationData stockQuota = QuotationDataCenter.Instance.GetLastQuotation(item2.StockCodeNo, item2.ExchangeNo, item2.StockCode);
                 if (stockQuota != null)
                 {
-                    // The stop, up and down flags are only set here, and are cleared together only
-                    // when none applies.
+                    // The stop, up and down flags are cleared first, so at most one is set per
+                    // quote.
+                    item2.IsStop = false;
+                    item2.IsUp = false;
+                    item2.IsDown = false;
                     if (stockQuota.stockData.StopFlag == 1)
                         item2.IsStop = true;
                     else if (stockQuota.stockData.NewPrice == stockQuota.stockData.UpPrice)
