@@ -65,7 +65,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                     }
                 }
 
-                Dispatcher.BeginInvoke(() =>
+                Dispatcher.Invoke(() =>
                 {
                     // Replacing the whole collection rather than clearing it raises a single
                     // property change for the new selection.
