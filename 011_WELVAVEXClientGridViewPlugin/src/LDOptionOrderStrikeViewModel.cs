@@ -56,7 +56,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                     }
                 }
 
-                Dispatcher.BeginInvoke(() =>
+                Dispatcher.Invoke(() =>
                 {
                     // A new collection replaces the old one, so rows from an earlier load never
                     // mix with the new snapshot.
