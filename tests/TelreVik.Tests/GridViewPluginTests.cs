@@ -36,5 +36,17 @@ namespace TelreVik.Tests
                 AccountDC.Ins.Prodc.Remove(new[] { 9011 });
             }
         }
+
+        [Fact]
+        public void RiskRowCreatedFromARecordHoldsTheRecord()
+        {
+            // A grid builds a new row with the parameterless constructor and then Create.
+            var row = new RiskListInfo();
+            row.Create(new RiskOrderData { risk_exempt_id = 6, stock_code = "600000", comm_qty = 300 });
+
+            Assert.Equal(6UL, row.risk_exempt_id);
+            Assert.Equal(300, row.comm_qty);
+            Assert.True(row.Compare(new RiskOrderData { risk_exempt_id = 6 }));
+        }
     }
 }
