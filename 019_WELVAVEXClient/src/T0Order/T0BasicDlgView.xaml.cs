@@ -1933,14 +1933,14 @@ namespace WELVAVEX.Client.T0Order
 
         /// <summary>
         /// Left and Right cycle through the combo box items with wrap-around. For example, with 4
-        /// items, Right from index 3 gives 0 and Left from index 0 gives 3. Needs at least one
-        /// item, since the count is used as a divisor.
+        /// items, Right from index 3 gives 0 and Left from index 0 gives 3. Right leaves an empty
+        /// box alone, since the count is used as a divisor.
         /// </summary>
         private void RadComboBox_SelectIndexByKey(object sender, KeyEventArgs e)
         {
             RadComboBox QTbox = (RadComboBox)sender;
             int count = QTbox.Items.Count;
-            if (e.Key == Key.Right)
+            if (e.Key == Key.Right && count > 0)
             {
                 int n1 = (QTbox.SelectedIndex + 1) % count;
                 // When called off the combo box's thread, the change is posted to the dispatcher

@@ -125,11 +125,10 @@ namespace TradeBase.CommandExe
                 txtEntrustVolume.Focus();
                 e.Handled = true;
             }
-            if (e.Key == Key.Right)
+            if (e.Key == Key.Right && i > 0)
             {
                 // Right wraps past the last item to index 0; with a SelectedIndex of -1 it lands
-                // on 0. An empty combo makes this a modulo by zero, unlike AllotTypeBox which
-                // checks the count first.
+                // on 0. An empty combo is left alone, as AllotTypeBox checks the count first.
                 int index = (comQ.SelectedIndex + 1) % i;
                 //修改index值，page中command传到viewmodel里的值也会随之变化
                 if (comQ.Dispatcher.CheckAccess())
