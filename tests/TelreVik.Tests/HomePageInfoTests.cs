@@ -87,7 +87,7 @@ namespace TelreVik.Tests
             // The screen's 删除 of the seeded reminder (pubL.11.33 by its row_id); the server publishes the drop.
             Assert.NotNull(DcService.Ins.QueryNow<object>(new ReqFuncpubL_11_33DTO(DcService.Ins.CommonDTO) { row_id = 900001 }));
 
-            Assert.True(SpinWait.SpinUntil(() => view.OptTaskInfos.All(r => r.RowId != 900001), 5000));
+            Assert.True(SpinWait.SpinUntil(() => view.OptTaskInfos.ToList().All(r => r.RowId != 900001), 5000));
             Assert.DoesNotContain(TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOptTaskInfo(), t => t.RowId == 900001);
             view.RefreshBusiData();
             Assert.DoesNotContain(view.OptTaskInfos, r => r.RowId == 900001);
