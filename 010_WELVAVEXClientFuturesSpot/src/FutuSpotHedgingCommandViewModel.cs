@@ -1743,7 +1743,7 @@ namespace WELVAVEX.Client.FuturesSpot
             SpotPriceTypeList.Add(new ContractPriceType { PriceTypeNo = (int)SpotPriceType5.VPurchase5, PriceTypeName = "买五价" });
             SpotPriceTypeList.Add(new ContractPriceType { PriceTypeNo = (int)SpotPriceTypeSimple.VMarket, PriceTypeName = "盘口价" });
 
-            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType);
+            SpotPriceType = SpotPriceTypeList.FirstOrDefault(o => o.PriceTypeNo == st.SpotPriceType) ?? SpotPriceTypeList.FirstOrDefault();
         }
         /// <summary>
         /// Adds every operator of the account's exchange group, skipping numbers already listed, so
@@ -1854,7 +1854,7 @@ namespace WELVAVEX.Client.FuturesSpot
             HedgeTypeFlagList.Add(new ContractPriceType { PriceTypeNo = (int)HedgeFlagType.Speculation, PriceTypeName = "投机" });
             HedgeTypeFlagList.Add(new ContractPriceType { PriceTypeNo = (int)HedgeFlagType.Hedging, PriceTypeName = "套保" });
             HedgeTypeFlagList.Add(new ContractPriceType { PriceTypeNo = (int)HedgeFlagType.Arbitrage, PriceTypeName = "套利" });
-            SelectedHedgeTypeFlag = HedgeTypeFlagList.FirstOrDefault(o => o.PriceTypeNo == st.HedgeTypeFlag);
+            SelectedHedgeTypeFlag = HedgeTypeFlagList.FirstOrDefault(o => o.PriceTypeNo == st.HedgeTypeFlag) ?? HedgeTypeFlagList.FirstOrDefault();
         }
         /// <summary>
         /// Persists the current selections to the server. Null selections keep their previous saved
@@ -2641,8 +2641,11 @@ namespace WELVAVEX.Client.FuturesSpot
                 QuotationData stockQuota = QuotationDataCenter.Instance.GetLastQuotation(item2.StockCodeNo, item2.ExchangeNo, item2.StockCode);
                 if (stockQuota != null)
                 {
-                    // The stop, up and down flags are only set here, and are cleared together only
-                    // when none applies.
+                    // The stop, up and down flags are cleared first, so at most one is set per
+                    // quote.
+                    item2.IsStop = false;
+                    item2.IsUp = false;
+                    item2.IsDown = false;
                     if (stockQuota.stockData.StopFlag == 1)
                         item2.IsStop = true;
                     else if (stockQuota.stockData.NewPrice == stockQuota.stockData.UpPrice)

@@ -631,11 +631,20 @@ namespace WELVAVEX.Client.GroupTrade
                         //持仓
                         GetStockGroupPosiInfosByInCome(newInfo);
 
-                        // Invoke is synchronous, so the add is finished before the lock is
-                        // released and the next update looks the row up.
-                        Dispatcher.Invoke((Action)(() =>
+                        // The add is queued without waiting under the lock, which DoOK takes on the
+                        // UI thread; a second push for the same RowId can miss the lookup above,
+                        // so the queued add checks again and updates the row already added.
+                        Dispatcher.BeginInvoke((Action)(() =>
                         {
-                            StockGroupInComeInfos.Add(newInfo);
+                            var existing = StockGroupInComeInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                            if (existing == null)
+                            {
+                                StockGroupInComeInfos.Add(newInfo);
+                            }
+                            else
+                            {
+                                existing.UpDateByNewInfo(obj);
+                            }
                         }));
                     }
                 }
@@ -777,7 +786,7 @@ namespace WELVAVEX.Client.GroupTrade
                             }
                         }
                     }
-                    Dispatcher.Invoke((Action)(() =>
+                    Dispatcher.BeginInvoke((Action)(() =>
                     {
                         // Rows are sorted by StockGroupDetailRowId in descending order, so
                         // IsDelete rows, which have row id 0, come last.
@@ -856,7 +865,7 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                 newInfo.ComboQty = dt.ComboQty.Value;
                             }
-                            Dispatcher.Invoke((Action)(() =>
+                            Dispatcher.BeginInvoke((Action)(() =>
                             {
                                 // An entry with the same stock is replaced in place, so a code
                                 // never shows twice in one combination.
@@ -997,9 +1006,14 @@ namespace WELVAVEX.Client.GroupTrade
                         newInfo.OnPosiConstChange += incomeinfo.CalcTotalComboCost;
                         newInfo.OnHoltNVARatioChange += incomeinfo.CalcTotalHoldNVARatio;
 
-                        Dispatcher.Invoke((Action)(() =>
+                        Dispatcher.BeginInvoke((Action)(() =>
                         {
-  
+                            // A second push for the same stock can miss the lookup above while
+                            // this add is queued; the stock is not added twice.
+                            if (incomeinfo.StockGroupPositionInfos.Any(o => o.ComboCode == newInfo.ComboCode && o.StockCodeNo == newInfo.StockCodeNo))
+                            {
+                                return;
+                            }
                             incomeinfo.StockGroupPositionInfos.Add(newInfo);
                             if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
                             {
@@ -1219,6 +1233,11 @@ namespace WELVAVEX.Client.GroupTrade
                 //1、暂时先不区分卖出买入了，卖出时接口返回数量超过实际持仓时，计算结果为复数
                 //2、整手采用的min_unit
                 double volume = 0;
+                if (AccountInfo == null)
+                {
+                    Alert("请选择资金账户!");
+                    return;
+                }
                 // ExcessAmt starts from the available cash the first time a calculation runs and
                 // is kept after that.
                 AccountInfo.ExcessAmt = AccountInfo.ExcessAmt == null ? AccountInfo.Available : AccountInfo.ExcessAmt;
@@ -1333,7 +1352,7 @@ namespace WELVAVEX.Client.GroupTrade
                                     // gives 15000 / 12.34 = 1215, which rounds down to 1200. This
                                     // depends on OrderPrice having been filled by UpdateOrderPrice
                                     // first.
-                                    posi.OrderQty = ((long)((CalcTypeInfo.Volume*10000) / posi.OrderPrice))/posi.MinUnit *posi.MinUnit;
+                                    posi.OrderQty = posi.OrderPrice > 0 ? ((long)((CalcTypeInfo.Volume*10000) / posi.OrderPrice))/posi.MinUnit *posi.MinUnit : 0;
                                     posi.IsDirEnable = false;
                                 }
                             }
@@ -1348,7 +1367,7 @@ namespace WELVAVEX.Client.GroupTrade
                                     posi.OrderDir = "卖出";
                                     // The sell amount is converted the same way as the buy amount:
                                     // 万元 × 10000 / OrderPrice, rounded down to MinUnit.
-                                    posi.OrderQty = ((long)(CalcTypeInfo.Volume*10000/ posi.OrderPrice)) / posi.MinUnit * posi.MinUnit;
+                                    posi.OrderQty = posi.OrderPrice > 0 ? ((long)(CalcTypeInfo.Volume*10000/ posi.OrderPrice)) / posi.MinUnit * posi.MinUnit : 0;
                                     posi.IsDirEnable = false;
                                 }
                             }
@@ -1485,8 +1504,8 @@ namespace WELVAVEX.Client.GroupTrade
                         // A MaxQty of 0 or below is read as a per-order cap of 1,000,000.
                         double maxpositionqty = posi.MaxQty<=0 ? 1000000 : posi.MaxQty;
 
-                        // Each pass adds one confirmation row with a running index. The loop runs
-                        // again while the remaining quantity is still at least the cap.
+                        // Each pass adds one confirmation row with a running index, of at most the
+                        // cap. The loop runs again while some quantity remains.
                         do
                         {
                             index++;
@@ -1504,7 +1523,7 @@ namespace WELVAVEX.Client.GroupTrade
                                 LimitPrice = (double)posi.OrderPrice,
                                 Direction = posi.OrderDir == "买入" ? 9 : 10,
                                 ComboPart = posi.OrderPart,                                
-                                VolumeTotalOriginal = orderdqty <= maxpositionqty ? orderdqty : orderdqty,
+                                VolumeTotalOriginal = orderdqty <= maxpositionqty ? orderdqty : (long)maxpositionqty,
 
                                 Execution_amt = (double)posi.OrderAmt,
                                 Asset_Account_Name = AccountInfo.AssetAccoName,
@@ -1521,7 +1540,7 @@ namespace WELVAVEX.Client.GroupTrade
 
                             orderConfirmInfos.Add(newInfo);
                             orderdqty = orderdqty - newInfo.VolumeTotalOriginal;
-                        } while (orderdqty >= maxpositionqty);
+                        } while (orderdqty > 0);
                     }
                 }
             }
@@ -1551,6 +1570,7 @@ namespace WELVAVEX.Client.GroupTrade
             catch (Exception e)
             {
                 Commom.LogHelper.Logger.Error(e.ToString());
+                return;
             }
 
             //下单信息打乱
@@ -1686,6 +1706,14 @@ namespace WELVAVEX.Client.GroupTrade
 
         public override void UnInit()
         {
+            SelectedItems.CollectionChanged -= SelectedItems_CollectionChanged;
+            AccountDataCenterManager.Instance.InStockAccountDataCenter.OnAccountForQueryUpdated -= InStockAccountDataCenter_OnAccountForQueryUpdated;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeRecevied -= InStockTradingDataCenter_OnStockGroupInComeRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeUpdate -= InStockTradingDataCenter_OnStockGroupInComeUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupPositionRecevied -= InStockTradingDataCenter_OnStockGroupPositionRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupPositionUpdate -= InStockTradingDataCenter_OnStockGroupPositionUpdate;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailRecevied -= InStockTradingDataCenter_OnStockGroupDetailRecevied;
+            TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupDetailUpdate -= InStockTradingDataCenter_OnStockGroupDetailUpdate;
  	        base.UnInit();
         }
     }
