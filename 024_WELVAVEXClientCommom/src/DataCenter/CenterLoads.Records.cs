@@ -24,8 +24,9 @@ namespace WELVAVEX.Client.DataCenter
     /// combo positions and profits (the held groups' positions, tdsecuL.2.54, and the groups held,
     /// tdsecuL.2.53), the margin-trading liabilities and their details (tdsecuL.2.81, 2.82), the T0
     /// sources (tdsecuL.6.1) and T0 position sums (tdsecuL.6.121), the mother orders (the
-    /// strategies, tdsecuL.11.101) and the task reminders (pubL.11.34, as pubL.11.31 adds them),
-    /// both also loaded once here, after sign-in, for the screens that open on what the center keeps;
+    /// strategies, tdsecuL.11.101, also handed over by the strategy summaries' load after sign-in)
+    /// and the task reminders (pubL.11.34, as pubL.11.31 adds them, also loaded once here after
+    /// sign-in), for the screens that open on what the center keeps;
     /// the futures center's hedging baskets (pubL.17.126) and start-of-day positions (the futures
     /// positions by day, rptL.4.44). No code names 2.81, 2.82, 6.121 or 11.34: the core chose them.
     /// </summary>
@@ -49,7 +50,6 @@ namespace WELVAVEX.Client.DataCenter
             stock.T0PositionSumLoader = () => DcService.Ins.QueryNow<T0PositionInfo>(new ReqFunctdsecuL_6_121DTO(DcService.Ins.CommonDTO));
             stock.MotherOrderLoader = () => Rows<TradingRecordLoads.StrategyRow, MotherOrderModel>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), ToMotherOrder);
             stock.OptTaskLoader = () => Rows<OptTaskRow, OptTaskInfoModel>(new ReqFuncpubL_11_34DTO(DcService.Ins.CommonDTO), r => r.ToTask());
-            Load<TradingRecordLoads.StrategyRow>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), rows => stock.ReceiveMotherOrders(rows.Select(ToMotherOrder).ToList()));
             Load<OptTaskRow>(new ReqFuncpubL_11_34DTO(DcService.Ins.CommonDTO), rows => stock.ReceiveOptTaskInfos(rows.Select(r => r.ToTask()).ToList()));
 
             FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;

@@ -27,7 +27,8 @@ namespace WELVAVEX.Client.DataCenter
     /// asset accounts' trading fees (TradingFeeDC, pubL.2.32); the stock positions by account
     /// (PosiDC.StockPosi, tdsecuL.2.1, as the securities desk's) and their sums per product
     /// (ProductPosiDC), with a loader for the screens' QueryData/Refresh; the strategy summaries,
-    /// one a strategy batch (SumStrategyDC, from the strategies of tdsecuL.11.101); the securities
+    /// one a strategy batch (SumStrategyDC, from the strategies of tdsecuL.11.101, whose load also
+    /// hands them to the securities center as its mother orders); the securities
     /// center's loaders of the group trade records (units, their stocks, groups held and their
     /// positions: GroupRow) and of its trades (tdsecuL.5.122, as trade rows).
     /// </summary>
@@ -88,7 +89,11 @@ namespace WELVAVEX.Client.DataCenter
                 List<StrategyData> strategies = Rows<TradingRecordLoads.StrategyRow, StrategyData>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), r => r.ToStrategy());
                 return strategies == null ? null : SumPerBatch(strategies);
             };
-            Load<TradingRecordLoads.StrategyRow>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), rows => SumStrategyDC.Ins.Replace(SumPerBatch(rows.Select(r => r.ToStrategy()).ToList())));
+            Load<TradingRecordLoads.StrategyRow>(new ReqFunctdsecuL_11_101DTO(DcService.Ins.CommonDTO), rows =>
+            {
+                SumStrategyDC.Ins.Replace(SumPerBatch(rows.Select(r => r.ToStrategy()).ToList()));
+                TraderDataCenterManager.Instance.InStockTradingDataCenter.ReceiveMotherOrders(rows.Select(ToMotherOrder).ToList());
+            });
 
             ProductAssetChangeDC.Ins.Loader = () => Rows<ProductAssetChangeDC.Row, ProductAssetChangeData>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), r => r.ToData());
             Load<ProductAssetChangeDC.Row>(new ReqFuncpubL_2_31DTO(DcService.Ins.CommonDTO), rows => ProductAssetChangeDC.Ins.Replace(rows.Select(r => r.ToData()).ToList()));
