@@ -470,7 +470,6 @@ namespace WELVAVEX.Client.DataCenter
                     Command_dir = c.Command_dir,
                     Command_operator = (int)c.Command_operator,
                     Command_executor = c.Command_executor,
-                    OperatorID = c.Command_executor,
                     BasketId = c.BasketId,
                     Command_sum_status = c.Command_status,
                     Command_qty = g.Sum(x => (double)x.Command_qty),

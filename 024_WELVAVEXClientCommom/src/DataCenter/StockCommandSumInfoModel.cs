@@ -28,7 +28,7 @@ namespace WELVAVEX.Client.DataCenter
         public int Batch_no { get; set; }
         public string Command_oper_way { get; set; }
         public int Command_operator { get; set; }
-        public int OperatorID { get; set; }
+        public int OperatorID { get { return Command_executor; } }
         public int ExterCommFlag { get; set; }
         public string Command_sum_status { get; set; }
         public string Execution_status { get; set; }
