@@ -128,7 +128,7 @@ namespace TradeServer
         /// <summary>Whether the other store's row has the row's key (never where the row's key is empty or 0).</summary>
         public bool Joins(Record row, Record other)
         {
-            return Keys.All(k => row.ToText(k[0]).Length > 0 && row.ToText(k[0]) != "0" && other.ToText(k[1]) == row.ToText(k[0]));
+            return Keys.All(k => !RowStore.IsEmpty(row, k[0]) && other.ToText(k[1]) == row.ToText(k[0]));
         }
     }
 

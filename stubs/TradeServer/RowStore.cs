@@ -145,7 +145,7 @@ namespace TradeServer
             return (own ?? new List<Fill>()).Concat(every ?? new List<Fill>());
         }
 
-        private static bool IsEmpty(Record row, int tag)
+        internal static bool IsEmpty(Record row, int tag)
         {
             string text = row.ToText(tag);
             return text.Length == 0 || text == "0";
