@@ -30,13 +30,18 @@ namespace TelreVik.Tests
     [Collection("Site configuration")]
     public class CommandExecutionTests : SiteServerTest
     {
-        [Fact]
-        public void OrdersSentUnderACommand_ReloadWithTheCommandsNumber()
+        private void SignInAndLoad()
         {
             SignIn();
             DcService.Ins.Init();
             new ProgramInitializer().Init();
             TraderDataCenterManager.Instance.Init();
+        }
+
+        [Fact]
+        public void OrdersSentUnderACommand_ReloadWithTheCommandsNumber()
+        {
+            SignInAndLoad();
             StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
             Assert.True(SpinWait.SpinUntil(() => stock.GetCommandInfo(8001, 1).Count > 0 && stock.GetStockCommandSumInfo().Count > 0, 10000));
             StockCommandInfoModel command = stock.GetCommandInfo(8001, 1).Single();
@@ -64,10 +69,7 @@ namespace TelreVik.Tests
         [Fact]
         public void ABasketCommandIssuedByFileImport_IsListedOnTheSummary_AndItsLinesShow()
         {
-            SignIn();
-            DcService.Ins.Init();
-            new ProgramInitializer().Init();
-            TraderDataCenterManager.Instance.Init();
+            SignInAndLoad();
             // The request of 003's file import (FileImportBasketCommandViewModel.DoOrders): the basket "外部导入", way 12.
             Operator op = OperatorManager.Instance.GetOperatorInfo();
             var basket = new ReqFunctdsecuL_3_6DTO(op.CommonDTO)
@@ -98,10 +100,7 @@ namespace TelreVik.Tests
         [Fact]
         public void AHedgingCommandsBasket_ReadsWithItsCopies_AndItsStocksFindTheBatchsSpotCommands()
         {
-            SignIn();
-            DcService.Ins.Init();
-            new ProgramInitializer().Init();
-            TraderDataCenterManager.Instance.Init();
+            SignInAndLoad();
             FutuTradingDataCenter futu = TraderDataCenterManager.Instance.InFutuTradingDataCenter;
             StockTradingDataCenter stock = TraderDataCenterManager.Instance.InStockTradingDataCenter;
             Assert.True(SpinWait.SpinUntil(() => futu.GetFutuCommandSumInfo().Any(s => s.comm_oper_way == "76") && stock.GetCommandInfo().Count > 0, 10000));
@@ -130,10 +129,7 @@ namespace TelreVik.Tests
         [Fact]
         public void AnIssuedCommand_ReachesTheDesksCommandsByItsPush()
         {
-            SignIn();
-            DcService.Ins.Init();
-            new ProgramInitializer().Init();
-            TraderDataCenterManager.Instance.Init();
+            SignInAndLoad();
             ConfigCenter saved = ConfigCenter.Instance;
             ConfigCenter.Instance = new ConfigCenter();
             try
