@@ -285,7 +285,6 @@ namespace WELVAVEX.Client.GridViewPlugin
         {
             base.Subscribe();
             EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<StopWorkEventArg>>().Subscribe(SaveConfig);
-            _commandSubsriToken = DataChangedHelper.Subscribe<CommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, UpdateCommandData);
 
             this.Subscribe<OnParamChangedEventArgs>(DoUpdateParam);
 
@@ -293,7 +292,6 @@ namespace WELVAVEX.Client.GridViewPlugin
             _subsriToken = DataChangedHelper.Subscribe<SumCommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, SumCommandChanged);
             
             //注册指令明细主推
-            DataChangedHelper.Unsubscribe<CommandData>(_commandSubsriToken);
             _commandSubsriToken = DataChangedHelper.Subscribe<CommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, UpdateCommandData);
             _avgPriceSubsriToken = DataChangedHelper.Subscribe<CommandAvgPriceData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, AvgPriceChanged);
 
