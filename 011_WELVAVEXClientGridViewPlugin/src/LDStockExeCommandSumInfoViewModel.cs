@@ -57,7 +57,6 @@ namespace WELVAVEX.Client.GridViewPlugin
         private List<WELVAVEX.Client.TradingInfo.StockCommandSumInfo> _realCommandInfos = new List<WELVAVEX.Client.TradingInfo.StockCommandSumInfo>();
         private double _viewUpdateMinutes;
         private int _priceOffset;
-        private DateTime _updateViewTime;
         private ConcurrentDictionary<int, DateTime> _updateViewTimes = new ConcurrentDictionary<int, DateTime>();
         private Microsoft.Practices.Prism.PubSubEvents.SubscriptionToken _avgPriceSubsriToken;
 
@@ -923,8 +922,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             // ignored, including their price.
             if (span.TotalMinutes < _viewUpdateMinutes)
                 return;
-            _updateViewTime = DateTime.Now;
-            _updateViewTimes[StockCodeNo] = _updateViewTime;
+            _updateViewTimes[StockCodeNo] = DateTime.Now;
 
             foreach (var item in _realCommandInfos)
             {
