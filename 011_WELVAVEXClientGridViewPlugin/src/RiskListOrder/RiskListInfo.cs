@@ -257,7 +257,6 @@ namespace WELVAVEX.Client.GridViewPlugin.RiskListOrder
 
         public override void Create(RiskOrderData newInfo)
         {
-            var orderInfo = new RiskListInfo();
             this.Update(newInfo);
         }
         public string oper_way_name
