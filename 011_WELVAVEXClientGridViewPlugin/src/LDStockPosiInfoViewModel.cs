@@ -152,25 +152,9 @@ namespace WELVAVEX.Client.GridViewPlugin
                 bool IsDisplayPinYin = ConfigCenter.Instance.GetConfigBool(ConfigType.SysConfig, "IsDisplayPinYin");
                 foreach (var info in tmpStockPosiData)
                 {
-                    if (IsOnlyShowLGCheck)
+                    if (HiddenByOddLotFilter(info))
                     {
-                        double avaibleQty  = info.CommAvailableQty;//可用数量
-                        // For this client type the order-available quantity is used instead of the
-                        // common available quantity.
-                        if (ClientType.HKHASTOCKS == _clientType)//港股以下单可用数量为准
-                        {
-                            avaibleQty  = info.OrderAvailableQty;
-                        }
-
-                        double minQty = info.Code.CodeInfo.MinQty;
-                        // Under the only-odd-lot option, a row is skipped when its available
-                        // quantity is an exact multiple of the stock's minimum quantity, zero
-                        // included. With a minimum of 100, 250 stays visible and 300 or 0 is
-                        // hidden.
-                        if (avaibleQty % minQty == 0) //可用数量为0或者能整除最小数量，则不显示
-                        {
-                            continue;
-                        }
+                        continue;
                     }
 
                     var model = new StockPositionInfo(info, IsDisplayPinYin);
@@ -417,6 +401,30 @@ namespace WELVAVEX.Client.GridViewPlugin
             return true;
         }
 
+        /// <summary>
+        /// The only-odd-lot option (IsOnlyShowLGCheck): a row is hidden when its available
+        /// quantity is an exact multiple of the stock's minimum quantity, zero included. With a
+        /// minimum of 100, 250 stays visible and 300 or 0 is hidden. GetInfo and both DataChanged
+        /// branches use this, so all paths hide the same rows.
+        /// </summary>
+        private bool HiddenByOddLotFilter(StockPosiData data)
+        {
+            if (!IsOnlyShowLGCheck)
+            {
+                return false;
+            }
+            double avaibleQty  = data.CommAvailableQty;//可用数量
+            // For this client type the order-available quantity is used instead of the common
+            // available quantity.
+            if (ClientType.HKHASTOCKS == _clientType)//港股以下单可用数量为准
+            {
+                avaibleQty  = data.OrderAvailableQty;
+            }
+
+            double minQty = data.Code.CodeInfo.MinQty;
+            return avaibleQty % minQty == 0;//可用数量为0或者能整除最小数量，则不显示
+        }
+
         #endregion
 
         #region -- 消息订阅 --
@@ -462,26 +470,14 @@ namespace WELVAVEX.Client.GridViewPlugin
                             // The row is updated in place. In unmerged mode it is the same object
                             // shown in the grid, so no replace is needed.
                             model.Update(data);
-                            if (IsOnlyShowLGCheck)
+                            // Same rule as in GetInfo. A row that is now hidden is removed from
+                            // both the raw list and the grid, and the sums are not recalculated
+                            // for it.
+                            if (HiddenByOddLotFilter(data))
                             {
-                                double avaibleQty  = data.CommAvailableQty;//可用数量
-                                // Uses the same quantity source as GetInfo so that both paths hide
-                                // the same rows.
-                                if (ClientType.HKHASTOCKS == _clientType)//港股以下单可用数量为准
-                                {
-                                    avaibleQty  = data.OrderAvailableQty;
-                                }
-
-                                double minQty = data.Code.CodeInfo.MinQty;
-                                // Same rule as in GetInfo. A row that now divides evenly is
-                                // removed from both the raw list and the grid, and the sums are
-                                // not recalculated for it.
-                                if (avaibleQty % minQty == 0)//可用数量为0或者能整除最小数量，则不显示
-                                {
-                                    this._realPositionInfos.Remove(model);
-                                    Dispatcher.Invoke(() => PositionInfos.Remove(model));
-                                    continue;
-                                }
+                                this._realPositionInfos.Remove(model);
+                                Dispatcher.Invoke(() => PositionInfos.Remove(model));
+                                continue;
                             }
 
                             if (IsCheckByExch)
@@ -536,13 +532,9 @@ namespace WELVAVEX.Client.GridViewPlugin
                             if (info != null)
                             {
 
-                                if (IsOnlyShowLGCheck)
+                                if (HiddenByOddLotFilter(data))
                                 {
-                                    double avaibleQty = ClientType.HKHASTOCKS == _clientType ? data.OrderAvailableQty : data.CommAvailableQty;
-                                    if (avaibleQty % data.Code.CodeInfo.MinQty == 0)//可用数量为0或者能整除最小数量，则不显示
-                                    {
-                                        continue;
-                                    }
+                                    continue;
                                 }
                                 // New positions always go to the front of the raw list, whatever
                                 // the merge mode.
