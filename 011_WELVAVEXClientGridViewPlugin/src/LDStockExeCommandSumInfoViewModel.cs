@@ -57,7 +57,6 @@ namespace WELVAVEX.Client.GridViewPlugin
         private List<WELVAVEX.Client.TradingInfo.StockCommandSumInfo> _realCommandInfos = new List<WELVAVEX.Client.TradingInfo.StockCommandSumInfo>();
         private double _viewUpdateMinutes;
         private int _priceOffset;
-        private DateTime _updateViewTime;
         private ConcurrentDictionary<int, DateTime> _updateViewTimes = new ConcurrentDictionary<int, DateTime>();
         private Microsoft.Practices.Prism.PubSubEvents.SubscriptionToken _avgPriceSubsriToken;
 
@@ -285,7 +284,6 @@ namespace WELVAVEX.Client.GridViewPlugin
         {
             base.Subscribe();
             EventAggregator.GetEvent<Microsoft.Practices.Prism.PubSubEvents.PubSubEvent<StopWorkEventArg>>().Subscribe(SaveConfig);
-            _commandSubsriToken = DataChangedHelper.Subscribe<CommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, UpdateCommandData);
 
             this.Subscribe<OnParamChangedEventArgs>(DoUpdateParam);
 
@@ -293,7 +291,6 @@ namespace WELVAVEX.Client.GridViewPlugin
             _subsriToken = DataChangedHelper.Subscribe<SumCommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, SumCommandChanged);
             
             //注册指令明细主推
-            DataChangedHelper.Unsubscribe<CommandData>(_commandSubsriToken);
             _commandSubsriToken = DataChangedHelper.Subscribe<CommandData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, UpdateCommandData);
             _avgPriceSubsriToken = DataChangedHelper.Subscribe<CommandAvgPriceData>(WELVAVEX.Client.DataCenter.PubSubAggregator.FilterData.Program, AvgPriceChanged);
 
@@ -925,8 +922,7 @@ namespace WELVAVEX.Client.GridViewPlugin
             // ignored, including their price.
             if (span.TotalMinutes < _viewUpdateMinutes)
                 return;
-            _updateViewTime = DateTime.Now;
-            _updateViewTimes[StockCodeNo] = _updateViewTime;
+            _updateViewTimes[StockCodeNo] = DateTime.Now;
 
             foreach (var item in _realCommandInfos)
             {
