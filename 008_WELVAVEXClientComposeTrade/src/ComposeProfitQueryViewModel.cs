@@ -550,6 +550,15 @@ namespace WELVAVEX.Client.ComposeTrade
         }
 
         /// <summary>
+        /// The combo's profit records of the filtered product (of every product without a
+        /// filter). The filter is read when the result is enumerated, as before.
+        /// </summary>
+        IEnumerable<ComboProfitInfoModel> ComboProfitsOfFilteredProduct(string combo_code)
+        {
+            return TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == combo_code && (pd_no == 0 || o.pd_no == pd_no));
+        }
+
+        /// <summary>
         /// 订阅组合盈亏变化推送
         /// </summary>
         /// <param name="obj"></param>
@@ -568,7 +577,7 @@ namespace WELVAVEX.Client.ComposeTrade
                         {
                             if (item.combo_code == obj.combo_code)
                             {
-                                var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == item.combo_code && (pd_no == 0 || o.pd_no == pd_no));
+                                var profitinfo = ComboProfitsOfFilteredProduct(item.combo_code);
                                 item.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                                 item.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值
                                 // The rate is only recomputed when the previous value is above
@@ -622,7 +631,7 @@ namespace WELVAVEX.Client.ComposeTrade
                     {
                         if (obj.FirstOrDefault(o => o.combo_code == item.combo_code) != null)
                         {
-                            var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == item.combo_code && (pd_no == 0 || o.pd_no == pd_no));
+                            var profitinfo = ComboProfitsOfFilteredProduct(item.combo_code);
                             item.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                             item.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值                        
                             if (item.pre_posi_market_value > 0)
@@ -683,7 +692,7 @@ namespace WELVAVEX.Client.ComposeTrade
                         tmpgroup.stock_market_value = tmp.Sum(o => o.stock_market_value);
                         tmpgroup.futu_market_value = tmp.Sum(o => o.futu_market_value);
                         tmpgroup.pre_posi_market_value = tmp.Sum(o => o.pre_posi_market_value);
-                        var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == tmpgroup.combo_code && (pd_no == 0 || o.pd_no == pd_no));
+                        var profitinfo = ComboProfitsOfFilteredProduct(tmpgroup.combo_code);
                         tmpgroup.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                         tmpgroup.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值
                         if (tmpgroup.pre_posi_market_value > 0)
@@ -859,7 +868,7 @@ namespace WELVAVEX.Client.ComposeTrade
                             info.futu_market_value = tmp.Sum(o => o.futu_market_value);
                             info.pre_posi_market_value = tmp.Sum(o => o.pre_posi_market_value);
 
-                            var profitinfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetComboProfitInfo().Where(o => o.combo_code == info.combo_code && (pd_no == 0 || o.pd_no == pd_no));
+                            var profitinfo = ComboProfitsOfFilteredProduct(info.combo_code);
                             info.buy_posi_market_value = profitinfo.Sum(o => o.today_buy_amt);//买方市值
                             info.sell_posi_market_value = profitinfo.Sum(o => o.today_sell_amt);//卖方市值                        
                             {
