@@ -180,24 +180,20 @@ namespace WELVAVEX.Client.ComposeTrade
                 {
                     var newInfo = new PositionInfo(newPosition);
 
-                    Dispatcher.Invoke(() =>
+                    PositionInfos.Insert(0, newInfo);
+                    // One quote subscription per contract number, however many accounts or
+                    // directions hold it.
+                    if (subList.FirstOrDefault(o => o.StockCodeNo == newPosition.Contract_code_no) == null)
                     {
-                        PositionInfos.Insert(0, newInfo);
-                        // One quote subscription per contract number, however many accounts or
-                        // directions hold it.
-                        if (subList.FirstOrDefault(o => o.StockCodeNo == newPosition.Contract_code_no) == null)
+                        subList.Add(new SubQuotationCode
                         {
-                            subList.Add(new SubQuotationCode
-                            {
-                                StockCodeNo = newPosition.Contract_code_no,
-                                Code = newPosition.Contract_code,
-                                ExchangeNo = newPosition.Exchange_no
-                            });
-                        }
+                            StockCodeNo = newPosition.Contract_code_no,
+                            Code = newPosition.Contract_code,
+                            ExchangeNo = newPosition.Exchange_no
+                        });
+                    }
 
-                        QuotationDataCenter.Instance.SubQuotation(subList, this);
-                    }, "Instance_OnPositionRecevied");
-
+                    QuotationDataCenter.Instance.SubQuotation(subList, this);
                 }
             }
             }, "Instance_OnPositionRecevied");
