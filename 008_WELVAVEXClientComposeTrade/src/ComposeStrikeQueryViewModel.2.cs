@@ -402,22 +402,22 @@ namespace WELVAVEX.Client.ComposeTrade
                 }
                 if (UnitGroupInfos != null)
                 {
+                    // A missing operator group adds one "全部账号" entry, before the groups, and only
+                    // when there are groups at all.
+                    var e = UnitGroupInfos.Where(p => p.pd_account_group_type == 0 && p.opor_no == int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount));
+                    if (UnitGroupInfos.Count > 0 && (e == null || e.Count() == 0))
+                    {
+                        var accinfo = new AccountGroupInfoModel()
+                        {
+                            OperatorID = 0,
+                            GroupID = 0,
+                            AccountGroupName = "全部账号",
+                            Productname = "全部账户",
+                        };
+                        AccountGroupInfos.Add(accinfo);
+                    }
                     foreach (var info in UnitGroupInfos)
                     {
-                        // This check ignores the loop variable, so a missing operator group adds
-                        // one "全部账号" entry, on the first item only.
-                        var e = UnitGroupInfos.Where(p => p.pd_account_group_type == 0 && p.opor_no == int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount));
-                        if ((e == null || e.Count() == 0) && ReferenceEquals(info, UnitGroupInfos.First()))
-                        {
-                            var accinfo = new AccountGroupInfoModel()
-                            {
-                                OperatorID = 0,
-                                GroupID = 0,
-                                AccountGroupName = "全部账号",
-                                Productname = "全部账户",
-                            };
-                            AccountGroupInfos.Add(accinfo);
-                        }
                         if (info.pd_account_group_type == 1)
                         {
                             AccountGroupInfoModel tempinfo = new AccountGroupInfoModel()
