@@ -494,7 +494,7 @@ namespace WELVAVEX.Client.ComposeTrade
                 }
             }
 
-            AccountInfos = AccountsInfosList;
+            AccountInfos = new List<AccountInfoViewModel>(AccountsInfosList);
         }
         #endregion
 
@@ -631,11 +631,9 @@ namespace WELVAVEX.Client.ComposeTrade
                 // rows, with "全部" put back in front.
                 if (value != null && value.DetailInfoDatas != null && IsAccountGroupInfoUpdate)
                 {
-                    // AccountInfos must not be null here. Init creates it, but
-                    // InitAccountsInfosList replaces it with AccountsInfosList, so a separate list
-                    // is made first and Clear here leaves that list whole.
-                    if (ReferenceEquals(accountInfos, AccountsInfosList))
-                        accountInfos = new List<AccountInfoViewModel>();
+                    // AccountInfos must not be null here. Init creates it, and
+                    // InitAccountsInfosList replaces it with a copy of AccountsInfosList, so Clear
+                    // here leaves that list whole.
                     AccountInfos.Clear();
 
                     var productAccounts = AccountsInfosList;
