@@ -621,17 +621,11 @@ namespace WELVAVEX.Client.BondCommand
                     {
                         if (!FilterOrderInfo(obj))
                         {
-                            Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                OrderInfos.Remove(findinfo);
-                            }));
+                            OrderInfos.Remove(findinfo);
                         }
                         else
                         {
-                            Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                findinfo.Update(obj);
-                            }));
+                            findinfo.Update(obj);
                         }
                     }
                     else
@@ -639,13 +633,9 @@ namespace WELVAVEX.Client.BondCommand
                         if (FilterOrderInfo(obj))
                         {
                             findinfo = new StockCommandInfo(obj);
-                            // Invoke runs at once on the UI thread, so the row is in the list
-                            // before a later push for the same id looks it up, and no duplicate
-                            // is added.
-                            Dispatcher.Invoke(new Action(() =>
-                            {
-                                OrderInfos.Insert(0, findinfo);
-                            }));
+                            // The row is inserted at once, so it is in the list before a later
+                            // push for the same id looks it up, and no duplicate is added.
+                            OrderInfos.Insert(0, findinfo);
                         }
                     }
                 }
