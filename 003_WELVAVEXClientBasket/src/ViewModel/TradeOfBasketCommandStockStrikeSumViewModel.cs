@@ -88,25 +88,27 @@ namespace WELVAVEX.Client.Basket.ViewModel
         /// <param name="item"></param>
         private void Instance_OnTraderInfoRecevied(TraderInfoModel item)
         {
-            // Takes the lock so the duplicate check and the add cannot interleave with the batch
-            // handler.
-            lock (traderLock)
+            // The duplicate check and the insert both run on the UI thread, one push at a time.
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                /// 过滤
-                TraderInfo find = TraderInfos.FirstOrDefault(p => p.Exchange_no == item.Exchange_no && p.Strike_No == item.Strike_No);
-
-                // Exchange number plus strike number identify a fill; a row already present is not
-                // added again, so a repeated push gives no duplicate row.
-                if (find == null)
+                lock (traderLock)
                 {
-                    if (this.FiliterInfos(item))
+                    /// 过滤
+                    TraderInfo find = TraderInfos.FirstOrDefault(p => p.Exchange_no == item.Exchange_no && p.Strike_No == item.Strike_No);
+
+                    // Exchange number plus strike number identify a fill; a row already present is
+                    // not added again, so a repeated push gives no duplicate row.
+                    if (find == null)
                     {
-                        // The new row is not checked against the selected batch here; only the
-                        // operator and the valid flag gate it.
-                        this.AddNewTraderInfo(item);
+                        if (this.FiliterInfos(item))
+                        {
+                            // The new row is not checked against the selected batch here; only the
+                            // operator and the valid flag gate it.
+                            this.AddNewTraderInfo(item);
+                        }
                     }
                 }
-            }
+            }), "OnTraderInfoRecevied");
         }
 
         /// <summary>
@@ -115,26 +117,29 @@ namespace WELVAVEX.Client.Basket.ViewModel
         /// <param name="obj"></param>
         private void Instance_OnTraderInfosUpdated(Tuple<int, List<TraderInfoModel>> obj)
         {
-            // Holds the lock for the whole batch, so a single push cannot slip in between two
-            // items of the batch.
-            lock (traderLock)
+            // The whole batch runs on the UI thread in one go, so a single push cannot slip in
+            // between two items of the batch.
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                foreach (TraderInfoModel item in obj.Item2)
+                lock (traderLock)
                 {
-                    /// 过滤
-                    TraderInfo find = TraderInfos.FirstOrDefault(p => p.Exchange_no == item.Exchange_no && p.Strike_No == item.Strike_No);
-
-                    // The duplicate check only sees rows already in the list; inserts run later on
-                    // the UI thread, so two equal items in one batch can both get past this check.
-                    if (find == null)
+                    foreach (TraderInfoModel item in obj.Item2)
                     {
-                        if (this.FiliterInfos(item))
+                        /// 过滤
+                        TraderInfo find = TraderInfos.FirstOrDefault(p => p.Exchange_no == item.Exchange_no && p.Strike_No == item.Strike_No);
+
+                        // Each insert is made before the next item is checked, so two equal items
+                        // in one batch give one row.
+                        if (find == null)
                         {
-                            this.AddNewTraderInfo(item);
+                            if (this.FiliterInfos(item))
+                            {
+                                this.AddNewTraderInfo(item);
+                            }
                         }
                     }
                 }
-            }
+            }), "OnTraderInfosUpdated");
         }
 
         /// <summary>
@@ -143,22 +148,12 @@ namespace WELVAVEX.Client.Basket.ViewModel
         /// <param name="obj"></param>
         private void AddNewTraderInfo(TraderInfoModel obj)
         {
-            // The row is built on the calling thread; only the collection change is marshalled.
+            // The ObservableCollection is bound to the grid and must only be changed on the UI
+            // thread, where both callers run this.
             TraderInfo newInfo = new TraderInfo(obj);
 
-            lock (traderLock)
-            {
-                // The ObservableCollection is bound to the grid and must only be changed on the UI
-                // thread; BeginInvoke queues the insert and returns at once.
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    // Inserts at index 0 so the newest fill is shown at the top.
-                    lock (traderLock)
-                    {
-                        this.TraderInfos.Insert(0, newInfo);
-                    }
-                }));
-            }
+            // Inserts at index 0 so the newest fill is shown at the top.
+            this.TraderInfos.Insert(0, newInfo);
         }
 
         public ObservableCollection<TraderInfo> TraderInfos
