@@ -130,16 +130,13 @@ namespace WELVAVEX.Client.Basket.ViewModel
         }
 
         /// <summary>
-        /// The collection is bound to the grid, so callers run this on the UI thread; index 0
-        /// keeps the newest trade at the top.
+        /// The collection is bound to the grid, so callers run this on the UI thread, inside their
+        /// lock; index 0 keeps the newest trade at the top.
         /// </summary>
         private void AddNewTraderInfo(DataCenter.TraderInfoModel obj)
         {
             TraderInfo info = new TraderInfo(obj);
-            lock (traderLock)
-            {
-                TraderInfos.Insert(0, info);
-            }
+            TraderInfos.Insert(0, info);
         }
 
         public ObservableCollection<TraderInfo> TraderInfos
