@@ -402,22 +402,22 @@ namespace WELVAVEX.Client.ComposeTrade
                 }
                 if (UnitGroupInfos != null)
                 {
+                    // A missing operator group adds one "全部账号" entry, before the groups, and only
+                    // when there are groups at all.
+                    var e = UnitGroupInfos.Where(p => p.pd_account_group_type == 0 && p.opor_no == int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount));
+                    if (UnitGroupInfos.Count > 0 && (e == null || e.Count() == 0))
+                    {
+                        var accinfo = new AccountGroupInfoModel()
+                        {
+                            OperatorID = 0,
+                            GroupID = 0,
+                            AccountGroupName = "全部账号",
+                            Productname = "全部账户",
+                        };
+                        AccountGroupInfos.Add(accinfo);
+                    }
                     foreach (var info in UnitGroupInfos)
                     {
-                        // This check ignores the loop variable, so a missing operator group adds
-                        // one "全部账号" entry, on the first item only.
-                        var e = UnitGroupInfos.Where(p => p.pd_account_group_type == 0 && p.opor_no == int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount));
-                        if ((e == null || e.Count() == 0) && ReferenceEquals(info, UnitGroupInfos.First()))
-                        {
-                            var accinfo = new AccountGroupInfoModel()
-                            {
-                                OperatorID = 0,
-                                GroupID = 0,
-                                AccountGroupName = "全部账号",
-                                Productname = "全部账户",
-                            };
-                            AccountGroupInfos.Add(accinfo);
-                        }
                         if (info.pd_account_group_type == 1)
                         {
                             AccountGroupInfoModel tempinfo = new AccountGroupInfoModel()
@@ -494,7 +494,7 @@ namespace WELVAVEX.Client.ComposeTrade
                 }
             }
 
-            AccountInfos = AccountsInfosList;
+            AccountInfos = new List<AccountInfoViewModel>(AccountsInfosList);
         }
         #endregion
 
@@ -631,11 +631,9 @@ namespace WELVAVEX.Client.ComposeTrade
                 // rows, with "全部" put back in front.
                 if (value != null && value.DetailInfoDatas != null && IsAccountGroupInfoUpdate)
                 {
-                    // AccountInfos must not be null here. Init creates it, but
-                    // InitAccountsInfosList replaces it with AccountsInfosList, so a separate list
-                    // is made first and Clear here leaves that list whole.
-                    if (ReferenceEquals(accountInfos, AccountsInfosList))
-                        accountInfos = new List<AccountInfoViewModel>();
+                    // AccountInfos must not be null here. Init creates it, and
+                    // InitAccountsInfosList replaces it with a copy of AccountsInfosList, so Clear
+                    // here leaves that list whole.
                     AccountInfos.Clear();
 
                     var productAccounts = AccountsInfosList;
