@@ -119,14 +119,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
             foreach (var posi in TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockPositionInfo())
             {
-                // These stock-type, code and invest-type conditions are also checked in
-                // FiliterSpotPosi, which the live spot handlers call, and the exchange
-                // condition is covered by its exchange check.
-                if (posi.Stock_type != 27 //默认股票不能包含ETF期权
-                    && posi.Stock_code != "888880" //默认股票不能包含权证净头寸
-                    && posi.Exchange_no != 3 && posi.Exchange_no != 4 //默认股票或ETF不能包含港股和美股
-                    && posi.Invest_type == 1 //默认套保盈亏
-                    && FiliterSpotPosi(posi))
+                if (FiliterSpotPosi(posi))
                 {
                     StockPositionInfo item = new StockPositionInfo(posi);
                     newSpotList.Add(item);
