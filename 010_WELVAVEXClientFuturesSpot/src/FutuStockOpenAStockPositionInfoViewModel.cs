@@ -273,7 +273,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (req.IsSuccess && req.IntTag == hisStockPosiSendTime)
                 {
                     var models = RptAsset.GetFuncrptL_4_38Models(req, unpack);
-                    if (models != null && models.Count > 0)
+                    if (models != null)
                     {
                         ulong lastRowId = 0;
                         foreach (var item in models)
@@ -352,10 +352,6 @@ namespace WELVAVEX.Client.FuturesSpot
                         {
                             StockPosiInfos = new ObservableCollection<FutuStockOpenAStockPositionModel>(hisStockPosiLists);
                         }
-                    }
-                    else
-                    {
-                        StockPosiInfos = new ObservableCollection<FutuStockOpenAStockPositionModel>(hisStockPosiLists);
                     }
                 }
             }

@@ -207,7 +207,7 @@ namespace WELVAVEX.Client.FuturesSpot
 			if (req.IsSuccess && req.IntTag == hisFutuPosiSendTime)
 			{
 				var ret = RptAsset.GetFuncrptL_4_44Models(req, unpack);
-				if (ret != null && ret.Count > 0)
+				if (ret != null)
 				{
 					ulong queryId = 0;
 					foreach (var temp in ret)
@@ -277,15 +277,10 @@ namespace WELVAVEX.Client.FuturesSpot
 					}
 					else
 					{
-						// A short page is the last one, so the collected rows are shown.
+						// A short or empty page is the last one, so the collected rows are shown.
 						FutuPosiInfos = new ObservableCollection<FutuStockOpenFutuPositionModel>(hisFutuPosiLists);
 					}
 
-				}
-				else
-				{
-					// An empty reply ends paging; the rows collected so far are shown.
-					FutuPosiInfos = new ObservableCollection<FutuStockOpenFutuPositionModel>(hisFutuPosiLists);
 				}
 
 			}
