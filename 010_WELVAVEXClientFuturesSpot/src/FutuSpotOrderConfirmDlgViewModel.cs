@@ -287,7 +287,6 @@ namespace WELVAVEX.Client.FuturesSpot
         /// listed orders.
         /// </summary>
         private ReqFuncpubL_19_409DTO AddOrder;
-        private bool AddOrderSent = false;
         #endregion
 
         #region
@@ -468,11 +467,11 @@ namespace WELVAVEX.Client.FuturesSpot
             // reply arrives.
             if (AddOrder != null)
             {
-                if (AddOrderSent)
+                if (HaveConfirm)
                 {
                     return;
                 }
-                AddOrderSent = true;
+                HaveConfirm = true;
                 DoAddNewProjectMonitorOrder();
                 return;
             }
