@@ -486,12 +486,6 @@ namespace WELVAVEX.Client.FuturesSpot
                         {
                             i.IsDown = true;
                         }
-                        else
-                        {
-                            i.IsStop = false;
-                            i.IsUp = false;
-                            i.IsDown = false;
-                        }
 
                         //开仓价=卖1价格
                         //平仓价=买1价格

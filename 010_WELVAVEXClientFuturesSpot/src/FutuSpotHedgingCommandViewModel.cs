@@ -2652,12 +2652,6 @@ namespace WELVAVEX.Client.FuturesSpot
                         item2.IsUp = true;
                     else if (stockQuota.stockData.NewPrice == stockQuota.stockData.DownPrice)
                         item2.IsDown = true;
-                    else
-                    {
-                        item2.IsStop = false;
-                        item2.IsUp = false;
-                        item2.IsDown = false;
-                    }
                     if (item2.Direction == 1)
                     {
                         if (stockQuota.stockData.SellCount1 >= item2.OrderNumber)

@@ -2552,12 +2552,6 @@ namespace WELVAVEX.Client.FuturesSpot
                     {
                         item.IsDown = true;
                     }
-                    else 
-                    {
-                        item.IsStop = false;
-                        item.IsUp = false;
-                        item.IsDown = false;
-                    }
                     // A buy sums the cost of walking the ask levels, filling the remainder at the
                     // last level used. A zero price at that level falls back to a lower level,
                     // then to the last price, then to the previous close.

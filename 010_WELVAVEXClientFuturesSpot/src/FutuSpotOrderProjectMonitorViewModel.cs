@@ -518,12 +518,6 @@ namespace WELVAVEX.Client.FuturesSpot
                         {
                             basket.IsDown = true;
                         }
-                        else
-                        {
-                            basket.IsStop = false;
-                            basket.IsUp = false;
-                            basket.IsDown = false; 
-                        }
                         #endregion
 
                         #region 计算开盘价
