@@ -66,8 +66,7 @@ namespace WELVAVEX.Client.FuturesSpot
                     // list. With 2 then 1 for RowId 7, the list ends empty, and with 1 then 2 it
                     // holds 7. WarnType values outside 1 to 8 are ignored.
                     case 1:
-                        if (arg.FutuSpotSyncOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuSpotSyncOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
+                        arg.FutuSpotSyncOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 2:
                         // Add does not check for duplicates, so two type 2 warnings for one RowId
@@ -75,22 +74,19 @@ namespace WELVAVEX.Client.FuturesSpot
                         arg.FutuSpotSyncOrderConfirmRowIdList.Add(item.RowId);
                         break;
                     case 3:
-                        if (arg.FutuSpotSyncCancelOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuSpotSyncCancelOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
+                        arg.FutuSpotSyncCancelOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 4:
                         arg.FutuSpotSyncCancelOrderConfirmRowIdList.Add(item.RowId);
                         break;
                     case 5:
-                        if (arg.FutuExtensionOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuExtensionOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
+                        arg.FutuExtensionOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 6:
                         arg.FutuExtensionOrderConfirmRowIdList.Add(item.RowId);
                         break;
                     case 7:
-                        if (arg.FutuExtensionCancelOrderConfirmRowIdList.Contains(item.RowId))
-                            arg.FutuExtensionCancelOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
+                        arg.FutuExtensionCancelOrderConfirmRowIdList.RemoveAll(id => id == item.RowId);
                         break;
                     case 8:
                         arg.FutuExtensionCancelOrderConfirmRowIdList.Add(item.RowId);
