@@ -788,12 +788,13 @@ namespace WELVAVEX.Client.FuturesSpot
             while (NeedRunning)
             {
                 var lists = WaitOrderList.ToList();
+                var plans = FutuExtensionPlanInfoList.ToList();
                 // Only wait orders that still have lots left and whose earlier lots have fully
                 // filled on both legs are handled.
                 foreach (FutuExtensionWaitOrderDoOrderModel item in lists.Where(o => o.model.order_qty > o.model.ordered_qty
                     && o.model.ordered_qty == o.model.far_strike_qty && o.model.ordered_qty == o.model.near_strike_qty))
                 {
-                    FutuExtensionPlanInfoModel model = FutuExtensionPlanInfoList.ToList().FirstOrDefault(o => o.TaskNo == item.model.task_no);
+                    FutuExtensionPlanInfoModel model = plans.FirstOrDefault(o => o.TaskNo == item.model.task_no);
                     if (model != null)
                     {
                         ContractCodeInfo SelectedCodeNear = DataToNoMap.Instance.GetContractCodeInfo(model.NearContractCodeNo);
@@ -906,7 +907,7 @@ namespace WELVAVEX.Client.FuturesSpot
             Operator oper = OperatorManager.Instance.GetOperatorInfo();
             while (NeedRunning)
             {
-                var lists = new List<FutuExtensionPlanInfoModel>(FutuExtensionPlanInfoList.ToList().Where(o => o.IsTrace == (int)EnumIsTraceType.IS_TRACE));
+                var lists = FutuExtensionPlanInfoList.ToList().Where(o => o.IsTrace == (int)EnumIsTraceType.IS_TRACE).ToList();
                 foreach (FutuExtensionPlanInfoModel item in lists)
                 {
                     // Each batch in the task's list is checked for live orders that have stood
