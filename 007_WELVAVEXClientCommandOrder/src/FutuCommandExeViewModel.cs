@@ -994,17 +994,10 @@ namespace WELVAVEX.Client.CommandOrder
             // The allotment is recalculated just before sending, so it matches the current Volume
             // and type.
             CalOrderQty();
-            if (IsBeforConfirm)
-            {
-                // orderInfoRsps is rebuilt inside OrderConfirm, which also shows the dialog.
-                bool? ok = OrderConfirm();
-                if (ok != true)
-                    return;
-            }
-            else if (OrderConfirm() != true)
-            {
+            // orderInfoRsps is rebuilt inside OrderConfirm, which also shows the dialog when
+            // confirmation before sending is on.
+            if (OrderConfirm() != true)
                 return;
-            }
 
             foreach (HintOrderInfo hintOrderInfo in orderInfoRsps)
             {
@@ -1067,8 +1060,9 @@ namespace WELVAVEX.Client.CommandOrder
             orderConfirm.ContrcCode = this.CodeText;
             orderConfirm.ContrcName = this.Contrc_name;
             orderConfirm.ExchangeName = DictSubEntryConverter.GetDictByFiled("exch_no", exch_no.ToString());
-            orderConfirm.OrderQty = futuCommandInfoModels.Sum(a => a.CalcelOrderQty).ToString();
-            orderConfirm.OrderAmt = futuCommandInfoModels.Sum(a => a.CalcelOrderQty) * Price * Contract_unit;
+            var totalQty = futuCommandInfoModels.Sum(a => a.CalcelOrderQty);
+            orderConfirm.OrderQty = totalQty.ToString();
+            orderConfirm.OrderAmt = totalQty * Price * Contract_unit;
             orderConfirm.CallType = ConfigType.CTFUTU_QUICKORDER;
             orderInfoRsps.Clear();
             foreach (var item in futuCommandInfoModels)
