@@ -249,18 +249,15 @@ namespace WELVAVEX.Client.ExternalCommand
                 return;
             }
             #region 成交回溯市场判断
-            if (TraderInfo != null)
+            // Fills on these exchange numbers are rejected before any request is built.
+            if (TraderInfo.Exchange_no == 22 ||
+                TraderInfo.Exchange_no == 23 ||
+                TraderInfo.Exchange_no == 21 ||
+                TraderInfo.Exchange_no == 26 ||
+                TraderInfo.Exchange_no == 27)
             {
-                // Fills on these exchange numbers are rejected before any request is built.
-                if (TraderInfo.Exchange_no == 22 ||
-                    TraderInfo.Exchange_no == 23 ||
-                    TraderInfo.Exchange_no == 21 ||
-                    TraderInfo.Exchange_no == 26 ||
-                    TraderInfo.Exchange_no == 27)
-                {
-                    Alert("该市场暂不支持成交回溯");
-                    return;
-                }
+                Alert("该市场暂不支持成交回溯");
+                return;
             }
             #endregion
             Operator opt = OperatorManager.Instance.GetOperatorInfo();
