@@ -307,58 +307,7 @@ namespace WELVAVEX.Client.CommandOrder
                 if (this._FutuDealMarketValue != value)
                 {
                     this.SetProperty<Double>(ref this._FutuDealMarketValue, value, "FutuDealMarketValue");
-                    // ReplaceCash and BasketNum are held as strings. TryParse leaves 0 for a null,
-                    // empty or non-numeric value, so the replace cash term then drops out of
-                    // DealPanKou instead of throwing.
-                    Double tmpSpotReplace = 0;
-                    Double tBasketNum = 0;
-
-                    Double.TryParse(ReplaceCash, out tmpSpotReplace);
-                    Double.TryParse(this.BasketNum, out tBasketNum);
-                    
-                    // The contract info is looked up by ContractCode each time it is used. If
-                    // there is no entry, or its Contract_unit is 0, both spreads are set to 0 and
-                    // the method returns early, so nothing is ever divided by zero. Setting them
-                    // to 0 also refreshes the Show strings when the directions allow it.
-                    if (DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11,ContractCode)==null ||
-                          DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11,ContractCode).Contract_unit == 0)
-                    {
-                        DealPanKou = 0;
-                        ConsultPanKou = 0;
-                        return;
-                    }
-                    // Worked example with a contract unit of 300: FutuDealMarketValue 1,200,000,
-                    // SpotDealMarketValue 1,150,000, ReplaceCash "100" and BasketNum "300" give
-                    // 4000 - 3833.33 - 100 = 66.67. Each term is divided by the unit separately,
-                    // so the replace cash times the basket count is scaled the same way as the two
-                    // market values.
-                    this.DealPanKou = this.FutuDealMarketValue / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit - this.SpotDealMarketValue / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit - tmpSpotReplace * tBasketNum / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
-                     Double orderFuuPanKou = 0;
-                     Double orderStockPanKou = 0;
-                     // Reads every order held by the futures data centre on each property change.
-                     // The cost grows with the number of orders, not with the size of this batch.
-                     foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetOrderInfos())
-                     {
-                         if (sub.Batch_no == this.OrderBatchNo)
-                         {
-                             // Open remainder of one order is LimitPrice × (VolumeTotalOriginal -
-                             // VolumeTraded - CancelAmount). For example, 10 ordered, 4 traded and
-                             // 2 cancelled at 3,000 adds 3,000 × 4 = 12,000. This setter matches
-                             // on Batch_no and adds every order whatever its OrderStatus.
-                             orderFuuPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
-                         }
-                     }
-                     foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos())
-                     {
-                         if (sub.Batch_no == this.OrderBatchNo)
-                         {
-                             orderStockPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
-                         }
-                     }
-                     // In the setters the open futures value is added unscaled, while the open
-                     // stock value is divided by Contract_unit. ConsultPanKou is DealPanKou plus
-                     // the open futures value minus the scaled open stock value.
-                     ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
+                    calcPanKouOnChange();
 
                 }
             }
@@ -375,39 +324,11 @@ namespace WELVAVEX.Client.CommandOrder
             {
                 if (this._SpotDealMarketValue != value)
                 {
-                    // Same calculation as in FutuDealMarketValue. The field is stored before the
-                    // spread is worked out, so the new spot value is the one used in it.
+                    // Same calculation (calcPanKouOnChange) as in FutuDealMarketValue. The field is
+                    // stored before the spread is worked out, so the new spot value is the one used
+                    // in it.
                     this.SetProperty<Double>(ref this._SpotDealMarketValue, value, "SpotDealMarketValue");
-                    Double tmpSpotReplace = 0;
-                    Double tBasketNum = 0;
-
-                    Double.TryParse(ReplaceCash, out tmpSpotReplace);
-                    Double.TryParse(this.BasketNum, out tBasketNum);
-                    if (DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode) == null||
-                         DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit == 0)
-                    {
-                        DealPanKou = 0;
-                        ConsultPanKou = 0;
-                        return;
-                    }
-                    this.DealPanKou = this.FutuDealMarketValue / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit - this.SpotDealMarketValue / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit - tmpSpotReplace * tBasketNum  / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
-                    Double orderFuuPanKou = 0;
-                    Double orderStockPanKou = 0;
-                    foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetOrderInfos())
-                    {
-                        if (sub.Batch_no == this.OrderBatchNo)
-                        {
-                            orderFuuPanKou += sub.LimitPrice * (sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
-                        }
-                    }
-                    foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos())
-                    {
-                        if (sub.Batch_no == this.OrderBatchNo)
-                        {
-                            orderStockPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
-                        }
-                    }
-                    ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
+                    calcPanKouOnChange();
                 }
             }
         }
@@ -443,38 +364,69 @@ namespace WELVAVEX.Client.CommandOrder
                     // however, has no such hook, so a new basket count only counts from the next
                     // recalculation.
                     this.SetProperty<String>(ref this._ReplaceCash, value, "ReplaceCash");
-                    Double tmpSpotReplace = 0;
-                    Double tBasketNum = 0;
-
-                    Double.TryParse(ReplaceCash, out tmpSpotReplace);
-                    Double.TryParse(this.BasketNum, out tBasketNum);
-                    if (DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode) == null||
-                         DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit == 0)
-                    {
-                        DealPanKou = 0;
-                        ConsultPanKou = 0;
-                        return;
-                    }
-                    this.DealPanKou = this.FutuDealMarketValue / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit - this.SpotDealMarketValue / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit - tmpSpotReplace * tBasketNum / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
-                    Double orderFuuPanKou = 0;
-                    Double orderStockPanKou = 0;
-                    foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetOrderInfos())
-                    {
-                        if (sub.Batch_no == this.OrderBatchNo)
-                        {
-                            orderFuuPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
-                        }
-                    }
-                    foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos())
-                    {
-                        if (sub.Batch_no == this.OrderBatchNo)
-                        {
-                            orderStockPanKou += sub.LimitPrice * ( sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
-                        }
-                    }
-                    ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode).Contract_unit;
+                    calcPanKouOnChange();
                 }
             }
+        }
+
+        /// <summary>
+        /// The spreads' recalculation when FutuDealMarketValue, SpotDealMarketValue or
+        /// ReplaceCash changes, run after the new value is stored.
+        /// </summary>
+        private void calcPanKouOnChange()
+        {
+            // ReplaceCash and BasketNum are held as strings. TryParse leaves 0 for a null,
+            // empty or non-numeric value, so the replace cash term then drops out of
+            // DealPanKou instead of throwing.
+            Double tmpSpotReplace = 0;
+            Double tBasketNum = 0;
+
+            Double.TryParse(ReplaceCash, out tmpSpotReplace);
+            Double.TryParse(this.BasketNum, out tBasketNum);
+
+            // The contract info is looked up by ContractCode once per recalculation. If there is
+            // no entry, or its Contract_unit is 0, both spreads are set to 0 and the method
+            // returns early, so nothing is ever divided by zero. Setting them to 0 also refreshes
+            // the Show strings when the directions allow it.
+            ContractCodeInfo contract = DataCenter.DataToNoMap.Instance.GetContractCodeInfo(11, ContractCode);
+            if (contract == null || contract.Contract_unit == 0)
+            {
+                DealPanKou = 0;
+                ConsultPanKou = 0;
+                return;
+            }
+            // Worked example with a contract unit of 300: FutuDealMarketValue 1,200,000,
+            // SpotDealMarketValue 1,150,000, ReplaceCash "100" and BasketNum "300" give
+            // 4000 - 3833.33 - 100 = 66.67. Each term is divided by the unit separately,
+            // so the replace cash times the basket count is scaled the same way as the two
+            // market values.
+            this.DealPanKou = this.FutuDealMarketValue / contract.Contract_unit - this.SpotDealMarketValue / contract.Contract_unit - tmpSpotReplace * tBasketNum / contract.Contract_unit;
+            Double orderFuuPanKou = 0;
+            Double orderStockPanKou = 0;
+            // Reads every order held by the futures data centre on each property change.
+            // The cost grows with the number of orders, not with the size of this batch.
+            foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InFutuTradingDataCenter.GetOrderInfos())
+            {
+                if (sub.Batch_no == this.OrderBatchNo)
+                {
+                    // Open remainder of one order is LimitPrice × (VolumeTotalOriginal -
+                    // VolumeTraded - CancelAmount). For example, 10 ordered, 4 traded and
+                    // 2 cancelled at 3,000 adds 3,000 × 4 = 12,000. The setters match
+                    // on Batch_no and add every order whatever its OrderStatus.
+                    orderFuuPanKou += sub.LimitPrice * (sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
+                }
+            }
+            foreach (OrderInfo sub in DataCenter.TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos())
+            {
+                if (sub.Batch_no == this.OrderBatchNo)
+                {
+                    orderStockPanKou += sub.LimitPrice * (sub.VolumeTotalOriginal - sub.VolumeTraded - sub.CancelAmount);
+                }
+            }
+            // In the setters the open futures value is added unscaled, while the open
+            // stock value is divided by Contract_unit. ConsultPanKou is DealPanKou plus
+            // the open futures value minus the scaled open stock value.
+            ConsultPanKou = this.DealPanKou + orderFuuPanKou - orderStockPanKou / contract.Contract_unit;
         }
 
         /// <summary>
