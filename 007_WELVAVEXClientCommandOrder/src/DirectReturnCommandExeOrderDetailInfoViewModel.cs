@@ -248,11 +248,12 @@ namespace WELVAVEX.Client.CommandOrder
             var OrderCancelModels = new List<MultiRzrqOrderModel>();
             int notMeOrderCount = 0;
 
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
             foreach (OrderInfo o in (from p in SelectOrderInfos where p.Direction == 14 select p).ToList())
             {
                 // The operator number is compared with the logged-in operator's number, as in
                 // GetOrderInfos.
-                if (o.Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
+                if (o.Operator_no != operatorInfo.CommonDTO.operator_no)
                 { notMeOrderCount++; continue; }
 
                 if (o.OrderStatus == "1" || o.OrderStatus == "2" || o.OrderStatus == "3" || o.OrderStatus == "5" || o.OrderStatus == "b")
@@ -329,9 +330,10 @@ namespace WELVAVEX.Client.CommandOrder
             var OrderCancelModels = new List<MultiRzrqOrderModel>();
             int notMeOrderCount = 0;
 
+            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
             foreach (OrderInfo o in (from p in SelectOrderInfos where p.Direction == 15 select p).ToList())
             {
-                if (o.Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
+                if (o.Operator_no != operatorInfo.CommonDTO.operator_no)
                 { notMeOrderCount++; continue; }
 
                 if (o.OrderStatus == "1" || o.OrderStatus == "2" || o.OrderStatus == "3" || o.OrderStatus == "5" || o.OrderStatus == "b")
