@@ -44,8 +44,9 @@ namespace WELVAVEX.Client.CommandOrder
             // The grid is handed over before Init so the view model can apply its layout and data
             // to this control during initialisation.
             _newViewModel.SetRadGridView(commandDataGrid);
-            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
-            // the view model, which publishes their batches.
+            // The chosen rows are handed to SelectOrders here rather than bound through
+            // SelectedItemsBindingBehavior, so the rows' IsSelected is not ticked; the view model
+            // publishes their batches.
             commandDataGrid.SelectionChanged += (s, e) => _newViewModel.SelectOrders(commandDataGrid.SelectedItems);
             _newViewModel.Init();
             return base.Init();

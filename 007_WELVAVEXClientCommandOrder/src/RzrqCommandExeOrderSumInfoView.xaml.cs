@@ -50,8 +50,9 @@ namespace WELVAVEX.Client.CommandOrder
             this.DataContext = _newViewModel;
 
             _newViewModel.SetRadGridView(commandDataGrid);
-            // The chosen rows cannot be bound (SelectedItems is read-only), so they are handed to
-            // the view model, which publishes their batches.
+            // The chosen rows are handed to SelectOrders here rather than bound through
+            // SelectedItemsBindingBehavior, so the rows' IsSelected is not ticked; the view model
+            // publishes their batches.
             commandDataGrid.SelectionChanged += (s, e) => _newViewModel.SelectOrders(commandDataGrid.SelectedItems);
             _newViewModel.Init();
 
