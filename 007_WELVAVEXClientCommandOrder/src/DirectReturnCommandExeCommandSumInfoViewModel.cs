@@ -186,49 +186,9 @@ namespace WELVAVEX.Client.CommandOrder
                         _orderInfos.Remove(commandInfo);
                     }));
                     //改变Grid选择行
-                    var thread = new Thread(new ThreadStart(() =>
-                    {
-                        // This short wait lets the removal posted to the dispatcher land before
-                        // the remaining selected rows are collected.
-                        Thread.Sleep(10);
-                        List<StockCommandSumInfo> list = null;
-                        Dispatcher.Invoke(new Action(() =>
-                        {
-                            list = OrderInfos.Where(o => o.IsSelect).ToList();
-                        }));
-                        SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
-                        DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
-                        selectEventArg.StockCode = (list.Count > 0 ? list[0].StockCode : "");
-                        // When nothing is left selected, the event still goes out with an empty
-                        // stock code, direction 5 and exchange 1. Listeners receive a cleared
-                        // selection, not the removed row.
-                        selectEventArg.Command_Dir = list.Count > 0 ? list[0].Command_dir : 5;
-                        selectEventArg.ExchangeNo = list.Count > 0 ? list[0].Exchange_no : 1;
-                        selectEventArg.IsHKCommand = false;
-                        selectEventArg.IsDetilCommand = false;
-                        selectEventArg.IsDoubleClick = true;
-                        foreach (var s in list)
-                        {
-                            selectEventArg.CommInfos.Add(new CommOrderModel()
-                            {
-                                BatchNo = (int)s.Batch_no,
-                                Cancel_qty = s.Cancel_qty,
-                                CommandExecutor = s.Command_executor,
-                                CommandOperator = s.Command_operator,
-                                Command_qty = s.Command_qty,
-                                ExecutionQty = s.Execution_qty,
-                                Limit_price = s.Limit_price,
-                                OperatorID = s.OperatorID,
-                                Order_qty = s.Order_qty,
-                            });
-                            batchEventArg.BatchNoList.Add((int)s.Batch_no);
-                        }
-                        EventAggregator.GetEvent<PubSubEvent<SelectDirectReturnCommandSumEventArg>>().Publish(selectEventArg);
-                        EventAggregator.GetEvent<PubSubEvent<DirectReturnCommandBatchNoListEventArg>>().Publish(batchEventArg);
-                    }));
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
+                    // The 10 ms wait lets the removal posted to the dispatcher land before
+                    // the remaining selected rows are collected.
+                    PublishSelectedOnThread(10);
                 }
                 else
                 {
@@ -682,47 +642,60 @@ namespace WELVAVEX.Client.CommandOrder
             if (needPush)
             {
                 //改变Grid选择行
-                var thread = new Thread(new ThreadStart(() =>
-                {
-                    // The wait lets the grid settle after the collection is replaced before
-                    // selected rows are read and published.
-                    Thread.Sleep(100);
-                    List<StockCommandSumInfo> list = null;
-                    Dispatcher.Invoke(new Action(() =>
-                    {
-                        list = OrderInfos.Where(o => o.IsSelect).ToList();
-                    }));
-                    SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
-                    DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
-                    selectEventArg.StockCode = (list.Count > 0 ? list[0].StockCode : "");
-                    selectEventArg.Command_Dir = list.Count > 0 ? list[0].Command_dir : 5;
-                    selectEventArg.ExchangeNo = list.Count > 0 ? list[0].Exchange_no : 1;
-                    selectEventArg.IsHKCommand = false;
-                    selectEventArg.IsDetilCommand = false;
-                    selectEventArg.IsDoubleClick = true;
-                    foreach (var s in list)
-                    {
-                        selectEventArg.CommInfos.Add(new CommOrderModel()
-                        {
-                            BatchNo = (int)s.Batch_no,
-                            Cancel_qty = s.Cancel_qty,
-                            CommandExecutor = s.Command_executor,
-                            CommandOperator = s.Command_operator,
-                            Command_qty = s.Command_qty,
-                            ExecutionQty = s.Execution_qty,
-                            Limit_price = s.Limit_price,
-                            OperatorID = s.OperatorID,
-                            Order_qty = s.Order_qty,
-                        });
-                        batchEventArg.BatchNoList.Add((int)s.Batch_no);
-                    }
-                    EventAggregator.GetEvent<PubSubEvent<SelectDirectReturnCommandSumEventArg>>().Publish(selectEventArg);
-                    EventAggregator.GetEvent<PubSubEvent<DirectReturnCommandBatchNoListEventArg>>().Publish(batchEventArg);
-                }));
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.IsBackground = true;
-                thread.Start();
+                // The 100 ms wait lets the grid settle after the collection is replaced before
+                // selected rows are read and published.
+                PublishSelectedOnThread(100);
             }
+        }
+
+        /// <summary>
+        /// Publishes the checked rows (SelectDirectReturnCommandSumEventArg, then their batch
+        /// numbers) from a background STA thread after sleeping sleepMilliseconds; the rows are
+        /// read on the dispatcher.
+        /// </summary>
+        private void PublishSelectedOnThread(int sleepMilliseconds)
+        {
+            var thread = new Thread(new ThreadStart(() =>
+            {
+                Thread.Sleep(sleepMilliseconds);
+                List<StockCommandSumInfo> list = null;
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    list = OrderInfos.Where(o => o.IsSelect).ToList();
+                }));
+                SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
+                DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
+                selectEventArg.StockCode = (list.Count > 0 ? list[0].StockCode : "");
+                // When nothing is left selected, the event still goes out with an empty
+                // stock code, direction 5 and exchange 1. Listeners receive a cleared
+                // selection, not the removed row.
+                selectEventArg.Command_Dir = list.Count > 0 ? list[0].Command_dir : 5;
+                selectEventArg.ExchangeNo = list.Count > 0 ? list[0].Exchange_no : 1;
+                selectEventArg.IsHKCommand = false;
+                selectEventArg.IsDetilCommand = false;
+                selectEventArg.IsDoubleClick = true;
+                foreach (var s in list)
+                {
+                    selectEventArg.CommInfos.Add(new CommOrderModel()
+                    {
+                        BatchNo = (int)s.Batch_no,
+                        Cancel_qty = s.Cancel_qty,
+                        CommandExecutor = s.Command_executor,
+                        CommandOperator = s.Command_operator,
+                        Command_qty = s.Command_qty,
+                        ExecutionQty = s.Execution_qty,
+                        Limit_price = s.Limit_price,
+                        OperatorID = s.OperatorID,
+                        Order_qty = s.Order_qty,
+                    });
+                    batchEventArg.BatchNoList.Add((int)s.Batch_no);
+                }
+                EventAggregator.GetEvent<PubSubEvent<SelectDirectReturnCommandSumEventArg>>().Publish(selectEventArg);
+                EventAggregator.GetEvent<PubSubEvent<DirectReturnCommandBatchNoListEventArg>>().Publish(batchEventArg);
+            }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         /// <summary>

@@ -551,47 +551,14 @@ namespace WELVAVEX.Client.CommandOrder
                     // Publishes the selection from a background thread after a 10 ms sleep, giving
                     // the queued removal time to run before the selected rows are read; the sleep
                     // is a delay, not a guarantee.
-                    Thread thread = new Thread(new ThreadStart(() =>
-                       {
-                           System.Threading.Thread.Sleep(10);
-                           List<FutuCommandSumInfo> selected = null;
-                           this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
-                           var commandInfos = new SelectFutuCommandSumEventArg(selected);
-                           FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
-                           foreach (var sum in selected)
-                           {
-                               arg2.BatchNoList.Add(sum.comm_batch_no);
-                           }
-                           EventAggregator.GetEvent<PubSubEvent<SelectFutuCommandSumEventArg>>().Publish(commandInfos);
-                           EventAggregator.GetEvent<PubSubEvent<FutuCommBatchNoListEventArg>>().Publish(arg2);
-                       }
-                    ));
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
+                    PublishSelectedOnThread(10);
                 }
                 else
                 {
                     commandInfo.Update(obj);
                     UpdateCalculateAggregates(gridView);
 
-                    Thread thread = new Thread(new ThreadStart(() =>
-                       {
-                           List<FutuCommandSumInfo> selected = null;
-                           this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
-                           var commandInfos = new SelectFutuCommandSumEventArg(selected);
-                           FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
-                           foreach (var sum in selected)
-                           {
-                               arg2.BatchNoList.Add(sum.comm_batch_no);
-                           }
-                           EventAggregator.GetEvent<PubSubEvent<SelectFutuCommandSumEventArg>>().Publish(commandInfos);
-                           EventAggregator.GetEvent<PubSubEvent<FutuCommBatchNoListEventArg>>().Publish(arg2);
-                       }
-                    ));
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
+                    PublishSelectedOnThread(0);
                 }
                 #endregion
             }
@@ -610,24 +577,7 @@ namespace WELVAVEX.Client.CommandOrder
                     }));
 
 
-                    Thread thread = new Thread(new ThreadStart(() =>
-                    {
-                        System.Threading.Thread.Sleep(10);
-                        List<FutuCommandSumInfo> selected = null;
-                        this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
-                        var commandInfos = new SelectFutuCommandSumEventArg(selected);
-                        FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
-                        foreach (var sum in selected)
-                        {
-                            arg2.BatchNoList.Add(sum.comm_batch_no);
-                        }
-                        EventAggregator.GetEvent<PubSubEvent<SelectFutuCommandSumEventArg>>().Publish(commandInfos);
-                        EventAggregator.GetEvent<PubSubEvent<FutuCommBatchNoListEventArg>>().Publish(arg2);
-                    }
-                    ));
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
+                    PublishSelectedOnThread(10);
 
 
                 }
@@ -635,6 +585,34 @@ namespace WELVAVEX.Client.CommandOrder
             }
 
             GetTraderAmt();
+        }
+
+        /// <summary>
+        /// Publishes the checked rows (SelectFutuCommandSumEventArg, then their batch numbers) from
+        /// a background STA thread, after sleeping sleepMilliseconds first when it is above 0; the
+        /// rows are read on the dispatcher.
+        /// </summary>
+        private void PublishSelectedOnThread(int sleepMilliseconds)
+        {
+            Thread thread = new Thread(new ThreadStart(() =>
+            {
+                if (sleepMilliseconds > 0)
+                    System.Threading.Thread.Sleep(sleepMilliseconds);
+                List<FutuCommandSumInfo> selected = null;
+                this.Dispatcher.Invoke(new Action(() => selected = SumCommandInfos.Where(o => o.IsSelect).ToList()));
+                var commandInfos = new SelectFutuCommandSumEventArg(selected);
+                FutuCommBatchNoListEventArg arg2 = new FutuCommBatchNoListEventArg();
+                foreach (var sum in selected)
+                {
+                    arg2.BatchNoList.Add(sum.comm_batch_no);
+                }
+                EventAggregator.GetEvent<PubSubEvent<SelectFutuCommandSumEventArg>>().Publish(commandInfos);
+                EventAggregator.GetEvent<PubSubEvent<FutuCommBatchNoListEventArg>>().Publish(arg2);
+            }
+            ));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         private void GetOrderInfos()
