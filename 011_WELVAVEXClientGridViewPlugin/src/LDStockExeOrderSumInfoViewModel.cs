@@ -246,8 +246,8 @@ namespace WELVAVEX.Client.GridViewPlugin
         }
 
         /// <summary>
-        /// The grid's chosen rows (its SelectedItems, which cannot be bound) become
-        /// SelectedOrderInfos, whose batches are then published.
+        /// The grid's chosen rows (its SelectedItems, handed over by the view so that the rows'
+        /// IsSelected is not ticked) become SelectedOrderInfos, whose batches are then published.
         /// </summary>
         public void SelectOrders(System.Collections.IEnumerable rows)
         {
