@@ -474,9 +474,20 @@ namespace WELVAVEX.Client.GroupTrade
                         newInfo.OnSelectedDetailChange += GetQuotationByDetail;
 
 
+                        // A second push for the same RowId can miss the lookup above while this
+                        // add is queued, so the queued add checks again and renames the row
+                        // already added.
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            StockGroupUnitInfos.Add(newInfo);
+                            var existing = StockGroupUnitInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                            if (existing == null)
+                            {
+                                StockGroupUnitInfos.Add(newInfo);
+                            }
+                            else
+                            {
+                                existing.CombName = newInfo.CombName;
+                            }
                         }));
                     }
 
@@ -619,9 +630,22 @@ namespace WELVAVEX.Client.GroupTrade
                         if (FilterDetailSourceInfo(findunitinfo, obj))
                         {
                             StockGroupDetailModelForTrade newInfo = new StockGroupDetailModelForTrade(obj);
+                            // A second push for the same RowId can miss the lookup above while
+                            // this add is queued, so the queued add checks again and updates the
+                            // row already added.
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                findunitinfo.StockGroupDetailInfos.Add(newInfo);
+                                var existing = findunitinfo.StockGroupDetailInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
+                                if (existing == null)
+                                {
+                                    findunitinfo.StockGroupDetailInfos.Add(newInfo);
+                                }
+                                else
+                                {
+                                    existing.UpdateTimes = obj.UpdateTimes;
+                                    existing.IsDelete = obj.IsDelete;
+                                    existing.ComboQty = obj.ComboQty;
+                                }
                                 if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
                                 {
                                     subLists.Add(new SubQuotationCode()

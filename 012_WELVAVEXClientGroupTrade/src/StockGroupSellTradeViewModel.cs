@@ -442,9 +442,20 @@ namespace WELVAVEX.Client.GroupTrade
                         // baskets with no shares are never added.
                         if (newInfo.StockGroupPositionInfos.FirstOrDefault(o => { return o.PosiQty > 0; }) != null)//有持仓才行
                         {
+                            // A second push for the same RowId can miss the lookup above while
+                            // this add is queued, so the queued add checks again and updates the
+                            // row already added.
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                StockGroupInComeInfos.Add(newInfo);
+                                var existing = StockGroupInComeInfos.FirstOrDefault(o => { return o.RowId == newInfo.RowId; });
+                                if (existing == null)
+                                {
+                                    StockGroupInComeInfos.Add(newInfo);
+                                }
+                                else
+                                {
+                                    existing.UpDateByNewInfo(obj);
+                                }
                             }));
                         }
                     }
@@ -589,9 +600,20 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                 newInfo.ComboQty = (long)detail.ComboQty.Value;
                             }
+                            // A second push for the same RowId can miss the lookup above while
+                            // this add is queued, so the queued add checks again and updates the
+                            // row already added.
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                findincomeinfo.StockGroupPositionInfos.Add(newInfo);
+                                var existing = findincomeinfo.StockGroupPositionInfos.FirstOrDefault(o => { return o.RowId == newInfo.RowId; });
+                                if (existing == null)
+                                {
+                                    findincomeinfo.StockGroupPositionInfos.Add(newInfo);
+                                }
+                                else
+                                {
+                                    existing.UpdateByNewInfo(obj);
+                                }
                                 if (subLists.FirstOrDefault(o => { return o.StockCodeNo == newInfo.StockCodeNo; }) == null)
                                 {
                                     subLists.Add(new SubQuotationCode { Code = newInfo.StockCode, ExchangeNo = newInfo.ExchangeNo, StockCodeNo = newInfo.StockCodeNo });
