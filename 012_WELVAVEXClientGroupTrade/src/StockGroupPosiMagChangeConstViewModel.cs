@@ -86,10 +86,6 @@ namespace WELVAVEX.Client.GroupTrade
                     }
                 }), "SelectedStockGroupPositionInfos_CollectionChanged");
         }
-
-
-
-        private readonly static object stockgroupposiinfoLock = new object();
         #endregion
 
         #region 持仓查询
@@ -151,16 +147,14 @@ namespace WELVAVEX.Client.GroupTrade
         }
 
         /// <summary>
-        /// Runs on the UI thread and holds the same lock as DoOkCommand, so a push cannot change
-        /// the list while requests are being built. Lookup, update, removal and add all run in one
+        /// Runs on the UI thread, where DoOkCommand also runs, so a push cannot change the list
+        /// while requests are being built. Lookup, update, removal and add all run in one
         /// queued action, so a second push for the same RowId finds the row added by the first
         /// instead of adding a duplicate.
         /// </summary>
         private void UpDateStockGroupPosiInfo(StockGroupPositionModel obj)
         {
             Dispatcher.BeginInvoke(new Action(() =>
-            {
-            lock (stockgroupposiinfoLock)
             {
                 var findinfo = StockGroupPositionInfos.FirstOrDefault(o => o.RowId == obj.RowId);
                 if (findinfo != null)
@@ -186,7 +180,6 @@ namespace WELVAVEX.Client.GroupTrade
                         StockGroupPositionInfos.Add(newInfo);
                     }
                 }
-            }
             }), "UpDateStockGroupPosiInfo");
         }
 
@@ -303,54 +296,51 @@ namespace WELVAVEX.Client.GroupTrade
                 base.Alert("请选择需要操作的持仓！");
                 return;
             }
-            lock (stockgroupposiinfoLock)
+            // A row counts as changed when either NewCost or NewPosiQty is non-zero; a row
+            // with both at 0 is not sent.
+            var data = SelectedStockGroupPositionInfos.Where(o => (o.NewCost != 0 || o.NewPosiQty != 0));
+            if (data == null || data.Count() == 0)
             {
-                // A row counts as changed when either NewCost or NewPosiQty is non-zero; a row
-                // with both at 0 is not sent.
-                var data = SelectedStockGroupPositionInfos.Where(o => (o.NewCost != 0 || o.NewPosiQty != 0));
-                if (data == null || data.Count() == 0)
+                base.Alert("所选信息数据没有改变！");
+                return;
+            }
+
+            base.IsBusy = true;
+
+            // Counters are reset before sending because callbacks from each request update
+            // them through ShowResult.
+            OptCount = data.Count();
+            OptFailCount = 0;
+            OptSuccCount = 0;
+
+            var opInfo = OperatorManager.Instance.GetOperatorInfo();
+            foreach (var curinfo in data)
+            {
+                var newreq = new WELVAVEX.Client.Contract.ReqFunctdsecuL_2_51DTO(opInfo.CommonDTO);
+                newreq.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(newreq.CommonDTO.func_code);
+                newreq.asset_acco_no = curinfo.AssetAccoNo;
+                newreq.co_no = curinfo.CoNo;
+                newreq.combo_code = curinfo.ComboCode;
+                newreq.combo_posi_id = curinfo.RowId;
+                newreq.exch_group_no = curinfo.ExchGroupNo;
+                newreq.exch_no = curinfo.ExchangeNo;
+                newreq.occur_cost_amt = (double)curinfo.NewCost;
+                // An empty NewPosiQty is sent as 0, so a row where only the cost was edited
+                // can still be sent.
+                newreq.occur_qty = curinfo.NewPosiQty.GetValueOrDefault();
+                newreq.open_posi_date = curinfo.OpenPosiDate;
+                newreq.pd_no = curinfo.ProductNo;
+                newreq.stock_acco_no = curinfo.StockAccoNo;
+                newreq.stock_code_no = curinfo.StockCodeNo;
+
+                // The count is set to the number of changed rows before any send, so
+                // ShowResult reaches the total only after every request has answered.
+                string sRequestNo;
+                // A send that fails at once counts as a failure right away; otherwise the
+                // result comes through the callback. The timeout argument is 5000.
+                if(!opInfo.TradeLogic.AsyncSend(newreq, out sRequestNo, req_OnReceviedCallBack, 5000))
                 {
-                    base.Alert("所选信息数据没有改变！");
-                    return;
-                }
-
-                base.IsBusy = true;
-
-                // Counters are reset before sending because callbacks from each request update
-                // them through ShowResult.
-                OptCount = data.Count();
-                OptFailCount = 0;
-                OptSuccCount = 0;
-
-                var opInfo = OperatorManager.Instance.GetOperatorInfo();
-                foreach (var curinfo in data)
-                {
-                    var newreq = new WELVAVEX.Client.Contract.ReqFunctdsecuL_2_51DTO(opInfo.CommonDTO);
-                    newreq.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(newreq.CommonDTO.func_code);
-                    newreq.asset_acco_no = curinfo.AssetAccoNo;
-                    newreq.co_no = curinfo.CoNo;
-                    newreq.combo_code = curinfo.ComboCode;
-                    newreq.combo_posi_id = curinfo.RowId;
-                    newreq.exch_group_no = curinfo.ExchGroupNo;
-                    newreq.exch_no = curinfo.ExchangeNo;
-                    newreq.occur_cost_amt = (double)curinfo.NewCost;
-                    // An empty NewPosiQty is sent as 0, so a row where only the cost was edited
-                    // can still be sent.
-                    newreq.occur_qty = curinfo.NewPosiQty.GetValueOrDefault();
-                    newreq.open_posi_date = curinfo.OpenPosiDate;
-                    newreq.pd_no = curinfo.ProductNo;
-                    newreq.stock_acco_no = curinfo.StockAccoNo;
-                    newreq.stock_code_no = curinfo.StockCodeNo;
-
-                    // The count is set to the number of changed rows before any send, so
-                    // ShowResult reaches the total only after every request has answered.
-                    string sRequestNo;
-                    // A send that fails at once counts as a failure right away; otherwise the
-                    // result comes through the callback. The timeout argument is 5000.
-                    if(!opInfo.TradeLogic.AsyncSend(newreq, out sRequestNo, req_OnReceviedCallBack, 5000))
-                    {
-                        ShowResult(false);
-                    }
+                    ShowResult(false);
                 }
             }
         }

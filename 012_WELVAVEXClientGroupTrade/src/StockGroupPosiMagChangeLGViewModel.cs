@@ -212,15 +212,12 @@ namespace WELVAVEX.Client.GroupTrade
             );
         }
 
-        private static readonly object stockgroupposiinfoLock = new object();
         private void UpDateStockGroupPosiInfo(StockGroupPositionModel obj)
         {
-            // Lookup and change run together in one queued action on the UI thread, under the
-            // lock that DoOkCommand takes there, so a push never waits for the UI thread while
-            // holding it, and a second push for the same row id finds the row the first added.
+            // Lookup and change run together in one queued action on the UI thread, where
+            // DoOkCommand also runs, so a push never changes the rows while DoOkCommand builds its
+            // requests, and a second push for the same row id finds the row the first added.
             Dispatcher.BeginInvoke(new Action(() =>
-            {
-            lock (stockgroupposiinfoLock)
             {
                 StockGroupPositionModelForTrade findinfo = StockGroupPositionInfos.FirstOrDefault(o => o.RowId == obj.RowId);
 
@@ -235,20 +232,18 @@ namespace WELVAVEX.Client.GroupTrade
                         // A row that no longer passes the filter is removed. Its row id is also
                         // removed from the target lists of its sibling rows, so it cannot be
                         // picked as a target any more.
-                        {
-                            StockGroupPositionInfos.Remove(findinfo);
-                            // 有可能当前这个行号为某个行号的目标
-                            IEnumerable<StockGroupPositionModelForTrade> list = StockGroupPositionInfos.Where(o=>o.AssetAccoNo == findinfo.AssetAccoNo && o.StockCodeNo == findinfo.StockCodeNo 
-                                && o.RowId != findinfo.RowId && o.OpenPosiDate < OperatorManager.Instance.GetOperatorInfo().InitDate && o.PosiQty > 0);
-                            if (list != null && list.Count() > 0)
-                            { 
-                                foreach(StockGroupPositionModelForTrade item in list)
+                        StockGroupPositionInfos.Remove(findinfo);
+                        // 有可能当前这个行号为某个行号的目标
+                        IEnumerable<StockGroupPositionModelForTrade> list = StockGroupPositionInfos.Where(o=>o.AssetAccoNo == findinfo.AssetAccoNo && o.StockCodeNo == findinfo.StockCodeNo 
+                            && o.RowId != findinfo.RowId && o.OpenPosiDate < OperatorManager.Instance.GetOperatorInfo().InitDate && o.PosiQty > 0);
+                        if (list != null && list.Count() > 0)
+                        { 
+                            foreach(StockGroupPositionModelForTrade item in list)
+                            {
+                                TargetRowIdModel target = item.TargetRowIds.FirstOrDefault(o => o.TartegRowId == findinfo.RowId.ToString());
+                                if (target != null)
                                 {
-                                    TargetRowIdModel target = item.TargetRowIds.FirstOrDefault(o => o.TartegRowId == findinfo.RowId.ToString());
-                                    if (target != null)
-                                    {
-                                        item.TargetRowIds.Remove(target);
-                                    }
+                                    item.TargetRowIds.Remove(target);
                                 }
                             }
                         }
@@ -259,49 +254,46 @@ namespace WELVAVEX.Client.GroupTrade
                     if (FilterPosiSourceInfo(obj))
                     {
                         StockGroupPositionModelForTrade newInfo = new StockGroupPositionModelForTrade(obj);
-                        
-                        {
-                            StockGroupPositionInfos.Add(newInfo);
 
-                            List<AccountModel> accounts = AccountDataCenterManager.Instance.InStockAccountDataCenter.GetAccounts();
-                            newInfo.TargetAccounts = new ObservableCollection<TargetAccountModel>();
-                            foreach (AccountModel account in accounts)
+                        StockGroupPositionInfos.Add(newInfo);
+
+                        List<AccountModel> accounts = AccountDataCenterManager.Instance.InStockAccountDataCenter.GetAccounts();
+                        newInfo.TargetAccounts = new ObservableCollection<TargetAccountModel>();
+                        foreach (AccountModel account in accounts)
+                        {
+                            if (newInfo.AssetAccoNo == account.AssetAccoNo)
                             {
-                                if (newInfo.AssetAccoNo == account.AssetAccoNo)
+                                TargetAccountModel target = new TargetAccountModel()
                                 {
-                                    TargetAccountModel target = new TargetAccountModel()
-                                    {
-                                        TartegAccount = account.Product_Name + "-" + account.ExchGroupName + "-" + account.AssetAccoName,
-                                        AssetAccoNo = account.AssetAccoNo,
-                                        ExchGroupNo = account.Exch_group_No,
-                                        ProductNo = account.Product_No
-                                    };
-                                    newInfo.TargetAccounts.Add(target);
-                                }
+                                    TartegAccount = account.Product_Name + "-" + account.ExchGroupName + "-" + account.AssetAccoName,
+                                    AssetAccoNo = account.AssetAccoNo,
+                                    ExchGroupNo = account.Exch_group_No,
+                                    ProductNo = account.Product_No
+                                };
+                                newInfo.TargetAccounts.Add(target);
                             }
-                            newInfo.SelectedTargetAccount = newInfo.TargetAccounts.FirstOrDefault();
-                            // The new row is offered as a target to its existing siblings. The
-                            // duplicate check keeps each row id once per list. Its open date and
-                            // combo code are stored as 0 and empty here, unlike entries built in
-                            // GetStockGroupPosiInfos.
-                            IEnumerable<StockGroupPositionModelForTrade> list = StockGroupPositionInfos.Where(o => o.AssetAccoNo == newInfo.AssetAccoNo && o.StockCodeNo == newInfo.StockCodeNo
-                                && o.RowId != newInfo.RowId && o.OpenPosiDate < OperatorManager.Instance.GetOperatorInfo().InitDate && o.PosiQty > 0);
-                            if (list != null && list.Count() > 0)
+                        }
+                        newInfo.SelectedTargetAccount = newInfo.TargetAccounts.FirstOrDefault();
+                        // The new row is offered as a target to its existing siblings. The
+                        // duplicate check keeps each row id once per list. Its open date and
+                        // combo code are stored as 0 and empty here, unlike entries built in
+                        // GetStockGroupPosiInfos.
+                        IEnumerable<StockGroupPositionModelForTrade> list = StockGroupPositionInfos.Where(o => o.AssetAccoNo == newInfo.AssetAccoNo && o.StockCodeNo == newInfo.StockCodeNo
+                            && o.RowId != newInfo.RowId && o.OpenPosiDate < OperatorManager.Instance.GetOperatorInfo().InitDate && o.PosiQty > 0);
+                        if (list != null && list.Count() > 0)
+                        {
+                            foreach (StockGroupPositionModelForTrade item in list)
                             {
-                                foreach (StockGroupPositionModelForTrade item in list)
+                                
+                                TargetRowIdModel target = item.TargetRowIds.FirstOrDefault(o => o.TartegRowId == newInfo.RowId.ToString());
+                                if (target == null)
                                 {
-                                    
-                                    TargetRowIdModel target = item.TargetRowIds.FirstOrDefault(o => o.TartegRowId == newInfo.RowId.ToString());
-                                    if (target == null)
-                                    {
-                                        item.TargetRowIds.Add(new TargetRowIdModel() { TartegRowId = newInfo.RowId.ToString(), AssetAccoNo = newInfo.AssetAccoNo, ExchGroupNo = newInfo.ExchGroupNo, ProductNo = newInfo.ProductNo, OpenDate = 0, ComboCode = "" });
-                                    }
+                                    item.TargetRowIds.Add(new TargetRowIdModel() { TartegRowId = newInfo.RowId.ToString(), AssetAccoNo = newInfo.AssetAccoNo, ExchGroupNo = newInfo.ExchGroupNo, ProductNo = newInfo.ProductNo, OpenDate = 0, ComboCode = "" });
                                 }
                             }
                         }
                     }
                 }
-            }
             }));
         }
 
@@ -431,67 +423,64 @@ namespace WELVAVEX.Client.GroupTrade
                 return;
             }
 
-            // Taken with the update lock so pushed position changes do not alter the rows while
-            // requests are being built.
-            lock (stockgroupposiinfoLock)
+            // Pushed position changes are applied on the UI thread too, so they do not alter the
+            // rows while requests are being built.
+            // A row is sent if its cost or quantity was edited, or if it has neither a target
+            // row (the blank entry) nor a target account. The count below is evaluated against
+            // this lazy query, so rows are re-filtered on each enumeration.
+            IEnumerable<StockGroupPositionModelForTrade> optrowids = SelectedStockGroupPositionInfos.Where(o => o.NewCost != o.CostAmt || o.NewPosiQty != o.PosiQty || (o.SelectedTargetRowId.TartegRowId.Trim().Length == 0 && o.SelectedTargetAccount == null));
+            if (optrowids == null || optrowids.Count() == 0)
             {
-                // A row is sent if its cost or quantity was edited, or if it has neither a target
-                // row (the blank entry) nor a target account. The count below is evaluated against
-                // this lazy query, so rows are re-filtered on each enumeration.
-                IEnumerable<StockGroupPositionModelForTrade> optrowids = SelectedStockGroupPositionInfos.Where(o => o.NewCost != o.CostAmt || o.NewPosiQty != o.PosiQty || (o.SelectedTargetRowId.TartegRowId.Trim().Length == 0 && o.SelectedTargetAccount == null));
-                if (optrowids == null || optrowids.Count() == 0)
+                Alert("所选信息数据没有改变！");
+                return;
+            }
+
+            // The counters are reset for each batch, and IsBusy stays on until every result
+            // has been counted in ShowResult.
+            IsBusy = true;
+            OptCount = optrowids.Count();
+            OptFailCount = 0;
+            OptSuccCount = 0;
+
+            Operator optInfo = OperatorManager.Instance.GetOperatorInfo();
+            foreach (StockGroupPositionModelForTrade item in optrowids)
+            {
+                ReqFunctdsecuL_2_52DTO req = new ReqFunctdsecuL_2_52DTO(optInfo.CommonDTO);
+
+                req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
+
+                req.asset_acco_no = item.AssetAccoNo;
+                req.co_no = item.CoNo;
+                req.combo_code = item.ComboCode;
+                req.combo_posi_id = item.RowId;
+                req.exch_group_no = item.ExchGroupNo;
+                req.exch_no = item.ExchangeNo;
+                req.source_date = item.OpenPosiDate;
+                // The blank first entry has an empty row id, so the parse fails and the target
+                // id is sent as 0.
+                ulong.TryParse(item.SelectedTargetRowId.TartegRowId, out ulong targetrowid);
+                req.target_combo_posi_id = targetrowid;
+                // NewCost is read with .Value; an empty NewPosiQty is sent as 0, so a row where
+                // only the cost was edited can still be sent.
+                req.occur_cost_amt = (double)item.NewCost.Value;
+                req.occur_qty = item.NewPosiQty.GetValueOrDefault(); ;
+                req.pd_no = item.ProductNo;
+                req.stock_acco_no = item.StockAccoNo;
+                req.stock_code_no = item.StockCodeNo;
+                req.target_exch_group_no = item.SelectedTargetAccount.ExchGroupNo;
+                req.target_combo_code = item.SelectedTargetRowId.ComboCode;
+                req.target_date = item.SelectedTargetRowId.OpenDate;
+
+                // OptCount is set to the number of rows before any send, so ShowResult ends
+                // the batch only after every request has answered.
+                string errinfo;
+                // The result arrives through req_OnReceviedCallBack after the 5000 timeout
+                // value given here; a send that fails immediately is counted as a failure at
+                // once, so the batch total still adds up.
+                bool sendresult = optInfo.TradeLogic.AsyncSend(req, out errinfo, req_OnReceviedCallBack, 5000);
+                if (!sendresult)
                 {
-                    Alert("所选信息数据没有改变！");
-                    return;
-                }
-
-                // The counters are reset for each batch, and IsBusy stays on until every result
-                // has been counted in ShowResult.
-                IsBusy = true;
-                OptCount = optrowids.Count();
-                OptFailCount = 0;
-                OptSuccCount = 0;
-
-                Operator optInfo = OperatorManager.Instance.GetOperatorInfo();
-                foreach (StockGroupPositionModelForTrade item in optrowids)
-                {
-                    ReqFunctdsecuL_2_52DTO req = new ReqFunctdsecuL_2_52DTO(optInfo.CommonDTO);
-
-                    req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
-
-                    req.asset_acco_no = item.AssetAccoNo;
-                    req.co_no = item.CoNo;
-                    req.combo_code = item.ComboCode;
-                    req.combo_posi_id = item.RowId;
-                    req.exch_group_no = item.ExchGroupNo;
-                    req.exch_no = item.ExchangeNo;
-                    req.source_date = item.OpenPosiDate;
-                    // The blank first entry has an empty row id, so the parse fails and the target
-                    // id is sent as 0.
-                    ulong.TryParse(item.SelectedTargetRowId.TartegRowId, out ulong targetrowid);
-                    req.target_combo_posi_id = targetrowid;
-                    // NewCost is read with .Value; an empty NewPosiQty is sent as 0, so a row where
-                    // only the cost was edited can still be sent.
-                    req.occur_cost_amt = (double)item.NewCost.Value;
-                    req.occur_qty = item.NewPosiQty.GetValueOrDefault(); ;
-                    req.pd_no = item.ProductNo;
-                    req.stock_acco_no = item.StockAccoNo;
-                    req.stock_code_no = item.StockCodeNo;
-                    req.target_exch_group_no = item.SelectedTargetAccount.ExchGroupNo;
-                    req.target_combo_code = item.SelectedTargetRowId.ComboCode;
-                    req.target_date = item.SelectedTargetRowId.OpenDate;
-
-                    // OptCount is set to the number of rows before any send, so ShowResult ends
-                    // the batch only after every request has answered.
-                    string errinfo;
-                    // The result arrives through req_OnReceviedCallBack after the 5000 timeout
-                    // value given here; a send that fails immediately is counted as a failure at
-                    // once, so the batch total still adds up.
-                    bool sendresult = optInfo.TradeLogic.AsyncSend(req, out errinfo, req_OnReceviedCallBack, 5000);
-                    if (!sendresult)
-                    {
-                        this.ShowResult(false);
-                    }
+                    this.ShowResult(false);
                 }
             }
         }
