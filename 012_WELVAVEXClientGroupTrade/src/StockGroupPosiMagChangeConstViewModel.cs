@@ -298,8 +298,8 @@ namespace WELVAVEX.Client.GroupTrade
             }
             // A row counts as changed when either NewCost or NewPosiQty is non-zero; a row
             // with both at 0 is not sent.
-            var data = SelectedStockGroupPositionInfos.Where(o => (o.NewCost != 0 || o.NewPosiQty != 0));
-            if (data == null || data.Count() == 0)
+            var data = SelectedStockGroupPositionInfos.Where(o => (o.NewCost != 0 || o.NewPosiQty != 0)).ToList();
+            if (data == null || data.Count == 0)
             {
                 base.Alert("所选信息数据没有改变！");
                 return;
@@ -309,7 +309,7 @@ namespace WELVAVEX.Client.GroupTrade
 
             // Counters are reset before sending because callbacks from each request update
             // them through ShowResult.
-            OptCount = data.Count();
+            OptCount = data.Count;
             OptFailCount = 0;
             OptSuccCount = 0;
 

@@ -426,10 +426,10 @@ namespace WELVAVEX.Client.GroupTrade
             // Pushed position changes are applied on the UI thread too, so they do not alter the
             // rows while requests are being built.
             // A row is sent if its cost or quantity was edited, or if it has neither a target
-            // row (the blank entry) nor a target account. The count below is evaluated against
-            // this lazy query, so rows are re-filtered on each enumeration.
-            IEnumerable<StockGroupPositionModelForTrade> optrowids = SelectedStockGroupPositionInfos.Where(o => o.NewCost != o.CostAmt || o.NewPosiQty != o.PosiQty || (o.SelectedTargetRowId.TartegRowId.Trim().Length == 0 && o.SelectedTargetAccount == null));
-            if (optrowids == null || optrowids.Count() == 0)
+            // row (the blank entry) nor a target account. The rows are filtered once into a list,
+            // so the check, the count and the sends below all see the same rows.
+            List<StockGroupPositionModelForTrade> optrowids = SelectedStockGroupPositionInfos.Where(o => o.NewCost != o.CostAmt || o.NewPosiQty != o.PosiQty || (o.SelectedTargetRowId.TartegRowId.Trim().Length == 0 && o.SelectedTargetAccount == null)).ToList();
+            if (optrowids == null || optrowids.Count == 0)
             {
                 Alert("所选信息数据没有改变！");
                 return;
@@ -438,7 +438,7 @@ namespace WELVAVEX.Client.GroupTrade
             // The counters are reset for each batch, and IsBusy stays on until every result
             // has been counted in ShowResult.
             IsBusy = true;
-            OptCount = optrowids.Count();
+            OptCount = optrowids.Count;
             OptFailCount = 0;
             OptSuccCount = 0;
 
@@ -501,8 +501,8 @@ namespace WELVAVEX.Client.GroupTrade
             else
                 OptFailCount++;
 
-            // Uses >= rather than == so the batch still closes if more results arrive than were
-            // counted at that moment.
+            // OptCount is the number of requests sent; >= rather than == still closes the batch
+            // should more results than that ever be counted.
             if (OptFailCount + OptSuccCount >= OptCount)
             {
                 IsBusy = false;
