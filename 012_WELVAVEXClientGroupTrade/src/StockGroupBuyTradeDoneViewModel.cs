@@ -229,13 +229,9 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         continue;
                     }
-                    TraderInfo traderInfo = new TraderInfo(item);
-                    // Each insert is marshalled to the UI thread because this runs from Init's
-                    // background task and from feed callbacks.
-                    Dispatcher.Invoke(() => 
-                    {
-                        TraderInfos.Insert(0,traderInfo);
-                    });
+                    // AddNewTraderInfo marshals each insert to the UI thread because this runs
+                    // from Init's background task and from feed callbacks.
+                    AddNewTraderInfo(item);
                 }
             }
         }

@@ -251,15 +251,10 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         continue;
                     }
-                    var traderinfo = new TraderInfo(obj);
-                    // Invoke rather than BeginInvoke, so each insert finishes before the next one
-                    // and the order stays fixed. Inserting at 0 reverses the snapshot order.
-                    Dispatcher.Invoke(
-                        new Action(() =>
-                        {
-                            TraderInfos.Insert(0, traderinfo);
-                        })
-                    );
+                    // AddNewTraderInfo uses Invoke rather than BeginInvoke, so each insert finishes
+                    // before the next one and the order stays fixed. Inserting at 0 reverses the
+                    // snapshot order.
+                    AddNewTraderInfo(obj);
                 }
             }
         }

@@ -298,15 +298,9 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         continue;
                     }
-                    var traderinfo = new TraderInfo(obj);
-                    // Synchronous Invoke keeps the inserts in sequence. Because each row goes to
-                    // index 0, the final order is the reverse of the snapshot.
-                    Dispatcher.Invoke(
-                        new Action(() =>
-                        {
-                            TraderInfos.Insert(0, traderinfo);
-                        })
-                    );
+                    // AddNewTraderInfo's synchronous Invoke keeps the inserts in sequence. Because
+                    // each row goes to index 0, the final order is the reverse of the snapshot.
+                    AddNewTraderInfo(obj);
                 }
             }
         }
