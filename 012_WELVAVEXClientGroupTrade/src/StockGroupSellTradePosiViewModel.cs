@@ -116,12 +116,13 @@ namespace WELVAVEX.Client.GroupTrade
                     }
 
                     // The collection is replaced and the quote subscription sent on the UI thread,
-                    // after subLists has been fully rebuilt inside the lock.
+                    // using a copy of subLists taken inside the lock after it has been fully rebuilt.
+                    List<SubQuotationCode> subSnapshot = new List<SubQuotationCode>(subLists);
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Newest rows first, ordered by RowId descending.
                         StockGroupInComeInfos = new ObservableCollection<StockGroupInComeModel>(_stockgroupincomeInfos.OrderByDescending(p => p.RowId));
-                        QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                        QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
                     }), "GetStockGroupInComeInfos");
                 }
                 catch (Exception ex)
@@ -139,9 +140,10 @@ namespace WELVAVEX.Client.GroupTrade
         {
             UpDateStockGroupInComeInfo(obj);
 
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }), "InStockTradingDataCenter_OnStockGroupInComeUpdate");
         }
 
@@ -156,10 +158,23 @@ namespace WELVAVEX.Client.GroupTrade
                 UpDateStockGroupInComeInfo(item);
             }
 
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }), "InStockTradingDataCenter_OnStockGroupInComeRecevied");
+        }
+
+        /// <summary>
+        /// A copy of subLists taken under the lock, for a subscription sent later on the UI
+        /// thread while pushes may still change subLists.
+        /// </summary>
+        private List<SubQuotationCode> GetSubListsSnapshot()
+        {
+            lock (stockgroupincomeinfoLock)
+            {
+                return new List<SubQuotationCode>(subLists);
+            }
         }
 
         private void UpDateStockGroupInComeInfo(StockGroupInComeModel obj)
@@ -311,9 +326,10 @@ namespace WELVAVEX.Client.GroupTrade
         private void InStockTradingDataCenter_OnStockGroupPositionUpdate(StockGroupPositionModel obj)
         {
             UpDateStockGroupPosiInfo(obj);
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }), "InStockTradingDataCenter_OnStockGroupPositionUpdate");
         }
 
@@ -323,9 +339,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupPosiInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }), "InStockTradingDataCenter_OnStockGroupPositionRecevied");
         }
 
