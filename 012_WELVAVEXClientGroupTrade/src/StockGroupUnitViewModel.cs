@@ -28,8 +28,8 @@ namespace WELVAVEX.Client.GroupTrade
     public class StockGroupUnitViewModel:LDViewModelBase
     {
         /// <summary>
-        /// Static, so every instance of this view model serialises loads and updates against the
-        /// same lock.
+        /// Static, so every instance of this view model serialises its loads against the same
+        /// lock; updates run on the UI thread instead.
         /// </summary>
         private static readonly object infoLock = new object();
         RadGridView gridview;
@@ -155,7 +155,11 @@ namespace WELVAVEX.Client.GroupTrade
         /// </summary>
         private void UpDateStockGroupUnitInfo(StockGroupUnitModel obj)
         {
-            lock (infoLock)
+            // Lookup and change run together in one queued action on the UI thread, where the
+            // collection is changed, so the lookup never reads it while it changes, and a push
+            // never waits for the UI thread (a refresh there takes infoLock); queued in push
+            // order, a second push for the same RowId finds the row the first added.
+            Dispatcher.BeginInvoke(new Action(() =>
             {
                 var findinfo = StockGroupInfos.FirstOrDefault(o => o.RowId == obj.RowId);
 
@@ -167,11 +171,7 @@ namespace WELVAVEX.Client.GroupTrade
                     }
                     else
                     {
-                        // Removal is queued without waiting, as are additions below.
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            StockGroupInfos.Remove(findinfo);
-                        }));
+                        StockGroupInfos.Remove(findinfo);
                     }
                 }
                 else
@@ -180,24 +180,10 @@ namespace WELVAVEX.Client.GroupTrade
                     {
                         StockGroupUnitModel newInfo = new StockGroupUnitModel();
                         ClassHelper<StockGroupUnitModel>.CopyTProperty(obj, ref newInfo);
-                        // Queued without waiting while infoLock is held, which a refresh on the UI
-                        // thread takes too; a second push for the same RowId can miss the lookup
-                        // above, so the queued add checks again and updates the row already added.
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            var existing = StockGroupInfos.FirstOrDefault(o => o.RowId == newInfo.RowId);
-                            if (existing == null)
-                            {
-                                StockGroupInfos.Add(newInfo);
-                            }
-                            else
-                            {
-                                ClassHelper<StockGroupUnitModel>.CopyTProperty(newInfo, ref existing);
-                            }
-                        }));
+                        StockGroupInfos.Add(newInfo);
                     }
                 }
-            }
+            }));
         }
 
         /// <summary>
