@@ -76,7 +76,7 @@ namespace WELVAVEX.Client.HomePage
                                 CustonMenuButton=Visibility.Visible
                             };
                             modModel.MenuNos = new List<int>();
-                            foreach (string menuno in strValues[2].Split(splitMenuNo))
+                            foreach (string menuno in strValues[2].Split(new[] { splitMenuNo }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 modModel.MenuNos.Add(int.Parse(menuno));
                             }
