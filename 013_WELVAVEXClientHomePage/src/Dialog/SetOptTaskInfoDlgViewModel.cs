@@ -1025,9 +1025,13 @@ namespace WELVAVEX.Client.HomePage.Dialog
             if (TaskTypeInfo != null && TaskTypeInfo.Qty_type == 3)
             {
                
-                    // This value is overwritten with 9998 below. SelectedContractCode is
-                    // dereferenced without a check, so saving a profit task with no contract
-                    // selected throws.
+                    if (SelectedContractCode == null)
+                    {
+                        Alert("请选择合约！");
+                        return;
+                    }
+                    // This value is overwritten with 9998 below. A profit task cannot be saved
+                    // without a selected contract.
                     RemandInfo.BusiMenuNo = SelectedContractCode != null ? selectedContractCode.CodeNo : 0;
 
                     RemandInfo.MarkInfo = string.Format("{0}&{1} ", RemandInfo.MarkInfo,
