@@ -553,7 +553,7 @@ namespace WELVAVEX.Client.HomePage
                         if (CheckAccoEffiective(pd_no, exch_group_no, asset_acco_no))
                         {
                             double posi_qty = item.Sum(o => o.curr_qty + o.pre_settle_qty + o.posi_qty_check_diff);
-                            var list1 = stockcache_exgi01?.Where(o => o.stock_code_no == stock_code_no && o.exch_no == exch_no && o.pd_no == pd_no && o.asset_acco_no == asset_acco_no);
+                            var list1 = stockcache_exgi01?.Where(o => o.stock_code_no == stock_code_no && o.exch_no == exch_no && o.pd_no == pd_no && o.exch_group_no == exch_group_no && o.asset_acco_no == asset_acco_no);
                             if (list1 != null && list1.Count() > 0)
                             {
                                 posi_qty += list1.Sum(o => o.strike_releas_qty - o.strike_capt_qty);
