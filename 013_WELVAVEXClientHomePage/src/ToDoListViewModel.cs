@@ -151,6 +151,7 @@ namespace WELVAVEX.Client.HomePage
                     if (urlstr.Length > str.Length + 8 && urlstr.Substring(0, 5) == str)
                     {
                         taskidstr = urlstr.Substring(str.Length, 8);
+                        urlstr = urlstr.Substring(str.Length + 8);
                     }
                     Uri uri;
                     // Only absolute http or https links are opened; anything else returns without
