@@ -668,13 +668,14 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 
         /// <summary>
-        /// The isBuy argument does not set IsBuy, which stays false until assigned.
+        /// The isBuy argument sets IsBuy and, for non-futures rows, order_dir.
         /// </summary>
         public Account(AccountModel newaccountInfo, bool isSelect, bool isBuy, WELVAVEX.Client.DataCenter.UnitGroupDetailModel ugdm, bool isfutu = false)
         {
             this.AccountInfo = newaccountInfo;
             this.SetIsSelect(isSelect);
             this.IsFutu = isfutu;
+            this.IsBuy = isBuy;
             this.UnitGroupDetailInfo = ugdm;
             this.PinYin = PingYinHelper.GetFirstSpell(AccountInfo.Product_Name);
             if (isfutu)
@@ -698,6 +699,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
             AccountInfo.PD_Begin_Evalu_Nav_Asset = newaccountInfo.Product.Nav.begin_evalu_nav_asset;
             this.SetIsSelect(isSelect);
             this.IsFutu = isfutu;
+            this.IsBuy = isBuy;
             this.UnitGroupDetailInfo = ugdm;
             this.PinYin = PingYinHelper.GetFirstSpell(AccountInfo.Product_Name);
             if (isfutu)
