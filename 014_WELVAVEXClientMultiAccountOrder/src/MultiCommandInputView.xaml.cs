@@ -345,11 +345,12 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
         private void NewTxtEntrustfloatPrice_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Up and Left are not marked handled here, so the numeric control still receives them
+            // Up and Left are marked handled here, so the numeric control does not receive them
             // after focus is moved.
             if (e.Key == Key.Up || e.Key == Key.Left)
             {
                 this.basket1.Focus();
+                e.Handled = true;
             }
 
             if (e.Key == Key.Return || e.Key == Key.Down || e.Key == Key.Tab)
@@ -1225,11 +1226,12 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 return;
             }
 
-            // These keys are not marked handled, so the combo box still processes them after focus
+            // These keys are marked handled, so the combo box does not process them after focus
             // moves on to the float price.
             if (e.Key == Key.Down || e.Key == Key.Return)
             {
                 txtEntrustfloatPrice.Focus();//合约属性-->浮动
+                e.Handled = true;
             }
         }
 
