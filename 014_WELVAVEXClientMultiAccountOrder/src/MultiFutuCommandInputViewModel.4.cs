@@ -142,6 +142,8 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 {
                     // The group is matched on the first row's group_no, so all rows in one reply
                     // are treated as belonging to one group.
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
                     var itemsource = accountGroupInfos.Where(o => o.GroupID == result[0].group_no).ToList();
                     if (itemsource != null && itemsource.Count > 0)
                     {
@@ -163,6 +165,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             AccountGroupInfos = accountGroupInfos;
                         }));
                     }
+                    }));
                 }
                 // Every type-2 reply has been counted, so the list is reordered by index and the
                 // saved group name is restored, with the first entry as the fallback.
@@ -352,7 +355,10 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 st.AccountGroupName = AccountGroupInfo.AccountGroupName;
                 st.GroupID = AccountGroupInfo.GroupID;
             }
-            st.LockQty_type = QtyTypeInfo.Qty_type;
+            if (QtyTypeInfo != null)
+            {
+                st.LockQty_type = QtyTypeInfo.Qty_type;
+            }
             st.IsLockAccount = IsLockAccount;
             st.IsLockQtyType = IsLockQtyType;
             st.IsLockDir = IsLockDir;
