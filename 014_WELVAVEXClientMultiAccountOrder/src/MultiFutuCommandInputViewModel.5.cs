@@ -81,15 +81,15 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 var config = WELVAVEX.Client.DataCenter.ConfigCenter.Instance;
                 if (IsSelectBuyOpen || IsSelectSellOpen)
                 {
-                    config.SetConfigInt(configtype, "BuyQtyType", qtyTypeInfo.Qty_type);
+                    config.SetConfigInt(configtype, "BuyQtyType" + ModelCount, qtyTypeInfo.Qty_type);
                 }
                 else if (IsSelectBuyClose || isSelectSellClose || IsSelectSellCloseToday || IsSelectBuyCloseToday)
                 {
-                    config.SetConfigInt(configtype, "SellQtyType", qtyTypeInfo.Qty_type);
+                    config.SetConfigInt(configtype, "SellQtyType" + ModelCount, qtyTypeInfo.Qty_type);
                 }
                 else if (IsSelectShortAimRatio || IsSelectLongAimRatio)
                 {
-                    config.SetConfigInt(configtype, "AimRatioQtyType", qtyTypeInfo.Qty_type);
+                    config.SetConfigInt(configtype, "AimRatioQtyType" + ModelCount, qtyTypeInfo.Qty_type);
                 }
                  config.SaveConfig(configtype);
             }
