@@ -230,7 +230,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             var CurrMarginPropPdNav = ((Account)sender).AccountInfo.CurrMarginPropPdNav;
                             if (((Account)sender).OrderQty == 0)
                             {
-                                ((Account)sender).QtyParameter = CurrMarginPropPdNav;
+                                ((Account)sender).QtyParameter = CurrMarginPropPdNav * 100.0;
                             }
                             else
                             {
@@ -250,7 +250,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             double LastPrice = (RealTimeData == null ? 0 : RealTimeData.LastPrice);
                             ((Account)sender).StrQtyTypeInfo = "产品保证金净值比例";
                             // MarketValuePropPdNav is stored as a fraction, so it is multiplied by
-                            // 100 for display here, while case 25 shows its ratio unscaled when
+                            // 100 for display here, as case 25 also does with its ratio when
                             // qty is 0.
                             var MarginPropPdNav = ((Account)sender).AccountInfo.MarketValuePropPdNav;
                             if (((Account)sender).OrderQty == 0)
