@@ -122,18 +122,17 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 // the ratio, and all other directions move it down. Example: last 4000, ratio 0.01
                 // and buy open give 4040, rounded to the contract precision.
                 price = Math.Round(LastPrice * (1 + limitRatio * (IsSelectBuyOpen || IsSelectSellClose || IsSelectSellCloseToday ? 1 : -1)), SelectedContractCode.Precision);
-                // Open orders are capped at the upper limit and all other directions are floored
-                // at the lower limit. This is chosen by open or not open, not by buy or sell, so a
-                // sell-close is raised and then only floored. A limit of 0 counts as unknown and
+                // Directions that move the price up are capped at the upper limit and all other
+                // directions are floored at the lower limit. A limit of 0 counts as unknown and
                 // is skipped.
-                if (IsSelectBuyOpen || IsSelectSellOpen)
+                if (IsSelectBuyOpen || IsSelectSellClose || IsSelectSellCloseToday)
                 {
                     if (UpPrice != 0)
                     {
                         price = Math.Min(price, UpPrice);
                     }
                 }
-                else if (!IsSelectBuyOpen && !IsSelectSellOpen)
+                else
                 {
                     if (DownPrice != 0)
                     {
@@ -282,8 +281,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 case (int)QtyType.CostRateNum:
                     // Open orders size by a percent of available funds over the margin per lot.
                     // Close orders size by a percent of closable volume, using yesterday's
-                    // closable volume on CZCE. Close-today orders also use
-                    // YesterdayCanCloseVolume.
+                    // closable volume on CZCE. Close-today orders use TodayCanCloseVolume.
                     ratioValue = QtyParameter / 100;
                     if (IsSelectBuyOpen || IsSelectSellOpen)
                     {
@@ -299,8 +297,8 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     }
                     else if (IsSelectBuyCloseToday || IsSelectSellCloseToday)
                     {
-                        qty2 = CalculateHelper.ConvertToDouble(calcAccountInfo.FutuPositionInfo.YesterdayCanCloseVolume * ratioValue);
-                        LogHelper.Logger.Debug("期货多账户指令 计算,可用保证金比例数量计算:" + QtyParameter + "_" + calcAccountInfo.FutuPositionInfo.YesterdayCanCloseVolume + "_" + qty);
+                        qty2 = CalculateHelper.ConvertToDouble(calcAccountInfo.FutuPositionInfo.TodayCanCloseVolume * ratioValue);
+                        LogHelper.Logger.Debug("期货多账户指令 计算,可用保证金比例数量计算:" + QtyParameter + "_" + calcAccountInfo.FutuPositionInfo.TodayCanCloseVolume + "_" + qty);
                     }
                     break;
                 case (int)QtyType.MarginNetAssetRatio:
