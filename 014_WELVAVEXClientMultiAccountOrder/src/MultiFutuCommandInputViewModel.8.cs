@@ -574,12 +574,20 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 reqStockFuturesInfo.remark_info = JSONHelper.CommandAccountGroupParamToJSON(AccountGroupInfo.AccountGroupName);
 
                 req.StrTag = accountData.Str_Temp;
-                // TotalSendCount counts only requests the transport accepted. A request that was
-                // rejected gets no callback, so it is not counted in success or failure either.
+                // TotalSendCount counts every request. A request that was rejected gets no
+                // callback, so it is marked and counted as a failure here.
                 if (operatorInfo.TradeLogic.AsyncSend(req, ref errInfo, Instance_OnReceviedCallBack, 5000))
                 {
                     TotalSendCount++;
 
+                }
+                else
+                {
+                    accountData.ReturnFlag = false;
+                    accountData.OrderMsg = errInfo;
+                    MessageLogCenter.Instance.AddErrorMessage(errInfo, 0, 0);
+                    TotalSendCount++;
+                    FailCount++;
                 }
             }
         }
@@ -631,8 +639,8 @@ namespace WELVAVEX.Client.MultiAccountOrder
             {
                 FailCount++;
             }
-            // The success and failure counters are compared with TotalSendCount, which grows only
-            // when AsyncSend accepts a request. If a callback arrives before the send loop has
+            // The success and failure counters are compared with TotalSendCount, which grows for
+            // every request in the send loop. If a callback arrives before the send loop has
             // finished counting, the totals can match early, and the reset and refresh below can
             // run more than once.
             if (FailCount + SuceessCount == TotalSendCount)
