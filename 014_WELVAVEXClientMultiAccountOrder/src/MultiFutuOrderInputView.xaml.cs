@@ -853,13 +853,13 @@ namespace WELVAVEX.Client.MultiAccountOrder
             }
             else if (e.Key == Key.Up)
             {
-                // Going up from the volume first applies the quick-quantity selection. Focus may
-                // then be moved again by the checks that follow.
+                // Going up from the volume first goes to the quick-quantity selection when it is
+                // enabled, then to the allocation type or the account.
                 if (viewModel.iskjq)
                 {
                     InitKJQCheck();
                 }
-                if (!viewModel.IsLockAllot)
+                else if (!viewModel.IsLockAllot)
                 {
                     AllotTypeBox.Focus();
                 }
@@ -898,6 +898,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 if (viewModel.iskjq == true)
                 {
                     InitKJQCheck();
+                    e.Handled = true;
                 }
                 else
                 {
