@@ -139,7 +139,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             Accounts.Where(o => o.IsSelect).Aggregate((double?)0.0,
                                 (p,
                                  q) =>
-                                p + q.OrderQty * price * SelectedContractCode.MinUnit
+                                p + q.OrderQty * myPrice * SelectedContractCode.MinUnit
                                 ) * _currentDenominator / 10000;
                     }
                     break;
@@ -156,7 +156,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             Accounts.Where(o => o.IsSelect).Aggregate((double?)0.0,
                                 (p,
                                  q) =>
-                                p + q.OrderQty * price * SelectedContractCode.MinUnit * q.MarginRatio
+                                p + q.OrderQty * myPrice * SelectedContractCode.MinUnit * q.MarginRatio
                                 ) * _currentDenominator / 10000;
                     }
                     break;
