@@ -402,7 +402,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
 							Alert("超过涨跌停价格!");
 
-							value = RealTimeData.LowerLimitPrice;
+							value = (value > RealTimeData.UpperLimitPrice) ? RealTimeData.UpperLimitPrice : RealTimeData.LowerLimitPrice;
 
 						}
 
