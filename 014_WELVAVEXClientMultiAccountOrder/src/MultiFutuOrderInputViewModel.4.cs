@@ -179,6 +179,8 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 {
                     // The entry is located by the group_no of the first row, and all rows of this
                     // reply are attached to that single entry.
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
                     List<AccountGroupInfoModel> list = accountGroupInfos.Where(o => o.GroupID == results[0].group_no).ToList();
                     if (list != null && list.Count > 0)
                     {
@@ -199,13 +201,13 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
                             // The field's own collection is assigned back through the property on
-                            // the UI thread after the entry was changed from the callback's
-                            // thread.
+                            // the UI thread after the entry was changed.
                             AccountGroupInfos = accountGroupInfos;
 
 
                         }), "Reqc_OnReceviedCallBack", 1739);
                     }
+                    }), "Reqc_OnReceviedCallBack", 1739);
                 }
                 // The selection is restored once, after the replies of all type 2 groups have
                 // arrived, so that the saved group can be found with its details filled.
