@@ -137,7 +137,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             double CurrMarginPropPdNav = ((Account)sender).AccountInfo.CurrMarginPropPdNav;
                             if (((Account)sender).OrderQty == 0)
                             {
-                                ((Account)sender).QtyParameter = CurrMarginPropPdNav;
+                                ((Account)sender).QtyParameter = CurrMarginPropPdNav * 100;
                             }
                             else
                             {
