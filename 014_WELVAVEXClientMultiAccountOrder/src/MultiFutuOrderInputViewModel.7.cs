@@ -338,7 +338,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         // For example, a target of 30 and a current ratio of 0.2 (20) against a
                         // Pd_Nav of 1,000,000, with MinUnit 10 and a last price of 5000, give
                         // 100000 / 10 / 5000 = 2 lots.
-                        AllocatedAmt = CalculateHelper.ConvertToDouble(((((double)Volume - percentPrefer) / 100) * calcAccountInfo.AccountInfo.Pd_Nav) / (SelectedContractCode.MinUnit) / (currPrice1));
+                        AllocatedAmt = currPrice1 > 0 ? CalculateHelper.ConvertToDouble(((((double)Volume - percentPrefer) / 100) * calcAccountInfo.AccountInfo.Pd_Nav) / (SelectedContractCode.MinUnit) / (currPrice1)) : 0;
                         LogHelper.Logger.Debug("期货多账户订单 计算,市值产品净值比例数量计算:" + Volume + "_" + currPrice1 + "_" + calcAccountInfo.AccountInfo.MarketValuePropPdNav + "_" + SelectedContractCode.MinUnit + "_" + calcAccountInfo.AccountInfo.Pd_Nav + ":" + AllocatedQty);
                     }
                     break;
@@ -365,10 +365,10 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     }
                     else if (IsSelectBuyCloseToday || IsSelectSellCloseToday)
                     {
-                        // For the close-today sides this sizes from YesterdayCanCloseVolume, but
-                        // the cap below uses TodayCanCloseVolume.
-                        AllocatedAmt = CalculateHelper.ConvertToDouble(calcAccountInfo.FutuPositionInfo.YesterdayCanCloseVolume * volumeRatiooo);
-                        LogHelper.Logger.Debug("期货多账户订单 计算,可用保证金比例数量计算:" + quantity + "_" + calcAccountInfo.FutuPositionInfo.YesterdayCanCloseVolume + "_" + TotalAllocatedQty);
+                        // For the close-today sides this sizes from TodayCanCloseVolume, the same
+                        // volume the cap below uses.
+                        AllocatedAmt = CalculateHelper.ConvertToDouble(calcAccountInfo.FutuPositionInfo.TodayCanCloseVolume * volumeRatiooo);
+                        LogHelper.Logger.Debug("期货多账户订单 计算,可用保证金比例数量计算:" + quantity + "_" + calcAccountInfo.FutuPositionInfo.TodayCanCloseVolume + "_" + TotalAllocatedQty);
                     }
                     break;
             }
