@@ -163,12 +163,12 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         contract = dirs.Item2;
                         if (item.order_dir == "110" || item.order_dir == "120")
                         {
-                            price +=(long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
+                            price = (double)Price.Value + (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
 
                         }
                         else
                         {
-                            price -= (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
+                            price = (double)Price.Value - (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
                         }
                     }
                     else
@@ -385,12 +385,12 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         contract = dirs.Item2;
                         if (item.order_dir=="110" ||item.order_dir=="120")
                         {
-                            price += (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
+                            price = (double)Price.Value + (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
 
                         }
                         else
                         {
-                            price -= (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
+                            price = (double)Price.Value - (long)ShiftValue.Value * (double)SelectedContractCode.StepPrice;
                         }
                     }
                     else
