@@ -99,6 +99,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 {
                     int orderdir = 0;
                     int contrcdir = 0;
+                    double itemAmt = amt;
                     // In target-ratio mode, each account's own order_dir decides the direction and
                     // the price shift.
                     if (IsSelectLongAimRatio || IsSelectShortAimRatio)
@@ -108,11 +109,11 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         contrcdir = tuple.Item2;
                         if (item.order_dir == "110" || item.order_dir == "120")
                         {
-                            amt = amt + (long)ShiftValue * SelectedContractCode.StepPrice;
+                            itemAmt = (double)Price + (long)ShiftValue * SelectedContractCode.StepPrice;
                         }
                         else
                         {
-                            amt = amt - (long)ShiftValue * SelectedContractCode.StepPrice;
+                            itemAmt = (double)Price - (long)ShiftValue * SelectedContractCode.StepPrice;
                         }
                     }
                     else
@@ -211,7 +212,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                             // 10, then 10, and the loop stops at 0.
                             order.VolumeTotalOriginal = acctotal % maxQty == 0 ? maxQty : acctotal % maxQty;
                         }
-                        order.LimitPrice = amt;
+                        order.LimitPrice = itemAmt;
                         // The amount is price × lot size × contract unit × the account's margin
                         // ratio. For example, 100 × 5 × 10 × 0.1 = 500.
                         order.Execution_amt = order.LimitPrice * order.VolumeTotalOriginal * SelectedContractCode.MinUnit*item.MarginRatio;
