@@ -174,12 +174,11 @@ namespace WELVAVEX.Client.MultiAccountOrder
                 bool isNeedUpdateData = false;
                 foreach (var account in Accounts)
                 {
-                    // This returns from the whole dispatched action, not just this account: once
-                    // an account with contract code number zero is reached, no later account is
-                    // updated and DoUpdateData does not run.
+                    // An account with contract code number zero is skipped; later accounts are
+                    // still updated.
                     if (account.FutuPositionInfo.Contract_code_no == 0)
                     {
-                        return;
+                        continue;
                     }
 
                     // An entry matches only when product, exchange group, asset account and code
@@ -189,7 +188,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                     p.GetAccount().Product.No == account.AccountInfo.Product_No &&
                     p.GetAccount().ExchGroup.No == account.AccountInfo.Exch_group_No &&
                     p.GetAccount().AssetAccount.No == account.AccountInfo.AssetAccoNo && p.Code != null &&
-                    p.Code.CodeInfo.CodeNo == account.StockPositionInfo.StockCodeNo);
+                    p.Code.CodeInfo.CodeNo == account.FutuPositionInfo.Contract_code_no);
                     if (o != null)
                     {
                         isNeedUpdateData = true;
