@@ -1093,6 +1093,7 @@ namespace WELVAVEX.Client.Rzrq
                         break;
                     default:
                         this.IsRZFZ = false;
+                        this.IsRQFZ = false;
                         this.IsRZBZJBL = true;
                         this.IsRQBZJBL = false;
                         this.IsKYBZJ = true;
