@@ -114,38 +114,33 @@ namespace WELVAVEX.Client.Rzrq
         /// </summary>
         private void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityDetailInfoModel item)
         {
-            var info = LiabilityInfos.FirstOrDefault(o => o.row_id == item.row_id);
-            if (info != null)
+            // The filter runs on every push, so a row leaves the grid as soon as its debt type
+            // is unchecked or its account stops being active.
+            var pass = FilterOrderInfo(item);
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                // The filter runs on every push, so a row leaves the grid as soon as its debt type
-                // is unchecked or its account stops being active.
-                if (FilterOrderInfo(item))
+                var info = LiabilityInfos.FirstOrDefault(o => o.row_id == item.row_id);
+                if (info != null)
                 {
-                    Dispatcher.BeginInvoke(new Action(() =>
+                    if (pass)
                     {
                         info.Update(item);
-                    }), System.Reflection.MethodBase.GetCurrentMethod().Name, 131);
+                    }
+                    else
+                    {
+                        LiabilityInfos.Remove(info);
+                    }
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(new Action(() =>
+                    if (pass)
                     {
-                        LiabilityInfos.Remove(info);
-                    }), System.Reflection.MethodBase.GetCurrentMethod().Name, 138);
-                }
-            }
-            else
-            {
-                if (FilterOrderInfo(item))
-                {
-                    // The model is built here, off the UI thread; only the Add is queued.
-                    info = new RzrqLiabilityDetailInfoModel(item);
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
+                        // The lookup, model creation and Add all run in the queued call.
+                        info = new RzrqLiabilityDetailInfoModel(item);
                         LiabilityInfos.Add(info);
-                    }), System.Reflection.MethodBase.GetCurrentMethod().Name, 149);
+                    }
                 }
-            }
+            }), System.Reflection.MethodBase.GetCurrentMethod().Name, 131);
         }
 
         private void IntSetConfig()
