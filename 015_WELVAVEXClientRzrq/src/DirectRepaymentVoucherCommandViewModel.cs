@@ -1820,7 +1820,7 @@ namespace WELVAVEX.Client.Rzrq
                 return;
             }
             // When a trader is required but none is chosen, PB mode still lets through accounts
-            // whose product workflow type is 4. Every other account blocks sending.
+            // whose product has no workflow or workflow type 4. Every other account blocks sending.
             if (ConfigDataCenter.IsCommandNeedTrader && OperatorInfo == null)
             {
                 if (!ConfigDataCenter.IsPBSystem)
@@ -1832,7 +1832,8 @@ namespace WELVAVEX.Client.Rzrq
                 {
                     foreach (DirectRepaymentVoucherAccount item in Accounts.Where(p => p.IsSelect && Math.Abs((long)p.OrderQty) > 0))
                     {
-                        if (item.IsSelect && DataToNoMap.Instance.GetProductWorkFlowByNo(item.Product_No).workflow_type != 4)
+                        ProductWorkFlowModel itemWorkFlow = DataToNoMap.Instance.GetProductWorkFlowByNo(item.Product_No);
+                        if (item.IsSelect && itemWorkFlow != null && itemWorkFlow.workflow_type != 4)
                         {
                             Alert("请选择交易员！");
                             return;
@@ -2073,6 +2074,7 @@ namespace WELVAVEX.Client.Rzrq
         private void SendCommandInfo(List<MultiRzrqCommandModel> sendOrderInfos)
         {
             TotalCount = sendOrderInfos.Count;
+            sendCompleted = 0;
             DataCenter.Operator op = OperatorManager.Instance.GetOperatorInfo();
             foreach (MultiRzrqCommandModel item in sendOrderInfos)
             {
@@ -2099,9 +2101,8 @@ namespace WELVAVEX.Client.Rzrq
                 req.comm_limit_price = 1;
                 req.limit_actual_price = 1;
                 req.comm_executor = item.OperatorNo;
-                // This assignment runs after the branch above, so comm_amt always ends up as
-                // Command_amt, even for direction 14.
-                req.comm_amt = item.Command_amt;
+                // Direction 14 keeps the amount set above. Other directions take Command_amt.
+                req.comm_amt = item.Command_dir == 14 ? item.Command_qty : item.Command_amt;
                 req.comm_begin_date = 0;
                 req.comm_begin_time = 0;
                 req.comm_end_date = item.Command_end_date;
@@ -2123,8 +2124,10 @@ namespace WELVAVEX.Client.Rzrq
                     LogHelper.Logger.Info("直接还款还券指令下达失败" + msg);
                 }
             }
+            CheckSendCompleted();
         }
 
+        private int sendCompleted;
         private string ErrorMsg = "";
         private int InitAccountSum;
         private int InitAccountCount;
@@ -2147,7 +2150,18 @@ namespace WELVAVEX.Client.Rzrq
                 ErrorMsg += "直接还款还券指令下达失败" + req.ErrorInfo + Environment.NewLine;
                 LogHelper.Logger.Info("直接还款还券指令下达失败" + req.ErrorInfo);
             }
+            CheckSendCompleted();
+        }
 
+        /// <summary>
+        /// Runs the completion steps once, after every request has either failed at once or replied.
+        /// </summary>
+        private void CheckSendCompleted()
+        {
+            if (FailCount + SucessCount != TotalCount || Interlocked.Exchange(ref sendCompleted, 1) == 1)
+            {
+                return;
+            }
             // Counters also include synchronous send failures from SendCommandInfo. The check can
             // therefore complete even when some requests never got a reply.
             if (FailCount > 0 && TotalCount == (SucessCount + FailCount))//全部回来且有错误
@@ -2328,6 +2342,18 @@ namespace WELVAVEX.Client.Rzrq
                         });
                     }
 
+                }
+                if (InitAccountSum == 0)
+                {
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        this.AccountGroupInfos = new ObservableCollection<AccountGroupInfoModel>(AccountGroupInfos.OrderBy(p => p.index));
+                        AccountGroupInfo = AccountGroupInfos.FirstOrDefault(P => P.AccountGroupName == st.AccountGroupName);
+                        if (AccountGroupInfo == null)
+                        {
+                            AccountGroupInfo = AccountGroupInfos.FirstOrDefault();
+                        }
+                    }));
                 }
             }
             else
