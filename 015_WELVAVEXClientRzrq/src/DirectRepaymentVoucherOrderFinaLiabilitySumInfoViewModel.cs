@@ -89,10 +89,13 @@ namespace WELVAVEX.Client.Rzrq
         /// <param name="obj"></param>
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }));
         }
 
         /// <summary>
@@ -103,7 +106,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(new Action(() => { UpdateRzrqPosiLiabilityInfo(obj); }));
             }
         }
 
@@ -134,7 +137,7 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(new Action(() => { LiabilitySumInfos.Remove(info); }));
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -142,9 +145,9 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
-                    // The add is queued, not run at once. If two pushes for the same key arrive
-                    // before it runs, both miss the lookup and add duplicate rows.
-                    Dispatcher.BeginInvoke(new Action(() => { LiabilitySumInfos.Add(info); }));
+                    // The add runs at once on the UI thread, so a later push for the same key
+                    // finds this row in the lookup.
+                    LiabilitySumInfos.Add(info);
                 }
 
             }
