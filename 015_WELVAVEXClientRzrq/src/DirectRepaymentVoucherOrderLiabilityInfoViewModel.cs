@@ -135,43 +135,35 @@ namespace WELVAVEX.Client.Rzrq
         /// <param name="item"></param>
         private void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityDetailInfoModel item)
         {
-            // Rows are matched by row_id, so each debt contract maps to at most one row.
-            var info = LiabilityInfos.FirstOrDefault((o) => { return o.row_id == item.row_id; });
-            if (info != null)
+            bool passed = FilterOrderInfo(item);
+            // Changes are marshalled to the UI thread because the bound
+            // ObservableCollection must only change there.
+            Dispatcher.BeginInvoke(() =>
             {
-                // A row that no longer passes the filter, for example one whose account became
-                // inactive, is removed instead of updated.
-                if (FilterOrderInfo(item))
+                // Rows are matched by row_id, so each debt contract maps to at most one row.
+                var info = LiabilityInfos.FirstOrDefault((o) => { return o.row_id == item.row_id; });
+                if (info != null)
                 {
-                    // Changes are marshalled to the UI thread because the bound
-                    // ObservableCollection must only change there.
-                    Dispatcher.BeginInvoke(() =>
+                    // A row that no longer passes the filter, for example one whose account became
+                    // inactive, is removed instead of updated.
+                    if (passed)
                     {
                         info.Update(item);
-
-                    }, "UpdateRzrqPosiLiabilityInfo");
+                    }
+                    else
+                    {
+                        LiabilityInfos.Remove(info);
+                    }
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(() =>
+                    if (passed)
                     {
-                        LiabilityInfos.Remove(info);
-                    }, "UpdateRzrqPosiLiabilityInfo");
+                        // The row model is built and added on the UI thread.
+                        LiabilityInfos.Add(new RzrqLiabilityDetailInfoModel(item));
+                    }
                 }
-            }
-            else
-            {
-                if (FilterOrderInfo(item))
-                {
-                    // The row model is built off the UI thread, and only the Add is queued to the
-                    // dispatcher.
-                    info = new RzrqLiabilityDetailInfoModel(item);
-                    Dispatcher.BeginInvoke(() =>
-                    {
-                        LiabilityInfos.Add(info);
-                    }, "UpdateRzrqPosiLiabilityInfo");
-                }
-            }
+            }, "UpdateRzrqPosiLiabilityInfo");
         }
 
         /// <summary>
