@@ -103,7 +103,16 @@ namespace WELVAVEX.Client.Rzrq
                 info = new RzrqLiabilitySumInfoModel(item);
                 Dispatcher.BeginInvoke(() =>
                 {
-                    LiabilitySumInfos.Add(info);
+                    var existing = LiabilitySumInfos.FirstOrDefault(o => o.AccountNo == item.asset_acco_no
+                                                    && o.ExchangeGroupNo == item.exch_group_no
+                                                    && o.ProductNo == item.pd_no
+                                                    && o.LiabilityType == item.debt_type
+                                                    && o.ExchangeNo == item.exch_no
+                                                    && o.StockCodeNo == item.stock_code_no);
+                    if (existing != null)
+                        existing.Update(item);
+                    else
+                        LiabilitySumInfos.Add(info);
                 }, "UpdateRzrqPosiLiabilityInfo");
             }
         }
