@@ -1550,8 +1550,9 @@ namespace WELVAVEX.Client.Rzrq
 
                     if (IsDirectRepaymentChecked)
                     {
-                        // Cash repayment sends under the fixed code zjhk01. Its code number is
-                        // looked up with market 1, and 0 is used if it is not found.
+                        // Cash repayment sends under the fixed code zjhk01 of market 1. Its code
+                        // number is looked up there, and 0 is used if it is not found.
+                        info.Exchange_no = 1;
                         info.StockCode = "zjhk01";
                         info.StockCodeNo = DataCenter.DC.CodeDC.Ins.FastFindFirst(1, "zjhk01")?.CodeInfo?.CodeNo ?? 0;
                     }
@@ -1644,6 +1645,7 @@ namespace WELVAVEX.Client.Rzrq
         private void SendOrderInfo(List<MultiRzrqOrderModel> sendOrderInfos)
         {
             TotalCount = sendOrderInfos.Count;
+            sendCompleted = 0;
             foreach (var item in sendOrderInfos)
             {
                 Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
@@ -1652,10 +1654,10 @@ namespace WELVAVEX.Client.Rzrq
                 req.order_oper_way = "83";//合法委托
                 req.exch_group_no = item.Exch_group_No;
                 req.asset_acco_no = item.AssetAccoNo;
-                // Exchange and stock code are read from SelectedContractCode for every order,
-                // including cash repayment. The per-order StockCode set in DoOK is not used here.
-                req.exch_no = this.SelectedContractCode.Exchange_no;
-                req.stock_code = this.SelectedContractCode.StockCode;
+                // Exchange and stock code are read from the per-order values set in DoOK, so cash
+                // repayment uses its fixed code.
+                req.exch_no = item.Exchange_no;
+                req.stock_code = item.StockCode;
                 req.order_dir = item.Order_dir;
                 // Direction 14 sends the value as an amount. Every other direction sends it as a
                 // quantity.
@@ -1681,7 +1683,10 @@ namespace WELVAVEX.Client.Rzrq
                     Logger.Info("直接还款还券订单下达失败" + strMsg);
                 }
             }
+            CheckSendCompleted();
         }
+
+        private int sendCompleted;
 
         public ICommand OKPreOrderCommand
         {
@@ -1785,10 +1790,21 @@ namespace WELVAVEX.Client.Rzrq
                 ErrorMsg += "直接还款还券订单下达失败" + req.ErrorInfo + Environment.NewLine;
                 Logger.Info("直接还款还券订单下达失败" + req.ErrorInfo);
             }
+            CheckSendCompleted();
+        }
 
-            // The error summary is shown only once, when the last reply arrives and at least one
-            // order has failed. FailCount also includes send failures counted in SendOrderInfo, so
-            // both paths must add to TotalCount.
+        /// <summary>
+        /// Runs the completion steps once, after every order has either failed at once or replied.
+        /// </summary>
+        private void CheckSendCompleted()
+        {
+            if (FailCount + SucessCount != TotalCount || Interlocked.Exchange(ref sendCompleted, 1) == 1)
+            {
+                return;
+            }
+            // The error summary is shown only once, when the last order has replied or failed at
+            // once and at least one order has failed. FailCount also includes send failures
+            // counted in SendOrderInfo, so both paths must add to TotalCount.
             if (FailCount > 0 && TotalCount == SucessCount + FailCount)
             {
                 Dispatcher.BeginInvoke(new Action(() =>
@@ -1984,6 +2000,17 @@ namespace WELVAVEX.Client.Rzrq
                     }
                 }
                 this.AccountGroupInfos = new ObservableCollection<AccountGroupInfoModel>(this.AccountGroupInfos.OrderBy(p => p.index));
+                if (InitAccountSum == 0)
+                {
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        AccountGroupInfo = AccountGroupInfos.FirstOrDefault(P => P.AccountGroupName == st.AccountGroupName);
+                        if (AccountGroupInfo == null)
+                        {
+                            AccountGroupInfo = AccountGroupInfos.FirstOrDefault();
+                        }
+                    }));
+                }
             }
             else
             {
