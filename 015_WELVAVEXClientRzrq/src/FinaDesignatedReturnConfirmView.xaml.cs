@@ -331,7 +331,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             req.OnReceviedCallBack -= new Action<ReqBaseDTO, LDFastMessageAdapter>(req_OnSpotOrderReceviedCallBack);
 
-            var order = OrderList.FirstOrDefault(o => o.SendId.ToString() == req.StrTag);
+            var order = OrderList.FirstOrDefault(o => o.OrderQty > 0.000001 && o.SendId.ToString() == req.StrTag);
             if (req.IsSuccess)
             {
                 if (order != null)
