@@ -285,8 +285,8 @@ namespace WELVAVEX.Client.Rzrq
             // Each request detaches its own handler, so a repeated reply cannot count twice.
             req.OnReceviedCallBack -= req_OnSpotOrderReceviedCallBack;
             // The row is matched by the SendId text held in StrTag. Rows that were skipped still
-            // hold their default SendId, so the first match wins.
-            var order = OrderList.FirstOrDefault(o => { return o.SendId.ToString() == req.StrTag; });
+            // hold their default SendId, so only rows that were sent are matched.
+            var order = OrderList.FirstOrDefault(o => { return o.OrderQty > 0.000001 && o.SendId.ToString() == req.StrTag; });
             if (req.IsSuccess)
             {
                 if (order != null)
