@@ -81,15 +81,18 @@ namespace WELVAVEX.Client.Rzrq
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (RzrqPosiLiabilityInfoModel posi in obj)
+            Dispatcher.BeginInvoke(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(posi);
-            }
+                foreach (RzrqPosiLiabilityInfoModel posi in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(posi);
+                }
+            }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied");
         }
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate(RzrqPosiLiabilityInfoModel obj)
         {
-            if (obj != null) UpdateRzrqPosiLiabilityInfo(obj);
+            if (obj != null) Dispatcher.BeginInvoke(() => { UpdateRzrqPosiLiabilityInfo(obj); }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate");
         }
 
         private void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel item)
@@ -110,9 +113,9 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    // Removals and additions are queued on the dispatcher so the bound collection
-                    // only changes on the UI thread.
-                    Dispatcher.BeginInvoke(() => { LiabilitySumInfos.Remove(info); }, "UpdateRzrqPosiLiabilityInfo");
+                    // The handlers queue the whole update, lookup included, on the dispatcher so
+                    // the bound collection is only read and changed on the UI thread.
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -120,7 +123,7 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
-                    Dispatcher.BeginInvoke(() => { LiabilitySumInfos.Add(info); }, "UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Add(info);
                 }
             }
         }
