@@ -247,9 +247,13 @@ namespace WELVAVEX.Client.Rzrq
             StockPositionInfo item = PositionInfos.FirstOrDefault(p => p.Exch_group_No == newPosition.Exch_group_No && p.AssetAccoNo == newPosition.AssetAccoNo && p.Product_No == newPosition.Product_No && p.StockCodeNo == newPosition.StockCodeNo);
             // This follows the same link-hold account rule as GetPositions. When no account
             // matches, an existing row is not updated and no new row is added. When
-            // RzrqCommStockAccount is false, the check is skipped and the update goes through.
-            if (LinkHold && LinkHoldAccountDataCenter.Instance.RzrqCommStockAccount)
+            // RzrqCommStockAccount is false, the update is dropped, as the list is kept empty.
+            if (LinkHold)
             {
+                if (!LinkHoldAccountDataCenter.Instance.RzrqCommStockAccount)
+                {
+                    return;
+                }
                 SelectedAccountInfo = LinkHoldAccountDataCenter.Instance.SelectedRzrqCommAccount;
                 SelectedAccountInfo.IsNotLinkHold = false;
                 if (SelectedAccountInfo.AccountInfo.FirstOrDefault(p => p.AssetAccoNo == newPosition.AssetAccoNo && p.Exch_group_No == newPosition.Exch_group_No && p.Product_No == newPosition.Product_No) == null)
