@@ -110,10 +110,14 @@ namespace WELVAVEX.Client.Rzrq
                     if (traderdir == (int)COMMAND_BS_FlAG_TYPE.STOCK_RZRQ_BID || traderdir == (int)COMMAND_BS_FlAG_TYPE.STOCK_RZRQ_OFFER)
                     {
                         // The check is on the selected accounts' total, not this product's total,
-                        // so beginAmtTotal can still be zero here.
+                        // so beginAmtTotal is checked for zero as well.
                         if (TotalBeginAmt > 0)
                         {
                             var beginAmtTotal = prodGroup.Sum(p => p.Sum(o => o.BeginAmt));
+                            if (beginAmtTotal <= 0.00001)
+                            {
+                                return 0;
+                            }
                             var beginAmt = account.BeginAmt;
                             num = orderQty * beginAmt / beginAmtTotal;
                             break;
@@ -144,6 +148,10 @@ namespace WELVAVEX.Client.Rzrq
                         if (TotalBeginAmt > 0)
                         {
                             var beginAmtTotal = prodGroup.Sum(p => p.Sum(o => o.BeginAmt));
+                            if (beginAmtTotal <= 0.00001)
+                            {
+                                return 0;
+                            }
                             var beginAmt = account.BeginAmt;
                             num = orderQty * beginAmt / beginAmtTotal;
                         }
