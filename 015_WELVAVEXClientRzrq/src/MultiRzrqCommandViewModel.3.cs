@@ -120,11 +120,11 @@ namespace WELVAVEX.Client.Rzrq
                 // quantity. In any other case, including a zero available quantity, QtyParameter
                 // is left unchanged and is not reset to 0.
                 case 5://可用保证金
-                    // The buy branch does not check AvailableCommand. When AvailableCommand is 0,
-                    // the divisor is 0.0 and double division gives infinity rather than throwing.
+                    // For a buy, an AvailableCommand of 0 sets QtyParameter to 0, which avoids a
+                    // division by zero.
                     if (price > 0 && (IsSelectBuy || IsCollateralSelectBuy))
                     {
-                        ((Account)sender).QtyParameter = (100 * ((Account)sender).OrderQty) / (((Account)sender).AvailableCommand / price);
+                        ((Account)sender).QtyParameter = ((Account)sender).AvailableCommand != 0 ? (100 * ((Account)sender).OrderQty) / (((Account)sender).AvailableCommand / price) : 0;
                     }
                     else if (((Account)sender).Command_available_qty > 0)
                     {
