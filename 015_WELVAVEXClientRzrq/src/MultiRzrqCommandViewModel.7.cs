@@ -60,7 +60,7 @@ namespace WELVAVEX.Client.Rzrq
                 {
                     foreach (var p in Accounts.Where(p => p.IsSelect == true && Math.Abs(p.OrderQty.Value) > 0))
                     {
-                        if (p.IsSelect && DataToNoMap.Instance.GetProductWorkFlowByNo(p.Product_No).workflow_type != 4)
+                        if (p.IsSelect && (DataToNoMap.Instance.GetProductWorkFlowByNo(p.Product_No)?.workflow_type ?? 4) != 4)
                         {
                             Alert("请选择交易员！");
                             return;
