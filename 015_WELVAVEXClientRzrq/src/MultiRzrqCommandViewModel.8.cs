@@ -335,11 +335,15 @@ namespace WELVAVEX.Client.Rzrq
             for (int i = 0; i < riskList.Count; i++)
             {
                 // A row is matched to its account on product, asset property and exchange group,
-                // while the position is looked up by product, asset account and exchange group.
+                // while the position is looked up by product, asset account, exchange group and the
+                // selected contract.
                 var account = accountViewModel.FirstOrDefault(p => p.Product_No == riskList[i].Product_No && p.AssetProp_No == riskList[i].AssetProp_No && p.Exch_group_No == riskList[i].Exch_group_No);
                 StockPositionInfoModel stockPositionInfo = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetStockPositionInfo()
                    .FirstOrDefault(p =>
-                       p.Product_No == account.Product_No
+                       p.StockCodeNo == this.SelectedContractCode.CodeNo
+                       && p.Exchange_no == this.SelectedContractCode.ExchangeNo
+                       && p.Stock_code == this.SelectedContractCode.StockCode
+                       && p.Product_No == account.Product_No
                        && p.AssetAccoNo == account.AssetAccoNo
                        && p.Exch_group_No == account.Exch_group_No
                        );
@@ -547,8 +551,8 @@ namespace WELVAVEX.Client.Rzrq
             List<UnitGroupModel> infos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetUnitInfos();
             // InitAccountSum is the number of type-3 groups, each of which sends one detail
             // request. Reqc_OnReceviedCallBack finishes once that many successful replies have
-            // come back. It is computed before the null check, so a null list throws here.
-            InitAccountSum = (infos.Where(p => p.pd_account_group_type == 3)).Count();
+            // come back. A null list counts as zero groups.
+            InitAccountSum = infos == null ? 0 : (infos.Where(p => p.pd_account_group_type == 3)).Count();
             if (infos != null && infos.Count > 0)
             {
                 Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
