@@ -286,7 +286,7 @@ namespace WELVAVEX.Client.Rzrq
             // then used, rounded to the contract's precision and clamped to the daily limits.
             // Without a price, most of the percentage cases below leave the parameter untouched.
             var price = Price.Value;
-            if (Price < 0.00001 && RealTimeData != null)
+            if (Price < 0.00001 && RealTimeData != null && SelectedContractCode != null)
             {
                 price = Math.Round(RealTimeData.LastPrice, SelectedContractCode.Precision);
 
@@ -346,16 +346,16 @@ namespace WELVAVEX.Client.Rzrq
                             {
                                 if (price > 0)
                                 {
-                                    item.QtyParameter = item.OrderQty*price/
-                                                            item.AvailableCommand*100;
+                                    item.QtyParameter = item.AvailableCommand != 0 ? item.OrderQty*price/
+                                                            item.AvailableCommand*100 : 0;
                                 }
                             }
                             else if (price > 0)
                             {
                                 if (IsSelectBuy || traderdir == 1)
                                 {
-                                    item.QtyParameter = item.OrderQty*price/
-                                                            item.AvailableCommand*100;
+                                    item.QtyParameter = item.AvailableCommand != 0 ? item.OrderQty*price/
+                                                            item.AvailableCommand*100 : 0;
                                 }
                                 else if (price > 0 && (IsSelectSell || traderdir == 2))
                                 {
