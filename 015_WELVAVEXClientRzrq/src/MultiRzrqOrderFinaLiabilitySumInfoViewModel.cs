@@ -126,9 +126,10 @@ namespace WELVAVEX.Client.Rzrq
         /// </summary>
         void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel item)
         {
-            // The lookup runs on the calling thread while the add and remove are marshalled
-            // through the dispatcher, so a burst of records can miss a row whose add is still
-            // pending.
+            // The lookup, update, add and remove all run together through the dispatcher, so
+            // they never overlap a change made to the collection on the UI thread.
+            Dispatcher.Invoke(() =>
+            {
             var info = LiabilitySumInfos.FirstOrDefault(o => o.AccountNo == item.asset_acco_no &&
                                                                                   o.ExchangeGroupNo == item.exch_group_no &&
                                                                                   o.ProductNo == item.pd_no &&
@@ -139,13 +140,13 @@ namespace WELVAVEX.Client.Rzrq
             {
                 if (FilterOrderInfo(item))
                 {
-                    // The row is updated in place on the calling thread, unlike the add and
-                    // remove, which go through the dispatcher.
+                    // The row is updated in place, on the same dispatcher pass as the add and
+                    // remove.
                     info.Update(item);
                 }
                 else
                 {
-                    Dispatcher.Invoke(() => { LiabilitySumInfos.Remove(info); },"UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -153,9 +154,10 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
-                    Dispatcher.Invoke(() => { LiabilitySumInfos.Add(info); },"UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Add(info);
                 }
             }
+            }, "UpdateRzrqPosiLiabilityInfo");
         }
 
         /// <summary>
