@@ -151,29 +151,31 @@ namespace WELVAVEX.Client.Rzrq
 
         void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityDetailInfoModel item)
         {
+            // The lookup, update, remove and add all run in one BeginInvoke, so they run in order
+            // on the UI thread, after the caller has already returned.
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
             // Rows are matched only by row_id, so each detail record is one row.
             var info = LiabilityInfos.FirstOrDefault(o => o.row_id == item.row_id);
             if (info != null)
             {
                 if (FilterOrderInfo(item))
                 {
-                    // The update, remove and add all use BeginInvoke, so they run in order on the
-                    // UI thread, after the caller has already returned.
-                    Dispatcher.BeginInvoke(new Action(() => { info.Update(item); }),"UpdateRzrqPosiLiabilityInfo");
+                    info.Update(item);
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(new Action(() => { LiabilityInfos.Remove(info); }),"UpdateRzrqPosiLiabilityInfo");
+                    LiabilityInfos.Remove(info);
                 }
             }
             else
             {
                 if (FilterOrderInfo(item))
                 {
-                    info = new RzrqLiabilityDetailInfoModel(item);
-                    Dispatcher.BeginInvoke(new Action(() => { LiabilityInfos.Add(info); }),"UpdateRzrqPosiLiabilityInfo");
+                    LiabilityInfos.Add(new RzrqLiabilityDetailInfoModel(item));
                 }
             }
+            }),"UpdateRzrqPosiLiabilityInfo");
         }
 
         private void IntSetConfig()
@@ -188,8 +190,7 @@ namespace WELVAVEX.Client.Rzrq
         }
 
         /// <summary>
-        /// Saves the current check states to the server; st is expected to be non-null here, which
-        /// IntSetConfig does not require.
+        /// Saves the current check states to the server.
         /// </summary>
         public void SaveSetConfig()
         {
