@@ -119,7 +119,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             foreach (var item in obj)
             {
-                UpdateRzrqPosiLiabilityInfo(item);
+                Dispatcher.BeginInvoke(new Action(() => UpdateRzrqPosiLiabilityInfo(item)));
             }
         }
 
@@ -127,7 +127,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(new Action(() => UpdateRzrqPosiLiabilityInfo(obj)));
             }
         }
 
@@ -149,10 +149,9 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    // The removal is queued on the dispatcher rather than run inline, so it may
-                    // land after later updates. Two quick updates for the same new key can each
-                    // miss the lookup and queue two adds.
-                    Dispatcher.BeginInvoke(new Action(() => LiabilitySumInfos.Remove(info)));
+                    // This method runs on the dispatcher, so the removal is made inline and
+                    // later updates see it.
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -161,7 +160,7 @@ namespace WELVAVEX.Client.Rzrq
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
 
-                    Dispatcher.BeginInvoke(new Action(() => LiabilitySumInfos.Add(info)));
+                    LiabilitySumInfos.Add(info);
                 }
 
             }
