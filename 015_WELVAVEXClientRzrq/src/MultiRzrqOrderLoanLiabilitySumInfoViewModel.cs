@@ -119,7 +119,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             foreach (var item in obj)
             {
-                UpdateRzrqPosiLiabilityInfo(item);
+                Dispatcher.Invoke(() => UpdateRzrqPosiLiabilityInfo(item));
             }
         }
 
@@ -127,7 +127,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.Invoke(() => UpdateRzrqPosiLiabilityInfo(obj));
             }
         }
 
