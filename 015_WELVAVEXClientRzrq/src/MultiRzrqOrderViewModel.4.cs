@@ -118,8 +118,11 @@ namespace WELVAVEX.Client.Rzrq
             }
 
             _localConfig.IsLockAccount = IsLockAccount;
-            // This line needs AccountGroupInfo to be set on the account view model.
-            _localConfig.AccountGroupName = AccountViewModel.AccountGroupInfo.AccountGroupName;
+            // The group name is saved only when AccountGroupInfo is set on the account view model.
+            if (AccountViewModel.AccountGroupInfo != null)
+            {
+                _localConfig.AccountGroupName = AccountViewModel.AccountGroupInfo.AccountGroupName;
+            }
             _localConfig.IsLockDir = IsLockDir;
             _localConfig.IsSpecial = IsSpecial;
             _localConfig.IsLockQtyType = IsLockQtyType;
@@ -466,6 +469,7 @@ namespace WELVAVEX.Client.Rzrq
                     if (orders.Count == 0)
                     {
                         Dispatcher.Invoke(new Action(() => Alert("没有可下单的账户！")), "DoOrder");
+                        FromRisk = false;
                         return;
                     }
                     GetAfterNavRatio(AccountViewModel, orders, intqtytype, _calcParam);
@@ -507,7 +511,7 @@ namespace WELVAVEX.Client.Rzrq
                 }
             }
             // FromRisk is cleared on every path that reaches the end so the next order runs the
-            // pre-check and confirmation again; the early returns above leave it as it is.
+            // pre-check and confirmation again; the other early returns above leave it as it is.
             FromRisk = false;
             base.DoAfterOrder();
         }
