@@ -624,7 +624,7 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         double calPrice;
 
                         // MinUnit defaults to 100 when the position reports a Min_Qty of 0. Later
-                        // divisions by itemposition.Min_Qty use the raw value, not this default.
+                        // lot truncations use this MinUnit as well.
                         OrderInfoRsp orderinfo = new OrderInfoRsp() { HasError = false, MinUnit = itemposition.Min_Qty == 0 ? 100 : itemposition.Min_Qty, Product_Name = account.Product_Name, Exch_Group_Name = account.ExchGroupName, StockCode = itemposition.StockCode, StockName = itemposition.StockName, StockCodeNo = itemposition.StockCodeNo, Product_No = account.Product_No, Exch_group_No = account.Exch_group_No, Asset_account_No = account.AssetAccoNo, Exchange_no = itemposition.Exchange_no, Asset_Account_Name = account.AssetAccoName };
                         //买入
                         if (orderQty > 0)
@@ -656,13 +656,13 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         {
                             bool isSTASellStock = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
                             calPrice = orderQty;
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, itemposition, true);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, new StockPositionInfo(target), true);
                             LogHelper.Logger.Debug("基准篮子自由交易:卖零股判断" + orderQty + ";" + calPrice);
                             // 科创板处理
                             if (isSTASellStock)
                             {
                                 calPrice = orderQty;
-                                orderQty = KCBSellCheck(itemposition, orderQty, orderinfo);
+                                orderQty = KCBSellCheck(new StockPositionInfo(target), orderQty, orderinfo);
                                 LogHelper.Logger.Debug("基准篮子自由交易:卖最小数量判断" + orderQty + ";" + calPrice);
                             }
                             if (orderQty <= 0)
@@ -672,15 +672,15 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                             orderinfo.Direction = 2;
                             long doQty = Math.Abs(orderQty);
                             // Caps the sell at the target's own available quantity, then truncates
-                            // it to whole lots of the benchmark's Min_Qty.
+                            // it to whole MinUnit lots.
                             if (doQty > target.Order_available_qty)
                             {
                                 doQty = (long)target.Order_available_qty;
                             }
                             LogHelper.Logger.Debug("基准篮子自由交易:卖可用数量判断" + orderQty + ";" + target.Order_available_qty + ";" + itemposition.Min_Qty);
-                            doQty = (doQty / itemposition.Min_Qty) * itemposition.Min_Qty;
+                            doQty = (doQty / orderinfo.MinUnit) * orderinfo.MinUnit;
                             orderinfo.VolumeTotalOriginal = doQty;
-                            if (doQty < itemposition.Min_Qty)
+                            if (doQty < orderinfo.MinUnit)
                             {
                                 LogHelper.Logger.Debug("基准篮子自由交易:卖订单数量不足最小买卖单位");
                                 continue;
@@ -801,15 +801,15 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                             StockCodeNo = tempitem.StockCodeNo
                         };
                         // The sell quantity is the smaller of the current and available
-                        // quantities, truncated to Min_Qty lots. Anything below one lot is
+                        // quantities, truncated to MinUnit lots. Anything below one lot is
                         // skipped.
                         long orderQty = (long)tempitem.Current_qty;
                         if (orderQty > tempitem.Order_available_qty)
                         {
                             orderQty = (long)tempitem.Order_available_qty;
                         }
-                        orderQty = (orderQty / tempitem.Min_Qty) * tempitem.Min_Qty;
-                        if (orderQty < tempitem.Min_Qty)
+                        orderQty = (orderQty / orderinfo.MinUnit) * orderinfo.MinUnit;
+                        if (orderQty < orderinfo.MinUnit)
                             continue;
                         orderinfo.VolumeTotalOriginal = orderQty;
                         if (orderinfo.StockCode.Length > 0 && ContractCodeCenter.IsSTARMarketCode(orderinfo.Exchange_no, orderinfo.StockCode) && tempitem.Order_available_qty < 200)
@@ -953,11 +953,11 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         else if (orderQty < 0 && target != null)
                         {
                             bool isKCBStock = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, itemposition, true);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, new StockPositionInfo(target), true);
                             // 科创板处理
                             if (isKCBStock)
                             {
-                                orderQty = KCBSellCheck(itemposition, orderQty, orderinfo);
+                                orderQty = KCBSellCheck(new StockPositionInfo(target), orderQty, orderinfo);
                             }
                             if (orderQty <= 0)
                                 continue;
@@ -970,10 +970,10 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                             if (doQty > target.Order_available_qty)
                             {
                                 doQty = (long)target.Order_available_qty;
-                                if (doQty < itemposition.Min_Qty)
+                                if (doQty < orderinfo.MinUnit)
                                     continue;
                             }
-                            doQty = (doQty / itemposition.Min_Qty) * itemposition.Min_Qty;
+                            doQty = (doQty / orderinfo.MinUnit) * orderinfo.MinUnit;
                             orderinfo.VolumeTotalOriginal = doQty;
 
                             if (orderinfo.StockCode.Length > 0 && ContractCodeCenter.IsSTARMarketCode(orderinfo.Exchange_no, orderinfo.StockCode) && target.Order_available_qty < 200)
@@ -1077,8 +1077,8 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         {
                             orderQty = (long)tempitem.Order_available_qty;
                         }
-                        orderQty = (orderQty / tempitem.Min_Qty) * tempitem.Min_Qty;
-                        if (orderQty < tempitem.Min_Qty)
+                        orderQty = (orderQty / orderinfo.MinUnit) * orderinfo.MinUnit;
+                        if (orderQty < orderinfo.MinUnit)
                             continue;
                         orderinfo.VolumeTotalOriginal = orderQty;
                         orderinfo.VolumeTotalOriginal = orderQty;
@@ -1268,11 +1268,11 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                             else if (orderQty < 0 && target != null)
                             {
                                 bool isKCBStock = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                                orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, itemposition, true);
+                                orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, new StockPositionInfo(target), true);
                                 // 科创板判断
                                 if (isKCBStock)
                                 {
-                                    orderQty = KCBSellCheck(itemposition, orderQty, orderinfo);
+                                    orderQty = KCBSellCheck(new StockPositionInfo(target), orderQty, orderinfo);
                                 }
                                 if (orderQty <= 0)
                                     continue;
@@ -1282,10 +1282,10 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                                 {
                                     doQty = (long)target.Order_available_qty;
                                 }
-                                doQty = (doQty / itemposition.Min_Qty) * itemposition.Min_Qty;
+                                doQty = (doQty / orderinfo.MinUnit) * orderinfo.MinUnit;
                                 orderinfo.VolumeTotalOriginal = doQty;
                                 orderinfo.LimitPrice = GetCommandPriceByConfig(orderinfo.StockCodeNo, orderinfo.Exchange_no, SellPriceType.ParamTag, newQuto);
-                                if (doQty < itemposition.Min_Qty)
+                                if (doQty < orderinfo.MinUnit)
                                 {
                                     continue;
                                 }
@@ -1388,8 +1388,8 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                             {
                                 orderQty = (long)tempitem.Order_available_qty;
                             }
-                            orderQty = (orderQty / tempitem.Min_Qty) * tempitem.Min_Qty;
-                            if (orderQty < tempitem.Min_Qty)
+                            orderQty = (orderQty / orderinfo.MinUnit) * orderinfo.MinUnit;
+                            if (orderQty < orderinfo.MinUnit)
                                 continue;
                             orderinfo.VolumeTotalOriginal = orderQty;
                             orderinfo.VolumeTotalOriginal = orderQty;
