@@ -87,7 +87,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
 
         /// <summary>
         /// An account is matched on AssetAccoNo, Product_No and Exch_group_No; a known account is
-        /// copied over in place, otherwise a copy is appended. An appended account skips the
+        /// copied over in place, otherwise a copy is appended. An appended account must pass the
         /// Exter_Comm_Flag and AssetAccoType filters applied by GetAccountInfos.
         /// </summary>
         private void InAccountDataCenter_OnAccountUpdated(AccountModel obj)
@@ -101,7 +101,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
                     accountInfo.copy(obj);
                     NeedUpdate = true;
                 }
-                else
+                else if (obj.Exter_Comm_Flag == 1 && obj.AssetAccoType != 6 && obj.AssetAccoType != 4)
                 {
                     var temp = new AccountModel();
                     temp.copy(obj);
@@ -175,6 +175,8 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
         public override void UnInit()
         {
             AccountDataCenterManager.Instance.InStockAccountDataCenter.OnAccountUpdated -= new Action<AccountModel>(InAccountDataCenter_OnAccountUpdated);
+            timer.Stop();
+            timer.Dispose();
             base.UnInit();
         }
     }
