@@ -554,9 +554,9 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
                 Alert("非本操作员下达的订单无法进行操作！");
                 return;
             }
-            // Unlike the ownership check above, this filter keeps only the current operator's own
-            // orders, even when CanOrderOrther is set.
-            var cancelOrders = SelectOrderInfos.Where(p => p.Operator_no == OperatorNo && (p.OrderStatus == "1" || p.OrderStatus == "2" || p.OrderStatus == "3" || p.OrderStatus == "5"));
+            // Like the ownership check above, this filter keeps only orders the operator may act on,
+            // following CanOrderOrther.
+            var cancelOrders = SelectOrderInfos.Where(p => (ConfigCenter.Instance.CanOrderOrther ? allowOperOporNos.Contains(p.Operator_no) : p.Operator_no == OperatorNo) && (p.OrderStatus == "1" || p.OrderStatus == "2" || p.OrderStatus == "3" || p.OrderStatus == "5"));
             if (cancelOrders.Count() == 0)
             {
                 Alert("可撤销订单数量为0!");
