@@ -70,6 +70,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
             // The operator list is a shared instance. Any change to it resets the selection to its
             // first entry.
             this.OperatorInfos.CollectionChanged += new NotifyCollectionChangedEventHandler(this.OperatorInfos_CollectionChanged);
+            this.OperatorInfo = this.OperatorInfos.FirstOrDefault<OperatorInfoModel>();
             this.BlackoutDates = new ObservableCollection<DateTime>(ConfigCenter.Instance.GetNoTradeDateInfos(1));
             this.IsSelectedCurr = true;
             this.BackgroundBrush = LDStyle.TargetBorderStock;
@@ -827,13 +828,13 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                                 continue;
 
                             bool IsStar = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                            // The rounding check receives the benchmark item, not the target's
-                            // position, so its snap-to-available rule compares against the
-                            // benchmark's Command_available_qty.
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, itemposition, true);
+                            // The rounding check receives the target's position, so its
+                            // snap-to-available rule compares against the target's
+                            // Command_available_qty.
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, new StockPositionInfo(accountposition), true);
                             if (IsStar == true)
                             {
-                                orderQty = KCBSellCheck(itemposition, orderQty, commandinfo);
+                                orderQty = KCBSellCheck(new StockPositionInfo(accountposition), orderQty, commandinfo);
 
                             }
                             if (orderQty <= 0)
@@ -847,16 +848,16 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                             commandinfo.ExchCrncyType = itemposition.Exchange_no == (int)Exchange.HKExt || itemposition.Exchange_no == (int)Exchange.HK ? "HKD" : itemposition.CurrencyType;
                             long tempcommandQty = Math.Abs(orderQty);
                             // The sell is capped at what the target can actually sell, then cut to
-                            // whole Min_Qty lots. This can bring it below the rounded figure, or
+                            // whole MinUnit lots. This can bring it below the rounded figure, or
                             // down to 0.
                             if (tempcommandQty > accountposition.Command_available_qty)
                             {
 
                                 tempcommandQty = (long)accountposition.Command_available_qty;
                             }
-                            // Truncation here uses the raw Min_Qty, not the 100 default held in
-                            // MinUnit.
-                            tempcommandQty = (tempcommandQty / itemposition.Min_Qty) * itemposition.Min_Qty;
+                            // Truncation here uses MinUnit, which holds the 100 default when
+                            // Min_Qty is 0.
+                            tempcommandQty = (tempcommandQty / commandinfo.MinUnit) * commandinfo.MinUnit;
                             commandinfo.Command_qty = tempcommandQty;
                             commandinfo.Product_No = account.Product_No;
                             commandinfo.Exch_group_No = account.Exch_group_No;
@@ -951,7 +952,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                         commandinfo.StockName = tempitem.StockName;
                         commandinfo.StockCodeNo = tempitem.StockCodeNo;
                         // The liquidation sells the current holding, capped at the available
-                        // quantity and truncated to whole Min_Qty lots. Anything under one lot is
+                        // quantity and truncated to whole MinUnit lots. Anything under one lot is
                         // left alone.
                         long tempcommandQty = (long)tempitem.Current_qty;
                         if (tempcommandQty > tempitem.Command_available_qty)
@@ -959,8 +960,8 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
 
                             tempcommandQty =(long)tempitem.Command_available_qty;
                         }
-                        tempcommandQty = (tempcommandQty / tempitem.Min_Qty) * tempitem.Min_Qty;
-                        if (tempcommandQty >= tempitem.Min_Qty)
+                        tempcommandQty = (tempcommandQty / commandinfo.MinUnit) * commandinfo.MinUnit;
+                        if (tempcommandQty >= commandinfo.MinUnit)
                         {
                             commandinfo.Command_qty = tempcommandQty;
                             commandinfo.Product_No = account.Product_No;
@@ -1115,10 +1116,10 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                                 continue;
 
                             bool IsStar = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderitem.MinUnit, itemposition, true);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderitem.MinUnit, new StockPositionInfo(accountposition), true);
                             if (IsStar == true)
                             {
-                                orderQty = KCBSellCheck(itemposition, orderQty, orderitem);
+                                orderQty = KCBSellCheck(new StockPositionInfo(accountposition), orderQty, orderitem);
 
                             }
 
@@ -1137,7 +1138,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
 
                                 tempcommandQty = (long)accountposition.Command_available_qty;
                             }
-                            tempcommandQty = (tempcommandQty / itemposition.Min_Qty) * itemposition.Min_Qty;
+                            tempcommandQty = (tempcommandQty / orderitem.MinUnit) * orderitem.MinUnit;
                             orderitem.Command_qty = tempcommandQty;
                             orderitem.Product_No = account.Product_No;
                             orderitem.Exch_group_No = account.Exch_group_No;
@@ -1223,8 +1224,8 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
 
                             tempcommandQty = (long)tempitem.Command_available_qty;
                         }
-                        tempcommandQty = (tempcommandQty / tempitem.Min_Qty) * tempitem.Min_Qty;
-                        if (tempcommandQty >= tempitem.Min_Qty)
+                        tempcommandQty = (tempcommandQty / commandinfo.MinUnit) * commandinfo.MinUnit;
+                        if (tempcommandQty >= commandinfo.MinUnit)
                         {
                             commandinfo.Command_qty = tempcommandQty;
                             commandinfo.Product_No = account.Product_No;
@@ -1420,10 +1421,10 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                                     continue;
 
                                 bool IsStar = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                                orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, itemposition, true);
+                                orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, new StockPositionInfo(destinationItem), true);
                                 if (IsStar == true)
                                 {
-                                    orderQty = KCBSellCheck(itemposition, orderQty, commandinfo);
+                                    orderQty = KCBSellCheck(new StockPositionInfo(destinationItem), orderQty, commandinfo);
 
                                 }
 
@@ -1443,7 +1444,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
 
                                 tempcommandQty = (long)destinationItem.Command_available_qty;
                             }
-                            tempcommandQty = (tempcommandQty / itemposition.Min_Qty) * itemposition.Min_Qty;
+                            tempcommandQty = (tempcommandQty / commandinfo.MinUnit) * commandinfo.MinUnit;
                             commandinfo.Command_qty = tempcommandQty;
                             commandinfo.Product_No = account.Product_No;
                             commandinfo.Exch_group_No = account.Exch_group_No;
@@ -1529,8 +1530,8 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
 
                             tempcommandQty = (long)tempitem.Command_available_qty;
                         }
-                        tempcommandQty = (tempcommandQty / tempitem.Min_Qty) * tempitem.Min_Qty;
-                        if (tempcommandQty >= tempitem.Min_Qty)
+                        tempcommandQty = (tempcommandQty / commandinfo.MinUnit) * commandinfo.MinUnit;
+                        if (tempcommandQty >= commandinfo.MinUnit)
                         {
                             commandinfo.Command_qty = tempcommandQty;
                             commandinfo.Product_No = account.Product_No;
