@@ -138,9 +138,9 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                     && info.Invest_type == position.Invest_type)
                 {
                     // Update runs on the UI thread because these objects are bound to grids;
-                    // Invoke blocks this thread, with the lock still held, until the update is
-                    // done.
-                    Dispatcher.Invoke(()=>info.Update(position));
+                    // BeginInvoke queues the update and returns at once, so this thread never
+                    // waits on the UI thread while holding the lock.
+                    Dispatcher.BeginInvoke(new System.Action(() => info.Update(position)));
                 }
             }
         }
