@@ -65,7 +65,8 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                 {
                     AccInfo.copy(obj);
                 }
-                else
+                else if (obj.AssetAccoType != (int)Const.Define.EnAssetAccoType.AssetAccoTypeTarget
+                     && obj.AssetAccoType != (int)Const.Define.EnAssetAccoType.AssetAccoTypeRoot)
                 {
                     var newAccInfo = new AccountModel();
                     newAccInfo.copy(obj);
