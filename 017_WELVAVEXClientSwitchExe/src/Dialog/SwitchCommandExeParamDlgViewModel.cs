@@ -69,9 +69,13 @@ namespace WELVAVEX.Client.SwitchExe.Dialog
             // its opposite.
             ByAbsoluteValue = ConfigCenter.Instance.GetConfigBool(configtype, "offset_way", true);
             ByPercentage = !ByAbsoluteValue;
-            // This is read from the same section as the other settings, but DoSave writes it to a
-            // cancellation section, so a saved value may not come back on the next load.
-            IsBeforCancelConfirm = ConfigCenter.Instance.GetConfigBool(configtype, "is_befor_cancel_confirm", true);
+            // This is read from the same cancellation section that DoSave writes it to, not from
+            // the section used by the other settings.
+            IsBeforCancelConfirm = ConfigCenter.Instance.GetConfigBool(!IsExeOrder
+                ? (isbuy == true ? ConfigType.ConditionalSwitchCancellation_buy
+                    : isbuy == false ? ConfigType.ConditionalSwitchCancellation_sell
+                    : ConfigType.ConditionalSwitchCancellation)
+                : ConfigType.ExecutorSwitchCancellation, "is_befor_cancel_confirm", true);
             AfterClear= ConfigCenter.Instance.GetConfigBool(configtype, "clean_code", false);
         }
 
