@@ -139,7 +139,7 @@ namespace WELVAVEX.Client.T0Rpt
             this.gridView = grid;
             // The grid key must match the one passed to GridParamDlgViewModel, or the
             // custom-column dialog will edit a different saved layout.
-            GridFieldManager.InitGridField("T0RptAccountPandlView", gridView);
+            GridFieldManager.InitGridField("T0RptSourceHoldView", gridView);
         }
 
         private ICommand customColumnsCommand;
@@ -162,7 +162,7 @@ namespace WELVAVEX.Client.T0Rpt
         {
             // This uses the grid stored by SetRadGridView, so SetRadGridView must be called before
             // this command runs.
-            GridParamDlgViewModel vm = new GridParamDlgViewModel("T0RptAccountPandlView", this.gridView, null);
+            GridParamDlgViewModel vm = new GridParamDlgViewModel("T0RptSourceHoldView", this.gridView, null);
             base.ShowDialog<GridParamDlgView>(vm);
         }
 
