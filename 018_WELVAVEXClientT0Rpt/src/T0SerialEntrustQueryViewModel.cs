@@ -19,9 +19,10 @@ using WELVAVEX.Client.MessageManager;
 namespace WELVAVEX.Client.T0Rpt
 {
     /// <summary>
-    /// View model for the same-day round-trip entrust list. A range ending today is read with one
-    /// live query. Any other range is read one day at a time. Both paths page through results into
-    /// tmpList and publish a sorted Infos only after the last page arrives.
+    /// View model for the same-day round-trip entrust list. A range of only today is read with one
+    /// live query. Any other range is read one day at a time, and a range ending today reads today
+    /// with the live query. Both paths page through results into tmpList and publish a sorted
+    /// Infos only after the last page arrives.
     /// </summary>
     public class T0SerialEntrustQueryViewModel : LDWindowViewModel
     {
@@ -585,11 +586,11 @@ namespace WELVAVEX.Client.T0Rpt
                 tmpList.Clear();
             }
 
-            // Any range that ends today takes the live query. That request carries no dates, so
-            // BeginDate is not sent on this path.
+            // A range of only today takes the live query, which carries no dates. A longer range
+            // ending today fetches the earlier days as history and then today live.
             if (IsSelectToday)
                 QueryDataInfo();
-            else if (EndDate.Year == DateTime.Now.Year && EndDate.Month == DateTime.Now.Month && EndDate.Day == DateTime.Now.Day)
+            else if (EndDate.Year == DateTime.Now.Year && EndDate.Month == DateTime.Now.Month && EndDate.Day == DateTime.Now.Day && BeginDate.Date >= DateTime.Today)
                 QueryDataInfo();
             else
                 HisQueryDataInfoOnce();
@@ -622,7 +623,8 @@ namespace WELVAVEX.Client.T0Rpt
                 pBody.price = (long)0;
             // Any ParamValue other than "1" is sent as 2.
             pBody.exch_no = Side.ParamValue == "1" ? 1 : 2;
-            pBody.order_oper_way_str = PositionKind.ParamValue;
+            if (PositionKind != null)
+                pBody.order_oper_way_str = PositionKind.ParamValue;
             // The page size is 500. ReqCount remembers it, and the callback compares each page's
             // size with it to decide whether to fetch more.
             pBody.row_count = 500;
@@ -781,7 +783,8 @@ namespace WELVAVEX.Client.T0Rpt
             else
                 pBody.price = (long)0;
             pBody.exch_no = Side.ParamValue == "1" ? 1 : 2;
-            pBody.order_oper_way_str = PositionKind.ParamValue;
+            if (PositionKind != null)
+                pBody.order_oper_way_str = PositionKind.ParamValue;
             pBody.row_count = 500;
             pBody.row_id = 0;
             pBody.ReqCount = pBody.row_count;
@@ -881,7 +884,7 @@ namespace WELVAVEX.Client.T0Rpt
                     }
                     return;
                 }
-                else if (Querydt < EndDate)
+                else if (Querydt < EndDate && !(EndDate.Date == DateTime.Today && Querydt.Date >= DateTime.Today.AddDays(-1)))
                 {
                     Querydt = Querydt.AddDays(1);
                     Operator _oper = OperatorManager.Instance.GetOperatorInfo();
@@ -894,6 +897,12 @@ namespace WELVAVEX.Client.T0Rpt
                     {
                         IsBusy = false;
                     }
+                    return;
+                }
+                else if (EndDate.Date == DateTime.Today)
+                {
+                    // Today's orders come from the live query, which publishes all collected rows.
+                    QueryDataInfo();
                     return;
                 }
 
