@@ -536,11 +536,11 @@ namespace WELVAVEX.Client.T0Rpt
                 tmpList.Clear();
             }
 
-            // A range ending today uses the live query, which sends no dates. The begin date is
-            // ignored on this path.
+            // A range of only today uses the live query, which sends no dates. A longer range
+            // ending today fetches the earlier days as history and then today live.
             if (IsSelectToday)
                 QueryDataInfo();
-            else if (EndDate.Year == DateTime.Now.Year && EndDate.Month == DateTime.Now.Month && EndDate.Day == DateTime.Now.Day)
+            else if (EndDate.Year == DateTime.Now.Year && EndDate.Month == DateTime.Now.Month && EndDate.Day == DateTime.Now.Day && BeginDate.Date >= DateTime.Today)
                 QueryDataInfo();
             else
                 HisQueryDataInfoOnce();
@@ -822,7 +822,7 @@ namespace WELVAVEX.Client.T0Rpt
                     }
                     return;
                 }
-                else if (Querydt < EndDate)
+                else if (Querydt < EndDate && !(EndDate.Date == DateTime.Today && Querydt.Date >= DateTime.Today.AddDays(-1)))
                 {
                     Querydt = Querydt.AddDays(1);
                     Operator _oper = OperatorManager.Instance.GetOperatorInfo();
@@ -835,6 +835,12 @@ namespace WELVAVEX.Client.T0Rpt
                     {
                         IsBusy = false;
                     }
+                    return;
+                }
+                else if (EndDate.Date == DateTime.Today)
+                {
+                    // Today's deals come from the live query, which publishes all collected rows.
+                    QueryDataInfo();
                     return;
                 }
 
