@@ -405,19 +405,20 @@ namespace WELVAVEX.Client.T0Order
             }
             else
             {
-                // The configured quick price keys step by PriceStepValue. That is the large step
-                // when Ctrl is down and the small step otherwise, since it was set above for this
-                // same key press.
+                // The configured quick price keys always step by the large value, with or without
+                // Ctrl, and mark the price as manual.
                 if (this.KeyQuickPriceBigAdd == e.Key)
                 {
                     if (this.viewmodel != null && this.viewmodel.IsBuy)
                     {
-                        this.txtEntrustBuyPrice.Value = this.txtEntrustBuyPrice.Value + this.viewmodel.PriceStepValue;
+                        this.viewmodel.autoBuyPrice = false;
+                        this.txtEntrustBuyPrice.Value = this.txtEntrustBuyPrice.Value + this.ChangePriceBig;
                         this.txtEntrustBuyPrice.Focus(); 
                     }
                     else
                     {
-                        this.txtEntrustSellPrice.Value = this.txtEntrustSellPrice.Value + this.viewmodel.PriceStepValue;
+                        this.viewmodel.autoSellPrice = false;
+                        this.txtEntrustSellPrice.Value = this.txtEntrustSellPrice.Value + this.ChangePriceBig;
                         this.txtEntrustSellPrice.Focus();
                     }
                     e.Handled = true; return;
@@ -426,12 +427,14 @@ namespace WELVAVEX.Client.T0Order
                 {
                     if (this.viewmodel != null && this.viewmodel.IsBuy)
                     {
-                        this.txtEntrustBuyPrice.Value = this.txtEntrustBuyPrice.Value - this.viewmodel.PriceStepValue;
+                        this.viewmodel.autoBuyPrice = false;
+                        this.txtEntrustBuyPrice.Value = this.txtEntrustBuyPrice.Value - this.ChangePriceBig;
                         this.txtEntrustBuyPrice.Focus();
                     }
                     else
                     {
-                        this.txtEntrustSellPrice.Value = this.txtEntrustSellPrice.Value - this.viewmodel.PriceStepValue;
+                        this.viewmodel.autoSellPrice = false;
+                        this.txtEntrustSellPrice.Value = this.txtEntrustSellPrice.Value - this.ChangePriceBig;
                         this.txtEntrustSellPrice.Focus();
                     }
                     e.Handled = true; return;
@@ -1328,7 +1331,7 @@ namespace WELVAVEX.Client.T0Order
             this.viewmodel = (base.DataContext as T0BasicDlgViewModel);
             // Keys in these digit ranges are left to the control to type. They only mark the price
             // as manual.
-            if ((e.Key > Key.D0 && e.Key < Key.D9) || (e.Key > Key.NumPad0 && e.Key < Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
                 this.viewmodel.autoBuyPrice = false;
                 return;
@@ -1435,7 +1438,7 @@ namespace WELVAVEX.Client.T0Order
         private void txtEntrustSellPrice_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             this.viewmodel = (base.DataContext as T0BasicDlgViewModel);
-            if ((e.Key > Key.D0 && e.Key < Key.D9) || (e.Key > Key.NumPad0 && e.Key < Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
                 this.viewmodel.autoSellPrice = false;
                 return;
