@@ -2931,14 +2931,14 @@ namespace WELVAVEX.Client.T0Order
                 // Writes the backing fields directly, so the IsBuy and IsSell setter chain
                 // (SetStyle, IsSell toggling) is not triggered. Only the price and volume reset
                 // and the amount run.
-                SetProperty(ref this._IsBuy, true, "SetDirAndSetPrice");
-                SetProperty(ref this._IsSell, false, "SetDirAndSetPrice");
+                SetProperty(ref this._IsBuy, true, "IsBuy");
+                SetProperty(ref this._IsSell, false, "IsSell");
                 DirSetPriceAndVoulme(true);
             }
             else
             {
-                SetProperty(ref this._IsBuy, false, "SetDirAndSetPrice");
-                SetProperty(ref this._IsSell, true, "SetDirAndSetPrice");
+                SetProperty(ref this._IsBuy, false, "IsBuy");
+                SetProperty(ref this._IsSell, true, "IsSell");
                 DirSetPriceAndVoulme(false);
             }
             CalculateOrderAvailable();
