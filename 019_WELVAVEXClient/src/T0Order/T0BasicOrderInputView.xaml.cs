@@ -198,8 +198,8 @@ namespace WELVAVEX.Client.T0Order
 
         private void T0BasicOrderInputView_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Holding Ctrl switches the view-model step to the big price change. With the
-            // defaults, 10.00 steps to 10.10 with Ctrl held and to 10.01 without it.
+            // Holding Ctrl switches the view-model step to the big price change. The quick price
+            // keys below always step by the big change and mark the price as manual.
             if (e.KeyboardDevice.IsKeyDown(Key.LeftCtrl)
                 || e.KeyboardDevice.IsKeyDown(Key.RightCtrl))
             {
@@ -271,13 +271,15 @@ namespace WELVAVEX.Client.T0Order
                 {
                     if (viewModel.IsBuy)
                     {
-                        txtEntrustBuyPrice.Value = txtEntrustBuyPrice.Value + viewModel.PriceStepValue;
+                        viewModel.autoBuyPrice = false;
+                        txtEntrustBuyPrice.Value = txtEntrustBuyPrice.Value + ChangePriceBig;
                         txtEntrustBuyPrice.Focus();
                         e.Handled = true;
                     }
                     else
                     {
-                        txtEntrustSellPrice.Value = txtEntrustSellPrice.Value + viewModel.PriceStepValue;
+                        viewModel.autoSellPrice = false;
+                        txtEntrustSellPrice.Value = txtEntrustSellPrice.Value + ChangePriceBig;
                         txtEntrustSellPrice.Focus();
                         e.Handled = true;
                     }
@@ -290,13 +292,15 @@ namespace WELVAVEX.Client.T0Order
                 {
                     if (viewModel.IsBuy)
                     {
-                        txtEntrustBuyPrice.Value = txtEntrustBuyPrice.Value - viewModel.PriceStepValue;
+                        viewModel.autoBuyPrice = false;
+                        txtEntrustBuyPrice.Value = txtEntrustBuyPrice.Value - ChangePriceBig;
                         txtEntrustBuyPrice.Focus();
                         e.Handled = true;
                     }
                     else
                     {
-                        txtEntrustSellPrice.Value = txtEntrustSellPrice.Value - viewModel.PriceStepValue;
+                        viewModel.autoSellPrice = false;
+                        txtEntrustSellPrice.Value = txtEntrustSellPrice.Value - ChangePriceBig;
                         txtEntrustSellPrice.Focus();
                         e.Handled = true;
                     }
@@ -634,7 +638,7 @@ namespace WELVAVEX.Client.T0Order
         {
             // Digit keys only end automatic price following; the digit itself still goes to the
             // box, since the event is not handled.
-            if ((e.Key > Key.D0 && e.Key < Key.D9) || (e.Key > Key.NumPad0 && e.Key < Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
                 viewModel.autoBuyPrice = false;
                 return;
@@ -739,7 +743,7 @@ namespace WELVAVEX.Client.T0Order
 
         private void txtEntrustSellPrice_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key > Key.D0 && e.Key < Key.D9) || (e.Key > Key.NumPad0 && e.Key < Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
                 viewModel.autoSellPrice = false;
                 return;
