@@ -120,6 +120,10 @@ namespace WELVAVEX.Client.T0Order
 
         public override void UnInit()
         {
+            T0SourceSumDataCenter.Instance.OnAction_Add -= new Action<T0SourceSumModel>(Instance_OnAction_Add);
+            T0SourceSumDataCenter.Instance.OnAction_Update -= new Action<T0SourceSumModel>(Instance_OnAction_Update);
+            T0SourceSumDataCenter.Instance.OnAction_Query -= new Action<bool, string>(Instance_OnAction_Query);
+            T0SourceSumDataCenter.Instance.UpdateSourceMarketValue -= new Action<double>(UpdateSourceMarketValue);
             base.UnInit();
         }
         private static T0SourceSumModel _T0SourceSum;
