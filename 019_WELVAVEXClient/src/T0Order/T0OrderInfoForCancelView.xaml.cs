@@ -194,7 +194,7 @@ namespace WELVAVEX.Client.T0Order
                 else
                 {
                     // Makes CancelOneOrder ignore its argument and pick the newest order. This
-                    // flag is not reset inside CancelOneOrder.
+                    // flag is reset inside CancelOneOrder when it is used.
                     viewModel.iscancelfirst = true;
                     viewModel.CancelOneOrder(null);
                 }
@@ -348,6 +348,7 @@ namespace WELVAVEX.Client.T0Order
                 // Clears a pending cancel-all request so it cannot carry over into a later batch
                 // cancel.
                 iscancelall = false;
+                iscancelfirst = false;
                 //获取最新的一笔订单进行撤单
                 var neworder = OrderInfos.FirstOrDefault(o => o.OrderId == OrderInfos.Max(p => p.OrderId));
                 DoCancelOrder(neworder);
