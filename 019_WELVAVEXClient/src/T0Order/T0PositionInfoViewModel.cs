@@ -43,8 +43,7 @@ namespace WELVAVEX.Client.T0Order
         public T0PositionInfoViewwModel()
         {
             // Each change to the collection mirrors a copy of the positions into the shared source
-            // view model. This handler is bound only to the collection created here; once
-            // DoAfterGetPosition replaces PositionInfos, the mirror no longer follows it.
+            // view model. DoAfterGetPosition binds this handler again to the collection it creates.
             PositionInfos.CollectionChanged += PositionInfos_CollectionChanged;
         }
 
@@ -271,9 +270,10 @@ namespace WELVAVEX.Client.T0Order
         }
         private void DoAfterGetPosition()
         {
-            // Replaces the collection before the pushes are wired up. The CollectionChanged
-            // handler from the constructor stays on the old instance.
+            // Replaces the collection before the pushes are wired up, and binds the
+            // CollectionChanged handler to the new instance.
             PositionInfos = new ObservableCollection<T0PositionInfo>();
+            PositionInfos.CollectionChanged += PositionInfos_CollectionChanged;
 
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnT0PosiSumInfoRecevied += new Action<List<T0PositionInfo>>(InStockTradingDataCenter_OnT0PosiSumInfoRecevied);
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnT0PosiSumInfoUpdate += new Action<T0PositionInfo>(InStockTradingDataCenter_OnT0PosiSumInfoUpdate);
@@ -312,6 +312,10 @@ namespace WELVAVEX.Client.T0Order
                 // The limit is in minutes, and 0 turns warnings off, which clears every flag on
                 // the next tick.
                 int posi_limit_time = T0QueryOporTsholdSetDataCenter.Instance.SetInfo.posi_limit_time;
+                try
+                {
+                Dispatcher.Invoke(() =>
+                {
                 for (int i = 0; i < PositionInfos.Count; i++)
                 {                                                              
                     // A row that is already warned is checked again only when the limit is off or
@@ -347,9 +351,14 @@ namespace WELVAVEX.Client.T0Order
                         PositionInfos[i].IsWarn = false;
                     }
                 }
+                });
                 // Remembers this tick's limit so the next tick can tell whether the limit grew.
                 Poisi_Limit_Time = posi_limit_time;
-                Interlocked.Exchange(ref inTimer, 0);
+                }
+                finally
+                {
+                    Interlocked.Exchange(ref inTimer, 0);
+                }
             }
         }
         private void ReqSerTime_OnReceviedCallBack(ReqBaseDTO reqSerTime, LDsdkDefineEx.LDFastMessageAdapter unpacker)
