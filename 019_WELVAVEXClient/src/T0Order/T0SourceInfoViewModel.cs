@@ -142,7 +142,7 @@ namespace WELVAVEX.Client.T0Order
                             T0SourceModel t0t = new T0SourceModel();
                             t0t.Copy(item);
                    
-                            GetMarginLevel(item);
+                            GetMarginLevel(t0t);
                    
                             temp.Add(t0t);
 
@@ -273,10 +273,10 @@ namespace WELVAVEX.Client.T0Order
                             var oper = T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(c.pd_no, c.exch_group_no, c.asset_acco_no);
                             var info = T0SourceSumDataCenter.Instance.InfoData;
                             
-                            // A missing summary gives double.MaxValue, which leaves this cap
+                            // A missing summary gives long.MaxValue, which leaves this cap
                             // without effect. Like the formula above, it rounds down to whole
                             // MinUnit lots.
-                            double lastqty = CalculateHelper.ConvertToInt64((info != null ? info.avail_amt : double.MaxValue) / c.Last_price / code.MinUnit) * code.MinUnit;
+                            double lastqty = info == null ? long.MaxValue : CalculateHelper.ConvertToInt64(info.avail_amt / c.Last_price / code.MinUnit) * code.MinUnit;
 
                             // A missing operator capital record gives long.MaxValue, which lifts
                             // this cap.
@@ -807,6 +807,10 @@ namespace WELVAVEX.Client.T0Order
         /// </summary>
         public void Close_ShowWindow()
         {
+            if (this.t0sourceInfo == null)
+            {
+                return;
+            }
             T0BasicParam_Init();
             // This is the same decision as in Other_ShowWindow. The close quantity is prefilled
             // only when open interest is not zero.
@@ -1082,7 +1086,7 @@ namespace WELVAVEX.Client.T0Order
                                     var itm = T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(stock.pd_no, stock.exch_group_no, stock.asset_acco_no);
                                     var info = T0SourceSumDataCenter.Instance.InfoData;
 
-                                    double lastqty = CalculateHelper.ConvertToInt64((info != null ? info.avail_amt : double.MaxValue) / stock.Last_price / code.MinUnit) * code.MinUnit;
+                                    double lastqty = info == null ? long.MaxValue : CalculateHelper.ConvertToInt64(info.avail_amt / stock.Last_price / code.MinUnit) * code.MinUnit;
 
                                     
                                     double lastqty2 = itm == null ? long.MaxValue : CalculateHelper.ConvertToInt64(itm.avail_amt / stock.Last_price / code.MinUnit) * code.MinUnit;
