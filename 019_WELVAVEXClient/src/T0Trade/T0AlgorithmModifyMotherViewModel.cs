@@ -236,7 +236,10 @@ namespace WELVAVEX.Client.T0Trade
 
             // Every known direction writes its own value as key 2. With no selected direction, or
             // a name outside the list, key 2 is left out.
-            if (this.SelectBuyOrSellDirection.ParamName == "双开")
+            if (this.SelectBuyOrSellDirection == null)
+            {
+            }
+            else if (this.SelectBuyOrSellDirection.ParamName == "双开")
             {
                 paramstrbuilder.AppendFormat(f, "2", this.SelectBuyOrSellDirection.ParamValue);
             }
@@ -259,7 +262,10 @@ namespace WELVAVEX.Client.T0Trade
 
             paramstrbuilder.AppendFormat(f, "4", this.SingleLossRatioUpperLimit);
 
-            if (this.SelectAutoCloseExposure.ParamName == "不平")
+            if (this.SelectAutoCloseExposure == null)
+            {
+            }
+            else if (this.SelectAutoCloseExposure.ParamName == "不平")
             {
                 paramstrbuilder.AppendFormat(f, "5", this.SelectAutoCloseExposure.ParamValue);
             }
@@ -271,7 +277,10 @@ namespace WELVAVEX.Client.T0Trade
             // overwriting each order's own settings.
             foreach (var mothermodel in StockOrderHints)
             {
-                mothermodel.T0_strategy_dir = SelectBuyOrSellDirection.ParamValue;
+                if (SelectBuyOrSellDirection != null)
+                {
+                    mothermodel.T0_strategy_dir = SelectBuyOrSellDirection.ParamValue;
+                }
                 mothermodel.target_strategy_param= paramstrbuilder.ToString();
                 mothermodel.strategy_valid_type=ValidDays;
             }
@@ -321,8 +330,11 @@ namespace WELVAVEX.Client.T0Trade
                                 {
                                     this.SelectBuyOrSellDirection = this.BuyOrSellDirectionInfos.Where(o => o.ParamValue == splitdetial[1].Trim()).FirstOrDefault();
                                     // A value with no matching direction leaves the selection
-                                    // null, and this line then dereferences null.
-                                    sstock.T0_strategy_dir = this.SelectBuyOrSellDirection.ParamValue;
+                                    // null, and the order's direction is then kept.
+                                    if (this.SelectBuyOrSellDirection != null)
+                                    {
+                                        sstock.T0_strategy_dir = this.SelectBuyOrSellDirection.ParamValue;
+                                    }
                                 }
                             }
                             break;
