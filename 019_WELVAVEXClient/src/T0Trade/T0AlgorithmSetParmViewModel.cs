@@ -67,6 +67,7 @@ namespace WELVAVEX.Client.T0Trade
            // The reminder defaults to on, and both the profit and loss reminder amounts default to
            // 500 when no saved value exists.
            this.ShowNotCleanHoldProfitTips = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigBool(this.GetConfigType(), "open_posi_pro_and_loss_reminder", true);
+           this.MergeSourceAutoAllot = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigBool(this.GetConfigType(), "msaa", false);
            this.TipsYingNum = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(GetConfigType(), "tips_ying_num", 500);
            this.TipsKuiNum = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(GetConfigType(), "tips_kui_num", 500);
 
@@ -528,8 +529,8 @@ namespace WELVAVEX.Client.T0Trade
                 ConfigCenter.Instance.SetConfigStr(GetConfigType(), "SellPingPriceType", this.SellPingPriceType.ParamValue);
             }
 
-            // MergeSourceAutoAllot is saved under "msaa" but never loaded in this class, so the
-            // dialog always opens with it false.
+            // MergeSourceAutoAllot is saved under "msaa" and loaded from the same key in the
+            // constructor.
             ConfigCenter.Instance.SetConfigBool(GetConfigType(), "msaa", this.MergeSourceAutoAllot);
             ConfigCenter.Instance.SetConfigBool(GetConfigType(), "open_posi_pro_and_loss_reminder", this.ShowNotCleanHoldProfitTips);
             ConfigCenter.Instance.SetConfigInt(GetConfigType(), "tips_ying_num", TipsYingNum.Value);
