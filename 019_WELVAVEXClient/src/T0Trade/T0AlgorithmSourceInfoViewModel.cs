@@ -223,7 +223,7 @@ namespace WELVAVEX.Client.T0Trade
 
                             var  source_item = new T0SourceModel();
                             source_item.Copy(item);
-                            GetMarginLevel(item);
+                            GetMarginLevel(source_item);
                             source.Add(source_item);
                             source_item.GetQuotUpdateMarketValue();
                             type = ChangeType.Update;
@@ -350,11 +350,11 @@ namespace WELVAVEX.Client.T0Trade
                             orderitem.margin_buy_avail_qty = (long)(orderitem.margin_buy_avail / (orderitem.FinaMarginLevel == 0 ? 1 : orderitem.FinaMarginLevel) / orderitem.Last_price / (stockinfo.MinUnit == 0 ? 100 : stockinfo.MinUnit)) * (stockinfo.MinUnit == 0 ? 100 : stockinfo.MinUnit);
                             var bankTransfer = T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(orderitem.pd_no, orderitem.exch_group_no, orderitem.asset_acco_no);
                             T0SourceSumModel sumModel = T0SourceSumDataCenter.Instance.InfoData;
-                            double sumAvailAmt = ((long)((sumModel?.avail_amt ?? double.MaxValue) / orderitem.Last_price / stockinfo.MinUnit)) * stockinfo.MinUnit;
+                            double sumAvailAmt = ToWholeLots(sumModel?.avail_amt ?? double.MaxValue, orderitem.Last_price, stockinfo.MinUnit);
                             // With no bank-transfer record this cap is long.MaxValue and never
                             // binds. Otherwise it is the transferable capital turned into whole
                             // lots at the last price.
-                            double availAmt = bankTransfer == null ? long.MaxValue : ((long)(bankTransfer.avail_amt / orderitem.Last_price / stockinfo.MinUnit)) * stockinfo.MinUnit;
+                            double availAmt = bankTransfer == null ? long.MaxValue : ToWholeLots(bankTransfer.avail_amt, orderitem.Last_price, stockinfo.MinUnit);
                             // Each of the three caps below can only lower the quantity. The result
                             // is the smallest of the margin figure, buy_avail_qty, the
                             // bank-transfer capital and the panel-wide capital, whatever order the
@@ -657,8 +657,8 @@ namespace WELVAVEX.Client.T0Trade
 
                             var bankTransfer = T0QueryOporTsholdSetDataCenter.Instance.GetT0OperateExchangeCapitalByNo(item.pd_no, item.exch_group_no, item.asset_acco_no);
                             T0SourceSumModel sumModel = T0SourceSumDataCenter.Instance.InfoData;
-                            double sumAvailAmt = ((long)((sumModel?.avail_amt ?? double.MaxValue) / item.Last_price / stockcodeinfo.MinUnit)) * stockcodeinfo.MinUnit;
-                            double availAmt = bankTransfer == null ? long.MaxValue : ((long)(bankTransfer.avail_amt / item.Last_price / stockcodeinfo.MinUnit)) * stockcodeinfo.MinUnit;
+                            double sumAvailAmt = ToWholeLots(sumModel?.avail_amt ?? double.MaxValue, item.Last_price, stockcodeinfo.MinUnit);
+                            double availAmt = bankTransfer == null ? long.MaxValue : ToWholeLots(bankTransfer.avail_amt, item.Last_price, stockcodeinfo.MinUnit);
                             if (item.margin_buy_avail_qty > item.buy_avail_qty)
                             {
                                 item.margin_buy_avail_qty = item.buy_avail_qty;
@@ -927,6 +927,16 @@ namespace WELVAVEX.Client.T0Trade
 
         }
 
+        private static double ToWholeLots(double amt, double price, double minUnit)
+        {
+            double lots = amt / price / minUnit;
+            if (double.IsNaN(lots) || lots >= long.MaxValue)
+            {
+                return long.MaxValue;
+            }
+            return ((long)lots) * minUnit;
+        }
+
         /// <summary>
         /// Looks up the financing margin ratio for a row. Nothing changes when the row's asset
         /// account has no pass number or no level row matches, so FinaMarginLevel keeps its
@@ -1131,7 +1141,7 @@ namespace WELVAVEX.Client.T0Trade
                             obj.asset_acco_no == item.asset_acco_no &&
                             obj.exch_group_no == item.exch_group_no)
                         {
-                            if ((obj.strategy_status != "b" && obj.strategy_status != "8" && obj.strategy_status != "2"))
+                            if ((obj.strategy_status == "b" || obj.strategy_status == "8" || obj.strategy_status == "2"))
                             {
                                 item.IsCanOrder = true;
                             }
@@ -1222,7 +1232,7 @@ namespace WELVAVEX.Client.T0Trade
 
                             var source_item = new T0SourceModel();
                             source_item.Copy(model);
-                            GetMarginLevel(model);
+                            GetMarginLevel(source_item);
                             T0SourceList.Add(source_item);
                             source_item.GetQuotUpdateMarketValue();
                             type = ChangeType.Update;
