@@ -94,6 +94,7 @@ namespace WELVAVEX.Client.T0Trade
             }
             else
             {
+                select_strategy_id = new List<ulong>();
                 this.Dispatcher.BeginInvoke(new Action(() => {
                     TraderInfos.Clear();
                 }));
@@ -153,14 +154,11 @@ namespace WELVAVEX.Client.T0Trade
                 {
                     foreach (var order in orders)
                     {
-                        // Takes only the first trade per order in the batch, so with several fills
-                        // of one order in the same batch only one of them is applied here.
-                        var trader = obj.Item2.FirstOrDefault(i => i.Order_no == order.OrderId);
+                        // Takes every trade of the order in the batch, so several fills of one
+                        // order in the same batch are all applied here.
+                        var traders = obj.Item2.Where(i => i.Order_no == order.OrderId);
 
-                        if (trader != null)
-                        {
-                            traderInfos.Add(trader);
-                        }
+                        traderInfos.AddRange(traders);
                     }
                 }
 
@@ -205,8 +203,8 @@ namespace WELVAVEX.Client.T0Trade
 
         private void UpdateTraderInfo(TraderInfoModel obj)
         {
-            // Trades of other operators or with Record_valid_flag other than 1 are dropped. This
-            // is stricter than GetOrderInfo, which also accepts system operators.
+            // Trades of other non-system operators or with Record_valid_flag other than 1 are
+            // dropped, matching the operator rule of GetOrderInfo.
             if (!FiliterInfos(obj))
             {
                 return;
@@ -269,7 +267,8 @@ namespace WELVAVEX.Client.T0Trade
                 return false;
             }
 
-            if (obj.Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
+            if (obj.Operator_no != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no
+                    && !Utility.SystemOperateNo.isSystemOpNo(obj.Operator_no))
             {
                 return false;
             }
