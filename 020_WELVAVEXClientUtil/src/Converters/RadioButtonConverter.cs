@@ -26,7 +26,7 @@ namespace WELVAVEX.Client.Util.Converters
 
         /// <summary>
         /// Only a checked button (value parses as true) writes its parameter back; an unchecked one
-        /// returns the boolean itself.
+        /// leaves the source untouched.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -44,7 +44,7 @@ namespace WELVAVEX.Client.Util.Converters
                 }
             }
             // Reached for false, for unparsable values and when no parameter is given.
-            return value;
+            return Binding.DoNothing;
 
         }
     }
