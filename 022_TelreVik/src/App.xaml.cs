@@ -149,7 +149,7 @@ namespace TelreVik
             Operator info = OperatorManager.Instance.GetOperatorInfo();
             if (info != null)
             {
-                if (iTime - info.LoginTime < 100)
+                if (iTime - info.LoginTime >= 0 && iTime - info.LoginTime < 100)
                 {
                     LogHelper.Logger.Debug("登录未超过1分钟便触发了锁定！");
                     return;
