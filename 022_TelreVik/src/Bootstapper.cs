@@ -195,7 +195,7 @@ namespace TelreVik
                                                 list[j].Click += ButtonCancel_Click;
                                             }
                                         }
-                                        Application.Current.Windows[oldHashCode].ShowDialog();
+                                        Application.Current.Windows[i].ShowDialog();
                                     }
                                 }
                             }
