@@ -29,8 +29,7 @@ namespace TelreVik
         public IniFileHelp IniFileHelp { get; set; }
         public ClientServerSettingViewModel()
         {
-            // config.ini is resolved against the application base directory, while
-            // ServerConfig.xml is loaded by a relative path and so depends on the current working
+            // config.ini and ServerConfig.xml are both resolved against the application base
             // directory.
             IniFileHelp = new IniFileHelp(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.ini"));
             // The XML lists must be filled before the Load methods run, because those methods only
@@ -165,7 +164,7 @@ namespace TelreVik
         private void ReadXMlFile()
         {
             XmlDocument doc = new XmlDocument();
-            doc.Load("ServerAddressConfig\\ServerConfig.xml");
+            doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerAddressConfig\\ServerConfig.xml"));
             XmlElement root = doc.DocumentElement;
 
             XmlNodeList tnodes = root.GetElementsByTagName("trade_server");
