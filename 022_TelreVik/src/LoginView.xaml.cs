@@ -218,7 +218,7 @@ namespace TelreVik
             try
             {
                 XmlDocument xDoc = new XmlDocument();
-                xDoc.Load("ServerAddressConfig\\ServerConfig.xml");
+                xDoc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerAddressConfig\\ServerConfig.xml"));
                 var root = xDoc.DocumentElement;
                 var files = root.GetElementsByTagName("update_server");
                 if (files != null)
@@ -309,8 +309,12 @@ namespace TelreVik
                         msgSend.FreeMsg();
                         msgSend = null;
 
-                        string strErrorno = msgReceive.GetString(1359);
-                        if (strErrorno != "0")
+                        string strErrorno = msgReceive == null ? null : msgReceive.GetString(1359);
+                        if (msgReceive == null)
+                        {
+                            LogHelper.Logger.Error("pubL.3.303获取客户端自动更新信息失败");
+                        }
+                        else if (strErrorno != "0")
                         {
                             LogHelper.Logger.Error("pubL.3.303获取客户端自动更新信息失败，" + msgReceive.GetString(1359) + ";" + msgReceive.GetString(1365) + ";" + msgReceive.GetString(1361));
                         }
@@ -683,6 +687,8 @@ namespace TelreVik
         /// </summary>
         private void KillAutoUpdateProces()
         {
+            if (AutoUpdatePro.dwProcessId <= 0)
+                return;
             Process[] processes = Process.GetProcesses();
             for (int i = 0; i < processes.Length; i++)
             {
