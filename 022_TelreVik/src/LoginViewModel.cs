@@ -324,6 +324,11 @@ namespace TelreVik
 
                 if (!YHPBMD5Check())
                 {
+                    Dispatcher.Invoke(() =>
+                    {
+                        IsBusy = false;
+                        IsLoading = true;
+                    }, "DoLogin", 326);
                     return;
                 }
 
