@@ -142,7 +142,7 @@ namespace TelreVik
                           // poller, once count reaches zero.
                           if (accountEvent.WaitOne(30000))
                           {
-                              bLoginFlag = true;
+                              bLoginFlag = bReceiveFlag;
                           }
                           else
                           {
