@@ -131,10 +131,7 @@ namespace TradeBase
                 if (result.IsSuccess)
                 {
                     ResponsepubL_19_72 r = result as ResponsepubL_19_72;
-                    if (r == null || r.DataList == null)
-                    {
-                        return;
-                    }
+                    if (r != null && r.DataList != null)
                     foreach (FuncpubL_19_72Model info in r.DataList)
                     {
                         // A member is kept only if a local account matches its exchange group,
