@@ -2090,13 +2090,7 @@ namespace TradeBase
             }
             else
             {
-                // The guard tests accountInfo.NAV whatever base qtytype selects, so a non-positive
-                // NAV gives 0 for every base.
-                if (accountInfo.NAV < 0.0000001)
-                {
-                    result = 0;
-                }
-                else
+                // A non-positive value of the base that qtytype selects gives 0.
                 {
                     double nav = accountInfo.NAV;
                     switch (qtytype)
@@ -2137,7 +2131,7 @@ namespace TradeBase
                     // divided by the chosen base. For example, (2,000,000 + 1 × 10,000 × 12.5 × 1)
                     // / 50,000,000 = 0.0425. A direction outside both sets has dir 0 and ignores
                     // the order. With no position, the order value is used without a sign.
-                    result = stockPositionInfo != null ? (stockPositionInfo.RMBHoldingAmt + dir * orderqty * lastprice * rate) / nav : orderqty * lastprice * rate / nav;
+                    result = nav < 0.0000001 ? 0 : stockPositionInfo != null ? (stockPositionInfo.RMBHoldingAmt + dir * orderqty * lastprice * rate) / nav : orderqty * lastprice * rate / nav;
                 }
             }
             return result;
