@@ -152,10 +152,10 @@ namespace TradeBase.BaseInfo
             }
 
             // Reached with an empty list too; the loop then adds nothing and totals drop to zero.
-            _listStockCommandInfos = new List<AccountItem>(args.AccountCommands);
+            _listStockCommandInfos = new List<AccountItem>(args.AccountCommands ?? new List<AccountItem>());
             List<AccountItem> addList = new List<AccountItem>();
             bool hasChange = false;
-            foreach (var item in args.AccountCommands)
+            foreach (var item in _listStockCommandInfos)
             {
                 var findCommand = StockCommandInfos.FirstOrDefault(p => p.CommandID == item.CommandID);
                 if (findCommand != null)
