@@ -394,15 +394,15 @@ namespace TradeBase.BaseInfo
         /// </summary>
         public double CommAvailableQty
         {
-            // The sum reads the children's backing fields directly, not their getters. This works
-            // here because the leaves own the values.
+            // The sum reads the children's getters, so an account row sums its baskets, which in
+            // turn sum the leaves that own the values.
             get
             {
                 if ((this.viewLevel == 1) || (this.viewLevel == 2))
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Sum(p => p._commAvailableQty);
+                        return this.SubItems.Sum(p => p.CommAvailableQty);
                     }
                     return 0;
                 }
@@ -430,7 +430,7 @@ namespace TradeBase.BaseInfo
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Sum(p => p._commBeginAvailableQty);
+                        return this.SubItems.Sum(p => p.CommBeginAvailableQty);
                     }
                     return 0;
                 }
@@ -458,7 +458,7 @@ namespace TradeBase.BaseInfo
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Where(p => p.Dir == Direction.BUY).Sum(p => p._commAvailableQty);
+                        return this.SubItems.Where(p => p.Dir == Direction.BUY).Sum(p => p.CommAvailableQty);
                     }
                     return 0;
                 }
@@ -481,7 +481,7 @@ namespace TradeBase.BaseInfo
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Where(p => p.Dir == Direction.SELL).Sum(p => p._commAvailableQty);
+                        return this.SubItems.Where(p => p.Dir == Direction.SELL).Sum(p => p.CommAvailableQty);
                     }
                     return 0;
                 }
@@ -501,14 +501,14 @@ namespace TradeBase.BaseInfo
         {
             get
             {
-                // Dynamic available quantity, summed from the children's fields at levels 1 and 2.
+                // Dynamic available quantity, summed from the children's getters at levels 1 and 2.
                 // AvailableQty uses it only indirectly; the IsCommand path switches to
                 // CommAvailableQty.
                 if ((this.viewLevel == 1) || (this.viewLevel == 2))
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Sum(p => p._orderAvailableQty);
+                        return this.SubItems.Sum(p => p.OrderAvailableQty);
                     }
                     return 0;
                 }
@@ -536,7 +536,7 @@ namespace TradeBase.BaseInfo
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Sum(p => p._orderBeginAvailableQty);
+                        return this.SubItems.Sum(p => p.OrderBeginAvailableQty);
                     }
                     return 0;
                 }
@@ -563,7 +563,7 @@ namespace TradeBase.BaseInfo
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Where(p => p.Dir == Direction.BUY).Sum(p => p._orderAvailableQty);
+                        return this.SubItems.Where(p => p.Dir == Direction.BUY).Sum(p => p.OrderAvailableQty);
                     }
                     return 0;
                 }
@@ -586,7 +586,7 @@ namespace TradeBase.BaseInfo
                 {
                     if (this.SubItems != null)
                     {
-                        return this.SubItems.Where(p => p.Dir == Direction.SELL).Sum(p => p._orderAvailableQty);
+                        return this.SubItems.Where(p => p.Dir == Direction.SELL).Sum(p => p.OrderAvailableQty);
                     }
                     return 0;
                 }
@@ -2275,7 +2275,7 @@ namespace TradeBase.BaseInfo
         public void UpdateOrther(BasketData basket, ProductSwitchInfo parentNode, PolicyParam param)
         {
             // Builds the "其他" group from T1 positions whose code is neither a component nor a
-            // replacement in the basket. It does not set viewLevel, Dir or the account figures.
+            // replacement in the basket. It does not set Dir or the account figures.
             if (basket == null)
             {
                 return;
@@ -2285,6 +2285,7 @@ namespace TradeBase.BaseInfo
             strQtyTypeInfo = parentNode.strQtyTypeInfo;
             _parentNode = parentNode;
             BasketName = "其他";
+            viewLevel = 2;
             this.SubItems = new ObservableCollection<ProductSwitchInfo>();
             if (param.AccountDimension == 2)
             {
