@@ -559,7 +559,8 @@ namespace TradeBase
             allmodel.IsAll = true;
             Dispatcher.Invoke(() =>
             {
-                ComboInfos.Insert(0, allmodel);
+                if (!ComboInfos.Any(o => o.IsAll))
+                    ComboInfos.Insert(0, allmodel);
                 SelectComboInfo = ComboInfos.FirstOrDefault(o => o.ComboCode == combocode);
                 if (SelectComboInfo == null)
                 {
@@ -774,7 +775,10 @@ namespace TradeBase
                 {
                     // (买一，卖一，最新，现手)
                     var data2 = QuotationDC.Instance.GetLastQuotationData(SelectedContractCode.CodeNo, 5000);
-                    Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance.GetConfigInt(_configType, "five_price_type", 0), data2.stockData, args.ExchangeNo);
+                    if (data2 != null)
+                        Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance.GetConfigInt(_configType, "five_price_type", 0), data2.stockData, args.ExchangeNo);
+                    else
+                        Price = args.OrderPrice;
                 }
             }
             else
@@ -994,8 +998,9 @@ namespace TradeBase
             StrategyParamModel.PriceType = StrategyParamModel.PriceTypes.FirstOrDefault(o => o.Name_type == args.OrdTypeInfo);
             StrategyParamModel.RelativeLimitPriceInfo = StrategyParamModel.RelativeLimitPriceInfos.FirstOrDefault(o => o.Name_type == args.RelativeLimitPriceInfo);
             StrategyParamModel.ChangeTypestringInfo = StrategyParamModel.ChangeTypestringInfos.FirstOrDefault(p => p.Name_type == args.ChangeTypestringInfo);
-            // This throws if no change type matches the copied name.
-            StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
+            // The volume is copied only when a change type matches the copied name.
+            if (StrategyParamModel.ChangeTypestringInfo != null)
+                StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
             StrategyParamModel.RaisingLimitInfo = StrategyParamModel.RaisingLimitInfos.FirstOrDefault(p => p.Name_type == args.RaisingLimitInfoNameType);
             StrategyParamModel.TargetDisplayQty = args.TargetDisplayQty;
         }
@@ -1668,7 +1673,7 @@ namespace TradeBase
                 {
                     // A market-style price has no user price, so the daily upper limit is used as
                     // the divisor. This keeps the estimated quantity on the low side.
-                    _calcParam.TotalAvailableQty = (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / miuUnit * miuUnit;
+                    _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / miuUnit * miuUnit : 0;
                 }
             }
             else if (IsSelectSell)
@@ -2008,8 +2013,7 @@ namespace TradeBase
                             // the account with the most available quantity left.
                             var yuxiao = (long)(price - alixx) / miuUnit * miuUnit;
                             // If the chosen account has no room, the amount added is 0 and the
-                            // shortfall does not shrink. In that case the loop does not move
-                            // forward.
+                            // shortfall does not shrink. In that case the loop stops.
                             while (yuxiao >= miuUnit)
                             {
                                 if (dir == 1)
@@ -2021,6 +2025,10 @@ namespace TradeBase
                                         if (orderamon > yuxiao)
                                         {
                                             orderamon = yuxiao;
+                                        }
+                                        if (orderamon <= 0)
+                                        {
+                                            break;
                                         }
                                         account.OrderQty += orderamon;
                                         yuxiao -= orderamon;
@@ -2035,6 +2043,10 @@ namespace TradeBase
                                         if (aaa > yuxiao)
                                         {
                                             aaa = yuxiao;
+                                        }
+                                        if (aaa <= 0)
+                                        {
+                                            break;
                                         }
                                         account.OrderQty += aaa;
                                         yuxiao -= aaa;
