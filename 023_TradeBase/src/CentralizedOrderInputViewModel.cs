@@ -551,7 +551,8 @@ namespace TradeBase
             };
             Dispatcher.Invoke((System.Action)(() =>
             {
-                ComboInfos.Insert(0, allmodel);
+                if (!ComboInfos.Any(o => o.IsAll))
+                    ComboInfos.Insert(0, allmodel);
 
                 SelectComboInfo = ComboInfos.FirstOrDefault(o => o.ComboCode == combocode);
                 if (SelectComboInfo == null)
@@ -787,7 +788,10 @@ namespace TradeBase
                     // The configured level price comes from a quote no older than 5000 (in the
                     // quotation center's units).
                     var quot = QuotationDC.Instance.GetLastQuotationData(SelectedContractCode.CodeNo, 5000);
-                    Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance.GetConfigInt(_configType, "five_price_type", 0), quot.stockData, args.ExchangeNo);
+                    if (quot != null)
+                        Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance.GetConfigInt(_configType, "five_price_type", 0), quot.stockData, args.ExchangeNo);
+                    else
+                        Price = args.OrderPrice;
                 }
             }
             else
@@ -1031,8 +1035,9 @@ namespace TradeBase
             StrategyParamModel.ChangeTypestringInfo =
                     StrategyParamModel.ChangeTypestringInfos.FirstOrDefault(
                         p => p.Name_type == args.ChangeTypestringInfo);
-            // ChangeTypestringInfo is dereferenced right away, so an unmatched name throws here.
-            StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
+            // The volume is copied only when a change type matches the copied name.
+            if (StrategyParamModel.ChangeTypestringInfo != null)
+                StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
 
             StrategyParamModel.RaisingLimitInfo =
                             StrategyParamModel.RaisingLimitInfos.FirstOrDefault(
@@ -1661,8 +1666,8 @@ namespace TradeBase
                         // Without a required price, the upper limit price is the per-share cost,
                         // so the quantity is the most that could fill at any allowed price. If
                         // RealTimeData is null, TotalAvailableQty keeps its earlier value.
-                        _calcParam.TotalAvailableQty = (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice)
-                        / min * min;
+                        _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice)
+                        / min * min : 0;
                         return;
                     }
 
@@ -2055,10 +2060,11 @@ namespace TradeBase
                 return;
             }
             CheckUnSqrAcco();
-            // A failed validation only re-enables the button; the order still continues below.
+            // A failed validation re-enables the button and stops the order.
             if (ValidateControl())
             {
                 IsOrderEnable = true;
+                return;
             }
 
             IfCanOrder();
