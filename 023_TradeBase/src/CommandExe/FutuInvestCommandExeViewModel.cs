@@ -289,6 +289,8 @@ namespace TradeBase.CommandExe
             catch (Exception er)
             {
                 LogHelper.Logger.Error(er.Message);
+                this.IsOrderEnable = true;
+                return;
             }
             done = true;
             while (!done)
@@ -505,7 +507,7 @@ namespace TradeBase.CommandExe
                             this.CommandEndDate = dt;
                         }
                     }
-                    if (DateTime.TryParseExact(defaultData.EndTime.ToString(), "HHmmss", CultureInfo.CurrentCulture, DateTimeStyles.None, out dt))
+                    if (DateTime.TryParseExact(defaultData.EndTime.ToString().PadLeft(6, '0'), "HHmmss", CultureInfo.CurrentCulture, DateTimeStyles.None, out dt))
                     {
                         this.CommandEndDate = new DateTime(this.CommandEndDate.Year, this.CommandEndDate.Month, this.CommandEndDate.Day, dt.Hour, dt.Minute, dt.Second);
                     }
