@@ -192,14 +192,14 @@ namespace TradeBase
                 _calcParam.AllAMT = SetAllAMT();
                 _calcParam.IsHK = SelectedContractCode.IsHK;
             }
+            _calcParam.Dir = Dir;
             if (!NeedPrice())
             {
                 if (PriceText != "保护限价")
                 {
                     // With no entered price, buy (Dir 1) takes the upper limit, sell (Dir 2) the
-                    // lower limit, and any other direction the last price; this reads
-                    // _calcParam.Dir before it is reassigned below, so it uses the previous call's
-                    // direction.
+                    // lower limit, and any other direction the last price; _calcParam.Dir is set
+                    // to the current direction above.
                     _calcParam.Price = (double)Price == 0 ? (RealTimeData == null ? 0 : (_calcParam.Dir == 1 ? RealTimeData.UpperLimitPrice : (_calcParam.Dir == 2 ? RealTimeData.LowerLimitPrice : RealTimeData.LastPrice))) : (double)Price;
                     // A non-positive result, such as a limit of 0, falls back to the last price.
                     if (_calcParam.Price <= 0)
