@@ -864,7 +864,10 @@ namespace TradeBase.DocumentCommand.Model
             // product code, asset account code and exchange group code with '+', for example
             // "P01+A02+G03".
             AccountData accountData = AccountDC.Ins.FastFindFirst(new AccountKey(this.ProductNo, this.AssetAccountNo, this.ExchGroupNo));
-            account = accountData.Product.Code + "+" + accountData.AssetAccount.AccoCode + "+" + accountData.ExchGroup.Code;
+            if (accountData != null)
+            {
+                account = accountData.Product.Code + "+" + accountData.AssetAccount.AccoCode + "+" + accountData.ExchGroup.Code;
+            }
 
              // The last argument is the request's own timeout value. The lambda captures `this`,
              // so the model stays alive until the response arrives.
