@@ -108,16 +108,18 @@ namespace TradeBase.DocumentCommand.ViewModel
                     try
                     {
                         OperatorManager.Instance.GetOperatorInfo();
-                        if (InfoList != null && InfoList.Count > 0)
+                        List<DocumentCommandModel> infoList = null;
+                        Dispatcher.Invoke(() => { infoList = InfoList == null ? null : InfoList.ToList(); }, "OnPolledSendCommand");
+                        if (infoList != null && infoList.Count > 0)
                         {
-                            foreach (var docBatchNo in InfoList.Select(p => p.DocBatchNo).Distinct())
+                            foreach (var docBatchNo in infoList.Select(p => p.DocBatchNo).Distinct())
                             {
-                                var docCommands = InfoList.Where(p => p.DocBatchNo == docBatchNo);
+                                var docCommands = infoList.Where(p => p.DocBatchNo == docBatchNo);
                                 // Sells of a batch start only when every row of the batch belongs
                                 // to this operator, has approval 2, 3 or 4, has risk action other
                                 // than 4, and has command status 1. A single row that fails the
                                 // test holds the whole batch back.
-                                if (!_sendSellPendDocCommandList.Contains(docBatchNo) && docCommands.Count() == InfoList
+                                if (!_sendSellPendDocCommandList.Contains(docBatchNo) && docCommands.Count() == infoList
                                    .Where(p => p.DocBatchNo == docBatchNo && p.CommandExcutor == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no  &&((p.ApprStatus == "2" || p.ApprStatus == "3" || p.ApprStatus == "4") && p.RiskRuleAction != "4") &&p.CommandStatus=="1")
                                    .Count())
 
@@ -138,13 +140,13 @@ namespace TradeBase.DocumentCommand.ViewModel
                                     // Buys wait until every sell row of the batch is settled: risk
                                     // action 4, command status 3 or 10, or approval 3. Sells that
                                     // are still pending keep the buys back.
-                                    if (docCommands.Count(p => p.Dir == 2) == InfoList.Where(p => p.DocBatchNo == docBatchNo && p.Dir == 2 && p.CommandExcutor == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no).Where(p => (p.ApprStatus == "2" || p.ApprStatus == "3" || p.ApprStatus == "4")
+                                    if (docCommands.Count(p => p.Dir == 2) == infoList.Where(p => p.DocBatchNo == docBatchNo && p.Dir == 2 && p.CommandExcutor == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no).Where(p => (p.ApprStatus == "2" || p.ApprStatus == "3" || p.ApprStatus == "4")
                                            && (p.RiskRuleAction == "4" || p.CommandStatus == "3" || p.CommandStatus == "10" || p.ApprStatus == "3"))
                                         .Count())
                                     {
                                         // The buy rows themselves must all still be unsent (status
                                         // 1) or blocked by risk (action 4) before they are sent.
-                                        if (docCommands.Count(p => p.Dir == 1) == InfoList.Where(p => p.DocBatchNo == docBatchNo && p.Dir == 1 && p.CommandExcutor == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no).Where(p => (p.ApprStatus == "2" || p.ApprStatus == "3" || p.ApprStatus == "4")
+                                        if (docCommands.Count(p => p.Dir == 1) == infoList.Where(p => p.DocBatchNo == docBatchNo && p.Dir == 1 && p.CommandExcutor == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no).Where(p => (p.ApprStatus == "2" || p.ApprStatus == "3" || p.ApprStatus == "4")
                                                && (p.RiskRuleAction == "4" || p.CommandStatus == "1"))
                                             .Count())
                                         {
@@ -157,11 +159,11 @@ namespace TradeBase.DocumentCommand.ViewModel
 
                                 // Rows that already have a command batch and command id can be
                                 // turned into strategies or orders.
-                                var orderInfos = InfoList.Where(p => p.DocBatchNo == docBatchNo && p.CommBatchNo != 0 && p.CommandId != 0);
+                                var orderInfos = infoList.Where(p => p.DocBatchNo == docBatchNo && p.CommBatchNo != 0 && p.CommandId != 0);
                                 // The order stage of a batch starts only when every row either has
                                 // a command id or ended without one: risk action 4, status 10 or
                                 // approval 3.
-                                if (!_sendSellPendDocOrderList.Contains(docBatchNo) && InfoList.Where(p => p.DocBatchNo == docBatchNo
+                                if (!_sendSellPendDocOrderList.Contains(docBatchNo) && infoList.Where(p => p.DocBatchNo == docBatchNo
                                 && ((p.CommBatchNo == 0 || p.CommandId == 0) ? (p.RiskRuleAction == "4" || p.CommandStatus == "10" || p.ApprStatus == "3") : true)).Count() == docCommands.Count())
                                 {
                                     _sendSellPendDocOrderList.Add(docBatchNo);
@@ -172,7 +174,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                                     OnSendStrategyOrOrder(strategtyOrOrders);
                                 }
 
-                                if (!_sendBuyPendDocOrderList.Contains(docBatchNo) && InfoList.Where(p => p.DocBatchNo == docBatchNo
+                                if (!_sendBuyPendDocOrderList.Contains(docBatchNo) && infoList.Where(p => p.DocBatchNo == docBatchNo
                                    && ((p.CommBatchNo == 0 || p.CommandId == 0) ? (p.RiskRuleAction == "4" || p.CommandStatus == "10" || p.ApprStatus == "3") : true)).Count() == docCommands.Count())
                                 {
                                     // Buy strategies or orders wait until every sell row with a
@@ -448,6 +450,8 @@ namespace TradeBase.DocumentCommand.ViewModel
             {
                 int index = 0;
                 
+                try
+                {
                 DocumentCommandDC.Ins.Refresh();
                 StrategyDC.Ins.Refresh();
                 OrderDC.Secu.Refresh();
@@ -464,7 +468,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                         var cancelCommands = DocumentCommandDC.Ins.AllData().Where(o =>
                         o.OperatorNo == int.Parse(OperatorManager.Instance.GetOperatorInfo().OperatorAccount)
                         && (o.ApprStatus == "2" || o.ApprStatus == "4")
-                        && (o.RemarkInfo.Contains("subcall timed out") || o.RemarkInfo.Contains("请求发送未收到回应"))
+                        && o.RemarkInfo != null && (o.RemarkInfo.Contains("subcall timed out") || o.RemarkInfo.Contains("请求发送未收到回应"))
                         && o.CommBatchNo != 0
                         && (o.RiskRuleAction != "4")
                         );
@@ -615,14 +619,14 @@ namespace TradeBase.DocumentCommand.ViewModel
                                                 if (item.IsStrategyPre == 1)
                                                 {
                                                     LogHelper.Logger.Error("文件单指令捡漏记录19-" + item.DocumentCommandId);
-                                                    // The strategy key is stamped directly here without
-                                                    // IsCanSend, because the command was just created.
-                                                    failDocSend.Put(item.DocumentCommandId + "-2", int.Parse(DateTime.Now.ToString("HHmmss")));
                                                     var stry = GetStrategyInfo(item);
                                                     stry.CommandId = cmd.Command_id;
                                                     if (stry.BatchNo != 0)
                                                     {
                                                         LogHelper.Logger.Error("文件单指令捡漏记录20-" + item.DocumentCommandId);
+                                                        // The strategy key is stamped directly here without
+                                                        // IsCanSend, because the command was just created.
+                                                        failDocSend.Put(item.DocumentCommandId + "-2", int.Parse(DateTime.Now.ToString("HHmmss")));
                                                         stry.DoDocStrategySync();
                                                     }
                                                     else
@@ -914,6 +918,11 @@ namespace TradeBase.DocumentCommand.ViewModel
                     }
                     ++index;
                     Thread.Sleep(1000);
+                }
+                }
+                catch (Exception e)
+                {
+                    LogHelper.Logger.Error("文件单指令捡漏异常" + e.Message);
                 }
 
                 Thread.Sleep(60000);
