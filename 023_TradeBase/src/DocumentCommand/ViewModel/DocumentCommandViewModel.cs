@@ -268,6 +268,10 @@ namespace TradeBase.DocumentCommand.ViewModel
                 DocumentCommandParamDlgViewModel vm = new DocumentCommandParamDlgViewModel();
 
                 this.ShowDialog<DocumentCommandParamDlgView>(vm);
+                if (string.IsNullOrWhiteSpace(ConfigCenter.Instance.GetConfigStr(ConfigType.DocumentCommandParam, "FilePath")))
+                {
+                    return;
+                }
             }
 
 
@@ -973,7 +977,10 @@ namespace TradeBase.DocumentCommand.ViewModel
                                             try
                                             {
 
-                                                softLimitBase = int.Parse(dt.Rows[i]["SoftLimitBase"].ToString().Replace("\"", ""));
+                                                if (!string.IsNullOrWhiteSpace(dt.Rows[i]["SoftLimitBase"].ToString().Replace("\"", "")))
+                                                {
+                                                    softLimitBase = int.Parse(dt.Rows[i]["SoftLimitBase"].ToString().Replace("\"", ""));
+                                                }
                                             }
                                             catch (Exception e)
                                             {
@@ -1057,12 +1064,16 @@ namespace TradeBase.DocumentCommand.ViewModel
                                 bool isFundClearPosi = ConfigCenter.Instance.GetConfigBool(ConfigType.DocumentCommandParam, "IsFundClearPosi", false);
                                 bool isBondClearPosi = ConfigCenter.Instance.GetConfigBool(ConfigType.DocumentCommandParam, "IsBondClearPosi", false);
                                 bool isConvBondClearPosi = ConfigCenter.Instance.GetConfigBool(ConfigType.DocumentCommandParam, "IsConvBondClearPosi", false);
-                                if (isSecuClearPosi || isFundClearPosi || isBondClearPosi || isConvBondClearPosi)
+                                if ((isSecuClearPosi || isFundClearPosi || isBondClearPosi || isConvBondClearPosi) && noZeroModels.Count != 0)
                                 {
                                     foreach (var acct in existAccountSecu)
                                     {
                                         var accountSplit = acct.Key.Split('+');
-                                        AccountData acc = AccountDC.Ins.AllData().FirstOrDefault(p => p.Product.Code == accountSplit[0] && p.AssetAccount.AccoCode == accountSplit[1] && p.ExchGroup.Code == accountSplit[2]);
+                                        AccountData acc = accountSplit.Length >= 3 ? AccountDC.Ins.AllData().FirstOrDefault(p => p.Product.Code == accountSplit[0] && p.AssetAccount.AccoCode == accountSplit[1] && p.ExchGroup.Code == accountSplit[2]) : null;
+                                        if (acc == null)
+                                        {
+                                            continue;
+                                        }
 
                                         //找到账户下的所有证券代码
                                         foreach (var posi in acc.GetPosis().StockPosiList())
@@ -1247,9 +1258,9 @@ namespace TradeBase.DocumentCommand.ViewModel
             }
             else //非科创板股票
             {
-                // Selling exactly the whole available quantity is allowed even when it is not a
-                // multiple of MinUnit.
-                if (qty == availQty)
+                // Selling exactly the whole available quantity, or part of an available quantity
+                // below MinUnit, is allowed even when it is not a multiple of MinUnit.
+                if (qty == availQty || availQty < codeInfo.MinUnit)
                 {
                     return qty;
                 }
@@ -1446,7 +1457,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                                 else
                                 {
                                     //科创板：持仓>=200时，卖出：如果有持仓，通过持仓卖，如果没有持仓，不下单。持仓为零不下单
-                                    if (calQty % zeroM.CodeInfo.CodeInfo.MinUnit == 0)
+                                    if (calQty % zeroM.CodeInfo.CodeInfo.MinUnit == 0 && calQty <= availCommon)
                                     {
                                         // 已是最小下单量的整数倍数
                                         zeroM.Qty = calQty;
@@ -1482,7 +1493,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                                     else if (zeroM.CodeInfo != null && (availCommon - calQty) < zeroM.CodeInfo.CodeInfo.MinUnit)
                                     {
                                         //多报
-                                        zeroM.Qty = ((((long)availCommon) / zeroM.CodeInfo.CodeInfo.MinUnit) * zeroM.CodeInfo.CodeInfo.MinUnit) - zeroM.CodeInfo.CodeInfo.MinUnit;
+                                        zeroM.Qty = Math.Max(0, ((((long)availCommon) / zeroM.CodeInfo.CodeInfo.MinUnit) * zeroM.CodeInfo.CodeInfo.MinUnit) - zeroM.CodeInfo.CodeInfo.MinUnit);
                                         //需要计算差额
                                         zeroM.NeedAmt = (calQty - zeroM.Qty) * lastPrice;
                                         //计算总的分配金额
