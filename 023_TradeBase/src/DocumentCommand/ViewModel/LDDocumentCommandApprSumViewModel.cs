@@ -481,6 +481,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                         {
                             order.CommandOperator = temp.Select(p => p.CommandOperator).Distinct().Count() > 1 ? 0 : temp.FirstOrDefault().CommandOperator;
                             order.CommApprOper = temp.Select(p => p.CommApprOper).Distinct().Count() > 1 ? 0 : temp.FirstOrDefault().CommApprOper;
+                            order.CommandExcutor = temp.Select(p => p.CommandExcutor).Distinct().Count() > 1 ? 0 : temp.FirstOrDefault().CommandExcutor;
 
                             var account = temp.Select(p => new { p.ProductNo, p.AssetAccountNo, p.ExchGroupNo }).Distinct();
                             var pro = temp.Select(p => new { p.ProductNo }).Distinct();
@@ -557,6 +558,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                         }
                         existOrder.CommandOperator = temp.Select(p => p.CommandOperator).Distinct().Count() > 1 ? 0 : temp.FirstOrDefault().CommandOperator;
                         existOrder.CommApprOper = temp.Select(p => p.CommApprOper).Distinct().Count() > 1 ? 0 : temp.FirstOrDefault().CommApprOper;
+                        existOrder.CommandExcutor = temp.Select(p => p.CommandExcutor).Distinct().Count() > 1 ? 0 : temp.FirstOrDefault().CommandExcutor;
 
                         var account = temp.Select(p => new { p.ProductNo, p.AssetAccountNo, p.ExchGroupNo }).Distinct();
                         var pro = temp.Select(p => new { p.ProductNo }).Distinct();
