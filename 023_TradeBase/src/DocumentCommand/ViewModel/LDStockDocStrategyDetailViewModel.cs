@@ -90,9 +90,11 @@ namespace TradeBase.DocumentCommand.ViewModel
                             StringBuilder execStrategyBuilder = new StringBuilder();
                             // Params look like "Key;Value^Key;Value". The old StartTime, EndTime
                             // and ExecutionPeriod are dropped so they can be rebuilt below; a
-                            // param with no ';' would throw on [1].
+                            // param with no ';' is skipped.
                             foreach(string param in targetParam.Split('^'))
                             {
+                                if (param.IndexOf(';') < 0)
+                                    continue;
                                 string sourceKey = param.Split(';')[0];
                                 if(sourceKey != "StartTime" && sourceKey != "EndTime" && sourceKey != "ExecutionPeriod")
                                 {
