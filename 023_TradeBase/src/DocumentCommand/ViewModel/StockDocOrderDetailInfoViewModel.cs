@@ -104,8 +104,7 @@ namespace TradeBase.DocumentCommand.ViewModel
         {
             //委托触发查询
             _isCommand = false;
-            // This list is stored by reference, and if it is null Filter throws whenever
-            // _isCommand is false.
+            // This list is stored by reference; a null list turns the order-batch filter off.
             _orderBatchNos = args.OrderBatchNos;
             _strategyIds = new List<ulong>();
             
@@ -116,7 +115,7 @@ namespace TradeBase.DocumentCommand.ViewModel
         {
             //策略触发查询
             _isCommand = false;
-            _orderBatchNos = new List<int>();
+            _orderBatchNos = null;
             _strategyIds = args.StrategyIds;
             
             GetInfo();
@@ -159,7 +158,7 @@ namespace TradeBase.DocumentCommand.ViewModel
             if (!_commandBatchNos.Contains(order.CommandBatchNo))
                 return false;
 
-            if (!_isCommand && (!_orderBatchNos.Contains(order.BatchNo)))
+            if (!_isCommand && _orderBatchNos != null && (!_orderBatchNos.Contains(order.BatchNo)))
                 return false;
 
             // A null or empty strategy list means no strategy filter.
