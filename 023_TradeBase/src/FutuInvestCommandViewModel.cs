@@ -1544,13 +1544,13 @@ namespace TradeBase
                 // yesterday's closable position. Elsewhere the total closable volume is used.
                 if (SelectedContractCode.ExchangeNo == (int)ExchangeType.CoZC)
                 {
-                    // FutuPositionInfo is read without a null check on this path and the
+                    // An account with no position has nothing to close, here and on the
                     // close-today path below.
-                    canCloseVolume = calcAccountInfo.FutuPositionInfo.CommandYesterdayCanCloseVolume;
+                    canCloseVolume = calcAccountInfo.FutuPositionInfo?.CommandYesterdayCanCloseVolume ?? 0;
                 }
                 else
                 {
-                    canCloseVolume = calcAccountInfo.FutuPositionInfo.CommandCanCloseVolume;
+                    canCloseVolume = calcAccountInfo.FutuPositionInfo?.CommandCanCloseVolume ?? 0;
                 }
                 LogHelper.Logger.Debug("期货指令 可平校验:" + canCloseVolume);
                 if (resultOrderQty > canCloseVolume && checkPosiFirst)
@@ -1575,17 +1575,18 @@ namespace TradeBase
             }
             else if (IsSelectBuyCloseToday || IsSelectSellCloseToday)
             {
-                LogHelper.Logger.Debug("期货指令 今仓可平校验:" + calcAccountInfo.FutuPositionInfo.CommandTodayCanCloseVolume);
-                if (resultOrderQty > calcAccountInfo.FutuPositionInfo.CommandTodayCanCloseVolume
+                long canCloseTodayVolume = calcAccountInfo.FutuPositionInfo?.CommandTodayCanCloseVolume ?? 0;
+                LogHelper.Logger.Debug("期货指令 今仓可平校验:" + canCloseTodayVolume);
+                if (resultOrderQty > canCloseTodayVolume
                     && checkPosiFirst)
                 {
                     if (WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "enable_false_type", 1) == 1)
                     {
-                        resultOrderQty = calcAccountInfo.FutuPositionInfo.CommandTodayCanCloseVolume;
+                        resultOrderQty = canCloseTodayVolume;
                     }
-                    else if (resultOrderQty - calcAccountInfo.FutuPositionInfo.CommandTodayCanCloseVolume < SelectedContractCode.MinUnit)//差值不足一手的按实际计算
+                    else if (resultOrderQty - canCloseTodayVolume < SelectedContractCode.MinUnit)//差值不足一手的按实际计算
                     {
-                        resultOrderQty = calcAccountInfo.FutuPositionInfo.CommandTodayCanCloseVolume;
+                        resultOrderQty = canCloseTodayVolume;
                     }
                     else
                     {
