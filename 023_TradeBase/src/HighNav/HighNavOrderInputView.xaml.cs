@@ -641,8 +641,11 @@ namespace TradeBase.HighNav
 		public override bool UnInit()
 		{
 			modelCount--;
-			// Releases this view's key so a later view can be given it.
+			// Releases this view's key so a later view can be given it. The key is forgotten too,
+			// because Unloaded, which can come after this, subscribes the hotkey handler again.
 			ViewQuickKeyConst.Instance.UnRegister(QuickKey);
+			QuickKey = Key.None;
+			EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(SubAllHotKey);
 			_newViewModel.UnInit();
 			return true;
 		}
