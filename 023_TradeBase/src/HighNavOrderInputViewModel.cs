@@ -415,8 +415,9 @@ namespace TradeBase
         }
 
         /// <summary>
-        /// Inserts a "none" entry (code " ") at the top on every change and keeps the previously
-        /// chosen combination if it is still present; otherwise it falls back to the first entry.
+        /// Inserts a "none" entry (code " ") at the top when the list has none yet and keeps the
+        /// previously chosen combination if it is still present; otherwise it falls back to the
+        /// first entry.
         /// </summary>
         public void CombPosiChanged(DataChangedEventArgs<CombInfoData> combDatas)
         {
@@ -429,7 +430,8 @@ namespace TradeBase
             // ComboInfos is bound to the UI, so it is changed on the dispatcher thread.
             Dispatcher.Invoke(() =>
                   {
-                      ComboInfos.Insert(0, allmodel);
+                      if (!ComboInfos.Any(o => o.IsAll))
+                          ComboInfos.Insert(0, allmodel);
                       SelectComboInfo = ComboInfos.FirstOrDefault(o => o.ComboCode == combocode);
                       if (SelectComboInfo == null) SelectComboInfo = ComboInfos.FirstOrDefault();
                   }, "CombPosiChanged");
@@ -629,10 +631,12 @@ namespace TradeBase
                 }
                 else
                 {
-                    // quot is dereferenced without a check in this branch. The strategy copy below
-                    // checks for null before using it.
+                    // Without a quote, the copied order price is used, as in the strategy copy below.
                     QuotationData quot = DC.QuotationDC.Instance.GetLastQuotationData(SelectedContractCode.CodeNo, 5000);
-                    Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance.GetConfigInt(_configType, "five_price_type", 0), quot.stockData, args.ExchangeNo);
+                    if (quot != null)
+                        Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance.GetConfigInt(_configType, "five_price_type", 0), quot.stockData, args.ExchangeNo);
+                    else
+                        Price = args.OrderPrice;
                 }
             }
             else
@@ -878,9 +882,9 @@ namespace TradeBase
             StrategyParamModel.PriceType = StrategyParamModel.PriceTypes.FirstOrDefault(o => o.Name_type == args.OrdTypeInfo);
             StrategyParamModel.RelativeLimitPriceInfo = StrategyParamModel.RelativeLimitPriceInfos.FirstOrDefault(o => o.Name_type == args.RelativeLimitPriceInfo);
             StrategyParamModel.ChangeTypestringInfo = StrategyParamModel.ChangeTypestringInfos.FirstOrDefault(p => p.Name_type == args.ChangeTypestringInfo);
-            // This is dereferenced without a check, so the copied name must match an entry in
-            // ChangeTypestringInfos.
-            StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
+            // The volume is copied only when a change type matches the copied name.
+            if (StrategyParamModel.ChangeTypestringInfo != null)
+                StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
             StrategyParamModel.RaisingLimitInfo = StrategyParamModel.RaisingLimitInfos.FirstOrDefault(p => p.Name_type == args.RaisingLimitInfoNameType);
             StrategyParamModel.TargetDisplayQty = args.TargetDisplayQty;/*设置目标数显示用于下单时不显示试算数量，通过此字段显示*/
         }
@@ -1353,7 +1357,7 @@ namespace TradeBase
                     {
                         // Without a price input, the daily upper limit is used as the worst-case
                         // price. If no quote has arrived, the previous total is left unchanged.
-                        _calcParam.TotalAvailableQty = (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / MinUnit * MinUnit;
+                        _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / MinUnit * MinUnit : 0;
                     }
                 }
             }
@@ -1760,9 +1764,9 @@ namespace TradeBase
                         // lot is dropped.
                         long surplus = ((long)(min_risk_return_qty - recive_risk_return_qty) / minUnit) * minUnit;//按minUnit取差值
                         // Buys draw from the account with the most money left, and sells from the
-                        // account with the most sellable quantity left. The loop only stops once
-                        // surplus falls below one lot, so it keeps going as long as each pass
-                        // reduces the surplus.
+                        // account with the most sellable quantity left. The loop stops once
+                        // surplus falls below one lot, or when that account has nothing left to
+                        // take.
                         while (surplus >= minUnit)
                         {
                             if (dirRiskLimit == 1)//买入从账户余额最大账户开始添加
@@ -1771,6 +1775,10 @@ namespace TradeBase
                                 if (max_available_account != null)
                                 {
                                     var available_qty = (long)((max_available_account.AccountInfo.ReferAvailable - max_available_account.OrderAmt) / _calcParam.Price) / minUnit * minUnit; //要增加minUnit整数倍
+                                    if (available_qty <= 0)
+                                    {
+                                        break;
+                                    }
                                     if (available_qty > surplus)
                                     {
                                         available_qty = surplus;
@@ -1784,6 +1792,10 @@ namespace TradeBase
                                 if (max_available_account != null)
                                 {
                                     var available_qty = (long)(max_available_account.StockPositionInfo.OrderAvailableQty - (double)max_available_account.OrderQty);
+                                    if (available_qty <= 0)
+                                    {
+                                        break;
+                                    }
                                     if (available_qty > surplus)
                                     {
                                         available_qty = surplus;
