@@ -601,8 +601,7 @@ namespace TradeBase
             {
                 if (this.AccountViewModel.AccountGroupInfo != null)
                     _calcParam.AccountGroupName = this.AccountViewModel.AccountGroupInfo.AccountGroupName;
-                // GetAccoConcatInfo reads AccountGroupInfo, QtyTypeInfo and AllotTypeInfo directly
-                // when copying is enabled, so those need to be set by then.
+                // GetAccoConcatInfo leaves the copy info empty while no account group is selected.
                 _calcParam.AccoConcatInfo = GetAccoConcatInfo();
             }
 
@@ -656,7 +655,7 @@ namespace TradeBase
                 else
                 {
                     if (RealTimeData != null)
-                        _calcParam.TotalAvailableQty = (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / minUnit * minUnit;
+                        _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / minUnit * minUnit : 0;
                 }
             }
             else if (IsSelectSell)
@@ -768,6 +767,7 @@ namespace TradeBase
 
                 if (this.AccountViewModel == null || this.AccountViewModel.Accounts == null)
                 {
+                    IsBusy = false;
                     return;
                 }
 
@@ -1017,7 +1017,7 @@ namespace TradeBase
         {
             string strAccoConcatInfo = "";
             bool iscopy = ConfigCenter.Instance.GetConfigBool(_configType, "enable_command_copy", true);
-            if (iscopy)
+            if (iscopy && this.AccountViewModel.AccountGroupInfo != null)
             {
                 strAccoConcatInfo = JSONHelper.CommandParamToJSONStringForCopyCommInfo(
                         this.AccountViewModel.AccountGroupInfo.GroupID.ToString(), _calcParam.DirName,
@@ -1081,9 +1081,11 @@ namespace TradeBase
         private void DookByCopySumComm(CopyStockSumCommToDoOrderArgs args)
         {
             // Recalculation is held off while the copied fields are applied one by one. It is
-            // released just before the single DoCalcQty at the end.
+            // released just before the single DoCalcQty at the end, and on every other exit.
             _copyNotCalc = true;
 
+            try
+            {
             if (args.MenuNo == (int)MenuNo.Aggregatecommand)
             {
                 // The copied stock code is assumed to exist, because its lookup result is used
@@ -1145,7 +1147,11 @@ namespace TradeBase
 
                 DoCalcQty();
             }
-
+            }
+            finally
+            {
+                _copyNotCalc = false;
+            }
         }
         /// <summary>
         /// 账户组信息变化
