@@ -852,10 +852,9 @@ namespace TradeBase
             var errmsg = new ConcurrentQueue<StockCommandInfoRsp>();
             foreach (var item in this.sendCommInfoList)
             {
-                // Matches a risk row by product, asset account and trading unit only, not by
-                // stock. So the first risk row for that account decides whether every single order
-                // of that account is sent or rejected.
-                var m = riskList.FirstOrDefault(p => p.AssetAccoNo == item.asset_acco_no && p.Exch_group_No == item.exch_group_no && p.Product_No == item.pd_no);
+                // Matches a risk row by product, asset account, trading unit, market, stock and
+                // direction, so each order is decided by its own risk row.
+                var m = riskList.FirstOrDefault(p => p.AssetAccoNo == item.asset_acco_no && p.Exch_group_No == item.exch_group_no && p.Product_No == item.pd_no && p.Exchange_no == item.exch_no && p.StockCode == item.stock_code && p.Direction == item.comm_dir);
                 if (m != null && m.bRiskStatus)
                 {
                     // Attaches the request to itself so the failure callback can recover it from
