@@ -668,9 +668,11 @@ namespace TradeBase
             // before any quantity is updated.
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(PluginID, () =>
             {
-                // IsBusy is set before the null check, and the early return below leaves it true.
+                // IsBusy is set before the null check and is cleared on every exit from this job.
                 // While it is true, DoOK refuses to send.
                 IsBusy = true;
+                try
+                {
                 if (AccountViewModel == null || AccountViewModel.Accounts == null)
                 {
                     return;
@@ -728,8 +730,11 @@ namespace TradeBase
                 Model.MultiTradeCalculateParam(AccountViewModel.Accounts, _calcParam);
 
                 gridView.UpdateAggregates(PluginID, AccountViewModel);
-
-                IsBusy = false;
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             });
         }
 
@@ -1011,10 +1016,11 @@ namespace TradeBase
         {
             string temp = "";
 
-            // Copy info is built only when "enable_command_copy" is on. Otherwise an empty string
-            // is returned. It records the group, direction, sizing type, volume, allotment and
-            // price, so a withdrawn command can be copied back.
-            if (ConfigCenter.Instance.GetConfigBool(_configType, "enable_command_copy", true))
+            // Copy info is built only when "enable_command_copy" is on and an account group is
+            // selected. Otherwise an empty string is returned. It records the group, direction,
+            // sizing type, volume, allotment and price, so a withdrawn command can be copied back.
+            if (ConfigCenter.Instance.GetConfigBool(_configType, "enable_command_copy", true)
+                && AccountViewModel.AccountGroupInfo != null)
                 return JSONHelper.CommandParamToJSONStringForCopyCommInfo(AccountViewModel.AccountGroupInfo.GroupID.ToString(),
                                                                            _calcParam.DirName,
                                                                            QtyTypeInfo.Name_type, (double)Volume,
@@ -1286,12 +1292,10 @@ namespace TradeBase
         void DookByCopySumComm(CopyStockSumCommToDoOrderArgs args)
         {
             // Recalculation is held off while the copied fields are applied one by one, and runs
-            // once at the end. For any other menu number the flag stays true, and DoCalcQty stays
-            // suppressed until a later copy clears it.
-            _copyNotCalc = true;
-
+            // once at the end. Other menu numbers are ignored.
             if (args.MenuNo == 10011000)
             {
+                _copyNotCalc = true;
                 HKMarketViewModel.MarketID = args.ExchNo;
 
                 SelectedContractCode = CodeDC.Ins.FastFindFirst(args.StockCodeNo).CodeInfo;
