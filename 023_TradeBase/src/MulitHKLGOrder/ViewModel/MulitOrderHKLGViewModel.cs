@@ -876,7 +876,7 @@ namespace TradeBase.MulitHKLGOrder.ViewModel
 
         private void OrderPrice_OnNumericUpDownValueChanged(double? _value)
         {
-            Price = _value.Value;
+            Price = _value.GetValueOrDefault();
             if (Volume.HasValue && _value.HasValue)
             {
                 var temp = Volume.Value;
@@ -898,7 +898,7 @@ namespace TradeBase.MulitHKLGOrder.ViewModel
             // type. A price that falls in no band gets a 0.001 step.
             if (The_minimum_price_List != null && The_minimum_price_List.Count() != 0)
             {
-                var data = The_minimum_price_List.FirstOrDefault(o => o.begin_price <= value && value < o.end_price && SelectedContractCode.StockType == o.stock_type);
+                var data = The_minimum_price_List.FirstOrDefault(o => o.begin_price <= value && value < o.end_price && SelectedContractCode != null && SelectedContractCode.StockType == o.stock_type);
                 if (data != null)
                 {
                     OrderPrice.SmallChange = data.step_price;
