@@ -790,7 +790,7 @@ namespace TradeBase
 
         void OrderPrice_OnNumericUpDownValueChanged(double? _value)
         {
-            this.Price = (double)_value.Value;
+            this.Price = _value.HasValue ? _value.Value : 0;
         }
 
         /// <summary>
@@ -1109,6 +1109,7 @@ namespace TradeBase
             if (ValidateControl())
             {
                 IsOrderEnable = true;
+                return;
             }
 
             DoOrder();
@@ -1357,12 +1358,12 @@ namespace TradeBase
                     }
                     else
                     {
-                        // Funds are divided by price times the selling rate. The result is
+                        // Funds are divided by price times the buying rate. The result is
                         // truncated and then cut down to a whole number of lots. For example,
                         // 100000 / (10 × 0.9) = 11111.1, which becomes 11111, then 11111 / 100 ×
                         // 100 = 11100. Integer division truncates toward zero, so the total never
                         // rounds up past the funds.
-                        long temp = (long)(this.AccountViewModel.TotalAvailableAmt / (_calcParam.Price * SellingRate)) / unit * unit;
+                        long temp = (long)(this.AccountViewModel.TotalAvailableAmt / (_calcParam.Price * BuyingRate)) / unit * unit;
                         _calcParam.TotalAvailableQty = temp;
                     }
                 }
@@ -1370,7 +1371,7 @@ namespace TradeBase
                 {
                     // With no price needed, the upper limit price stands in for the price, so the
                     // quantity is the most that fits at the worst buy price.
-                    long temp = (long)(_calcParam.TotalAvailableAmt / (RealTimeData.UpperLimitPrice * SellingRate)) / unit * unit;
+                    long temp = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / (RealTimeData.UpperLimitPrice * BuyingRate)) / unit * unit : 0;
                     _calcParam.TotalAvailableQty = temp;
                 }
 
@@ -1494,11 +1495,11 @@ namespace TradeBase
             base.OnPriceChanged(isChanged, value);
 
             // Tick lookup uses a begin-inclusive and end-exclusive price band and the same stock
-            // type. It falls back to 0.001 when no row matches. A code must be selected before a
-            // price change.
+            // type. It falls back to 0.001 when no row matches, as when no code is selected.
             var tempModel = The_minimum_price_List.FirstOrDefault(o =>
             o.begin_price <= value
             && value < o.end_price
+            && SelectedContractCode != null
             && SelectedContractCode.StockType == o.stock_type);
 
             if (tempModel != null)
@@ -1840,11 +1841,11 @@ namespace TradeBase
         /// <param name="args"></param>
         public void CopyHKOrderSum(CopyStockSumHKOrderToDoHKOrderArgs args)
         {
-            // A copied manual order always returns the screen to normal trading.
-            StrategyParamModel.IsNomalTrade = true;
-            _copyNotCalc = true;
             if (args.ClientType == this._clientType)
             {
+                // A copied manual order always returns the screen to normal trading.
+                StrategyParamModel.IsNomalTrade = true;
+                _copyNotCalc = true;
                 if (args.IsSHMarket)
                 {
                     SHMarketIsChecked = true;
@@ -1904,7 +1905,10 @@ namespace TradeBase
                     else
                     {
                         QuotationData quotationData = QuotationDataCenter.Instance.GetLastQuotation(SelectedContractCode.CodeNo, SelectedContractCode.ExchangeNo, args.StockCode);
-                        Price = ContractCodeCenter.GetQutationPriceByPriceType(int.Parse(ConfigCenter.Instance.GetConfigStr(ConfigType.Mult_HKOrder_ViewCenter, "five_price_type")), quotationData.stockData, SelectedContractCode.ExchangeNo);
+                        if (quotationData != null)
+                            Price = ContractCodeCenter.GetQutationPriceByPriceType(int.Parse(ConfigCenter.Instance.GetConfigStr(ConfigType.Mult_HKOrder_ViewCenter, "five_price_type")), quotationData.stockData, SelectedContractCode.ExchangeNo);
+                        else
+                            Price = args.OrderPrice;
                     }
                 }
                 else
@@ -1971,9 +1975,9 @@ namespace TradeBase
         /// <param name="args"></param>
         public void CopyHKStratrgySum(CopyStockSumHKStrategyToDoHKOrderArgs args)
         {
-            _copyNotCalc = true;
             if (args.ClientType == this._clientType)
             {
+                _copyNotCalc = true;
                 // The flag arrives as text, and only the exact string "true" selects Shanghai.
                 if (args.SHSFMarketIsChecked == "true")
                 {
@@ -2040,9 +2044,13 @@ namespace TradeBase
                             this.OrderPrice.Value = args.OrderPrice;
                         }
                     }
-                    else
+                    else if (tempQuotationData != null)
                     {
                         this.OrderPrice.Value = ContractCodeCenter.GetQutationPriceByPriceType(int.Parse(ConfigCenter.Instance.GetConfigStr(ConfigType.Mult_HKOrder_ViewCenter, "five_price_type")), tempQuotationData.stockData, SelectedContractCode.ExchangeNo);
+                    }
+                    else
+                    {
+                        this.OrderPrice.Value = args.OrderPrice;
                     }
                 }
                 else
@@ -2129,9 +2137,9 @@ namespace TradeBase
                 StrategyParamModel.PriceType = StrategyParamModel.PriceTypes.FirstOrDefault(o => o.Name_type == args.OrdTypeInfo);
                 StrategyParamModel.RelativeLimitPriceInfo = StrategyParamModel.RelativeLimitPriceInfos.FirstOrDefault(o => o.Name_type == args.RelativeLimitPriceInfo);
                 StrategyParamModel.ChangeTypestringInfo = StrategyParamModel.ChangeTypestringInfos.FirstOrDefault(p => p.Name_type == args.ChangeTypestringInfo);
-                // The copied change type must exist in the list, since its volume is written
-                // straight onto it.
-                StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
+                // The volume is copied only when a change type matches the copied name.
+                if (StrategyParamModel.ChangeTypestringInfo != null)
+                    StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
             }
         }
 
@@ -2146,9 +2154,10 @@ namespace TradeBase
             allmodel.IsAll = true;
             this.Dispatcher.Invoke(() =>
             {
-                // A "无" entry with a blank code is put first. The previous selection is kept by
-                // code, or else the first entry is taken.
-                ComboInfos.Insert(0, allmodel);
+                // A "无" entry with a blank code is put first, once. The previous selection is
+                // kept by code, or else the first entry is taken.
+                if (!ComboInfos.Any(o => o.IsAll))
+                    ComboInfos.Insert(0, allmodel);
                 SelectComboInfo = ComboInfos.FirstOrDefault(o => o.ComboCode == combocode);
                 if (SelectComboInfo == null)
                 {
