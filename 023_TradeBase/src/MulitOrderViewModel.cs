@@ -578,8 +578,9 @@ namespace TradeBase
             allmodel.IsAll = true;
             Dispatcher.Invoke(() =>
             {
-                // A new "all" entry is inserted at the top on every change event.
-                ComboInfos.Insert(0, allmodel);
+                // The "all" entry is inserted at the top when the list does not already have one.
+                if (!ComboInfos.Any(o => o.IsAll))
+                    ComboInfos.Insert(0, allmodel);
                 SelectComboInfo = ComboInfos.FirstOrDefault(o => o.ComboCode == combocode);
                 if (SelectComboInfo == null)
                 {
@@ -765,9 +766,12 @@ namespace TradeBase
                     // Five-level price mode takes the configured price level from a quotation no
                     // older than 5000.
                     var data1 = DC.QuotationDC.Instance.GetLastQuotationData(SelectedContractCode.CodeNo, 5000);
-                    Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance
-                        .GetConfigInt(_configType, "five_price_type", 0),
-                        data1.stockData, args.ExchangeNo);
+                    if (data1 != null)
+                        Price = ContractCodeCenter.GetQutationPriceByPriceType(ConfigCenter.Instance
+                            .GetConfigInt(_configType, "five_price_type", 0),
+                            data1.stockData, args.ExchangeNo);
+                    else
+                        Price = args.OrderPrice;
                 }
             }
             else
@@ -985,7 +989,8 @@ namespace TradeBase
             StrategyParamModel.PriceType = StrategyParamModel.PriceTypes.FirstOrDefault(o => o.Name_type == args.OrdTypeInfo);
             StrategyParamModel.RelativeLimitPriceInfo = StrategyParamModel.RelativeLimitPriceInfos.FirstOrDefault(o => o.Name_type == args.RelativeLimitPriceInfo);
             StrategyParamModel.ChangeTypestringInfo = StrategyParamModel.ChangeTypestringInfos.FirstOrDefault(p => p.Name_type == args.ChangeTypestringInfo);
-            StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
+            if (StrategyParamModel.ChangeTypestringInfo != null)
+                StrategyParamModel.ChangeTypestringInfo.Volume = args.ChangeTypestringInfoVolume;
             StrategyParamModel.RaisingLimitInfo = StrategyParamModel.RaisingLimitInfos.FirstOrDefault(p => p.Name_type == args.RaisingLimitInfoNameType);
             StrategyParamModel.TargetDisplayQty = args.TargetDisplayQty;
         }
@@ -1368,7 +1373,7 @@ namespace TradeBase
                         _calcParam.TotalAvailableQty = (long)((this.AccountViewModel.TotalAvailableAmt) / _calcParam.AllAMT) / minUnit * minUnit;
                 }
                 else if (RealTimeData != null)
-                    _calcParam.TotalAvailableQty = (long)((_calcParam.TotalAvailableAmt) / RealTimeData.UpperLimitPrice) / minUnit * minUnit;
+                    _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)((_calcParam.TotalAvailableAmt) / RealTimeData.UpperLimitPrice) / minUnit * minUnit : 0;
             }
             else if (IsSelectSell)
             {
@@ -2210,7 +2215,7 @@ namespace TradeBase
             {
                 BaseProdVisi = Visibility.Collapsed;
             }
-            // Assumes QtyTypeInfo is not null here, even though the checks above allow for null.
+            // QtyTypeInfo is never null here: with nothing selected its getter gives type 99.
             this.AccountViewModel.SetCodeInfo(SelectedContractCode == null ? 0 : SelectedContractCode.CodeNo, QtyTypeInfo.Qty_type);
             this.AccountViewModel.IsAssetChange = qtytype?.Qty_type == (int)QtyType.产品调整;
         }
