@@ -320,6 +320,7 @@ namespace TradeBase
                             // result is the operators common to all selected products.
                             if (distinct == 0)
                             {
+                                distinct += 1;
                                 // 叠加 takes its operator list from the 委托人控制 workflow key
                                 // "PdNo-type"; every type other than 叠加 and 强平审核 uses the 交易员控制
                                 // key.
