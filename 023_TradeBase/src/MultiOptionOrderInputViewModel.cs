@@ -305,9 +305,9 @@ namespace TradeBase
                 // stops floating-point residue from producing orders.
                 if (item.Qty < 0.000001 || item.Price < 0.000001) continue;
                 // Casting to long drops any fractional quantity. A quantity below 1 still passes
-                // the check above but makes a single order with volume 0 (0 % maxqty gives 0, then
-                // the loop exits).
+                // the check above but truncates to 0, so the row is skipped here.
                 long surplusqty = (long)item.Qty;
+                if (surplusqty <= 0) continue;
                 CodeData codedata = DC.CodeDC.Ins.FastFindFirst(item.ContrcCodeNo);
                 if (codedata == null || codedata.CodeInfo == null)
                 {
