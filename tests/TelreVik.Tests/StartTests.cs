@@ -7,7 +7,10 @@ using System.Linq;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Regions;
 using WELVAVEX.Client.Commom.Behavior;
+using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Connection;
+using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.DataCenter.Service;
 using WELVAVEX.Client.Navigation;
 using Xunit;
 
@@ -15,9 +18,9 @@ namespace TelreVik.Tests
 {
     /// <summary>
     /// The start of the program without WPF: the market data connection that the login opens,
-    /// the shell's regions filled with the exported views, and the menu's lookup of the screens
-    /// of a menu number. (App's auto-lock timers live in the WPF Application class and can't be
-    /// loaded under Mono.)
+    /// the server settings, the loads that end the login, the shell's regions filled with the
+    /// exported views, and the menu's lookup of the screens of a menu number. (App's auto-lock
+    /// timers live in the WPF Application class and can't be loaded under Mono.)
     /// </summary>
     [Collection("Site configuration")]
     public class StartTests : SiteServerTest
@@ -64,6 +67,66 @@ namespace TelreVik.Tests
             finally
             {
                 Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
+        public void ServerSettings_OpenedFromAnotherWorkingFolder_ListTheShippedServers()
+        {
+            // A shortcut or another program may start the client in any folder.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetTempPath();
+            try
+            {
+                var settings = new TelreVik.ClientServerSettingViewModel();
+                Assert.Equal("127.0.0.1", Assert.Single(settings.TraderServerConfigs).ServerIP);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
+        public void ProgramInit_WhenTheAccountsFailToLoad_LeavesTheLoginUndone()
+        {
+            // The stand-in's data with the account query (pubL.2.5) left out: it answers that with an error.
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string data = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory(Path.Combine(folder, "data"));
+            File.WriteAllLines(Path.Combine(folder, "functions.txt"), File.ReadAllLines(Path.Combine(data, "functions.txt")).Where(l => !l.StartsWith("pubL.2.5 ")));
+            File.Copy(Path.Combine(data, "operators.txt"), Path.Combine(folder, "operators.txt"));
+            foreach (string seed in Directory.GetFiles(Path.Combine(data, "data"), "*.txt"))
+            {
+                File.Copy(seed, Path.Combine(folder, "data", Path.GetFileName(seed)));
+            }
+            var failing = new TradeServer.Server(folder);
+            failing.Start(0);
+            try
+            {
+                OperatorManager.Instance = new OperatorManager();
+                WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + failing.Port + "\r\n");
+                Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
+                operatorInfo.OperatorAccount = "8001";
+                operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
+                Assert.True(operatorInfo.DoConnection("42", "1.0"));
+                string err;
+                Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+                DcService.Ins.Init();
+                AccountDataCenterManager.Instance.IsLogined = false;
+                string ended = null;
+                var initializer = new TelreVik.ProgramInitializer();
+                initializer.OnEnded += (ok, msg) => ended = msg;
+
+                initializer.Init();
+
+                Assert.False(AccountDataCenterManager.Instance.IsLogined);
+                Assert.StartsWith("账户信息加载失败", ended);
+            }
+            finally
+            {
+                failing.Stop();
+                Directory.Delete(folder, true);
             }
         }
 
