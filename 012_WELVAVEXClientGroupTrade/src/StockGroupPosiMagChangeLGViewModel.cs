@@ -150,7 +150,7 @@ namespace WELVAVEX.Client.GroupTrade
                             }
                         }
                         // This is null when no account shares this asset account number.
-                        // DoOkCommand reads SelectedTargetAccount.ExchGroupNo without a check.
+                        // DoOkCommand counts such a row as failed and sends nothing for it.
                         stockgroup.SelectedTargetAccount = stockgroup.TargetAccounts.FirstOrDefault();
 
                         if (targetrowids != null && targetrowids.Count() > 0)
@@ -276,8 +276,7 @@ namespace WELVAVEX.Client.GroupTrade
                         newInfo.SelectedTargetAccount = newInfo.TargetAccounts.FirstOrDefault();
                         // The new row is offered as a target to its existing siblings. The
                         // duplicate check keeps each row id once per list. Its open date and
-                        // combo code are stored as 0 and empty here, unlike entries built in
-                        // GetStockGroupPosiInfos.
+                        // combo code are stored as in entries built in GetStockGroupPosiInfos.
                         IEnumerable<StockGroupPositionModelForTrade> list = StockGroupPositionInfos.Where(o => o.AssetAccoNo == newInfo.AssetAccoNo && o.StockCodeNo == newInfo.StockCodeNo
                             && o.RowId != newInfo.RowId && o.OpenPosiDate < OperatorManager.Instance.GetOperatorInfo().InitDate && o.PosiQty > 0);
                         if (list != null && list.Count() > 0)
@@ -288,7 +287,7 @@ namespace WELVAVEX.Client.GroupTrade
                                 TargetRowIdModel target = item.TargetRowIds.FirstOrDefault(o => o.TartegRowId == newInfo.RowId.ToString());
                                 if (target == null)
                                 {
-                                    item.TargetRowIds.Add(new TargetRowIdModel() { TartegRowId = newInfo.RowId.ToString(), AssetAccoNo = newInfo.AssetAccoNo, ExchGroupNo = newInfo.ExchGroupNo, ProductNo = newInfo.ProductNo, OpenDate = 0, ComboCode = "" });
+                                    item.TargetRowIds.Add(new TargetRowIdModel() { TartegRowId = newInfo.RowId.ToString(), AssetAccoNo = newInfo.AssetAccoNo, ExchGroupNo = newInfo.ExchGroupNo, ProductNo = newInfo.ProductNo, OpenDate = newInfo.OpenPosiDate, ComboCode = newInfo.ComboCode });
                                 }
                             }
                         }
@@ -445,6 +444,11 @@ namespace WELVAVEX.Client.GroupTrade
             Operator optInfo = OperatorManager.Instance.GetOperatorInfo();
             foreach (StockGroupPositionModelForTrade item in optrowids)
             {
+                if (item.SelectedTargetAccount == null)
+                {
+                    this.ShowResult(false);
+                    continue;
+                }
                 ReqFunctdsecuL_2_52DTO req = new ReqFunctdsecuL_2_52DTO(optInfo.CommonDTO);
 
                 req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
