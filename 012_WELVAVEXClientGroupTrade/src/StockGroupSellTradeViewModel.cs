@@ -348,12 +348,13 @@ namespace WELVAVEX.Client.GroupTrade
                             }
                         }
                     }
+                    List<SubQuotationCode> subSnapshot = new List<SubQuotationCode>(subLists);
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Baskets are shown newest RowId first; the quote subscription is placed
                         // after the list so it covers the codes gathered here.
                         StockGroupInComeInfos = new ObservableCollection<StockGroupInComeModelForTrade>(_stockgroupincomeInfos.OrderByDescending(p => p.RowId));
-                        QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                        QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
                     }));
                 }
                 catch (Exception dt)
@@ -366,9 +367,10 @@ namespace WELVAVEX.Client.GroupTrade
         private void InStockTradingDataCenter_OnStockGroupInComeUpdate(StockGroupInComeModel obj)
         {
             UpDateStockGroupInComeInfo(obj);
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -378,9 +380,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupInComeInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -389,6 +392,19 @@ namespace WELVAVEX.Client.GroupTrade
         /// screen, not just this one.
         /// </summary>
         private static readonly object stockgroupincomeinfoLock = new object();
+
+        /// <summary>
+        /// A copy of subLists taken under the lock, for a subscription sent later on the UI
+        /// thread while pushes may still change subLists.
+        /// </summary>
+        private List<SubQuotationCode> GetSubListsSnapshot()
+        {
+            lock (stockgroupincomeinfoLock)
+            {
+                return new List<SubQuotationCode>(subLists);
+            }
+        }
+
         private void UpDateStockGroupInComeInfo(StockGroupInComeModel obj)
         {
             lock (stockgroupincomeinfoLock)
@@ -543,9 +559,10 @@ namespace WELVAVEX.Client.GroupTrade
         private void InStockTradingDataCenter_OnStockGroupPositionUpdate(StockGroupPositionModel obj)
         {
             UpDateStockGroupPosiInfo(obj);
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -555,9 +572,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupPosiInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -600,6 +618,12 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                 newInfo.ComboQty = (long)detail.ComboQty.Value;
                             }
+                            // The code is added here under the lock, so the caller's copy of
+                            // subLists has it.
+                            if (subLists.FirstOrDefault(o => { return o.StockCodeNo == newInfo.StockCodeNo; }) == null)
+                            {
+                                subLists.Add(new SubQuotationCode { Code = newInfo.StockCode, ExchangeNo = newInfo.ExchangeNo, StockCodeNo = newInfo.StockCodeNo });
+                            }
                             // A second push for the same RowId can miss the lookup above while
                             // this add is queued, so the queued add checks again and updates the
                             // row already added.
@@ -613,10 +637,6 @@ namespace WELVAVEX.Client.GroupTrade
                                 else
                                 {
                                     existing.UpdateByNewInfo(obj);
-                                }
-                                if (subLists.FirstOrDefault(o => { return o.StockCodeNo == newInfo.StockCodeNo; }) == null)
-                                {
-                                    subLists.Add(new SubQuotationCode { Code = newInfo.StockCode, ExchangeNo = newInfo.ExchangeNo, StockCodeNo = newInfo.StockCodeNo });
                                 }
                             }));
                         }
