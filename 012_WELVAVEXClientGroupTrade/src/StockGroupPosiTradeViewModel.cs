@@ -158,6 +158,18 @@ namespace WELVAVEX.Client.GroupTrade
         private static readonly object stockgroupincomeinfoLock = new object();
 
         /// <summary>
+        /// A copy of subLists taken under the lock, for a subscription sent later on the UI
+        /// thread while pushes may still change subLists.
+        /// </summary>
+        private List<SubQuotationCode> GetSubListsSnapshot()
+        {
+            lock (stockgroupincomeinfoLock)
+            {
+                return new List<SubQuotationCode>(subLists);
+            }
+        }
+
+        /// <summary>
         /// 当前选中组合
         /// </summary>
         StockGroupUnitModelForTrade _SelectedUnitItem;
@@ -542,13 +554,14 @@ namespace WELVAVEX.Client.GroupTrade
                         }
                     }
 
+                    List<SubQuotationCode> subSnapshot = new List<SubQuotationCode>(subLists);
                     Dispatcher.BeginInvoke((Action)(() =>
                     {
                         // Newest rows, by higher RowId, come first. The subscription is made on
                         // the UI thread after the list is replaced.
                         StockGroupInComeInfos = new ObservableCollection<StockGroupInComeModelForTrade>(_stockgroupincomeInfos.OrderByDescending(p => p.RowId));
                         //订阅
-                        DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                        DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
                     }));
 
                 }
@@ -562,9 +575,10 @@ namespace WELVAVEX.Client.GroupTrade
         void InStockTradingDataCenter_OnStockGroupInComeUpdate(StockGroupInComeModel obj)
         {
             UpDateStockGroupInComeInfo(obj);
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke((Action)(() =>
             {
-                DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -574,9 +588,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupInComeInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke((Action)(() =>
             {
-                DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -803,9 +818,10 @@ namespace WELVAVEX.Client.GroupTrade
         void InStockTradingDataCenter_OnStockGroupPositionUpdate(StockGroupPositionModel obj)
         {
             UpDateStockGroupPosiInfo(obj);
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke((Action)(() =>
             {
-                DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -815,9 +831,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupPosiInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke((Action)(() =>
             {
-                DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -865,6 +882,18 @@ namespace WELVAVEX.Client.GroupTrade
                             {
                                 newInfo.ComboQty = dt.ComboQty.Value;
                             }
+                            // The code is added here under the lock, so the caller's copy of
+                            // subLists has it.
+                            if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
+                            {
+                                //订阅
+                                subLists.Add(new SubQuotationCode()
+                                {
+                                    Code = newInfo.StockCode,
+                                    ExchangeNo = newInfo.ExchangeNo,
+                                    StockCodeNo = newInfo.StockCodeNo,
+                                });
+                            }
                             Dispatcher.BeginInvoke((Action)(() =>
                             {
                                 // An entry with the same stock is replaced in place, so a code
@@ -877,16 +906,6 @@ namespace WELVAVEX.Client.GroupTrade
                                 else
                                 {
                                     findincomeinfo.StockGroupPositionInfos.Add(newInfo);
-                                }
-                                if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
-                                {
-                                    //订阅
-                                    subLists.Add(new SubQuotationCode()
-                                    {
-                                        Code = newInfo.StockCode,
-                                        ExchangeNo = newInfo.ExchangeNo,
-                                        StockCodeNo = newInfo.StockCodeNo,
-                                    });
                                 }
                             }));
                         }
@@ -1006,6 +1025,20 @@ namespace WELVAVEX.Client.GroupTrade
                         newInfo.OnPosiConstChange += incomeinfo.CalcTotalComboCost;
                         newInfo.OnHoltNVARatioChange += incomeinfo.CalcTotalHoldNVARatio;
 
+                        // The code is added here under the lock, and the subscription is renewed
+                        // with a copy only when this adds a code not yet in subLists.
+                        List<SubQuotationCode> subSnapshot = null;
+                        if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
+                        {
+                            //订阅
+                            subLists.Add(new SubQuotationCode()
+                            {
+                                Code = newInfo.StockCode,
+                                ExchangeNo = newInfo.ExchangeNo,
+                                StockCodeNo = newInfo.StockCodeNo,
+                            });
+                            subSnapshot = new List<SubQuotationCode>(subLists);
+                        }
                         Dispatcher.BeginInvoke((Action)(() =>
                         {
                             // A second push for the same stock can miss the lookup above while
@@ -1015,18 +1048,9 @@ namespace WELVAVEX.Client.GroupTrade
                                 return;
                             }
                             incomeinfo.StockGroupPositionInfos.Add(newInfo);
-                            if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
+                            if (subSnapshot != null)
                             {
-                                //订阅
-                                subLists.Add(new SubQuotationCode()
-                                {
-                                    Code = newInfo.StockCode,
-                                    ExchangeNo = newInfo.ExchangeNo,
-                                    StockCodeNo = newInfo.StockCodeNo,
-                                });
-                                // The subscription is renewed only when this adds a code not yet
-                                // in subLists.
-                                DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                                DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
                             }
                         }));
                        
