@@ -346,6 +346,19 @@ namespace WELVAVEX.Client.GroupTrade
         /// The lock is static, so it is shared by every instance of this view model.
         /// </summary>
         private static object stockgroupunitinfoLock = new object();
+
+        /// <summary>
+        /// A copy of subLists taken under the lock, for a subscription sent later on the UI
+        /// thread while pushes may still change subLists.
+        /// </summary>
+        private List<SubQuotationCode> GetSubListsSnapshot()
+        {
+            lock (stockgroupunitinfoLock)
+            {
+                return new List<SubQuotationCode>(subLists);
+            }
+        }
+
         void GetStockGroupUnitInfos()
         {
 
@@ -386,11 +399,12 @@ namespace WELVAVEX.Client.GroupTrade
                         }
                     }
 
+                    List<SubQuotationCode> subSnapshot = new List<SubQuotationCode>(subLists);
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Baskets are shown newest first, in descending RowId order.
                         StockGroupUnitInfos = new ObservableCollection<StockGroupUnitModelForTrade>(_stockgroupunitInfos.OrderByDescending(p => p.RowId));
-                        WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                        WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
                     }));
 
 
@@ -406,9 +420,10 @@ namespace WELVAVEX.Client.GroupTrade
         {
             UpDateStockGroupUnitInfo(obj);
 
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -419,9 +434,10 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupUnitInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -573,9 +589,10 @@ namespace WELVAVEX.Client.GroupTrade
         {
             UpDateStockGroupUnitInfo(obj);
 
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
 
@@ -585,15 +602,16 @@ namespace WELVAVEX.Client.GroupTrade
             {
                 UpDateStockGroupUnitInfo(item);
             }
+            List<SubQuotationCode> subSnapshot = GetSubListsSnapshot();
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subLists, this);
+                WELVAVEX.Client.DataCenter.QuotationDataCenter.Instance.SubQuotation(subSnapshot, this);
             }));
         }
         /// <summary>
         /// This overload handles member changes. A member that no longer passes the filter is
-        /// removed, and a new member that passes is added. New stock codes are added to subLists on
-        /// the UI thread, and the caller resubscribes afterwards.
+        /// removed, and a new member that passes is added. New stock codes are added to subLists
+        /// under the lock, and the caller resubscribes afterwards.
         /// </summary>
         void UpDateStockGroupUnitInfo(StockGroupDetailModel obj)
         {
@@ -630,6 +648,17 @@ namespace WELVAVEX.Client.GroupTrade
                         if (FilterDetailSourceInfo(findunitinfo, obj))
                         {
                             StockGroupDetailModelForTrade newInfo = new StockGroupDetailModelForTrade(obj);
+                            // The code is added here under the lock, so the caller's copy of
+                            // subLists has it.
+                            if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
+                            {
+                                subLists.Add(new SubQuotationCode()
+                                {
+                                    Code = newInfo.StockCode,
+                                    ExchangeNo = newInfo.ExchNo,
+                                    StockCodeNo = newInfo.StockCodeNo,
+                                });
+                            }
                             // A second push for the same RowId can miss the lookup above while
                             // this add is queued, so the queued add checks again and updates the
                             // row already added.
@@ -645,15 +674,6 @@ namespace WELVAVEX.Client.GroupTrade
                                     existing.UpdateTimes = obj.UpdateTimes;
                                     existing.IsDelete = obj.IsDelete;
                                     existing.ComboQty = obj.ComboQty;
-                                }
-                                if (subLists.FirstOrDefault(o => o.StockCodeNo == newInfo.StockCodeNo) == null)
-                                {
-                                    subLists.Add(new SubQuotationCode()
-                                    {
-                                        Code = newInfo.StockCode,
-                                        ExchangeNo = newInfo.ExchNo,
-                                        StockCodeNo = newInfo.StockCodeNo,
-                                    });
                                 }
                             }));
                         }
