@@ -195,6 +195,13 @@ namespace WELVAVEX.Client.HomePage
                     // start becomes 2 and the whole text except its first two characters is tried
                     // as a web address.
                     string subcodeA = menuinfo.MarkInfo.Substring((menuinfo.MarkInfo.LastIndexOf("网址:") + 3), menuinfo.MarkInfo.Length - (menuinfo.MarkInfo.LastIndexOf("网址:") + 3));
+                    // A link that the to-do list tagged with its task id ("关联ID:" and 8 digits)
+                    // opens the address after the tag.
+                    string str = "关联ID:";
+                    if (subcodeA.Length > str.Length + 8 && subcodeA.Substring(0, 5) == str)
+                    {
+                        subcodeA = subcodeA.Substring(str.Length + 8);
+                    }
                     Uri webUri;
                     // Only absolute http or https addresses are launched. Any other scheme or
                     // relative text is ignored silently, and so is any exception thrown while
