@@ -376,12 +376,12 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         if (this.SelectedContractCode != null)
                         {
                             // Zero is exempt from the limit check because zero is the cleared or
-                            // no-quote price; an out-of-range price is replaced by the lower
-                            // limit, not clamped to the nearer bound.
+                            // no-quote price; an out-of-range price is clamped to the bound it
+                            // crossed.
                             if ((value < RealTimeData.LowerLimitPrice || value > RealTimeData.UpperLimitPrice) && value != 0)
                             {
                                 Alert("超过涨跌停价格!");
-                                value = RealTimeData.LowerLimitPrice;
+                                value = (value > RealTimeData.UpperLimitPrice) ? RealTimeData.UpperLimitPrice : RealTimeData.LowerLimitPrice;
                             }
                         }
                     }
