@@ -579,19 +579,21 @@ namespace WELVAVEX.Client.MultiAccountOrder
             }
             else if (e.Key == Key.Down || e.Key == Key.Enter)
             {
-                // This key is not marked handled, so the combo box also receives it after focus
+                // This key is marked handled, so the combo box does not receive it after focus
                 // moves.
                 txtEntrustfloatPrice.Focus();
+                e.Handled = true;
             }
         }
 
         private void TxtEntrustfloatPrice_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Up and Left are not marked handled, so focus moves to basket1 and the float price
-            // box still processes the key.
+            // Up and Left are marked handled, so focus moves to basket1 and the float price box
+            // does not process the key.
             if (e.Key == Key.Up || e.Key == Key.Left)
             {
                 basket1.Focus();
+                e.Handled = true;
             }
             if (e.Key == Key.Enter || e.Key == Key.Down || e.Key == Key.Tab)
             {
