@@ -558,6 +558,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
             else if (e.Key == Key.Down || e.Key == Key.Return)
             {
                 txtEntrustfloatPrice.Focus();
+                e.Handled = true;
             }
         }
         private void NewTxtEntrustfloatPrice_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -565,6 +566,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
             if (e.Key == Key.Up || e.Key == Key.Left)
             {
                 this.basket1.Focus();
+                e.Handled = true;
             }
             if (e.Key == Key.Return || e.Key == Key.Down || e.Key == Key.Tab)
             {
