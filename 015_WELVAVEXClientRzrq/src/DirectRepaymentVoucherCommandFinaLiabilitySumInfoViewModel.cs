@@ -75,17 +75,20 @@ namespace WELVAVEX.Client.Rzrq
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }));
         }
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate(RzrqPosiLiabilityInfoModel obj)
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(new Action(() => { UpdateRzrqPosiLiabilityInfo(obj); }));
 
             }
         }
@@ -111,13 +114,9 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    // Add and remove are queued to the UI thread with BeginInvoke, so they run
-                    // after this handler returns, while info.Update runs at once on the calling
-                    // thread.
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Remove(info);
-                    }));
+                    // The handlers queue the whole update to the UI thread, so the lookup, the
+                    // add and the remove all run there, one push after another.
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -126,10 +125,7 @@ namespace WELVAVEX.Client.Rzrq
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
 
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Add(info);
-                    }));
+                    LiabilitySumInfos.Add(info);
                 }
             }
         }
