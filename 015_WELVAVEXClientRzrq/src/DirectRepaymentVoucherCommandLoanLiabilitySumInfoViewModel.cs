@@ -60,10 +60,13 @@ namespace WELVAVEX.Client.Rzrq
         //初始化数据
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }));
         }
 
         //更新数据
@@ -71,7 +74,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(new Action(() => { UpdateRzrqPosiLiabilityInfo(obj); }));
             }
         }
 
@@ -91,26 +94,17 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    // Removal and addition are queued on the dispatcher because the data-center
-                    // events may arrive off the UI thread; the in-place Update above is not
-                    // queued.
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Remove(info);
-                    }));
+                    // The data-center events may arrive off the UI thread, so the handlers queue
+                    // the whole update, lookup included, to the dispatcher.
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
             {
                 if (FilterOrderInfo(item))
                 {
-                    // The new row is built before queuing so the closure adds exactly this
-                    // instance.
                     info = new RzrqLiabilitySumInfoModel(item);
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Add(info);
-                    }));
+                    LiabilitySumInfos.Add(info);
                 }
             }
         }
