@@ -100,10 +100,13 @@ namespace WELVAVEX.Client.Rzrq
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied");
         }
 
         /// <summary>
@@ -114,7 +117,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(() => { UpdateRzrqPosiLiabilityInfo(obj); }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate");
             }
         }
 
@@ -134,16 +137,13 @@ namespace WELVAVEX.Client.Rzrq
             {
                 if (FilterOrderInfo(item))
                 {
-                    // Unlike the add and remove branches, this update is not sent to the
-                    // dispatcher, so Update runs on whatever thread raised the event.
+                    // The handlers queue the whole update to the dispatcher, so the lookup, the
+                    // update, the add and the remove all run on the UI thread.
                     info.Update(item);
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(() =>
-                    {
-                        LiabilitySumInfos.Remove(info);
-                    }, "UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -151,10 +151,7 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
-                    Dispatcher.BeginInvoke(() =>
-                    {
-                        LiabilitySumInfos.Add(info);
-                    }, "UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Add(info);
                 }
             }
         }
