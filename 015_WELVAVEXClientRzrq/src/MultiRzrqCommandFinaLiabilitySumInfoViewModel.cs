@@ -104,10 +104,13 @@ namespace WELVAVEX.Client.Rzrq
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
             // A null list here throws, unlike the single update handler below which ignores null.
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }),"InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied");
         }
 
         /// <summary>
@@ -120,7 +123,7 @@ namespace WELVAVEX.Client.Rzrq
             {
                 return;
             }
-            UpdateRzrqPosiLiabilityInfo(obj);
+            Dispatcher.BeginInvoke(new Action(() => { UpdateRzrqPosiLiabilityInfo(obj); }),"InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate");
         }
         /// <summary>
         /// 负债信息
@@ -147,10 +150,7 @@ namespace WELVAVEX.Client.Rzrq
                 else
                 {
                     //清除旧的数据
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Remove(info);
-                    }),"UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Remove(info);
                 }
                 return;
             }
@@ -166,9 +166,11 @@ namespace WELVAVEX.Client.Rzrq
             LinkHold = ConfigCenter.Instance.GetConfigBool(ConfigType.Trade, "link_hold", false);
             if (LinkHold)
             {
-                // New rows are only added when they belong to an account of the current linked
-                // selection; existing rows were already filtered when added.
-                if ((LinkHoldAccountDataCenter.Instance.SelectedRzrqCommAccount.AccountInfo.Exists(p =>
+                // New rows are only added when a linked command stock account is kept and they
+                // belong to one of its accounts, as in GetLiabilitieInfos; existing rows were
+                // already filtered when added.
+                if (!LinkHoldAccountDataCenter.Instance.RzrqCommStockAccount
+                    || (LinkHoldAccountDataCenter.Instance.SelectedRzrqCommAccount.AccountInfo.Exists(p =>
                     p.AssetAccoNo == info.AccountNo
                     && p.Exch_group_No == info.ExchangeGroupNo
                     && p.Product_No == info.ProductNo)) == false)
@@ -176,10 +178,7 @@ namespace WELVAVEX.Client.Rzrq
                     return;
                 }
             }
-            Dispatcher.BeginInvoke(new Action(() =>
-            {
-                LiabilitySumInfos.Add(info);
-            }),"UpdateRzrqPosiLiabilityInfo");
+            LiabilitySumInfos.Add(info);
         }
 
         #region 联动执行自码
