@@ -67,15 +67,18 @@ namespace WELVAVEX.Client.Rzrq
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (RzrqPosiLiabilityInfoModel posi in obj)
+            Dispatcher.BeginInvoke(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(posi);
-            }
+                foreach (RzrqPosiLiabilityInfoModel posi in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(posi);
+                }
+            }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied");
         }
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate(RzrqPosiLiabilityInfoModel obj)
         {
-            if (obj != null) UpdateRzrqPosiLiabilityInfo(obj);
+            if (obj != null) Dispatcher.BeginInvoke(() => { UpdateRzrqPosiLiabilityInfo(obj); }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate");
         }
 
         private void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel item)
@@ -92,7 +95,7 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(() => { LiabilitySumInfos.Remove(info); }, "UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -103,16 +106,17 @@ namespace WELVAVEX.Client.Rzrq
                     // link_hold is re-read for every new row, so switching the setting affects
                     // incoming rows without reloading the window.
                     LinkHold = ConfigCenter.Instance.GetConfigBool(ConfigType.RZRQ_COMMAND_WT_CONFIG, "link_hold", false);
-                    // In linked mode, a new row is added only when its account, exchange group and
+                    // In linked mode, a new row is added only when a command stock account is
+                    // selected, as in GetLiabilitieInfos, and its account, exchange group and
                     // product are among the selected command accounts. The stock is not part of
                     // this match.
-                    if (LinkHold && !LinkHoldAccountDataCenter.Instance.SelectedRzrqCommAccount.AccountInfo.Exists(p => p.AssetAccoNo == info.AccountNo && p.Exch_group_No == info.ExchangeGroupNo && p.Product_No == info.ProductNo))
+                    if (LinkHold && (!LinkHoldAccountDataCenter.Instance.RzrqCommStockAccount || !LinkHoldAccountDataCenter.Instance.SelectedRzrqCommAccount.AccountInfo.Exists(p => p.AssetAccoNo == info.AccountNo && p.Exch_group_No == info.ExchangeGroupNo && p.Product_No == info.ProductNo)))
                     {
                         // When the row's account is not in the linked selection, it is dropped
                         // without being added.
                         return;
                     }
-                    Dispatcher.BeginInvoke(() => { LiabilitySumInfos.Add(info); }, "UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Add(info);
                 }
             }
         }
