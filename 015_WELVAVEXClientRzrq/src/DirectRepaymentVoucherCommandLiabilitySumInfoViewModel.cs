@@ -79,17 +79,20 @@ namespace WELVAVEX.Client.Rzrq
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied(List<RzrqPosiLiabilityInfoModel> obj)
         {
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }));
         }
 
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate(RzrqPosiLiabilityInfoModel obj)
         {
             if (obj != null)
             {
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(new Action(() => { UpdateRzrqPosiLiabilityInfo(obj); }));
             }
         }
 
@@ -100,18 +103,15 @@ namespace WELVAVEX.Client.Rzrq
             var info = LiabilitySumInfos.FirstOrDefault(o => o.AccountNo == item.asset_acco_no && o.ExchangeGroupNo == item.exch_group_no && o.ProductNo == item.pd_no && o.LiabilityType == item.debt_type && o.ExchangeNo == item.exch_no && o.StockCodeNo == item.stock_code_no);
             if (info != null)
             {
-                // Unlike the detail view, an update to an existing row is applied straight away on
-                // the calling thread, while adds and removes go through the Dispatcher.
+                // The handlers queue the whole update to the Dispatcher, so the lookup, the
+                // update, the add and the remove all run on the UI thread.
                 if (FilterOrderInfo(item))
                 {
                     info.Update(item);
                 }
                 else
                 {
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Remove(info);
-                    }), System.Reflection.MethodBase.GetCurrentMethod().Name, 125);
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -119,10 +119,7 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     info = new WELVAVEX.Client.TradingInfo.RzrqLiabilitySumInfoModel(item);
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilitySumInfos.Add(info);
-                    }), System.Reflection.MethodBase.GetCurrentMethod().Name, 136);
+                    LiabilitySumInfos.Add(info);
                 }
             }
         }
