@@ -130,10 +130,13 @@ namespace WELVAVEX.Client.Rzrq
         private void InStockTradingDataCenter_OnRzrqPosiLiabilityDetailInfoRecevied(List<RzrqPosiLiabilityDetailInfoModel> obj)
         {
             // A null list throws here; only the single update handler checks for null.
-            foreach (var item in obj)
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                UpdateRzrqPosiLiabilityInfo(item);
-            }
+                foreach (var item in obj)
+                {
+                    UpdateRzrqPosiLiabilityInfo(item);
+                }
+            }),"InStockTradingDataCenter_OnRzrqPosiLiabilityDetailInfoRecevied");
         }
 
         /// <summary>
@@ -146,7 +149,7 @@ namespace WELVAVEX.Client.Rzrq
             {
                 return;
             }
-            UpdateRzrqPosiLiabilityInfo(obj);
+            Dispatcher.BeginInvoke(new Action(() => { UpdateRzrqPosiLiabilityInfo(obj); }),"InStockTradingDataCenter_OnRzrqPosiLiabilityDetailInfoUpdate");
         }
         /// <summary>
         /// 负债明细
@@ -163,34 +166,29 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     //更新
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        info.Update(item);
-                    }),"UpdateRzrqPosiLiabilityInfo");
+                    info.Update(item);
 
                 }
                 else
                 {
                     //清除旧的数据
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        LiabilityInfos.Remove(info);
-                    }),"UpdateRzrqPosiLiabilityInfo");
+                    LiabilityInfos.Remove(info);
                 }
                 return;
             }
 
-            // New records are not checked against the linked account here, so while linkage is on,
-            // records of other accounts can appear until the next reload.
-            if (!FilterOrderInfo(item))
+            // New records follow the linked-account rule of GetLiabilitieInfos: while linkage is
+            // on, only records of the linked command stock account's accounts are added.
+            if (!FilterOrderInfo(item) || (LinkHold && (!LinkHoldAccountDataCenter.Instance.RzrqCommStockAccount
+                || LinkHoldAccountDataCenter.Instance.SelectedRzrqCommAccount.AccountInfo.FirstOrDefault(p =>
+                    p.AssetAccoNo == item.asset_acco_no
+                    && p.Exch_group_No == item.exch_group_no
+                    && p.Product_No == item.pd_no) == null)))
             {
                 return;
             }
             info = new RzrqLiabilityDetailInfoModel(item);
-            Dispatcher.BeginInvoke(new Action(() =>
-            {
-                LiabilityInfos.Add(info);
-            }),"UpdateRzrqPosiLiabilityInfo");
+            LiabilityInfos.Add(info);
         }
 
         /// <summary>
@@ -211,8 +209,7 @@ namespace WELVAVEX.Client.Rzrq
         /// </summary>
         public void SaveSetConfig()
         {
-            // Assumes st is not null; a failed load followed by UnInit or a stop event would throw
-            // here.
+            // st is never null: LoadFromServer gives a new template when nothing is saved.
             st.IsCancel = IsFinancingLiabilitiesCheck;
             st.IsExecuteButNotTraded = IsMarginDebtCheck;
             SetupTemplateHelper.SaveListCheckBoxToServer(st, configtype);
