@@ -595,7 +595,7 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 foreach (var item in Accounts.Where(p => p.IsSelect && Math.Abs((int)(p.OrderQty.Value)) > 0))
                 {
-                    if (item.IsSelect && DataToNoMap.Instance.GetProductWorkFlowByNo(item.Product_No).workflow_type != 4)
+                    if (item.IsSelect && (DataToNoMap.Instance.GetProductWorkFlowByNo(item.Product_No)?.workflow_type ?? 4) != 4)
                     {
                         this.Alert("请选择交易员！");
                         return;
