@@ -93,6 +93,11 @@ namespace WELVAVEX.Client.Rzrq
                     {
                         //买：净值
                         double totalAmt = accountsDict.Sum(p => p.Sum(o => o.AccountInfo.BeginAmt));
+                        // A zero total starting funds returns 0 instead of dividing by zero.
+                        if (totalAmt <= 1e-05)
+                        {
+                            return 0;
+                        }
                         double BeginAmt = account.AccountInfo.BeginAmt;
                         splitQty = orderQty * BeginAmt / totalAmt;
                     }
