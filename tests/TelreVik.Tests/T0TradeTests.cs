@@ -1,11 +1,13 @@
+using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.DataCenter;
+using WELVAVEX.Client.T0Order;
 using WELVAVEX.Client.T0Trade;
 using Xunit;
 
 namespace TelreVik.Tests
 {
     /// <summary>
-    /// The T0 algorithm screens (019): the order that closes a position.
+    /// The T0 screens (019): the algorithm order that closes a position, the T0 cash bar.
     /// </summary>
     public class T0TradeTests
     {
@@ -33,6 +35,26 @@ namespace TelreVik.Tests
             finally
             {
                 ContractCodeCenter.StockCodeInfos = saved;
+            }
+        }
+
+        [Fact]
+        public void AClosedCashBarNoLongerFollowsTheSourceListsMarketValue()
+        {
+            T0SourceSumDataCenter saved = T0SourceSumDataCenter.Instance;
+            T0SourceSumDataCenter.Instance = new T0SourceSumDataCenter();
+            try
+            {
+                var bar = new T0CashViewModel();
+                bar.UnInit();
+
+                T0SourceSumDataCenter.Instance.PublishSourceMarketValue(2500);
+
+                Assert.Equal(0.0, bar.T0SourceSumInfo.Holding_amt);
+            }
+            finally
+            {
+                T0SourceSumDataCenter.Instance = saved;
             }
         }
     }
