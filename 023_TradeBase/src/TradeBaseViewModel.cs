@@ -337,14 +337,14 @@ namespace TradeBase
             // The rounded entered price is kept so that a zero can be told apart from a real price
             // when the price is filled in from market data.
             var tmpPrice = _calcParam.Price;
+            // Buy gives 1, sell gives 2, and anything else, including target ratio, gives 3.
+            _calcParam.Dir = IsSelectBuy ? 1 : IsSelectSell ? 2 : 3;
             if (!NeedPrice() && !_isCommand)
             {
                 if (PriceText != "保护限价")
                 {
                     // When no price was entered, buy falls back to the upper limit price, sell to
-                    // the lower limit price, and any other direction to the last price. Dir still
-                    // holds the previous call's value here, because it is only refreshed further
-                    // down.
+                    // the lower limit price, and any other direction to the last price.
                     _calcParam.Price = tmpPrice == 0 ? (RealTimeData == null ? 0 : _calcParam.Dir == 1 ? RealTimeData.UpperLimitPrice : _calcParam.Dir == 2 ? RealTimeData.LowerLimitPrice : RealTimeData.LastPrice) : tmpPrice;
                     // A zero or negative limit price, for example when the quote has no limit set,
                     // falls back to the last price. The protective limit branch below has no such
@@ -376,9 +376,6 @@ namespace TradeBase
             _calcParam.MinOrderAmt = _localConfig.MinOrderAmt;
             _calcParam.VolumeUnit = VolumeUnit;
             _calcParam.PriceDecimal = RealTimeData == null ? 0 : RealTimeData.PriceDecimal;
-            // Dir is recomputed only after the price fallback has already read it. Buy gives 1,
-            // sell gives 2, and anything else, including target ratio, gives 3.
-            _calcParam.Dir = IsSelectBuy ? 1 : IsSelectSell ? 2 : 3;
             _calcParam.QtyTypeInfo = QtyTypeInfo;
             _calcParam.Volume = (double)Volume;
             _calcParam.AllotTypeInfo = AllotTypeInfo;
