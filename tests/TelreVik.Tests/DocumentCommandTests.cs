@@ -17,7 +17,8 @@ namespace TelreVik.Tests
     /// (data/document_command.txt, 800001) is in DocumentCommandDC after the sign-in load, and an
     /// order the document screen sends for it (DoDocOrder) is linked to it on the server
     /// (DoUpdateDocCommand); an order the risk trial stopped marks it with the rule (action 4,
-    /// which the screen's send loop reads as settled) and leaves its approval and status.
+    /// which the screen's send loop reads as settled) and leaves its approval and status; a new
+    /// document command (DoCommand) goes out and reports back even for an account not kept here.
     /// </summary>
     [Collection("Site configuration")]
     public class DocumentCommandTests : SiteServerTest
@@ -59,6 +60,22 @@ namespace TelreVik.Tests
             Assert.NotNull(sent);
             Assert.Equal(1000.0, Convert.ToDouble((object)sent.OrderQty));
             Assert.Equal(9, reloaded.OrderBatchNo);
+        }
+
+        [Fact]
+        public void NewDocumentCommandForAnAccountNotKeptHere_IsStillSentAndItsOutcomeReported()
+        {
+            SignInAndLoad();
+            Assert.True(SpinWait.SpinUntil(() => DocumentCommandDC.Ins.FastFindFirst(800001UL) != null, 10000));
+            // As the document file screen sends a row (DoSendDocCommand), for an account that is
+            // not among the accounts kept here.
+            var row = new DocumentCommandModel { ProductNo = 1, AssetAccountNo = 11, ExchGroupNo = 909, ExchNo = 1, StockCode = "600000", Dir = 1, Qty = 1000, Price = 10.5, DocBatchNo = 81 };
+            bool? reported = null;
+
+            Assert.True(row.DoCommand((ok, account, code, error, model) => reported = ok));
+
+            Assert.True(SpinWait.SpinUntil(() => reported != null, 10000));
+            Assert.True(reported);
         }
 
         [Fact]
