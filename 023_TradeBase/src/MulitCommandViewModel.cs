@@ -578,7 +578,7 @@ namespace TradeBase
                     // With no usable price, the limit-up price is used as the divisor, so the
                     // capacity is the smallest count any allowed price could need. Example: 50000
                     // at limit-up 11.00 gives 4545, then 4500 with minUnit 100.
-                    long totalAvailableQty = (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / minUnit * minUnit;
+                    long totalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / minUnit * minUnit : 0;
                     _calcParam.TotalAvailableQty = totalAvailableQty;
                     return;
                 }
@@ -664,10 +664,10 @@ namespace TradeBase
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(PluginID, () =>
             {
                 IsBusy = true;
-                // This early return leaves IsBusy true, because only the end of the block clears
-                // it.
+                // The early return clears IsBusy too, so DoOK is not left refusing every order.
                 if (AccountViewModel == null || AccountViewModel.Accounts == null)
                 {
+                    IsBusy = false;
                     return;
                 }
 
@@ -901,10 +901,12 @@ namespace TradeBase
                 return;
             }
             CheckUnSqrAcco();
-            // A true result only re-enables the order button. The order is still placed on the
-            // next line either way.
+            // A true result re-enables the order button and places no order.
             if (ValidateControl())
+            {
                 IsOrderEnable = true;
+                return;
+            }
 
             DoOrder();
             IsOrderEnable = true;
@@ -932,9 +934,9 @@ namespace TradeBase
         public string GetAccoConcatInfo()
         {
             string result = "";
-            // The copy payload is built only when command copy is enabled. Otherwise an empty
-            // string is stored.
-            if (!ConfigCenter.Instance.GetConfigBool(ConfigType.MultiCommandInputParams, "enable_command_copy"))//命令下单--命令复制勾选才生效
+            // The copy payload is built only when command copy is enabled and an account group is
+            // selected. Otherwise an empty string is stored.
+            if (!ConfigCenter.Instance.GetConfigBool(ConfigType.MultiCommandInputParams, "enable_command_copy") || this.AccountViewModel.AccountGroupInfo == null)//命令下单--命令复制勾选才生效
             {
                 return result;
             }
@@ -947,11 +949,10 @@ namespace TradeBase
         private void DookByCopySumComm(CopyStockSumCommToDoOrderArgs args)
         {
             // Automatic recalculation is blocked while the copied command fills the form, then
-            // allowed again just before the single DoCalcQty. For other menu numbers it stays
-            // blocked.
-            _copyNotCalc = true;
+            // allowed again just before the single DoCalcQty. Other menu numbers are ignored.
             if (args.MenuNo == 10002000)
             {
+                _copyNotCalc = true;
                 this.SelectedContractCode = CodeDC.Ins.FastFindFirst(args.StockCodeNo).CodeInfo;
 
                 switch (args.CommDir)
