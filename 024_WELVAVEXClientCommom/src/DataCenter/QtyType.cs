@@ -35,7 +35,8 @@ namespace WELVAVEX.Client.DataCenter
         public const int CombPreEvaluNetAssetRatio = 1021;
         public const int CombPreNetAssetRatio = 1022;
         public const int CostRateNum = 1023;
-        public const int DesignatedSequence = 1024;
+        // The allotment type 指定顺序 (not a quantity type), 10 as the allotment lists number it.
+        public const int DesignatedSequence = 10;
         public const int DivergenceAmountQtyMode = 1025;
         public const int DivergenceQtyMode = 1026;
         public const int EachNum = 1027;

@@ -6,6 +6,6 @@ namespace WELVAVEX.Client.Contract.Interface
     public enum SetOrderAllotTType
     {
         NULL,
-        Specify_Seq,
+        Specify_Seq = 10,
     }
 }
