@@ -27,5 +27,11 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
             this.DataContext = viewModel;
             viewModel.SetRadGridView(AccountDataGrid);
         }
+
+        public override bool UnInit()
+        {
+            viewModel.UnInit();
+            return base.UnInit();
+        }
     }
 }
