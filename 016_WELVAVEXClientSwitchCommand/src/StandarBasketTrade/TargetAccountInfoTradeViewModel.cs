@@ -183,5 +183,13 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
         }
 
         #endregion
+
+        public override void UnInit()
+        {
+            AccountDataCenterManager.Instance.InAccountDataCenter.OnAccountUpdated -= InAccountDataCenter_OnAccountUpdated;
+            timer.Stop();
+            timer.Dispose();
+            base.UnInit();
+        }
     }
 }
