@@ -46,5 +46,11 @@ namespace WELVAVEX.Client.SwitchCommand.StandarBasketTrade
 
 
         private TargetAccountInfoTradeViewModel viewModel = new TargetAccountInfoTradeViewModel();
+
+        public override bool UnInit()
+        {
+            viewModel.UnInit();
+            return base.UnInit();
+        }
     }
 }
