@@ -52,7 +52,8 @@ namespace TelreVik.Tests
         [Fact]
         public void ServerSettings_AsLoginOpensThem_ListTheShippedServersAndMarkTheConfiguredOne()
         {
-            // ServerConfig.xml is read from the working folder, config.ini from the program's.
+            // ServerConfig.xml and config.ini are both read from the program's folder, which is
+            // also the working folder when the login opens them.
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             try
