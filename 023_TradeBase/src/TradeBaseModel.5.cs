@@ -75,6 +75,9 @@ namespace TradeBase
                     {
                         double BeginAmt1 = GroupBy.Sum(p => p.Sum(o => o.AccountInfo.BeginAmt));
 
+                        if (BeginAmt1 <= 0.00001)
+                            return 0;
+
                         double BeginAmt2 = account.AccountInfo.BeginAmt;
                         tmp = orderQty * BeginAmt2 / BeginAmt1;
                     }
