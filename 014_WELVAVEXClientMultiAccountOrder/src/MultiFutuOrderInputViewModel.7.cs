@@ -338,7 +338,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                         // For example, a target of 30 and a current ratio of 0.2 (20) against a
                         // Pd_Nav of 1,000,000, with MinUnit 10 and a last price of 5000, give
                         // 100000 / 10 / 5000 = 2 lots.
-                        AllocatedAmt = currPrice1 > 0 ? CalculateHelper.ConvertToDouble(((((double)Volume - percentPrefer) / 100) * calcAccountInfo.AccountInfo.Pd_Nav) / (SelectedContractCode.MinUnit) / (currPrice1)) : 0;
+                        AllocatedAmt = CalculateHelper.ConvertToDouble(((((double)Volume - percentPrefer) / 100) * calcAccountInfo.AccountInfo.Pd_Nav) / (SelectedContractCode.MinUnit) / (currPrice1));
                         LogHelper.Logger.Debug("期货多账户订单 计算,市值产品净值比例数量计算:" + Volume + "_" + currPrice1 + "_" + calcAccountInfo.AccountInfo.MarketValuePropPdNav + "_" + SelectedContractCode.MinUnit + "_" + calcAccountInfo.AccountInfo.Pd_Nav + ":" + AllocatedQty);
                     }
                     break;
