@@ -339,6 +339,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
             if (QtyTypeInfo != null)
             {
                 st.Qty_type = QtyTypeInfo.Qty_type;
+                st.LockQty_type = QtyTypeInfo.Qty_type;
             }
 
             if (AllotTypeInfo != null)
@@ -354,10 +355,6 @@ namespace WELVAVEX.Client.MultiAccountOrder
             {
                 st.AccountGroupName = AccountGroupInfo.AccountGroupName;
                 st.GroupID = AccountGroupInfo.GroupID;
-            }
-            if (QtyTypeInfo != null)
-            {
-                st.LockQty_type = QtyTypeInfo.Qty_type;
             }
             st.IsLockAccount = IsLockAccount;
             st.IsLockQtyType = IsLockQtyType;
