@@ -157,7 +157,7 @@ namespace WELVAVEX.Client.GroupTrade
         {
             // Lookup and change run together in one queued action on the UI thread, where the
             // collection is changed, so the lookup never reads it while it changes, and a push
-            // never waits for the UI thread (a refresh there takes infoLock); queued in push
+            // never waits for the UI thread; queued in push
             // order, a second push for the same RowId finds the row the first added.
             Dispatcher.BeginInvoke(new Action(() =>
             {
