@@ -505,7 +505,7 @@ namespace WELVAVEX.Client.GroupTrade
             else
                 OptFailCount++;
 
-            // OptCount is the number of requests sent; >= rather than == still closes the batch
+            // OptCount is the number of rows in the batch; >= rather than == still closes the batch
             // should more results than that ever be counted.
             if (OptFailCount + OptSuccCount >= OptCount)
             {
