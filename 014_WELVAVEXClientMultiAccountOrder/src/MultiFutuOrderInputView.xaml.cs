@@ -854,7 +854,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
             else if (e.Key == Key.Up)
             {
                 // Going up from the volume first goes to the quick-quantity selection when it is
-                // enabled, then to the allocation type or the account.
+                // enabled, otherwise to the allocation type or the account.
                 if (viewModel.iskjq)
                 {
                     InitKJQCheck();
