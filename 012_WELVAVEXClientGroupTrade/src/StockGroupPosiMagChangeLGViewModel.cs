@@ -424,8 +424,9 @@ namespace WELVAVEX.Client.GroupTrade
 
             // Pushed position changes are applied on the UI thread too, so they do not alter the
             // rows while requests are being built.
-            // A row is sent if its cost or quantity was edited, or if it has neither a target
-            // row (the blank entry) nor a target account. The rows are filtered once into a list,
+            // A row is in the batch if its cost or quantity was edited, or if it has neither a
+            // target row (the blank entry) nor a target account; such a row counts as failed
+            // below and is not sent. The rows are filtered once into a list,
             // so the check, the count and the sends below all see the same rows.
             List<StockGroupPositionModelForTrade> optrowids = SelectedStockGroupPositionInfos.Where(o => o.NewCost != o.CostAmt || o.NewPosiQty != o.PosiQty || (o.SelectedTargetRowId.TartegRowId.Trim().Length == 0 && o.SelectedTargetAccount == null)).ToList();
             if (optrowids == null || optrowids.Count == 0)
