@@ -140,9 +140,9 @@ namespace WELVAVEX.Client.T0Order
                         && FliterForSource(item) && item.op_no == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
                         {
                             T0SourceModel t0t = new T0SourceModel();
-                            t0t.Copy(item);
+                            GetMarginLevel(item);
                    
-                            GetMarginLevel(t0t);
+                            t0t.Copy(item);
                    
                             temp.Add(t0t);
 
