@@ -222,8 +222,8 @@ namespace WELVAVEX.Client.T0Trade
                         {
 
                             var  source_item = new T0SourceModel();
+                            GetMarginLevel(item);
                             source_item.Copy(item);
-                            GetMarginLevel(source_item);
                             source.Add(source_item);
                             source_item.GetQuotUpdateMarketValue();
                             type = ChangeType.Update;
