@@ -1462,10 +1462,6 @@ namespace WELVAVEX.Client.T0Trade
                         LDsdkDefineEx.LDFastMessageAdapter unpacker = null;
                         if (loginUserInfo.TradeLogic.SyncSend(cancelOrderDTO, ref strError, ref unpacker, 5000))
                         {
-                            if (!cancelOrderDTO.IsSuccess)
-                            {
-                                strErroMsg += "订单编号：" + orderInfo.OrderId + "," + "错误信息为：" + strError + ";";
-                            }
                             unpacker.FreeMsg();
                         }
                         else
