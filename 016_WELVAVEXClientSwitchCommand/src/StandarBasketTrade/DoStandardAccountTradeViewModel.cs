@@ -656,13 +656,14 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         {
                             bool isSTASellStock = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
                             calPrice = orderQty;
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, new StockPositionInfo(target), true);
+                            var targetposition = new StockPositionInfo(target);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, targetposition, true);
                             LogHelper.Logger.Debug("基准篮子自由交易:卖零股判断" + orderQty + ";" + calPrice);
                             // 科创板处理
                             if (isSTASellStock)
                             {
                                 calPrice = orderQty;
-                                orderQty = KCBSellCheck(new StockPositionInfo(target), orderQty, orderinfo);
+                                orderQty = KCBSellCheck(targetposition, orderQty, orderinfo);
                                 LogHelper.Logger.Debug("基准篮子自由交易:卖最小数量判断" + orderQty + ";" + calPrice);
                             }
                             if (orderQty <= 0)
@@ -953,11 +954,12 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                         else if (orderQty < 0 && target != null)
                         {
                             bool isKCBStock = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, new StockPositionInfo(target), true);
+                            var targetposition = new StockPositionInfo(target);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, targetposition, true);
                             // 科创板处理
                             if (isKCBStock)
                             {
-                                orderQty = KCBSellCheck(new StockPositionInfo(target), orderQty, orderinfo);
+                                orderQty = KCBSellCheck(targetposition, orderQty, orderinfo);
                             }
                             if (orderQty <= 0)
                                 continue;
@@ -1268,11 +1270,12 @@ using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
                             else if (orderQty < 0 && target != null)
                             {
                                 bool isKCBStock = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                                orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, new StockPositionInfo(target), true);
+                                var targetposition = new StockPositionInfo(target);
+                                orderQty = SellZeroDeal(Math.Abs(orderQty), orderinfo.MinUnit, targetposition, true);
                                 // 科创板判断
                                 if (isKCBStock)
                                 {
-                                    orderQty = KCBSellCheck(new StockPositionInfo(target), orderQty, orderinfo);
+                                    orderQty = KCBSellCheck(targetposition, orderQty, orderinfo);
                                 }
                                 if (orderQty <= 0)
                                     continue;
