@@ -831,10 +831,11 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                             // The rounding check receives the target's position, so its
                             // snap-to-available rule compares against the target's
                             // Command_available_qty.
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, new StockPositionInfo(accountposition), true);
+                            var targetposition = new StockPositionInfo(accountposition);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, targetposition, true);
                             if (IsStar == true)
                             {
-                                orderQty = KCBSellCheck(new StockPositionInfo(accountposition), orderQty, commandinfo);
+                                orderQty = KCBSellCheck(targetposition, orderQty, commandinfo);
 
                             }
                             if (orderQty <= 0)
@@ -1116,10 +1117,11 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                                 continue;
 
                             bool IsStar = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderitem.MinUnit, new StockPositionInfo(accountposition), true);
+                            var targetposition = new StockPositionInfo(accountposition);
+                            orderQty = SellZeroDeal(Math.Abs(orderQty), orderitem.MinUnit, targetposition, true);
                             if (IsStar == true)
                             {
-                                orderQty = KCBSellCheck(new StockPositionInfo(accountposition), orderQty, orderitem);
+                                orderQty = KCBSellCheck(targetposition, orderQty, orderitem);
 
                             }
 
@@ -1421,10 +1423,11 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
                                     continue;
 
                                 bool IsStar = ContractCodeCenter.IsSTARMarketCode(itemposition.Exchange_no, itemposition.StockCode);
-                                orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, new StockPositionInfo(destinationItem), true);
+                                var targetposition = new StockPositionInfo(destinationItem);
+                                orderQty = SellZeroDeal(Math.Abs(orderQty), commandinfo.MinUnit, targetposition, true);
                                 if (IsStar == true)
                                 {
-                                    orderQty = KCBSellCheck(new StockPositionInfo(destinationItem), orderQty, commandinfo);
+                                    orderQty = KCBSellCheck(targetposition, orderQty, commandinfo);
 
                                 }
 
