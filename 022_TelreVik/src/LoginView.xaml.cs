@@ -309,12 +309,11 @@ namespace TelreVik
                         msgSend.FreeMsg();
                         msgSend = null;
 
-                        string strErrorno = msgReceive == null ? null : msgReceive.GetString(1359);
                         if (msgReceive == null)
                         {
                             LogHelper.Logger.Error("pubL.3.303获取客户端自动更新信息失败");
                         }
-                        else if (strErrorno != "0")
+                        else if (msgReceive.GetString(1359) != "0")
                         {
                             LogHelper.Logger.Error("pubL.3.303获取客户端自动更新信息失败，" + msgReceive.GetString(1359) + ";" + msgReceive.GetString(1365) + ";" + msgReceive.GetString(1361));
                         }
