@@ -53,7 +53,7 @@ namespace WELVAVEX.Client.SwitchCommand.StandardBasketCommand
         /// <summary>
         /// Accounts are matched on account, product and exchange group; a known one is refreshed in
         /// place so grid rows and the selection keep their objects, an unknown one is copied into a
-        /// new row.
+        /// new row unless it is a target or root account.
         /// </summary>
         private void InAccountDataCenter_OnAccountUpdated(AccountModel obj)
         {
