@@ -3632,12 +3632,12 @@ namespace WELVAVEX.Client.T0Order
                     tempSellAvailable = positionModel.Order_available_qty;
                 }
                 double tempPrice = (double)BuyPrice;
-                // Without summary data the amount is double.MaxValue, so this cap never limits.
+                // Without summary data the cap below is long.MaxValue, so it never limits.
                 double T0_Amt = t0value == null ? double.MaxValue : t0value.avail_amt;
                 // Caps the buy quantity by the trader's available amount, converted to whole
                 // MinUnit lots. For 100000 at price 12.5 with MinUnit 100: 100000 / 12.5 / 100 =
                 // 80 lots, which is 8000 shares. At price 0 the cap is 0.
-                var T0_Holding_qty = tempPrice == 0 ? 0 : CalculateHelper.ConvertToInt64(T0_Amt / tempPrice / SelectedContractCode.MinUnit) * SelectedContractCode.MinUnit;
+                var T0_Holding_qty = t0value == null ? long.MaxValue : (tempPrice == 0 ? 0 : CalculateHelper.ConvertToInt64(t0value.avail_amt / tempPrice / SelectedContractCode.MinUnit) * SelectedContractCode.MinUnit);
 
                 double tempBuyAvailable = 0;
                 if (Source.DefFinaBuy || FinancingBuyDir)
