@@ -1457,7 +1457,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                                 else
                                 {
                                     //科创板：持仓>=200时，卖出：如果有持仓，通过持仓卖，如果没有持仓，不下单。持仓为零不下单
-                                    if (calQty % zeroM.CodeInfo.CodeInfo.MinUnit == 0 && calQty <= availCommon)
+                                    if (calQty % zeroM.CodeInfo.CodeInfo.MinUnit == 0 && (calQty <= availCommon || ContractCodeCenter.IsSTARMarketCode(zeroM.CodeInfo.CodeInfo.ExchangeNo, zeroM.CodeInfo.CodeInfo.StockCode)))
                                     {
                                         // 已是最小下单量的整数倍数
                                         zeroM.Qty = calQty;
@@ -1482,7 +1482,7 @@ namespace TradeBase.DocumentCommand.ViewModel
                                             }
                                             else
                                             {
-                                                zeroM.Qty = Math.Round(calQty / zeroM.CodeInfo.CodeInfo.MinUnit, 0) * zeroM.CodeInfo.CodeInfo.MinUnit;
+                                                zeroM.Qty = Math.Min(Math.Round(calQty / zeroM.CodeInfo.CodeInfo.MinUnit, 0) * zeroM.CodeInfo.CodeInfo.MinUnit, ((long)availCommon / zeroM.CodeInfo.CodeInfo.MinUnit) * zeroM.CodeInfo.CodeInfo.MinUnit);
                                             }
                                             //计算总的分配金额
                                             sellCalAmt -= calAmt;
