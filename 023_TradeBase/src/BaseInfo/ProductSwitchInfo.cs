@@ -2275,7 +2275,7 @@ namespace TradeBase.BaseInfo
         public void UpdateOrther(BasketData basket, ProductSwitchInfo parentNode, PolicyParam param)
         {
             // Builds the "其他" group from T1 positions whose code is neither a component nor a
-            // replacement in the basket. It does not set Dir or the account figures.
+            // replacement in the basket. It does not set viewLevel, Dir or the account figures.
             if (basket == null)
             {
                 return;
@@ -2285,7 +2285,6 @@ namespace TradeBase.BaseInfo
             strQtyTypeInfo = parentNode.strQtyTypeInfo;
             _parentNode = parentNode;
             BasketName = "其他";
-            viewLevel = 2;
             this.SubItems = new ObservableCollection<ProductSwitchInfo>();
             if (param.AccountDimension == 2)
             {
