@@ -219,7 +219,6 @@ namespace TradeBase
             _calcParam.MinOrderAmt = _localConfig.MinOrderAmt;
             _calcParam.VolumeUnit = VolumeUnit;
             _calcParam.PriceDecimal = RealTimeData == null ? 0 : RealTimeData.PriceDecimal;
-            _calcParam.Dir = Dir;
             _calcParam.QtyTypeInfo = QtyTypeInfo;
             _calcParam.Volume = (double)Volume;
             _calcParam.AllotTypeInfo = AllotTypeInfo;
