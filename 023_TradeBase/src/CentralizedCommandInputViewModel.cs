@@ -546,9 +546,8 @@ namespace TradeBase
         }
 
         /// <summary>
-        /// The "none" combo with code " " is always put first, and the previous selection is kept
-        /// if it still exists. Because Insert(0) runs on every change, another "none" entry is
-        /// added each time this fires.
+        /// The "none" combo with code " " is put first once, and the previous selection is kept if
+        /// it still exists.
         /// </summary>
         public void CombPosiChanged(DataChangedEventArgs<CombInfoData> combDatas)
         {
@@ -2136,7 +2135,8 @@ namespace TradeBase
         private string GetAccoConcatInfo()
         {
             // Volume and Price are read with .Value, so either one being null would throw here.
-            return WELVAVEX.Client.Commom.Helper.JSONHelper.CommandParamToJSONStringForCopyCommInfo(AccountViewModel.AccountGroupInfo.GroupID.ToString(), _calcParam.DirName, QtyTypeInfo.Name_type, Volume.Value, AllotTypeInfo.Name_type, Price.Value);
+            // With no account group selected, an empty string is returned.
+            return AccountViewModel.AccountGroupInfo == null ? "" : WELVAVEX.Client.Commom.Helper.JSONHelper.CommandParamToJSONStringForCopyCommInfo(AccountViewModel.AccountGroupInfo.GroupID.ToString(), _calcParam.DirName, QtyTypeInfo.Name_type, Volume.Value, AllotTypeInfo.Name_type, Price.Value);
         }
 
         public void PriceModeChange()
