@@ -1666,8 +1666,7 @@ namespace TradeBase
                         // Without a required price, the upper limit price is the per-share cost,
                         // so the quantity is the most that could fill at any allowed price. If
                         // RealTimeData is null, TotalAvailableQty keeps its earlier value.
-                        _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice)
-                        / min * min : 0;
+                        _calcParam.TotalAvailableQty = RealTimeData.UpperLimitPrice > 0 ? (long)(_calcParam.TotalAvailableAmt / RealTimeData.UpperLimitPrice) / min * min : 0;
                         return;
                     }
 
