@@ -5,7 +5,7 @@ namespace WELVAVEX.Client.DataCenter
     /// <summary>
     /// The quantity types (how an order's quantity is given) as the int numbers the screens
     /// switch on and send. The numbers that the screens name in comments are kept; the others
-    /// are distinct numbers of this program (from 1000 up) so that no two types share one.
+    /// are distinct numbers of this program (from 1000 up) so that no two quantity types share one.
     /// </summary>
     public static class QtyType
     {
