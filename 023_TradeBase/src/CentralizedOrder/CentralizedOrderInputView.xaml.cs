@@ -762,9 +762,12 @@ namespace TradeBase.CentralizedOrder
         public override bool UnInit()
         {
             // This balances the constructor: it releases this panel's count slot and its pane
-            // activation key, so another panel can take that key.
+            // activation key, so another panel can take that key. The key is forgotten too,
+            // because Unloaded, which can come after this, subscribes the hotkey handler again.
             modelCount--;
             ViewQuickKeyConst.Instance.UnRegister(this.QuickKey);
+            this.QuickKey = Key.None;
+            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(this.SubAllHotKey);
             this._newViewModel.UnInit();
             return true;
         }
