@@ -759,9 +759,12 @@ namespace TradeBase.CentralizedCommand
         public override bool UnInit()
         {
             // Balances the constructor: decrements the instance count and frees QuickKey so it can
-            // be handed out again.
+            // be handed out again. The key is forgotten too, because Unloaded, which can come after
+            // this, subscribes the hotkey handler again.
             modelCount--;
             ViewQuickKeyConst.Instance.UnRegister(QuickKey);
+            QuickKey = Key.None;
+            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(this.SubAllHotKey);
             _newViewModel.UnInit();
             return true;
         }
