@@ -1246,7 +1246,7 @@ namespace TradeBase
                         {
                             // Without a price of its own, the buy is sized at the upper limit
                             // price, the most it could cost.
-                            EnableVolumeValue = (int)(cBalance / RealTimeData.UpperLimitPrice) / scale * scale;
+                            EnableVolumeValue = RealTimeData.UpperLimitPrice > 0 ? (int)(cBalance / RealTimeData.UpperLimitPrice) / scale * scale : 0;
 
                             if (this.SplitOrderParamModel.IsDoSplitOrder && this.SplitOrderParamModel.IsNotRandomPrice && this.SplitOrderParamModel.SplitPriceType != null)
                             {
