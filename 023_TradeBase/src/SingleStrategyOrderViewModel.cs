@@ -1114,7 +1114,7 @@ namespace TradeBase
                 this.EnableVolumeValue = aimQty < 1E-05 ? (long) sellQty : (long) (referAvailable / this._lastPrice / (double) minUnit) * (long) minUnit;
               }
               else
-                this.EnableVolumeValue = (long) (referAvailable / this.RealTimeData.UpperLimitPrice / (double) minUnit) * (long) minUnit;
+                this.EnableVolumeValue = this.RealTimeData.UpperLimitPrice > 0.0 ? (long) (referAvailable / this.RealTimeData.UpperLimitPrice / (double) minUnit) * (long) minUnit : 0L;
             }
           }
         }
