@@ -949,11 +949,13 @@ namespace TradeBase
         private void DookByCopySumComm(CopyStockSumCommToDoOrderArgs args)
         {
             // Automatic recalculation is blocked while the copied command fills the form, then
-            // allowed again just before the single DoCalcQty. Other menu numbers are ignored.
+            // allowed again just before the single DoCalcQty. Other menu numbers are ignored. The
+            // code is looked up first, so an unknown code throws before recalculation is blocked.
             if (args.MenuNo == 10002000)
             {
+                var codeInfo = CodeDC.Ins.FastFindFirst(args.StockCodeNo).CodeInfo;
                 _copyNotCalc = true;
-                this.SelectedContractCode = CodeDC.Ins.FastFindFirst(args.StockCodeNo).CodeInfo;
+                this.SelectedContractCode = codeInfo;
 
                 switch (args.CommDir)
                 {
