@@ -1292,13 +1292,15 @@ namespace TradeBase
         void DookByCopySumComm(CopyStockSumCommToDoOrderArgs args)
         {
             // Recalculation is held off while the copied fields are applied one by one, and runs
-            // once at the end. Other menu numbers are ignored.
+            // once at the end. Other menu numbers are ignored. The code is looked up first, so an
+            // unknown code throws before recalculation is held off.
             if (args.MenuNo == 10011000)
             {
+                var codeInfo = CodeDC.Ins.FastFindFirst(args.StockCodeNo).CodeInfo;
                 _copyNotCalc = true;
                 HKMarketViewModel.MarketID = args.ExchNo;
 
-                SelectedContractCode = CodeDC.Ins.FastFindFirst(args.StockCodeNo).CodeInfo;
+                SelectedContractCode = codeInfo;
                 switch (args.CommDir)
                 {
                     case 1:
