@@ -500,8 +500,7 @@ namespace WELVAVEX.Client.Rzrq
             {
                 BaseProdVisi = Visibility.Collapsed;
             }
-            if (QtyTypeInfo != null)
-                AccountViewModel.SetCodeInfo(SelectedContractCode == null ? 0 : SelectedContractCode.CodeNo, QtyTypeInfo.Qty_type);
+            AccountViewModel.SetCodeInfo(SelectedContractCode == null ? 0 : SelectedContractCode.CodeNo, QtyTypeInfo.Qty_type);
             // The product-asset-change mode is switched on only for that sizing type, both here
             // and in the account list.
             AccountViewModel.IsAssetChange = qtytype?.Qty_type == (int)SettlePropertyEnum.ProductAssetPlus;
