@@ -669,9 +669,8 @@ namespace WELVAVEX.Client.Rzrq
                     {
                         // Same product NAV ratio as the previous rule.
                         prodratio = _calcParam.BaseAcco == null || _calcParam.BaseAcco.AccountInfo.ProductNAV < 0.000001 ? 0 : calcAccountInfo.AccountInfo.ProductNAV / _calcParam.BaseAcco.AccountInfo.ProductNAV;
-                        // Without a price, calcQty stays at 0.
-                        if (i > 0)
-                            calcQty = CalculateHelper.ConvertToInt64(e * prodratio * 10000 / i);
+                        // This division by i is not guarded against a zero price.
+                        calcQty = CalculateHelper.ConvertToInt64(e * prodratio * 10000 / i);
                         // Hands the converted quantity to DistributeProdQty.
                         calcQty = DistributeProdQty(calcAccountInfo, _calcParam, calcQty, i);
                     }
