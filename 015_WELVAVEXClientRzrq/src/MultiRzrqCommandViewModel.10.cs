@@ -375,9 +375,9 @@ namespace WELVAVEX.Client.Rzrq
                 case (int)EnumQtyType.QtyType_PerTimeTotal://分配下单，产品总资产
                     proRatio = account == null || account.ProductNAV < 0.000001 ? 0 :
                         calcAccountInfo.ProductNAV / account.ProductNAV;
-                    // As in the other amount rules, a zero price leaves qty at 0.
-                    if (price > 0)
-                        qty = CalculateHelper.ConvertToInt64(volume * proRatio * 10000 / price);
+                    // Unlike the other amount rules, this division by price has no guard. A zero
+                    // price gives an infinite or NaN input to ConvertToInt64.
+                    qty = CalculateHelper.ConvertToInt64(volume * proRatio * 10000 / price);
                     val = DistributeProdQty(calcAccountInfo, qty, price);
                     break;
                 default:
