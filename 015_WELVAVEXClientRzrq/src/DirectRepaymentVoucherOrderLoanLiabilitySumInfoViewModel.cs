@@ -59,13 +59,12 @@ namespace WELVAVEX.Client.Rzrq
         {
             // Batch delivery goes through the same per-item path as single updates, so both follow
             // identical filter and matching rules.
-            foreach (var item in obj)
-                UpdateRzrqPosiLiabilityInfo(item);
+            Dispatcher.BeginInvoke(() => { foreach (var item in obj) UpdateRzrqPosiLiabilityInfo(item); }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoRecevied");
         }
         void InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate(RzrqPosiLiabilityInfoModel obj)
         {
             if (obj != null)
-                UpdateRzrqPosiLiabilityInfo(obj);
+                Dispatcher.BeginInvoke(() => { UpdateRzrqPosiLiabilityInfo(obj); }, "InStockTradingDataCenter_OnRzrqPosiLiabilityInfoUpdate");
         }
         private void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel item)
         {
@@ -83,37 +82,20 @@ namespace WELVAVEX.Client.Rzrq
                 // liability that becomes settled disappears without a manual refresh.
                 if (this.FilterOrderInfo(item))
                 {
-                    // The matched row is updated in place, not through the dispatcher.
+                    // The handlers queue the whole update to the dispatcher, so the lookup, the
+                    // update, the add and the remove all run on the UI thread.
                     info.Update(item);
                 }
                 else
                 {
-                    // Collection changes are posted to the UI dispatcher because feed events can
-                    // arrive off the UI thread; the removal therefore happens after this method
-                    // returns.
-                    Dispatcher.BeginInvoke(() =>
-                    {
-                        LiabilitySumInfos.Remove(info);
-                    }, "UpdateRzrqPosiLiabilityInfo");
+                    LiabilitySumInfos.Remove(info);
                 }
                 return;
             }
             if (FilterOrderInfo(item))
             {
                 info = new RzrqLiabilitySumInfoModel(item);
-                Dispatcher.BeginInvoke(() =>
-                {
-                    var existing = LiabilitySumInfos.FirstOrDefault(o => o.AccountNo == item.asset_acco_no
-                                                    && o.ExchangeGroupNo == item.exch_group_no
-                                                    && o.ProductNo == item.pd_no
-                                                    && o.LiabilityType == item.debt_type
-                                                    && o.ExchangeNo == item.exch_no
-                                                    && o.StockCodeNo == item.stock_code_no);
-                    if (existing != null)
-                        existing.Update(item);
-                    else
-                        LiabilitySumInfos.Add(info);
-                }, "UpdateRzrqPosiLiabilityInfo");
+                LiabilitySumInfos.Add(info);
             }
         }
         private void GetLiabilitieInfos()
