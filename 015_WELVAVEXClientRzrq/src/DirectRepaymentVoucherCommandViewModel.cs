@@ -2088,6 +2088,7 @@ namespace WELVAVEX.Client.Rzrq
                 req.exch_no = item.Exchange_no;
                 req.stock_code = item.StockCode;
                 req.comm_dir = item.Command_dir;
+                req.comm_amt = item.Command_amt;
                 // Direction 14 is cash repayment, so the figure goes in as an amount. Direction 15
                 // is share return, so it goes in as a quantity.
                 if (item.Command_dir == 14)
@@ -2101,8 +2102,6 @@ namespace WELVAVEX.Client.Rzrq
                 req.comm_limit_price = 1;
                 req.limit_actual_price = 1;
                 req.comm_executor = item.OperatorNo;
-                // Direction 14 keeps the amount set above. Other directions take Command_amt.
-                req.comm_amt = item.Command_dir == 14 ? item.Command_qty : item.Command_amt;
                 req.comm_begin_date = 0;
                 req.comm_begin_time = 0;
                 req.comm_end_date = item.Command_end_date;
