@@ -133,7 +133,7 @@ namespace WELVAVEX.Client.Rzrq
 
 
         /// <summary>
-        /// Same merge as the liability summary, but the dispatcher calls here are synchronous. The
+        /// Same merge as the liability summary, but the handlers invoke it synchronously. The
         /// data-centre thread waits until the grid collection has changed.
         /// </summary>
         private void UpdateRzrqPosiLiabilityInfo(RzrqPosiLiabilityInfoModel item)
@@ -148,7 +148,7 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    Dispatcher.Invoke(() => LiabilitySumInfos.Remove(info));
+                    LiabilitySumInfos.Remove(info);
                 }
             }
             else
@@ -156,7 +156,7 @@ namespace WELVAVEX.Client.Rzrq
                 if (FilterOrderInfo(item))
                 {
                     info = new RzrqLiabilitySumInfoModel(item);
-                    Dispatcher.Invoke(() => LiabilitySumInfos.Add(info));
+                    LiabilitySumInfos.Add(info);
                 }
 
             }
