@@ -346,16 +346,14 @@ namespace WELVAVEX.Client.Rzrq
                             {
                                 if (price > 0)
                                 {
-                                    item.QtyParameter = item.AvailableCommand != 0 ? item.OrderQty*price/
-                                                            item.AvailableCommand*100 : 0;
+                                    item.QtyParameter = item.AvailableCommand != 0 ? item.OrderQty*price/item.AvailableCommand*100 : 0;
                                 }
                             }
                             else if (price > 0)
                             {
                                 if (IsSelectBuy || traderdir == 1)
                                 {
-                                    item.QtyParameter = item.AvailableCommand != 0 ? item.OrderQty*price/
-                                                            item.AvailableCommand*100 : 0;
+                                    item.QtyParameter = item.AvailableCommand != 0 ? item.OrderQty*price/item.AvailableCommand*100 : 0;
                                 }
                                 else if (price > 0 && (IsSelectSell || traderdir == 2))
                                 {
