@@ -108,8 +108,21 @@ namespace WELVAVEX.Client.Rzrq
                 ErrorMsg += "融资融券指令下达失败" + req.ErrorInfo + Environment.NewLine;
                 LogHelper.Logger.Info("融资融券指令下达失败" + req.ErrorInfo);
             }
-            // The combined alert is shown only on the last reply, and only if something failed.
-            // With three orders, two successes and one failure, it fires when 2 + 1 equals
+            CheckSendCompleted();
+        }
+
+        private int sendCompleted;
+        /// <summary>
+        /// Runs the completion steps once, after every request has either failed at once or replied.
+        /// </summary>
+        private void CheckSendCompleted()
+        {
+            if (FailCount + SucessCount != TotalCount || System.Threading.Interlocked.Exchange(ref sendCompleted, 1) == 1)
+            {
+                return;
+            }
+            // The combined alert is shown only once every item is counted, and only if something
+            // failed. With three orders, two successes and one failure, it fires when 2 + 1 equals
             // TotalCount.
             if (FailCount > 0 && TotalCount == (SucessCount + FailCount))
             {
@@ -119,7 +132,7 @@ namespace WELVAVEX.Client.Rzrq
                 }));
             }
             // Everything below runs once per batch, when the success and failure counts first add
-            // up to TotalCount. If a reply never arrives, none of it runs.
+            // up to TotalCount, send failures included. If a reply never arrives, none of it runs.
             if (FailCount + SucessCount == TotalCount)
             {
                 if (ConfigCenter.Instance.GetConfigBool(configtype, "after_confirm", true))
@@ -551,8 +564,8 @@ namespace WELVAVEX.Client.Rzrq
             List<UnitGroupModel> infos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetUnitInfos();
             // InitAccountSum is the number of type-3 groups, each of which sends one detail
             // request. Reqc_OnReceviedCallBack finishes once that many successful replies have
-            // come back. A null list counts as zero groups.
-            InitAccountSum = infos == null ? 0 : (infos.Where(p => p.pd_account_group_type == 3)).Count();
+            // come back.
+            InitAccountSum = (infos.Where(p => p.pd_account_group_type == 3)).Count();
             if (infos != null && infos.Count > 0)
             {
                 Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
