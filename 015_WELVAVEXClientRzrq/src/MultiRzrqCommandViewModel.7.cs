@@ -483,6 +483,7 @@ namespace WELVAVEX.Client.Rzrq
         {
             _sendOrderInfos = sendOrderInfos;
             TotalCount = sendOrderInfos.Count;
+            sendCompleted = 0;
             Operator tempOperator = OperatorManager.Instance.GetOperatorInfo();
             ReqFunctdsecuL_3_66DTO reqdto;
             ReqFunctdsecuL_3_89DTO reqriskcommdto;
@@ -578,25 +579,16 @@ namespace WELVAVEX.Client.Rzrq
                 }
                 else
                 {
-                    // Rejected items never reach the back end, so the summary is shown here only
-                    // when this item completes the count. Otherwise the callback handles it.
+                    // Rejected items never reach the back end, so they count as failures at once;
+                    // CheckSendCompleted shows the summary once every item is counted.
                     FailCount++;
                     if (string.IsNullOrEmpty(sendorderinfo.risk_tips) == false)
                     {
                         ShowErrorMsg(sendorderinfo.risk_tips);
                     }
-                    if ((FailCount + SucessCount) == TotalCount && ConfigCenter.Instance.GetConfigBool(configtype, "after_confirm", true))
-                    {
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            var dialog = new LDStockCommandSumHintViewModel();
-                            dialog.Header = "指令下达反馈";
-                            dialog.ShowCommandInfos(_sendOrderInfos, SucessCount, FailCount);
-                            base.ShowDialog<LDStockCommandSumHintView>(dialog);
-                        }), "SendCommandInfo", 4254);
-                    }
                 }
             }
+            CheckSendCompleted();
         }
 
         private bool CheckStrategyData()
