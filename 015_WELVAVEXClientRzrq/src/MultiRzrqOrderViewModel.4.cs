@@ -407,6 +407,7 @@ namespace WELVAVEX.Client.Rzrq
                 // does not repeat the pre-check or the confirmation.
                 FromRisk = true;
                 DoOK();
+                FromRisk = false;
             }
         }
         public override void DoOrder()
@@ -469,7 +470,6 @@ namespace WELVAVEX.Client.Rzrq
                     if (orders.Count == 0)
                     {
                         Dispatcher.Invoke(new Action(() => Alert("没有可下单的账户！")), "DoOrder");
-                        FromRisk = false;
                         return;
                     }
                     GetAfterNavRatio(AccountViewModel, orders, intqtytype, _calcParam);
@@ -511,7 +511,7 @@ namespace WELVAVEX.Client.Rzrq
                 }
             }
             // FromRisk is cleared on every path that reaches the end so the next order runs the
-            // pre-check and confirmation again; the other early returns above leave it as it is.
+            // pre-check and confirmation again; the early returns above leave it as it is.
             FromRisk = false;
             base.DoAfterOrder();
         }
@@ -521,6 +521,7 @@ namespace WELVAVEX.Client.Rzrq
             // only counts requests that AsyncSend rejects synchronously, and results for accepted
             // requests arrive later through Instance_OnReceviedCallBack.
             TotalSendCount = sendOrderInfos.Count;
+            sendCompleted = 0;
             foreach (var item in sendOrderInfos)
             {
                 var opr = OperatorManager.Instance.GetOperatorInfo();
@@ -586,6 +587,7 @@ namespace WELVAVEX.Client.Rzrq
 
                 }
             }
+            CheckSendCompleted();
         }
         private void ShowErrorMsg(string msg)
         {
