@@ -771,11 +771,23 @@ namespace WELVAVEX.Client.Rzrq
                 ErrorMsg = ErrorMsg + "融资融券订单下达失败" + req.ErrorInfo + Environment.NewLine;
                 LogHelper.Logger.Info("融资融券订单下达失败" + req.ErrorInfo);
             }
-            // The feedback dialog appears only once every sent order has answered, success or
-            // failure.
+            CheckSendCompleted();
+        }
+
+        private int sendCompleted;
+        /// <summary>
+        /// Runs the completion steps once, after every request has either failed at once or replied.
+        /// </summary>
+        private void CheckSendCompleted()
+        {
+            if (FailCount + SuccessCount != TotalSendCount || Interlocked.Exchange(ref sendCompleted, 1) == 1)
+            {
+                return;
+            }
+            // The feedback dialog appears only once every order has answered or failed at send.
             if (TotalSendCount == SuccessCount + FailCount)
             {
-                // Invoke blocks the callback thread until the dialog is built and shown.
+                // Invoke blocks the calling thread until the dialog is built and shown.
                 Dispatcher.Invoke(() =>
                 {
                     var vm = new MultiRzrqOrderConfirmViewModel();
