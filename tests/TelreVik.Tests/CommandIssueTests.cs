@@ -26,18 +26,6 @@ namespace TelreVik.Tests
     [Collection("Site configuration")]
     public class CommandIssueTests : SiteServerTest
     {
-        private void SignIn(int port)
-        {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
-        }
-
         private static StockCommandInfoRsp Command(long qty)
         {
             return new StockCommandInfoRsp

@@ -95,14 +95,7 @@ namespace TelreVik.Tests
             ContractCodeCenter.OnRecevied += handler;
             try
             {
-                OperatorManager.Instance = new OperatorManager();
-                WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + bare.Port + "\r\n");
-                Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-                operatorInfo.OperatorAccount = "8001";
-                operatorInfo.OperatorPwd = WELVAVEX.Client.Commom.Helper.PasswordEncryptHelper.EncryptAES("123456");
-                Assert.True(operatorInfo.DoConnection("42", "1.0"));
-                string err;
-                Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+                SignIn(bare.Port);
                 DcService.Ins.Init();
 
                 ContractCodeCenter.Init();

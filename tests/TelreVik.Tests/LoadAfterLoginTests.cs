@@ -26,23 +26,11 @@ namespace TelreVik.Tests
             OperatorManager.Instance = new OperatorManager();
         }
 
-        /// <summary>What LoginViewModel does before ProgramInitializer: connect, sign in, DcService.Init.</summary>
-        private void SignIn(int port)
-        {
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
-            DcService.Ins.Init();
-        }
-
         [Fact]
         public void Init_AfterSignIn_LoadsTheCentersFromTheServer()
         {
             SignIn(server.Port);
+            DcService.Ins.Init();
             AccountDataCenterManager.Instance.IsLogined = false;
             string ended = null;
             ProgramInitializer initializer = new ProgramInitializer();
@@ -85,6 +73,7 @@ namespace TelreVik.Tests
             try
             {
                 SignIn(bare.Port);
+                DcService.Ins.Init();
                 bool? success = null;
                 string message = null;
                 ManualResetEventSlim done = new ManualResetEventSlim();

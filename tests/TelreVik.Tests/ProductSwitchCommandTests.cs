@@ -24,14 +24,7 @@ namespace TelreVik.Tests
         [Fact]
         public void SignInLoad_KeepsTheSwitchCommands_AndTheRowCarriesTheirCommandNumbers()
         {
-            OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
-            Operator op = OperatorManager.Instance.GetOperatorInfo();
-            op.OperatorAccount = "8001";
-            op.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(op.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(op.DoLogin(out err, "42", "1.0"), err);
+            Operator op = SignIn();
             DcService.Ins.Init();
             new ProgramInitializer().Init();
 
@@ -42,7 +35,7 @@ namespace TelreVik.Tests
                 exch_no_str = "1;", stock_code_str = "600036;", comm_dir_str = "2;", comm_qty_str = "500;",
             };
             LDFastMessageAdapter reply = null;
-            err = "";
+            string err = "";
             Assert.True(op.TradeLogic.SyncSend(req, ref err, ref reply), err);
             reply.FreeMsg();
 

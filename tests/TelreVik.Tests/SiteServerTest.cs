@@ -37,8 +37,14 @@ namespace TelreVik.Tests
         /// <summary>Signs in to the stand-in as its test operator (8001), as the login window does.</summary>
         protected Operator SignIn()
         {
+            return SignIn(server.Port);
+        }
+
+        /// <summary>Signs in as the test operator (8001) to the stand-in listening on the port.</summary>
+        protected Operator SignIn(int port)
+        {
             OperatorManager.Instance = new OperatorManager();
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + server.Port + "\r\n");
+            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
             Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
             operatorInfo.OperatorAccount = "8001";
             operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");

@@ -7,7 +7,6 @@ using System.Linq;
 using LDsdkDefineEx;
 using Microsoft.Practices.Prism.Regions;
 using WELVAVEX.Client.Commom.Behavior;
-using WELVAVEX.Client.Commom.Helper;
 using WELVAVEX.Client.Connection;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Service;
@@ -105,14 +104,7 @@ namespace TelreVik.Tests
             failing.Start(0);
             try
             {
-                OperatorManager.Instance = new OperatorManager();
-                WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + failing.Port + "\r\n");
-                Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-                operatorInfo.OperatorAccount = "8001";
-                operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-                Assert.True(operatorInfo.DoConnection("42", "1.0"));
-                string err;
-                Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+                SignIn(failing.Port);
                 DcService.Ins.Init();
                 AccountDataCenterManager.Instance.IsLogined = false;
                 string ended = null;

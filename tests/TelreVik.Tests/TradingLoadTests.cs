@@ -33,13 +33,7 @@ namespace TelreVik.Tests
         /// <summary>Signs in to the server on the port and loads the accounts (ProgramInitializer.Init), then the desks.</summary>
         private void SignInAndLoad(int port)
         {
-            WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + port + "\r\n");
-            Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-            operatorInfo.OperatorAccount = "8001";
-            operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-            Assert.True(operatorInfo.DoConnection("42", "1.0"));
-            string err;
-            Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+            SignIn(port);
             DcService.Ins.Init();
             AccountDataCenterManager.Instance.IsLogined = false;
             new ProgramInitializer().Init();
@@ -141,14 +135,7 @@ namespace TelreVik.Tests
             bare.Start(0);
             try
             {
-                OperatorManager.Instance = new OperatorManager();
-                WriteSite("[trade]\r\nIP=127.0.0.1\r\nport=" + bare.Port + "\r\n");
-                Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
-                operatorInfo.OperatorAccount = "8001";
-                operatorInfo.OperatorPwd = PasswordEncryptHelper.EncryptAES("123456");
-                Assert.True(operatorInfo.DoConnection("42", "1.0"));
-                string err;
-                Assert.True(operatorInfo.DoLogin(out err, "42", "1.0"), err);
+                SignIn(bare.Port);
                 DcService.Ins.Init();
 
                 OrderDC.Secu.Refresh();
