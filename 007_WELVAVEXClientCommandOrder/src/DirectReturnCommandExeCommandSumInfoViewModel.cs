@@ -663,35 +663,10 @@ namespace WELVAVEX.Client.CommandOrder
                 {
                     list = OrderInfos.Where(o => o.IsSelect).ToList();
                 }));
-                SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
-                DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
-                selectEventArg.StockCode = (list.Count > 0 ? list[0].StockCode : "");
                 // When nothing is left selected, the event still goes out with an empty
                 // stock code, direction 5 and exchange 1. Listeners receive a cleared
                 // selection, not the removed row.
-                selectEventArg.Command_Dir = list.Count > 0 ? list[0].Command_dir : 5;
-                selectEventArg.ExchangeNo = list.Count > 0 ? list[0].Exchange_no : 1;
-                selectEventArg.IsHKCommand = false;
-                selectEventArg.IsDetilCommand = false;
-                selectEventArg.IsDoubleClick = true;
-                foreach (var s in list)
-                {
-                    selectEventArg.CommInfos.Add(new CommOrderModel()
-                    {
-                        BatchNo = (int)s.Batch_no,
-                        Cancel_qty = s.Cancel_qty,
-                        CommandExecutor = s.Command_executor,
-                        CommandOperator = s.Command_operator,
-                        Command_qty = s.Command_qty,
-                        ExecutionQty = s.Execution_qty,
-                        Limit_price = s.Limit_price,
-                        OperatorID = s.OperatorID,
-                        Order_qty = s.Order_qty,
-                    });
-                    batchEventArg.BatchNoList.Add((int)s.Batch_no);
-                }
-                EventAggregator.GetEvent<PubSubEvent<SelectDirectReturnCommandSumEventArg>>().Publish(selectEventArg);
-                EventAggregator.GetEvent<PubSubEvent<DirectReturnCommandBatchNoListEventArg>>().Publish(batchEventArg);
+                PublishRows(list.Count > 0 ? list[0].StockCode : "", list.Count > 0 ? list[0].Command_dir : 5, list.Count > 0 ? list[0].Exchange_no : 1, list);
             }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
@@ -717,17 +692,25 @@ namespace WELVAVEX.Client.CommandOrder
                     return;
                 }
             }
+            PublishRows(select.StockCode, select.Command_dir, select.Exchange_no, OrderInfos.Where(o => o.IsSelect).ToList());
+        }
+
+        /// <summary>
+        /// Publishes the rows under the given stock code, direction and exchange: each with its
+        /// command details and its batch number, in the selection event and the batch list event
+        /// alike.
+        /// </summary>
+        private void PublishRows(string stockCode, int commandDir, int exchangeNo, List<StockCommandSumInfo> rows)
+        {
             SelectDirectReturnCommandSumEventArg selectEventArg = new SelectDirectReturnCommandSumEventArg();
             DirectReturnCommandBatchNoListEventArg batchEventArg = new DirectReturnCommandBatchNoListEventArg();
-            selectEventArg.StockCode = select.StockCode;
-            selectEventArg.Command_Dir = select.Command_dir;
-            selectEventArg.ExchangeNo = select.Exchange_no;
+            selectEventArg.StockCode = stockCode;
+            selectEventArg.Command_Dir = commandDir;
+            selectEventArg.ExchangeNo = exchangeNo;
             selectEventArg.IsHKCommand = false;
             selectEventArg.IsDetilCommand = false;
             selectEventArg.IsDoubleClick = true;          
-            // Every selected row is published with its command details and its batch number, in
-            // the selection event and the batch list event alike.
-            foreach (var s in OrderInfos.Where(o => o.IsSelect).ToList())
+            foreach (var s in rows)
             {
                 selectEventArg.CommInfos.Add(new CommOrderModel()
                 {
