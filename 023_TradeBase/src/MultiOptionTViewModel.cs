@@ -123,15 +123,18 @@ namespace TradeBase
 					TargetCodeLastPrice = 0;
 
 					var codeInfo = DC.CodeDC.Ins.FastFindFirst(TargetCodeExchNo, TargetCode);
-					if (codeInfo != null && codeInfo.CodeInfo != null &&
-						_subList.FirstOrDefault(o => o.StockCodeNo == codeInfo.CodeInfo.CodeNo) == null)
+					lock (_subList)
 					{
-						_subList.Add(new SubQuotationCode
+						if (codeInfo != null && codeInfo.CodeInfo != null &&
+							_subList.FirstOrDefault(o => o.StockCodeNo == codeInfo.CodeInfo.CodeNo) == null)
 						{
-							Code = codeInfo.CodeInfo.Code,
-							ExchangeNo = codeInfo.CodeInfo.ExchangeNo,
-							StockCodeNo = codeInfo.CodeInfo.CodeNo
-						});
+							_subList.Add(new SubQuotationCode
+							{
+								Code = codeInfo.CodeInfo.Code,
+								ExchangeNo = codeInfo.CodeInfo.ExchangeNo,
+								StockCodeNo = codeInfo.CodeInfo.CodeNo
+							});
+						}
 					}
 
 					if (value.OptionTargetList != null)
@@ -164,8 +167,13 @@ namespace TradeBase
 					}
 
 					// Resubscribes so the quote for the newly chosen target code starts arriving.
+					List<SubQuotationCode> subCopy;
+					lock (_subList)
+					{
+						subCopy = _subList.ToList();
+					}
 					DC.QuotationDC.Instance.RemoveSubQuotation(this);
-					DC.QuotationDC.Instance.SubBatchQuotation(_subList, this);
+					DC.QuotationDC.Instance.SubBatchQuotation(subCopy, this);
 				}
 				else
 				{
@@ -287,6 +295,8 @@ namespace TradeBase
 				// target code stands in. If that is zero too, the per-expiry quote lookup below
 				// may supply the price.
 				double execPriceEx = ExecPrice < 0.000001 ? TargetCodeLastPrice : ExecPrice;
+				lock (_subList)
+				{
 				foreach (var item in CheckedContractCodeInfos)
 				{
 					List<OptionTInfo> optInfo = new List<OptionTInfo>();
@@ -469,6 +479,7 @@ namespace TradeBase
 						tmpList.AddRange(optInfo.OrderBy(o => o.ExecPrice).ToList());
 					}
 				}
+				}
 
 				Dispatcher.Invoke(() =>
 				{
@@ -477,8 +488,13 @@ namespace TradeBase
 
 				// The whole subscription is dropped and resubscribed with _subList. The list only
 				// grows, so codes from expiries that are no longer checked stay subscribed.
+				List<SubQuotationCode> subCopy;
+				lock (_subList)
+				{
+					subCopy = _subList.ToList();
+				}
 				DC.QuotationDC.Instance.RemoveSubQuotation(this);
-				DC.QuotationDC.Instance.SubBatchQuotation(_subList, this);
+				DC.QuotationDC.Instance.SubBatchQuotation(subCopy, this);
 			});
 		}
 
@@ -499,7 +515,7 @@ namespace TradeBase
 			}
 			else
 			{
-				tmpInfo = DC.CodeDC.Ins.FastFindFirst(targetCode.ExchNo, targetCode.ContrcCode);
+				tmpInfo = DC.CodeDC.Ins.FastFindFirst(targetCode.ExchNo - 1000, targetCode.ContrcCode);
 				if (tmpInfo != null && tmpInfo.CodeInfo != null)
 				{
 					exchNo = tmpInfo.CodeInfo.ExchangeNo;
@@ -507,7 +523,7 @@ namespace TradeBase
 				}
 				else
 				{
-					tmpInfo = DC.CodeDC.Ins.FastFindFirst(targetCode.ExchNo, targetCode.ContrcCode.ToUpper());
+					tmpInfo = DC.CodeDC.Ins.FastFindFirst(targetCode.ExchNo - 1000, targetCode.ContrcCode.ToUpper());
 					if (tmpInfo != null && tmpInfo.CodeInfo != null)
 					{
 						exchNo = tmpInfo.CodeInfo.ExchangeNo;
@@ -515,7 +531,7 @@ namespace TradeBase
 					}
 					else
 					{
-						tmpInfo = DC.CodeDC.Ins.FastFindFirst(targetCode.ExchNo, targetCode.ContrcCode.ToLower());
+						tmpInfo = DC.CodeDC.Ins.FastFindFirst(targetCode.ExchNo - 1000, targetCode.ContrcCode.ToLower());
 						if (tmpInfo != null && tmpInfo.CodeInfo != null)
 						{
 							exchNo = tmpInfo.CodeInfo.ExchangeNo;
