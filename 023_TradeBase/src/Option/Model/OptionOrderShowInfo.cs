@@ -59,7 +59,16 @@ namespace TradeBase.Option.Model
         /// <summary>
         /// Defaults to 1, so Amt stays Qty * Price until a contract unit is set.
         /// </summary>
-        public int ContrcUnit { get; set; } = 1;
+        private int _contrcUnit = 1;
+        public int ContrcUnit
+        {
+            get { return _contrcUnit; }
+            set
+            {
+                SetProperty(ref _contrcUnit, value);
+                Amt = Qty * Price * ContrcUnit;
+            }
+        }
         private double price;
         public double Price
         {
