@@ -75,15 +75,14 @@ namespace TradeBase.Option.View
         }
 
         /// <summary>
-        /// Subscribes again rather than unsubscribing, so hot keys keep reaching this view after it
-        /// is unloaded. The Contains check keeps repeated load and unload cycles from adding a
-        /// second handler.
+        /// Unsubscribes, so hot keys stop reaching this view after it is unloaded. The Loaded
+        /// handler subscribes again when the panel is shown.
         /// </summary>
         private void MultiOrderInputView_Unloaded(object sender, RoutedEventArgs e)
         {
-            if (!EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Contains(SubAllHotKey) )
+            if (EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Contains(SubAllHotKey) )
             {
-                EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Subscribe(SubAllHotKey);
+                EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(SubAllHotKey);
             }
         }
 
