@@ -197,9 +197,9 @@ namespace TradeBase
                             // holding value) / (latest price × rate). A positive result means buy
                             // and a negative one means sell.
                             calcQty = (target - info.RMBHoldingAmt) / (info.LastPrice * rate); //四舍五入
-                            // The SellMore flag suppresses any nonzero result, and the BuyLess
-                            // flag suppresses a zero result. The flags are applied as written
-                            // here.
+                            // ZeroJudge is true for a positive result: the SellMore flag
+                            // suppresses a buy (positive) result, and the BuyLess flag suppresses
+                            // a sell (zero or negative) result, as in the other target screens.
                             if (CalculateHelper.ZeroJudge(calcQty) && param.SellMore) //只做多
                             {
                                 calcQty = 0;
@@ -770,7 +770,7 @@ namespace TradeBase
                     //期初持仓预留比例
                     if (calcParam.Dir == Direction.SELL)
                     {
-                        account.QtyParameter = (double)(account.BeginQty - account.Qty) / ((double)(account.CurrQty)) * 100;
+                        account.QtyParameter = (double)(account.CurrQty - account.Qty) / ((double)(account.BeginQty)) * 100;
                     }
                     else
                     {
@@ -941,7 +941,10 @@ namespace TradeBase
                 }
                 
             }
-            info.Amt = info.Qty * calcPrice;
+            if (info.viewLevel != 2)
+            {
+                info.Amt = info.Qty * calcPrice;
+            }
             return info.Qty;
         }
         /// <summary>
