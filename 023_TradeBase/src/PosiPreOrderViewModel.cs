@@ -26,8 +26,8 @@ namespace TradeBase
                 return;
             }
 
-            // Code info, the HK and bond flags and the latest price all come from the first
-            // position only, and every other position in the list uses them too.
+            // Code info, the HK and bond flags and the latest price of the first position are
+            // passed to the confirm dialog; each order uses its own position's values.
             var codeData = CodeDC.Ins.FastFindFirst(posiList[0].Exchange_no, posiList[0].StockCode);
 
             if (codeData == null || codeData.CodeInfo == null)
@@ -46,8 +46,8 @@ namespace TradeBase
                 return;
             }
 
-            // Exchange numbers 3 and 4 are treated as HK. The flag sets the order operation way
-            // and is passed on to the pre-order models and the confirm dialog.
+            // Exchange numbers 3 and 4 are treated as HK. The same test per position sets the order
+            // operation way and the pre-order models; this flag is passed to the confirm dialog.
             bool isHK = codeData.CodeInfo.ExchangeNo == 3
                        || codeData.CodeInfo.ExchangeNo == 4;
             bool isBond = codeData.CodeInfo.IsBond;
@@ -55,14 +55,25 @@ namespace TradeBase
             List<PreOrderInfo> strategyItems = new List<PreOrderInfo>();
             int sendindex = 0;
 
-            // A single latest price, fetched with a 5000 timeout, becomes the order price for
-            // every position.
+            // Latest prices are fetched with a 5000 timeout; each position's own price becomes its
+            // order price.
             double lastPrice = DC.QuotationDC.Instance.GetLastPrice(codeData.CodeInfo.ExchangeNo, codeData.CodeInfo.StockCode, 5000);
 
             foreach (var posi in posiList)
             {
+                var posiCode = CodeDC.Ins.FastFindFirst(posi.Exchange_no, posi.StockCode);
+                if (posiCode == null || posiCode.CodeInfo == null)
+                {
+                    Alert("未找到该代码信息，市场：" + posi.Exchange_no + "，证券代码：" + posi.StockCode);
+                    return;
+                }
+                bool posiHK = posiCode.CodeInfo.ExchangeNo == 3
+                       || posiCode.CodeInfo.ExchangeNo == 4;
+                bool posiBond = posiCode.CodeInfo.IsBond;
+                double posiLastPrice = DC.QuotationDC.Instance.GetLastPrice(posiCode.CodeInfo.ExchangeNo, posiCode.CodeInfo.StockCode, 5000);
+
                 sendindex = sendindex + 1;
-                var oi = new PreOrderInfo(isHK, isBond);
+                var oi = new PreOrderInfo(posiHK, posiBond);
 
                 oi.SendId = sendindex;//数据Id
 
@@ -82,17 +93,17 @@ namespace TradeBase
                 oi.price_type = 1;
                 oi.comm_id = 0;
                 oi.comm_batch_no = 0;
-                oi.OrderPrice = lastPrice;
+                oi.OrderPrice = posiLastPrice;
 
-                if (codeData.CodeInfo != null)
+                if (posiCode.CodeInfo != null)
                 {
-                    oi.OrderPriceMinUnit = (double)codeData.CodeInfo.StepPrice;
-                    oi.OffsetMinUnit = (double)codeData.CodeInfo.StepPrice;
-                    oi.VolumeDecimal = codeData.CodeInfo.Precision;
+                    oi.OrderPriceMinUnit = (double)posiCode.CodeInfo.StepPrice;
+                    oi.OffsetMinUnit = (double)posiCode.CodeInfo.StepPrice;
+                    oi.VolumeDecimal = posiCode.CodeInfo.Precision;
                 }
 
                 oi.pre_batch_no = (ulong)batch_no;//批号
-                oi.order_oper_way = isHK ? "2071" : "2013";// 条件单
+                oi.order_oper_way = posiHK ? "2071" : "2013";// 条件单
                 oi.is_strategy_pre = 0;
 
                 strategyItems.Add(oi);
