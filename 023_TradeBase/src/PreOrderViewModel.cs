@@ -306,6 +306,7 @@ namespace TradeBase
                 if (!strategyParamModel.GenerationStrategyInfos(orderList, ref strategyInfos, ref strDesInfo))
                 {
                     Alert(strDesInfo);
+                    return;
                 }
                 var sendId = 0;
                 foreach (var info in strategyInfos)
