@@ -73,9 +73,10 @@ namespace TradeBase
 
             // Recompute the remainder from the sum over every account rather than from
             // remainCmdQty, so rounding and caps across passes cannot drift.
+            double lastRemainTotalQty = remainTotalQty;
             remainTotalQty = totalQty - accountlist.Sum(p => (long)p.Temp_Command_Qty);//最新剩余委托量
 
-            if (remainTotalQty == 0)
+            if (remainTotalQty == 0 || remainTotalQty == lastRemainTotalQty)
                 return;
             //第一次循环之外还有剩余的分配数量则执行该方法
             ProductSwitchDiffSellCommPlete(accountlist, distList, totalQty, undealSubItem, allotype, remainTotalQty);
