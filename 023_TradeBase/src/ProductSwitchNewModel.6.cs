@@ -202,10 +202,10 @@ namespace TradeBase
                             addRemarkInfos = "";
                         }
                     }
-                    // The trailing request is always added, even when the group emptied its lists
-                    // on the last chunk or all items had zero quantity. In those cases every _str
-                    // field is an empty string. A group of exactly 30 counted items yields one
-                    // full request and one empty one.
+                    // The trailing request is built and logged, but added only when its lists hold
+                    // at least one line. A group that emptied its lists on the last chunk, or whose
+                    // items all had zero quantity, adds no trailing request. A group of exactly 30
+                    // counted items yields one full request.
                     RequesttdsecuL_3_78 tdLL378Buy1 = new RequesttdsecuL_3_78(ioper.CommonDTO)
                     {
                         pd_no_str = products.ToString(),
@@ -234,7 +234,10 @@ namespace TradeBase
                     };
                     WELVAVEX.Client.Commom.LogHelper.Logger.Debug(string.Format(tdLL378Buy1.comm_oper_way + "新产品调仓指令下达,账户:{0},市场:{1},证券代码:{2},指令批号:{3},指令方向:{4},指令限价:{5},指令数量:{6},指令金额:{7},指令开始日期:{8},指令结束日期:{9},指令开始时间:{10},指令结束时间:{11},调仓指令序号:{12},分发操作员:{13},调仓指令执行人:{14},指令实际限价:{15},指令模式:{16},可用计算是否加上可用保证金:{17}",
                      tdLL378Buy1.pd_no_str + "_" + tdLL378Buy1.asset_acco_no_str + "_" + tdLL378Buy1.exch_group_no_str, tdLL378Buy1.exch_no_str, tdLL378Buy1.stock_code_str, tdLL378Buy1.comm_batch_no, tdLL378Buy1.comm_dir_str, tdLL378Buy1.limit_price_str, tdLL378Buy1.comm_qty_str, tdLL378Buy1.comm_amt_str, tdLL378Buy1.comm_begin_date, tdLL378Buy1.comm_end_date, tdLL378Buy1.comm_begin_time, tdLL378Buy1.comm_end_time, tdLL378Buy1.switch_comm_no_str, tdLL378Buy1.disp_opor, tdLL378Buy1.switch_comm_executor_str, tdLL378Buy1.limit_actual_price_str, tdLL378Buy1.comm_model, param.IsAddFreeMargin));
-                    requestList.Add(tdLL378Buy1);
+                    if (products.Length > 0)
+                    {
+                        requestList.Add(tdLL378Buy1);
+                    }
                 }
                 #endregion
             }
@@ -391,7 +394,10 @@ namespace TradeBase
                         };
                         WELVAVEX.Client.Commom.LogHelper.Logger.Debug(string.Format(tdLL378Buy1.comm_oper_way + "新产品调仓指令下达,账户:{0},市场:{1},证券代码:{2},指令批号:{3},指令方向:{4},指令限价:{5},指令数量:{6},指令金额:{7},指令开始日期:{8},指令结束日期:{9},指令开始时间:{10},指令结束时间:{11},调仓指令序号:{12},分发操作员:{13},调仓指令执行人:{14},指令实际限价:{15},指令模式:{16},可用计算是否加上可用保证金:{17}",
                          tdLL378Buy1.pd_no_str + "_" + tdLL378Buy1.asset_acco_no_str + "_" + tdLL378Buy1.exch_group_no_str, tdLL378Buy1.exch_no_str, tdLL378Buy1.stock_code_str, tdLL378Buy1.comm_batch_no, tdLL378Buy1.comm_dir_str, tdLL378Buy1.limit_price_str, tdLL378Buy1.comm_qty_str, tdLL378Buy1.comm_amt_str, tdLL378Buy1.comm_begin_date, tdLL378Buy1.comm_end_date, tdLL378Buy1.comm_begin_time, tdLL378Buy1.comm_end_time, tdLL378Buy1.switch_comm_no_str, tdLL378Buy1.disp_opor, tdLL378Buy1.switch_comm_executor_str, tdLL378Buy1.limit_actual_price_str, tdLL378Buy1.comm_model, param.IsAddFreeMargin));
-                        requestList.Add(tdLL378Buy1);
+                        if (products.Length > 0)
+                        {
+                            requestList.Add(tdLL378Buy1);
+                        }
                     }
                 }
             }
@@ -556,7 +562,10 @@ namespace TradeBase
 
                         WELVAVEX.Client.Commom.LogHelper.Logger.Debug(string.Format(tdLL378Buy1.comm_oper_way + "新产品调仓指令下达,账户:{0},市场:{1},证券代码:{2},指令批号:{3},指令方向:{4},指令限价:{5},指令数量:{6},指令金额:{7},指令开始日期:{8},指令结束日期:{9},指令开始时间:{10},指令结束时间:{11},调仓指令序号:{12},分发操作员:{13},调仓指令执行人:{14},指令实际限价:{15},指令模式:{16},可用计算是否加上可用保证金:{17}",
                          tdLL378Buy1.pd_no_str + "_" + tdLL378Buy1.asset_acco_no_str + "_" + tdLL378Buy1.exch_group_no_str, tdLL378Buy1.exch_no_str, tdLL378Buy1.stock_code_str, tdLL378Buy1.comm_batch_no, tdLL378Buy1.comm_dir_str, tdLL378Buy1.limit_price_str, tdLL378Buy1.comm_qty_str, tdLL378Buy1.comm_amt_str, tdLL378Buy1.comm_begin_date, tdLL378Buy1.comm_end_date, tdLL378Buy1.comm_begin_time, tdLL378Buy1.comm_end_time, tdLL378Buy1.switch_comm_no_str, tdLL378Buy1.disp_opor, tdLL378Buy1.switch_comm_executor_str, tdLL378Buy1.limit_actual_price_str, tdLL378Buy1.comm_model, param.IsAddFreeMargin));
-                        requestList.Add(tdLL378Buy1);
+                        if (products.Length > 0)
+                        {
+                            requestList.Add(tdLL378Buy1);
+                        }
                     }
                 }
             }
