@@ -45,10 +45,10 @@ namespace TradeBase
                 double bastetRatio = 0;
                 foreach (BasketComponent basketInfo in param.BasketInfo.GetComs())
                 {
-                    // This picks the first group whose first sub-item is a basket. If no group
-                    // matches, or a group has no sub-items, this throws; that is not caught here
-                    // because the try block starts later.
-                    var infos = Infos.FirstOrDefault(p => p.SubItems.FirstOrDefault().IsBasket).SubItems;
+                    // This picks the first group whose first sub-item is a basket. Groups with no
+                    // sub-items are passed over, and if no group matches, infos is null and the
+                    // component is skipped.
+                    var infos = Infos.FirstOrDefault(p => p.SubItems.FirstOrDefault()?.IsBasket == true)?.SubItems;
                     if (infos != null)
                     {
                         var tempsub = infos.FirstOrDefault(p => p.Stock_Code_No == basketInfo.StockCodeNo && p.IsSelected.Value);
