@@ -117,7 +117,7 @@ namespace TradeBase
                     // The rounded total minus what was already ordered gives the remaining buy,
                     // cut down to whole lots. With lotSize 0 this step is skipped, and Qty and
                     // CalcQty keep their earlier values.
-                    posi.Qty = posi.CalcQty = ((long)orderQty - oldQty) / lotSize * lotSize;
+                    posi.Qty = posi.CalcQty = (long)((long)orderQty - oldQty) / lotSize * lotSize;
                 }
             }
         }
@@ -157,9 +157,9 @@ namespace TradeBase
                 if (avaliableCommandQty < lotsize && orderQty != avaliableCommandQty)//全部清仓时，按策略计算的数量下单只覆盖已有持仓零股部分；当持仓不足最小交易单位，按策略计算数量下单
                 {
                     // Position is below one lot but the order differs from it: sell only the
-                    // whole-lot part. The result is negated here, and negated again below, so it
-                    // ends up as a positive sell size before oldQty is subtracted.
-                    orderQty = CalculateHelper.ConvertToInt64((avaliableCommandQty / lotsize) * lotsize) * -1;
+                    // whole-lot part. The result is negated below, like the other sells, before
+                    // oldQty is subtracted.
+                    orderQty = CalculateHelper.ConvertToInt64(avaliableCommandQty) / lotsize * lotsize;
                 }
                 else if (avaliableCommandQty >= minqty && orderQty < minqty && orderQty != 0)//主单元大于策略计算交易量，并且算量之后持仓为0时，不下零股清仓单处理
                 {
@@ -174,7 +174,7 @@ namespace TradeBase
                 else
                 {
                     // Otherwise the sell is cut down to whole lots.
-                    orderQty = orderQty / lotsize * lotsize;
+                    orderQty = (long)orderQty / lotsize * lotsize;
                 }
                 // Sell quantities are stored as negatives. oldQty is taken off so that CalcQty
                 // covers only what is still to be ordered after earlier fills.
