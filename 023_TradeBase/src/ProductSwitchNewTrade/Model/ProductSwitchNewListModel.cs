@@ -192,11 +192,15 @@ namespace TradeBase.ProductSwitchNewTrade.Model
             }
             set
             {
-                // On sell rows an edited absolute size is stored in Qty as a negative number. Buy
-                // rows keep Qty unchanged here.
+                // On sell rows an edited absolute size is stored in Qty as a negative number. On
+                // buy detail rows it is stored in Qty as is.
                 if (this.Command_Dir == Direction.SELL && this.Qty != value * -1)
                 {
                     this.Qty = value * -1;
+                }
+                else if (this.level == 2 && this.Command_Dir == Direction.BUY && this.Qty != value)
+                {
+                    this.Qty = value;
                 }
                 SetProperty(ref absQty, value);
                 if (level == 2)
