@@ -663,6 +663,10 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
         }
         private void CommandDistribution()
         {
+            if (!GetCommandParam())
+            {
+                return;
+            }
             // "!= false" also keeps roots in the partly selected (null) state, where only some
             // children are checked.
             var selectList = UnDealInfos.Where(p => p.IsSelected != false).ToList();
@@ -688,7 +692,7 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
                         item2.CommandOperator = item2.CommandOperatorInfos.FirstOrDefault(p => p.OperatorNo == OperatorInfo.OperatorNo);
                         // The warning is raised only once per distribution, however many rows
                         // match this condition.
-                        if(item2.CommandOperator ==null && item2.CommandOperatorInfos.Count()==0)
+                        if(item2.CommandOperator ==null)
                         if (msgshow == true)
                         {
                             msgshow = false;
