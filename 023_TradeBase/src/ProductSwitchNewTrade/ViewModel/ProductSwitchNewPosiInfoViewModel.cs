@@ -566,6 +566,7 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
 				tempList = new ObservableCollection<ProductSwitchNewPosiInfo>();
 				//获取产品的证券信息
 				GetChangeStockInfo(AccountInfo);
+				Infos = new ObservableCollection<ProductSwitchNewPosiInfo>(tempList);
 			}
 			tempList = new ObservableCollection<ProductSwitchNewPosiInfo>(Infos);
 
@@ -1766,7 +1767,7 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
 							foreach (ProductSwitchNewListModel newSubItem in item.SubItems)
 							{
 								ProductPosiData subInfo = posiList.FirstOrDefault(p => p.codeNo == newSubItem.Stock_Code_No);
-								BasketComponent subBasket = basketCodes.FirstOrDefault(p => p.StockCodeNo == newSubItem.Stock_Code_No);
+								BasketComponent subBasket = basketCodes == null ? null : basketCodes.FirstOrDefault(p => p.StockCodeNo == newSubItem.Stock_Code_No);
 								ProductSwitchNewPosiInfo posiItem = tempList.FirstOrDefault(p => p.AccountInfo == tempinfo.AccountInfo && p.IsBasket);
 								//当证券不在篮子中，且持仓中不存在该证券，且未添加到所要的持仓中，则添加
 								if (posiItem != null && subBasket == null && posiItem.SubItems.FirstOrDefault(p => p.Stock_Code_No == newSubItem.Stock_Code_No) == null&& subInfo==null)
