@@ -342,8 +342,8 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
             LoadConfig(_configType);
 
            
-              // TargetType 2 selects sell-side and 1 buy-side target ratios. Only the other case
-              // clears both flags, so a reload with 1 or 2 leaves the opposite flag as it was.
+              // TargetType 2 selects sell-side and 1 buy-side target ratios. Setting one flag
+              // clears the other in OnTargetTypeChanged; any other value clears both flags.
               if (_localConfig.TargetType == 2)
                   IsAimRatioSell = true;
               else if (_localConfig.TargetType == 1)
