@@ -179,6 +179,10 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
         {
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(this.PluginID, () =>
             {
+                if (Infos == null)
+                {
+                    return;
+                }
                 foreach (var data in datas.Datas)
                 {
 
@@ -287,6 +291,10 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
 
         void AllSelect()
         {
+            if (Infos == null)
+            {
+                return;
+            }
             foreach (var info in Infos)
             {
                 info.SetIsSelect(this.IsAllSelected);
