@@ -1376,6 +1376,7 @@ namespace TradeBase
                     if (!riskTemp.bRiskStatus)
                     {
                         FailCount++;
+                        TotalSendCount++;
                         item.ReturnFlag = false;
                         // Orders that failed the risk check are kept in the list so the feedback
                         // dialog shows them, but NeedSend is cleared so SendOrderInfo skips them.
@@ -1420,6 +1421,7 @@ namespace TradeBase
             }
 
             #region 生成指令
+            TotalSendCount += sendOrderInfos.Count(p => p.NeedSend);
             foreach (OrderInfoRsp rsp in sendOrderInfos)
             {
                 if (rsp.NeedSend)
@@ -1443,10 +1445,9 @@ namespace TradeBase
                     }
                     string errorMessage;
                     // Sent asynchronously with a 5,000 ms timeout. The count of sent orders is
-                    // raised for each order, and the reply handler compares it with successes plus
+                    // raised before sending, and the reply handler compares it with successes plus
                     // failures to tell when the batch is finished.
                     optor.TradeLogic.AsyncSend(req, out errorMessage, Instance_OnReceviedCallBack, 5000);
-                    TotalSendCount++;
                 }
             }
             #endregion
@@ -1500,8 +1501,8 @@ namespace TradeBase
             }
 
             // Once every sent order has replied, the volume and each account's order figures are
-            // cleared on the UI thread. Orders dropped by the risk check are already in FailCount,
-            // so TotalSendCount should count sent orders only.
+            // cleared on the UI thread. Orders dropped by the risk check are counted in both
+            // FailCount and TotalSendCount.
             if (FailCount + SuccessCount == TotalSendCount)
             {
                 Dispatcher.Invoke(() =>
@@ -2038,19 +2039,19 @@ namespace TradeBase
                 {
                     if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No))
                     {
-                        // The handler stops at the first account that fails a filter, leaving the
-                        // rest of that batch unprocessed.
-                        return;//非本功能模块参与的账户
+                        // An account that fails a filter is skipped, and the rest of the batch is
+                        // still processed.
+                        continue;//非本功能模块参与的账户
                     }
 
                     if (account.AssetAccount.Type != (int)AssetacTypeConst.ASSETTYPE_pub)
                     {
-                        return;
+                        continue;
                     }
 
                     if (account.AssetAccount.ExterComm_flag != (int)Ildm_icenter_ExterComm_flag.支持对外交易)
                     {
-                        return;
+                        continue;
                     }
 
                     AccountExpand item = Accounts.FirstOrDefault(p => p.AccountInfo.Product_No == account.Product.No
