@@ -380,8 +380,8 @@ namespace TradeBase
             this.Current_qty = item.Current_qty;
             this.Hold_amting = item.Holding_amt;
             this.OperatorID = item.OperatorID;
-            // StockType is still unset here, so the band lookup in the Price setter matches stock
-            // type 0.
+            // StockType is set here so the band lookup in the Price setter matches the stock type.
+            this.StockType = item.Stock_type;
             this.Price = Math.Round(item.LimtPrice, item.Precision);
             this.Qty = item.CalcQty;
             this.OrderDir = item.Dir;
@@ -429,15 +429,15 @@ namespace TradeBase
 
             if (this.Exchange_no == 3)
             {
-                // For exchange 3, only the holding amount is scaled by the mean of the buy and
-                // sell reference rates before dividing.
-                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.NAV;
-                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.Pd_Nav;
+                // For exchange 3, the net amount is scaled by the mean of the buy and sell
+                // reference rates before dividing.
+                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate) / account.NAV;
+                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate) / account.Pd_Nav;
             }
             else if (this.Exchange_no == 4)
             {
-                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate)) / account.NAV;
-                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate)) / account.Pd_Nav;
+                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) / account.NAV;
+                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) / account.Pd_Nav;
             }
             else
             {
@@ -458,13 +458,13 @@ namespace TradeBase
 
             if (this.Exchange_no == 3)
             {
-                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.Nav;
-                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.StockPositionInfo.ProductNAV;
+                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate) / account.Nav;
+                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate) / account.StockPositionInfo.ProductNAV;
             }
             else if (this.Exchange_no == 4)
             {
-                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate)) / account.Nav;
-                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate)) / account.StockPositionInfo.ProductNAV;
+                this.TargetHoldNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) / account.Nav;
+                this.TargetHoldPdNavRatio = (-this.Last_price * this.Qty + this.hold_amting) * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) / account.StockPositionInfo.ProductNAV;
             }
             else
             {
@@ -479,7 +479,7 @@ namespace TradeBase
 
         /// <summary>
         /// Returns without changing the ratios when the exchange-group NAV is missing or below
-        /// 1e-6. Here the rate mean scales the whole net amount, not only the holding.
+        /// 1e-6. The rate mean scales the whole net amount, as in the other overloads.
         /// </summary>
         public void CalcHoldNavRatio(AccountData account)
         {
