@@ -1095,7 +1095,7 @@ namespace TradeBase.SingleComm
                 ShortCutKeyInit();
                 ChangeKJQ();
                 _localConfig.BuyPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
-                _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
+                _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "sell_price_type", 0);
                 var achieveGoal = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "achieve_goal", 3);
                 if (achieveGoal == 1)
                 {
@@ -1814,7 +1814,7 @@ namespace TradeBase.SingleComm
         private void UpdatePriceByConfig()
         {
             _localConfig.BuyPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
-            _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
+            _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "sell_price_type", 0);
             double p = 0;
             // Price type 0 = last, 1 = market (price 0), any other value = the limit price on the
             // order's side.
