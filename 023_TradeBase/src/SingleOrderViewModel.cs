@@ -209,14 +209,14 @@ namespace TradeBase
                {
                    foreach (var account in accountData.Datas)
                    {
-                       // Filtering uses return, not continue, so the first account that is
-                       // filtered out ends the whole batch.
+                       // Filtering uses continue, so an account that is filtered out is skipped
+                       // and the rest of the batch is still handled.
                        if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No))
-                           return;
+                           continue;
                        if (account.AssetAccount.Type == 4)
-                           return;
+                           continue;
                        if (account.AssetAccount.ExterComm_flag != 1)
-                           return;
+                           continue;
 
                        var sameAccount = AccountInfos.FirstOrDefault(p => p.Product_No == account.Product.No &&
                                                                                  p.Exch_group_No == account.ExchGroup.No &&
@@ -506,9 +506,14 @@ namespace TradeBase
                 {
                     NeedUpdate = true;
                 }
+                finally
+                {
+                    NeedUpdate = true;
+                }
 
             }
 
+            NeedUpdate = true;
             CalcEnableDatav();
         }
         #endregion
@@ -795,7 +800,7 @@ namespace TradeBase
                 IsSelectKJQ5 = IsSelectKJQ4 = IsSelectKJQ3 = IsSelectKJQ2 = IsSelectKJQ1 = false;
                 return;
             }
-            // Price is compared against 0.00001 as well as against null, so an empty price passes
+            // Price stores an empty entry as 0, so an empty price, or a price below 0.00001, fails
             // this check.
             if (NeedPrice() && Price < 0.00001 && Price != null)
             {
@@ -1302,10 +1307,10 @@ namespace TradeBase
                     price = Price != 0 ? (double)Price : (IsSelectBuy ? (RealTimeData.UpperLimitPrice <= 0 ? RealTimeData.LastPrice : RealTimeData.UpperLimitPrice) : (IsSelectSell ? (RealTimeData.LowerLimitPrice <= 0 ? RealTimeData.LastPrice : RealTimeData.LowerLimitPrice) : RealTimeData.LastPrice));
                 }
             }
-            // A fixed split price type overrides the price above. Market type 99 uses the typed
-            // Price. Otherwise a sell is sized at MinPrice and a buy or target at MaxPrice, so a
-            // buy is never sized at a price lower than the most it may pay.
-            if (this.SplitOrderParamModel.IsNotRandomPrice && this.SplitOrderParamModel.SplitPriceType != null)
+            // When splitting is on, a fixed split price type overrides the price above. Market
+            // type 99 uses the typed Price. Otherwise a sell is sized at MinPrice and a buy or
+            // target at MaxPrice, so a buy is never sized at a price lower than the most it may pay.
+            if (this.SplitOrderParamModel.IsDoSplitOrder && this.SplitOrderParamModel.IsNotRandomPrice && this.SplitOrderParamModel.SplitPriceType != null)
             {
                 if (this.SplitOrderParamModel.SplitPriceType.Price_type == 99) // 市价
                 {
@@ -2448,6 +2453,7 @@ namespace TradeBase
                     else
                     {
                         MessageLogCenter.Instance.AddErrorMessage(response.ErrorInfo);
+                        IsOrderEnable = true;
                     }
                 }
                 );
@@ -2760,6 +2766,7 @@ namespace TradeBase
             if (!operatorInfo.TradeLogic.AsyncSend(order, out errorInfo, Instance_OnReceviedCallBack))
             {
                 MessageLogCenter.Instance.AddErrorMessage(errorInfo);
+                IsOrderEnable = true;
             }
         }
 
@@ -2970,9 +2977,9 @@ namespace TradeBase
             int round = SelectedContractCode.MinUnit;
             long unorder = orderqty;
             // mul and minmul are counted in lots of MinUnit shares, not in shares. For example,
-            // MaxQty 10000 with MinUnit 100 gives mul = 100 lots.
+            // MaxQty 10000 with MinUnit 100 gives mul = 100 lots. A minimum below one lot counts as 1.
             int mul = (int)(this.SplitOrderParamModel.MaxQty / round);
-            int minmul = this.SplitOrderParamModel.MinQty / round;
+            int minmul = this.SplitOrderParamModel.MinQty < round ? 1 : this.SplitOrderParamModel.MinQty / round;
 
 
 
@@ -3057,7 +3064,7 @@ namespace TradeBase
                 orderrsps.Add(infoRsp);
 
                 unorder = unorder - (int)infoRsp.VolumeTotalOriginal;
-            } while (unorder >= minmul * round);
+            } while (unorder > 0);
 
             if (!isRisk && ConfigCenter.Instance.GetConfigBool(ConfigType, "befor_confirm", true))
             {
@@ -3202,6 +3209,12 @@ namespace TradeBase
                     // TotalSendCount rises only for requests that were queued. A failed send never
                     // gets a callback, so it is not counted.
                     TotalSendCount++;
+                }
+                else
+                {
+                    order.ReturnFlag = false;
+                    order.OrderMsg = errorInfo;
+                    MessageLogCenter.Instance.AddErrorMessage(errorInfo);
                 }
             }
         }
@@ -3354,7 +3367,7 @@ namespace TradeBase
                 int round = SelectedContractCode.MinUnit;
                 long unorder = qty;
                 int mul = (int)(this.SplitOrderParamModel.MaxQty / round);
-                int minmul = this.SplitOrderParamModel.MinQty / round;
+                int minmul = this.SplitOrderParamModel.MinQty < round ? 1 : this.SplitOrderParamModel.MinQty / round;
                 do
                 {
                     sendId++;
@@ -3405,7 +3418,7 @@ namespace TradeBase
                     preOrderInfo.is_strategy_pre = 0;
                     unorder = unorder - (int)preOrderInfo.OrderVolume;
                     preOrderConfirmInfos.Add(preOrderInfo);
-                } while (unorder >= minmul * round);
+                } while (unorder > 0);
             }
             else
             {
