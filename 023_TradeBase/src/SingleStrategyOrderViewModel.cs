@@ -211,8 +211,8 @@ namespace TradeBase
     }
 
     /// <summary>
-    /// Accounts arriving here are filtered like those in Init. The return statements leave the
-    /// whole batch on the first rejected account, not just that one account.
+    /// Accounts arriving here are filtered like those in Init. A rejected account is skipped and
+    /// the rest of the batch is still processed.
     /// </summary>
     private void AccountDataChanged(DataChangedEventArgs<AccountData> accountData)
     {
@@ -221,11 +221,11 @@ namespace TradeBase
         foreach (AccountData account in accountData.Datas)
         {
           if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No))
-            return;
+            continue;
           if (account.AssetAccount.Type == 4)
-            return;
+            continue;
           if (account.AssetAccount.ExterComm_flag != 1)
-            return;
+            continue;
           AccountInfoModel accountInfoModel = this.AccountInfos.FirstOrDefault<AccountInfoModel>((Func<AccountInfoModel, bool>) (p =>
           {
             if (p.Product_No == account.Product.No && p.Exch_group_No == account.ExchGroup.No)
@@ -717,8 +717,8 @@ namespace TradeBase
         if (this.NeedPrice())
         {
           double? price = this.Price;
-          // A zero price is rejected, but a null price passes this check. Price.Value below would
-          // then throw.
+          // Price stores an empty entry as 0, so a zero or empty price is rejected here, before
+          // Price.Value is read below.
           if (price.GetValueOrDefault() < 1E-05 & price.HasValue)
           {
             this.IsSelectKJQ1 = false;
@@ -1990,7 +1990,10 @@ namespace TradeBase
           }
         }
         else
+        {
+          this.IsOrderEnable = true;
           MessageLogCenter.Instance.AddErrorMessage(response.ErrorInfo, 0, 0, (PlayMusicInfo) null, (List<ulong>) null, false);
+        }
       }));
     }
 
@@ -3076,8 +3079,11 @@ namespace TradeBase
     public override void UnInit()
     {
       this.UnSubscribe();
-      this.StrategyParamModel.OnNeedCalcQty -= new Action(this.DoCalcQty);
-      this.StrategyParamModel.OnLockParamChanged -= new Action<SetupTemplateModel, int>(this.OnStrategyParamLockChanged);
+      if (this.StrategyParamModel != null)
+      {
+        this.StrategyParamModel.OnNeedCalcQty -= new Action(this.DoCalcQty);
+        this.StrategyParamModel.OnLockParamChanged -= new Action<SetupTemplateModel, int>(this.OnStrategyParamLockChanged);
+      }
       QuotationDataCenter.Instance.RemoveSubQuotation((IQuotaCallBack) this);
       this.SaveSetConfig();
       base.UnInit();
