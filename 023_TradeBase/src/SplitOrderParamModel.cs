@@ -160,6 +160,7 @@ namespace TradeBase
                             this.OrderMinPrice = 0;
 
                             MinPrice = RealTimeData.LowestPrice;
+                            MaxPrice = LimitPrice;
                         }
                         else
                         {
@@ -174,6 +175,7 @@ namespace TradeBase
                             this.OrderMaxPrice = 1000000;
                             this.OrderMinPrice = 0;
                             MaxPrice = RealTimeData.HightestPrice;
+                            MinPrice = LimitPrice;
                         }
                         else
                         {
@@ -1051,6 +1053,10 @@ namespace TradeBase
             {
                 maxQty = minQty;
             }
+            if (maxQty < 1)
+            {
+                maxQty = 1;
+            }
 
 
             do
@@ -1430,6 +1436,10 @@ namespace TradeBase
             if (maxQty < minQty)
             {
                 maxQty = minQty;
+            }
+            if (maxQty < 1)
+            {
+                maxQty = 1;
             }
 
             do
