@@ -242,7 +242,7 @@ namespace TradeBase
                     bool isAdd = true;
                     // A limit price is taken from the account for Qty_type 2 or 10, or for
                     // Qty_type 2 when the broker is "citic". All other types send price 0.
-                    if (StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType.Qty_type == 2 ||
+                    if (StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType != null && PriceType.Qty_type == 2 ||
                         (PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10)))
                     {
                         price = (double)account.OrderPrice;
@@ -251,7 +251,7 @@ namespace TradeBase
                     // 如果是限价，并且价格为0，不生成策略书
                     if (price < 0.00001)
                     {
-                        if ((PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
+                        if (PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
                         {
                             errorMsg = "当前价格类型仅支持限价策略，求输入价格或修改价格类型";
                             return false;
