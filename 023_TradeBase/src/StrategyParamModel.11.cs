@@ -458,7 +458,7 @@ namespace TradeBase
                 string generalLimitOffset = "GeneralLimitOffset";
                 string generalOffsetValue = "GeneralOffsetValue";
                 // Channel company 1002 takes the same three values under its own key names.
-                if (StrategyExecBroker.strategy_co_no == 1002)
+                if (StrategyExecBroker?.strategy_co_no == 1002)
                 {
                     //特定通道字段
                     generalLimitPrice = "HuaChuangLimitPrice";
