@@ -257,7 +257,7 @@ namespace TradeBase
                 var sumRate = ParticipationRate;
 
                 var alertMsg = "当前单证券市场占比上限为：" + MinParticipationStockRate + "%（总" + MinParticipationStockRate * vg_stkbscount + "%,其它在途算法市场占比" + vg_other_parrate + "%），与总计算值：" + sumRate * vg_accountsec + "%不符，请重新输入参数";
-                if (OnceFairTrade || FairTrade)
+                if ((OnceFairTrade || FairTrade) && vg_parrate_total > 0)
                 {
                     alertMsg = "当前单证券市场占比上限为：" + MinParticipationStockRate + "%（总" + MinParticipationStockRate * vg_stkbscount + "%,其它在途算法市场占比" + vg_other_parrate + "%），与总计算值：" + ParticipationRate + "%不符，请确认是否按照单证券市场占比上限：" + MinParticipationStockRate + "%下发，确认后按照单证券市场占比上限，取消则回交易端界面重新输入参数";
                 }
@@ -268,7 +268,7 @@ namespace TradeBase
                 {
                     tipsShow = false;
                     //有弹框，就不再提示，防止多次弹窗
-                    if (NoneFairTrade)
+                    if (NoneFairTrade || vg_parrate_total <= 0)
                     {
                             AlertWarning(alertMsg, "市场占比确认",  13);
                         return false;
@@ -279,6 +279,10 @@ namespace TradeBase
                 }
                 // Cancel or no answer stops the order before any stored rate is changed.
                 if ((result == false) || result == null)
+                {
+                    return false;
+                }
+                if (vg_parrate_total <= 0)
                 {
                     return false;
                 }
@@ -355,9 +359,9 @@ namespace TradeBase
                             }
                             else
                             {
-                                // In this branch the remaining cap is divided by the number of
-                                // securities, not by the accounts on the security.
-                                account.SingleParticipationRate = Math.Round(Math.Floor(vg_parrate / vg_stkbscount * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
+                                // In this branch the remaining cap is divided evenly over the
+                                // accounts on the security.
+                                account.SingleParticipationRate = Math.Round(Math.Floor(vg_parrate / item.Count() * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                             }
                         }
                     }
@@ -400,7 +404,7 @@ namespace TradeBase
                             }
                             else
                             {
-                                account.SingleOtherExchParticipationRate = Math.Round(Math.Floor(vg_parrate / vg_stkbscount * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
+                                account.SingleOtherExchParticipationRate = Math.Round(Math.Floor(vg_parrate / item.Count() * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                             }
                         }
                     }
