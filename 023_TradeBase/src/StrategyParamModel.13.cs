@@ -32,6 +32,7 @@ namespace TradeBase
             // the groups still below the cap. Recursion stops once no group in pdList sums above
             // the cap after rounding to two places.
             var sum = pdRemain.Sum(p => p.Sum(o => o.CalcOrderQty));
+            var accountCount = pdRemain.Sum(p => p.Count());
             if (isOtherExch)
             {
                 sum = (long)pdRemain.Sum(p => p.Sum(o => o.OtherExchQty));
@@ -71,7 +72,7 @@ namespace TradeBase
                         // Divides by the number of accounts across all remaining groups, not per
                         // group, so each account gets the same amount. If pdRemain is empty this
                         // loop never runs.
-                        var acc = Math.Round(Math.Floor(diffRate / pdRemain.Sum(p => p.Count()) * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
+                        var acc = Math.Round(Math.Floor(diffRate / accountCount * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                         if (!isOtherExch)
                             o.SingleParticipationRate += acc;
                         else
@@ -148,6 +149,7 @@ namespace TradeBase
             // instead of MinParticipationRate, and the groups checked against it come from
             // codeList.
             var sum = pdRemain.Sum(p => p.Sum(o => o.CalcOrderQty));
+            var accountCount = pdRemain.Sum(p => p.Count());
             if (isOtherExch)
             {
                 sum = (long)pdRemain.Sum(p => p.Sum(o => o.OtherExchQty));
@@ -176,7 +178,7 @@ namespace TradeBase
                 {
                     foreach (var o in item)
                     {
-                        var acc = Math.Round(Math.Floor(diffRate / pdRemain.Sum(p => p.Count()) * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
+                        var acc = Math.Round(Math.Floor(diffRate / accountCount * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                         if (!isOtherExch)
                             o.SingleParticipationRate += acc;
                         else
