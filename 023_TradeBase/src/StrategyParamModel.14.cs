@@ -169,7 +169,7 @@ namespace TradeBase
                         var code = stockgroup.FirstOrDefault().StockCode;
                         var necount = stockgroup.Count();
                         //已经存在的策略订单
-                        double exitpartic = orderList.Where(p => p.StockCodeNo == scode).Sum(o => WELVAVEX.Client.DataCenter.DC.StrategyDC.Ins.GetTradingStrategyParRate(o.StockCodeNo));
+                        double exitpartic = WELVAVEX.Client.DataCenter.DC.StrategyDC.Ins.GetTradingStrategyParRate(scode);
 
                         // The per-security check runs for every security, but it can only prompt
                         // during the first batch, the same as the account check.
