@@ -147,7 +147,7 @@ namespace TradeBase
                         {
                             string type = "";
                             // 将允许的产品类型查找到
-                            var dic = StrategyExecBroker.allow_types.FirstOrDefault(p => p.TryGetValue(stockCode.CodeInfo.ExchangeNo, out type));
+                            var dic = stockCode == null ? null : StrategyExecBroker.allow_types.FirstOrDefault(p => p.TryGetValue(stockCode.CodeInfo.ExchangeNo, out type));
                             if (dic != null)
                             {
                                 if (!string.IsNullOrEmpty(type))
@@ -276,7 +276,7 @@ namespace TradeBase
             double upperPrice = order.PriceType == 6 ? order.LPrice :
                 qutation.stockData.UpPrice / (double)qutation.stockData.PriceUnit;
 
-            var codeInfo = CodeDC.Ins.FastFindFirst(order.Exchange_no, order.StockCode).CodeInfo;
+            var codeInfo = CodeDC.Ins.FastFindFirst(order.Exchange_no, order.StockCode)?.CodeInfo;
 
             if (FixedValueVisiable)
             {
@@ -313,10 +313,10 @@ namespace TradeBase
                 paramMsgNew.AppendFormat(separator, "FixedRatio", FixedRatio);
             }
 
-            // The limit price is appended only while showLimitTips is true. Once the user confirms
+            // The limit price is appended on every order. Once the user confirms
             // an out-of-band price, the flag is cleared by ref, so later orders in the batch skip
-            // both the prompt and the LimitPrice key.
-            if (LimitPriceVisiable && !codeInfo.IsHK)
+            // the prompt.
+            if (LimitPriceVisiable && codeInfo?.IsHK != true)
             {
                 if (showLimitTips)
                 {
@@ -334,8 +334,8 @@ namespace TradeBase
                         }
                         showLimitTips = false;
                     }
-                    paramMsgNew.AppendFormat(separator, "LimitPrice", LimitPrice);
                 }
+                paramMsgNew.AppendFormat(separator, "LimitPrice", LimitPrice);
             }
 
             if (GeneralRelativePriceLimitVisiablity)
