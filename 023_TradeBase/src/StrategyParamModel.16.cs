@@ -26,9 +26,9 @@ namespace TradeBase
                 // never yields null here; every order in the group shares this stock code.
                 int stocknoNo = group.FirstOrDefault().StockCodeNo;
                 int count = group.Count();
-                // Sums the strategy's participation rate once per order of this stock, not once
-                // per stock, so a stock with three orders adds its rate three times.
-                var totalPgLv = orderList.Where(p => p.StockCodeNo == stocknoNo).Sum(o => StrategyDC.Ins.GetTradingStrategyParRate(o.StockCodeNo));//查询参与率
+                // Reads the strategy's participation rate once for this stock, however many
+                // orders it has.
+                var totalPgLv = StrategyDC.Ins.GetTradingStrategyParRate(stocknoNo);//查询参与率
 
                 #region 参与率输入大于最小参与率
                 // Headroom left under the per-stock minimum rate; for example 0.30 minus an
@@ -45,10 +45,9 @@ namespace TradeBase
                     // turn it off through this flag.
                     if (result != false && result != null)
                     {
-                        // This loop walks every order in the list, not only the current stock's
-                        // group, so each stock's pass rewrites the rates of all stocks using this
-                        // stock's headroom.
-                        foreach (OrderInfo item in orderList)
+                        // This loop walks only the current stock's group, so each stock's pass
+                        // rewrites the rates of its own orders using this stock's headroom.
+                        foreach (OrderInfo item in group)
                         {
                             if (OnceFairTrade || FairTrade)
                             {
@@ -64,9 +63,9 @@ namespace TradeBase
                             }
                             else
                             {
-                                // In the even mode every order gets the whole headroom, truncated
-                                // to three decimals, without dividing by the number of orders.
-                                item.SingleParticipationRate = Math.Round(Math.Floor(vg_parrate * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
+                                // In the even mode the headroom is split evenly over this stock's
+                                // orders, truncated to three decimals.
+                                item.SingleParticipationRate = Math.Round(Math.Floor(vg_parrate / count * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                             }
                         }
                     }
@@ -127,6 +126,7 @@ namespace TradeBase
             // Volume across all the under-limit groups together, so the excess is shared by volume
             // over every order that receives it.
             var onceFairTradeAmt = orderRemain.Sum(p => p.Sum(o => o.VolumeTotalOriginal));
+            int remainCount = orderRemain.Sum(p => p.Count());
 
             foreach (var list in orderRemain)
             {
@@ -146,7 +146,7 @@ namespace TradeBase
                     {
                         // Even share of the excess over all the receiving orders; for example an
                         // excess of 0.09 over 3 orders adds 0.03 to each.
-                        double diffRateAct = diffRate / orderRemain.Sum(p => p.Count());
+                        double diffRateAct = diffRate / remainCount;
                         accountItem.SingleParticipationRate = accountItem.SingleParticipationRate + Math.Round(Math.Floor(diffRateAct * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                     }
                 }
@@ -190,6 +190,7 @@ namespace TradeBase
             double vg_parrate)
         {
             var onceFairTradeAmt = orderRemain.Sum(p => p.Sum(o => o.VolumeTotalOriginal));
+            int remainCount = orderRemain.Sum(p => p.Count());
 
             foreach (var list in orderRemain)
             {
@@ -210,7 +211,7 @@ namespace TradeBase
                     {
                         // Unlike DiffParticitionRate, the even share is truncated to three
                         // decimals before it is added.
-                        double diffRateAct = Math.Round(Math.Floor(diffRate / orderRemain.Sum(p => p.Count()) * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
+                        double diffRateAct = Math.Round(Math.Floor(diffRate / remainCount * 1000) / 1000, 3, MidpointRounding.AwayFromZero);
                         accountItem.SingleParticipationRate = accountItem.SingleParticipationRate + diffRateAct;
                     }
                 }
