@@ -724,7 +724,7 @@ namespace TradeBase
             if (DelegationQtyType.Equals(DelegationQtyEnum.auto.GetHashCode()))
             {
                 param.AppendFormat(separator, "SubOrderQryMin", GetString(SubOrderQryMin));
-                param.AppendFormat(separator, "c", GetString(SubOrderQryMax));
+                param.AppendFormat(separator, "SubOrderQryMax", GetString(SubOrderQryMax));
             }
 
             if (DelegationQtyType.Equals(DelegationQtyEnum.amount.GetHashCode()))
