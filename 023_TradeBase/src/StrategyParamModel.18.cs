@@ -885,14 +885,14 @@ namespace TradeBase
 
             #region 限价方式
             // These keys are read after GeneralLimitPrice, GeneralLimitOffset and
-            // GeneralOffsetValue and write the same three properties. Whatever those earlier
-            // blocks set is always replaced here, so only the HuaChuang values, or their null and
-            // 0 defaults, remain when the method ends.
+            // GeneralOffsetValue and write the same three properties. A HuaChuang key that is
+            // present replaces what those earlier blocks set; a missing one keeps the general
+            // value, and its null or 0 default applies only when the general key is missing too.
             if (!string.IsNullOrWhiteSpace(GetParam(strsplit, "HuaChuangLimitPrice", ref ret)))
             {
                 SelectedGeneralLimit = GeneralLimitPriceInfos.FirstOrDefault(x => x.Qty_type.ToString() == ret);
             }
-            else
+            else if (string.IsNullOrWhiteSpace(GetParam(strsplit, "GeneralLimitPrice", ref ret)))
             {
                 SelectedGeneralLimit = null;
             }
@@ -903,7 +903,7 @@ namespace TradeBase
             {
                 SelectedGeneralLimitOffset = GeneralLimitPriceOffsetInfos.FirstOrDefault(x => x.Qty_type.ToString() == ret);
             }
-            else
+            else if (string.IsNullOrWhiteSpace(GetParam(strsplit, "GeneralLimitOffset", ref ret)))
             {
                 SelectedGeneralLimitOffset = null;
             }
@@ -925,7 +925,7 @@ namespace TradeBase
                     GeneralOffsetValue = 0;
                 }
             }
-            else
+            else if (string.IsNullOrWhiteSpace(GetParam(strsplit, "GeneralOffsetValue", ref ret)))
             {
                 GeneralOffsetValue = 0;
             }
