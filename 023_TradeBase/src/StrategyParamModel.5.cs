@@ -202,12 +202,11 @@ namespace TradeBase
                     var auth = OrganStrategyAuthInfo.Where(p => p.strategy_exec_broker == item.strategy_exec_broker);
                     if (auth != null && auth.Count() != 0)
                     {
-                        if (StrategyExecBroker != null)
+                        if (item != null)
                         {
-                            // The account filter is driven by the currently selected broker, not
-                            // by item, so on the first run (no selection yet) every authorised
-                            // broker is kept.
-                            if (StrategyExecBroker.strategy_exec_broker == "quanshang01" || StrategyExecBroker.strategy_exec_broker == "quanshang02")
+                            // The account filter is driven by the broker being iterated (item),
+                            // independent of the currently selected broker.
+                            if (item.strategy_exec_broker == "quanshang01" || item.strategy_exec_broker == "quanshang02")
                             {
                                 //只保留本人股票账户对应的授权
                                 var allAcc = AccountDC.Ins.AllStockAccount();
