@@ -221,7 +221,7 @@ namespace TradeBase
                 bool find = true;
                 // The account's own order price is used only for price types 2 and 10
                 // (limit-style). Every other type sends 0 as the reference price.
-                if ((StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType.Qty_type == 2) || (PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10)))
+                if ((StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType != null && PriceType.Qty_type == 2) || (PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10)))
                 {
                     singlePrice = (double)item.OrderPrice;
                 }
@@ -231,7 +231,7 @@ namespace TradeBase
                 }
                 // Limit-style types cannot go out with a zero price, so the whole batch is
                 // aborted.
-                if (singlePrice < 0.00001 && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
+                if (singlePrice < 0.00001 && PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
                 {
                     errorMsg = "当前价格类型仅支持限价策略，求输入价格或修改价格类型";
                     return false;
