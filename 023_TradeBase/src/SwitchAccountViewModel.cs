@@ -1430,11 +1430,11 @@ namespace TradeBase
                         if (posi.CalcQty > 0)
                         {
                             SellCommandInfo sell = new SellCommandInfo(posi, IsCommand);
-                            // OnInsertSellInfo is not called for these target-generated sell rows,
-                            // so no price-change hook is attached to them. The rows added in the
-                            // clean-other branch below do get it.
+                            // OnInsertSellInfo attaches the price-change hook, as for the rows
+                            // added in the clean-other branch below.
                             sell.OtherStr += AppendOtherStr(vm);
                             sell.AddEventHandler(OnSellQtyChanged, OnSellParamChanged);
+                            OnInsertSellInfo(sell);
                             SelltmpList.Add(sell);
                             LogHelper.Logger.Debug("调仓计算 目标清单生成卖出列表:"
                                                                     + posi.Product_No + "_" + posi.AssetAccoNo + "_" + posi.Exch_group_No + ":" + posi.Exchange_no + "_" + posi.StockCode
@@ -1677,10 +1677,14 @@ namespace TradeBase
                     CleanList(true);
                 }
 
-                // "-6" is not one of the values built in PriceTypeInit, so this selects null, and
-                // the setters only store it without re-pricing.
-                BuyPriceType = BuyPriceTypes.FirstOrDefault(o => o.ParamValue == "-6");
-                SellPriceType = SellPriceTypes.FirstOrDefault(o => o.ParamValue == "-6");
+                // "-6" is not one of the values built in PriceTypeInit, so no entry matches; the
+                // current price types are kept and the rows are not re-priced.
+                var buyPriceType = BuyPriceTypes.FirstOrDefault(o => o.ParamValue == "-6");
+                if (buyPriceType != null)
+                    BuyPriceType = buyPriceType;
+                var sellPriceType = SellPriceTypes.FirstOrDefault(o => o.ParamValue == "-6");
+                if (sellPriceType != null)
+                    SellPriceType = sellPriceType;
                 List<CalcChangePosiInfo> lstchanges = vm.GetList();
 
                 List<BuyCommandInfo> BuytmpList = new List<BuyCommandInfo>();
