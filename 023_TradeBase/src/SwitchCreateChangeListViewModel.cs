@@ -358,6 +358,7 @@ namespace TradeBase
 
 
         List<CalcChangePosiInfo> totalPositionList = new List<CalcChangePosiInfo>();
+        private Dictionary<ChangeStockInfo, double> changeCurAmts = new Dictionary<ChangeStockInfo, double>();
         /// <summary>
         /// 获取仓位信息
         /// </summary>
@@ -769,6 +770,7 @@ namespace TradeBase
                     // MainAmt is the per-share sell value used by all amount-based strategies.
                     double HK_Rate = DC.HKRateDC.Ins.GetRate(new AccountKey(item.Product_No, item.AssetAccoNo, item.Exch_group_No), item.Exchange_no, (int)OrderDirectionEnum.Buy, item.CurrencyType);
                     double MainAmt = item.FloatPrice * HK_Rate;
+                    changeCurAmts.Clear();
                     foreach (var curChange in item.ChangeCodeInfos)
                     {
                         long CalcQty = 0;
@@ -887,6 +889,7 @@ namespace TradeBase
                             item.CalcAmt = item.CalcQty * MainAmt;
                             item.CurAmt = roundCalcQty * MainAmt;
                         }
+                        changeCurAmts[curChange] = item.CurAmt;
                         // Rebuilds every buy leg on each pass through the switch loop. Only the
                         // pass for the last switch leaves the final BuyInfos.
                         CalcBuyQty(item);
@@ -991,11 +994,12 @@ namespace TradeBase
                 }
                 if (buyInfo.BuyStockCodeInfo.Exchange_no == 3 || buyInfo.BuyStockCodeInfo.Exchange_no == 4)//交易所是港股交易所
                 {
-                    // The buy-side tick band is matched by price only, with no stock-type filter
-                    // as on the sell side.
+                    // The buy-side tick band is matched by price and stock type, as on the sell
+                    // side.
                     var hkMinPrice = HKMinimumPriceDataCenter.Instance.InfoDatas.FirstOrDefault(o =>
                     o.begin_price <= buyInfo.BuyFloatPrice
-                    && buyInfo.BuyFloatPrice < o.end_price);
+                    && buyInfo.BuyFloatPrice < o.end_price
+                    && buyInfo.BuyStockCodeInfo.StockType == o.stock_type);
                     float HKStepPrice;
                     if (hkMinPrice != null)
                     {
@@ -1029,7 +1033,8 @@ namespace TradeBase
                 else
                 {
                     // Example: CurAmt 40,000 at MainAmt 25 gives 1,600 before rounding.
-                    CalcQty = item.CurAmt / MainAmt;
+                    double curAmt;
+                    CalcQty = (changeCurAmts.TryGetValue(curChange, out curAmt) ? curAmt : item.CurAmt) / MainAmt;
 
                 }
                 CalcQty = RoundBuyQty(item, CalcQty, buyInfo.BuyStockCodeInfo);
@@ -1486,7 +1491,7 @@ namespace TradeBase
         {
             List<ProductSwitchInfo> ret = new List<ProductSwitchInfo>();
 
-            foreach (var item in PositionInfos)
+            foreach (var item in PositionInfos.Intersect(FiliterPosiItems).Where(p => p.IsSelect))
             {
                 //存在换股买入信息 and 卖出数量大于0
                 if (item.BuyQtyTotal > 0 && item.CalcQty > 0)
