@@ -803,6 +803,7 @@ namespace TradeBase
                         Exch_group_No = accountData.ExchGroup.No,
                         ExchGroupName = accountData.ExchGroup.Name,
                         StockCodeNo = SelectedContractCode.CodeNo,
+                        StockType = SelectedContractCode.StockType,
                         Available_qty = pos != null ? pos.OrderAvailableQty : 0,
                         Current_qty = pos != null ? pos.HoldQty : 0,
                         Exchange_no = SelectedContractCode.ExchangeNo,
