@@ -1204,7 +1204,7 @@ namespace TradeBase
                     // Amount and market share are estimated from the up price, except for
                     // limit-price orders (price type 6). For example, an up price of 1100 with a
                     // price unit of 100 and 200 shares gives 11 × 200 = 2200.
-                    if (quotationdata != null && data.PriceType != 6)
+                    if (quotationdata != null && quotationdata.stockData != null && data.PriceType != 6)
                     {
                         var upPrice = quotationdata.stockData.UpPrice;
                         var unit = quotationdata.stockData.PriceUnit;
@@ -1361,7 +1361,7 @@ namespace TradeBase
                     if (item.PriceType == 6)
                     {
                         riskcalcinfo.LimitPrice = item.LPrice + item.OffsetPrice;
-                        riskcalcinfo.OrderAmt = riskcalcinfo.OrderQty * (double)item.LimitPrice;
+                        riskcalcinfo.OrderAmt = riskcalcinfo.OrderQty * riskcalcinfo.LimitPrice;
                     }
                     //如果是成交取消且是关联账户的话	
                     if (_configType == WELVAVEX.Client.DataCenter.ConfigType.SwitchExCancel && item.Command_id > 0)
