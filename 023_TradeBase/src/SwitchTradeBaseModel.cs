@@ -668,7 +668,7 @@ namespace TradeBase
                         // With average allotment the buy uses the account's whole previous-day
                         // assets. Any non-credit direction that is not BUY falls to the
                         // opening-quantity branch.
-                        orderQty = Convert.ToInt64(accountInfo.Capital.BeginAmt * param.Volume / 100 / accPrice);
+                        orderQty = CalculateHelper.ZeroJudge(accPrice) ? Convert.ToInt64(accountInfo.Capital.BeginAmt * param.Volume / 100 / accPrice) : 0;
                     }
                     else if (param.NegativeDir != (int)RZRQDirection.融资买入 && param.NegativeDir != (int)RZRQDirection.融券卖出)
                     {
@@ -2172,13 +2172,13 @@ namespace TradeBase
                 }   
             }
 
-            // Below the STAR minimum: mode 2 buys the minimum, mode 1 rounds in minimum-sized
-            // steps and mode 0 buys nothing.
+            // Below the STAR minimum: mode 2 buys the minimum (nothing for a zero quantity), mode 1
+            // rounds in minimum-sized steps and mode 0 buys nothing.
             if (ContractCodeCenter.IsSTARMarketCode(item.Exchange_no, item.StockCode) && orderQty < item.KCBMin_Qty)//科创板
             {
                 int kcb = item.KCBMin_Qty;
                 if (isZeroBuy == 2)
-                    return kcb;
+                    return orderQty > 0 ? kcb : 0;
                 else if (isZeroBuy == 1)
                     return (long)Math.Round((orderQty * 1.0 / kcb), 0) * kcb;
                 else
