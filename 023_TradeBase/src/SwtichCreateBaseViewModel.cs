@@ -1436,8 +1436,8 @@ namespace TradeBase
 				{
 					try
 					{
-						// The first sheet must be named "Sheet1". When reading fails, _dt keeps
-						// its earlier value and the import goes on with it.
+						// The first sheet must be named "Sheet1". When reading fails, the import
+						// stops after the alert.
 						_dt = excelHelper.ExcelToDataTable("Sheet1", blnFirstColumn: true);
 					}
 					catch (Exception ex)
@@ -1445,6 +1445,7 @@ namespace TradeBase
 						base.IsBusy = false;
 						Alert("文件导入失败，请检查导入格式是否和模版一致");
 						LogHelper.Logger.Debug("调仓指令买卖清单导入:" + ex);
+						return;
 					}
 				}
 				string directoryName = Path.GetDirectoryName(FileName);
