@@ -32,7 +32,7 @@ namespace TradeBase
         public long CentralizedTradeCalculateQty(AccountItem account, CalcParam calcParam, int buyDir, int sellDir, double otherAccountcalcQty = 0d, AccountItem[] accounts = null)
         {
             AccountItem itemAccount = account;
-            itemAccount.CalcRemarkInfo = string.Empty;
+            if (itemAccount != null) itemAccount.CalcRemarkInfo = string.Empty;
             long ret = 0;
             if (calcParam == null) return ret;
             if (itemAccount == null) return ret;
