@@ -101,7 +101,9 @@ namespace TradeBase
                     double a = GetAvailable(account, calcParam);
 
 
-                    // No guard on a zero total here, unlike the position cases.
+                    // A near-zero total leaves nothing to split by, so the account gets 0.
+                    if (sumAvailable <= 0.00001)
+                        return 0;
                     tmp = orderQty * a / sumAvailable;
                     break;
                 case 7://浮动净值
@@ -124,7 +126,8 @@ namespace TradeBase
                     }
                     else if (calcParam.Dir == Direction.SELL)
                     {
-                        // Requires StockPositionInfo to be non-null for sells.
+                        // An account with no position record has nothing to sell.
+                        if (account.StockPositionInfo == null) return 0;
                         tmp = orderQty > account.StockPositionInfo.CurrentQty ? (long)account.StockPositionInfo.CurrentQty : orderQty;
                     }
 
@@ -306,7 +309,7 @@ namespace TradeBase
                         case 5: //初始仓位
                             if (calcParam.Dir == Direction.BUY)
                             {
-                                var BeginAmt1 = Nav2.Sum(o => o.AccountInfo.BeginAmt);
+                                var BeginAmt1 = GroupBy.Where(p => p.First().ExchGroupNo == account.ExchGroupNo).Sum(p => p.Sum(o => o.AccountInfo.BeginAmt));
 
                                 return Nav * account.AccountInfo.BeginAmt / BeginAmt1;
                             }
@@ -324,7 +327,9 @@ namespace TradeBase
                                 return Nav * account.StockPositionInfo.BeginQty / BeginQty2;
                             }
                         case 6://可用
-                            var sumAvailable = Nav2.Sum(o => GetAvailable(o, calcParam));
+                            var sumAvailable = GroupBy.Where(p => p.First().ExchGroupNo == account.ExchGroupNo).Sum(p => p.Sum(o => GetAvailable(o, calcParam)));
+                            if (sumAvailable <= 0.00001)
+                                return 0;
                             return Nav * GetAvailable(account, calcParam) / sumAvailable;
                         case 7://浮动净值
                             return Nav / Nav2.Count();
