@@ -116,6 +116,7 @@ namespace TradeBase
                 {
                     foreach (var tempAccount in accounts)
                     {
+                        singleQty = 0;
                         if (calcParam.Dir == Direction.BUY)
                         {
                             double available = GetAvailableAmt(tempAccount, calcParam, 0) / CalcPrice;
@@ -183,7 +184,7 @@ namespace TradeBase
                                     // On the STAR board, an account that holds at least MinQty has
                                     // to reach MinQty in total. An account holding less may only
                                     // sell its whole holding in one go.
-                                    if (tempAccount.StockPositionInfo.CurrentQty >= calcParam.Stockcode.MinQty)
+                                    if (tempAccount.StockPositionInfo != null && tempAccount.StockPositionInfo.CurrentQty >= calcParam.Stockcode.MinQty)
                                     {
                                         if (tempAccount.CalcOrderQty.Value + singleQty < calcParam.Stockcode.MinQty)
                                         {
@@ -197,7 +198,7 @@ namespace TradeBase
                                     else
                                     {
                                         //非整卖(含零股)可持仓全卖
-                                        if (tempAccount.CalcOrderQty.Value + singleQty != tempAccount.StockPositionInfo.CurrentQty)
+                                        if (tempAccount.StockPositionInfo == null || tempAccount.CalcOrderQty.Value + singleQty != tempAccount.StockPositionInfo.CurrentQty)
                                         {
                                             singleQty = 0;
                                         }
@@ -212,7 +213,7 @@ namespace TradeBase
                             //卖出持仓不足整手部分（可能是一零散股或多个零散股）
                             if (calcParam.Dir == Direction.SELL && tempVolume < calcParam.MinUnit)
                             {
-                                if (tempAccount.CalcOrderQty.Value + singleQty != tempAccount.StockPositionInfo.OrderAvailableQty)
+                                if (tempAccount.StockPositionInfo == null || tempAccount.CalcOrderQty.Value + singleQty != tempAccount.StockPositionInfo.OrderAvailableQty)
                                 {
                                     singleQty = 0;
                                 }
@@ -362,6 +363,7 @@ namespace TradeBase
                                     // When the full share does not fit, the account is filled to
                                     // its own capacity, which may be zero or negative if it is
                                     // already over, and it counts as skipped.
+                                    singleQty = 0;
                                     if (calcParam.Dir == Direction.BUY)
                                     {
                                         double available = GetAvailableAmt(tempAccount, calcParam, 0) / price;
