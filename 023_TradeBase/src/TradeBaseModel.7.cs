@@ -138,11 +138,10 @@ namespace TradeBase
                         }
                         break;
                     case 12:
-                        if (calcParam.Dir == Direction.SELL)
+                        if (calcParam.Dir == Direction.SELL && WELVAVEX.Client.Commom.Helper.CalculateHelper.ZeroJudge(account.StockPositionInfo.BeginQty))
                         {
                             // Remaining share of the opening position after the sell, in percent:
-                            // begin 1000, sell 250 gives 75. Nothing here guards against BeginQty
-                            // being zero.
+                            // begin 1000, sell 250 gives 75. A zero BeginQty gives 0.
                             account.QtyParameter = ((account.StockPositionInfo.BeginQty - account.CalcOrderQty) / account.StockPositionInfo.BeginQty) * 100;
                         }
                         else
@@ -255,8 +254,8 @@ namespace TradeBase
             double amt = calcParam.AllAMT * rate;
             double orderPrice = calcParam.Price;
             // With no limit price in command mode, the price is last price reduced by the
-            // account's no-limit ratio. When a lower limit is published, the amount is raised to
-            // at least the lower limit and the price is capped at the upper limit.
+            // account's no-limit ratio. When a lower limit is published, the amount and the price
+            // are raised to at least the lower limit.
             if (calcParam.IsCommand && calcParam.Price <= 0)
             {
                 amt = (1 - account.CommNoLimitPriceRatio) * calcParam.LastPrice * rate;
@@ -264,7 +263,7 @@ namespace TradeBase
                 if (calcParam.RealTimeData.LowerLimitPrice != 0)
                 {
                     amt = Math.Max(amt, calcParam.RealTimeData.LowerLimitPrice);
-                    orderPrice = Math.Min(orderPrice, calcParam.RealTimeData.UpperLimitPrice);
+                    orderPrice = Math.Max(orderPrice, calcParam.RealTimeData.LowerLimitPrice);
                 }
             }
             if (null == account.StockPositionInfo)
