@@ -236,10 +236,10 @@ namespace TradeBase
                                  account.GetNavParam(calcParam.QtyTypeInfo.Qty_type, account.CoNo, account.PdNo),
                                  account.StockPositionInfo == null ? 0 :account.StockPositionInfo.CurrentQty,
                                  account.StockPositionInfo == null ? 0 : account.StockPositionInfo.BeginQty,
-                                 calcParam.QtyTypeInfo.Qty_type == 5 && calcParam.Dir == 2 ? account.StockPositionInfo.CommandAvailableQty : account.AccountInfo.CommandAvailable,
+                                 calcParam.QtyTypeInfo.Qty_type == 5 && calcParam.Dir == 2 ? (account.StockPositionInfo == null ? 0 : account.StockPositionInfo.CommandAvailableQty) : account.AccountInfo.CommandAvailable,
                                  calcParam.DirName, calcParam.QtyTypeInfo.Name_type, calcParam.Volume.ToString(),
                                  calcParam.VolumeUnit, calcParam.AllotTypeInfo.Name_type, calcParam.Price,
-                                 calcParam.RealTimeData != null ? calcParam.RealTimeData.LastPrice : calcParam.RealTimeData.PrevClose,
+                                 calcParam.RealTimeData != null ? calcParam.RealTimeData.LastPrice : 0,
                                  0);
             return commRemarkInfo;
         }
