@@ -574,9 +574,9 @@ namespace TradeBase
                     qty = balQty;
                 }
                 diffValue -= qty;
-                // Stops once the gap is exactly used up. Later accounts in the loop keep what they
-                // already had.
-                if (diffValue == 0)
+                // Stops once the gap is used up or passed. Later accounts in the loop keep what
+                // they already had.
+                if (diffValue <= 0)
                 {
                     balQty = 0;
                     break;
@@ -600,14 +600,14 @@ namespace TradeBase
             }
             else
             {
-                // If the total is met or exceeded, each STAR Market account is pushed back to the
-                // board minimum. Below the minimum, an order is raised to MinQty when config
+                // If the total is met or exceeded, each STAR Market account with a nonzero order is
+                // pushed back to the board minimum. Below the minimum, an order is raised to MinQty when config
                 // allows it and the remaining quantity covers it; otherwise it is set to zero. An
                 // order that would leave a leftover below the minimum is widened to take the whole
                 // remainder.
                 if (calcParam.Stockcode.ISSTARMarket)
                 {
-                    foreach (var p in accounts.Where(p => p.CommandStatus != "7"))
+                    foreach (var p in accounts.Where(p => p.CommandStatus != "7" && p.OrderQty > 0))
                     {
                         if (p.OrderQty < calcParam.Stockcode.MinQty)
                         {
