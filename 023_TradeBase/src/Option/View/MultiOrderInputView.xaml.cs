@@ -81,14 +81,14 @@ namespace TradeBase.Option.View
         }
 
         /// <summary>
-        /// Unloaded subscribes to the hot-key event rather than unsubscribing; the Contains check
-        /// keeps the same handler from being added twice.
+        /// Unsubscribes, so hot keys stop reaching this view after it is unloaded. The Loaded
+        /// handler subscribes again when the panel is shown.
         /// </summary>
         private void MultiOrderInputView_Unloaded(object sender, RoutedEventArgs e)
         {
-            if (!EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Contains(SubAllHotKey))
+            if (EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Contains(SubAllHotKey))
             {
-                EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Subscribe(SubAllHotKey);
+                EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(SubAllHotKey);
             }
         }
 
