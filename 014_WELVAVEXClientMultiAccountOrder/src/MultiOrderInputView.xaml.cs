@@ -691,13 +691,15 @@ namespace WELVAVEX.Client.MultiAccountOrder
         }
 
         /// <summary>
-        /// Reverses the constructor: decrements the shared count, frees this window's quick key and
-        /// uninitialises the view model.
+        /// Reverses the constructor: decrements the shared count, frees and forgets this window's
+        /// quick key, drops the hot-key subscription and uninitialises the view model.
         /// </summary>
         public override bool UnInit()
         {
             modelCount--;
             ViewQuickKeyConst.Instance.UnRegister(QuickKey);
+            QuickKey = Key.None;
+            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(SubAllHotKey);
             this.NewViewModel.UnInit();
             return true;
         }
