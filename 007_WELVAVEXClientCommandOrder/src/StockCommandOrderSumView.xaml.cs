@@ -102,6 +102,7 @@ namespace WELVAVEX.Client.CommandOrder
         #region 生命周期处理
         public override bool UnInit()
         {
+            EventAggregatorHelper.EventAggregator.GetEvent<PubSubEvent<TriggerHotKeyArg>>().Unsubscribe(SubAllHotKey);
             this._newViewModel.UnInit();
             return base.UnInit();
         }
