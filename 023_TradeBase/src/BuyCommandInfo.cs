@@ -83,12 +83,13 @@ namespace TradeBase
             Exchange_no = item.Exchange_no;
             Current_qty = item.Current_qty;
             OperatorID = item.OperatorID;
+            // StockType is set before Price so the band lookup in the Price setter matches it.
+            StockType = item.Stock_type;
             Price = Math.Round(item.LimtPrice, item.Precision);
             // No handlers are attached yet, so setting Qty here only recomputes Amt.
             Qty = item.CalcQty;
             StockCode = item.StockCode;
             StockCodeNo = item.StockCodeNo;
-            StockType = item.Stock_type;
             StockName = item.StockName;
             Last_price = item.Last_price;
             // Overrides the Amt set by the Price and Qty setters with the float price per
@@ -531,17 +532,17 @@ namespace TradeBase
             double exgAmt = 0;
             if (this.Exchange_no == 3)//沪股通
             {
-                // The holding is converted at the midpoint of the buy and sell reference rates.
-                // The order value Last_price * Qty is added unconverted.
+                // The holding and the order value Last_price * Qty are both converted at the
+                // midpoint of the buy and sell reference rates.
                 exgAmt = StockPositionInfo == null ? 0.00 : (StockPositionInfo.Holding_amt * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate));
-                this.TargetHoldNavRatio = (exgAmt + this.Last_price * this.Qty) / account.NAV;
-                this.TargetHoldPdNavRatio = (exgAmt + this.Last_price * this.Qty) / account.Pd_Nav;
+                this.TargetHoldNavRatio = (exgAmt + this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.NAV;
+                this.TargetHoldPdNavRatio = (exgAmt + this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.Pd_Nav;
             }
             else if (this.Exchange_no == 4)//深股通
             {
                 exgAmt = StockPositionInfo == null ? 0.00 : (StockPositionInfo.Holding_amt * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate));
-                this.TargetHoldNavRatio = (this.Last_price * this.Qty + exgAmt) / account.NAV;
-                this.TargetHoldPdNavRatio = (this.Last_price * this.Qty + exgAmt) / account.Pd_Nav;
+                this.TargetHoldNavRatio = (this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) + exgAmt) / account.NAV;
+                this.TargetHoldPdNavRatio = (this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) + exgAmt) / account.Pd_Nav;
             }
             else
             {
@@ -571,14 +572,14 @@ namespace TradeBase
             if (this.Exchange_no == 3)//沪股通
             {
                 exgAmt = StockPositionInfo == null ? 0.00 : (StockPositionInfo.Holding_amt * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate));
-                this.TargetHoldNavRatio = (exgAmt + this.Last_price * this.Qty) / account.Nav;
-                this.TargetHoldPdNavRatio = (exgAmt + this.Last_price * this.Qty) / account.StockPositionInfo.ProductNAV;
+                this.TargetHoldNavRatio = (exgAmt + this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.Nav;
+                this.TargetHoldPdNavRatio = (exgAmt + this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sh_hk_sell_ref_rate)) / account.StockPositionInfo.ProductNAV;
             }
             else if (this.Exchange_no == 4)//深股通
             {
                 exgAmt = StockPositionInfo == null ? 0.00 : (StockPositionInfo.Holding_amt * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate));
-                this.TargetHoldNavRatio = (this.Last_price * this.Qty + exgAmt) / account.Nav;
-                this.TargetHoldPdNavRatio = (this.Last_price * this.Qty + exgAmt) / account.StockPositionInfo.ProductNAV;
+                this.TargetHoldNavRatio = (this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) + exgAmt) / account.Nav;
+                this.TargetHoldPdNavRatio = (this.Last_price * this.Qty * 0.5 * (HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_buy_ref_rate + HKExchangeRateDataCenter.Instance.HKExchangeRate.sz_hk_sell_ref_rate) + exgAmt) / account.StockPositionInfo.ProductNAV;
             }
             else
             {
