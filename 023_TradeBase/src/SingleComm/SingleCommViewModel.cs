@@ -2421,11 +2421,11 @@ namespace TradeBase.SingleComm
             {
                 foreach (var account in accountData.Datas)
                 {
-                    // Filtered, option or non-external-command accounts end the whole batch, not
-                    // just this item.
-                    if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No)) return;
-                    if (account.AssetAccount.Type == (int)AssetAccountType.Option) return;
-                    if (account.AssetAccount.ExterComm_flag != (int)FlagType.YES) return;
+                    // Filtered, option or non-external-command accounts are skipped, and the rest
+                    // of the batch is still handled.
+                    if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No)) continue;
+                    if (account.AssetAccount.Type == (int)AssetAccountType.Option) continue;
+                    if (account.AssetAccount.ExterComm_flag != (int)FlagType.YES) continue;
 
                     var m = AccountInfos.FirstOrDefault(p => p.Product_No == account.Product.No && p.Exch_group_No == account.ExchGroup.No && p.AssetAccoNo == account.AssetAccount.No);
                     if (m == null)
