@@ -2977,8 +2977,8 @@ namespace TradeBase
             int round = SelectedContractCode.MinUnit;
             long unorder = orderqty;
             // mul and minmul are counted in lots of MinUnit shares, not in shares. For example,
-            // MaxQty 10000 with MinUnit 100 gives mul = 100 lots. A minimum below one lot counts as 1.
-            int mul = (int)(this.SplitOrderParamModel.MaxQty / round);
+            // MaxQty 10000 with MinUnit 100 gives mul = 100 lots. A value below one lot counts as 1.
+            int mul = this.SplitOrderParamModel.MaxQty < round ? 1 : (int)(this.SplitOrderParamModel.MaxQty / round);
             int minmul = this.SplitOrderParamModel.MinQty < round ? 1 : this.SplitOrderParamModel.MinQty / round;
 
 
@@ -3366,7 +3366,7 @@ namespace TradeBase
             {
                 int round = SelectedContractCode.MinUnit;
                 long unorder = qty;
-                int mul = (int)(this.SplitOrderParamModel.MaxQty / round);
+                int mul = this.SplitOrderParamModel.MaxQty < round ? 1 : (int)(this.SplitOrderParamModel.MaxQty / round);
                 int minmul = this.SplitOrderParamModel.MinQty < round ? 1 : this.SplitOrderParamModel.MinQty / round;
                 do
                 {
