@@ -39,8 +39,8 @@ namespace WELVAVEX.Client.GridViewPlugin
                 Alert("未选中任何持仓记录");
                 return;
             }
-            // Code info, last price and OTC/bond flags come from the first holding only and are
-            // applied to every row, so all selected holdings are taken to be the same security.
+            // Code info, last price and OTC/bond flags of the first holding are passed to the
+            // confirm dialog; each row uses its own holding's values.
             var codeModel = DC.CodeDC.Ins.FastFindFirst(posiList[0].Exchange_no, posiList[0].StockCode);
             if (codeModel == null || codeModel.CodeInfo == null)
             {
@@ -61,15 +61,22 @@ namespace WELVAVEX.Client.GridViewPlugin
 
             var list = new List<PreOrderInfo>();
             int sendId = 0;
-            // One last price, fetched once with a 5000 timeout argument, becomes the order price
-            // of every row.
+            // Last prices are fetched with a 5000 timeout argument; each holding's own last price
+            // becomes its row's order price.
             double lastPrice = DC.QuotationDC.Instance.GetLastPrice(codeModel.CodeInfo.ExchangeNo, codeModel.CodeInfo.StockCode, 5000);
 
             foreach (var item in posiList)
             {
+                var itemCode = DC.CodeDC.Ins.FastFindFirst(item.Exchange_no, item.StockCode);
+                if (itemCode == null || itemCode.CodeInfo == null)
+                {
+                    Alert("未找到该代码信息，市场：" + item.Exchange_no + "，证券代码：" + item.StockCode);
+                    return;
+                }
+                bool itemOTC = itemCode.CodeInfo.ExchangeNo == 3 || itemCode.CodeInfo.ExchangeNo == 4;
                 // SendId numbers the rows from 1 in selection order.
                 sendId = sendId + 1;
-                var model = new PreOrderInfo(isOTC, isBond, false, null, false);
+                var model = new PreOrderInfo(itemOTC, itemCode.CodeInfo.IsBond, false, null, false);
                 model.SendId = sendId;
                 model.pd_no = item.Product_No;
                 model.Product_Name = item.Product_Name;
@@ -92,17 +99,17 @@ namespace WELVAVEX.Client.GridViewPlugin
                 model.price_type = 1;
                 model.comm_id = 0;
                 model.comm_batch_no = 0;
-                model.OrderPrice = lastPrice;
+                model.OrderPrice = DC.QuotationDC.Instance.GetLastPrice(itemCode.CodeInfo.ExchangeNo, itemCode.CodeInfo.StockCode, 5000);
 
-                if (codeModel.CodeInfo != null)
+                if (itemCode.CodeInfo != null)
                 {
-                    model.OrderPriceMinUnit = (double)codeModel.CodeInfo.StepPrice;
-                    model.OffsetMinUnit = (double)codeModel.CodeInfo.StepPrice;
-                    model.VolumeDecimal = codeModel.CodeInfo.Precision;
-                    model.UnitQty = codeModel.CodeInfo.MinUnit;
+                    model.OrderPriceMinUnit = (double)itemCode.CodeInfo.StepPrice;
+                    model.OffsetMinUnit = (double)itemCode.CodeInfo.StepPrice;
+                    model.VolumeDecimal = itemCode.CodeInfo.Precision;
+                    model.UnitQty = itemCode.CodeInfo.MinUnit;
                 }
                 model.pre_batch_no = (ulong)batchNo;           //条件单下达批号
-                model.order_oper_way = isOTC ? "2071" : "2013";  //OTC为2071
+                model.order_oper_way = itemOTC ? "2071" : "2013";  //OTC为2071
                 model.is_strategy_pre = 0;                       //是否策略预埋
                 list.Add(model);
             }
