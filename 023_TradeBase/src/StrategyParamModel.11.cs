@@ -94,8 +94,8 @@ namespace TradeBase
             tmpStrategy.OrderMsg = "策略下达中...";
             tmpStrategy.StrategyPrice = strategy_price;
             // The ldpassive01 channel always uses price type 14. Every other channel takes the
-            // selected price type.
-            tmpStrategy.PriceType = StrategyExecBroker?.strategy_exec_broker == "ldpassive01" ? 14 : PriceType.Qty_type;
+            // selected price type, or 0 when none is selected.
+            tmpStrategy.PriceType = StrategyExecBroker?.strategy_exec_broker == "ldpassive01" ? 14 : PriceType?.Qty_type ?? 0;
             //港股通不支持限价 改为增强限价
             if (calcParam.IsHK)
             {
@@ -321,7 +321,7 @@ namespace TradeBase
                 {
                     int? tmpValue = FixedValue;
                     var code = DC.CodeDC.Ins.FastFindFirst(SelectedContractCode.ExchangeNo,
-                        SelectedContractCode.StockCode).CodeInfo;
+                        SelectedContractCode.StockCode)?.CodeInfo;
                     //设置的参数中,只有新股/转债才允许添加零股
                     if (code != null)
                     {
@@ -500,7 +500,7 @@ namespace TradeBase
                     calcParam.IsHK ? account.AccountInfo.HKAvailable : account.AccountInfo.Available,
                     calcParam.Stockcode.Code, calcParam.DirName, strategy_price,
                     calcParam.AllotTypeInfo.Name_type, TimeTypeInfo.Name_type, tmpStrategy.TargetStrategyType,
-                    PriceType.Name_type, TradingStyleInfo.Name_type, ParticipationRate,
+                    PriceType?.Name_type, TradingStyleInfo.Name_type, ParticipationRate,
                     RelativeLimitPriceInfo.Name_type, ChangeTypestringInfo.Name_type,
                     ChangeTypestringInfo.Volume ?? 0, RaisingLimitInfo.Name_type,
                     TargetDisplayQtyVisiable ? TargetDisplayQty : 0);
@@ -513,7 +513,7 @@ namespace TradeBase
                     calcParam.QtyTypeInfo == null ? "" : calcParam.QtyTypeInfo.Name_type, calcParam.Volume, calcParam.AllotTypeInfo == null ? "" : calcParam.AllotTypeInfo.Name_type, tmpStrategy.Price,
                     TimeTypeInfo.Name_type, MinuteText == null ? "0" : MinuteText, StartTimeSpan.ToString(),
                     EndTimeSpan.ToString(),
-                    tmpStrategy.TargetStrategyType, PriceType.Name_type,
+                    tmpStrategy.TargetStrategyType, PriceType?.Name_type,
                     TradingStyleInfo.Name_type, ParticipationRate, RelativeLimitPriceInfo.Name_type,
                     ChangeTypestringInfo.Name_type, ChangeTypestringInfo.Volume ?? 0, calcParam.IsSHSFMarket, 
                     RaisingLimitInfo.Name_type, TargetDisplayQty, commandBatchNoStr);
