@@ -76,18 +76,18 @@ namespace TradeBase
                 //一篮子组合策略暂时不计算策略价格和金额,设置为0
                 strategyInfo.StrategyPrice = order.LPrice;
                 strategyInfo.PriceType = 6;
-                strategyInfo.OStrategyPriceType = PriceType.Qty_type;
+                strategyInfo.OStrategyPriceType = PriceType?.Qty_type ?? 0;
             }
             else if ((StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic")
                 || (PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10)))
             {
                 strategyInfo.StrategyPrice = order.LimitPrice;
-                strategyInfo.PriceType = PriceType.Qty_type;
+                strategyInfo.PriceType = PriceType?.Qty_type ?? 0;
             }
             else
             {
                 strategyInfo.StrategyPrice = 0.0;
-                strategyInfo.PriceType = PriceType.Qty_type;
+                strategyInfo.PriceType = PriceType?.Qty_type ?? 0;
             }
 
             strategyInfo.PrePriceType = order.PrePriceType;
@@ -344,7 +344,7 @@ namespace TradeBase
                 string generalLimitOffset = "GeneralLimitOffset";
                 string generalOffsetValue = "GeneralOffsetValue";
                 // Strategy company 1002 takes its own key names for the same three values.
-                if (StrategyExecBroker.strategy_co_no == 1002)
+                if (StrategyExecBroker?.strategy_co_no == 1002)
                 {
                     generalLimit = "HuaChuangLimitPrice";
                     generalLimitOffset = "HuaChuangLimitOffset";
@@ -387,7 +387,7 @@ namespace TradeBase
             string starttime = StartTimeSpan.ToString();
             string endtime = EndTimeSpan.ToString();
             string algortthmtype = strategyInfo.TargetStrategyType;
-            string inidpricetype = PriceType.Name_type;
+            string inidpricetype = PriceType?.Name_type;
             string tradingstyle = TradingStyleInfo.Name_type;
             double participation = ParticipationRate;
             string relativelimitprice = RelativeLimitPriceInfo.Name_type;
