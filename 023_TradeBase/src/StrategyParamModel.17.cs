@@ -628,7 +628,7 @@ namespace TradeBase
                 string gpz = "GeneralLimitOffset";
                 string gqa = "GeneralOffsetValue";
                 // Strategy company 1002 takes the same three values under different key names.
-                if (StrategyExecBroker.strategy_co_no == 1002)
+                if (StrategyExecBroker?.strategy_co_no == 1002)
                 {
                     gpy = "ZalvoVelLimitPrice";
                     gpz = "ZalvoVelLimitOffset";
