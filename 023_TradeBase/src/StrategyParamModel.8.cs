@@ -548,10 +548,9 @@ namespace TradeBase
                 else
                 {
                     // Because && binds tighter than ||, this reads as (citic broker and trade
-                    // price) or (price type is trade price or opposite quote). The first half
-                    // dereferences PriceType without a null check.
+                    // price) or (price type is trade price or opposite quote).
                     // TRADE_PRICE is price type 2 and QUOTE_OPPONSITE 10, as GenerationStrategyInfos tests them.
-                    if (StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType.Qty_type == 2 || PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
+                    if (StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic" && PriceType != null && PriceType.Qty_type == 2 || PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10))
                     {
                         confirmModel.OrderPrice = calcParam.Price.ToString();
                     }
