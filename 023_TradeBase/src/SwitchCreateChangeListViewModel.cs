@@ -1266,7 +1266,7 @@ namespace TradeBase
                     int minUnit = item.KCBMin_Qty;
                     if (zeroDeal == (int)ZeroDealEnum.Sell)
                     {
-                        return minUnit;
+                        return qty > 0 ? minUnit : 0;
                     }
                     else if (zeroDeal == (int)ZeroDealEnum.Buy)
                     {
