@@ -1069,11 +1069,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 catch (Exception e)
                 {
                     AlertError(e.Message);
+                    return;
                 }
 
             }
-            // dt is a field, so if reading fails it keeps the table from an earlier import and
-            // that table is bound again.
+            // When reading fails, the import stops after the alert.
             if (dt != null)
             {
                 configuratorTemplate.InitialDirectory = Path.GetDirectoryName(fileName);
