@@ -287,7 +287,7 @@ namespace TradeBase
                         if (calcParam.RealTimeData.LowerLimitPrice != 0)
                         {
                             calcPrice = Math.Max(calcPrice, calcParam.RealTimeData.LowerLimitPrice * exchangeRate);
-                            orderPrice = Math.Min(orderPrice, calcParam.RealTimeData.UpperLimitPrice * exchangeRate);
+                            orderPrice = Math.Max(orderPrice, calcParam.RealTimeData.LowerLimitPrice * exchangeRate);
                         }
                         CheckRegistLimitContinAuction(calcPrice, calcParam, calcParam.Dir);
                     }
