@@ -2501,7 +2501,7 @@ namespace TradeBase
             string paramName1 = "GeneralLimitPrice";
             string paramName2 = "GeneralLimitOffset";
             string paramName3 = "GeneralOffsetValue";
-            if (this.StrategyParamModel.StrategyExecBroker.strategy_co_no == 1002)
+            if (this.StrategyParamModel.StrategyExecBroker?.strategy_co_no == 1002)
             {
               paramName1 = "HuaChuangLimitPrice";
               paramName2 = "HuaChuangLimitOffset";
@@ -2846,7 +2846,7 @@ namespace TradeBase
               string paramName1 = "GeneralLimitPrice";
               string paramName2 = "GeneralLimitOffset";
               string paramName3 = "GeneralOffsetValue";
-              if (this.StrategyParamModel.StrategyExecBroker.strategy_co_no == 1002)
+              if (this.StrategyParamModel.StrategyExecBroker?.strategy_co_no == 1002)
               {
                 paramName1 = "HuaChuangLimitPrice";
                 paramName2 = "HuaChuangLimitOffset";
