@@ -76,18 +76,18 @@ namespace TradeBase
                 //一篮子组合策略暂时不计算策略价格和金额,设置为0
                 strategyInfo.StrategyPrice = order.LPrice;
                 strategyInfo.PriceType = 6;
-                strategyInfo.OStrategyPriceType = PriceType.Qty_type;
+                strategyInfo.OStrategyPriceType = PriceType?.Qty_type ?? 0;
             }
             else if ((StrategyExecBroker != null && StrategyExecBroker.strategy_exec_broker == "citic")
                 || (PriceType != null && (PriceType.Qty_type == 2 || PriceType.Qty_type == 10)))
             {
                 strategyInfo.StrategyPrice = order.LimitPrice;
-                strategyInfo.PriceType = PriceType.Qty_type;
+                strategyInfo.PriceType = PriceType?.Qty_type ?? 0;
             }
             else
             {
                 strategyInfo.StrategyPrice = 0.0;
-                strategyInfo.PriceType = PriceType.Qty_type;
+                strategyInfo.PriceType = PriceType?.Qty_type ?? 0;
             }
 
             strategyInfo.PrePriceType = order.PrePriceType;
@@ -147,7 +147,7 @@ namespace TradeBase
                         {
                             string type = "";
                             // 将允许的产品类型查找到
-                            var dic = StrategyExecBroker.allow_types.FirstOrDefault(p => p.TryGetValue(stockCode.CodeInfo.ExchangeNo, out type));
+                            var dic = stockCode == null ? null : StrategyExecBroker.allow_types.FirstOrDefault(p => p.TryGetValue(stockCode.CodeInfo.ExchangeNo, out type));
                             if (dic != null)
                             {
                                 if (!string.IsNullOrEmpty(type))
@@ -276,7 +276,7 @@ namespace TradeBase
             double upperPrice = order.PriceType == 6 ? order.LPrice :
                 qutation.stockData.UpPrice / (double)qutation.stockData.PriceUnit;
 
-            var codeInfo = CodeDC.Ins.FastFindFirst(order.Exchange_no, order.StockCode).CodeInfo;
+            var codeInfo = CodeDC.Ins.FastFindFirst(order.Exchange_no, order.StockCode)?.CodeInfo;
 
             if (FixedValueVisiable)
             {
@@ -313,10 +313,10 @@ namespace TradeBase
                 paramMsgNew.AppendFormat(separator, "FixedRatio", FixedRatio);
             }
 
-            // The limit price is appended only while showLimitTips is true. Once the user confirms
+            // The limit price is appended on every order. Once the user confirms
             // an out-of-band price, the flag is cleared by ref, so later orders in the batch skip
-            // both the prompt and the LimitPrice key.
-            if (LimitPriceVisiable && !codeInfo.IsHK)
+            // the prompt.
+            if (LimitPriceVisiable && codeInfo?.IsHK != true)
             {
                 if (showLimitTips)
                 {
@@ -334,8 +334,8 @@ namespace TradeBase
                         }
                         showLimitTips = false;
                     }
-                    paramMsgNew.AppendFormat(separator, "LimitPrice", LimitPrice);
                 }
+                paramMsgNew.AppendFormat(separator, "LimitPrice", LimitPrice);
             }
 
             if (GeneralRelativePriceLimitVisiablity)
@@ -344,7 +344,7 @@ namespace TradeBase
                 string generalLimitOffset = "GeneralLimitOffset";
                 string generalOffsetValue = "GeneralOffsetValue";
                 // Strategy company 1002 takes its own key names for the same three values.
-                if (StrategyExecBroker.strategy_co_no == 1002)
+                if (StrategyExecBroker?.strategy_co_no == 1002)
                 {
                     generalLimit = "HuaChuangLimitPrice";
                     generalLimitOffset = "HuaChuangLimitOffset";
@@ -387,7 +387,7 @@ namespace TradeBase
             string starttime = StartTimeSpan.ToString();
             string endtime = EndTimeSpan.ToString();
             string algortthmtype = strategyInfo.TargetStrategyType;
-            string inidpricetype = PriceType.Name_type;
+            string inidpricetype = PriceType?.Name_type;
             string tradingstyle = TradingStyleInfo.Name_type;
             double participation = ParticipationRate;
             string relativelimitprice = RelativeLimitPriceInfo.Name_type;

@@ -628,7 +628,7 @@ namespace TradeBase
                 string gpz = "GeneralLimitOffset";
                 string gqa = "GeneralOffsetValue";
                 // Strategy company 1002 takes the same three values under different key names.
-                if (StrategyExecBroker.strategy_co_no == 1002)
+                if (StrategyExecBroker?.strategy_co_no == 1002)
                 {
                     gpy = "ZalvoVelLimitPrice";
                     gpz = "ZalvoVelLimitOffset";
@@ -724,7 +724,7 @@ namespace TradeBase
             if (DelegationQtyType.Equals(DelegationQtyEnum.auto.GetHashCode()))
             {
                 param.AppendFormat(separator, "SubOrderQryMin", GetString(SubOrderQryMin));
-                param.AppendFormat(separator, "c", GetString(SubOrderQryMax));
+                param.AppendFormat(separator, "SubOrderQryMax", GetString(SubOrderQryMax));
             }
 
             if (DelegationQtyType.Equals(DelegationQtyEnum.amount.GetHashCode()))

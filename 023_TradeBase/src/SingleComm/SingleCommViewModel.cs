@@ -1095,7 +1095,7 @@ namespace TradeBase.SingleComm
                 ShortCutKeyInit();
                 ChangeKJQ();
                 _localConfig.BuyPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
-                _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
+                _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "sell_price_type", 0);
                 var achieveGoal = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "achieve_goal", 3);
                 if (achieveGoal == 1)
                 {
@@ -1814,7 +1814,7 @@ namespace TradeBase.SingleComm
         private void UpdatePriceByConfig()
         {
             _localConfig.BuyPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
-            _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "buy_price_type", 0);
+            _localConfig.SellPriceType = WELVAVEX.Client.DataCenter.ConfigCenter.Instance.GetConfigInt(_configType, "sell_price_type", 0);
             double p = 0;
             // Price type 0 = last, 1 = market (price 0), any other value = the limit price on the
             // order's side.
@@ -2421,11 +2421,11 @@ namespace TradeBase.SingleComm
             {
                 foreach (var account in accountData.Datas)
                 {
-                    // Filtered, option or non-external-command accounts end the whole batch, not
-                    // just this item.
-                    if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No)) return;
-                    if (account.AssetAccount.Type == (int)AssetAccountType.Option) return;
-                    if (account.AssetAccount.ExterComm_flag != (int)FlagType.YES) return;
+                    // Filtered, option or non-external-command accounts are skipped, and the rest
+                    // of the batch is still handled.
+                    if (!FilterAccountHelper.filterOrderAccountByPdNo(account.Product.No)) continue;
+                    if (account.AssetAccount.Type == (int)AssetAccountType.Option) continue;
+                    if (account.AssetAccount.ExterComm_flag != (int)FlagType.YES) continue;
 
                     var m = AccountInfos.FirstOrDefault(p => p.Product_No == account.Product.No && p.Exch_group_No == account.ExchGroup.No && p.AssetAccoNo == account.AssetAccount.No);
                     if (m == null)
