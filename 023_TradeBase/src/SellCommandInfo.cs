@@ -390,7 +390,6 @@ namespace TradeBase
             this.Amt_RMB = item.CalcAmt;
             this.StockCode = item.StockCode;
             this.StockCodeNo = item.StockCodeNo;
-            this.StockType = item.Stock_type;
             this.StockName = item.StockName;
             this.Last_price = item.Last_price;
             this.Min_Qty = item.Min_Qty;
