@@ -339,8 +339,8 @@ namespace TradeBase
       if (this.AccountInfos == null)
         return;
       // NeedUpdate is held false so that each property set below does not trigger a recalculation
-      // with half-updated state. It is restored on every path that gets past the code lookup,
-      // including the catch.
+      // with half-updated state. It is restored on every path, including the catch and the early
+      // returns.
       this.NeedUpdate = false;
       this._needPush = false;
       this.AccountInfo = this.AccountInfos.FirstOrDefault<AccountInfoModel>((Func<AccountInfoModel, bool>) (p =>
@@ -379,8 +379,6 @@ namespace TradeBase
                 break;
               case 3:
                 AccountInfo accountData = this.GetAccountData();
-                // Returning here skips restoring NeedUpdate, which then stays false until the next
-                // position click that gets past these checks.
                 if (accountData == null)
                   return;
                 if (accountData.NAV < 1E-06)
@@ -434,7 +432,12 @@ namespace TradeBase
           {
             this.NeedUpdate = true;
           }
+          finally
+          {
+            this.NeedUpdate = true;
+          }
         }
+        this.NeedUpdate = true;
         this.CalcEnableDatav();
       }
     }
