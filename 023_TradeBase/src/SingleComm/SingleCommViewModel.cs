@@ -2642,7 +2642,12 @@ namespace TradeBase.SingleComm
                 {
                     NeedUpdate = true;
                 }
+                finally
+                {
+                    NeedUpdate = true;
+                }
             }
+            NeedUpdate = true;
             CalcEnableDatav();
         }
     }
