@@ -3215,6 +3215,7 @@ namespace TradeBase
                     order.ReturnFlag = false;
                     order.OrderMsg = errorInfo;
                     MessageLogCenter.Instance.AddErrorMessage(errorInfo);
+                    IsOrderEnable = true;
                 }
             }
         }
