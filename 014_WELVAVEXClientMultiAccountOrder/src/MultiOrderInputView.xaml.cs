@@ -692,7 +692,8 @@ namespace WELVAVEX.Client.MultiAccountOrder
 
         /// <summary>
         /// Reverses the constructor: decrements the shared count, frees and forgets this window's
-        /// quick key, drops the hot-key subscription and uninitialises the view model.
+        /// quick key (forgotten because Unloaded, which can come after this, subscribes the hotkey
+        /// handler again), drops the hot-key subscription and uninitialises the view model.
         /// </summary>
         public override bool UnInit()
         {
