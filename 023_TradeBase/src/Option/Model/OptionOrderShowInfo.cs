@@ -56,10 +56,10 @@ namespace TradeBase.Option.Model
             // Only raises a change when the direction actually differs.
             set { if (value != _contrcDir) SetProperty<int>(ref _contrcDir, value); }
         }
+        private int _contrcUnit = 1;
         /// <summary>
         /// Defaults to 1, so Amt stays Qty * Price until a contract unit is set.
         /// </summary>
-        private int _contrcUnit = 1;
         public int ContrcUnit
         {
             get { return _contrcUnit; }
