@@ -1325,7 +1325,7 @@ namespace TradeBase
                         orderInfo.LimitPrice = WELVAVEX.Client.DataCenter.DC.QuotationDC.Instance.GetPriceByType(quotationData, sourceOrderInfo.PriceType);
                     }
 
-                    if (quotationData != null)
+                    if (quotationData != null && quotationData.stockData != null)
                     {
                         // The quote holds prices as integers scaled by PriceUnit. The amount is
                         // estimated at the up price.
