@@ -156,10 +156,10 @@ namespace TradeBase
             {
                 if (avaliableCommandQty < lotsize && orderQty != avaliableCommandQty)//全部清仓时，按策略计算的数量下单只覆盖已有持仓零股部分；当持仓不足最小交易单位，按策略计算数量下单
                 {
-                    // Position is below one lot but the order differs from it: sell only the
-                    // whole-lot part. The result is negated below, like the other sells, before
+                    // Position is below one lot but the order differs from it: the whole odd-lot
+                    // position is sold. The result is negated below, like the other sells, before
                     // oldQty is subtracted.
-                    orderQty = CalculateHelper.ConvertToInt64(avaliableCommandQty) / lotsize * lotsize;
+                    orderQty = CalculateHelper.ConvertToInt64(avaliableCommandQty);
                 }
                 else if (avaliableCommandQty >= minqty && orderQty < minqty && orderQty != 0)//主单元大于策略计算交易量，并且算量之后持仓为0时，不下零股清仓单处理
                 {
