@@ -941,10 +941,7 @@ namespace TradeBase
                 }
                 
             }
-            if (info.viewLevel != 2)
-            {
-                info.Amt = info.Qty * calcPrice;
-            }
+            info.Amt = info.Qty * calcPrice;
             return info.Qty;
         }
         /// <summary>
@@ -1035,8 +1032,8 @@ namespace TradeBase
             //科创板最小下单数量非单笔售空限制校验
             if (ContractCodeCenter.IsSTARMarketCode(info.ExchangeNo, info.StockCode))
             {
-                // STAR code: a holding below one lot may only be sold as its whole-lot part. With
-                // a holding at or above the minimum size, a smaller order is dropped.
+                // STAR code: a holding below one lot is sold whole. With a holding at or above
+                // the minimum size, a smaller order is dropped.
                 if (info.CommAvailableQty < iCodeMinUnit && qty < iCodeMinUnit)
                 {
                     qty = CalculateHelper.ConvertToInt64((info.CommAvailableQty / iCodeMinUnit) * iCodeMinUnit);
