@@ -1209,7 +1209,7 @@ namespace TradeBase
                         var upPrice = quotationdata.stockData.UpPrice;
                         var unit = quotationdata.stockData.PriceUnit;
                         data.Execution_amt = (double)upPrice / (double)unit * data.VolumeTotalOriginal;
-                        data.MarketRate = quotationdata.stockData == null ? 0 : data.Execution_amt / quotationdata.stockData.Total;
+                        data.MarketRate = data.Execution_amt / quotationdata.stockData.Total;
                     }
 
                     data.CalcRemarkInfo = item.CalcRemarkInfo;
