@@ -179,6 +179,8 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
         {
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(this.PluginID, () =>
             {
+                // Infos is null until the first tree is built, so capital data arriving
+                // before then has nothing to match against.
                 if (Infos == null)
                 {
                     return;
@@ -191,8 +193,6 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
                     // of that product refreshes it; otherwise all three account keys must match.
                     if (ProductSwitchCenter.GetInstance().GetParam().AccountDimension == 2)
                     {
-                        // Infos is null until the first tree is built, so capital data arriving
-                        // before then has nothing to match against.
                         info = Infos.FirstOrDefault(p => p.ProductNo == data.Account.Product.No);
                     }
                     else
