@@ -343,7 +343,8 @@ namespace TradeBase.ProductSwitchTrade.ViewModel
 
            
               // TargetType 2 selects sell-side and 1 buy-side target ratios. Setting one flag
-              // clears the other in OnTargetTypeChanged; any other value clears both flags.
+              // clears the other in TradeBaseViewModel.OnTargetTypeChanged(TargetType, bool); any
+              // other value clears both flags.
               if (_localConfig.TargetType == 2)
                   IsAimRatioSell = true;
               else if (_localConfig.TargetType == 1)
