@@ -315,7 +315,7 @@ namespace TradeBase
                                 }
                                 else if (calcParam.Dir == Direction.SELL)
                                 {
-                                    if (tempAccount.StockPositionInfo.CurrentQty >= calcParam.Stockcode.MinQty)
+                                    if (tempAccount.StockPositionInfo != null && tempAccount.StockPositionInfo.CurrentQty >= calcParam.Stockcode.MinQty)
                                     {
                                         if (tempAccount.CalcOrderQty.Value + singleQty < calcParam.Stockcode.MinQty)
                                         {
@@ -329,7 +329,7 @@ namespace TradeBase
                                     else
                                     {
                                         //非整卖(含零股)可持仓全卖
-                                        if (tempAccount.CalcOrderQty.Value + singleQty != tempAccount.StockPositionInfo.CurrentQty)
+                                        if (tempAccount.StockPositionInfo == null || tempAccount.CalcOrderQty.Value + singleQty != tempAccount.StockPositionInfo.CurrentQty)
                                         {
                                             singleQty = 0;
                                         }
