@@ -186,11 +186,11 @@ namespace TradeBase
                         {
                             var nowpartici = ParticipationRate;
                             string error = "[" + code + "]" + stockname + "当前单证券市场占比上限为：" + MinParticipationStockRate + "%（总" + MinParticipationStockRate + "%,其它在途算法市场占比" + exitpartic + "%），与总计算值：" + nowpartici * necount + "%不符，请重新输入参数";
-                            if (OnceFairTrade || FairTrade)
+                            if ((OnceFairTrade || FairTrade) && MinParticipationStockRate - exitpartic > 0)
                             {
                                 error = "[" + code + "]" + stockname + "当前单证券市场占比上限为：" + MinParticipationStockRate + "%（总" + MinParticipationStockRate + "%,其它在途算法市场占比" + exitpartic + "%），与总计算值：" + ParticipationRate + "%不符，请确认是否按照单证券市场占比上限：" + MinParticipationStockRate + "%下发，确认后按照单证券市场占比上限，取消则回交易端界面重新输入参数";
                             }
-                            if (NoneFairTrade)//直接退出
+                            if (NoneFairTrade || MinParticipationStockRate - exitpartic <= 0)//直接退出
                             {
                                 AlertWarning(error, "市场占比确认", 13);
                                 return false;
