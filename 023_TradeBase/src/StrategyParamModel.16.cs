@@ -41,6 +41,10 @@ namespace TradeBase
                 if ((ParticipationRate > vg_parrate && (OnceFairTrade || FairTrade)) ||
                         ParticipationRate * count > diffRate && NoneFairTrade)
                 {
+                    if (vg_parrate <= 0)
+                    {
+                        return false;
+                    }
                     // A null or false result skips the reassignment entirely, so the caller can
                     // turn it off through this flag.
                     if (result != false && result != null)
