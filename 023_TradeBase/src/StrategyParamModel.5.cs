@@ -202,24 +202,21 @@ namespace TradeBase
                     var auth = OrganStrategyAuthInfo.Where(p => p.strategy_exec_broker == item.strategy_exec_broker);
                     if (auth != null && auth.Count() != 0)
                     {
-                        if (item != null)
+                        // The account filter is driven by the broker being iterated (item),
+                        // independent of the currently selected broker.
+                        if (item.strategy_exec_broker == "quanshang01" || item.strategy_exec_broker == "quanshang02")
                         {
-                            // The account filter is driven by the broker being iterated (item),
-                            // independent of the currently selected broker.
-                            if (item.strategy_exec_broker == "quanshang01" || item.strategy_exec_broker == "quanshang02")
+                            //只保留本人股票账户对应的授权
+                            var allAcc = AccountDC.Ins.AllStockAccount();
+
+                            // Keeps only authorisations whose product number and asset account
+                            // both match one of this user's stock accounts; if none match,
+                            // this broker is left out of the list.
+                            var pd = auth.Where(p => allAcc.FirstOrDefault(o => o.Product.No == p.pd_no && o.AssetAccount.No == p.asset_acco_no) != null);
+
+                            if (pd == null || pd.Count() == 0)
                             {
-                                //只保留本人股票账户对应的授权
-                                var allAcc = AccountDC.Ins.AllStockAccount();
-
-                                // Keeps only authorisations whose product number and asset account
-                                // both match one of this user's stock accounts; if none match,
-                                // this broker is left out of the list.
-                                var pd = auth.Where(p => allAcc.FirstOrDefault(o => o.Product.No == p.pd_no && o.AssetAccount.No == p.asset_acco_no) != null);
-
-                                if (pd == null || pd.Count() == 0)
-                                {
-                                    continue;
-                                }
+                                continue;
                             }
                         }
 
