@@ -920,8 +920,7 @@ namespace TradeBase
                 else
                 {
                     // Unlike the GeneralOffsetValue block, which falls back to null, this block
-                    // falls back to 0. Since it runs last, GeneralOffsetValue is never null once
-                    // the method reaches this point.
+                    // falls back to 0.
                     GeneralOffsetValue = 0;
                 }
             }
