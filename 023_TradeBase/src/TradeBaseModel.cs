@@ -601,10 +601,10 @@ namespace TradeBase
             else
             {
                 // If the total is met or exceeded, each STAR Market account with a nonzero order is
-                // pushed back to the board minimum. Below the minimum, an order is raised to MinQty when config
-                // allows it and the remaining quantity covers it; otherwise it is set to zero. An
-                // order that would leave a leftover below the minimum is widened to take the whole
-                // remainder.
+                // pushed back to the board minimum. Below the minimum, an order is raised to MinQty
+                // when config allows it and the remaining quantity covers it; otherwise it is set
+                // to zero. An order that would leave a leftover below the minimum is widened to
+                // take the whole remainder.
                 if (calcParam.Stockcode.ISSTARMarket)
                 {
                     foreach (var p in accounts.Where(p => p.CommandStatus != "7" && p.OrderQty > 0))
