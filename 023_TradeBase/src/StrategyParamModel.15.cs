@@ -313,9 +313,8 @@ namespace TradeBase
                 paramMsgNew.AppendFormat(separator, "FixedRatio", FixedRatio);
             }
 
-            // The limit price is appended on every order. Once the user confirms
-            // an out-of-band price, the flag is cleared by ref, so later orders in the batch skip
-            // the prompt.
+            // The limit price is appended on every order. Once the user confirms an out-of-band
+            // price, the flag is cleared by ref, so later orders in the batch skip the prompt.
             if (LimitPriceVisiable && codeInfo?.IsHK != true)
             {
                 if (showLimitTips)
