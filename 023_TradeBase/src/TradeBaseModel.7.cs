@@ -140,9 +140,10 @@ namespace TradeBase
                     case 12:
                         if (calcParam.Dir == Direction.SELL && WELVAVEX.Client.Commom.Helper.CalculateHelper.ZeroJudge(account.StockPositionInfo.BeginQty))
                         {
-                            // Remaining share of the opening position after the sell, in percent:
-                            // begin 1000, sell 250 gives 75. A zero BeginQty gives 0.
-                            account.QtyParameter = ((account.StockPositionInfo.BeginQty - account.CalcOrderQty) / account.StockPositionInfo.BeginQty) * 100;
+                            // Share of the opening position kept after the sell, in percent:
+                            // current 1200, opening 1000, sell 450 gives 75.
+                            // A zero BeginQty gives 0.
+                            account.QtyParameter = ((account.StockPositionInfo.CurrentQty - account.CalcOrderQty) / account.StockPositionInfo.BeginQty) * 100;
                         }
                         else
                         {
