@@ -1330,7 +1330,7 @@ namespace TradeBase
                         // The quote holds prices as integers scaled by PriceUnit. The amount is
                         // estimated at the up price.
                         orderInfo.Execution_amt = ((double)quotationData.stockData.UpPrice / quotationData.stockData.PriceUnit) * orderInfo.VolumeTotalOriginal;
-                        orderInfo.MarketRate = quotationData.stockData == null ? 0 : orderInfo.Execution_amt / quotationData.stockData.Total;
+                        orderInfo.MarketRate = orderInfo.Execution_amt / quotationData.stockData.Total;
                     }
                     if (IsNotRandomPrice && SplitPriceType != null)
                     {
