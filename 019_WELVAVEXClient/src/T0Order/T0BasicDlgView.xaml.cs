@@ -101,8 +101,7 @@ namespace WELVAVEX.Client.T0Order
             this.strTitel = "";
             // The title suffix shows which Alt+digit brings this dialog to the front. For example,
             // D3 gives "(Alt+3)".
-            Key quickKey = this.QuickKey;
-            switch (quickKey)
+            switch (this.QuickKey)
             {
                 case Key.D1:
                     this.strTitel = "(Alt+1)";
@@ -155,16 +154,14 @@ namespace WELVAVEX.Client.T0Order
             // IsBuy is static, so the direction set by one dialog decides the first focus of the
             // next one opened. Null means no direction has been set yet, and it defaults to buy.
             bool? isBuy = T0BasicDlgView.IsBuy;
-            bool flag = true;
-            if ((isBuy.GetValueOrDefault() == flag && isBuy != null))
+            if (isBuy == true)
             {
                 this.txtEntrustBuyPrice.Focus();
             }
             else
             {
                 isBuy = T0BasicDlgView.IsBuy;
-                flag = false;
-                if ((isBuy.GetValueOrDefault() == flag && isBuy != null))
+                if (isBuy == false)
                 {
                     this.txtEntrustSellPrice.Focus();
                 }
@@ -767,8 +764,7 @@ namespace WELVAVEX.Client.T0Order
                 {
                     // BasicOrderView_KeyUp always returns true, so every such key is marked
                     // handled here, whether or not it matched a shortcut.
-                    bool flag = this.BasicOrderView_KeyUp(null, key);
-                    if (flag)
+                    if (this.BasicOrderView_KeyUp(null, key))
                     {
                         e.Handled = true;
                     }
@@ -809,8 +805,7 @@ namespace WELVAVEX.Client.T0Order
                 if (e.ToString() == configStr)
                 {
                     bool? isChecked = this.buyorbuy.IsChecked;
-                    bool flag = true;
-                    if ((isChecked.GetValueOrDefault() == flag && isChecked != null))
+                    if (isChecked == true)
                     {
                         this.viewmodel.NeedDirSetPriceAndVoulme = true;
                         this.buyorbuy.IsChecked = new bool?(false);
@@ -1260,8 +1255,7 @@ namespace WELVAVEX.Client.T0Order
             else
             {
                 bool? isChecked = this.buyorbuy.IsChecked;
-                bool flag = true;
-                if ((isChecked.GetValueOrDefault() == flag && isChecked != null))
+                if (isChecked == true)
                 {
                     if (e.Key == Key.Return || e.Key == Key.Down || e.Key == Key.Tab)
                     {
@@ -1804,8 +1798,7 @@ namespace WELVAVEX.Client.T0Order
                 return;
             }
             bool? isChecked = this.buyorbuy.IsChecked;
-            bool flag = true;
-            if ((isChecked.GetValueOrDefault() == flag && isChecked != null))
+            if (isChecked == true)
             {
                 this.btnBuyOK.Focus();
                 this.viewmodel.autoBuyPrice = false;
@@ -1829,39 +1822,30 @@ namespace WELVAVEX.Client.T0Order
             bool? isChecked;
             if (this.viewmodel.IsBuy)
             {
-                RadNumericUpDown radNumericUpDown = this.txtEntrustBuyVolume;
-                bool flag = isBuy;
                 isChecked = this.buyorbuy.IsChecked;
-                radNumericUpDown.Value = (double)((flag == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
+                this.txtEntrustBuyVolume.Value = (double)((isBuy == isChecked) ? nVolume : nSumVolume);
                 this.txtEntrustBuyVolume.Focus();
                 return;
             }
             if (!this.viewmodel.IsBuy)
             {
-                RadNumericUpDown radNumericUpDown2 = this.txtEntrustSellVolume;
-                bool flag2 = isBuy;
                 isChecked = this.buyorbuy.IsChecked;
-                radNumericUpDown2.Value = (double)((flag2 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
+                this.txtEntrustSellVolume.Value = (double)((isBuy == isChecked) ? nVolume : nSumVolume);
                 this.txtEntrustSellVolume.Focus();
                 return;
             }
             isChecked = this.buyorbuy.IsChecked;
-            bool flag3 = true;
-            if ((isChecked.GetValueOrDefault() == flag3 && isChecked != null))
+            if (isChecked == true)
             {
                 this.btnBuyOK.Focus();
-                RadNumericUpDown radNumericUpDown3 = this.txtEntrustBuyVolume;
-                bool flag4 = isBuy;
                 isChecked = this.buyorbuy.IsChecked;
-                radNumericUpDown3.Value = (double)((flag4 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
+                this.txtEntrustBuyVolume.Value = (double)((isBuy == isChecked) ? nVolume : nSumVolume);
                 this.txtEntrustBuyVolume.Focus();
                 return;
             }
             this.btnSellOK.Focus();
-            RadNumericUpDown radNumericUpDown4 = this.txtEntrustSellVolume;
-            bool flag5 = isBuy;
             isChecked = this.buyorbuy.IsChecked;
-            radNumericUpDown4.Value = (double)((flag5 == isChecked.GetValueOrDefault() && isChecked != null) ? nVolume : nSumVolume);
+            this.txtEntrustSellVolume.Value = (double)((isBuy == isChecked) ? nVolume : nSumVolume);
             this.txtEntrustSellVolume.Focus();
         }
 
@@ -1997,8 +1981,7 @@ namespace WELVAVEX.Client.T0Order
         {
             this.LastSelectedDir = new bool?(false);
             bool? isChecked = this.buyorbuy.IsChecked;
-            bool flag = true;
-            if ((isChecked.GetValueOrDefault() == flag && isChecked != null) && !this.WithTheWindow)
+            if (isChecked == true && !this.WithTheWindow)
             {
                 this.buyorbuy.IsChecked = new bool?(false);
             }
@@ -2016,8 +1999,7 @@ namespace WELVAVEX.Client.T0Order
         {
             this.LastSelectedDir = new bool?(true);
             bool? isChecked = this.buyorbuy.IsChecked;
-            bool flag = false;
-            if ((isChecked.GetValueOrDefault() == flag && isChecked != null) && !this.WithTheWindow)
+            if (isChecked == false && !this.WithTheWindow)
             {
                 this.buyorbuy.IsChecked = new bool?(true);
             }
