@@ -490,26 +490,26 @@ namespace WELVAVEX.Client.T0Order
                 {
                     // Writes straight into the spinner's inner TextBox. If the template has no
                     // TextBox yet, nothing is written, and the sell side is skipped as well.
-                    TextBox textBox = this.txtEntrustBuyPrice.FindChildByType<TextBox>();
-                    if (textBox == null)
+                    TextBox buyTextBox = this.txtEntrustBuyPrice.FindChildByType<TextBox>();
+                    if (buyTextBox == null)
                     {
                         return;
                     }
-                    textBox.Text = buy.ToString();
+                    buyTextBox.Text = buy.ToString();
                     // Reselects the text only while the trader is in that field of the active
                     // window. The next keystroke then replaces the pushed price, and other dialogs
                     // keep their caret.
-                    if (textBox.IsFocused && base.IsActiveWindow)
+                    if (buyTextBox.IsFocused && base.IsActiveWindow)
                     {
                         this.txtEntrustBuyPrice.SelectAll();
                     }
-                    TextBox textBox2 = this.txtEntrustSellPrice.FindChildByType<TextBox>();
-                    if (textBox2 == null)
+                    TextBox sellTextBox = this.txtEntrustSellPrice.FindChildByType<TextBox>();
+                    if (sellTextBox == null)
                     {
                         return;
                     }
-                    textBox2.Text = sell.ToString();
-                    if (textBox2.IsFocused && base.IsActiveWindow)
+                    sellTextBox.Text = sell.ToString();
+                    if (sellTextBox.IsFocused && base.IsActiveWindow)
                     {
                         this.txtEntrustSellPrice.SelectAll();
                     }
@@ -558,41 +558,41 @@ namespace WELVAVEX.Client.T0Order
         /// </summary>
         private void SetClickAndWheel()
         {
-            TextBox textBox = this.txtEntrustBuyPrice.FindChildByType<TextBox>();
-            if (textBox != null)
+            TextBox buyTextBox = this.txtEntrustBuyPrice.FindChildByType<TextBox>();
+            if (buyTextBox != null)
             {
-                textBox.MouseWheel += this.TxtEntrustBuyPrice_MouseWheel;
+                buyTextBox.MouseWheel += this.TxtEntrustBuyPrice_MouseWheel;
             }
-            TextBox textBox2 = this.txtEntrustSellPrice.FindChildByType<TextBox>();
-            if (textBox2 != null)
+            TextBox sellTextBox = this.txtEntrustSellPrice.FindChildByType<TextBox>();
+            if (sellTextBox != null)
             {
-                textBox2.MouseWheel += this.TxtEntrustSellPrice_MouseWheel;
+                sellTextBox.MouseWheel += this.TxtEntrustSellPrice_MouseWheel;
             }
-            RepeatButton repeatButton = this.txtEntrustBuyPrice.Template.FindName("increase", this.txtEntrustBuyPrice) as RepeatButton;
-            if (repeatButton != null)
+            RepeatButton buyIncrease = this.txtEntrustBuyPrice.Template.FindName("increase", this.txtEntrustBuyPrice) as RepeatButton;
+            if (buyIncrease != null)
             {
                 // Removing before adding keeps exactly one handler per button, since this runs on
                 // every load and every settings reset.
-                repeatButton.Click -= this.BtnBuy_Click;
-                repeatButton.Click += this.BtnBuy_Click;
+                buyIncrease.Click -= this.BtnBuy_Click;
+                buyIncrease.Click += this.BtnBuy_Click;
             }
-            RepeatButton repeatButton3 = this.txtEntrustBuyPrice.Template.FindName("decrease", this.txtEntrustBuyPrice) as RepeatButton;
-            if (repeatButton3 != null)
+            RepeatButton buyDecrease = this.txtEntrustBuyPrice.Template.FindName("decrease", this.txtEntrustBuyPrice) as RepeatButton;
+            if (buyDecrease != null)
             {
-                repeatButton3.Click -= this.BtnBuy_Click;
-                repeatButton3.Click += this.BtnBuy_Click;
+                buyDecrease.Click -= this.BtnBuy_Click;
+                buyDecrease.Click += this.BtnBuy_Click;
             }
-            RepeatButton repeatButton4 = this.txtEntrustSellPrice.Template.FindName("increase", this.txtEntrustSellPrice) as RepeatButton;
-            if (repeatButton4 != null)
+            RepeatButton sellIncrease = this.txtEntrustSellPrice.Template.FindName("increase", this.txtEntrustSellPrice) as RepeatButton;
+            if (sellIncrease != null)
             {
-                repeatButton4.Click -= this.BtnSell_Click;
-                repeatButton4.Click += this.BtnSell_Click;
+                sellIncrease.Click -= this.BtnSell_Click;
+                sellIncrease.Click += this.BtnSell_Click;
             }
-            RepeatButton repeatButton2 = this.txtEntrustSellPrice.Template.FindName("decrease", this.txtEntrustSellPrice) as RepeatButton;
-            if (repeatButton2 != null)
+            RepeatButton sellDecrease = this.txtEntrustSellPrice.Template.FindName("decrease", this.txtEntrustSellPrice) as RepeatButton;
+            if (sellDecrease != null)
             {
-                repeatButton2.Click -= this.BtnSell_Click;
-                repeatButton2.Click += this.BtnSell_Click;
+                sellDecrease.Click -= this.BtnSell_Click;
+                sellDecrease.Click += this.BtnSell_Click;
             }
         }
 
@@ -699,20 +699,20 @@ namespace WELVAVEX.Client.T0Order
         /// </summary>
         private void T0BasicParamReSet(T0BasicParamDlgViewModel obj)
         {
-            bool configBool = ConfigCenter.Instance.GetConfigBool(Client.DataCenter.ConfigType.TradeInfo, "WithTheWindow", true);
-            bool configBool2 = ConfigCenter.Instance.GetConfigBool(Client.DataCenter.ConfigType.TradeInfo, "ShowDealDetail", true);
+            bool isWithTheWindow = ConfigCenter.Instance.GetConfigBool(Client.DataCenter.ConfigType.TradeInfo, "WithTheWindow", true);
+            bool showDealDetail = ConfigCenter.Instance.GetConfigBool(Client.DataCenter.ConfigType.TradeInfo, "ShowDealDetail", true);
             this.SetStyle();
             var viewModel = (base.DataContext as T0BasicDlgViewModel);
-            if (viewModel.IsWithTheWindow != configBool)
+            if (viewModel.IsWithTheWindow != isWithTheWindow)
             {
                 viewModel.reLoadWindow();
             }
-            viewModel.IsWithTheWindow = configBool;
+            viewModel.IsWithTheWindow = isWithTheWindow;
             // Showing deal detail always uses the ShowSell3 order-book skin. Otherwise the skin
             // with no order book differs between the two-panel and one-panel layouts.
             if (viewModel.IsWithTheWindow)
             {
-                if (configBool2)
+                if (showDealDetail)
                 {
                     viewModel.PKSkins = T0Uri_Type.ShowSell3;
                 }
@@ -723,7 +723,7 @@ namespace WELVAVEX.Client.T0Order
             }
             else
             {
-                if (configBool2)
+                if (showDealDetail)
                 {
                     viewModel.PKSkins = T0Uri_Type.ShowSell3;
                 }
@@ -781,19 +781,19 @@ namespace WELVAVEX.Client.T0Order
         {
             if (CurrentClientType.ClientType == ClientType.T0Trade)
             {
-                string configStr = ConfigCenter.Instance.GetConfigStr(Client.DataCenter.ConfigType.TradeInfo, "quick_change_dir");
-                string configStr2 = ConfigCenter.Instance.GetConfigStr(Client.DataCenter.ConfigType.TradeInfo, "quick_buy_dir");
-                string configStr3 = ConfigCenter.Instance.GetConfigStr(Client.DataCenter.ConfigType.TradeInfo, "quick_sell_dir");
+                string changeDirKey = ConfigCenter.Instance.GetConfigStr(Client.DataCenter.ConfigType.TradeInfo, "quick_change_dir");
+                string buyDirKey = ConfigCenter.Instance.GetConfigStr(Client.DataCenter.ConfigType.TradeInfo, "quick_buy_dir");
+                string sellDirKey = ConfigCenter.Instance.GetConfigStr(Client.DataCenter.ConfigType.TradeInfo, "quick_sell_dir");
                 // The buy and sell direction keys set the checkbox and ask the view model to
                 // refill price and volume for that side.
-                if (e.ToString() == configStr2)
+                if (e.ToString() == buyDirKey)
                 {
                     this.viewmodel.NeedDirSetPriceAndVoulme = true;
                     this.buyorbuy.IsChecked = new bool?(true);
                     this.viewmodel.SetDirAndSetPrice(true);
                     this.txtEntrustBuyPrice.Focus();
                 }
-                if (e.ToString() == configStr3)
+                if (e.ToString() == sellDirKey)
                 {
                     this.viewmodel.NeedDirSetPriceAndVoulme = true;
                     this.buyorbuy.IsChecked = new bool?(false);
@@ -802,7 +802,7 @@ namespace WELVAVEX.Client.T0Order
                 }
                 // The change-direction key flips the checkbox. It returns at once, so the same key
                 // cannot also trigger an order shortcut.
-                if (e.ToString() == configStr)
+                if (e.ToString() == changeDirKey)
                 {
                     bool? isChecked = this.buyorbuy.IsChecked;
                     if (isChecked == true)
@@ -837,20 +837,20 @@ namespace WELVAVEX.Client.T0Order
                     {
                         return true;
                     }
-                    string text = e.ToString();
+                    string keyName = e.ToString();
                     // WPF reports F10 as the System key. It is renamed here so that a stored "F10"
                     // setting matches.
-                    if (text == "System")
+                    if (keyName == "System")
                     {
-                        text = "F10";
+                        keyName = "F10";
                     }
-                    // flag is true when price shortcuts must not place the order. The price is
-                    // filled in, and the next Enter in the price field submits it through
+                    // fillPriceOnly is true when price shortcuts must not place the order. The
+                    // price is filled in, and the next Enter in the price field submits it through
                     // DirectOrder.
-                    bool flag = !ConfigCenter.Instance.GetConfigBool(Client.DataCenter.ConfigType.TradeInfo, "IsPriceShortCutDoOrder", true);
+                    bool fillPriceOnly = !ConfigCenter.Instance.GetConfigBool(Client.DataCenter.ConfigType.TradeInfo, "IsPriceShortCutDoOrder", true);
                     // QuickBuyPriceType and QuickSellPriceType submit at once at the price already
                     // in the field, whatever IsPriceShortCutDoOrder says.
-                    if (viewModel.ParamInfo.QuickBuyPriceType != null && text == viewModel.ParamInfo.QuickBuyPriceType.ParamValue)
+                    if (viewModel.ParamInfo.QuickBuyPriceType != null && keyName == viewModel.ParamInfo.QuickBuyPriceType.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -859,7 +859,7 @@ namespace WELVAVEX.Client.T0Order
                         this.btnBuyOK.Focus();
                         viewModel.DoBuy(this.txtEntrustBuyPrice);
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceType != null && text == viewModel.ParamInfo.QuickSellPriceType.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceType != null && keyName == viewModel.ParamInfo.QuickSellPriceType.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -868,7 +868,7 @@ namespace WELVAVEX.Client.T0Order
                         this.btnSellOK.Focus();
                         viewModel.DoSell(this.txtEntrustSellPrice);
                     }
-                    else if (viewModel.ParamInfo.QuickBuyPriceType1 != null && text == viewModel.ParamInfo.QuickBuyPriceType1.ParamValue)
+                    else if (viewModel.ParamInfo.QuickBuyPriceType1 != null && keyName == viewModel.ParamInfo.QuickBuyPriceType1.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -887,7 +887,7 @@ namespace WELVAVEX.Client.T0Order
                         // 1.
                         viewModel.BuyPrice = new double?(viewModel.RealTimeData.SellPrice1);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             // Only the price field is focused. DirectOrder tells its Enter handler
                             // to submit straight away instead of moving to the volume field.
@@ -902,7 +902,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoBuy(this.txtEntrustBuyPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickBuyPriceType2 != null && text == viewModel.ParamInfo.QuickBuyPriceType2.ParamValue)
+                    else if (viewModel.ParamInfo.QuickBuyPriceType2 != null && keyName == viewModel.ParamInfo.QuickBuyPriceType2.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -913,7 +913,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoBuyPrice = false;
                         viewModel.BuyPrice = new double?(viewModel.RealTimeData.SellPrice2);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustBuyPrice.Focus();
@@ -924,7 +924,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoBuy(this.txtEntrustBuyPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickBuyPriceType3 != null && text == viewModel.ParamInfo.QuickBuyPriceType3.ParamValue)
+                    else if (viewModel.ParamInfo.QuickBuyPriceType3 != null && keyName == viewModel.ParamInfo.QuickBuyPriceType3.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -935,7 +935,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoBuyPrice = false;
                         viewModel.BuyPrice = new double?(viewModel.RealTimeData.SellPrice3);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustBuyPrice.Focus();
@@ -946,7 +946,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoBuy(this.txtEntrustBuyPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickBuyPriceType4 != null && text == viewModel.ParamInfo.QuickBuyPriceType4.ParamValue)
+                    else if (viewModel.ParamInfo.QuickBuyPriceType4 != null && keyName == viewModel.ParamInfo.QuickBuyPriceType4.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -957,7 +957,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoBuyPrice = false;
                         viewModel.BuyPrice = new double?(viewModel.RealTimeData.SellPrice4);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustBuyPrice.Focus();
@@ -968,7 +968,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoBuy(this.txtEntrustBuyPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickBuyPriceType5 != null && text == viewModel.ParamInfo.QuickBuyPriceType5.ParamValue)
+                    else if (viewModel.ParamInfo.QuickBuyPriceType5 != null && keyName == viewModel.ParamInfo.QuickBuyPriceType5.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -979,7 +979,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoBuyPrice = false;
                         viewModel.BuyPrice = new double?(viewModel.RealTimeData.SellPrice5);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustBuyPrice.Focus();
@@ -990,7 +990,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoBuy(this.txtEntrustBuyPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickBuyPriceTypeB1 != null && text == viewModel.ParamInfo.QuickBuyPriceTypeB1.ParamValue)
+                    else if (viewModel.ParamInfo.QuickBuyPriceTypeB1 != null && keyName == viewModel.ParamInfo.QuickBuyPriceTypeB1.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -1001,7 +1001,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoBuyPrice = false;
                         viewModel.BuyPrice = new double?(viewModel.RealTimeData.BuyPrice1);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustBuyPrice.Focus();
@@ -1012,7 +1012,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoBuy(this.txtEntrustBuyPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceType1 != null && text == viewModel.ParamInfo.QuickSellPriceType1.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceType1 != null && keyName == viewModel.ParamInfo.QuickSellPriceType1.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1025,7 +1025,7 @@ namespace WELVAVEX.Client.T0Order
                         // levels 1 to 5, and QuickSellPriceTypeS1 sells at ask level 1.
                         viewModel.SellPrice = new double?(viewModel.RealTimeData.BuyPrice1);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustSellPrice.Focus();
@@ -1036,7 +1036,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoSell(this.txtEntrustSellPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceType2 != null && text == viewModel.ParamInfo.QuickSellPriceType2.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceType2 != null && keyName == viewModel.ParamInfo.QuickSellPriceType2.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1047,7 +1047,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoSellPrice = false;
                         viewModel.SellPrice = new double?(viewModel.RealTimeData.BuyPrice2);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustSellPrice.Focus();
@@ -1058,7 +1058,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoSell(this.txtEntrustSellPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceType3 != null && text == viewModel.ParamInfo.QuickSellPriceType3.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceType3 != null && keyName == viewModel.ParamInfo.QuickSellPriceType3.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1069,7 +1069,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoSellPrice = false;
                         viewModel.SellPrice = new double?(viewModel.RealTimeData.BuyPrice3);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustSellPrice.Focus();
@@ -1080,7 +1080,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoSell(this.txtEntrustSellPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceType4 != null && text == viewModel.ParamInfo.QuickSellPriceType4.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceType4 != null && keyName == viewModel.ParamInfo.QuickSellPriceType4.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1091,7 +1091,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoSellPrice = false;
                         viewModel.SellPrice = new double?(viewModel.RealTimeData.BuyPrice4);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustSellPrice.Focus();
@@ -1102,7 +1102,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoSell(this.txtEntrustSellPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceType5 != null && text == viewModel.ParamInfo.QuickSellPriceType5.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceType5 != null && keyName == viewModel.ParamInfo.QuickSellPriceType5.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1113,7 +1113,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoSellPrice = false;
                         viewModel.SellPrice = new double?(viewModel.RealTimeData.BuyPrice5);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustSellPrice.Focus();
@@ -1124,7 +1124,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoSell(this.txtEntrustSellPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.QuickSellPriceTypeS1 != null && text == viewModel.ParamInfo.QuickSellPriceTypeS1.ParamValue)
+                    else if (viewModel.ParamInfo.QuickSellPriceTypeS1 != null && keyName == viewModel.ParamInfo.QuickSellPriceTypeS1.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1135,7 +1135,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.autoSellPrice = false;
                         viewModel.SellPrice = new double?(viewModel.RealTimeData.SellPrice1);
                         //根据配置 决定是否报单发送委托
-                        if (flag)
+                        if (fillPriceOnly)
                         {
                             this.DirectOrder = true;
                             this.txtEntrustSellPrice.Focus();
@@ -1146,7 +1146,7 @@ namespace WELVAVEX.Client.T0Order
                             viewModel.DoSell(this.txtEntrustSellPrice);
                         }
                     }
-                    else if (viewModel.ParamInfo.BuyQuickShortcutType1 != null && text == viewModel.ParamInfo.BuyQuickShortcutType1.ParamValue)
+                    else if (viewModel.ParamInfo.BuyQuickShortcutType1 != null && keyName == viewModel.ParamInfo.BuyQuickShortcutType1.ParamValue)
                     {
                         // The direct-quantity shortcuts switch to their side, set the preset
                         // quantity and leave focus on the OK button. They never submit by
@@ -1158,7 +1158,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.DoSetBuyKJ1Qty();
                         this.btnBuyOK.Focus();
                     }
-                    else if (viewModel.ParamInfo.SellQuickShortcutType1 != null && text == viewModel.ParamInfo.SellQuickShortcutType1.ParamValue)
+                    else if (viewModel.ParamInfo.SellQuickShortcutType1 != null && keyName == viewModel.ParamInfo.SellQuickShortcutType1.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1167,7 +1167,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.DoSetSellKJ1Qty();
                         this.btnSellOK.Focus();
                     }
-                    else if (viewModel.ParamInfo.BuyQuickShortcutType2 != null && text == viewModel.ParamInfo.BuyQuickShortcutType2.ParamValue)
+                    else if (viewModel.ParamInfo.BuyQuickShortcutType2 != null && keyName == viewModel.ParamInfo.BuyQuickShortcutType2.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -1176,7 +1176,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.DoSetBuyKJ2Qty();
                         this.btnBuyOK.Focus();
                     }
-                    else if (viewModel.ParamInfo.SellQuickShortcutType2 != null && text == viewModel.ParamInfo.SellQuickShortcutType2.ParamValue)
+                    else if (viewModel.ParamInfo.SellQuickShortcutType2 != null && keyName == viewModel.ParamInfo.SellQuickShortcutType2.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
@@ -1185,7 +1185,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.DoSetSellKJ2Qty();
                         this.btnSellOK.Focus();
                     }
-                    else if (viewModel.ParamInfo.BuyQuickShortcutType3 != null && text == viewModel.ParamInfo.BuyQuickShortcutType3.ParamValue)
+                    else if (viewModel.ParamInfo.BuyQuickShortcutType3 != null && keyName == viewModel.ParamInfo.BuyQuickShortcutType3.ParamValue)
                     {
                         if (!viewModel.IsBuy)
                         {
@@ -1194,7 +1194,7 @@ namespace WELVAVEX.Client.T0Order
                         viewModel.DoSetBuyKJ3Qty();
                         this.btnBuyOK.Focus();
                     }
-                    else if (viewModel.ParamInfo.SellQuickShortcutType3 != null && text == viewModel.ParamInfo.SellQuickShortcutType3.ParamValue)
+                    else if (viewModel.ParamInfo.SellQuickShortcutType3 != null && keyName == viewModel.ParamInfo.SellQuickShortcutType3.ParamValue)
                     {
                         if (viewModel.IsBuy)
                         {
