@@ -238,15 +238,15 @@ namespace WELVAVEX.Client.T0Order
         public void ReqLastQuotation()
         {
             LastPrice = 0;
-            bool flag = true;
+            bool isNewStock = true;
             // Same stock as the last quote: the tick list and LastTime are kept. A different stock
             // clears both, so old ticks don't mix with the new ones.
             if (SelectedContractCode != null && realTimeData != null
                 && SelectedContractCode.StockCode == realTimeData.StockCode)
             {
-                flag = false;
+                isNewStock = false;
             }
-            if (flag)
+            if (isNewStock)
             {
                 LastTime = 0;
                 Dispatcher.Invoke(() =>
