@@ -1694,7 +1694,7 @@ namespace WELVAVEX.Client.T0Order
 
                     price = (double)BuyPrice;
                     orderqty = (double)BuyVolume;
-                    avil = (double)BuyAvailable;
+                    avil = BuyAvailable;
                 }
                 else
                 {
@@ -1712,7 +1712,7 @@ namespace WELVAVEX.Client.T0Order
                     // Sell quantity is truncated to a whole number. Buy quantity is used as
                     // entered.
                     orderqty = (long)SellVolume.Value;
-                    avil = (double)SellAvailable;
+                    avil = SellAvailable;
                 }
 
                 // Checks run in this order: code, price, quantity, then available. Only the first
@@ -1890,7 +1890,7 @@ namespace WELVAVEX.Client.T0Order
                         //超过最大委托量时拆分下单
                         if (orderqty > SelectedContractCode.MaxQty)
                         {
-                            price = Math.Round((double)price, SelectedContractCode.Precision);
+                            price = Math.Round(price, SelectedContractCode.Precision);
                             DoOKForMult(orderqty, dir, price);
                             return;
                         }
@@ -1905,7 +1905,7 @@ namespace WELVAVEX.Client.T0Order
 
                             exch_group_no = Source.exch_group_no,
                             asset_acco_no = Source.asset_acco_no,
-                            exch_no = (int)SelectedContractCode.Exchange_no,
+                            exch_no = SelectedContractCode.Exchange_no,
                             stock_code = SelectedContractCode.StockCode,
                             order_dir = dir,
                             order_qty = orderqty,
@@ -1940,7 +1940,7 @@ namespace WELVAVEX.Client.T0Order
                         //超过最大委托量时拆分下单
                         if (orderqty > SelectedContractCode.MaxQty)
                         {
-                            price = Math.Round((double)price, SelectedContractCode.Precision);
+                            price = Math.Round(price, SelectedContractCode.Precision);
                             DoOKForMarginMult(orderqty, dir, price);
                             return;
                         }
@@ -1954,7 +1954,7 @@ namespace WELVAVEX.Client.T0Order
 
                             exch_group_no = Source.exch_group_no,
                             asset_acco_no = Source.asset_acco_no,
-                            exch_no = (int)SelectedContractCode.Exchange_no,
+                            exch_no = SelectedContractCode.Exchange_no,
                             stock_code = SelectedContractCode.StockCode,
                             order_dir = dir,
                             order_qty = orderqty,
@@ -1998,7 +1998,7 @@ namespace WELVAVEX.Client.T0Order
             int batchNo = 0;
             OperatorManager.Instance.GetOperatorInfo();
             double leftQty = orderqty;
-            long maxQty = (long)SelectedContractCode.MaxQty;
+            long maxQty = SelectedContractCode.MaxQty;
             do
             {
                 sendId++;
@@ -2089,7 +2089,7 @@ namespace WELVAVEX.Client.T0Order
             int batchNo = 0;
             OperatorManager.Instance.GetOperatorInfo();
             double leftQty = orderqty;
-            long maxQty = (long)SelectedContractCode.MaxQty;
+            long maxQty = SelectedContractCode.MaxQty;
             do
             {
                 sendId++;
@@ -2277,7 +2277,7 @@ namespace WELVAVEX.Client.T0Order
                     order.asset_acco_no = item.Asset_account_No;
                     // Code and exchange come from the security selected at send time, not from the
                     // piece.
-                    order.exch_no = (int)SelectedContractCode.Exchange_no;
+                    order.exch_no = SelectedContractCode.Exchange_no;
 
                     order.stock_code = SelectedContractCode.StockCode;
                     order.order_dir = item.Direction;
@@ -2417,7 +2417,7 @@ namespace WELVAVEX.Client.T0Order
 
                     order.exch_group_no = item.Exch_group_No;
                     order.asset_acco_no = item.Asset_account_No;
-                    order.exch_no = (int)SelectedContractCode.Exchange_no;
+                    order.exch_no = SelectedContractCode.Exchange_no;
                     order.stock_code = SelectedContractCode.StockCode;
                     order.order_dir = item.Direction;
                     order.order_qty = ((double)item.VolumeTotalOriginal);
@@ -2792,10 +2792,10 @@ namespace WELVAVEX.Client.T0Order
                         // MinUnit. For 250 with MinUnit 100 this gives 300.
                         if (yuliang % SelectedContractCode.MinUnit != 0)
                         {
-                            yuliang = ((long)(yuliang / SelectedContractCode.MinUnit)) * SelectedContractCode.MinUnit + SelectedContractCode.MinUnit;
+                            yuliang = (yuliang / SelectedContractCode.MinUnit) * SelectedContractCode.MinUnit + SelectedContractCode.MinUnit;
                         }
                     }
-                    BuyVolume = (long)yuliang;
+                    BuyVolume = yuliang;
                 }
                 else
                 {
@@ -2804,7 +2804,7 @@ namespace WELVAVEX.Client.T0Order
                     {
                         if (yuliang % SelectedContractCode.MinUnit != 0)
                         {
-                            yuliang = ((long)(yuliang / SelectedContractCode.MinUnit)) * SelectedContractCode.MinUnit;
+                            yuliang = (yuliang / SelectedContractCode.MinUnit) * SelectedContractCode.MinUnit;
                         }
                     }
                     SellVolume = Math.Abs(Source.openinterest_qty);
