@@ -406,7 +406,7 @@ namespace WELVAVEX.Client.T0Trade
                 req.strategy_valid_type = this.ValidDays;
                 req.strategy_exec_broker = strategy_exec_broker;
                 // Amount uses the rounded quantity, e.g. 200 × 12.5 = 2500.
-                req.strategy_amt = (double)req.strategy_qty * content.Last_price;
+                req.strategy_amt = req.strategy_qty * content.Last_price;
                 req.strategy_dir = 1;
                 req.target_strategy_param = stringBuilder.ToString();
                 req.over_night_qty = 0;
