@@ -46,15 +46,15 @@ namespace WELVAVEX.Client.T0Trade
 
         private void Click_SelectItem(object sender, System.Windows.RoutedEventArgs e)
         {
-            CheckBox obj = sender as CheckBox;
+            CheckBox checkBox = sender as CheckBox;
             // IsChecked is nullable; a three-state box can pass null.
-            viewModel.DoChangeItem(obj.IsChecked);
+            viewModel.DoChangeItem(checkBox.IsChecked);
         }
 
         private void Click_AllSelected(object sender, System.Windows.RoutedEventArgs e)
         {
-            CheckBox obj = sender as CheckBox;
-            viewModel.DoChangeAll(obj.IsChecked);
+            CheckBox checkBox = sender as CheckBox;
+            viewModel.DoChangeAll(checkBox.IsChecked);
         }
         public override bool UnInit()
         {
