@@ -17,7 +17,7 @@ using Xunit;
 namespace TelreVik.Tests
 {
     /// <summary>
-    /// Issue 55. An order grid keeps one row a record through reloads and pushes (its rows' Compare,
+    /// An order grid keeps one row a record through reloads and pushes (its rows' Compare,
     /// Create and Update, as the grids' BaseGridViewModelEx.OnDataChanged merges the store's
     /// changes; the grid view models themselves hold a grid control and load only with WPF); the
     /// centers' loaders answer the screens' queries from the server; a T0 order reaches the T0
