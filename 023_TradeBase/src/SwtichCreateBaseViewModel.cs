@@ -395,8 +395,8 @@ namespace TradeBase
 			{
 				// The basket's compositions and quantity types are reloaded only when the
 				// selection really changes to a non-null basket.
-				bool flag = SetProperty(ref _BasketInfo, value, "BasketInfo");
-				if (value != null && flag)
+				bool ischanged = SetProperty(ref _BasketInfo, value, "BasketInfo");
+				if (value != null && ischanged)
 				{
 					GetBasketComposInfos();
 					// WightType must be set before BasketQtyTypesInit, because it decides whether
@@ -522,18 +522,18 @@ namespace TradeBase
 			{
 				return;
 			}
-			List<int> list2 = new List<int>();
+			List<int> pdNos = new List<int>();
 			foreach (CalcPositionInfo item in list)
 			{
 				AccountData accountData = DC.AccountDC.Ins.FastFindFirst(new AccountKey(item.Product_No, item.AssetAccoNo, item.Exch_group_No));
 				if (accountData != null && accountData.Product != null)
 				{
-					list2.Add(accountData.Product.No);
+					pdNos.Add(accountData.Product.No);
 				}
 			}
 			base.Dispatcher.BeginInvoke((System.Action)delegate
 			{
-				DC.ProductAssetChangeDC.Ins.VerifyChangeConfig(list2);
+				DC.ProductAssetChangeDC.Ins.VerifyChangeConfig(pdNos);
 			});
 		}
 
@@ -983,12 +983,12 @@ namespace TradeBase
 			{
 				// Holdings are filtered by product, trade group and asset account; hidden rows,
 				// stock type 27 and exchange 5 are left out.
-				IList<StockPosiData> list2 = DC.PosiDC.Ins.StockPosi.FindAll((StockPosiData p) => p.Account != null && p.Account.ExchGroup.No == account.ExchGroupNo && p.Account.Product.No == account.PdNo && p.Account.AssetAccount.No == account.AssetAccoNo && p.IsShow && p.Code != null && p.Code.CodeInfo != null && p.Code.CodeInfo.StockType != 27 && p.Code.CodeInfo.ExchangeNo != 5);
-				if (list2 == null)
+				IList<StockPosiData> posis = DC.PosiDC.Ins.StockPosi.FindAll((StockPosiData p) => p.Account != null && p.Account.ExchGroup.No == account.ExchGroupNo && p.Account.Product.No == account.PdNo && p.Account.AssetAccount.No == account.AssetAccoNo && p.IsShow && p.Code != null && p.Code.CodeInfo != null && p.Code.CodeInfo.StockType != 27 && p.Code.CodeInfo.ExchangeNo != 5);
+				if (posis == null)
 				{
 					continue;
 				}
-				foreach (StockPosiData i in list2)
+				foreach (StockPosiData i in posis)
 				{
 					CalcPositionInfo calcPositionInfo = new CalcPositionInfo(i);
 					calcPositionInfo.AccountWeight = account.WeightRatio;
@@ -1036,20 +1036,20 @@ namespace TradeBase
 			{
 				return;
 			}
-			List<QuotationData> list2 = QuotationDataCenter.Instance.SyncRequestStockQuotation(list);
-			if (list2 == null || list2.Count <= 0 || infos == null)
+			List<QuotationData> quotations = QuotationDataCenter.Instance.SyncRequestStockQuotation(list);
+			if (quotations == null || quotations.Count <= 0 || infos == null)
 			{
 				return;
 			}
-			foreach (CalcPositionInfo info2 in infos)
+			foreach (CalcPositionInfo info in infos)
 			{
 				// For exchange numbers 3 and 4 the returned quotes are matched by stock code; all
 				// others are matched by stock code number.
-				QuotationData quotationData = ((info2.Exchange_no == 3 || info2.Exchange_no == 4) ? list2.FirstOrDefault((QuotationData p) => p.Code == info2.StockCode) : list2.FirstOrDefault((QuotationData p) => p.stockCodeNo == info2.StockCodeNo));
+				QuotationData quotationData = ((info.Exchange_no == 3 || info.Exchange_no == 4) ? quotations.FirstOrDefault((QuotationData p) => p.Code == info.StockCode) : quotations.FirstOrDefault((QuotationData p) => p.stockCodeNo == info.StockCodeNo));
 				if (quotationData != null)
 				{
-					info2.Last_price = (double)quotationData.stockData.NewPrice / (double)quotationData.stockData.PriceUnit;
-					info2.NewUpdateHolding();
+					info.Last_price = (double)quotationData.stockData.NewPrice / (double)quotationData.stockData.PriceUnit;
+					info.NewUpdateHolding();
 				}
 			}
 		}
@@ -1064,12 +1064,12 @@ namespace TradeBase
 			List<CombPosiData> comboPosis = DC.PosiDC.Ins.CombPosi.GetComboPosis(comboCode);
 			foreach (AccountItem account in accounts)
 			{
-				List<CombPosiData> list2 = comboPosis.FindAll((CombPosiData p) => p.Account != null && p.Account.ExchGroup.No == account.ExchGroupNo && p.Account.Product.No == account.PdNo && p.Account.AssetAccount.No == account.AssetAccoNo && p.IsShow && p.Code != null && p.Code.CodeInfo != null && p.Code.CodeInfo.StockType != 27 && p.Code.CodeInfo.ExchangeNo != 5);
-				if (list2 == null)
+				List<CombPosiData> posis = comboPosis.FindAll((CombPosiData p) => p.Account != null && p.Account.ExchGroup.No == account.ExchGroupNo && p.Account.Product.No == account.PdNo && p.Account.AssetAccount.No == account.AssetAccoNo && p.IsShow && p.Code != null && p.Code.CodeInfo != null && p.Code.CodeInfo.StockType != 27 && p.Code.CodeInfo.ExchangeNo != 5);
+				if (posis == null)
 				{
 					continue;
 				}
-				foreach (CombPosiData i in list2)
+				foreach (CombPosiData i in posis)
 				{
 					CalcPositionInfo calcPositionInfo = new CalcPositionInfo(i);
 					calcPositionInfo.AccountWeight = account.WeightRatio;
@@ -1137,14 +1137,14 @@ namespace TradeBase
 				}
 				foreach (AccountItem pStockAccount in accounts)
 				{
-					bool flag = false;
+					bool hasPosi = false;
 					if (SwitchSelectedDataCenter.GetInstance().GetComboInfoData(_clientType) != null)
 					{
 						CombPosiData pData = DC.PosiDC.Ins.CombPosi.GetComboPosi(SwitchSelectedDataCenter.GetInstance().GetComboInfoData(_clientType).ComboCode, codeData.CodeInfo.CodeNo, pStockAccount.PdNo, pStockAccount.ExchGroupNo, pStockAccount.AssetAccoNo);
 						if (pData != null)
 						{
 							pStockPosi = new CalcPositionInfo(pData);
-							flag = true;
+							hasPosi = true;
 						}
 					}
 					else
@@ -1153,17 +1153,17 @@ namespace TradeBase
 						if (stockPosiData != null && stockPosiData.IsShow)
 						{
 							pStockPosi = new CalcPositionInfo(stockPosiData);
-							flag = true;
+							hasPosi = true;
 						}
 					}
 					// A component with no holding is skipped only for a one-way sell with margin
 					// hidden. Buys, target rebalances and margin mode keep it as a zero-holding
 					// row so it can still be bought or shorted.
-					if (!flag && !IsShowRZRQ && _dir != Direction.BUY && _dir != Direction.TARGET)
+					if (!hasPosi && !IsShowRZRQ && _dir != Direction.BUY && _dir != Direction.TARGET)
 					{
 						continue;
 					}
-					if (!flag)
+					if (!hasPosi)
 					{
 						pStockPosi = new CalcPositionInfo();
 						pStockPosi.Stock_type = codeData.CodeInfo.StockType;
@@ -1331,41 +1331,41 @@ namespace TradeBase
 		private void DoCreatTemplet()
 		{
 			// Template flag 1 is passed only when no accounts are selected.
-			int num = 0;
+			int templetFlag = 0;
 			if (accounts == null || accounts.Count() == 0)
 			{
-				num = 1;
+				templetFlag = 1;
 			}
-			string text = "";
+			string path = "";
 			string configStr = ConfigCenter.Instance.GetConfigStr(_configType, "outport_path");
 			if (Directory.Exists(configStr))
 			{
-				text = configStr;
+				path = configStr;
 			}
-			string text2 = ExcelHelper.FailedResult;
+			string createResult = ExcelHelper.FailedResult;
 			using (ExcelHelper excelHelper = new ExcelHelper("导入模版"))
 			{
 				try
 				{
-					text2 = excelHelper.CreateExcelTemplet(text, num);
+					createResult = excelHelper.CreateExcelTemplet(path, templetFlag);
 				}
 				catch (Exception ex)
 				{
 					Alert(ex.Message);
 				}
-				if (text2 != ExcelHelper.FailedResult && text2 != ExcelHelper.CancelResult)
+				if (createResult != ExcelHelper.FailedResult && createResult != ExcelHelper.CancelResult)
 				{
 					base.Dispatcher.BeginInvoke((System.Action)delegate
 					{
 						Alert("模版生成成功");
 					});
-					string directoryName = Path.GetDirectoryName(text2);
+					string directoryName = Path.GetDirectoryName(createResult);
 					if (directoryName != string.Empty || directoryName != null)
 					{
 						SavePathtoServer(directoryName, false);
 					}
 				}
-				else if (ExcelHelper.FailedResult == text2)
+				else if (ExcelHelper.FailedResult == createResult)
 				{
 					base.Dispatcher.BeginInvoke((System.Action)delegate
 					{
@@ -1411,7 +1411,7 @@ namespace TradeBase
 				{
 					path = configStr;
 				}
-				string text = "";
+				string fileName = "";
 				System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
 				openFileDialog.Filter = "Excel Files (*.xls,*.xlsm,*.xlsx)|*.xls;*xlsm;*xlsx";
 				openFileDialog.InitialDirectory = path;
@@ -1428,11 +1428,11 @@ namespace TradeBase
 					return;
 				}
 				FileInfos.Clear();
-				text = openFileDialog.FileName;
-				Path.GetExtension(text);
-				FileName = text;
-				LogHelper.Logger.Debug("调仓导入:" + text);
-				using (ExcelHelper excelHelper = new ExcelHelper(text))
+				fileName = openFileDialog.FileName;
+				Path.GetExtension(fileName);
+				FileName = fileName;
+				LogHelper.Logger.Debug("调仓导入:" + fileName);
+				using (ExcelHelper excelHelper = new ExcelHelper(fileName))
 				{
 					try
 					{
@@ -1657,22 +1657,22 @@ namespace TradeBase
 		private void PosiOk()
 		{
 			ListType = TradeBase.ListType.Posi;
-			bool? flag = true;
-			int num = PositionInfos.Intersect(FiliterPosiItems).Count((CalcPositionInfo p) => p.IsSelect);
+			bool? confirmed = true;
+			int count = PositionInfos.Intersect(FiliterPosiItems).Count((CalcPositionInfo p) => p.IsSelect);
 			// Zero means a calculated quantity below 1e-6. The second branch is reached only when
 			// no selected row is zero, yet its sum covers unselected rows too.
-			int num2 = PositionInfos.Intersect(FiliterPosiItems).Where((CalcPositionInfo p) => p.CalcQty < 1E-06 && p.IsSelect).Count();
-			if (num2 > 0)
+			int zeroCount = PositionInfos.Intersect(FiliterPosiItems).Where((CalcPositionInfo p) => p.CalcQty < 1E-06 && p.IsSelect).Count();
+			if (zeroCount > 0)
 			{
-				string message = $"选中{num:N0}条记录，{num - num2:N0}条记录生成数量大于0，{num2:N0}条记录生成数量为0，是否继续生成？";
-				flag = base.Confirm(message);
+				string message = $"选中{count:N0}条记录，{count - zeroCount:N0}条记录生成数量大于0，{zeroCount:N0}条记录生成数量为0，是否继续生成？";
+				confirmed = base.Confirm(message);
 			}
-			else if (num2 == 0 && PositionInfos.Intersect(FiliterPosiItems).Sum((CalcPositionInfo p) => p.CalcQty) < 1E-06)
+			else if (zeroCount == 0 && PositionInfos.Intersect(FiliterPosiItems).Sum((CalcPositionInfo p) => p.CalcQty) < 1E-06)
 			{
-				string text = (IsCommand ? "指令" : "订单");
-				flag = base.Confirm("生成的" + text + "数量为0，是否继续生成");
+				string kind = (IsCommand ? "指令" : "订单");
+				confirmed = base.Confirm("生成的" + kind + "数量为0，是否继续生成");
 			}
-			if (flag.GetValueOrDefault())
+			if (confirmed.GetValueOrDefault())
 			{
 				base.Close(true);
 			}
@@ -1681,21 +1681,21 @@ namespace TradeBase
 		private void BasketOk()
 		{
 			ListType = TradeBase.ListType.Basket;
-			bool? flag = true;
-			int num = BasketComposInfos.Intersect(FiliterBasketItems).Count();
+			bool? confirmed = true;
+			int count = BasketComposInfos.Intersect(FiliterBasketItems).Count();
 			// Basket rows have no selection flag, so every filtered row counts.
-			int num2 = BasketComposInfos.Intersect(FiliterBasketItems).Where((CalcPositionInfo p) => p.CalcQty < 1E-06).Count();
-			if (num2 > 0)
+			int zeroCount = BasketComposInfos.Intersect(FiliterBasketItems).Where((CalcPositionInfo p) => p.CalcQty < 1E-06).Count();
+			if (zeroCount > 0)
 			{
-				string message = $"选中篮子共{num:N0}条记录，{num - num2:N0}条记录生成数量大于0，{num2:N0}条记录生成数量为0，是否继续生成？";
-				flag = base.Confirm(message);
+				string message = $"选中篮子共{count:N0}条记录，{count - zeroCount:N0}条记录生成数量大于0，{zeroCount:N0}条记录生成数量为0，是否继续生成？";
+				confirmed = base.Confirm(message);
 			}
-			else if (num2 == 0 && BasketComposInfos.Intersect(FiliterBasketItems).Sum((CalcPositionInfo p) => p.CalcQty) < 1E-06)
+			else if (zeroCount == 0 && BasketComposInfos.Intersect(FiliterBasketItems).Sum((CalcPositionInfo p) => p.CalcQty) < 1E-06)
 			{
-				string text = (IsCommand ? "指令" : "订单");
-				flag = base.Confirm("生成的" + text + "数量为0，是否继续生成");
+				string kind = (IsCommand ? "指令" : "订单");
+				confirmed = base.Confirm("生成的" + kind + "数量为0，是否继续生成");
 			}
-			if (flag.GetValueOrDefault())
+			if (confirmed.GetValueOrDefault())
 			{
 				base.Close(true);
 			}
@@ -1704,20 +1704,20 @@ namespace TradeBase
 		private void FileOk()
 		{
 			ListType = TradeBase.ListType.File;
-			bool? flag = true;
-			int num = FileInfos.Intersect(FiliterFileItems).Count();
-			int num2 = FileInfos.Intersect(FiliterFileItems).Where((CalcPositionInfo p) => p.CalcQty < 1E-06).Count();
-			if (num2 > 0)
+			bool? confirmed = true;
+			int count = FileInfos.Intersect(FiliterFileItems).Count();
+			int zeroCount = FileInfos.Intersect(FiliterFileItems).Where((CalcPositionInfo p) => p.CalcQty < 1E-06).Count();
+			if (zeroCount > 0)
 			{
-				string message = $"导入{num:N0}条记录，{num - num2:N0}条记录生成数量大于0，{num2:N0}条记录生成数量为0，是否继续生成？";
-				flag = base.Confirm(message);
+				string message = $"导入{count:N0}条记录，{count - zeroCount:N0}条记录生成数量大于0，{zeroCount:N0}条记录生成数量为0，是否继续生成？";
+				confirmed = base.Confirm(message);
 			}
-			else if (num2 == 0 && FileInfos.Intersect(FiliterFileItems).Sum((CalcPositionInfo p) => p.CalcQty) < 1E-06)
+			else if (zeroCount == 0 && FileInfos.Intersect(FiliterFileItems).Sum((CalcPositionInfo p) => p.CalcQty) < 1E-06)
 			{
-				string text = (IsCommand ? "指令" : "订单");
-				flag = base.Confirm("生成的" + text + "数量为0，是否继续生成");
+				string kind = (IsCommand ? "指令" : "订单");
+				confirmed = base.Confirm("生成的" + kind + "数量为0，是否继续生成");
 			}
-			if (flag.GetValueOrDefault())
+			if (confirmed.GetValueOrDefault())
 			{
 				base.Close(true);
 			}
@@ -1759,7 +1759,7 @@ namespace TradeBase
 		/// </summary>
 		protected virtual void GetCalcParam(ListType listType, int firstDir)
 		{
-			int num = 0;
+			int qtyType = 0;
 			int allotType = 0;
 			if (calcParam == null)
 			{
@@ -1803,19 +1803,19 @@ namespace TradeBase
 			}
 			if (listType == TradeBase.ListType.Posi)
 			{
-				num = ((PosiQtyTypeInfo == null) ? 0 : PosiQtyTypeInfo.Qty_type);
+				qtyType = ((PosiQtyTypeInfo == null) ? 0 : PosiQtyTypeInfo.Qty_type);
 				allotType = ((PosiAllotTypeInfo == null) ? 0 : PosiAllotTypeInfo.Qty_type);
 			}
 			else if (listType == TradeBase.ListType.Basket)
 			{
 				calcParam.BasketInfo = BasketInfo;
-				num = ((BaskQtyTypeInfo == null) ? 0 : BaskQtyTypeInfo.Qty_type);
+				qtyType = ((BaskQtyTypeInfo == null) ? 0 : BaskQtyTypeInfo.Qty_type);
 				allotType = ((BasketAllotTypeInfo == null) ? 0 : BasketAllotTypeInfo.Qty_type);
 			}
 			calcParam.AllotTye = allotType;
 			// The policy comes from the selected quantity-type code together with the list type,
 			// so the same code can map to different policies for holdings and baskets.
-			calcParam.CreatePolicy = SwitchParam.GetCreatePolicy(num, listType);
+			calcParam.CreatePolicy = SwitchParam.GetCreatePolicy(qtyType, listType);
 			calcParam.IsCommand = IsCommand;
 			calcParam.Volume = ((listType == TradeBase.ListType.Posi) ? Volume_posi : Volume_basket);
 			// PosiQtyTypeInfo or BaskQtyTypeInfo is read here without a null check, so the
@@ -1860,22 +1860,22 @@ namespace TradeBase
 					// account number but differing in trade group fold into one sum.
 					calcParam.DicAccountSumValue.Add(item.FirstOrDefault().AssetAccoNo, value);
 				}
-				foreach (CalcPositionInfo item2 in PositionInfos.Intersect(FiliterPosiItems))
+				foreach (CalcPositionInfo posi in PositionInfos.Intersect(FiliterPosiItems))
 				{
-					if (!item2.IsSelect)
+					if (!posi.IsSelect)
 					{
 						continue;
 					}
 					// The count key joins asset account and trade group with a dash, for example
 					// 1001 and 3 give "1001-3", so per-group counts stay apart where the sums
 					// above do not.
-					if (calcParam.DicAccountPosiCount.ContainsKey(item2.AssetAccoNo + "-" + item2.Exch_group_No))
+					if (calcParam.DicAccountPosiCount.ContainsKey(posi.AssetAccoNo + "-" + posi.Exch_group_No))
 					{
-						calcParam.DicAccountPosiCount[item2.AssetAccoNo + "-" + item2.Exch_group_No]++;
+						calcParam.DicAccountPosiCount[posi.AssetAccoNo + "-" + posi.Exch_group_No]++;
 					}
 					else
 					{
-						calcParam.DicAccountPosiCount[item2.AssetAccoNo + "-" + item2.Exch_group_No] = 1;
+						calcParam.DicAccountPosiCount[posi.AssetAccoNo + "-" + posi.Exch_group_No] = 1;
 					}
 				}
 			}
@@ -1890,14 +1890,14 @@ namespace TradeBase
 				{
 					return;
 				}
-				foreach (IGrouping<int, CalcPositionInfo> item3 in from p in BasketComposInfos.Intersect(FiliterBasketItems)
+				foreach (IGrouping<int, CalcPositionInfo> item in from p in BasketComposInfos.Intersect(FiliterBasketItems)
 					group p by p.AssetAccoNo)
 				{
 					// Weighted baskets (WeightType 1) sum component quantity times last price per
 					// asset account; other baskets sum the component ratios, so the two kinds of
 					// value are not in the same unit.
-					double value2 = ((BasketInfo.WeightType == 1) ? item3.Sum((CalcPositionInfo p) => (double)p.FileQty * p.CalcLastPrice) : item3.Sum((CalcPositionInfo p) => p.ComposRatio));
-					calcParam.DicAccountSumValue.Add(item3.FirstOrDefault().AssetAccoNo, value2);
+					double value = ((BasketInfo.WeightType == 1) ? item.Sum((CalcPositionInfo p) => (double)p.FileQty * p.CalcLastPrice) : item.Sum((CalcPositionInfo p) => p.ComposRatio));
+					calcParam.DicAccountSumValue.Add(item.FirstOrDefault().AssetAccoNo, value);
 				}
 			}
 		}
@@ -1959,9 +1959,9 @@ namespace TradeBase
 			}
 			else
 			{
-				foreach (CalcPositionInfo positionInfo2 in PositionInfos)
+				foreach (CalcPositionInfo positionInfo in PositionInfos)
 				{
-					positionInfo2.IsSelect = false;
+					positionInfo.IsSelect = false;
 				}
 			}
 			PosiVerifyChangeConfig();
@@ -2064,18 +2064,18 @@ namespace TradeBase
 			{
 				return;
 			}
-			List<int> list2 = new List<int>();
+			List<int> pdNos = new List<int>();
 			foreach (CalcPositionInfo item in list)
 			{
 				AccountData accountData = DC.AccountDC.Ins.FastFindFirst(new AccountKey(item.Product_No, item.AssetAccoNo, item.Exch_group_No));
 				if (accountData != null && accountData.Product != null)
 				{
-					list2.Add(accountData.Product.No);
+					pdNos.Add(accountData.Product.No);
 				}
 			}
 			base.Dispatcher.BeginInvoke((System.Action)delegate
 			{
-				DC.ProductAssetChangeDC.Ins.VerifyChangeConfig(list2);
+				DC.ProductAssetChangeDC.Ins.VerifyChangeConfig(pdNos);
 			});
 		}
 
