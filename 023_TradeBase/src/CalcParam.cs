@@ -835,7 +835,7 @@ namespace TradeBase
                             // A blank fifth field means "not split" (99999). A field that is not
                             // numeric makes int.Parse throw, so the configuration must hold an
                             // integer or nothing.
-                            int num = string.IsNullOrWhiteSpace(order) ? 99999 : (int.Parse(order));
+                            int sqr = string.IsNullOrWhiteSpace(order) ? 99999 : (int.Parse(order));
                             // A configured account is used only when it matches all three keys of
                             // an account passed in. Configuration for accounts not in the list is
                             // ignored.
@@ -846,7 +846,7 @@ namespace TradeBase
                                 {
                                     dic.Add(pd_no, new List<Tuple<AccountItem, int>>());
                                 }
-                                dic[pd_no].Add(new Tuple<AccountItem, int>(account, num));
+                                dic[pd_no].Add(new Tuple<AccountItem, int>(account, sqr));
                             }
                         }
                     }
@@ -873,8 +873,8 @@ namespace TradeBase
 
                     }
 
-                    var num = 99999;
-                    dic[account.PdNo.ToString()].Add(new Tuple<AccountItem, int>(account, num));
+                    var sqr = 99999;
+                    dic[account.PdNo.ToString()].Add(new Tuple<AccountItem, int>(account, sqr));
                 }
             }
 
@@ -966,7 +966,7 @@ namespace TradeBase
                             string pd_no = accountInfo[0]; string broker_no = accountInfo[3];
                             string exch_group_no = accountInfo[1]; string acco_no = accountInfo[2];
                             string order = accountInfo[4];
-                            int num = string.IsNullOrWhiteSpace(order) ? 99999 : (int.Parse(order));
+                            int sqr = string.IsNullOrWhiteSpace(order) ? 99999 : (int.Parse(order));
                             var account = accounts.FirstOrDefault(o => (o.PdNo.ToString() != pd_no) ? false : (o.ExchGroupNo.ToString() != exch_group_no) ? false : (o.AssetAccoNo.ToString() == acco_no));
                             if (account != null)
                             {
@@ -974,7 +974,7 @@ namespace TradeBase
                                 {
                                     dic.Add(pd_no, new List<Tuple<AccountItem, int>>());
                                 }
-                                dic[pd_no].Add(new Tuple<AccountItem, int>(account, num));
+                                dic[pd_no].Add(new Tuple<AccountItem, int>(account, sqr));
                             }
                         }
                     }
