@@ -2349,7 +2349,7 @@ namespace TradeBase
             // Price is returned unchanged.
             if (RealTimeData != null && SelectedContractCode != null && !PriceMode && PriceType != null)
             {
-                double num = !FloatRatio.HasValue ? 0 : FloatRatio.Value;
+                double floatRatio = !FloatRatio.HasValue ? 0 : FloatRatio.Value;
                 double price = RealTimeData.GetPrice(false, true, PriceType.ParamTag, PriceType.ParamTag);
                 foreach (AccountItem item in AccountViewModel.Accounts)
                 {
@@ -2362,7 +2362,7 @@ namespace TradeBase
                 // The float ratio is a percentage added for buys and subtracted for sells, then
                 // rounded to the code's precision. For example, 10.00 with 2 gives 10.20 for a buy
                 // and 9.80 for a sell.
-                double result = Math.Round(price * (1 + (IsSelectBuy ? 1 : -1) * num / 100), SelectedContractCode.Precision);
+                double result = Math.Round(price * (1 + (IsSelectBuy ? 1 : -1) * floatRatio / 100), SelectedContractCode.Precision);
                 if (_calcParam.Stockcode.IsBond)
                 {
                     Price = result;
