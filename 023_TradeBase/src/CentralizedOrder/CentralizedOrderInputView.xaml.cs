@@ -661,15 +661,15 @@ namespace TradeBase.CentralizedOrder
 
         private void AllotTypeBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var obj = sender as RadComboBox;
+            var box = sender as RadComboBox;
             // With no allocation types to choose from, the box only passes focus on. Up goes back
             // one tab stop and any other key goes to the submit button. The key is left unhandled
             // in this case.
-            if (obj.Items.Count == 0)
+            if (box.Items.Count == 0)
             {
                 if (e.Key == Key.Up)
                 {
-                    obj.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
+                    box.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
                 }
                 else
                 {
@@ -959,11 +959,11 @@ namespace TradeBase.CentralizedOrder
 
         private void QtyTypeBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var obj = sender as RadComboBox;
+            var box = sender as RadComboBox;
 
             if (e.Key == Key.Up)
             {
-                obj.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
+                box.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
                 e.Handled = true;
             }
             else if (e.Key == Key.Down || e.Key == Key.Return || e.Key == Key.Tab)
