@@ -1682,17 +1682,17 @@ namespace TradeBase.BaseInfo
                 NotifyChild = true;
                 return;
             }
-            int num = this.SubItems.Count<ProductSwitchInfo>();
+            int count = this.SubItems.Count<ProductSwitchInfo>();
             // A child with a null state counts as neither selected nor unselected, so it makes the
-            // parent null. An empty, non-null SubItems gives num equal to num2 at 0, and the row
-            // becomes selected.
-            int num2 = this.SubItems.Count<ProductSwitchInfo>(p => p.IsSelected == true);
-            int num3 = this.SubItems.Count<ProductSwitchInfo>(p => p.IsSelected == false);
-            if (num == num2)
+            // parent null. An empty, non-null SubItems gives count equal to selectedCount at 0, and
+            // the row becomes selected.
+            int selectedCount = this.SubItems.Count<ProductSwitchInfo>(p => p.IsSelected == true);
+            int unselectedCount = this.SubItems.Count<ProductSwitchInfo>(p => p.IsSelected == false);
+            if (count == selectedCount)
             {
                 this.IsSelected = true;
             }
-            else if (num == num3)
+            else if (count == unselectedCount)
             {
                 this.IsSelected = false;
             }
