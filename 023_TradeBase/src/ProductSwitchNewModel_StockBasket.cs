@@ -44,10 +44,10 @@ namespace TradeBase
             // product cash against non-basket amounts, and basket cash against basket amounts. The
             // smallest is used so that no pool is overspent. For example, 1000/500, 600/200 and
             // 400/300 give a scale of about 1.33.
-            var num = (notHkBasketNav + total_leftBasketAvaliable) / (notHKStockCommandAmt + HKStockCommandAmt);
-            var num1 = total_pdAvaliable / notHKStockCommandAmt;
-            var num2 = total_leftBasketAvaliable / HKStockCommandAmt;
-            var minNum = Math.Min(Math.Min(num, num1), num2);
+            var assetScale = (notHkBasketNav + total_leftBasketAvaliable) / (notHKStockCommandAmt + HKStockCommandAmt);
+            var pdScale = total_pdAvaliable / notHKStockCommandAmt;
+            var basketScale = total_leftBasketAvaliable / HKStockCommandAmt;
+            var minNum = Math.Min(Math.Min(assetScale, pdScale), basketScale);
             foreach (var item in Info.SubItems.Where(o => o.IsSelected.Value))
             {
                 //算量放大比例计算
