@@ -1031,10 +1031,10 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
         /// </summary>
         private void AllSellSelect()
         {
-            var flag = IsSellAllSelected;
+            var isSelect = IsSellAllSelected;
             foreach (var item in SellPositions)
             {
-                item.SetIsSelect(flag);
+                item.SetIsSelect(isSelect);
             }
         }
 
@@ -1049,10 +1049,10 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
         /// </summary>
         private void AllBuySelect()
         {
-            var flag = IsBuyAllSelected;
+            var isSelect = IsBuyAllSelected;
             foreach (var item in BuyPositions)
             {
-                item.SetIsSelect(flag);
+                item.SetIsSelect(isSelect);
             }
         }
         #endregion inner methods
