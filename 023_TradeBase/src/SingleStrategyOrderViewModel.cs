@@ -1266,14 +1266,12 @@ namespace TradeBase
       if (this.IsSelectBuy)
       {
         double maxQty = 0.0;
-        bool flag = true;
-        // The lookup result is discarded. The cap uses calcAccount.ReferAvailable, and flag is
-        // always true here.
+        // The lookup result is discarded. The cap uses calcAccount.ReferAvailable.
         WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.FastFindFirst(new AccountKey(calcAccount.ProductNo, calcAccount.AssetAccoNo, calcAccount.ExchGroupNo));
         double referAvailable = calcAccount.ReferAvailable;
         if (accountPrice > 0.0)
           maxQty = (double) (long) (referAvailable / accountPrice);
-        if ((double) qty > maxQty && flag)
+        if ((double) qty > maxQty)
           qty = (long) maxQty;
         // For STAR-market codes, a buy below MinQty sets NeedStop, and DoOrder then blocks the
         // order outright instead of asking.
@@ -1324,12 +1322,11 @@ namespace TradeBase
         // Target-ratio buy side. The same funds cap and STAR-market minimum apply as for an
         // explicit buy.
         double maxQty = 0.0;
-        bool flag = true;
         WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.FastFindFirst(new AccountKey(calcAccount.ProductNo, calcAccount.AssetAccoNo, calcAccount.ExchGroupNo));
         double referAvailable = calcAccount.ReferAvailable;
         if (accountPrice > 0.0)
           maxQty = (double) (long) (referAvailable / accountPrice);
-        if ((double) qty > maxQty && flag)
+        if ((double) qty > maxQty)
           qty = (long) maxQty;
         if (this.SelectedContractCode != null && ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) && qty < (long) this.SelectedContractCode.MinQty)
         {
@@ -1616,8 +1613,7 @@ namespace TradeBase
     {
       StockAlgorithmMotherOrderParamDlgViewModel paramDlgViewModel = new StockAlgorithmMotherOrderParamDlgViewModel();
       bool? nullable = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>((object) paramDlgViewModel, (string) null);
-      bool flag = true;
-      if (!(nullable.GetValueOrDefault() == flag & nullable.HasValue))
+      if (!(nullable.GetValueOrDefault() == true & nullable.HasValue))
         return;
       this.ReLoadViewByConfigChange();
     }
@@ -2054,8 +2050,7 @@ namespace TradeBase
           return;
         }
         bool? nullable = this.Confirm((object) this.KCBErrorMsg, (object) "下单确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-        bool flag = false;
-        if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
+        if (nullable.GetValueOrDefault() == false & nullable.HasValue)
           return;
       }
       Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
@@ -2360,8 +2355,7 @@ namespace TradeBase
               return;
             }
             bool? nullable = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-            bool flag = false;
-            if (nullable.GetValueOrDefault() == flag & nullable.HasValue || !nullable.HasValue)
+            if (nullable.GetValueOrDefault() == false & nullable.HasValue || !nullable.HasValue)
               return;
             participationRate = configDouble1;
           }
@@ -2384,8 +2378,7 @@ namespace TradeBase
                 return;
               }
               bool? nullable = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-              bool flag = false;
-              if (nullable.GetValueOrDefault() == flag & nullable.HasValue || !nullable.HasValue)
+              if (nullable.GetValueOrDefault() == false & nullable.HasValue || !nullable.HasValue)
                 return;
               participationRate = Math.Min(participationRate, maxStockRate);
             }

@@ -1091,8 +1091,7 @@ namespace TradeBase
 			// operator.
 			foreach (BasketData item in DC.BasketDC.Ins.FindAll((BasketData p) => p.Status == "1" && (p.IsPublic == 1 || (p.IsPublic == 2 && p.OporNo == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no))))
 			{
-				BasketModel item2 = new BasketModel(item);
-				infos.Add(item2);
+				infos.Add(new BasketModel(item));
 			}
 			base.Dispatcher.BeginInvoke((System.Action)delegate
 			{
