@@ -221,7 +221,7 @@ namespace TradeBase
             }
             else
             {
-                orderQty = (long)orderQty / minUnit * minUnit;
+                orderQty = orderQty / minUnit * minUnit;
             }
             // Returned as a negative, which marks a sell.
             return orderQty * -1;

@@ -1895,7 +1895,7 @@ namespace TradeBase
 					// Weighted baskets (WeightType 1) sum component quantity times last price per
 					// asset account; other baskets sum the component ratios, so the two kinds of
 					// value are not in the same unit.
-					double value = ((BasketInfo.WeightType == 1) ? item.Sum((CalcPositionInfo p) => (double)p.FileQty * p.CalcLastPrice) : item.Sum((CalcPositionInfo p) => p.ComposRatio));
+					double value = ((BasketInfo.WeightType == 1) ? item.Sum((CalcPositionInfo p) => p.FileQty * p.CalcLastPrice) : item.Sum((CalcPositionInfo p) => p.ComposRatio));
 					calcParam.DicAccountSumValue.Add(item.FirstOrDefault().AssetAccoNo, value);
 				}
 			}
