@@ -1613,7 +1613,7 @@ namespace TradeBase
     {
       StockAlgorithmMotherOrderParamDlgViewModel paramDlgViewModel = new StockAlgorithmMotherOrderParamDlgViewModel();
       bool? nullable = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>((object) paramDlgViewModel, (string) null);
-      if (!(nullable.GetValueOrDefault() == true & nullable.HasValue))
+      if (nullable != true)
         return;
       this.ReLoadViewByConfigChange();
     }
@@ -2050,7 +2050,7 @@ namespace TradeBase
           return;
         }
         bool? nullable = this.Confirm((object) this.KCBErrorMsg, (object) "下单确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-        if (nullable.GetValueOrDefault() == false & nullable.HasValue)
+        if (nullable == false)
           return;
       }
       Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
@@ -2355,7 +2355,7 @@ namespace TradeBase
               return;
             }
             bool? nullable = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-            if (nullable.GetValueOrDefault() == false & nullable.HasValue || !nullable.HasValue)
+            if (nullable != true)
               return;
             participationRate = configDouble1;
           }
@@ -2378,7 +2378,7 @@ namespace TradeBase
                 return;
               }
               bool? nullable = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-              if (nullable.GetValueOrDefault() == false & nullable.HasValue || !nullable.HasValue)
+              if (nullable != true)
                 return;
               participationRate = Math.Min(participationRate, maxStockRate);
             }
