@@ -136,9 +136,8 @@ namespace TradeBase.ProductSwitchNewTrade.ViewModel
                 return;
             DlgRemarkInfoAppendViewModel content1 = new DlgRemarkInfoAppendViewModel(obj.Remark_Info);
             bool? nullable = this.ShowDialog<DlgRemarkInfoAppendView>((object)content1, (string)null);
-            bool flag = true;
             // Continues only when the dialog returns true. False and null both cancel.
-            if (!(nullable.GetValueOrDefault() == flag & nullable.HasValue))
+            if (nullable != true)
                 return;
             string originRemarkInfo = obj.Remark_Info;
             // Blank input appends nothing, but the modify requests are still sent.
