@@ -55,7 +55,7 @@ namespace TradeBase
         /// </summary>
         public const int HKLGSELL = 31;
 
-        // The names the order generator (TradeBaseModel.8) gives the directions: 买/卖 are BUY/SELL,
+        // The names the order generator (TradeBaseModel.OrderGeneration) gives the directions: 买/卖 are BUY/SELL,
         // 买券还券/卖券还款 are HKHQBUY/HKHQSELL (as CalcParam.DirName names them), 担保品买入 (a credit
         // account's buy of collateral) is a plain buy, 盈亏比例 (the profit/loss-ratio mode) is 4.
         public const int 买 = BUY;
