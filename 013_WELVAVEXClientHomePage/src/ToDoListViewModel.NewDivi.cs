@@ -100,7 +100,7 @@ namespace WELVAVEX.Client.HomePage
 
             //stock_code_no_list去重
             stock_code_no_list = stock_code_no_list.Distinct().ToList();
-            List<string> list1 = new List<string>();
+            List<string> tipList = new List<string>();
             if (stock_code_no_list != null && stock_code_no_list.Count > 0)
             {
                 for (int i = 0; i < stock_code_no_list.Count; i++)
@@ -117,20 +117,20 @@ namespace WELVAVEX.Client.HomePage
                     // "送股:0.00股".
                     if (qty > 0 && ramt > 0)
                     {
-                        list1.Add("证券代码:" + stock_code + "(分红:" + ramt.ToString("f2") + "元,送股:" + qty.ToString("f2") + "股)");
+                        tipList.Add("证券代码:" + stock_code + "(分红:" + ramt.ToString("f2") + "元,送股:" + qty.ToString("f2") + "股)");
                     }
                     else if (ramt > 0)
                     {
-                        list1.Add("证券代码:" + stock_code + "(分红:" + ramt.ToString("f2") + "元)");
+                        tipList.Add("证券代码:" + stock_code + "(分红:" + ramt.ToString("f2") + "元)");
                     }
                     else
                     {
-                        list1.Add("证券代码:" + stock_code + "(送股:" + qty.ToString("f2") + "股)");
+                        tipList.Add("证券代码:" + stock_code + "(送股:" + qty.ToString("f2") + "股)");
                     }
                 }
             }
             // Added as row 9899, shown only when at least one line was built.
-            ShowNewDiviInfo("到账", list1);
+            ShowNewDiviInfo("到账", tipList);
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace WELVAVEX.Client.HomePage
             }
 
             var StockByDateList = GetStockByDate(exch_no_list, stock_code_no_list, dt);
-            List<string> list1 = new List<string>();
+            List<string> tipList = new List<string>();
             for (int i = 0; i < list.Length; i++)
             {
                 double amt = list[i].divi_amt;
@@ -326,22 +326,22 @@ namespace WELVAVEX.Client.HomePage
 
                 if (a1 > 0 && a2 > 0)
                 {
-                    list1.Add("证券代码:" + stock_code + "(可登记分红:" + a2.ToString("f2") + "元,可登记送股:" + a1.ToString("f2") + "股)");
+                    tipList.Add("证券代码:" + stock_code + "(可登记分红:" + a2.ToString("f2") + "元,可登记送股:" + a1.ToString("f2") + "股)");
                 }
                 else
                 {
                     if (a2 > 0)
                     {
-                        list1.Add("证券代码:" + stock_code + "(可登记分红:" + a2.ToString("f2") + "元)");
+                        tipList.Add("证券代码:" + stock_code + "(可登记分红:" + a2.ToString("f2") + "元)");
                     }
                     else
                     {
-                        list1.Add("证券代码:" + stock_code + "(可登记送股:" + a1.ToString("f2") + "股)");
+                        tipList.Add("证券代码:" + stock_code + "(可登记送股:" + a1.ToString("f2") + "股)");
                     }
                 }
             }
 
-            ShowNewDiviInfo(dateTypeStr, list1);
+            ShowNewDiviInfo(dateTypeStr, tipList);
         }
 
         /// <summary>
@@ -553,10 +553,10 @@ namespace WELVAVEX.Client.HomePage
                         if (CheckAccoEffiective(pd_no, exch_group_no, asset_acco_no))
                         {
                             double posi_qty = item.Sum(o => o.curr_qty + o.pre_settle_qty + o.posi_qty_check_diff);
-                            var list1 = stockcache_exgi01?.Where(o => o.stock_code_no == stock_code_no && o.exch_no == exch_no && o.pd_no == pd_no && o.exch_group_no == exch_group_no && o.asset_acco_no == asset_acco_no);
-                            if (list1 != null && list1.Count() > 0)
+                            var exgi01Posis = stockcache_exgi01?.Where(o => o.stock_code_no == stock_code_no && o.exch_no == exch_no && o.pd_no == pd_no && o.exch_group_no == exch_group_no && o.asset_acco_no == asset_acco_no);
+                            if (exgi01Posis != null && exgi01Posis.Count() > 0)
                             {
-                                posi_qty += list1.Sum(o => o.strike_releas_qty - o.strike_capt_qty);
+                                posi_qty += exgi01Posis.Sum(o => o.strike_releas_qty - o.strike_capt_qty);
                             }
 
                             int hash = (exch_no.ToString() + stock_code_no.ToString()).GetHashCode();
@@ -769,7 +769,7 @@ namespace WELVAVEX.Client.HomePage
             if (lists.Count <= 0)
                 return;
 
-            List<string> list0 = new List<string>();
+            List<string> infoList = new List<string>();
             var result = lists.GroupBy(o => new { o.exch_no, o.stock_code_no });
             int[] exch_no_list = lists.Select(o => o.exch_no).Distinct().ToArray();
             int[] stock_code_no_list = lists.Select(o => o.stock_code_no).Distinct().ToArray();
@@ -800,15 +800,15 @@ namespace WELVAVEX.Client.HomePage
                         sb.Append("汇总可配股数量:" + qty + "股,");
                         sb.Append("配股金额:" + item.Sum(o => o.avail_pla_qty * o.placement_price) + "元,");
                         sb.Append("配股日期:" + item.FirstOrDefault().reg_date);
-                        list0.Add(sb.ToString());
+                        infoList.Add(sb.ToString());
                     }
                 }
             }
 
-            if (list0.Count > 0)
+            if (infoList.Count > 0)
             {
 
-                string info = string.Join(";", list0);
+                string info = string.Join(";", infoList);
                 //配股信息
                 var findmc = new RemandModel()
                 {
