@@ -257,9 +257,9 @@ namespace WELVAVEX.Client.Basket.ViewModel
 
             if (req.IsSuccess)
             {
-                List<FunctdsecuL_1_14Model> list1 = TrdSecuPublic.GetFunctdsecuL_1_14Models(req, unpacker);
+                List<FunctdsecuL_1_14Model> baskets = TrdSecuPublic.GetFunctdsecuL_1_14Models(req, unpacker);
                 BasketInfoList.Clear();
-                foreach (var item in list1)
+                foreach (var item in baskets)
                 {
                     BasketModel tmpModel = new BasketModel();
                     tmpModel.BasketName = item.basket_name;
