@@ -340,8 +340,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
                 List<FunctdsecuL_2_37Model> infos = TrdSecuAcco.GetFunctdsecuL_2_37Models(reqReList, unpacker);
                 foreach (FunctdsecuL_2_37Model item in infos)
                 {
-                    bool flag = FilterAccountHelper.filterOrderAccountByPdNo(item.pd_no);
-                    if (flag)
+                    if (FilterAccountHelper.filterOrderAccountByPdNo(item.pd_no))
                     {
                         var info = initListDate.FirstOrDefault(o => o.exch_group_no == item.exch_group_no && o.exch_no == item.exch_no && o.asset_acco_no == item.asset_acco_no && o.pd_no == item.pd_no && o.stock_code_no == item.stock_code_no);
                         if (info == null)
@@ -386,8 +385,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
                 List<FuncpdsecuL_3_37Model> infos = ProductSecuPosi.GetFuncpdsecuL_3_37Models(reqReList, unpacker);
                 foreach (FuncpdsecuL_3_37Model item in infos)
                 {
-                    bool flag = FilterAccountHelper.filterOrderAccountByPdNo(item.pd_no);
-                    if (flag)
+                    if (FilterAccountHelper.filterOrderAccountByPdNo(item.pd_no))
                     {
                         RestitutionModel info = initListDate.FirstOrDefault(o => o.exch_group_no == item.exch_group_no && o.exch_no == item.exch_no && o.asset_acco_no == item.asset_acco_no && o.pd_no == item.pd_no && o.stock_code_no == item.stock_code_no);
                         if (info == null)
@@ -541,8 +539,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
         /// </summary>
         private void AddNewDate(StockPositionInfoModel newPosition)
         {
-            bool flag = FilterAccountHelper.filterOrderAccountByPdNo(newPosition.Product_No);
-            if (!flag)
+            if (!FilterAccountHelper.filterOrderAccountByPdNo(newPosition.Product_No))
             {
                 return;
             }
@@ -686,8 +683,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
         /// </summary>
         private void AddNewDateForThread(RestitutionModel item)
         {
-            bool flag = FilterAccountHelper.filterOrderAccountByPdNo(item.pd_no);
-            if (!flag)
+            if (!FilterAccountHelper.filterOrderAccountByPdNo(item.pd_no))
             {
                 return;
             }
