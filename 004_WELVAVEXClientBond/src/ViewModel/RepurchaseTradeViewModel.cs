@@ -976,7 +976,7 @@ namespace WELVAVEX.Client.Bond.ViewModel
             }
             // This is the slice size for the split loop. A MaxQty of zero would make the modulo
             // below throw.
-            long orderqtyMax = (long)SelectedContractCode.MaxQty;
+            long orderqtyMax = SelectedContractCode.MaxQty;
             do
             {
                 temp++;
