@@ -752,7 +752,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 TimeInputMode = InputMode.DatePicker;
             }
 
-            bool flag = false;
+            bool result = false;
             try
             {
                 // Handlers are attached before the queries that feed them, so the first replies
@@ -789,7 +789,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             IntSetConfig();
             EventAggregator.GetEvent<PubSubEvent<StopWorkEventArg>>().Subscribe(ForceToSave);
             // This always returns false.
-            return flag;
+            return result;
         }
 
         private void IntSetConfig()
@@ -1211,7 +1211,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
 
         private bool BeforOrderConfirm(double cashcount)
         {
-            bool flag = true;
+            bool isConfirmed = true;
             // If the "befor_confirm" setting is off, the order is sent with no dialog.
             if (ConfigCenter.Instance.GetConfigBool(ConfigType.ReversePurchaseCommand, "befor_confirm", true))
             {
@@ -1231,14 +1231,14 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 strMsgInfo += "回购利息：" + string.Format("{0:N2}{1}", (cashcount * 100 * Price / 36500) * SelectedContractCode.Cash_capt_days, "元") + "\n";
                 if (this.Confirm(strMsgInfo, "正回购指令二次确认") == true)//指令输入项确认
                 {
-                    flag = true;
+                    isConfirmed = true;
                 }
                 else
                 {
-                    flag = false;
+                    isConfirmed = false;
                 }
             }
-            return flag;
+            return isConfirmed;
         }
 
         private int GetCount(string uintold, string uintnew, int oldcount)
