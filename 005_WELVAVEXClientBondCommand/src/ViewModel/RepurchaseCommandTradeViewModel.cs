@@ -1144,7 +1144,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
         private bool SmallChangeRule()
         {
             //价格=Price
-            return (((double)Price.Value * 1000).ConvertToInt() % 5) > 0;
+            return ((Price.Value * 1000).ConvertToInt() % 5) > 0;
         }
 
         int nOrderDir = (int)TELVOTORTradeDirection.OnRepurhasingTrade;
@@ -1188,7 +1188,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             // ValidateControl has already required a selection.
             req_order.comm_executor = IsOperatorVisiable == System.Windows.Visibility.Visible ? OperatorInfo.OperatorNo : 0; //指令执行人为交易员
             req_order.comm_dir = nOrderDir;
-            req_order.comm_limit_price = (double)Price.Value;
+            req_order.comm_limit_price = Price.Value;
             req_order.comm_qty = (double)Volume.Value;
 
             // The amount is quantity times 100. For example, 1000 units gives 100000.
@@ -1250,11 +1250,11 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
                 {
                     // Switching to 万元 divides by 100. Switching away multiplies by 100. For
                     // example, 500 becomes 5 one way, and 5 becomes 500 the other way.
-                    iNewCount = (int)oldcount / 100;
+                    iNewCount = oldcount / 100;
                 }
                 else
                 {
-                    iNewCount = (int)oldcount * 100;
+                    iNewCount = oldcount * 100;
                 }
             }
             return iNewCount;
@@ -1358,7 +1358,7 @@ namespace WELVAVEX.Client.BondCommand.ViewModel
             // The quantity is sent as is when the unit is 张. Any other unit is multiplied by 100
             // into that scale.
             req_risk.order_qty = VolumeUnit == "张" ? Volume.Value : Volume.Value * 100;
-            req_risk.order_price = (double)Price.Value;
+            req_risk.order_price = Price.Value;
 
             // Stage 1 requests a check before the order is placed. No order is created by this
             // request.
