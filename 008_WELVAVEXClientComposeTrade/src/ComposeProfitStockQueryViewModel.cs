@@ -153,14 +153,14 @@ namespace WELVAVEX.Client.ComposeTrade
             {
                 foreach (var item in PositionInfos)
                 {
-                    var obj = QuotationDataCenter.Instance.GetLastQuotation(item.stock_code_no, item.exch_no, item.stock_code);
-                    if (obj != null)
+                    var lastdata = QuotationDataCenter.Instance.GetLastQuotation(item.stock_code_no, item.exch_no, item.stock_code);
+                    if (lastdata != null)
                     {
                         // hold_nav_ratio is this row's market value over the sum of all rows'
                         // market values. For example 30000 out of 120000 gives 0.25. When the
                         // total is zero the ratio is set to 0 instead of dividing. Only rows that
                         // have a cached quote get a ratio here.
-                        item.UpdateQuot(obj); if (PositionInfos.Sum(o => o.posi_market_value) == 0)
+                        item.UpdateQuot(lastdata); if (PositionInfos.Sum(o => o.posi_market_value) == 0)
                             item.hold_nav_ratio = 0;
                         else
                             item.hold_nav_ratio = item.posi_market_value / PositionInfos.Sum(o => o.posi_market_value);
@@ -182,17 +182,17 @@ namespace WELVAVEX.Client.ComposeTrade
                 {
                     foreach (var item in PositionInfos)
                     {
-                        var obj = QuotationDataCenter.Instance.GetLastQuotation(item.stock_code_no, item.exch_no, item.stock_code);
-                        if (obj != null)
+                        var lastdata = QuotationDataCenter.Instance.GetLastQuotation(item.stock_code_no, item.exch_no, item.stock_code);
+                        if (lastdata != null)
                         {
                             // The quote price is stored scaled by PriceUnit, and 1000 is used when
                             // PriceUnit is zero. For example NewPrice 12340 with PriceUnit 1000
                             // gives 12.34. The row only refreshes when that price moves by at
                             // least 0.000001, so unchanged ticks leave the grid alone.
-                            var value = (double)obj.stockData.NewPrice / (double)(obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit);
+                            var value = (double)lastdata.stockData.NewPrice / (double)(lastdata.stockData.PriceUnit == 0 ? 1000 : lastdata.stockData.PriceUnit);
                             if (Math.Abs(item.last_price - value) >= 0.000001)
                             {
-                                item.UpdateQuot(obj); if (PositionInfos.Sum(o => o.posi_market_value) == 0)
+                                item.UpdateQuot(lastdata); if (PositionInfos.Sum(o => o.posi_market_value) == 0)
                                     item.hold_nav_ratio = 0;
                                 else
                                     item.hold_nav_ratio = item.posi_market_value / PositionInfos.Sum(o => o.posi_market_value);
@@ -240,11 +240,11 @@ namespace WELVAVEX.Client.ComposeTrade
             // after its positions leave the cache.
             if (sublist.FirstOrDefault(o => o.StockCodeNo == item.stock_code_no) == null)
             {
-                var obj = new SubQuotationCode();
-                obj.Code = item.stock_code;
-                obj.ExchangeNo = item.exch_no;
-                obj.StockCodeNo = item.stock_code_no;
-                sublist.Add(obj);
+                var subCode = new SubQuotationCode();
+                subCode.Code = item.stock_code;
+                subCode.ExchangeNo = item.exch_no;
+                subCode.StockCodeNo = item.stock_code_no;
+                sublist.Add(subCode);
             }
         }
 
@@ -283,11 +283,11 @@ namespace WELVAVEX.Client.ComposeTrade
                                     // fetched together in one synchronous request after the loop.
                                     if (qlist.FirstOrDefault(o => o.StockCodeNo == item.stock_code_no) == null)
                                     {
-                                        var obj = new SubQuotationCode();
-                                        obj.Code = item.stock_code;
-                                        obj.ExchangeNo = item.exch_no;
-                                        obj.StockCodeNo = item.stock_code_no;
-                                        qlist.Add(obj);
+                                        var subCode = new SubQuotationCode();
+                                        subCode.Code = item.stock_code;
+                                        subCode.ExchangeNo = item.exch_no;
+                                        subCode.StockCodeNo = item.stock_code_no;
+                                        qlist.Add(subCode);
                                     }
                                 }
                                 AddQuotSubList(item);
