@@ -1274,7 +1274,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
                         // The replacement quantity is always the full original order volume, not
                         // the part still open.
-                        long num = order.VolumeTotalOriginal;
+                        long newqty = order.VolumeTotalOriginal;
                         
                         futumodifyorders.Add(new FutuSpotOrderModifyModel
                         {
@@ -1300,7 +1300,7 @@ namespace WELVAVEX.Client.FuturesSpot
                             Limit_price = order.LimitPrice,
                             Step_price = order.Step_price,
                             NewOrder_price = newprice,
-                            NewOrder_qty = num,
+                            NewOrder_qty = newqty,
                             OrderBatchNo = order.Batch_no,
                             Order_Date = order.Order_date,
                             OrderMsg = "待确认撤补"
@@ -1418,7 +1418,7 @@ namespace WELVAVEX.Client.FuturesSpot
                         // order's own limit price is kept.
                         double newprice = modifyprice == 0 ? order.LimitPrice : modifyprice;
 
-                        long num = order.VolumeTotalOriginal;
+                        long newqty = order.VolumeTotalOriginal;
 
                         spotmodifyorders.Add(new FutuSpotOrderModifyModel
                         {
@@ -1442,7 +1442,7 @@ namespace WELVAVEX.Client.FuturesSpot
                             Limit_price = order.LimitPrice,
                             Exchange_no = order.Exchange_no,
                             NewOrder_price = newprice,
-                            NewOrder_qty = num,
+                            NewOrder_qty = newqty,
                             OrderBatchNo = order.Batch_no,
                             Order_Date = order.Order_date,
                             OrderMsg = "待确认撤补"
