@@ -2464,27 +2464,27 @@ namespace WELVAVEX.Client.FuturesSpot
                     item2.IsPopup = true;
                     if (item2.IsSelected)
                     {
-                        double num = item2.OrderNumber;
+                        double commQty = item2.OrderNumber;
                         int UnitQty = item2.UnitQty == 0 ? 100 : item2.UnitQty;
                         // Buy quantities are cut down to whole lots. A sell odd lot is kept only
                         // if it equals the ceiling's odd remainder, so the full odd position can
                         // be sold. For example, unit 100: 350 with max 1250 stays 350, and with
                         // max 1200 it becomes 300.
-                        if (num % UnitQty > 0)
+                        if (commQty % UnitQty > 0)
                         {
                             if (item2.Direction == (int)PositionDirection.Long)
                             {
-                                num = ((long)num / UnitQty) * UnitQty;
+                                commQty = ((long)commQty / UnitQty) * UnitQty;
                             }
                             else
                             {
-                                if ((num % UnitQty) != (item2.MaxNumber % UnitQty))
+                                if ((commQty % UnitQty) != (item2.MaxNumber % UnitQty))
                                 {
-                                    num = ((long)num / UnitQty) * UnitQty;
+                                    commQty = ((long)commQty / UnitQty) * UnitQty;
                                 }
                             }
                         }
-                        if (num != 0)
+                        if (commQty != 0)
                         {
                             SpotCComfirmItem.Add(new FutuSpotCommandConfirmModel
                             {
@@ -2495,7 +2495,7 @@ namespace WELVAVEX.Client.FuturesSpot
                                 StockName = item2.StockName,
                                 Exchange_no = item2.ExchangeNo,
                                 Command_dir = IsOpenPosition ? (int)PositionDirection.Long : (int)PositionDirection.Short,
-                                Command_qty = num,
+                                Command_qty = commQty,
                                 Limit_price = item2.OrderPrice,
                                 OperatorNo = IsOperatorVisiable == Visibility.Visible ? OperatorInfo.OperatorNo : 0,
                                 CommandDate = ConfigDataCenter.IsPBSystem ? item.InitDate : int.Parse(CommandEndDate.ToString("yyyyMMdd")),
@@ -3094,23 +3094,23 @@ namespace WELVAVEX.Client.FuturesSpot
                     item2.IsPopup = true;
                     if (item2.IsSelected)
                     {
-                        double num = item2.OrderNumber;
+                        double commQty = item2.OrderNumber;
                         int UnitQty = item2.UnitQty == 0 ? 100 : item2.UnitQty;
-                        if (num % UnitQty > 0)
+                        if (commQty % UnitQty > 0)
                         {
                             if (item2.Direction == (int)PositionDirection.Long)
                             {
-                                num = ((long)num / UnitQty) * UnitQty;
+                                commQty = ((long)commQty / UnitQty) * UnitQty;
                             }
                             else
                             {
-                                if ((num % UnitQty) != (item2.MaxNumber % UnitQty))
+                                if ((commQty % UnitQty) != (item2.MaxNumber % UnitQty))
                                 {
-                                    num = ((long)num / UnitQty) * UnitQty;
+                                    commQty = ((long)commQty / UnitQty) * UnitQty;
                                 }
                             }
                         }
-                        if (num != 0)
+                        if (commQty != 0)
                         {
                             SpotCComfirmItem.Add(new FutuSpotCommandConfirmModel
                             {
@@ -3121,7 +3121,7 @@ namespace WELVAVEX.Client.FuturesSpot
                                 StockName = item2.StockName,
                                 Exchange_no = item2.ExchangeNo,
                                 Command_dir = IsOpenPosition ? (int)PositionDirection.Long : (int)PositionDirection.Short,
-                                Command_qty = num,
+                                Command_qty = commQty,
                                 Limit_price = item2.OrderPrice,
                                 OperatorNo = IsOperatorVisiable == Visibility.Visible ? OperatorInfo.OperatorNo : 0,
                                 CommandDate = ConfigDataCenter.IsPBSystem ? item.InitDate : int.Parse(CommandEndDate.ToString("yyyyMMdd")),
@@ -3203,19 +3203,19 @@ namespace WELVAVEX.Client.FuturesSpot
             Operator item = OperatorManager.Instance.GetOperatorInfo();
             foreach (var item2 in SelectedSpotBasket.ChooseSpotBaskets.Where(o => o.OrderNumber > 0 && o.OrderPrice > 0 && o.IsSelected))
             {
-                double num = item2.OrderNumber;
+                double commQty = item2.OrderNumber;
                 int UnitQty = item2.UnitQty == 0 ? 100 : item2.UnitQty;
-                if (num % UnitQty > 0)
+                if (commQty % UnitQty > 0)
                 {
                     if (item2.Direction == (int)PositionDirection.Long)
                     {
-                        num = ((long)num / UnitQty) * UnitQty;
+                        commQty = ((long)commQty / UnitQty) * UnitQty;
                     }
                     else
                     {
-                        if ((num % UnitQty) != (item2.MaxNumber % UnitQty))
+                        if ((commQty % UnitQty) != (item2.MaxNumber % UnitQty))
                         {
-                            num = ((long)num / UnitQty) * UnitQty;
+                            commQty = ((long)commQty / UnitQty) * UnitQty;
                         }
                     }
                 }
@@ -3231,7 +3231,7 @@ namespace WELVAVEX.Client.FuturesSpot
                 // The direction comes from each row, which the direction setters keep as 1 for buy
                 // and 2 for sell.
                 dto.comm_dir = item2.Direction;
-                dto.comm_qty = num;
+                dto.comm_qty = commQty;
                 dto.comm_limit_price = item2.OrderPrice;
                 dto.comm_batch_no = BatchNo;
                 dto.comm_executor = IsOperatorVisiable == Visibility.Visible ? OperatorInfo.OperatorNo : 0;
