@@ -2723,7 +2723,7 @@ namespace WELVAVEX.Client.FuturesSpot
 
                         }
                     }
-                    spotPx += p / (int)(stockQuota.stockData.PriceUnit == 0 ? 1000 : stockQuota.stockData.PriceUnit);
+                    spotPx += p / (stockQuota.stockData.PriceUnit == 0 ? 1000 : stockQuota.stockData.PriceUnit);
                     #endregion
                 }
             }
@@ -3324,11 +3324,11 @@ namespace WELVAVEX.Client.FuturesSpot
                 }
                 // Index quotes are Shanghai stock quotes scaled by PriceUnit, default 1000.
                 if (obj.Code == "000300" && obj.ExchangeNo == (int)ExchangeNoType.SHMarket)//更新是作为计算基差的依据
-                    prices[0] = ((double)(obj.stockData.NewPrice) / (int)(obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit));
+                    prices[0] = ((double)(obj.stockData.NewPrice) / (obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit));
                 if (obj.Code == "000016" && obj.ExchangeNo == (int)ExchangeNoType.SHMarket)//更新是作为计算基差的依据
-                    prices[1] = ((double)(obj.stockData.NewPrice) / (int)(obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit));
+                    prices[1] = ((double)(obj.stockData.NewPrice) / (obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit));
                 if (obj.Code == "000905" && obj.ExchangeNo == (int)ExchangeNoType.SHMarket)//更新是作为计算基差的依据
-                    prices[2] = ((double)(obj.stockData.NewPrice) / (int)(obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit));
+                    prices[2] = ((double)(obj.stockData.NewPrice) / (obj.stockData.PriceUnit == 0 ? 1000 : obj.stockData.PriceUnit));
             }
         }
         #endregion
