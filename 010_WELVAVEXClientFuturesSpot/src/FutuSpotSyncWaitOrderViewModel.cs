@@ -190,14 +190,14 @@ namespace WELVAVEX.Client.FuturesSpot
             {
                 // This lookup runs on the update thread while the collection may be replaced on
                 // the UI thread.
-                var flag = FutuSpotSyncWaitOrderList.FirstOrDefault(o => o.RowId == obj.row_id);
-                if (flag != null)
+                var oldOrder = FutuSpotSyncWaitOrderList.FirstOrDefault(o => o.RowId == obj.row_id);
+                if (oldOrder != null)
                 {
                     // Only the quantities are refreshed; the plan name of an existing row is never
                     // re-resolved here.
-                    flag.OrderQty = (long)obj.order_qty;
-                    flag.FutuOrderQty = (long)obj.futu_qty;
-                    flag.SpotOrderQty = (long)obj.spot_qty;
+                    oldOrder.OrderQty = (long)obj.order_qty;
+                    oldOrder.FutuOrderQty = (long)obj.futu_qty;
+                    oldOrder.SpotOrderQty = (long)obj.spot_qty;
                 }
                 else
                 {
@@ -228,10 +228,10 @@ namespace WELVAVEX.Client.FuturesSpot
         {
             if (obj != null)
             {
-                var flag = ProMorList.FirstOrDefault(o => o.row_id == obj.row_id);
-                if (flag != null)
+                var oldPlan = ProMorList.FirstOrDefault(o => o.row_id == obj.row_id);
+                if (oldPlan != null)
                 {
-                    flag.hedg_plan_name = obj.hedg_plan_name;
+                    oldPlan.hedg_plan_name = obj.hedg_plan_name;
                 }
                 else
                 {
