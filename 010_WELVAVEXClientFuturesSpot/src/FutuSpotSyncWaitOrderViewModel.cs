@@ -156,9 +156,9 @@ namespace WELVAVEX.Client.FuturesSpot
                     // large number.
                     model.ProjectMonitorNo = (ulong)funcPub.hedg_plan_no;
                     model.ProjectMonitorName = proMode == null ? "" : proMode.hedg_plan_name;
-                    model.OrderQty = (long)funcPub.order_qty;
-                    model.FutuOrderQty = (long)funcPub.futu_qty;
-                    model.SpotOrderQty = (long)funcPub.spot_qty;
+                    model.OrderQty = funcPub.order_qty;
+                    model.FutuOrderQty = funcPub.futu_qty;
+                    model.SpotOrderQty = funcPub.spot_qty;
                     tmpList.Add(model);
                 }
                 // The list is built off the UI thread and swapped in on the dispatcher; replacing
@@ -195,9 +195,9 @@ namespace WELVAVEX.Client.FuturesSpot
                 {
                     // Only the quantities are refreshed; the plan name of an existing row is never
                     // re-resolved here.
-                    oldOrder.OrderQty = (long)obj.order_qty;
-                    oldOrder.FutuOrderQty = (long)obj.futu_qty;
-                    oldOrder.SpotOrderQty = (long)obj.spot_qty;
+                    oldOrder.OrderQty = obj.order_qty;
+                    oldOrder.FutuOrderQty = obj.futu_qty;
+                    oldOrder.SpotOrderQty = obj.spot_qty;
                 }
                 else
                 {
@@ -207,9 +207,9 @@ namespace WELVAVEX.Client.FuturesSpot
                     model.OrderBatchNo = obj.order_batch_no;
                     model.ProjectMonitorNo = (ulong)obj.hedg_plan_no;
                     model.ProjectMonitorName = proMode == null ? "" : proMode.hedg_plan_name;
-                    model.OrderQty = (long)obj.order_qty;
-                    model.FutuOrderQty = (long)obj.futu_qty;
-                    model.SpotOrderQty = (long)obj.spot_qty;
+                    model.OrderQty = obj.order_qty;
+                    model.FutuOrderQty = obj.futu_qty;
+                    model.SpotOrderQty = obj.spot_qty;
                     // Adding goes through the dispatcher because the collection is bound to the
                     // view.
                     Dispatcher.BeginInvoke(() =>
