@@ -414,7 +414,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                 return;
             }
             List<ModifyStrategyModel> source = new List<ModifyStrategyModel>();
-            List<FunctdsecuL_11_107Model> list2 = new List<FunctdsecuL_11_107Model>();
+            List<FunctdsecuL_11_107Model> hisDatas = new List<FunctdsecuL_11_107Model>();
             int minDate = SelectedInfoListEx.Min(o => o.strategy_date);
             if (minDate < OperatorManager.Instance.GetOperatorInfo().InitDate)
             {
@@ -455,7 +455,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                             // batch are kept for the supplement.
                             if ((model.orig_strategy_id == 0L) && SelectedInfoListEx.FirstOrDefault(o => o.StrategyBatchNo == model.strategy_batch_no) != null)
                             {
-                                list2.Add(model);
+                                hisDatas.Add(model);
                             }
                         }
                     }
@@ -530,18 +530,18 @@ namespace WELVAVEX.Client.GridViewPlugin
                 // Server rows are matched on batch and date, ordered by time, grouped by account,
                 // stock and exchange, and the highest strategy_id per group is taken as the latest
                 // leg.
-                var groups = list2.FindAll(o => o.strategy_batch_no == strategy.StrategyBatchNo
+                var groups = hisDatas.FindAll(o => o.strategy_batch_no == strategy.StrategyBatchNo
                                                     && o.strategy_date == strategy.strategy_date)
                                     .OrderBy(p => p.strategy_time)
                                     .GroupBy(x => new { x.asset_acco_no, x.stock_code_no,x.exch_no });
-                List<FunctdsecuL_11_107Model> p3 = new List<FunctdsecuL_11_107Model>();
+                List<FunctdsecuL_11_107Model> hisMerges = new List<FunctdsecuL_11_107Model>();
                 foreach (var group in groups)
                 {
                     var last = group.OrderBy(x => x.strategy_id).Last();
-                    p3.Add(last);
+                    hisMerges.Add(last);
                 }
 
-                foreach (FunctdsecuL_11_107Model item in p3)
+                foreach (FunctdsecuL_11_107Model item in hisMerges)
                 {
                     // Skips any instrument already queued in source, so the same leg is never
                     // supplemented twice.
