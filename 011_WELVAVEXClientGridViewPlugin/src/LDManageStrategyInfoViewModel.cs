@@ -222,8 +222,8 @@ namespace WELVAVEX.Client.GridViewPlugin
                     // month 20240315 / 100 % 100 = 3, day 20240315 % 100 = 15.
                     DateTime start = new DateTime(_minDate / 10000, _minDate / 100 % 100, _minDate % 100);
 
-                    int tempdata1 = OperatorManager.Instance.GetOperatorInfo().InitDate;
-                    DateTime end = new DateTime(tempdata1 / 10000, tempdata1 / 100 % 100, tempdata1 % 100);
+                    int initDate = OperatorManager.Instance.GetOperatorInfo().InitDate;
+                    DateTime end = new DateTime(initDate / 10000, initDate / 100 % 100, initDate % 100);
                     while (!is_over_query)
                     {
                         RequesttdsecuL_11_107 request = new RequesttdsecuL_11_107(OperatorManager.Instance.GetOperatorInfo().CommonDTO);
