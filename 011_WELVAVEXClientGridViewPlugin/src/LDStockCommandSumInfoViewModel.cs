@@ -80,44 +80,44 @@ namespace WELVAVEX.Client.GridViewPlugin
 	    }
       // The info is stripped of quotes and braces and then split on commas, so any value that
       // itself contains a comma or a colon is cut short.
-      string[] strArray = baseCmdInfo.acco_concat_info.Replace("\"", "").Replace("{", "").Replace("}", "").Split(',');
+      string[] items = baseCmdInfo.acco_concat_info.Replace("\"", "").Replace("{", "").Replace("}", "").Split(',');
       byArgs.StockCodeNo = baseCmdInfo.StockCodeNo;
       byArgs.Command_executor = baseCmdInfo.Command_executor;
       byArgs.CommBatchNo = baseCmdInfo.Batch_no;
       byArgs.ExchNo = baseCmdInfo.Exchange_no;
-      foreach (string str in strArray)
+      foreach (string str in items)
       {
         // Each item must be "key:value". An item with no colon reaches a known key with only one
         // element and throws when index 1 is read.
-        string[] strArray2 = str.Split(':');
-        string key = strArray2[0];
+        string[] keyValue = str.Split(':');
+        string key = keyValue[0];
         switch (key)
         {
           case "方向":
             // Buy maps to 1, sell to 2, and any other text to 3.
-            byArgs.CommDir = !(strArray2[1] == "买入") ? (!(strArray2[1] == "卖出") ? 3 : 2) : 1;
+            byArgs.CommDir = !(keyValue[1] == "买入") ? (!(keyValue[1] == "卖出") ? 3 : 2) : 1;
             break;
           case "账户组":
-            int result1 = 0;
+            int groupId = 0;
             // A value that fails to parse leaves the field at 0.
-            int.TryParse(strArray2[1], out result1);
-            byArgs.GroupId = result1;
+            int.TryParse(keyValue[1], out groupId);
+            byArgs.GroupId = groupId;
             break;
           case "数量策略":
-            byArgs.QtyType = strArray2[1];
+            byArgs.QtyType = keyValue[1];
             break;
           case "数量参数":
-            double result2 = 0.0;
-            double.TryParse(strArray2[1], out result2);
-            byArgs.Voluem = result2;
+            double volume = 0.0;
+            double.TryParse(keyValue[1], out volume);
+            byArgs.Voluem = volume;
             break;
           case "指令限价":
-            double result3 = 0.0;
-            double.TryParse(strArray2[1], out result3);
-            byArgs.LimitPrice = result3;
+            double limitPrice = 0.0;
+            double.TryParse(keyValue[1], out limitPrice);
+            byArgs.LimitPrice = limitPrice;
             break;
           case "分配策略":
-            byArgs.AllotType = strArray2[1];
+            byArgs.AllotType = keyValue[1];
             break;
         }
       }
@@ -143,20 +143,20 @@ namespace WELVAVEX.Client.GridViewPlugin
     {
       if (obj == null)
         return;
-      DlgRemarkInfoAppendViewModel remarkInfoAppendViewModel1 = new DlgRemarkInfoAppendViewModel(obj.Remark_Info, false);
-      bool? nullable1 = this.ShowDialog<DlgRemarkInfoAppendView>((object) remarkInfoAppendViewModel1, (string) null);
-      bool? nullable2 = nullable1;
+      DlgRemarkInfoAppendViewModel remarkInfoAppendViewModel = new DlgRemarkInfoAppendViewModel(obj.Remark_Info, false);
+      bool? dialogResult = this.ShowDialog<DlgRemarkInfoAppendView>((object) remarkInfoAppendViewModel, (string) null);
+      bool? nullable2 = dialogResult;
       bool flag = true;
       // Anything but an explicit true result (false or null) leaves the remark unchanged.
       if (nullable2.GetValueOrDefault() != flag)
         return;
-	  if (nullable1.HasValue)
+	  if (dialogResult.HasValue)
       {
         string originRemarkInfo = obj.Remark_Info;
         // The appended entry is the user name, then the date as yyyyMMdd, then the text, then ";"
         // and a newline. For example, user A on 20240105 adding "ok" produces "A20240105ok;" plus
         // a newline. Blank text appends nothing.
-        string str = string.IsNullOrWhiteSpace(remarkInfoAppendViewModel1.RemarkInfoAppend) ? "" : ConfigDataCenter.CurrentUserName + DateTime.Now.ToString("yyyyMMdd") + remarkInfoAppendViewModel1.RemarkInfoAppend + ";" + Environment.NewLine;
+        string str = string.IsNullOrWhiteSpace(remarkInfoAppendViewModel.RemarkInfoAppend) ? "" : ConfigDataCenter.CurrentUserName + DateTime.Now.ToString("yyyyMMdd") + remarkInfoAppendViewModel.RemarkInfoAppend + ";" + Environment.NewLine;
         if (string.IsNullOrWhiteSpace(obj.Remark_Info))
           obj.Remark_Info = "";
         obj.Remark_Info += string.IsNullOrWhiteSpace(str) ? "" : str;
@@ -194,14 +194,14 @@ namespace WELVAVEX.Client.GridViewPlugin
           });
           stockCommandInfo.DoModifyRemark(messageCallback);
         }
-        Action<bool, object> messageCallback1 = (Action<bool, object>) ((s, o) =>
+        Action<bool, object> sumMessageCallback = (Action<bool, object>) ((s, o) =>
         {
           if (s)
             ++success;
 		  ++all_count;
           doSuccess();
         });
-        obj.DoModify(messageCallback1);
+        obj.DoModify(sumMessageCallback);
       }
     }
 
@@ -216,11 +216,11 @@ namespace WELVAVEX.Client.GridViewPlugin
         {
           while (enumerator.MoveNext())
           {
-            CommandAvgPriceData current1 = enumerator.Current;
-            StockCommandSumInfo current2 = this.InfoList.FirstOrDefault<StockCommandSumInfo>((Func<StockCommandSumInfo, bool>) (p => p.Batch_no == current1.CommandBatchNo));
-            if (current2 != null)
+            CommandAvgPriceData commandAvgPriceData = enumerator.Current;
+            StockCommandSumInfo commandSumInfo = this.InfoList.FirstOrDefault<StockCommandSumInfo>((Func<StockCommandSumInfo, bool>) (p => p.Batch_no == commandAvgPriceData.CommandBatchNo));
+            if (commandSumInfo != null)
             {
-              current2.UpdateCommandAnaly(current1.AskAvgPrice1, current1.AskAvgPrice2, current1.AskAvgPrice3, current1.AskExecQty, current1.AskExecQty1, current1.AskExecQty2, current1.AskExecQty3, current1.AskExecQty4, current1.AskExecQty5, current1.AskExecQty6);
+              commandSumInfo.UpdateCommandAnaly(commandAvgPriceData.AskAvgPrice1, commandAvgPriceData.AskAvgPrice2, commandAvgPriceData.AskAvgPrice3, commandAvgPriceData.AskExecQty, commandAvgPriceData.AskExecQty1, commandAvgPriceData.AskExecQty2, commandAvgPriceData.AskExecQty3, commandAvgPriceData.AskExecQty4, commandAvgPriceData.AskExecQty5, commandAvgPriceData.AskExecQty6);
             }
           }
         }
@@ -252,13 +252,13 @@ namespace WELVAVEX.Client.GridViewPlugin
       // Only positive batch numbers are kept, deduplicated, so each summary row is refreshed once
       // per change batch.
       IEnumerable<CommandData> source = datas.Where<CommandData>((Func<CommandData, bool>) (o => o.BatchNo > 0));
-      IEnumerable<int> datas1 = source != null ? source.Select<CommandData, int>((Func<CommandData, int>) (o => o.BatchNo)) : (IEnumerable<int>) null;
-      datas1 = datas1 != null ? datas1.Distinct<int>() : (IEnumerable<int>) null;
-      if (datas1 == null || datas1.Count<int>() <= 0)
+      IEnumerable<int> batchNos = source != null ? source.Select<CommandData, int>((Func<CommandData, int>) (o => o.BatchNo)) : (IEnumerable<int>) null;
+      batchNos = batchNos != null ? batchNos.Distinct<int>() : (IEnumerable<int>) null;
+      if (batchNos == null || batchNos.Count<int>() <= 0)
         return;
       WorkDispatcher.CurrWorkDispatcher.BeginInvoke(this.PluginID, (Action) (() =>
       {
-	      using (IEnumerator<int> enumerator = datas1.GetEnumerator())
+	      using (IEnumerator<int> enumerator = batchNos.GetEnumerator())
 	      {
 		      while (enumerator.MoveNext())
 		      {
