@@ -145,10 +145,8 @@ namespace WELVAVEX.Client.GridViewPlugin
         return;
       DlgRemarkInfoAppendViewModel remarkInfoAppendViewModel = new DlgRemarkInfoAppendViewModel(obj.Remark_Info, false);
       bool? dialogResult = this.ShowDialog<DlgRemarkInfoAppendView>((object) remarkInfoAppendViewModel, (string) null);
-      bool? nullable2 = dialogResult;
-      bool flag = true;
       // Anything but an explicit true result (false or null) leaves the remark unchanged.
-      if (nullable2.GetValueOrDefault() != flag)
+      if (dialogResult.GetValueOrDefault() != true)
         return;
 	  if (dialogResult.HasValue)
       {
@@ -420,8 +418,7 @@ namespace WELVAVEX.Client.GridViewPlugin
     {
       if (data.CommOpor != OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
         return false;
-      bool flag = !string.IsNullOrWhiteSpace(data.CommOperWay) && !((IEnumerable<string>) this.OperWayList).Contains<string>(data.CommOperWay);
-      if (flag)
+      if (!string.IsNullOrWhiteSpace(data.CommOperWay) && !((IEnumerable<string>) this.OperWayList).Contains<string>(data.CommOperWay))
         return false;
       if (data.Code == null || data.Code.CodeInfo == null)
         return false;
