@@ -334,13 +334,13 @@ namespace WELVAVEX.Client.GroupTrade
             // in this loop.
             foreach (OrderInfo item in SelectOrderInfos.Where(p => p.OrderStatus == "1" || p.OrderStatus == "2" || p.OrderStatus == "5"))
             {
-                int[] num = WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
+                int[] allowOperNos = WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
                 // When CanOrderOrther is false, only the current operator's own orders pass. When
                 // it is true, only operators on the allowed list pass. For example, with
                 // CanOrderOrther true and an allowed list of {5, 7}, orders from operators 5 and 7
                 // are kept, and the current operator's own orders are dropped unless their number
                 // is also on the list.
-                if (ConfigCenter.Instance.CanOrderOrther == false || num.Contains(item.Operator_no))
+                if (ConfigCenter.Instance.CanOrderOrther == false || allowOperNos.Contains(item.Operator_no))
                 {
                     if (ConfigCenter.Instance.CanOrderOrther == true || item.Operator_no == WELVAVEX.Client.DataCenter.OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no)
                     {
@@ -360,8 +360,8 @@ namespace WELVAVEX.Client.GroupTrade
                 vm.ShowOrderInfoRsps(orderModifyInfoReps, orderModifyInfoReps.Count());
                 // Anything other than an explicit true, including a closed window returning null,
                 // aborts the batch before any request is sent.
-                var obj = ShowDialog<StockGroupOrderModConfirmView>(vm);
-                if (obj != true)
+                var dlgResult = ShowDialog<StockGroupOrderModConfirmView>(vm);
+                if (dlgResult != true)
                 {
                     return;
                 }
@@ -505,8 +505,8 @@ namespace WELVAVEX.Client.GroupTrade
             }
             StockGroupOrdeCancelConfirmViewModel vm = new StockGroupOrdeCancelConfirmViewModel();
             vm.ShowOrderInfoRsps(orderCancelInfoReps, orderCancelInfoReps.Count());
-            var obj = ShowDialog<StockGroupOrdeCancelConfirmView>(vm);
-            if (obj != true)
+            var dlgResult = ShowDialog<StockGroupOrdeCancelConfirmView>(vm);
+            if (dlgResult != true)
             {
                 return;
             }
@@ -687,16 +687,16 @@ namespace WELVAVEX.Client.GroupTrade
 
             // The allowed-operator list is fetched for every order filtered, including during a
             // full reload.
-            int[] num = WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
+            int[] allowOperNos = WELVAVEX.Client.DataCenter.DC.AccountDC.Ins.OperatorSupportPdDC.GetAllowOperOporNoList();
 
             // With IsShowOrther on, orders from operators on the allowed list are shown. With it
             // off, only the current operator's orders are shown. Orders from 99990001 are always
             // kept, whichever setting applies.
-            if ((ConfigCenter.Instance.IsShowOrther && (!num.Contains(orderInfo.Operator_no))) || (!ConfigCenter.Instance.IsShowOrther && orderInfo.Operator_no != WELVAVEX.Client.DataCenter.OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no))
+            if ((ConfigCenter.Instance.IsShowOrther && (!allowOperNos.Contains(orderInfo.Operator_no))) || (!ConfigCenter.Instance.IsShowOrther && orderInfo.Operator_no != WELVAVEX.Client.DataCenter.OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no))
             {
                 if (orderInfo.Operator_no != 99990001) //本地下单为99990001
                 {
-                    Client.Commom.LogHelper.Logger.Debug("过滤非本地操作员下达的订单:" + orderInfo.Operator_no + "-" + string.Join(",", num));
+                    Client.Commom.LogHelper.Logger.Debug("过滤非本地操作员下达的订单:" + orderInfo.Operator_no + "-" + string.Join(",", allowOperNos));
                     return false;
                 }
             }
