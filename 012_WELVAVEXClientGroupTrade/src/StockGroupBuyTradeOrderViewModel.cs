@@ -391,8 +391,8 @@ namespace WELVAVEX.Client.GroupTrade
                 req.order_date = item.Order_Date;
                 // NewOrderPrice and NewOrderVolume are read through .Value, so every row coming
                 // back from the confirm dialog must carry both values.
-                req.modi_order_price = (double)item.NewOrderPrice.Value;
-                req.modi_order_qty = (double)item.NewOrderVolume.Value;
+                req.modi_order_price = item.NewOrderPrice.Value;
+                req.modi_order_qty = item.NewOrderVolume.Value;
                 // Only exchange numbers 3 and 4 send a price type with the change; every other
                 // exchange keeps the price type the order already has.
                 if (item.Exchange_no == 3 || item.Exchange_no == 4)
