@@ -259,11 +259,11 @@ namespace WELVAVEX.Client.DataCenter
         public bool GetConfigBool(ConfigType configType, string key, bool defaultValue = false)
         {
             string text = GetConfigStr(configType, key, null);
-            bool flag;
+            bool value;
             int number;
-            if (bool.TryParse(text, out flag))
+            if (bool.TryParse(text, out value))
             {
-                return flag;
+                return value;
             }
             if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
             {
