@@ -18,7 +18,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 namespace TradeBase.Option.View
 {
     /// <summary>
-    /// MultiOrderInputView.xaml 的交互逻辑
+    /// MultiOptionOrderInputView.xaml 的交互逻辑
     /// </summary>
     [Export(typeof(PluginBase))]
     [ExportMetadata("PluginName", "MultiOptionOrderInputView")]

@@ -12,7 +12,7 @@ using Telerik.Windows.Controls.GridView;
 namespace TradeBase.StockGroupTrade.View
 {
     /// <summary>
-    /// StockGrouptradeView.xaml 的交互逻辑
+    /// StockGroupTradeView.xaml 的交互逻辑
     /// </summary>
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [Export(typeof(PluginBase))]
