@@ -162,9 +162,9 @@ namespace TradeBase
     {
       WorkDispatcher.CurrWorkDispatcher.BeginInvoke(this.PluginID, (Action) (() =>
       {
-        foreach (CapitalData capitalData1 in capitalData.Datas)
+        foreach (CapitalData capital in capitalData.Datas)
         {
-          CapitalData capit = capitalData1;
+          CapitalData capit = capital;
           AccountInfoModel accountInfoModel = this.AccountInfos.FirstOrDefault<AccountInfoModel>((Func<AccountInfoModel, bool>) (o =>
           {
             if (o.Product_No == capit.GetAccount().Product.No && capit.GetAccount().ExchGroup.No == o.Exch_group_No)
@@ -396,33 +396,33 @@ namespace TradeBase
                 this.Volume = holdData.HoldQty >= 1E-06 ? new double?(args.OrderAvaiQty / holdData.HoldQty * 100.0) : new double?(0.0);
                 break;
               case 9:
-                AccountInfo accountData1 = this.GetAccountData();
-                if (accountData1 == null)
+                AccountInfo beginNavAccountData = this.GetAccountData();
+                if (beginNavAccountData == null)
                   return;
-                if (accountData1.BeginEvaluNAVAsset < 1E-06)
+                if (beginNavAccountData.BeginEvaluNAVAsset < 1E-06)
                   this.Volume = new double?(0.0);
                 else
-                  this.Volume = args.OrderAvaiQty * this.Price / accountData1.BeginEvaluNAVAsset * 100.0;
+                  this.Volume = args.OrderAvaiQty * this.Price / beginNavAccountData.BeginEvaluNAVAsset * 100.0;
                 this.Price = new double?(this._lastPrice);
                 break;
               case 17:
-                AccountInfo accountData2 = this.GetAccountData();
-                if (accountData2 == null)
+                AccountInfo allAssetAccountData = this.GetAccountData();
+                if (allAssetAccountData == null)
                   return;
-                if (accountData2.AllAsset < 1E-06)
+                if (allAssetAccountData.AllAsset < 1E-06)
                   this.Volume = new double?(0.0);
                 else
-                  this.Volume = args.OrderAvaiQty * this.Price / accountData2.AllAsset * 100.0;
+                  this.Volume = args.OrderAvaiQty * this.Price / allAssetAccountData.AllAsset * 100.0;
                 this.Price = new double?(this._lastPrice);
                 break;
               case 11:
-                AccountInfo accountData3 = this.GetAccountData();
-                if (accountData3 == null)
+                AccountInfo productNavAccountData = this.GetAccountData();
+                if (productNavAccountData == null)
                   return;
-                if (accountData3.ProductNAV < 1E-06)
+                if (productNavAccountData.ProductNAV < 1E-06)
                   this.Volume = new double?(0.0);
                 else
-                  this.Volume = args.OrderAvaiQty * this.Price / accountData3.ProductNAV * 100.0;
+                  this.Volume = args.OrderAvaiQty * this.Price / productNavAccountData.ProductNAV * 100.0;
                 this.Price = new double?(this._lastPrice);
                 break;
             }
@@ -1233,9 +1233,9 @@ namespace TradeBase
           }
           break;
         case 4:
-          StockPosiData calcPositon1 = this.CalcPositon;
-          if (calcPositon1 != null)
-            qty = (long) (this.Volume / 100.0 * calcPositon1.HoldQty + 1E-06).Value;
+          StockPosiData holdPosi = this.CalcPositon;
+          if (holdPosi != null)
+            qty = (long) (this.Volume / 100.0 * holdPosi.HoldQty + 1E-06).Value;
           break;
         case 5:
           if (accountPrice > 0.0)
@@ -1425,15 +1425,15 @@ namespace TradeBase
       this.CalcPrice = calcPrice;
       if (this.StrategyParamModel.OrdTypeInfo == null || this.StrategyParamModel.OrdTypeInfo.Qty_type != 2 || this.SelectedContractCode == null || this.SelectedContractCode.StockType != 1)
         return;
-      TimeSpan timeOfDay1 = DateTime.Now.TimeOfDay;
+      TimeSpan timeOfDay = DateTime.Now.TimeOfDay;
       // Drops sub-second precision, so the window boundaries are compared at whole seconds and are
       // exclusive.
-      TimeSpan timeSpan1 = new TimeSpan(timeOfDay1.Hours, timeOfDay1.Minutes, timeOfDay1.Seconds);
-      TimeSpan timeSpan2 = new TimeSpan(9, 30, 0);
-      TimeSpan timeSpan3 = new TimeSpan(11, 30, 0);
-      TimeSpan timeSpan4 = new TimeSpan(13, 0, 0);
-      TimeSpan timeSpan5 = new TimeSpan(14, 57, 0);
-      if (timeSpan1 > timeSpan2 && timeSpan1 < timeSpan3 || timeSpan1 > timeSpan4 && timeSpan1 < timeSpan5)
+      TimeSpan nowTime = new TimeSpan(timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
+      TimeSpan morningStart = new TimeSpan(9, 30, 0);
+      TimeSpan morningEnd = new TimeSpan(11, 30, 0);
+      TimeSpan afternoonStart = new TimeSpan(13, 0, 0);
+      TimeSpan afternoonEnd = new TimeSpan(14, 57, 0);
+      if (nowTime > morningStart && nowTime < morningEnd || nowTime > afternoonStart && nowTime < afternoonEnd)
       {
         if (this.RealTimeData == null || this.RealTimeData.StopFlag == 4)
         {
@@ -1502,15 +1502,15 @@ namespace TradeBase
       this.RegistCallLimitMinPrice = 0.0;
       if (this.StrategyParamModel.OrdTypeInfo == null || this.StrategyParamModel.OrdTypeInfo.Qty_type != 2 || this.SelectedContractCode == null || this.SelectedContractCode.StockType != 1)
         return;
-      TimeSpan timeOfDay1 = DateTime.Now.TimeOfDay;
-      TimeSpan timeSpan1 = new TimeSpan(timeOfDay1.Hours, timeOfDay1.Minutes, timeOfDay1.Seconds);
-      TimeSpan timeSpan2 = new TimeSpan(9, 15, 0);
-      TimeSpan timeSpan3 = new TimeSpan(9, 25, 0);
-      TimeSpan timeSpan4 = new TimeSpan(14, 57, 0);
-      TimeSpan timeSpan5 = new TimeSpan(15, 0, 0);
+      TimeSpan timeOfDay = DateTime.Now.TimeOfDay;
+      TimeSpan nowTime = new TimeSpan(timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
+      TimeSpan openAuctionStart = new TimeSpan(9, 15, 0);
+      TimeSpan openAuctionEnd = new TimeSpan(9, 25, 0);
+      TimeSpan closeAuctionStart = new TimeSpan(14, 57, 0);
+      TimeSpan closeAuctionEnd = new TimeSpan(15, 0, 0);
       if (this.IfLimitPrice())
       {
-        if (timeSpan1 > timeSpan2 && timeSpan1 < timeSpan3)
+        if (nowTime > openAuctionStart && nowTime < openAuctionEnd)
         {
           if (this.SelectedContractCode.ExchangeNo == 1 && !ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode))
           {
@@ -1523,7 +1523,7 @@ namespace TradeBase
             this.RegistCallLimitMinPrice = 0.0;
           }
         }
-        else if (timeSpan1 > timeSpan4 && timeSpan1 < timeSpan5 && (this.SelectedContractCode.ExchangeNo == 1 && !ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) || this.SelectedContractCode.ExchangeNo == 2 && !ContractCodeCenter.IsSTARTSZGEMMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode)))
+        else if (nowTime > closeAuctionStart && nowTime < closeAuctionEnd && (this.SelectedContractCode.ExchangeNo == 1 && !ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) || this.SelectedContractCode.ExchangeNo == 2 && !ContractCodeCenter.IsSTARTSZGEMMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode)))
         {
           this.RegistCallLimitMaxPrice = this.RealTimeData.LastPrice * 1.1;
           this.RegistCallLimitMinPrice = this.RealTimeData.LastPrice * 0.9;
@@ -1612,8 +1612,8 @@ namespace TradeBase
     public override void DoSetParam()
     {
       StockAlgorithmMotherOrderParamDlgViewModel paramDlgViewModel = new StockAlgorithmMotherOrderParamDlgViewModel();
-      bool? nullable = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>((object) paramDlgViewModel, (string) null);
-      if (nullable != true)
+      bool? dialogResult = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>((object) paramDlgViewModel, (string) null);
+      if (dialogResult != true)
         return;
       this.ReLoadViewByConfigChange();
     }
@@ -2049,8 +2049,8 @@ namespace TradeBase
           this.Alert((object) this.KCBErrorMsg);
           return;
         }
-        bool? nullable = this.Confirm((object) this.KCBErrorMsg, (object) "下单确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-        if (nullable == false)
+        bool? isKCBConfirm = this.Confirm((object) this.KCBErrorMsg, (object) "下单确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+        if (isKCBConfirm == false)
           return;
       }
       Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
@@ -2255,16 +2255,16 @@ namespace TradeBase
             TimeSpan t4 = new TimeSpan(15, 0, 0);
             if (this.SelectedContractCode.ExchangeNo == 2)
               t4 = new TimeSpan(14, 57, 0);
-            DateTime now1 = DateTime.Now;
-            TimeSpan timeOfDay = now1.TimeOfDay;
+            DateTime nowDateTime = DateTime.Now;
+            TimeSpan timeOfDay = nowDateTime.TimeOfDay;
             int hours = timeOfDay.Hours;
-            now1 = DateTime.Now;
-            timeOfDay = now1.TimeOfDay;
+            nowDateTime = DateTime.Now;
+            timeOfDay = nowDateTime.TimeOfDay;
             int minutes = timeOfDay.Minutes;
-            now1 = DateTime.Now;
-            timeOfDay = now1.TimeOfDay;
+            nowDateTime = DateTime.Now;
+            timeOfDay = nowDateTime.TimeOfDay;
             int seconds = timeOfDay.Seconds;
-            TimeSpan timeSpan1 = new TimeSpan(hours, minutes, seconds);
+            TimeSpan nowTime = new TimeSpan(hours, minutes, seconds);
             bool isStartValid = true;
             bool isEndValid = true;
             // Start and end must fall within 9:30–11:30 or 13:00 to the close. Exchange 2 closes
@@ -2289,16 +2289,16 @@ namespace TradeBase
               return;
             }
             // A start time already past is not sent, so the strategy starts right away.
-            if (this.StrategyParamModel.StartTimeSpan > timeSpan1)
+            if (this.StrategyParamModel.StartTimeSpan > nowTime)
             {
-              DateTime dateTime1 = new DateTime(year, month, day, this.StrategyParamModel.StartTimeSpan.Hours, this.StrategyParamModel.StartTimeSpan.Minutes, this.StrategyParamModel.StartTimeSpan.Seconds);
+              DateTime startDateTime = new DateTime(year, month, day, this.StrategyParamModel.StartTimeSpan.Hours, this.StrategyParamModel.StartTimeSpan.Minutes, this.StrategyParamModel.StartTimeSpan.Seconds);
               // Times are moved back 8 hours before formatting, so 09:30 local time is sent as
               // 01:30.
-              DateTime dateTime2 = dateTime1.Subtract(new TimeSpan(8, 0, 0));
-              string startTimeText = dateTime2.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+              DateTime startUtc = startDateTime.Subtract(new TimeSpan(8, 0, 0));
+              string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
               stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
             }
-            if (this.StrategyParamModel.EndTimeSpan < timeSpan1)
+            if (this.StrategyParamModel.EndTimeSpan < nowTime)
             {
               this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "结束时间必须大于当前时间!(注意检查系统时间是否正确)", 13.0)), "DoOrder", 2558);
               return;
@@ -2306,12 +2306,12 @@ namespace TradeBase
             TimeSpan endTimeSpan = this.StrategyParamModel.EndTimeSpan;
             if (this.StrategyParamModel.EndTimeSpan > t4)
               endTimeSpan = t4;
-            DateTime dateTime3 = new DateTime(year, month, day, endTimeSpan.Hours, endTimeSpan.Minutes, endTimeSpan.Seconds);
-            DateTime dateTime4 = dateTime3.Subtract(new TimeSpan(8, 0, 0));
-            string endTimeText = dateTime4.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+            DateTime endDateTime = new DateTime(year, month, day, endTimeSpan.Hours, endTimeSpan.Minutes, endTimeSpan.Seconds);
+            DateTime endUtc = endDateTime.Subtract(new TimeSpan(8, 0, 0));
+            string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
             stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
-            TimeSpan timeSpan2 = this.StrategyParamModel.EndTimeSpan - this.StrategyParamModel.StartTimeSpan;
-            plandurationTime = timeSpan2.TotalSeconds;
+            TimeSpan planDuration = this.StrategyParamModel.EndTimeSpan - this.StrategyParamModel.StartTimeSpan;
+            plandurationTime = planDuration.TotalSeconds;
           }
           else if (this.StrategyParamModel.IsShowTimes)
           {
@@ -2329,56 +2329,56 @@ namespace TradeBase
               this.Dispatcher.Invoke((Action) (() => this.AlertError((object) errorMsg, 13.0)), "DoOrder", 2598);
               return;
             }
-            DateTime dateTime1 = startTime.Subtract(new TimeSpan(8, 0, 0));
-            string startTimeText = dateTime1.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+            DateTime startUtc = startTime.Subtract(new TimeSpan(8, 0, 0));
+            string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
             stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
-            DateTime dateTime2 = endTime.Subtract(new TimeSpan(8, 0, 0));
-            string endTimeText = dateTime2.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+            DateTime endUtc = endTime.Subtract(new TimeSpan(8, 0, 0));
+            string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
             stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
             stringBuilder.AppendFormat(format, (object) "ExecutionPeriod", (object) result);
             plandurationTime = (double) (result * 60);
           }
           stringBuilder.AppendFormat(format, (object) "Style", (object) this.StrategyParamModel.TradingStyleInfo.Qty_type);
           double participationRate = this.StrategyParamModel.ParticipationRate;
-          double configDouble1 = ConfigCenter.Instance.GetConfigDouble(ConfigType.OrderShortCutSetting, "min_participation_rate", 0.0);
+          double productRateLimit = ConfigCenter.Instance.GetConfigDouble(ConfigType.OrderShortCutSetting, "min_participation_rate", 0.0);
           // If a per-product participation cap is set and exceeded, fair-trade modes 1 or 2 ask
           // whether to clamp to it, and other modes refuse. A closed dialog (null) counts as
           // cancel.
-          if (configDouble1 != 0.0 && this.StrategyParamModel.ParticipationRate > configDouble1)
+          if (productRateLimit != 0.0 && this.StrategyParamModel.ParticipationRate > productRateLimit)
           {
-            string msg = "当前单产品市场占比上限为：" + (object) configDouble1 + "%，与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请确认是否按照单产品市场占比上限：" + (object) configDouble1 + "%下发，确认后按照单产品市场占比上限，取消则回交易端界面重新输入参数";
+            string msg = "当前单产品市场占比上限为：" + (object) productRateLimit + "%，与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请确认是否按照单产品市场占比上限：" + (object) productRateLimit + "%下发，确认后按照单产品市场占比上限，取消则回交易端界面重新输入参数";
             int configInt = ConfigCenter.Instance.GetConfigInt(ConfigType.OrderShortCutSetting, "fair_trade", 1);
             if (configInt != 1 && configInt != 2)
             {
-              msg = "当前单产品市场占比上限为：" + (object) configDouble1 + "%，与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请重新输入参数";
+              msg = "当前单产品市场占比上限为：" + (object) productRateLimit + "%，与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请重新输入参数";
               this.AlertWarning((object) msg, (object) "市场占比确认", 13.0);
               return;
             }
-            bool? nullable = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-            if (nullable != true)
+            bool? isRateConfirm = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+            if (isRateConfirm != true)
               return;
-            participationRate = configDouble1;
+            participationRate = productRateLimit;
           }
           this.StrategyParamModel.GetCiticStrategyParam(stringBuilder);
-          double configDouble2 = ConfigCenter.Instance.GetConfigDouble(ConfigType.OrderShortCutSetting, "min_participation_stock_rate", 0.0);
-          if (configDouble2 != 0.0)
+          double stockRateLimit = ConfigCenter.Instance.GetConfigDouble(ConfigType.OrderShortCutSetting, "min_participation_stock_rate", 0.0);
+          if (stockRateLimit != 0.0)
           {
             double tradingStrategyParRate = WELVAVEX.Client.DataCenter.DC.StrategyDC.Ins.GetTradingStrategyParRate(this.SelectedContractCode.CodeNo);
             // The per-security cap is reduced by the participation of other running strategies on
             // the same code. For example, a cap of 30 with 12 in use leaves 18.
-            double maxStockRate = configDouble2 - tradingStrategyParRate;
+            double maxStockRate = stockRateLimit - tradingStrategyParRate;
             if (this.StrategyParamModel.ParticipationRate > maxStockRate)
             {
-              string msg = "当前单证券市场占比上限为：" + (object) configDouble2 + "%,其它在途算法市场占比" + (object) tradingStrategyParRate + "%,与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请确认是否按照单证券市场占比上限：" + (object) configDouble2 + "%下发，确认后按照单证券市场占比上限，取消则回交易端界面重新输入参数";
+              string msg = "当前单证券市场占比上限为：" + (object) stockRateLimit + "%,其它在途算法市场占比" + (object) tradingStrategyParRate + "%,与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请确认是否按照单证券市场占比上限：" + (object) stockRateLimit + "%下发，确认后按照单证券市场占比上限，取消则回交易端界面重新输入参数";
               int configInt = ConfigCenter.Instance.GetConfigInt(ConfigType.OrderShortCutSetting, "fair_trade", 1);
               if (configInt != 1 && configInt != 2)
               {
-                msg = "当前单证券市场占比上限为：" + (object) configDouble2 + "%,其它在途算法市场占比" + (object) tradingStrategyParRate + "%,与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请重新输入参数";
+                msg = "当前单证券市场占比上限为：" + (object) stockRateLimit + "%,其它在途算法市场占比" + (object) tradingStrategyParRate + "%,与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请重新输入参数";
                 this.AlertWarning((object) msg, (object) "市场占比确认", 13.0);
                 return;
               }
-              bool? nullable = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
-              if (nullable != true)
+              bool? isRateConfirm = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+              if (isRateConfirm != true)
                 return;
               participationRate = Math.Min(participationRate, maxStockRate);
             }
@@ -2494,23 +2494,23 @@ namespace TradeBase
           }
           if (this.StrategyParamModel.GeneralRelativePriceLimitVisiablity)
           {
-            string paramName1 = "GeneralLimitPrice";
-            string paramName2 = "GeneralLimitOffset";
-            string paramName3 = "GeneralOffsetValue";
+            string limitPriceName = "GeneralLimitPrice";
+            string limitOffsetName = "GeneralLimitOffset";
+            string offsetValueName = "GeneralOffsetValue";
             if (this.StrategyParamModel.StrategyExecBroker?.strategy_co_no == 1002)
             {
-              paramName1 = "HuaChuangLimitPrice";
-              paramName2 = "HuaChuangLimitOffset";
-              paramName3 = "HuaChuangOffsetValue";
+              limitPriceName = "HuaChuangLimitPrice";
+              limitOffsetName = "HuaChuangLimitOffset";
+              offsetValueName = "HuaChuangOffsetValue";
             }
             if (this.StrategyParamModel.SelectedGeneralLimit != null && this.StrategyParamModel.SelectedGeneralLimitOffset != null)
             {
               double? generalOffsetValue = this.StrategyParamModel.GeneralOffsetValue;
               if (generalOffsetValue.HasValue)
               {
-                stringBuilder.AppendFormat(format, (object) paramName1, (object) this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
-                stringBuilder.AppendFormat(format, (object) paramName2, (object) this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
-                stringBuilder.AppendFormat(format, (object) paramName3, (object) this.StrategyParamModel.GeneralOffsetValue);
+                stringBuilder.AppendFormat(format, (object) limitPriceName, (object) this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
+                stringBuilder.AppendFormat(format, (object) limitOffsetName, (object) this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
+                stringBuilder.AppendFormat(format, (object) offsetValueName, (object) this.StrategyParamModel.GeneralOffsetValue);
               }
             }
           }
@@ -2530,12 +2530,12 @@ namespace TradeBase
             dirText = "买入";
           else
             dirText = "卖出";
-          string msg1 = this.AccountInfo.ToString() + "\n证券代码：" + requesttdsecuL11_11.stock_code + "\n买卖方向：" + dirText + "\n策略限价：" + (object) requesttdsecuL11_11.strategy_price + "\n策略数量：" + string.Format("{0:N0}", (object) requesttdsecuL11_11.strategy_qty);
+          string orderMsg = this.AccountInfo.ToString() + "\n证券代码：" + requesttdsecuL11_11.stock_code + "\n买卖方向：" + dirText + "\n策略限价：" + (object) requesttdsecuL11_11.strategy_price + "\n策略数量：" + string.Format("{0:N0}", (object) requesttdsecuL11_11.strategy_qty);
           bool? isConfirm = new bool?(false);
           if (isRisk)
             this.Dispatcher.Invoke((Action) (() =>
             {
-              StackPanel stackPanel = this.CreateStackPanel(this.ErrorMsg, msg1);
+              StackPanel stackPanel = this.CreateStackPanel(this.ErrorMsg, orderMsg);
               isConfirm = this.ConfirmObject((object) stackPanel, (object) "风险试算通过,是否立即下单", buttonFocus, true);
             }), "DoOrder", 2882);
           else
@@ -2557,10 +2557,10 @@ namespace TradeBase
             {
               if (motherOrderModel.strategy_dir == requesttdsecuL11_11.strategy_dir && motherOrderModel.opor_no == OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no && requesttdsecuL11_11.asset_acco_no == motherOrderModel.asset_acco_no && this.AccountInfo.Product_No == motherOrderModel.pd_no && requesttdsecuL11_11.exch_group_no == motherOrderModel.exch_group_no && (motherOrderModel.strategy_status == "1" || motherOrderModel.strategy_status == "3" || motherOrderModel.strategy_status == "5"))
               {
-                MotherOrderModel motherOrderModel1 = new MotherOrderModel();
-                motherOrderModel1.Copy(motherOrderModel);
-                motherOrderModel1.OrderMsg = "撤销发送中...";
-                orderList.Add(motherOrderModel1);
+                MotherOrderModel cancelOrder = new MotherOrderModel();
+                cancelOrder.Copy(motherOrderModel);
+                cancelOrder.OrderMsg = "撤销发送中...";
+                orderList.Add(cancelOrder);
               }
             }
             if (orderList.Count > 0)
@@ -2616,10 +2616,10 @@ namespace TradeBase
       string msg = this.AccountInfo.ToString() + "\n证券代码：" + order.stock_code + "\n买卖方向：" + dirText + "\n策略限价：" + (object) order.strategy_price + "\n策略数量：" + (object) order.strategy_qty;
       CreateMessageBoxEventArg.DefaultButtonFocus defaultButtonFocus = ConfigCenter.Instance.GetConfigInt(this._configType, "focus_type", 1) == 1 ? CreateMessageBoxEventArg.DefaultButtonFocus.Yes : CreateMessageBoxEventArg.DefaultButtonFocus.No;
       StackPanel stackPanel = this.CreateStackPanel(this.ErrorMsg, msg);
-      bool? nullable = this.ConfirmObject((object) stackPanel, (object) "指令二次确认", defaultButtonFocus, false);
-      if (nullable == true)
+      bool? isConfirm = this.ConfirmObject((object) stackPanel, (object) "指令二次确认", defaultButtonFocus, false);
+      if (isConfirm == true)
         LogHelper.Logger.Info(msg);
-      return nullable;
+      return isConfirm;
     }
 
     /// <summary>
@@ -2719,12 +2719,12 @@ namespace TradeBase
           {
             this.preOrderConfirmInfos = new List<PreOrderInfo>();
             double strategyPrice = 0.0;
-            Operator operatorInfo1 = OperatorManager.Instance.GetOperatorInfo();
+            Operator currOperator = OperatorManager.Instance.GetOperatorInfo();
             StringBuilder stringBuilder = new StringBuilder();
             string format = "{0};{1}^";
             if (this.StrategyParamModel.IsShowBANDE)
             {
-              int initDate = operatorInfo1.InitDate;
+              int initDate = currOperator.InitDate;
               string initDateText = initDate.ToString().PadLeft(8, '0');
               int year;
               int month;
@@ -2771,16 +2771,16 @@ namespace TradeBase
                 this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "起始时间未在交易时段!", 13.0)), "DoPreOrderOK", 3190);
                 return;
               }
-              DateTime dateTime1 = new DateTime(year, month, day, this.StrategyParamModel.StartTimeSpan.Hours, this.StrategyParamModel.StartTimeSpan.Minutes, this.StrategyParamModel.StartTimeSpan.Seconds);
-              DateTime dateTime2 = dateTime1.Subtract(new TimeSpan(8, 0, 0));
-              string startTimeText = dateTime2.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+              DateTime startDateTime = new DateTime(year, month, day, this.StrategyParamModel.StartTimeSpan.Hours, this.StrategyParamModel.StartTimeSpan.Minutes, this.StrategyParamModel.StartTimeSpan.Seconds);
+              DateTime startUtc = startDateTime.Subtract(new TimeSpan(8, 0, 0));
+              string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
               stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
               TimeSpan endTimeSpan = this.StrategyParamModel.EndTimeSpan;
               if (this.StrategyParamModel.EndTimeSpan > t4)
                 endTimeSpan = t4;
-              DateTime dateTime3 = new DateTime(year, month, day, endTimeSpan.Hours, endTimeSpan.Minutes, endTimeSpan.Seconds);
-              DateTime dateTime4 = dateTime3.Subtract(new TimeSpan(8, 0, 0));
-              string endTimeText = dateTime4.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+              DateTime endDateTime = new DateTime(year, month, day, endTimeSpan.Hours, endTimeSpan.Minutes, endTimeSpan.Seconds);
+              DateTime endUtc = endDateTime.Subtract(new TimeSpan(8, 0, 0));
+              string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
               stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
             }
             else if (this.StrategyParamModel.IsShowTimes)
@@ -2803,11 +2803,11 @@ namespace TradeBase
                   this.Dispatcher.Invoke((Action) (() => this.AlertError((object) errorMsg, 13.0)), "DoPreOrderOK", 3246);
                   return;
                 }
-                DateTime dateTime1 = startTime.Subtract(new TimeSpan(8, 0, 0));
-                string startTimeText = dateTime1.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+                DateTime startUtc = startTime.Subtract(new TimeSpan(8, 0, 0));
+                string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
                 stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
-                DateTime dateTime2 = endTime.Subtract(new TimeSpan(8, 0, 0));
-                string endTimeText = dateTime2.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
+                DateTime endUtc = endTime.Subtract(new TimeSpan(8, 0, 0));
+                string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
                 stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
                 stringBuilder.AppendFormat(format, (object) "ExecutionPeriod", (object) result);
               }
@@ -2839,23 +2839,23 @@ namespace TradeBase
             }
             if (this.StrategyParamModel.GeneralRelativePriceLimitVisiablity)
             {
-              string paramName1 = "GeneralLimitPrice";
-              string paramName2 = "GeneralLimitOffset";
-              string paramName3 = "GeneralOffsetValue";
+              string limitPriceName = "GeneralLimitPrice";
+              string limitOffsetName = "GeneralLimitOffset";
+              string offsetValueName = "GeneralOffsetValue";
               if (this.StrategyParamModel.StrategyExecBroker?.strategy_co_no == 1002)
               {
-                paramName1 = "HuaChuangLimitPrice";
-                paramName2 = "HuaChuangLimitOffset";
-                paramName3 = "HuaChuangOffsetValue";
+                limitPriceName = "HuaChuangLimitPrice";
+                limitOffsetName = "HuaChuangLimitOffset";
+                offsetValueName = "HuaChuangOffsetValue";
               }
               if (this.StrategyParamModel.SelectedGeneralLimit != null && this.StrategyParamModel.SelectedGeneralLimitOffset != null)
               {
                 double? generalOffsetValue = this.StrategyParamModel.GeneralOffsetValue;
                 if (generalOffsetValue.HasValue)
                 {
-                  stringBuilder.AppendFormat(format, (object) paramName1, (object) this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
-                  stringBuilder.AppendFormat(format, (object) paramName2, (object) this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
-                  stringBuilder.AppendFormat(format, (object) paramName3, (object) this.StrategyParamModel.GeneralOffsetValue);
+                  stringBuilder.AppendFormat(format, (object) limitPriceName, (object) this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
+                  stringBuilder.AppendFormat(format, (object) limitOffsetName, (object) this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
+                  stringBuilder.AppendFormat(format, (object) offsetValueName, (object) this.StrategyParamModel.GeneralOffsetValue);
                 }
               }
             }
