@@ -692,12 +692,12 @@ namespace TradeBase
     {
       if (this.SelectedContractCode == null)
       {
-        this.Alert((object) "请先选择一个代码！");
+        this.Alert("请先选择一个代码！");
         return true;
       }
       if (this.AccountInfo != null)
         return false;
-      this.Alert((object) "请先选择一个账户！");
+      this.Alert("请先选择一个账户！");
       return true;
     }
 
@@ -729,7 +729,7 @@ namespace TradeBase
             this.IsSelectKJQ3 = false;
             this.IsSelectKJQ4 = false;
             this.IsSelectKJQ5 = false;
-            this.Dispatcher.BeginInvoke((Action) (() => this.Alert((object) ("请输入" + this.PriceText + "！"))), "SetVolumByCheck", 701);
+            this.Dispatcher.BeginInvoke((Action) (() => this.Alert("请输入" + this.PriceText + "！")), "SetVolumByCheck", 701);
             return;
           }
         }
@@ -1566,18 +1566,18 @@ namespace TradeBase
       {
         if (this._localConfig.RegistArithmeticPriceMsg)
         {
-          str = string.Format("输入价格{0:N2}超过注册制规则限制范围价格[{1:N2},{2:N2}]!", (object) this.CalcPrice, (object) this.RegistCallLimitMinPrice, (object) this.RegistCallLimitMaxPrice);
+          str = string.Format("输入价格{0:N2}超过注册制规则限制范围价格[{1:N2},{2:N2}]!", this.CalcPrice, this.RegistCallLimitMinPrice, this.RegistCallLimitMaxPrice);
           MessageLogCenter.Instance.AddErrorMessage(str, 0, 50, (PlayMusicInfo) null, (List<ulong>) null, false);
         }
       }
       if (this.IfRegistMaxPriceLimit && this._localConfig.RegistArithmeticPriceMsg)
       {
-        str = string.Format("输入价格{0:N2}高于注册制规则限制最高价格{1:N2}!", (object) this.CalcPrice, (object) this.RegistLimitMaxPrice);
+        str = string.Format("输入价格{0:N2}高于注册制规则限制最高价格{1:N2}!", this.CalcPrice, this.RegistLimitMaxPrice);
         MessageLogCenter.Instance.AddErrorMessage(str, 0, 51, (PlayMusicInfo) null, (List<ulong>) null, false);
       }
       if (!this.IfRegistMinPriceLimit || !this._localConfig.RegistArithmeticPriceMsg)
         return;
-      str = string.Format("输入价格{0:N2}低于注册制规则限制最低价格{1:N2}!", (object) this.CalcPrice, (object) this.RegistLimitMinPrice);
+      str = string.Format("输入价格{0:N2}低于注册制规则限制最低价格{1:N2}!", this.CalcPrice, this.RegistLimitMinPrice);
       MessageLogCenter.Instance.AddErrorMessage(str, 0, 52, (PlayMusicInfo) null, (List<ulong>) null, false);
     }
 
@@ -1612,7 +1612,7 @@ namespace TradeBase
     public override void DoSetParam()
     {
       StockAlgorithmMotherOrderParamDlgViewModel paramDlgViewModel = new StockAlgorithmMotherOrderParamDlgViewModel();
-      bool? dialogResult = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>((object) paramDlgViewModel, (string) null);
+      bool? dialogResult = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>(paramDlgViewModel, (string) null);
       if (dialogResult != true)
         return;
       this.ReLoadViewByConfigChange();
@@ -1820,18 +1820,18 @@ namespace TradeBase
       this.ErrorMsg = "";
       if (this.AccountInfo == null)
       {
-        this.Alert((object) "请选择一个账户");
+        this.Alert("请选择一个账户");
         return false;
       }
       if (this.SelectedContractCode == null)
       {
-        this.Alert((object) "请输入证券代码！");
+        this.Alert("请输入证券代码！");
         return false;
       }
       double? price = this.Price;
       if (price.GetValueOrDefault() < 1E-06 & price.HasValue && this.NeedPrice())
       {
-        this.Alert((object) ("请输入" + this.PriceText + "！"));
+        this.Alert("请输入" + this.PriceText + "！");
         return false;
       }
       double? volume = this.Volume;
@@ -1839,12 +1839,12 @@ namespace TradeBase
       // holding.
       if (volume.GetValueOrDefault() <= 1E-06 & volume.HasValue && !this.IsAimRatio)
       {
-        this.Alert((object) "请输入数量参数！");
+        this.Alert("请输入数量参数！");
         return false;
       }
       if (this.QtyTypeInfo == null || this.QtyTypeInfos == null || this.QtyTypeInfos.Count == 0)
       {
-        this.Alert((object) "未设置数量策略，无法下达订单");
+        this.Alert("未设置数量策略，无法下达订单");
         return false;
       }
       if (this.RealTimeData != null && this.NeedPrice() && ((this.SelectedContractCode.StockType < 21 || this.SelectedContractCode.StockType > 49) && (this.Price < this.RealTimeData.LowerLimitPrice && this.RealTimeData.LowerLimitPrice > 0.0 || this.Price > this.RealTimeData.UpperLimitPrice && this.RealTimeData.UpperLimitPrice > 0.0)))
@@ -1870,12 +1870,12 @@ namespace TradeBase
       {
         string msg = "数量不足";
         string str = !this.IsSelectSell ? (!this.IsSelectBuy ? "订单数量为0" : "订单买入" + msg) : "订单卖出" + msg;
-        this.Alert((object) str);
+        this.Alert(str);
         return false;
       }
       if (this.AccountInfo == null)
       {
-        this.Alert((object) "账户不存在，请先添加！");
+        this.Alert("账户不存在，请先添加！");
         return false;
       }
       if (!this.ErrorMsg.Equals(""))
@@ -1965,7 +1965,7 @@ namespace TradeBase
                   remarkInfo = "无";
                 if (nameByFieldValue == "0")
                   nameByFieldValue = "无触发任何风险类型";
-                string hintText = string.Format("合规触发类型：{0}\n合规触发信息：{1}\n风险合规序号：{2}\n\n", (object) nameByFieldValue, (object) remarkInfo, (object) secuL47Model.client_risk_rule_id);
+                string hintText = string.Format("合规触发类型：{0}\n合规触发信息：{1}\n风险合规序号：{2}\n\n", nameByFieldValue, remarkInfo, secuL47Model.client_risk_rule_id);
                 strMsgInfo += hintText;
               }
             }
@@ -1975,7 +1975,7 @@ namespace TradeBase
             this.Dispatcher.Invoke((Action) (() =>
             {
               StackPanel stackPanel = this.CreateStackPanel("", strMsgInfo);
-              isConfirm = this.ConfirmObject((object) stackPanel, (object) "风险试算完毕,是否立即下单", buttonFocus, true);
+              isConfirm = this.ConfirmObject(stackPanel, "风险试算完毕,是否立即下单", buttonFocus, true);
             }), "Instance_OnRiskReceviedCallBack", 2206);
             if (isConfirm != true)
             {
@@ -2046,10 +2046,10 @@ namespace TradeBase
       {
         if (this.NeedStop)
         {
-          this.Alert((object) this.KCBErrorMsg);
+          this.Alert(this.KCBErrorMsg);
           return;
         }
-        bool? isKCBConfirm = this.Confirm((object) this.KCBErrorMsg, (object) "下单确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+        bool? isKCBConfirm = this.Confirm(this.KCBErrorMsg, "下单确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
         if (isKCBConfirm == false)
           return;
       }
@@ -2057,14 +2057,14 @@ namespace TradeBase
       int strategyBatchNo = operatorInfo.GetMaxStrategyBatchNo();
       if (strategyBatchNo == 0)
       {
-        this.Alert((object) "策略批号失败");
+        this.Alert("策略批号失败");
       }
       else
       {
         int orderBatchNo = operatorInfo.GetOrderBatchNo();
         if (orderBatchNo == 0)
         {
-          this.Alert((object) "获取订单批号失败");
+          this.Alert("获取订单批号失败");
         }
         else
         {
@@ -2085,7 +2085,7 @@ namespace TradeBase
           }
           else
           {
-            this.Alert((object) "无法获取证券信息!");
+            this.Alert("无法获取证券信息!");
             return;
           }
           requesttdsecuL11_11.strategy_batch_no = strategyBatchNo;
@@ -2125,7 +2125,7 @@ namespace TradeBase
                 }
                 else
                 {
-                  this.Alert((object) "该账户没有络町智能算法权限,且没有备选算法，因此不生成策略");
+                  this.Alert("该账户没有络町智能算法权限,且没有备选算法，因此不生成策略");
                   return;
                 }
               }
@@ -2153,7 +2153,7 @@ namespace TradeBase
                     }
                     else
                     {
-                      this.Alert((object) (this.StrategyParamModel.StrategyExecBroker.strategy_name + "算法不支持的证券类型" + (object) this.SelectedContractCode.StockType + "该账户没有选择备选算法，因此不生成策略"));
+                      this.Alert(this.StrategyParamModel.StrategyExecBroker.strategy_name + "算法不支持的证券类型" + (object) this.SelectedContractCode.StockType + "该账户没有选择备选算法，因此不生成策略");
                       return;
                     }
                   }
@@ -2169,7 +2169,7 @@ namespace TradeBase
                   }
                   else
                   {
-                    this.Alert((object) (this.StrategyParamModel.StrategyExecBroker.strategy_name + "算法不支持的市场" + (object) this.SelectedContractCode.ExchangeNo + "该账户没有选择备选算法，因此不生成策略"));
+                    this.Alert(this.StrategyParamModel.StrategyExecBroker.strategy_name + "算法不支持的市场" + (object) this.SelectedContractCode.ExchangeNo + "该账户没有选择备选算法，因此不生成策略");
                     return;
                   }
                 }
@@ -2185,7 +2185,7 @@ namespace TradeBase
                 }
                 else
                 {
-                  this.Alert((object) (this.StrategyParamModel.StrategyExecBroker.strategy_name + "算法没有配置相关市场！该账户没有选择备选算法，因此不生成策略"));
+                  this.Alert(this.StrategyParamModel.StrategyExecBroker.strategy_name + "算法没有配置相关市场！该账户没有选择备选算法，因此不生成策略");
                   return;
                 }
               }
@@ -2275,17 +2275,17 @@ namespace TradeBase
               isEndValid = false;
             if (!isStartValid && !isEndValid)
             {
-              this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "开始时间和结束时间均未在交易时段!", 13.0)), "DoOrder", 2527);
+              this.Dispatcher.Invoke((Action) (() => this.AlertError("开始时间和结束时间均未在交易时段!", 13.0)), "DoOrder", 2527);
               return;
             }
             if (!isEndValid)
             {
-              this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "结束时间未在交易时段!", 13.0)), "DoOrder", 2535);
+              this.Dispatcher.Invoke((Action) (() => this.AlertError("结束时间未在交易时段!", 13.0)), "DoOrder", 2535);
               return;
             }
             if (!isStartValid)
             {
-              this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "起始时间未在交易时段!", 13.0)), "DoOrder", 2543);
+              this.Dispatcher.Invoke((Action) (() => this.AlertError("起始时间未在交易时段!", 13.0)), "DoOrder", 2543);
               return;
             }
             // A start time already past is not sent, so the strategy starts right away.
@@ -2296,11 +2296,11 @@ namespace TradeBase
               // 01:30.
               DateTime startUtc = startDateTime.Subtract(new TimeSpan(8, 0, 0));
               string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-              stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
+              stringBuilder.AppendFormat(format, "StartTime", startTimeText);
             }
             if (this.StrategyParamModel.EndTimeSpan < nowTime)
             {
-              this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "结束时间必须大于当前时间!(注意检查系统时间是否正确)", 13.0)), "DoOrder", 2558);
+              this.Dispatcher.Invoke((Action) (() => this.AlertError("结束时间必须大于当前时间!(注意检查系统时间是否正确)", 13.0)), "DoOrder", 2558);
               return;
             }
             TimeSpan endTimeSpan = this.StrategyParamModel.EndTimeSpan;
@@ -2309,7 +2309,7 @@ namespace TradeBase
             DateTime endDateTime = new DateTime(year, month, day, endTimeSpan.Hours, endTimeSpan.Minutes, endTimeSpan.Seconds);
             DateTime endUtc = endDateTime.Subtract(new TimeSpan(8, 0, 0));
             string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-            stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
+            stringBuilder.AppendFormat(format, "EndTime", endTimeText);
             TimeSpan planDuration = this.StrategyParamModel.EndTimeSpan - this.StrategyParamModel.StartTimeSpan;
             plandurationTime = planDuration.TotalSeconds;
           }
@@ -2318,7 +2318,7 @@ namespace TradeBase
             int result = 0;
             if (this.StrategyParamModel.MinuteText == null || !int.TryParse(this.StrategyParamModel.MinuteText.Replace("分钟", "").Trim(), out result))
             {
-              this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "方案时间格式不正确!", 13.0)), "DoOrder", 2583);
+              this.Dispatcher.Invoke((Action) (() => this.AlertError("方案时间格式不正确!", 13.0)), "DoOrder", 2583);
               return;
             }
             DateTime startTime = DateTime.Now;
@@ -2326,19 +2326,19 @@ namespace TradeBase
             string errorMsg = "";
             if (!CalculateHelper.GetStrategySAET((double) result, ref startTime, ref endTime, ref errorMsg, this.SelectedContractCode.ExchangeNo))
             {
-              this.Dispatcher.Invoke((Action) (() => this.AlertError((object) errorMsg, 13.0)), "DoOrder", 2598);
+              this.Dispatcher.Invoke((Action) (() => this.AlertError(errorMsg, 13.0)), "DoOrder", 2598);
               return;
             }
             DateTime startUtc = startTime.Subtract(new TimeSpan(8, 0, 0));
             string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-            stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
+            stringBuilder.AppendFormat(format, "StartTime", startTimeText);
             DateTime endUtc = endTime.Subtract(new TimeSpan(8, 0, 0));
             string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-            stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
-            stringBuilder.AppendFormat(format, (object) "ExecutionPeriod", (object) result);
+            stringBuilder.AppendFormat(format, "EndTime", endTimeText);
+            stringBuilder.AppendFormat(format, "ExecutionPeriod", result);
             plandurationTime = (double) (result * 60);
           }
-          stringBuilder.AppendFormat(format, (object) "Style", (object) this.StrategyParamModel.TradingStyleInfo.Qty_type);
+          stringBuilder.AppendFormat(format, "Style", this.StrategyParamModel.TradingStyleInfo.Qty_type);
           double participationRate = this.StrategyParamModel.ParticipationRate;
           double productRateLimit = ConfigCenter.Instance.GetConfigDouble(ConfigType.OrderShortCutSetting, "min_participation_rate", 0.0);
           // If a per-product participation cap is set and exceeded, fair-trade modes 1 or 2 ask
@@ -2351,10 +2351,10 @@ namespace TradeBase
             if (configInt != 1 && configInt != 2)
             {
               msg = "当前单产品市场占比上限为：" + (object) productRateLimit + "%，与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请重新输入参数";
-              this.AlertWarning((object) msg, (object) "市场占比确认", 13.0);
+              this.AlertWarning(msg, "市场占比确认", 13.0);
               return;
             }
-            bool? isRateConfirm = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+            bool? isRateConfirm = this.Confirm(msg, "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
             if (isRateConfirm != true)
               return;
             participationRate = productRateLimit;
@@ -2374,42 +2374,42 @@ namespace TradeBase
               if (configInt != 1 && configInt != 2)
               {
                 msg = "当前单证券市场占比上限为：" + (object) stockRateLimit + "%,其它在途算法市场占比" + (object) tradingStrategyParRate + "%,与输入值：" + (object) this.StrategyParamModel.ParticipationRate + "%不符，请重新输入参数";
-                this.AlertWarning((object) msg, (object) "市场占比确认", 13.0);
+                this.AlertWarning(msg, "市场占比确认", 13.0);
                 return;
               }
-              bool? isRateConfirm = this.Confirm((object) msg, (object) "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+              bool? isRateConfirm = this.Confirm(msg, "市场占比确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
               if (isRateConfirm != true)
                 return;
               participationRate = Math.Min(participationRate, maxStockRate);
             }
           }
-          stringBuilder.AppendFormat(format, (object) "ParticipationRate", (object) participationRate);
+          stringBuilder.AppendFormat(format, "ParticipationRate", participationRate);
           if (this.StrategyParamModel.RelativeLimitPriceInfo.Qty_type > -1)
           {
-            stringBuilder.AppendFormat(format, (object) "SoftLimitBase", (object) this.StrategyParamModel.RelativeLimitPriceInfo.Qty_type);
+            stringBuilder.AppendFormat(format, "SoftLimitBase", this.StrategyParamModel.RelativeLimitPriceInfo.Qty_type);
             if (this.StrategyParamModel.ChangeTypestringInfo.Qty_type > -1)
             {
-              stringBuilder.AppendFormat(format, (object) "SoftLimitType", (object) this.StrategyParamModel.ChangeTypestringInfo.Qty_type);
+              stringBuilder.AppendFormat(format, "SoftLimitType", this.StrategyParamModel.ChangeTypestringInfo.Qty_type);
               if (this.StrategyParamModel.ChangeTypestringInfo.Volume.HasValue)
-                stringBuilder.AppendFormat(format, (object) "SoftLimitOffset", (object) this.StrategyParamModel.ChangeTypestringInfo.Volume.Value);
+                stringBuilder.AppendFormat(format, "SoftLimitOffset", this.StrategyParamModel.ChangeTypestringInfo.Volume.Value);
             }
           }
-          stringBuilder.AppendFormat(format, (object) "RaisingLimit", (object) this.StrategyParamModel.RaisingLimitInfo.Limit_type);
+          stringBuilder.AppendFormat(format, "RaisingLimit", this.StrategyParamModel.RaisingLimitInfo.Limit_type);
           if (this.StrategyParamModel.TargetDisplayQtyVisiable)
-            stringBuilder.AppendFormat(format, (object) "DisplayQty", (object) this.StrategyParamModel.TargetDisplayQty);
+            stringBuilder.AppendFormat(format, "DisplayQty", this.StrategyParamModel.TargetDisplayQty);
           else
-            stringBuilder.AppendFormat(format, (object) "DisplayQty", (object) 0);
+            stringBuilder.AppendFormat(format, "DisplayQty", 0);
           if (this.StrategyParamModel.FixedValueVisiable)
           {
             int? fixedValue = this.StrategyParamModel.FixedValue;
             if ((double?) fixedValue > requesttdsecuL11_11.strategy_qty)
             {
-              this.Alert((object) "单笔数量不能大于策略数量");
+              this.Alert("单笔数量不能大于策略数量");
               return;
             }
             if ((double?) fixedValue < this.SelectedContractCode.MinQty || !fixedValue.HasValue)
             {
-              this.Alert((object) "固定值不能小于每手最小股数");
+              this.Alert("固定值不能小于每手最小股数");
               return;
             }
             int fixedQty = fixedValue.Value;
@@ -2418,27 +2418,27 @@ namespace TradeBase
             // example, 1250 with a MinQty of 100 gives 1200.
             if (codeInfo != null && (double) fixedQty % this.SelectedContractCode.MinQty != 0.0 && !codeInfo.ISSTARMarket)
               fixedQty = (int) (Math.Floor((double) fixedQty / this.SelectedContractCode.MinQty) * this.SelectedContractCode.MinQty);
-            stringBuilder.AppendFormat(format, (object) "FixedValue", (object) fixedQty);
+            stringBuilder.AppendFormat(format, "FixedValue", fixedQty);
           }
           if (this.StrategyParamModel.FixedRatioVisiable)
           {
             double? fixedRatioQty = this.StrategyParamModel.FixedRatio * requesttdsecuL11_11.strategy_qty / 100.0;
             if (fixedRatioQty < this.SelectedContractCode.MinQty || !this.StrategyParamModel.FixedRatio.HasValue)
             {
-              this.Alert((object) "固定比例*订单数量不能小于每手最小股数");
+              this.Alert("固定比例*订单数量不能小于每手最小股数");
               return;
             }
-            stringBuilder.AppendFormat(format, (object) "FixedRatio", (object) this.StrategyParamModel.FixedRatio);
+            stringBuilder.AppendFormat(format, "FixedRatio", this.StrategyParamModel.FixedRatio);
           }
           if (this.StrategyParamModel.OrderIntervalVisiable)
           {
             int? orderInterval = this.StrategyParamModel.OrderInterval;
             if (!orderInterval.HasValue || orderInterval.GetValueOrDefault() < 1)
             {
-              this.Alert((object) "委托间隔不能小于1s，请输入正确的值！");
+              this.Alert("委托间隔不能小于1s，请输入正确的值！");
               return;
             }
-            stringBuilder.AppendFormat(format, (object) "OrderInterval", (object) this.StrategyParamModel.OrderInterval);
+            stringBuilder.AppendFormat(format, "OrderInterval", this.StrategyParamModel.OrderInterval);
             if (plandurationTime > 0.0 && orderInterval.GetValueOrDefault() > 0)
             {
               // The slice is the total quantity divided by the number of intervals. For example,
@@ -2448,20 +2448,20 @@ namespace TradeBase
               {
                 if (this.StrategyParamModel.AdvancedSettingsVisiable && ConfigCenter.Instance.GetConfigBool(this._configType, "DelegationQty", false))
                 {
-                  bool? isContinue = this.ConfirmObject((object) "切片后数量小于一手股数,当前算法执行可能过早完成,是否继续?", (object) "提示", CreateMessageBoxEventArg.DefaultButtonFocus.Yes, false);
+                  bool? isContinue = this.ConfirmObject("切片后数量小于一手股数,当前算法执行可能过早完成,是否继续?", "提示", CreateMessageBoxEventArg.DefaultButtonFocus.Yes, false);
                   if (!isContinue.GetValueOrDefault())
                     return;
                 }
                 else
                 {
-                  this.Alert((object) "切片后数量小于一手股数，请重新下单");
+                  this.Alert("切片后数量小于一手股数，请重新下单");
                   return;
                 }
               }
             }
           }
           if (this.StrategyParamModel.CancleIntervalVisiable)
-            stringBuilder.AppendFormat(format, (object) "CancleInterval", (object) this.StrategyParamModel.CancleInterval);
+            stringBuilder.AppendFormat(format, "CancleInterval", this.StrategyParamModel.CancleInterval);
           if (this.StrategyParamModel.LimitPriceVisiable)
           {
             double? limitPrice = this.StrategyParamModel.LimitPrice;
@@ -2472,25 +2472,25 @@ namespace TradeBase
               double upPrice = (double) lastQuotationData.stockData.UpPrice / (double) lastQuotationData.stockData.PriceUnit;
               if (limitPrice < downPrice || limitPrice > upPrice)
               {
-                bool? isLimitConfirm = this.Confirm((object) "极限价格超过涨跌停限制，可能影响策略执行效果。", (object) "极限价格确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
+                bool? isLimitConfirm = this.Confirm("极限价格超过涨跌停限制，可能影响策略执行效果。", "极限价格确认", CreateMessageBoxEventArg.DefaultButtonFocus.Yes);
                 if (isLimitConfirm == false || !isLimitConfirm.HasValue)
                   return;
               }
             }
-            stringBuilder.AppendFormat(format, (object) "LimitPrice", (object) this.StrategyParamModel.LimitPrice);
+            stringBuilder.AppendFormat(format, "LimitPrice", this.StrategyParamModel.LimitPrice);
           }
           if (this.StrategyParamModel.AppendOrderPriceVisiable)
           {
-            stringBuilder.AppendFormat(format, (object) "SubOrderPriceType", (object) this.StrategyParamModel.SubOrderPriceType);
-            stringBuilder.AppendFormat(format, (object) "SubOrderPriceSign", (object) this.StrategyParamModel.SubOrderPriceSign);
-            stringBuilder.AppendFormat(format, (object) "SubOrderPrice", (object) this.StrategyParamModel.SubOrderPrice);
+            stringBuilder.AppendFormat(format, "SubOrderPriceType", this.StrategyParamModel.SubOrderPriceType);
+            stringBuilder.AppendFormat(format, "SubOrderPriceSign", this.StrategyParamModel.SubOrderPriceSign);
+            stringBuilder.AppendFormat(format, "SubOrderPrice", this.StrategyParamModel.SubOrderPrice);
           }
           if (this.StrategyParamModel.AdvancedSettingsVisiable)
           {
             foreach (KeyValuePair<string, string> advancedSettings in StrategyParamAdvancedSettingsViewModel.GetAdvancedSettingsDict(this._configType, this.SelectedContractCode == null ? 3 : this.SelectedContractCode.Precision))
-              stringBuilder.AppendFormat(format, (object) advancedSettings.Key, (object) advancedSettings.Value);
+              stringBuilder.AppendFormat(format, advancedSettings.Key, advancedSettings.Value);
             foreach (KeyValuePair<string, string> orderParamSetting in StockAlgorithmMotherOrderParamDlgViewModel.GetOrderParamSettingsDict(ConfigType.IntelligenceStrategy))
-              stringBuilder.AppendFormat(format, (object) orderParamSetting.Key, (object) orderParamSetting.Value);
+              stringBuilder.AppendFormat(format, orderParamSetting.Key, orderParamSetting.Value);
           }
           if (this.StrategyParamModel.GeneralRelativePriceLimitVisiablity)
           {
@@ -2508,14 +2508,14 @@ namespace TradeBase
               double? generalOffsetValue = this.StrategyParamModel.GeneralOffsetValue;
               if (generalOffsetValue.HasValue)
               {
-                stringBuilder.AppendFormat(format, (object) limitPriceName, (object) this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
-                stringBuilder.AppendFormat(format, (object) limitOffsetName, (object) this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
-                stringBuilder.AppendFormat(format, (object) offsetValueName, (object) this.StrategyParamModel.GeneralOffsetValue);
+                stringBuilder.AppendFormat(format, limitPriceName, this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
+                stringBuilder.AppendFormat(format, limitOffsetName, this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
+                stringBuilder.AppendFormat(format, offsetValueName, this.StrategyParamModel.GeneralOffsetValue);
               }
             }
           }
           if (this.StrategyParamModel.JnStrategyNoVisiablity && !string.IsNullOrEmpty(this.StrategyParamModel.JnStrategyNo))
-            stringBuilder.AppendFormat(format, (object) "JnStrategyNo", (object) this.StrategyParamModel.JnStrategyNo);
+            stringBuilder.AppendFormat(format, "JnStrategyNo", this.StrategyParamModel.JnStrategyNo);
           requesttdsecuL11_11.target_strategy_param = stringBuilder.ToString().TrimEnd('^');
           requesttdsecuL11_11.external_no = 0UL;
           requesttdsecuL11_11.order_batch_no = orderBatchNo;
@@ -2530,13 +2530,13 @@ namespace TradeBase
             dirText = "买入";
           else
             dirText = "卖出";
-          string orderMsg = this.AccountInfo.ToString() + "\n证券代码：" + requesttdsecuL11_11.stock_code + "\n买卖方向：" + dirText + "\n策略限价：" + (object) requesttdsecuL11_11.strategy_price + "\n策略数量：" + string.Format("{0:N0}", (object) requesttdsecuL11_11.strategy_qty);
+          string orderMsg = this.AccountInfo.ToString() + "\n证券代码：" + requesttdsecuL11_11.stock_code + "\n买卖方向：" + dirText + "\n策略限价：" + (object) requesttdsecuL11_11.strategy_price + "\n策略数量：" + string.Format("{0:N0}", requesttdsecuL11_11.strategy_qty);
           bool? isConfirm = new bool?(false);
           if (isRisk)
             this.Dispatcher.Invoke((Action) (() =>
             {
               StackPanel stackPanel = this.CreateStackPanel(this.ErrorMsg, orderMsg);
-              isConfirm = this.ConfirmObject((object) stackPanel, (object) "风险试算通过,是否立即下单", buttonFocus, true);
+              isConfirm = this.ConfirmObject(stackPanel, "风险试算通过,是否立即下单", buttonFocus, true);
             }), "DoOrder", 2882);
           else
             isConfirm = this.OrderConfirm(requesttdsecuL11_11, isBuy, isNeedConfirm);
@@ -2569,7 +2569,7 @@ namespace TradeBase
               this.hintoptHintVM.OnSendOrderInfo += new Action<List<MotherOrderModel>>(this.OnCancelStrategyAndCancelInfo);
               this.hintoptHintVM.HeadText = "策略撤销反馈";
               this.hintoptHintVM.ShowOrderInfoRsps(orderList.ToList<MotherOrderModel>());
-              this.ShowDialog<StrategyOptHintView>((object) this.hintoptHintVM, (string) null);
+              this.ShowDialog<StrategyOptHintView>(this.hintoptHintVM, (string) null);
               this.hintoptHintVM.OnSendOrderInfo -= new Action<List<MotherOrderModel>>(this.OnCancelStrategyAndCancelInfo);
               this.hintoptHintVM = (StrategyOptHintViewModel) null;
             }
@@ -2616,7 +2616,7 @@ namespace TradeBase
       string msg = this.AccountInfo.ToString() + "\n证券代码：" + order.stock_code + "\n买卖方向：" + dirText + "\n策略限价：" + (object) order.strategy_price + "\n策略数量：" + (object) order.strategy_qty;
       CreateMessageBoxEventArg.DefaultButtonFocus defaultButtonFocus = ConfigCenter.Instance.GetConfigInt(this._configType, "focus_type", 1) == 1 ? CreateMessageBoxEventArg.DefaultButtonFocus.Yes : CreateMessageBoxEventArg.DefaultButtonFocus.No;
       StackPanel stackPanel = this.CreateStackPanel(this.ErrorMsg, msg);
-      bool? isConfirm = this.ConfirmObject((object) stackPanel, (object) "指令二次确认", defaultButtonFocus, false);
+      bool? isConfirm = this.ConfirmObject(stackPanel, "指令二次确认", defaultButtonFocus, false);
       if (isConfirm == true)
         LogHelper.Logger.Info(msg);
       return isConfirm;
@@ -2630,7 +2630,7 @@ namespace TradeBase
     {
       if (result.IsSuccess)
       {
-        this.Dispatcher.Invoke((Action) (() => this.AlertSucceed((object) "下达策略成功", 13.0)), "Instance_OnReceviedCallBack", 3006);
+        this.Dispatcher.Invoke((Action) (() => this.AlertSucceed("下达策略成功", 13.0)), "Instance_OnReceviedCallBack", 3006);
         if (ConfigCenter.Instance.GetConfigBool(this._configType, "clean_code", false))
           this.Dispatcher.BeginInvoke((Action) (() =>
           {
@@ -2655,7 +2655,7 @@ namespace TradeBase
         }), "Instance_OnReceviedCallBack", 3039);
       }
       else
-        this.Dispatcher.Invoke((Action) (() => this.AlertError((object) result.ErrorInfo, 13.0)), "Instance_OnReceviedCallBack", 3049);
+        this.Dispatcher.Invoke((Action) (() => this.AlertError(result.ErrorInfo, 13.0)), "Instance_OnReceviedCallBack", 3049);
     }
 
     public Visibility IsPreOrder
@@ -2689,7 +2689,7 @@ namespace TradeBase
     {
       if (!ConfigDataCenter.IsPreOrder)
       {
-        this.Alert((object) "当前没有下达条件单的权限，请联系管理员开启！");
+        this.Alert("当前没有下达条件单的权限，请联系管理员开启！");
       }
       else
       {
@@ -2706,14 +2706,14 @@ namespace TradeBase
         ulong preOrderBatchNo = operatorInfo.GetPreOrderBatchNo();
         if (preOrderBatchNo == 0UL)
         {
-          this.Alert((object) "获取条件单批号失败");
+          this.Alert("获取条件单批号失败");
         }
         else
         {
           int strategyBatchNo = operatorInfo.GetMaxStrategyBatchNo();
           if (strategyBatchNo == 0)
           {
-            this.Alert((object) "策略批号失败");
+            this.Alert("策略批号失败");
           }
           else
           {
@@ -2758,37 +2758,37 @@ namespace TradeBase
                 isEndValid = false;
               if (!isStartValid && !isEndValid)
               {
-                this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "开始时间和结束时间均未在交易时段!", 13.0)), "DoPreOrderOK", 3174);
+                this.Dispatcher.Invoke((Action) (() => this.AlertError("开始时间和结束时间均未在交易时段!", 13.0)), "DoPreOrderOK", 3174);
                 return;
               }
               if (!isEndValid)
               {
-                this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "结束时间未在交易时段!", 13.0)), "DoPreOrderOK", 3182);
+                this.Dispatcher.Invoke((Action) (() => this.AlertError("结束时间未在交易时段!", 13.0)), "DoPreOrderOK", 3182);
                 return;
               }
               if (!isStartValid)
               {
-                this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "起始时间未在交易时段!", 13.0)), "DoPreOrderOK", 3190);
+                this.Dispatcher.Invoke((Action) (() => this.AlertError("起始时间未在交易时段!", 13.0)), "DoPreOrderOK", 3190);
                 return;
               }
               DateTime startDateTime = new DateTime(year, month, day, this.StrategyParamModel.StartTimeSpan.Hours, this.StrategyParamModel.StartTimeSpan.Minutes, this.StrategyParamModel.StartTimeSpan.Seconds);
               DateTime startUtc = startDateTime.Subtract(new TimeSpan(8, 0, 0));
               string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-              stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
+              stringBuilder.AppendFormat(format, "StartTime", startTimeText);
               TimeSpan endTimeSpan = this.StrategyParamModel.EndTimeSpan;
               if (this.StrategyParamModel.EndTimeSpan > t4)
                 endTimeSpan = t4;
               DateTime endDateTime = new DateTime(year, month, day, endTimeSpan.Hours, endTimeSpan.Minutes, endTimeSpan.Seconds);
               DateTime endUtc = endDateTime.Subtract(new TimeSpan(8, 0, 0));
               string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-              stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
+              stringBuilder.AppendFormat(format, "EndTime", endTimeText);
             }
             else if (this.StrategyParamModel.IsShowTimes)
             {
               int result = 0;
               if (this.StrategyParamModel.MinuteText == null || !int.TryParse(this.StrategyParamModel.MinuteText.Replace("分钟", "").Trim(), out result))
               {
-                this.Dispatcher.Invoke((Action) (() => this.AlertError((object) "方案时间格式不正确!", 13.0)), "DoPreOrderOK", 3231);
+                this.Dispatcher.Invoke((Action) (() => this.AlertError("方案时间格式不正确!", 13.0)), "DoPreOrderOK", 3231);
                 return;
               }
               // For co_no 1002 or 1012 the minute plan becomes explicit start and end times. Other
@@ -2800,42 +2800,42 @@ namespace TradeBase
                 string errorMsg = "";
                 if (!CalculateHelper.GetStrategySAET((double) result, ref startTime, ref endTime, ref errorMsg, this.SelectedContractCode.ExchangeNo))
                 {
-                  this.Dispatcher.Invoke((Action) (() => this.AlertError((object) errorMsg, 13.0)), "DoPreOrderOK", 3246);
+                  this.Dispatcher.Invoke((Action) (() => this.AlertError(errorMsg, 13.0)), "DoPreOrderOK", 3246);
                   return;
                 }
                 DateTime startUtc = startTime.Subtract(new TimeSpan(8, 0, 0));
                 string startTimeText = startUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-                stringBuilder.AppendFormat(format, (object) "StartTime", (object) startTimeText);
+                stringBuilder.AppendFormat(format, "StartTime", startTimeText);
                 DateTime endUtc = endTime.Subtract(new TimeSpan(8, 0, 0));
                 string endTimeText = endUtc.ToString("yyyyMMdd\\-HH\\:mm\\:ss");
-                stringBuilder.AppendFormat(format, (object) "EndTime", (object) endTimeText);
-                stringBuilder.AppendFormat(format, (object) "ExecutionPeriod", (object) result);
+                stringBuilder.AppendFormat(format, "EndTime", endTimeText);
+                stringBuilder.AppendFormat(format, "ExecutionPeriod", result);
               }
               else
-                stringBuilder.AppendFormat(format, (object) "ExecutionPeriod", (object) result);
+                stringBuilder.AppendFormat(format, "ExecutionPeriod", result);
             }
-            stringBuilder.AppendFormat(format, (object) "Style", (object) this.StrategyParamModel.TradingStyleInfo.Qty_type);
-            stringBuilder.AppendFormat(format, (object) "ParticipationRate", (object) this.StrategyParamModel.ParticipationRate);
+            stringBuilder.AppendFormat(format, "Style", this.StrategyParamModel.TradingStyleInfo.Qty_type);
+            stringBuilder.AppendFormat(format, "ParticipationRate", this.StrategyParamModel.ParticipationRate);
             this.StrategyParamModel.GetCiticStrategyParam(stringBuilder);
             if (this.StrategyParamModel.RelativeLimitPriceInfo.Qty_type > -1)
             {
-              stringBuilder.AppendFormat(format, (object) "SoftLimitBase", (object) this.StrategyParamModel.RelativeLimitPriceInfo.Qty_type);
+              stringBuilder.AppendFormat(format, "SoftLimitBase", this.StrategyParamModel.RelativeLimitPriceInfo.Qty_type);
               if (this.StrategyParamModel.ChangeTypestringInfo.Qty_type > -1)
               {
-                stringBuilder.AppendFormat(format, (object) "SoftLimitType", (object) this.StrategyParamModel.ChangeTypestringInfo.Qty_type);
+                stringBuilder.AppendFormat(format, "SoftLimitType", this.StrategyParamModel.ChangeTypestringInfo.Qty_type);
                 if (this.StrategyParamModel.ChangeTypestringInfo.Volume.HasValue)
-                  stringBuilder.AppendFormat(format, (object) "SoftLimitOffset", (object) this.StrategyParamModel.ChangeTypestringInfo.Volume.Value);
+                  stringBuilder.AppendFormat(format, "SoftLimitOffset", this.StrategyParamModel.ChangeTypestringInfo.Volume.Value);
               }
             }
             if (this.StrategyParamModel.StrategyExecBroker == null)
             {
-              stringBuilder.AppendFormat(format, (object) "StrategyExecBroker", (object) " ");
-              stringBuilder.AppendFormat(format, (object) "StrategyExecKind", (object) 1);
+              stringBuilder.AppendFormat(format, "StrategyExecBroker", " ");
+              stringBuilder.AppendFormat(format, "StrategyExecKind", 1);
             }
             else
             {
-              stringBuilder.AppendFormat(format, (object) "StrategyExecBroker", (object) this.StrategyParamModel.StrategyExecBroker.strategy_exec_broker);
-              stringBuilder.AppendFormat(format, (object) "StrategyExecKind", (object) this.StrategyParamModel.StrategyExecBroker.strategy_exec_kind);
+              stringBuilder.AppendFormat(format, "StrategyExecBroker", this.StrategyParamModel.StrategyExecBroker.strategy_exec_broker);
+              stringBuilder.AppendFormat(format, "StrategyExecKind", this.StrategyParamModel.StrategyExecBroker.strategy_exec_kind);
             }
             if (this.StrategyParamModel.GeneralRelativePriceLimitVisiablity)
             {
@@ -2853,14 +2853,14 @@ namespace TradeBase
                 double? generalOffsetValue = this.StrategyParamModel.GeneralOffsetValue;
                 if (generalOffsetValue.HasValue)
                 {
-                  stringBuilder.AppendFormat(format, (object) limitPriceName, (object) this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
-                  stringBuilder.AppendFormat(format, (object) limitOffsetName, (object) this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
-                  stringBuilder.AppendFormat(format, (object) offsetValueName, (object) this.StrategyParamModel.GeneralOffsetValue);
+                  stringBuilder.AppendFormat(format, limitPriceName, this.StrategyParamModel.SelectedGeneralLimit.Qty_type);
+                  stringBuilder.AppendFormat(format, limitOffsetName, this.StrategyParamModel.SelectedGeneralLimitOffset.Qty_type);
+                  stringBuilder.AppendFormat(format, offsetValueName, this.StrategyParamModel.GeneralOffsetValue);
                 }
               }
             }
             if (this.StrategyParamModel.JnStrategyNoVisiablity && !string.IsNullOrEmpty(this.StrategyParamModel.JnStrategyNo))
-              stringBuilder.AppendFormat(format, (object) "JnStrategyNo", (object) this.StrategyParamModel.JnStrategyNo);
+              stringBuilder.AppendFormat(format, "JnStrategyNo", this.StrategyParamModel.JnStrategyNo);
             if (this.StrategyParamModel.StrategyExecBroker != null && this.StrategyParamModel.StrategyExecBroker.strategy_exec_broker == "citic" || (this.StrategyParamModel.OrdTypeInfo.Qty_type == 2 || this.StrategyParamModel.OrdTypeInfo.Qty_type == 10))
               strategyPrice = this.Price.Value;
             bool isHkMarket = this.SelectedContractCode.ExchangeNo == 3 || this.SelectedContractCode.ExchangeNo == 4;
@@ -2901,20 +2901,20 @@ namespace TradeBase
             this.preOrderConfirmInfos.Add(preOrderInfo);
             if (this.preOrderConfirmInfos.Count == 0)
             {
-              this.Dispatcher.Invoke((Action) (() => this.Alert((object) "没有可下单的账户！")), "DoPreOrderOK", 3378);
+              this.Dispatcher.Invoke((Action) (() => this.Alert("没有可下单的账户！")), "DoPreOrderOK", 3378);
             }
             else
             {
               PreOrderConfirmDlgViewModel orderConfirmDlgViewModel = new PreOrderConfirmDlgViewModel();
               orderConfirmDlgViewModel.LoaderPreOrderInfos(this.preOrderConfirmInfos, this._localConfig, this.Price.Value, false, isHkMarket, isFundDescription, new ConfigType?());
-              bool? dialogResult = this.ShowDialog<PreOrderConfirmDlgView>((object) orderConfirmDlgViewModel, (string) null);
+              bool? dialogResult = this.ShowDialog<PreOrderConfirmDlgView>(orderConfirmDlgViewModel, (string) null);
               if (dialogResult != true)
                 return;
               this.prehintView = new PreOrderHintViewModel();
               this.prehintView.OnSendOrderInfo += new Action<List<ReqFunctdsecuL_4_42DTO>>(this.SendPreOrderInfo);
               this.prehintView.TitilText = "条件单下达反馈";
               this.prehintView.ShowOrderInfoRsps(this.preOrderConfirmInfos, orderConfirmDlgViewModel.PreOrderList);
-              this.ShowDialog<PreOrderHintView>((object) this.prehintView, (string) null);
+              this.ShowDialog<PreOrderHintView>(this.prehintView, (string) null);
               this.prehintView.OnSendOrderInfo -= new Action<List<ReqFunctdsecuL_4_42DTO>>(this.SendPreOrderInfo);
               this.prehintView = (PreOrderHintViewModel) null;
             }
