@@ -741,7 +741,7 @@ namespace TradeBase
         this.CalcPositon = this.GetHoldData();
         AccountInfo calcAccount = this.CalcAccount;
         StockPosiData calcPositon = this.CalcPositon;
-        double accountPrice = (double) this.Price.Value;
+        double accountPrice = this.Price.Value;
         // Under a market-style price type, buys are sized at limit-up so the funds cover the worst
         // fill.
         if (this.PriceTypeInfo != null && this.PriceTypeInfo.Price_type != 1 && (this.PriceTypeInfo.Price_type != 12 && this.RealTimeData != null))
@@ -1149,15 +1149,15 @@ namespace TradeBase
         return 0;
       this.KCBErrorMsg = "";
       this.NeedStop = false;
-      double accountPrice = (double) this.Price.Value;
+      double accountPrice = this.Price.Value;
       // Under a market-style price type the entered price may be zero. The count then falls back
       // to the limit-up price for a buy, the limit-down price for a sell, or LastPrice when that
       // limit is not positive.
       if (this.PriceTypeInfo != null && this.PriceTypeInfo.Price_type != 1 && (this.PriceTypeInfo.Price_type != 12 && this.RealTimeData != null))
       {
         double marketPrice;
-        if ((double) this.Price.Value != 0.0)
-          marketPrice = (double) this.Price.Value;
+        if (this.Price.Value != 0.0)
+          marketPrice = this.Price.Value;
         else
           marketPrice = this.IsSelectBuy ? (this.RealTimeData.UpperLimitPrice <= 0.0 ? this.RealTimeData.LastPrice : this.RealTimeData.UpperLimitPrice) : (this.IsSelectSell ? (this.RealTimeData.LowerLimitPrice <= 0.0 ? this.RealTimeData.LastPrice : this.RealTimeData.LowerLimitPrice) : this.RealTimeData.LastPrice);
         accountPrice = marketPrice;
@@ -1275,7 +1275,7 @@ namespace TradeBase
           qty = (long) maxQty;
         // For STAR-market codes, a buy below MinQty sets NeedStop, and DoOrder then blocks the
         // order outright instead of asking.
-        if (this.SelectedContractCode != null && ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) && qty < (long) this.SelectedContractCode.MinQty)
+        if (this.SelectedContractCode != null && ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) && qty < this.SelectedContractCode.MinQty)
         {
           this.KCBErrorMsg = "买入数量不符合科创板交易规则。";
           this.NeedStop = true;
@@ -1301,7 +1301,7 @@ namespace TradeBase
           // confirm.
           if (calcPositon.HoldQty >= this.SelectedContractCode.MinQty)
           {
-            if (qty < (long) this.SelectedContractCode.MinQty)
+            if (qty < this.SelectedContractCode.MinQty)
               this.KCBErrorMsg = "卖出数量不符合科创板交易规则，是否继续下单？";
             qty = qty / (long) minUnit * (long) minUnit;
           }
@@ -1328,7 +1328,7 @@ namespace TradeBase
           maxQty = (double) (long) (referAvailable / accountPrice);
         if ((double) qty > maxQty)
           qty = (long) maxQty;
-        if (this.SelectedContractCode != null && ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) && qty < (long) this.SelectedContractCode.MinQty)
+        if (this.SelectedContractCode != null && ContractCodeCenter.IsSTARMarketCode(this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode) && qty < this.SelectedContractCode.MinQty)
         {
           this.KCBErrorMsg = "买入数量不符合科创板交易规则。";
           this.NeedStop = true;
@@ -1349,7 +1349,7 @@ namespace TradeBase
         {
           if (calcPositon.HoldQty >= this.SelectedContractCode.MinQty)
           {
-            if (absQty < (long) this.SelectedContractCode.MinQty)
+            if (absQty < this.SelectedContractCode.MinQty)
               this.KCBErrorMsg = "卖出数量不符合科创板交易规则，是否继续下单？";
             qty = qty / (long) minUnit * (long) minUnit;
           }
@@ -1612,7 +1612,7 @@ namespace TradeBase
     public override void DoSetParam()
     {
       StockAlgorithmMotherOrderParamDlgViewModel paramDlgViewModel = new StockAlgorithmMotherOrderParamDlgViewModel();
-      bool? dialogResult = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>(paramDlgViewModel, (string) null);
+      bool? dialogResult = this.ShowDialog<StockAlgorithmMotherOrderParamDlgView>(paramDlgViewModel, null);
       if (dialogResult != true)
         return;
       this.ReLoadViewByConfigChange();
@@ -1863,7 +1863,7 @@ namespace TradeBase
       {
         // The fee estimate uses Price.Value, which throws when Price is null, for example under a
         // market price type. CalcAccount is also assumed to be non-null.
-        if (ConfigCenter.GetOrderFee(this.AccountInfo.AssetAccoNo, this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode, 1, (double) qty, (double) this.Price.Value, 0) > this.CalcAccount.Available && !isOverEnable)
+        if (ConfigCenter.GetOrderFee(this.AccountInfo.AssetAccoNo, this.SelectedContractCode.ExchangeNo, this.SelectedContractCode.StockCode, 1, (double) qty, this.Price.Value, 0) > this.CalcAccount.Available && !isOverEnable)
           this.ErrorMsg += "订单可用资金不足,";
       }
       if (Math.Abs((double) qty) <= 1E-06)
@@ -1914,7 +1914,7 @@ namespace TradeBase
         requestrksecuL47.order_dir = isBuy ? 1 : 2;
         requestrksecuL47.order_qty = (double) qty;
         if (this.NeedPrice())
-          requestrksecuL47.order_price = (double) this.Price.Value;
+          requestrksecuL47.order_price = this.Price.Value;
         else if (this.RealTimeData != null)
           requestrksecuL47.order_price = this.RealTimeData.UpperLimitPrice;
         // Stage type 4 is the stage this pre-trade check is sent under.
@@ -2522,7 +2522,7 @@ namespace TradeBase
           requesttdsecuL11_11.strategy_oper_way = "1011";
           requesttdsecuL11_11.min_strategy_order_amt = ConfigCenter.Instance.GetConfigDouble(ConfigType.OrderShortCutSetting, "min_strategy_amt", 0.0);
           if (this.StrategyParamModel.MinAmtVisiable)
-            requesttdsecuL11_11.min_strategy_order_amt = (double) this.StrategyParamModel.MinAmt.Value;
+            requesttdsecuL11_11.min_strategy_order_amt = this.StrategyParamModel.MinAmt.Value;
           requesttdsecuL11_11.inve_remark_info = this.StrategyParamModel.InveRemarkInfo;
           CreateMessageBoxEventArg.DefaultButtonFocus buttonFocus = ConfigCenter.Instance.GetConfigInt(this._configType, "focus_type", 1) == 1 ? CreateMessageBoxEventArg.DefaultButtonFocus.Yes : CreateMessageBoxEventArg.DefaultButtonFocus.No;
           string dirText;
@@ -2569,7 +2569,7 @@ namespace TradeBase
               this.hintoptHintVM.OnSendOrderInfo += new Action<List<MotherOrderModel>>(this.OnCancelStrategyAndCancelInfo);
               this.hintoptHintVM.HeadText = "策略撤销反馈";
               this.hintoptHintVM.ShowOrderInfoRsps(orderList.ToList<MotherOrderModel>());
-              this.ShowDialog<StrategyOptHintView>(this.hintoptHintVM, (string) null);
+              this.ShowDialog<StrategyOptHintView>(this.hintoptHintVM, null);
               this.hintoptHintVM.OnSendOrderInfo -= new Action<List<MotherOrderModel>>(this.OnCancelStrategyAndCancelInfo);
               this.hintoptHintVM = (StrategyOptHintViewModel) null;
             }
@@ -2884,7 +2884,7 @@ namespace TradeBase
             preOrderInfo.OrderVolume = qty;
             // A positive limit price takes priority over the strategy price as the pre-order
             // price.
-            preOrderInfo.OrderPrice = this.StrategyParamModel.LimitPrice.HasValue && (double) this.StrategyParamModel.LimitPrice.Value > 0.0 ? (double) this.StrategyParamModel.LimitPrice.Value : strategyPrice;
+            preOrderInfo.OrderPrice = this.StrategyParamModel.LimitPrice.HasValue && this.StrategyParamModel.LimitPrice.Value > 0.0 ? this.StrategyParamModel.LimitPrice.Value : strategyPrice;
             if (this.SelectedContractCode != null)
             {
               preOrderInfo.OrderPriceMinUnit = (double) this.SelectedContractCode.StepPrice;
@@ -2907,14 +2907,14 @@ namespace TradeBase
             {
               PreOrderConfirmDlgViewModel orderConfirmDlgViewModel = new PreOrderConfirmDlgViewModel();
               orderConfirmDlgViewModel.LoaderPreOrderInfos(this.preOrderConfirmInfos, this._localConfig, this.Price.Value, false, isHkMarket, isFundDescription, new ConfigType?());
-              bool? dialogResult = this.ShowDialog<PreOrderConfirmDlgView>(orderConfirmDlgViewModel, (string) null);
+              bool? dialogResult = this.ShowDialog<PreOrderConfirmDlgView>(orderConfirmDlgViewModel, null);
               if (dialogResult != true)
                 return;
               this.prehintView = new PreOrderHintViewModel();
               this.prehintView.OnSendOrderInfo += new Action<List<ReqFunctdsecuL_4_42DTO>>(this.SendPreOrderInfo);
               this.prehintView.TitilText = "条件单下达反馈";
               this.prehintView.ShowOrderInfoRsps(this.preOrderConfirmInfos, orderConfirmDlgViewModel.PreOrderList);
-              this.ShowDialog<PreOrderHintView>(this.prehintView, (string) null);
+              this.ShowDialog<PreOrderHintView>(this.prehintView, null);
               this.prehintView.OnSendOrderInfo -= new Action<List<ReqFunctdsecuL_4_42DTO>>(this.SendPreOrderInfo);
               this.prehintView = (PreOrderHintViewModel) null;
             }
@@ -3031,7 +3031,7 @@ namespace TradeBase
       bool isBuy = this.IsSelectBuy;
       if (this.IsAimRatio)
         isBuy = this.CalcOneQtyv() > 0L;
-      this.CheckRegistLimitContinAuction((double) this.Price.Value, !isBuy ? 2 : 1);
+      this.CheckRegistLimitContinAuction(this.Price.Value, !isBuy ? 2 : 1);
     }
 
     protected override void OnQtyTypeChanged(bool isChanged, OrderQtyTypeInfo qtytype)
