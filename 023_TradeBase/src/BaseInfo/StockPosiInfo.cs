@@ -456,25 +456,23 @@ namespace TradeBase.BaseInfo
             {
                 CostPrice = (stockPosiData.CostAmt + stockPosiData.TodayCostAmt) / stockPosiData.HoldQty;
             }
-            // Account is dereferenced here, before the null check further down, so that check
-            // never guards these reads.
             Exchange_no = stockPosiData.Code.CodeInfo.ExchangeNo;
             // RMBHoldingAmt must be set before GetNavRatio, which divides it.
             RMBHoldingAmt = stockPosiData.RMBMarketValue;
             HoldingAmt = stockPosiData.MarketValue;
-            Product_No = stockPosiData.Account.Product.No;
-            Exch_group_No = stockPosiData.Account.ExchGroup.No;
-            AssetAccoNo = stockPosiData.Account.AssetAccount.No;
             if (stockPosiData.Account != null)
             {
+                Product_No = stockPosiData.Account.Product.No;
+                Exch_group_No = stockPosiData.Account.ExchGroup.No;
+                AssetAccoNo = stockPosiData.Account.AssetAccount.No;
                 HoldNavRatio = GetNavRatio(stockPosiData.Account.ExchGroup.NavAsset);
                 PdBeginNavRatio = GetNavRatio(stockPosiData.Account.Product.FirstAsset);
                 // Run after Exchange_no and the account keys are filled in, because the
                 // cross-exchange lookup depends on them.
                 Set_Hold_nav_ratio(stockPosiData.Account.ExchGroup.NavAsset);
+                ProductNAV = stockPosiData.Account.Product.Nav.nav_asset;
 
             }
-            ProductNAV = stockPosiData.Account.Product.Nav.nav_asset;
 
 
 
@@ -521,17 +519,17 @@ namespace TradeBase.BaseInfo
             Exchange_no = stockPosiData.Code.CodeInfo.ExchangeNo;
             RMBHoldingAmt = stockPosiData.RMBMarketValue;
             HoldingAmt = stockPosiData.MarketValue;
-            Product_No = stockPosiData.Account.Product.No;
-            Exch_group_No = stockPosiData.Account.ExchGroup.No;
-            AssetAccoNo = stockPosiData.Account.AssetAccount.No;
             if (stockPosiData.Account != null)
             {
+                Product_No = stockPosiData.Account.Product.No;
+                Exch_group_No = stockPosiData.Account.ExchGroup.No;
+                AssetAccoNo = stockPosiData.Account.AssetAccount.No;
                 HoldNavRatio = GetNavRatio(nav);
                 PdBeginNavRatio = GetNavRatio(stockPosiData.Account.Product.FirstAsset);
                 Set_Hold_nav_ratio(nav);
+                ProductNAV = stockPosiData.Account.Product.Nav.nav_asset;
 
             }
-            ProductNAV = stockPosiData.Account.Product.Nav.nav_asset;
 
 
 
