@@ -4,8 +4,7 @@ using System.Runtime.Versioning;
 namespace LDsdkDefineEx;
 
 /// <summary>
-/// The byte base keeps each code one byte wide; STRING and DOUBLE share the same value, so a switch
-/// cannot tell them apart.
+/// The byte base keeps each code one byte wide.
 /// </summary>
 public enum ELDDATATYPE : byte
 {
@@ -14,6 +13,6 @@ public enum ELDDATATYPE : byte
 	LD_DATATYPE_CHAR = 0x43,
 	LD_DATATYPE_INT = 0x49,
 	LD_DATATYPE_LONG = 0x4C,
-	LD_DATATYPE_DOUBLE = 0x53,
+	LD_DATATYPE_DOUBLE = 0x44,
 	LD_DATATYPE_BINARY = 0x52
 }
