@@ -41,8 +41,8 @@ namespace WELVAVEX.Client.Basket.View
 
         void RadAutoCompleteBoxStock_PreviewKeyUp(object sender, KeyEventArgs e)
         {
-            // Return here jumps to the quantity box after the code pick; the PreviewKeyDown
-            // handler covers it when the drop-down is closed.
+            // Return here jumps to the quantity box after the code pick, whether or not the
+            // drop-down was open, so the key-up does not reach the quantity box.
             PluginBase.SelectStockCode(sender, e, 6);
             if (e.Key == Key.Return)
             {
@@ -54,10 +54,10 @@ namespace WELVAVEX.Client.Basket.View
         void RadAutoCompleteBoxStock_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             RadAutoCompleteBox sd = sender as RadAutoCompleteBox;
-            // While the drop-down is open, Return is left to the box to choose a suggestion.
+            // While the drop-down is open, Return is left to the box to choose a suggestion;
+            // focus moves on key-up.
             if (e.Key == Key.Return && !sd.IsDropDownOpen)
             {
-                Keyboard.Focus(txtData);
                 e.Handled = true;
             }
         }
