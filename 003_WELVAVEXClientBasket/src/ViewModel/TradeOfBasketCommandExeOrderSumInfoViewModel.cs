@@ -158,12 +158,15 @@ namespace WELVAVEX.Client.Basket.ViewModel
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosLoad -= Instance_OnOrderInfosLoad;
             selectedStockCommandSum = obj.SelectedStockCommandSum;
             ConcurrentBag<OrderInfo> orderInfos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos();
-            OrderInfos.Clear();
-            foreach (OrderInfo item in orderInfos)
+            lock (orderLock)
             {
-                if (selectedStockCommandSum != null && item.Command_Batch_no == selectedStockCommandSum.Batch_no)
+                OrderInfos.Clear();
+                foreach (OrderInfo item in orderInfos)
                 {
-                    OrderInfos.Add(item);
+                    if (selectedStockCommandSum != null && item.Command_Batch_no == selectedStockCommandSum.Batch_no)
+                    {
+                        OrderInfos.Add(item);
+                    }
                 }
             }
             if (selectedStockCommandSum != null)
