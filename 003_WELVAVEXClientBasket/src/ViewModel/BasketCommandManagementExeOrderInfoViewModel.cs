@@ -35,21 +35,24 @@ namespace WELVAVEX.Client.Basket.ViewModel
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosUpdated -= Instance_OnOrderInfosUpdated;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosLoad -= Instance_OnOrderInfosLoad;
 
-            OrderInfos.Clear();
-            ConcurrentBag<OrderInfo> _orderInfos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos();
-            selectedStockCommandSum = obj.CommandSumInfo;
-            if (selectedStockCommandSum != null)
+            lock (orderLock)
             {
-                foreach (OrderInfo position in _orderInfos)
+                OrderInfos.Clear();
+                ConcurrentBag<OrderInfo> _orderInfos = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderInfos();
+                selectedStockCommandSum = obj.CommandSumInfo;
+                if (selectedStockCommandSum != null)
                 {
-                    if (position.Command_Batch_no == selectedStockCommandSum.Batch_no)
+                    foreach (OrderInfo position in _orderInfos)
                     {
-                        OrderInfos.Add(position);
+                        if (position.Command_Batch_no == selectedStockCommandSum.Batch_no)
+                        {
+                            OrderInfos.Add(position);
+                        }
                     }
+                    TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosUpdated += Instance_OnOrderInfosUpdated;
+                    TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfoRecevied += Instance_OnOrderInfoRecevied;
+                    TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosLoad += Instance_OnOrderInfosLoad;
                 }
-                TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosUpdated += Instance_OnOrderInfosUpdated;
-                TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfoRecevied += Instance_OnOrderInfoRecevied;
-                TraderDataCenterManager.Instance.InStockTradingDataCenter.OnOrderInfosLoad += Instance_OnOrderInfosLoad;
             }
         }
 
