@@ -102,8 +102,8 @@ namespace WELVAVEX.Client.Basket.ViewModel
                     {
                         if (this.FiliterInfos(item))
                         {
-                            // The new row is not checked against the selected batch here; only the
-                            // operator and the valid flag gate it.
+                            // FiliterInfos keeps the new row to the selected batch, the operator
+                            // and the valid flag.
                             this.AddNewTraderInfo(item);
                         }
                     }
@@ -308,9 +308,14 @@ namespace WELVAVEX.Client.Basket.ViewModel
         /// <returns></returns>
         private bool FiliterInfos(TraderInfoModel obj)
         {
-            // Accepts a trade only if it is not null, belongs to the logged-in operator and has
-            // record_valid_flag 1.
+            // Accepts a trade only if it is not null, belongs to the selected batch and the
+            // logged-in operator and has record_valid_flag 1.
             if (obj == null)
+            {
+                return false;
+            }
+
+            if (obj.Command_batch_no != selectBatch_no)
             {
                 return false;
             }
