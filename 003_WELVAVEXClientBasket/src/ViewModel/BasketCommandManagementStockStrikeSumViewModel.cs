@@ -273,12 +273,17 @@ namespace WELVAVEX.Client.Basket.ViewModel
         }
 
         /// <summary>
-        /// A trade is kept only when it belongs to the logged-in operator and has a valid flag of
-        /// 1; null gives false.
+        /// A trade is kept only when it belongs to the selected batch and the logged-in operator
+        /// and has a valid flag of 1; null gives false.
         /// </summary>
         private bool FiliterInfos(DataCenter.TraderInfoModel obj)
         {
             if (obj == null)
+            {
+                return false;
+            }
+
+            if (obj.Command_batch_no != selectBatch_no)
             {
                 return false;
             }
