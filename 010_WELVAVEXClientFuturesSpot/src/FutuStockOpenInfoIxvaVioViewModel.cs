@@ -339,9 +339,10 @@ namespace WELVAVEX.Client.FuturesSpot
                     var item=openCountCodeInfos.FirstOrDefault(o => o.Contract_code.Substring(0, 2) == codeinfo.Contract_code.Substring(0, 2));
                     if (item != null && item.EndDeliDate>codeinfo.EndDeliDate)
                     {
-                        // A nearer contract replaces the kept entry by copying every writable
-                        // property onto the object already in the list. It does not swap the list
-                        // element.
+                        // A nearer contract replaces the kept entry: a new object takes its place
+                        // in the list and every writable property is copied onto it, so the
+                        // contract shared through ContractCodeCenter stays as it is.
+                        openCountCodeInfos[openCountCodeInfos.IndexOf(item)] = item = new ContractCodeInfo();
                         foreach (var fi in typeof(ContractCodeInfo).GetProperties())
                         {
                             if (fi.CanWrite)
