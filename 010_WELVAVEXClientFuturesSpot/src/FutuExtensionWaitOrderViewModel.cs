@@ -51,39 +51,36 @@ namespace WELVAVEX.Client.FuturesSpot
         {
             if (obj != null)
             {
-                // Lookup and field updates run on the data center's thread. Only the insert below
-                // is marshalled to the UI, so existing rows change in place without touching the
-                // collection.
-                FutuExtensionWaitOrderModel model = FutuExtensionWaitOrderList.FirstOrDefault(o => o.RowId == obj.row_id);
-                if (model != null)
+                // Pushes arrive on the data center's thread. The lookup, the field updates and the
+                // insert all run on the UI thread, in order with the query's replacement of the
+                // list, so a second update for the same RowId finds the row the first inserted.
+                Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    model.OrderQty = (long)obj.order_qty;
-                    model.OrderedQty = obj.ordered_qty;
-                    model.NearStrikeQty = obj.near_strike_qty;
-                    model.FarStrikeQty = obj.far_strike_qty;
-                    // TaskNo is not refreshed here. It is set only when a row is first created.
-                    model.order_batch_no_str = obj.order_batch_no_str;
-                }
-                else
-                {
-                    FutuExtensionWaitOrderModel m = new FutuExtensionWaitOrderModel();
-                    m.RowId = obj.row_id;
-                    m.TaskNo = obj.task_no;
-                    m.OrderQty = (long)obj.order_qty;
-                    m.OrderedQty = obj.ordered_qty;
-                    m.NearStrikeQty = obj.near_strike_qty;
-                    m.FarStrikeQty = obj.far_strike_qty; 
-                    m.order_batch_no_str = obj.order_batch_no_str;
+                    FutuExtensionWaitOrderModel model = FutuExtensionWaitOrderList.FirstOrDefault(o => o.RowId == obj.row_id);
+                    if (model != null)
+                    {
+                        model.OrderQty = (long)obj.order_qty;
+                        model.OrderedQty = obj.ordered_qty;
+                        model.NearStrikeQty = obj.near_strike_qty;
+                        model.FarStrikeQty = obj.far_strike_qty;
+                        // TaskNo is not refreshed here. It is set only when a row is first created.
+                        model.order_batch_no_str = obj.order_batch_no_str;
+                    }
+                    else
+                    {
+                        FutuExtensionWaitOrderModel m = new FutuExtensionWaitOrderModel();
+                        m.RowId = obj.row_id;
+                        m.TaskNo = obj.task_no;
+                        m.OrderQty = (long)obj.order_qty;
+                        m.OrderedQty = obj.ordered_qty;
+                        m.NearStrikeQty = obj.near_strike_qty;
+                        m.FarStrikeQty = obj.far_strike_qty; 
+                        m.order_batch_no_str = obj.order_batch_no_str;
 
-                    // A second update for the same RowId arriving before this insert runs will
-                    // find no row and queue a second insert.
-                    Dispatcher.BeginInvoke((Action)(() =>
-                    { 
                         // Newest rows go to the top, ahead of the rows from the initial query.
                         FutuExtensionWaitOrderList.Insert(0, m); 
-                    }), "InStockTradingDataCenter_OnFutuExtensionWaitOrderUpdate");
-                    
-                }
+                    }
+                }), "InStockTradingDataCenter_OnFutuExtensionWaitOrderUpdate");
             }
         }
         public override void UnInit()

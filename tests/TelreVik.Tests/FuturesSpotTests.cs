@@ -1,4 +1,11 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.Threading;
+using WELVAVEX.Client.Contract;
+using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.FuturesSpot;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -23,6 +30,62 @@ namespace TelreVik.Tests
 
             Assert.Equal(0, row.DealPanKou);
             Assert.Equal(0, row.ConsultPanKou);
+        }
+    }
+
+    /// <summary>
+    /// The rollover wait-order list (010): pushes come on the data center's thread, and the list is
+    /// the UI thread's; two pushes of one new row before the UI thread runs make one row.
+    /// </summary>
+    [Collection("Site configuration")]
+    public class FutuExtensionWaitOrderTests : SiteServerTest
+    {
+        [Fact]
+        public void TwoPushesOfANewRow_BeforeTheScreenThreadRuns_MakeOneRow()
+        {
+            SignIn();
+            TraderDataCenterManager centers = TraderDataCenterManager.Instance;
+            StockTradingDataCenter stock = centers.InStockTradingDataCenter;
+            centers.InStockTradingDataCenter = new StockTradingDataCenter();
+            var list = new FutuExtensionWaitOrderViewModel();
+            try
+            {
+                ObservableCollection<FutuExtensionWaitOrderModel> loaded = list.FutuExtensionWaitOrderList;
+                Assert.True(SpinWait.SpinUntil(() => list.FutuExtensionWaitOrderList != loaded, 10000));
+                var screen = new ScreenThread();
+                list.Dispatcher = new UIDispatcher(screen);
+
+                centers.InStockTradingDataCenter.UpdateFutuExtensionWaitOrder(new FuncpubL_19_424Model { row_id = 77, order_qty = 10 });
+                centers.InStockTradingDataCenter.UpdateFutuExtensionWaitOrder(new FuncpubL_19_424Model { row_id = 77, order_qty = 12 });
+                screen.Run();
+
+                Assert.Equal(12, Assert.Single(list.FutuExtensionWaitOrderList, m => m.RowId == 77).OrderQty);
+            }
+            finally
+            {
+                list.UnInit();
+                centers.InStockTradingDataCenter = stock;
+            }
+        }
+
+        /// <summary>A screen's thread: what is handed to it runs only when it gets to it (Run).</summary>
+        private class ScreenThread : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> work = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                work.Enqueue(() => d(state));
+            }
+
+            public void Run()
+            {
+                Action action;
+                while (work.TryDequeue(out action))
+                {
+                    action();
+                }
+            }
         }
     }
 }
