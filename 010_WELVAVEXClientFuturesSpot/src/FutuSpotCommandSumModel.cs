@@ -809,8 +809,8 @@ namespace WELVAVEX.Client.FuturesSpot
                 if (item.Batch_no == this.CommandBatchNo)
                 {
                     // Remaining stock quantity is Command_qty minus Execution_qty minus
-                    // Cancel_qty. A zero Limit_price adds nothing to the sum.
-                    DealPanKousum2 += (item.Limit_price == 0 ? item.Limit_price : item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty);
+                    // Cancel_qty. A zero Limit_price falls back to LimitActualPrice.
+                    DealPanKousum2 += (item.Limit_price == 0 ? item.LimitActualPrice : item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty);
                 }
             }
             // Only the stock sum is divided by Contract_unit here; the futures sum is added

@@ -438,6 +438,7 @@ namespace WELVAVEX.Client.DataCenter
                 Command_qty = (long)c.CommandQty,
                 CommandQty = (long)c.CommandQty,
                 Limit_price = c.LimitPrice,
+                LimitActualPrice = row.limit_actual_price,
                 Command_status = c.CommandStatus,
                 Command_oper_way = c.CommOperWay,
                 Order_qty = (long)c.OrderQty,

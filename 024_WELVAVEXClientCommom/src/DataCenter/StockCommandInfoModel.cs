@@ -33,6 +33,7 @@ namespace WELVAVEX.Client.DataCenter
         public string Execution_status { get; set; }
         public int Exter_comm_flag { get; set; }
         public double Limit_price { get; set; }
+        public double LimitActualPrice { get; set; }
         public dynamic MarginCancel_qty { get; set; }
         public dynamic MarginCommand_qty { get; set; }
         public dynamic MarginOrder_qty { get; set; }

@@ -260,6 +260,7 @@ namespace WELVAVEX.Client.DataCenter
             public double comm_qty { get; set; }
             public double comm_amt { get; set; }
             public double comm_limit_price { get; set; }
+            public double limit_actual_price { get; set; }
             public string comm_status { get; set; }
             public int comm_batch_no { get; set; }
             public string comm_oper_way { get; set; }
