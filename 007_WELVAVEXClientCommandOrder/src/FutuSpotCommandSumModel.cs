@@ -415,9 +415,9 @@ namespace WELVAVEX.Client.CommandOrder
                             if (item.Batch_no == this.CommandBatchNo)
                             {
                                 // Remaining stock quantity is valued at each command's
-                                // Limit_price, using the same ordered minus executed minus
-                                // cancelled rule.
-                                close_limit_price += (item.Limit_price * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
+                                // Limit_price (LimitActualPrice where that is 0), using the same
+                                // ordered minus executed minus cancelled rule.
+                                close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                             }
                         }
                         // In this setter both limit-order sums are added unscaled, without
@@ -481,7 +481,7 @@ namespace WELVAVEX.Client.CommandOrder
                         {
                             if (item.Batch_no == this.CommandBatchNo)
                             {
-                                close_limit_price += (item.Limit_price * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
+                                close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                             }
                         }
                         // The limit-order sums are again added without dividing by Contract_unit.
@@ -557,7 +557,7 @@ namespace WELVAVEX.Client.CommandOrder
                         {
                             if (item.Batch_no == this.CommandBatchNo)
                             {
-                                close_limit_price += (item.Limit_price * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
+                                close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                             }
                         }
                         this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price;
@@ -985,7 +985,7 @@ namespace WELVAVEX.Client.CommandOrder
                 {
                     if (item.Batch_no == this.CommandBatchNo)
                     {
-                        close_limit_price += ((item.Limit_price==0?item.Limit_price:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
+                        close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                     }
                 }
                 // By operator precedence only close_limit_price is divided by Contract_unit.
