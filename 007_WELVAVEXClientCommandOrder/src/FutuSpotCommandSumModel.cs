@@ -420,9 +420,9 @@ namespace WELVAVEX.Client.CommandOrder
                                 close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                             }
                         }
-                        // In this setter both limit-order sums are added unscaled, without
-                        // dividing by Contract_unit, unlike DealPanKou.
-                        this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price;
+                        // In this setter the open futures sum is added unscaled, while the open
+                        // stock sum is divided by Contract_unit, as in calcPanKou.
+                        this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price / _DataToNoMap.Instance.GetContractCodeInfo(11, this.ContractCode).Contract_unit;
                     }
                     #endregion
                 }
@@ -484,8 +484,8 @@ namespace WELVAVEX.Client.CommandOrder
                                 close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                             }
                         }
-                        // The limit-order sums are again added without dividing by Contract_unit.
-                        this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price;
+                        // Again only the open stock sum is divided by Contract_unit.
+                        this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price / _DataToNoMap.Instance.GetContractCodeInfo(11, this.ContractCode).Contract_unit;
                     }
                     #endregion
 
@@ -560,7 +560,7 @@ namespace WELVAVEX.Client.CommandOrder
                                 close_limit_price += ((item.Limit_price==0?item.LimitActualPrice:item.Limit_price) * (item.Command_qty - item.Execution_qty - item.Cancel_qty));
                             }
                         }
-                        this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price;
+                        this.ConsultPanKou = this.DealPanKou + open_limit_price - close_limit_price / _DataToNoMap.Instance.GetContractCodeInfo(11, this.ContractCode).Contract_unit;
                     }
                     #endregion
                 }

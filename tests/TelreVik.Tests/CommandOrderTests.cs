@@ -75,7 +75,7 @@ namespace TelreVik.Tests
         }
 
         [Fact]
-        public void HedgeCommandBatchReferenceSpread_ValuesAMarketPricedStockCommandAtItsActualPrice()
+        public void HedgeCommandBatchReferenceSpread_ValuesAMarketPricedStockCommandAtItsActualPrice_PerContractUnit()
         {
             List<ContractCodeInfo> contracts = ContractCodeCenter.ContractCodeInfos;
             TraderDataCenterManager centers = TraderDataCenterManager.Instance;
@@ -90,6 +90,7 @@ namespace TelreVik.Tests
                 centers.InStockTradingDataCenter.UpdateStockCommandInfo(new StockCommandInfoModel { Command_id = 1, Batch_no = 5, LimitActualPrice = 10, Command_qty = 3000 });
                 var row = new FutuSpotCommandSumModel { CommandBatchNo = 5, ContractCode = "IF2612" };
                 row.FutuDealMarketValue = 1200000;
+                Assert.Equal(3900, row.ConsultPanKou, 6);
 
                 row.calcPanKou();
 
