@@ -101,8 +101,8 @@ namespace WELVAVEX.Client.GridViewPlugin
             // types do not reload each other.
             if (args.ClientType == this._clientType)
             {
-                // The batch numbers are stored, but the reload that follows still shows every
-                // matching fill and is not narrowed to these batches.
+                // The batch numbers are stored and the reload that follows shows only the fills
+                // of orders in these batches.
                 _orderBatchNos = args.OrderBatchNos;
                 GetInfo();
             }
@@ -162,6 +162,17 @@ namespace WELVAVEX.Client.GridViewPlugin
             {
                 return false;
             } 
+
+            // Until batches are selected every fill is shown; then only fills whose order is in
+            // one of the selected batches.
+            if (_orderBatchNos != null)
+            {
+                var order = DC.OrderDC.Futu.FastFindFirst(Convert.ToUInt64((object)data.OrderId ?? 0UL));
+                if (order == null || !_orderBatchNos.Contains(order.BatchNo))
+                {
+                    return false;
+                }
+            }
 
             return true;
         }
