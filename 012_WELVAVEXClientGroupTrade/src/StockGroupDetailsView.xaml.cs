@@ -52,11 +52,11 @@ namespace WELVAVEX.Client.GroupTrade
         {
             Telerik.Windows.Controls.RadAutoCompleteBox radAutoCompleteBox = sender as Telerik.Windows.Controls.RadAutoCompleteBox;
 
-            // Return while the drop-down is open is left to the box to pick the suggestion; only
-            // with it closed does focus move to the quantity.
+            // Return while the drop-down is open is left to the box to pick the suggestion; with
+            // it closed the box does not see it. Focus moves to the quantity on the key-up, so the
+            // key-up does not reach the quantity field and add a row.
             if (e.Key == Key.Return && !radAutoCompleteBox.IsDropDownOpen)
             {
-                Keyboard.Focus(txtData);
                 e.Handled = true;
             }
         }
