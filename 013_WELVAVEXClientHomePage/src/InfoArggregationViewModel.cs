@@ -153,20 +153,20 @@ namespace WELVAVEX.Client.HomePage
                     inStockAcount.AddRange(inAcount);
                     // Unlike equity, both totals end at zero when no row passes the account
                     // filter.
-                    double realize_pandl = 0;
+                    double float_pandl = 0;
                     double totalHoldMarketValue = 0;
                     TotalHoldMarketValue = 0;
                     foreach (var item in posList)
                     {
                         if (inStockAcount == null || inStockAcount.FirstOrDefault(p => p.Product_No == item.pd_no && p.Exch_group_No == item.exch_group_no) != null)
                         {
-                            realize_pandl += item.realize_pandl;
+                            float_pandl += item.float_pandl;
                             totalHoldMarketValue += item.posi_market_value;
                         }
                     }
 
-                    // SumFloatPandl is filled from the summed realize_pandl field.
-                    SumFloatPandl = realize_pandl;
+                    // SumFloatPandl is filled from the summed float_pandl field.
+                    SumFloatPandl = float_pandl;
                     TotalHoldMarketValue = totalHoldMarketValue;
                 }
 

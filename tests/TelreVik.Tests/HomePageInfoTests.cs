@@ -34,7 +34,7 @@ namespace TelreVik.Tests
             Assert.True(SpinWait.SpinUntil(() => view.SumCaptilAmt != 0 && view.TotalHoldMarketValue != 0 && view.TotalBuyAmt != 0, 10000));
             Assert.Equal(1500000d, view.SumCaptilAmt);
             Assert.Equal(10500d, view.TotalHoldMarketValue);
-            Assert.Equal(320d, view.SumFloatPandl);
+            Assert.Equal(450d, view.SumFloatPandl);
             Assert.Equal(35500d, view.TotalBuyAmt);
         }
 
