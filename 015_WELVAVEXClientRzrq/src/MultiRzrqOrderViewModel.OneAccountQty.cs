@@ -98,15 +98,15 @@ namespace WELVAVEX.Client.Rzrq
             // Rules that divide by i leave calcQty at 0 when there is no price.
             switch (intqtytype)
             {
-                // The Amount and Qty cases share this block. Here Amount copies e straight through
-                // as the total, and Qty is the one that treats e as money: e*10000/i. Example:
+                // The Amount and Qty cases share this block. Here Qty copies e straight through
+                // as the total, and Amount is the one that treats e as money: e*10000/i. Example:
                 // e=50, i=10 gives 50*10000/10 = 50000 shares.
                 case (int)DistributeCode.QtyType.Amount: //固定金额      
                 case (int)DistributeCode.QtyType.Qty: //固定数量           
                     {
                         //计算出需要分配下去的总数量
 
-                        if (intqtytype == (int)DistributeCode.QtyType.Amount)
+                        if (intqtytype == (int)DistributeCode.QtyType.Qty)
                         {
                             // In this branch e is used as the share total without any conversion
                             // through the price.
@@ -241,7 +241,7 @@ namespace WELVAVEX.Client.Rzrq
                         //计算出需要分配下去的总数量
                         if (intqtytype == (int)DistributeCode.QtyType.Amount)
                         {
-                            // Same conversion as the Amount branch above. It is not reached under
+                            // Same conversion as the Qty branch above. It is not reached under
                             // the Margin case.
                             calcqty = CalculateHelper.ConvertToInt64(e);
                         }
@@ -250,7 +250,7 @@ namespace WELVAVEX.Client.Rzrq
                             // Guards the division by i in this branch.
                             if (i > 0)
                             {
-                                // Same conversion as the Qty branch above. It is not reached under
+                                // Same conversion as the Amount branch above. It is not reached under
                                 // the Margin case.
                                 calcqty = CalculateHelper.ConvertToInt64((e * 10000) / i);
                             }
