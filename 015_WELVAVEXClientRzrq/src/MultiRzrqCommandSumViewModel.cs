@@ -303,7 +303,7 @@ namespace WELVAVEX.Client.Rzrq
             var ask_exec_qty3 = (ulong)info.ask_exec_qty3;//其他不满四倍申报成交数量
             var ask_exec_qty4 = (ulong)info.ask_exec_qty4;//买申报成交数量
             var weighted_ask_qty = (ulong)info.ask_exec_qty5;//加权卖申报成交量
-            var weighted_bid_qty = (ulong)info.ask_exec_qty5;//加权买申报成交量
+            var weighted_bid_qty = (ulong)info.ask_exec_qty6;//加权买申报成交量
 
             var ask_avg_price = info.ask_avg_price1 / 1000.0;//两倍卖申报成交均价
             var ask_avg_price2 = info.ask_avg_price2 / 1000.0;//四倍卖申报成交均价

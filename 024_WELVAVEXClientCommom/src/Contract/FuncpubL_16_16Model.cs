@@ -14,6 +14,7 @@ namespace WELVAVEX.Client.Contract
         public ulong ask_exec_qty3 { get; set; }
         public ulong ask_exec_qty4 { get; set; }
         public ulong ask_exec_qty5 { get; set; }
+        public ulong ask_exec_qty6 { get; set; }
         public dynamic exch_no { get; set; }
         public dynamic order_dir { get; set; }
         public dynamic stock_code { get; set; }
