@@ -560,7 +560,7 @@ namespace TradeBase.Dialogs
                             // MinUnit 100 the integer divide and multiply give 1000. Casting to
                             // long truncates toward zero, so a negative or fractional budget never
                             // rounds up past the funds.
-                            qty = ((long)(allMoney / (Command_Price == 0 ? Actul_Limit_Price : Command_Price)) / (long)SelectedContractCode.MinUnit * (long)SelectedContractCode.MinUnit);
+                            qty = Math.Min(qty, ((long)(allMoney / (Command_Price == 0 ? Actul_Limit_Price : Command_Price)) / (long)SelectedContractCode.MinUnit * (long)SelectedContractCode.MinUnit));
 
                         }
                     }
