@@ -64,118 +64,121 @@ namespace WELVAVEX.Client.FuturesSpot
         {
             if (obj != null)
             {
-                var item = FutuExtensionPlanInfoList.FirstOrDefault(o => o.TaskNo == (int)obj.row_id);
-                if (item != null)
+                // Pushes arrive on the data center's thread. The lookup, the field updates and the
+                // insert all run on the UI thread, where the collection bound to the grid changes,
+                // so a second update for the same task finds the row the first inserted.
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    item.AutoOrder = obj.auto_order == 1 ? "是" : "否";
-                    item.IsAutoOrder = obj.auto_order;
-                    item.FarOrderNum = obj.ordered_qty;
-                    item.FarStrikeNum = obj.far_strike_qty;
-                    item.FutuPriceType = obj.futu_price_type;
-                    item.FarOrderBatchNoStr = obj.far_strike_order_batch_no_str;
-                    item.HedgeType = obj.hedge_type;
-                    item.SpreadControlValue = obj.spread_control_value;
-                    item.SpreadMaxValue = obj.spread_max_value;
-                    item.SpreadMinValue = obj.spread_min_value;
-                    item.MoniTerm = "实际价差大于";
-                    item.MoniTerm += item.SpreadControlValue;
-                    item.NearOrderNum = obj.ordered_qty;
-                    item.NearStrikeNum = obj.near_strike_qty;
-                    item.NearOrderBatchNoStr = obj.near_strike_order_batch_no_str;
-                    item.OneNum = obj.one_qty;
-                    item.PriceDeviation = obj.futu_offset_change;
-                    item.TargetNum = obj.target_qty;
-                    item.IsTrace = obj.is_trace;
-                    item.TracePriceType = obj.trace_price_type;
-                    item.TraceDeviation = obj.trace_price_offset;
-                    item.TraceInterval = obj.trig_time_intrv;
-                    item.TraceTimes = obj.trace_times;
-                    item.OrderBatchNoStr = obj.order_batch_no_str;
-                    item.TradeCost = obj.trade_cost;
-                    // The average cost divides by near struck lots, and 0 lots yields 0 instead of
-                    // dividing by zero.
-                    item.AvgTradeCost = item.NearStrikeNum == 0 ? 0 : item.TradeCost / item.NearStrikeNum;
-                    //如果双击了就重发一下
-                    if (item == SelectedFutuExtensionPlanInfo)
+                    var item = FutuExtensionPlanInfoList.FirstOrDefault(o => o.TaskNo == (int)obj.row_id);
+                    if (item != null)
                     {
-                        DoSingleClick();
+                        item.AutoOrder = obj.auto_order == 1 ? "是" : "否";
+                        item.IsAutoOrder = obj.auto_order;
+                        item.FarOrderNum = obj.ordered_qty;
+                        item.FarStrikeNum = obj.far_strike_qty;
+                        item.FutuPriceType = obj.futu_price_type;
+                        item.FarOrderBatchNoStr = obj.far_strike_order_batch_no_str;
+                        item.HedgeType = obj.hedge_type;
+                        item.SpreadControlValue = obj.spread_control_value;
+                        item.SpreadMaxValue = obj.spread_max_value;
+                        item.SpreadMinValue = obj.spread_min_value;
+                        item.MoniTerm = "实际价差大于";
+                        item.MoniTerm += item.SpreadControlValue;
+                        item.NearOrderNum = obj.ordered_qty;
+                        item.NearStrikeNum = obj.near_strike_qty;
+                        item.NearOrderBatchNoStr = obj.near_strike_order_batch_no_str;
+                        item.OneNum = obj.one_qty;
+                        item.PriceDeviation = obj.futu_offset_change;
+                        item.TargetNum = obj.target_qty;
+                        item.IsTrace = obj.is_trace;
+                        item.TracePriceType = obj.trace_price_type;
+                        item.TraceDeviation = obj.trace_price_offset;
+                        item.TraceInterval = obj.trig_time_intrv;
+                        item.TraceTimes = obj.trace_times;
+                        item.OrderBatchNoStr = obj.order_batch_no_str;
+                        item.TradeCost = obj.trade_cost;
+                        // The average cost divides by near struck lots, and 0 lots yields 0 instead of
+                        // dividing by zero.
+                        item.AvgTradeCost = item.NearStrikeNum == 0 ? 0 : item.TradeCost / item.NearStrikeNum;
+                        //如果双击了就重发一下
+                        if (item == SelectedFutuExtensionPlanInfo)
+                        {
+                            DoSingleClick();
+                        }
                     }
-                }
-                else
-                {
-                    FutuExtensionPlanInfoModel model = new FutuExtensionPlanInfoModel();
-                    model.AccountNo = obj.futu_asset_acco_no;
-                    AssetInfoModel acc = DataToNoMap.Instance.GetAssetAccountByNo(obj.futu_asset_acco_no);
-                    if (acc != null)
+                    else
                     {
-                        model.AccountName = acc.asset_acco_name;
-                    }
-                    model.AutoOrder = obj.auto_order == 1 ? "是" : "否";
-                    model.IsAutoOrder = obj.auto_order;
-                    model.Exch_group_No = obj.futu_exch_group_no;
-                    ExchGroupInfoDatasModel exch = DataToNoMap.Instance.GetExchGroupByNo(obj.futu_exch_group_no);
-                    if (exch != null)
-                    {
-                        model.Exch_group_Name = exch.exch_group_name;
-                    }
-                    model.FarContractCodeNo = obj.far_contrc_code_no;
-                    ContractCodeInfo code1 = DataToNoMap.Instance.GetContractCodeInfo(obj.far_contrc_code_no);
-                    if (code1 != null)
-                    {
-                        AddSubCode(code1.Contrc_code_no, code1.Contract_code, code1.Exchange_no);
-                        model.FarContractCode = code1.Contract_code;
-                    }
-                    model.FarOrderNum = obj.ordered_qty;
-                    model.FarStrikeNum = obj.far_strike_qty;
-                    model.FutuPriceType = obj.futu_price_type;
-                    model.FarOrderBatchNoStr = obj.far_strike_order_batch_no_str;
-                    model.HedgeType = obj.hedge_type;
-                    model.IsTrace = obj.is_trace;
-                    model.SpreadControlValue = obj.spread_control_value;
-                    model.SpreadMaxValue = obj.spread_max_value;
-                    model.SpreadMinValue = obj.spread_min_value;
-                    model.MoniTerm = "实际价差大于";
-                    model.MoniTerm += model.SpreadControlValue;
-                    model.NearContractCodeNo = obj.near_contrc_code_no;
-                    ContractCodeInfo code2 = DataToNoMap.Instance.GetContractCodeInfo(obj.near_contrc_code_no);
-                    if (code2 != null)
-                    {
-                        AddSubCode(code2.Contrc_code_no, code2.Contract_code, code2.Exchange_no);
-                        model.NearContractCode = code2.Contract_code;
-                    }
-                    model.NearOrderNum = obj.ordered_qty;
-                    model.NearStrikeNum = obj.near_strike_qty;
-                    model.NearOrderBatchNoStr = obj.near_strike_order_batch_no_str;
-                    model.NowBaseDiff = 0;
-                    model.NowBaseDiffY = 0;
-                    model.OneNum = obj.one_qty;
-                    model.OrderBatchNoStr = obj.order_batch_no_str;
-                    model.PriceDeviation = obj.futu_offset_change;
-                    model.Product_No = obj.futu_order_pd_no;
-                    ProductInfoDataModel pro = DataToNoMap.Instance.GetProductInfoByNo(obj.futu_order_pd_no);
-                    if (pro != null)
-                    {
-                        model.Product_Name = pro.pd_name;
-                    }
-                    model.TargetNum = obj.target_qty;
-                    model.TaskNo = (int)obj.row_id;
-                    model.TraceDeviation = obj.trace_price_offset;
-                    model.TraceInterval = obj.trig_time_intrv;
-                    model.TracePriceType = obj.trace_price_type;
-                    model.TraceTimes = obj.trace_times;
-                    model.TradeCost = obj.trade_cost;
-                    model.AvgTradeCost = model.NearStrikeNum == 0 ? 0 : model.TradeCost / model.NearStrikeNum;
+                        FutuExtensionPlanInfoModel model = new FutuExtensionPlanInfoModel();
+                        model.AccountNo = obj.futu_asset_acco_no;
+                        AssetInfoModel acc = DataToNoMap.Instance.GetAssetAccountByNo(obj.futu_asset_acco_no);
+                        if (acc != null)
+                        {
+                            model.AccountName = acc.asset_acco_name;
+                        }
+                        model.AutoOrder = obj.auto_order == 1 ? "是" : "否";
+                        model.IsAutoOrder = obj.auto_order;
+                        model.Exch_group_No = obj.futu_exch_group_no;
+                        ExchGroupInfoDatasModel exch = DataToNoMap.Instance.GetExchGroupByNo(obj.futu_exch_group_no);
+                        if (exch != null)
+                        {
+                            model.Exch_group_Name = exch.exch_group_name;
+                        }
+                        model.FarContractCodeNo = obj.far_contrc_code_no;
+                        ContractCodeInfo code1 = DataToNoMap.Instance.GetContractCodeInfo(obj.far_contrc_code_no);
+                        if (code1 != null)
+                        {
+                            AddSubCode(code1.Contrc_code_no, code1.Contract_code, code1.Exchange_no);
+                            model.FarContractCode = code1.Contract_code;
+                        }
+                        model.FarOrderNum = obj.ordered_qty;
+                        model.FarStrikeNum = obj.far_strike_qty;
+                        model.FutuPriceType = obj.futu_price_type;
+                        model.FarOrderBatchNoStr = obj.far_strike_order_batch_no_str;
+                        model.HedgeType = obj.hedge_type;
+                        model.IsTrace = obj.is_trace;
+                        model.SpreadControlValue = obj.spread_control_value;
+                        model.SpreadMaxValue = obj.spread_max_value;
+                        model.SpreadMinValue = obj.spread_min_value;
+                        model.MoniTerm = "实际价差大于";
+                        model.MoniTerm += model.SpreadControlValue;
+                        model.NearContractCodeNo = obj.near_contrc_code_no;
+                        ContractCodeInfo code2 = DataToNoMap.Instance.GetContractCodeInfo(obj.near_contrc_code_no);
+                        if (code2 != null)
+                        {
+                            AddSubCode(code2.Contrc_code_no, code2.Contract_code, code2.Exchange_no);
+                            model.NearContractCode = code2.Contract_code;
+                        }
+                        model.NearOrderNum = obj.ordered_qty;
+                        model.NearStrikeNum = obj.near_strike_qty;
+                        model.NearOrderBatchNoStr = obj.near_strike_order_batch_no_str;
+                        model.NowBaseDiff = 0;
+                        model.NowBaseDiffY = 0;
+                        model.OneNum = obj.one_qty;
+                        model.OrderBatchNoStr = obj.order_batch_no_str;
+                        model.PriceDeviation = obj.futu_offset_change;
+                        model.Product_No = obj.futu_order_pd_no;
+                        ProductInfoDataModel pro = DataToNoMap.Instance.GetProductInfoByNo(obj.futu_order_pd_no);
+                        if (pro != null)
+                        {
+                            model.Product_Name = pro.pd_name;
+                        }
+                        model.TargetNum = obj.target_qty;
+                        model.TaskNo = (int)obj.row_id;
+                        model.TraceDeviation = obj.trace_price_offset;
+                        model.TraceInterval = obj.trig_time_intrv;
+                        model.TracePriceType = obj.trace_price_type;
+                        model.TraceTimes = obj.trace_times;
+                        model.TradeCost = obj.trade_cost;
+                        model.AvgTradeCost = model.NearStrikeNum == 0 ? 0 : model.TradeCost / model.NearStrikeNum;
 
-                    // New contract codes are added to listsubs before this call, so the
-                    // subscription includes the new task's two contracts.
-                    QuotationDataCenter.Instance.SubQuotation(listsubs, this);
-                    this.Dispatcher.BeginInvoke(new Action(() =>
-                    {
+                        // New contract codes are added to listsubs before this call, so the
+                        // subscription includes the new task's two contracts.
+                        QuotationDataCenter.Instance.SubQuotation(listsubs, this);
                         // The row is inserted at the top on the UI thread because the collection
                         // is bound to the grid.
                         FutuExtensionPlanInfoList.Insert(0, model);
-                    }));
-                }
+                    }
+                }));
             }
         }
 
