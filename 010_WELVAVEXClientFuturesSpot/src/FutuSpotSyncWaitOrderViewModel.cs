@@ -188,35 +188,37 @@ namespace WELVAVEX.Client.FuturesSpot
             // appended.
             if (obj != null)
             {
-                // This lookup runs on the update thread while the collection may be replaced on
-                // the UI thread.
-                var oldOrder = FutuSpotSyncWaitOrderList.FirstOrDefault(o => o.RowId == obj.row_id);
-                if (oldOrder != null)
+                // Pushes arrive on the data center's thread. The lookup, the field updates and the
+                // add all run on the UI thread, in order with the query's replacement of the list,
+                // so a second update for the same RowId finds the row the first added. The plan is
+                // looked up here, on the thread that adds to ProMorList.
+                FuncpubL_19_408Model proMode = ProMorList.FirstOrDefault(o => (long)o.row_id == obj.hedg_plan_no);
+                Dispatcher.BeginInvoke(() =>
                 {
-                    // Only the quantities are refreshed; the plan name of an existing row is never
-                    // re-resolved here.
-                    oldOrder.OrderQty = obj.order_qty;
-                    oldOrder.FutuOrderQty = obj.futu_qty;
-                    oldOrder.SpotOrderQty = obj.spot_qty;
-                }
-                else
-                {
-                    FutuSpotSyncWaitOrderModel model = new FutuSpotSyncWaitOrderModel();
-                    FuncpubL_19_408Model proMode = ProMorList.FirstOrDefault(o => (long)o.row_id == obj.hedg_plan_no);
-                    model.RowId = obj.row_id;
-                    model.OrderBatchNo = obj.order_batch_no;
-                    model.ProjectMonitorNo = (ulong)obj.hedg_plan_no;
-                    model.ProjectMonitorName = proMode == null ? "" : proMode.hedg_plan_name;
-                    model.OrderQty = obj.order_qty;
-                    model.FutuOrderQty = obj.futu_qty;
-                    model.SpotOrderQty = obj.spot_qty;
-                    // Adding goes through the dispatcher because the collection is bound to the
-                    // view.
-                    Dispatcher.BeginInvoke(() =>
+                    var oldOrder = FutuSpotSyncWaitOrderList.FirstOrDefault(o => o.RowId == obj.row_id);
+                    if (oldOrder != null)
                     {
+                        // Only the quantities are refreshed; the plan name of an existing row is never
+                        // re-resolved here.
+                        oldOrder.OrderQty = obj.order_qty;
+                        oldOrder.FutuOrderQty = obj.futu_qty;
+                        oldOrder.SpotOrderQty = obj.spot_qty;
+                    }
+                    else
+                    {
+                        FutuSpotSyncWaitOrderModel model = new FutuSpotSyncWaitOrderModel();
+                        model.RowId = obj.row_id;
+                        model.OrderBatchNo = obj.order_batch_no;
+                        model.ProjectMonitorNo = (ulong)obj.hedg_plan_no;
+                        model.ProjectMonitorName = proMode == null ? "" : proMode.hedg_plan_name;
+                        model.OrderQty = obj.order_qty;
+                        model.FutuOrderQty = obj.futu_qty;
+                        model.SpotOrderQty = obj.spot_qty;
+                        // Adding goes through the dispatcher because the collection is bound to the
+                        // view.
                         FutuSpotSyncWaitOrderList.Add(model);
-                    });
-                }
+                    }
+                });
             }
         }
 

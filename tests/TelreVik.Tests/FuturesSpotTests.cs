@@ -63,8 +63,9 @@ namespace TelreVik.Tests
     }
 
     /// <summary>
-    /// The rollover wait-order list (010): pushes come on the data center's thread, and the list is
-    /// the UI thread's; two pushes of one new row before the UI thread runs make one row.
+    /// The rollover and the synchronized hedge wait-order lists (010): pushes come on the data
+    /// center's thread, and the list is the UI thread's; two pushes of one new row before the UI
+    /// thread runs make one row.
     /// </summary>
     [Collection("Site configuration")]
     public class FutuExtensionWaitOrderTests : SiteServerTest
@@ -77,22 +78,29 @@ namespace TelreVik.Tests
             StockTradingDataCenter stock = centers.InStockTradingDataCenter;
             centers.InStockTradingDataCenter = new StockTradingDataCenter();
             var list = new FutuExtensionWaitOrderViewModel();
+            var sync = new FutuSpotSyncWaitOrderViewModel();
             try
             {
                 ObservableCollection<FutuExtensionWaitOrderModel> loaded = list.FutuExtensionWaitOrderList;
-                Assert.True(SpinWait.SpinUntil(() => list.FutuExtensionWaitOrderList != loaded, 10000));
+                ObservableCollection<FutuSpotSyncWaitOrderModel> syncLoaded = sync.FutuSpotSyncWaitOrderList;
+                Assert.True(SpinWait.SpinUntil(() => list.FutuExtensionWaitOrderList != loaded && sync.FutuSpotSyncWaitOrderList != syncLoaded, 10000));
                 var screen = new ScreenThread();
                 list.Dispatcher = new UIDispatcher(screen);
+                sync.Dispatcher = new UIDispatcher(screen);
 
                 centers.InStockTradingDataCenter.UpdateFutuExtensionWaitOrder(new FuncpubL_19_424Model { row_id = 77, order_qty = 10 });
                 centers.InStockTradingDataCenter.UpdateFutuExtensionWaitOrder(new FuncpubL_19_424Model { row_id = 77, order_qty = 12 });
+                centers.InStockTradingDataCenter.UpdateFutuSpotSyncWaitOrder(new FuncpubL_19_412Model { row_id = 78, order_qty = 10 });
+                centers.InStockTradingDataCenter.UpdateFutuSpotSyncWaitOrder(new FuncpubL_19_412Model { row_id = 78, order_qty = 12 });
                 screen.Run();
 
                 Assert.Equal(12, Assert.Single(list.FutuExtensionWaitOrderList, m => m.RowId == 77).OrderQty);
+                Assert.Equal(12, Assert.Single(sync.FutuSpotSyncWaitOrderList, m => m.RowId == 78).OrderQty);
             }
             finally
             {
                 list.UnInit();
+                sync.UnInit();
                 centers.InStockTradingDataCenter = stock;
             }
         }
