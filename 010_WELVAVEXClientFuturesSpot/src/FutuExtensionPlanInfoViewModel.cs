@@ -210,37 +210,42 @@ namespace WELVAVEX.Client.FuturesSpot
             // Only status "6" triggers a trade-cost update.
             if (obj != null && obj.OrderStatus == "6")
             {
-                // A semicolon is placed on both sides of the list and around the batch number, so
-                // "12" matches "…;12;" but not "112", including the first number in the list.
-                var item = FutuExtensionPlanInfoList.FirstOrDefault(o => (";" + o.OrderBatchNoStr + ";").Contains(";" + obj.Batch_no + ";"));
-                //更新交易成本，累加
-                if (item != null)
+                // The fill arrives on the data center's thread; the task is looked up on the UI
+                // thread, where the list bound to the grid changes.
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    Operator oper = OperatorManager.Instance.GetOperatorInfo();
-                    ReqFuncpubL_19_426DTO req = new ReqFuncpubL_19_426DTO(oper.CommonDTO);
-                    req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
-                    req.task_no = item.TaskNo;
-                    req.order_batch_no = obj.Batch_no;
-                    // An open fill counts toward the far leg and a close fill toward the near leg.
-                    // The executed amount is sent for either one.
-                    if (obj.CombOffsetFlag == (int)EnumOFFFlagType.OFF_OPEN) //开仓
+                    // A semicolon is placed on both sides of the list and around the batch number, so
+                    // "12" matches "…;12;" but not "112", including the first number in the list.
+                    var item = FutuExtensionPlanInfoList.FirstOrDefault(o => (";" + o.OrderBatchNoStr + ";").Contains(";" + obj.Batch_no + ";"));
+                    //更新交易成本，累加
+                    if (item != null)
                     {
-                        req.strike_amt = obj.Execution_amt;
-                        req.near_strike_qty = 0;
-                        req.far_strike_qty = (int)obj.VolumeTraded;
+                        Operator oper = OperatorManager.Instance.GetOperatorInfo();
+                        ReqFuncpubL_19_426DTO req = new ReqFuncpubL_19_426DTO(oper.CommonDTO);
+                        req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
+                        req.task_no = item.TaskNo;
+                        req.order_batch_no = obj.Batch_no;
+                        // An open fill counts toward the far leg and a close fill toward the near leg.
+                        // The executed amount is sent for either one.
+                        if (obj.CombOffsetFlag == (int)EnumOFFFlagType.OFF_OPEN) //开仓
+                        {
+                            req.strike_amt = obj.Execution_amt;
+                            req.near_strike_qty = 0;
+                            req.far_strike_qty = (int)obj.VolumeTraded;
+                        }
+                        else if (obj.CombOffsetFlag == (int)EnumOFFFlagType.OFF_CLOSE) //平仓
+                        {
+                            req.strike_amt = obj.Execution_amt;
+                            req.near_strike_qty = (int)obj.VolumeTraded;
+                            req.far_strike_qty = 0;
+                        }
+                        string strMsg;
+                        if (!oper.TradeLogic.AsyncSend(req, out strMsg, req_OnUpdateTradeCostReceviedCallBack))
+                        {
+                            WELVAVEX.Client.Commom.LogHelper.Logger.Error("更新期货移仓交易成本报错" + strMsg + ";任务编号：" + req.task_no);
+                        }
                     }
-                    else if (obj.CombOffsetFlag == (int)EnumOFFFlagType.OFF_CLOSE) //平仓
-                    {
-                        req.strike_amt = obj.Execution_amt;
-                        req.near_strike_qty = (int)obj.VolumeTraded;
-                        req.far_strike_qty = 0;
-                    }
-                    string strMsg;
-                    if (!oper.TradeLogic.AsyncSend(req, out strMsg, req_OnUpdateTradeCostReceviedCallBack))
-                    {
-                        WELVAVEX.Client.Commom.LogHelper.Logger.Error("更新期货移仓交易成本报错" + strMsg + ";任务编号：" + req.task_no);
-                    }
-                }
+                }));
             }
         }
 
