@@ -143,16 +143,18 @@ namespace WELVAVEX.Client.MultiAccountOrder
                                     }
                                 }
                                 {
-                                    // This is reached for open orders without a positive price, or
-                                    // when no direction flag is set. It rates against yesterday's
-                                    // closable volume.
-                                    if (((Account)sender).FutuPositionInfo.YesterdayCanCloseVolume == 0)
+                                    // This is reached for close-today orders, which rate against
+                                    // today's closable volume, and for open orders without a
+                                    // positive price or when no direction flag is set, which rate
+                                    // against yesterday's closable volume.
+                                    var RateCanCloseVolume = IsSelectBuyCloseToday || IsSelectSellCloseToday ? ((Account)sender).FutuPositionInfo.TodayCanCloseVolume : ((Account)sender).FutuPositionInfo.YesterdayCanCloseVolume;
+                                    if (RateCanCloseVolume == 0)
                                     {
                                         break;
                                     }
                                     else
                                     {
-                                        ((Account)sender).QtyParameter = ((100 * ((Account)sender).OrderQty) / (((Account)sender).FutuPositionInfo.YesterdayCanCloseVolume));
+                                        ((Account)sender).QtyParameter = ((100 * ((Account)sender).OrderQty) / (RateCanCloseVolume));
                                     }
                                 }
                             }
