@@ -236,7 +236,7 @@ namespace WELVAVEX.Client.MultiAccountOrder
                                                                           ((Account)sender).OrderOtyMinUnit /
                                                                           ((Account)sender).MarginRatio);
                                         // This return and the one below leave the method early, so
-                                        // later cases and the fallback yesterday-volume check do
+                                        // later cases and the fallback closable-volume check do
                                         // not run.
                                         return;
                                     }
@@ -261,10 +261,14 @@ namespace WELVAVEX.Client.MultiAccountOrder
                                     return;
                                 }
 
-                                if (((Account)sender).FutuPositionInfo.YesterdayCanCloseVolume != 0)
+                                // Close-today orders rate against today's closable volume, the
+                                // rest against yesterday's.
+                                long longRateCanCloseVolume = IsSelectBuyCloseToday || IsSelectSellCloseToday
+                                    ? ((Account)sender).FutuPositionInfo.TodayCanCloseVolume
+                                    : ((Account)sender).FutuPositionInfo.YesterdayCanCloseVolume;
+                                if (longRateCanCloseVolume != 0)
                                     ((Account)sender).QtyParameter = (100 * ((Account)sender).OrderQty) /
-                                                                     ((Account)sender).FutuPositionInfo.
-                                                                          YesterdayCanCloseVolume;
+                                                                     longRateCanCloseVolume;
                             }
                         }
                         break;
