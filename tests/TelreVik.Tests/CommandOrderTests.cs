@@ -48,15 +48,8 @@ namespace TelreVik.Tests
         [Fact]
         public void HedgeBatchReferenceSpread_ScalesTheOpenStockOrdersByTheContractUnit()
         {
-            List<ContractCodeInfo> contracts = ContractCodeCenter.ContractCodeInfos;
-            TraderDataCenterManager centers = TraderDataCenterManager.Instance;
-            FutuTradingDataCenter futu = centers.InFutuTradingDataCenter;
-            StockTradingDataCenter stock = centers.InStockTradingDataCenter;
-            try
+            WithHedgeContractAndEmptyCenters(centers =>
             {
-                ContractCodeCenter.SetCodeInfos(null, new List<ContractCodeInfo> { new ContractCodeInfo { Contrc_code_no = 9, Exchange_no = 11, Contract_code = "IF2612", Contract_unit = 300 } });
-                centers.InFutuTradingDataCenter = new FutuTradingDataCenter();
-                centers.InStockTradingDataCenter = new StockTradingDataCenter();
                 // 3000 shares still open at 10 in the batch: 30000, or 100 a contract unit.
                 centers.InStockTradingDataCenter.UpdateOrderInfo(new OrderInfo { OrderId = 1, Batch_no = 5, LimitPrice = 10, VolumeTotalOriginal = 3000 });
                 var row = new FutuAndStockOrderSumModel { OrderBatchNo = 5, ContractCode = "IF2612" };
@@ -65,17 +58,31 @@ namespace TelreVik.Tests
 
                 Assert.Equal(4000, row.DealPanKou, 6);
                 Assert.Equal(3900, row.ConsultPanKou, 6);
-            }
-            finally
-            {
-                ContractCodeCenter.SetCodeInfos(null, contracts);
-                centers.InFutuTradingDataCenter = futu;
-                centers.InStockTradingDataCenter = stock;
-            }
+            });
         }
 
         [Fact]
         public void HedgeCommandBatchReferenceSpread_ValuesAMarketPricedStockCommandAtItsActualPrice_PerContractUnit()
+        {
+            WithHedgeContractAndEmptyCenters(centers =>
+            {
+                // 3000 shares commanded at market, valued at 10: 30000, or 100 a contract unit.
+                centers.InStockTradingDataCenter.UpdateStockCommandInfo(new StockCommandInfoModel { Command_id = 1, Batch_no = 5, LimitActualPrice = 10, Command_qty = 3000 });
+                var row = new FutuSpotCommandSumModel { CommandBatchNo = 5, ContractCode = "IF2612" };
+                row.FutuDealMarketValue = 1200000;
+                Assert.Equal(3900, row.ConsultPanKou, 6);
+
+                row.calcPanKou();
+
+                Assert.Equal(3900, row.ConsultPanKou, 6);
+            });
+        }
+
+        /// <summary>
+        /// Runs body with IF2612 (contract unit 300) as the only contract and empty trading data
+        /// centers, then puts back what was there.
+        /// </summary>
+        internal static void WithHedgeContractAndEmptyCenters(System.Action<TraderDataCenterManager> body)
         {
             List<ContractCodeInfo> contracts = ContractCodeCenter.ContractCodeInfos;
             TraderDataCenterManager centers = TraderDataCenterManager.Instance;
@@ -86,15 +93,7 @@ namespace TelreVik.Tests
                 ContractCodeCenter.SetCodeInfos(null, new List<ContractCodeInfo> { new ContractCodeInfo { Contrc_code_no = 9, Exchange_no = 11, Contract_code = "IF2612", Contract_unit = 300 } });
                 centers.InFutuTradingDataCenter = new FutuTradingDataCenter();
                 centers.InStockTradingDataCenter = new StockTradingDataCenter();
-                // 3000 shares commanded at market, valued at 10: 30000, or 100 a contract unit.
-                centers.InStockTradingDataCenter.UpdateStockCommandInfo(new StockCommandInfoModel { Command_id = 1, Batch_no = 5, LimitActualPrice = 10, Command_qty = 3000 });
-                var row = new FutuSpotCommandSumModel { CommandBatchNo = 5, ContractCode = "IF2612" };
-                row.FutuDealMarketValue = 1200000;
-                Assert.Equal(3900, row.ConsultPanKou, 6);
-
-                row.calcPanKou();
-
-                Assert.Equal(3900, row.ConsultPanKou, 6);
+                body(centers);
             }
             finally
             {

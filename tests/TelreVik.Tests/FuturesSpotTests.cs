@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using WELVAVEX.Client.Contract;
@@ -36,15 +35,8 @@ namespace TelreVik.Tests
         [Fact]
         public void CommandSum_ValuesAMarketPricedStockCommandAtItsActualPrice()
         {
-            List<ContractCodeInfo> contracts = ContractCodeCenter.ContractCodeInfos;
-            TraderDataCenterManager centers = TraderDataCenterManager.Instance;
-            FutuTradingDataCenter futu = centers.InFutuTradingDataCenter;
-            StockTradingDataCenter stock = centers.InStockTradingDataCenter;
-            try
+            CommandOrderTests.WithHedgeContractAndEmptyCenters(centers =>
             {
-                ContractCodeCenter.SetCodeInfos(null, new List<ContractCodeInfo> { new ContractCodeInfo { Contrc_code_no = 9, Exchange_no = 11, Contract_code = "IF2612", Contract_unit = 300 } });
-                centers.InFutuTradingDataCenter = new FutuTradingDataCenter();
-                centers.InStockTradingDataCenter = new StockTradingDataCenter();
                 // 3000 shares commanded at market, valued at 10: 30000, or 100 a contract unit.
                 centers.InStockTradingDataCenter.UpdateStockCommandInfo(new StockCommandInfoModel { Command_id = 1, Batch_no = 5, LimitActualPrice = 10, Command_qty = 3000 });
                 var row = new FutuSpotCommandSumModel { CommandBatchNo = 5, ContractCode = "IF2612", FutuDealMarketValue = 1200000 };
@@ -52,13 +44,7 @@ namespace TelreVik.Tests
                 row.calcPanKou();
 
                 Assert.Equal(3900, row.ConsultPanKou, 6);
-            }
-            finally
-            {
-                ContractCodeCenter.SetCodeInfos(null, contracts);
-                centers.InFutuTradingDataCenter = futu;
-                centers.InStockTradingDataCenter = stock;
-            }
+            });
         }
     }
 
