@@ -124,10 +124,12 @@ namespace TradeBase
                             MessageLogCenter.Instance.AddErrorMessage(account.ProductName + "-" + account.ExchGroupName + "卖出可用持仓不足" + ",账户可用数量:" + posiData.OrderAvailableQty + "，订单数量:" + qty);
                             return 0;
                         }
+                        // As in the buy branch, a MinUnit of 0 falls back to a board lot of 100.
+                        int minUnit = calcParam.MinUnit == 0 ? 100 : calcParam.MinUnit;
                         // isSmallPosi is true when the order has the same odd-lot remainder as the
                         // available holding, which is the case when the whole position, odd shares
                         // included, is being sold.
-                        bool isSmallPosi = Math.Abs(qty % calcParam.MinUnit) == Math.Abs(posiData.OrderAvailableQty % calcParam.MinUnit);
+                        bool isSmallPosi = Math.Abs(qty % minUnit) == Math.Abs(posiData.OrderAvailableQty % minUnit);
                         bool isClearSell = ConfigCenter.Instance.GetConfigBool(ConfigType.Sys_Trade, "clear_sell");
                         // The & binds tighter than ||, so this reads: not matching odd lots, OR
                         // (quantity differs from available AND clear_sell is on). When true the
@@ -137,7 +139,7 @@ namespace TradeBase
                         if (IsClearSell)
                         {
                             // Integer division truncates. Example: 1,250 with lot 100 gives 1,200.
-                            return (qty / calcParam.MinUnit) * calcParam.MinUnit;
+                            return (qty / minUnit) * minUnit;
                         }
                     }
                 }
