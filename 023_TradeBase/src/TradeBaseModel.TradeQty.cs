@@ -279,7 +279,7 @@ namespace TradeBase
                         if (calcParam.RealTimeData.UpperLimitPrice != 0)
                         {
                             calcPrice = Math.Min(calcPrice, calcParam.RealTimeData.UpperLimitPrice * exchangeRate);
-                            orderPrice = Math.Min(orderPrice, calcParam.RealTimeData.UpperLimitPrice * exchangeRate);
+                            orderPrice = Math.Min(orderPrice, calcParam.RealTimeData.UpperLimitPrice);
                         }
                         CheckRegistLimitContinAuction(calcPrice, calcParam, calcParam.Dir);
 
@@ -289,7 +289,7 @@ namespace TradeBase
                         if (calcParam.RealTimeData.LowerLimitPrice != 0)
                         {
                             calcPrice = Math.Max(calcPrice, calcParam.RealTimeData.LowerLimitPrice * exchangeRate);
-                            orderPrice = Math.Max(orderPrice, calcParam.RealTimeData.LowerLimitPrice * exchangeRate);
+                            orderPrice = Math.Max(orderPrice, calcParam.RealTimeData.LowerLimitPrice);
                         }
                         CheckRegistLimitContinAuction(calcPrice, calcParam, calcParam.Dir);
                     }
