@@ -273,8 +273,8 @@ namespace WELVAVEX.Client.Basket.ViewModel
         }
 
         /// <summary>
-        /// A trade is kept only when it belongs to the selected batch and the logged-in operator
-        /// and has a valid flag of 1; null gives false.
+        /// A trade is kept only when a batch is chosen and the trade belongs to it and to the
+        /// logged-in operator and has a valid flag of 1; null gives false.
         /// </summary>
         private bool FiliterInfos(DataCenter.TraderInfoModel obj)
         {
@@ -283,7 +283,7 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 return false;
             }
 
-            if (obj.Command_batch_no != selectBatch_no)
+            if (selectOperatorID == -1 || obj.Command_batch_no != selectBatch_no)
             {
                 return false;
             }
