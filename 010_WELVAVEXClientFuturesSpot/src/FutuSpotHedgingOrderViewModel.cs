@@ -3138,9 +3138,9 @@ namespace WELVAVEX.Client.FuturesSpot
 
                     if (string.IsNullOrWhiteSpace(priceType))
                     {
-                        // When no price type is configured, both branches keep the last price
-                        // here, unlike the direction setters, which prefer bid 1 or ask 1.
-                        initPrice = IsOpenPosition ? (obj.futuData.BidPrice1 < 0.00001 ? obj.futuData.LastPrice : initPrice) : (obj.futuData.AskPrice1 < 0.00001 ? obj.futuData.LastPrice : initPrice);
+                        // When no price type is configured, the open side takes bid 1 and the
+                        // close side ask 1, as the direction setters do; a zero side keeps the last price.
+                        initPrice = IsOpenPosition ? (obj.futuData.BidPrice1 < 0.00001 ? obj.futuData.LastPrice : obj.futuData.BidPrice1) : (obj.futuData.AskPrice1 < 0.00001 ? obj.futuData.LastPrice : obj.futuData.AskPrice1);
                     }
                     else if (priceType == "1")
                     {
