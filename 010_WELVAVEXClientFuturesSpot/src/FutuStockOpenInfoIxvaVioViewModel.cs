@@ -775,9 +775,10 @@ namespace WELVAVEX.Client.FuturesSpot
 
                 }, "QueryCurrInfo", 778);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                LogHelper.Logger.Error("初始化当前敞口出现异常：" + e.ToString());
+                MessageLogCenter.Instance.AddErrorMessage("期现敞口初始化当前敞口出现异常：" + e.Message);
             }
             // IsBusy is cleared at this point, which may happen before the queued UI update has
             // run.
