@@ -668,6 +668,7 @@ namespace WELVAVEX.Client.FuturesSpot
             catch (Exception e)
             {
                 LogHelper.Logger.Debug("初始化当前敞口出现异常：" + e.ToString());
+                WELVAVEX.Client.MessageManager.MessageLogCenter.Instance.AddErrorMessage("期现敞口初始化当前敞口出现异常：" + e.Message);
             }
             IsBusy = false;
 
