@@ -703,13 +703,15 @@ namespace WELVAVEX.Client.FuturesSpot
         }
         bool hisQueryFutuPosiDone = false;
         int hisFutuPosiSendTime = 0;
-        void HisQueryFutuPosiDataInfo()
+        void HisQueryFutuPosiDataInfo(ulong queryId = 0)
         {
             //1、创建查询报文
             WELVAVEX.Client.DataCenter.Operator info = WELVAVEX.Client.DataCenter.OperatorManager.Instance.GetOperatorInfo();
             ReqFuncrptL_4_44DTO req = new ReqFuncrptL_4_44DTO(info.CommonDTO);
             req.CommonDTO.menu_no = WELVAVEX.Client.DataCenter.SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
             req.pd_no = AccountInfo.Product_No;
+            req.row_count = maxQueryCount;
+            req.row_id = queryId;
             req.begin_date = int.Parse(BeginDate.ToString("yyyyMMdd"));
             req.end_date = int.Parse(EndDate.ToString("yyyyMMdd"));
             // The send time in mmssfff marks the request. Replies whose IntTag no longer matches
@@ -729,12 +731,27 @@ namespace WELVAVEX.Client.FuturesSpot
         void Instance_OnReceviedQueryHisFutuPosiData(ReqBaseDTO req, LDFastMessageAdapter unpack)
         {
             req.OnReceviedCallBack -= Instance_OnReceviedQueryHisFutuPosiData;
+            bool isQueryAgain = false;
             if (req.IsSuccess && req.IntTag == hisFutuPosiSendTime)
             {
-                hisFutuPosiLists = RptAsset.GetFuncrptL_4_44Models(req, unpack);
+                List<FuncrptL_4_44Model> lists = RptAsset.GetFuncrptL_4_44Models(req, unpack);
+                if (lists != null && lists.Count > 0)
+                {
+                    hisFutuPosiLists = hisFutuPosiLists.Union(lists).ToList();
+                    // A full page means there may be more, as for the stock positions: the next
+                    // page is requested from the largest row_id received.
+                    if (lists.Count >= maxQueryCount)
+                    {
+                        isQueryAgain = true;
+                        HisQueryFutuPosiDataInfo(lists.Max(o => o.row_id));
+                    }
+                }
             }
-            hisQueryFutuPosiDone = true;
-            HisQueryCallBeck();
+            if (!isQueryAgain)
+            {
+                hisQueryFutuPosiDone = true;
+                HisQueryCallBeck();
+            }
         }
 
         bool hisQueryStockPosiDone = false;
