@@ -839,13 +839,15 @@ namespace WELVAVEX.Client.FuturesSpot
 
 
         #region 查询历史期货持仓信息
-        private void HisQueryFutuPosiDataInfo()
+        private void HisQueryFutuPosiDataInfo(ulong queryId = 0)
         {
             var info = OperatorManager.Instance.GetOperatorInfo();
             //持仓明细
             var req = new ReqFuncrptL_4_44DTO(info.CommonDTO);
             req.CommonDTO.menu_no = SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
             req.pd_no = AccountInfo.Product_No;
+            req.row_count = maxQueryCount;
+            req.row_id = queryId;
             req.begin_date =int.Parse(BeginDate.ToString("yyyyMMdd"));
             req.end_date = int.Parse(EndDate.ToString("yyyyMMdd"));
             // The send time as mmssfff tags the request, and replies carrying another tag are
@@ -866,13 +868,28 @@ namespace WELVAVEX.Client.FuturesSpot
         {
             // The handler detaches itself so that each request is answered only once.
             req.OnReceviedCallBack -= Instance_OnReceviedQueryHisFutuPosiData;
-            // A stale or failed reply leaves the list empty but still counts as done.
+            // A stale or failed reply adds nothing but still counts as done.
+            bool queryFutuAgain = false;
             if (req.IsSuccess && req.IntTag == hisFutuPosiSendTime)
             {
-                hisFutuPosiLists = RptAsset.GetFuncrptL_4_44Models(req, unpack);
+                var result = RptAsset.GetFuncrptL_4_44Models(req, unpack);
+                if (result != null && result.Count > 0)
+                {
+                    hisFutuPosiLists = hisFutuPosiLists.Union(result).ToList();
+                    // A full page means more rows may exist, as for the stock positions: the next
+                    // page is requested from the highest row_id, and that reply signals done.
+                    if (result.Count >= maxQueryCount)
+                    {
+                        queryFutuAgain = true;
+                        HisQueryFutuPosiDataInfo(result.Max(o => o.row_id));
+                    }
+                }
             }
-            hisQueryFutuPosiDone = true;
-            HisQueryCallBeck();
+            if (!queryFutuAgain)
+            {
+                hisQueryFutuPosiDone = true;
+                HisQueryCallBeck();
+            }
         }
 
         #endregion
