@@ -150,11 +150,9 @@ namespace WELVAVEX.Client.Rzrq
             }
 
             // Built off the collection and assigned in one step, so the grid rebinds once instead
-            // of once per item.
-            Dispatcher.BeginInvoke(new Action(() =>
-            {
-                LiabilitySumInfos = new ObservableCollection<RzrqLiabilitySumInfoModel>(infos);
-            }));
+            // of once per item. Assigned here on the UI thread, not queued, so a push queued while
+            // the list is built updates the new list instead of the old one it replaces.
+            LiabilitySumInfos = new ObservableCollection<RzrqLiabilitySumInfoModel>(infos);
         }
 
         private bool FilterOrderInfo(RzrqPosiLiabilityInfoModel orderInfo)
