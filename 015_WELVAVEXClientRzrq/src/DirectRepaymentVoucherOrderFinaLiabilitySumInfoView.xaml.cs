@@ -44,5 +44,11 @@ namespace WELVAVEX.Client.Rzrq
         {
             this.viewModel.RefreshInfos();
         }
+
+        public override bool UnInit()
+        {
+            this.viewModel.UnInit();
+            return base.UnInit();
+        }
     }
 }

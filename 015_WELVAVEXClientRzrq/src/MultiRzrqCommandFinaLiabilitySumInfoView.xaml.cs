@@ -13,8 +13,7 @@ namespace WELVAVEX.Client.Rzrq
     public partial class MultiRzrqCommandFinaLiabilitySumInfoView : PluginBase
     {
         /// <summary>
-        /// This view overrides no UnInit, so the base version runs and the view model is not told
-        /// to release anything.
+        /// UnInit tells this view model to release its subscriptions when the screen is closed.
         /// </summary>
         MultiRzrqCommandFinaLiabilitySumInfoViewModel viewModel = new MultiRzrqCommandFinaLiabilitySumInfoViewModel();
         public MultiRzrqCommandFinaLiabilitySumInfoView()
@@ -30,6 +29,12 @@ namespace WELVAVEX.Client.Rzrq
         public override void F5Refresh()
         {
             viewModel.RefreshInfos();
+        }
+
+        public override bool UnInit()
+        {
+            viewModel.UnInit();
+            return base.UnInit();
         }
     }
 }

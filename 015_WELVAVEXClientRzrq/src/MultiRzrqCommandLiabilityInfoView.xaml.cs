@@ -43,5 +43,11 @@ namespace WELVAVEX.Client.Rzrq
         {
             viewModel.RefreshInfos();
         }
+
+        public override bool UnInit()
+        {
+            viewModel.UnInit();
+            return base.UnInit();
+        }
     }
 }

@@ -28,12 +28,17 @@ namespace WELVAVEX.Client.Rzrq
             this.viewModel.SetRadGridView(this.rzrqCommandDataGrid );
         }
         /// <summary>
-        /// The refresh request reloads the loan liability data; there is no UnInit override, so
-        /// nothing is released on unload.
+        /// The refresh request reloads the loan liability data.
         /// </summary>
         public override void F5Refresh()
         {
             this.viewModel.RefreshInfos();
+        }
+
+        public override bool UnInit()
+        {
+            this.viewModel.UnInit();
+            return base.UnInit();
         }
     }
 }

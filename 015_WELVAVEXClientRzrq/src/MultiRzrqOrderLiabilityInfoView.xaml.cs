@@ -51,5 +51,11 @@ namespace WELVAVEX.Client.Rzrq
         {
             _newViewModel.Refresh();
         }
+
+        public override bool UnInit()
+        {
+            _newViewModel.UnInit();
+            return base.UnInit();
+        }
     }
 }

@@ -31,5 +31,11 @@ namespace WELVAVEX.Client.Rzrq
         {
             viewModel.RefreshInfos();
         }
+
+        public override bool UnInit()
+        {
+            viewModel.UnInit();
+            return base.UnInit();
+        }
     }
 }
