@@ -436,6 +436,7 @@ namespace WELVAVEX.Client.CommandOrder
                 // The batch list is replaced, not merged. Only orders whose Command_Batch_no is in
                 // the latest list pass FilterOrderInfo.
                 CommandBatchNos.Clear();
+                selectOperatorID = 1;
                 foreach (var debi in OrderInfos.BatchNoList)
                 {
                     CommandBatchNos.Add(debi);
@@ -461,8 +462,8 @@ namespace WELVAVEX.Client.CommandOrder
         }
         private void Instance_OnOrderInfosLoad()
         {
-            // selectOperatorID starts at -1 and is never reassigned here, so bulk loads and bulk
-            // updates are ignored while it stays -1.
+            // selectOperatorID stays -1 until the first batch list arrives; until then bulk loads
+            // and bulk updates are ignored.
             if (selectOperatorID == -1) return;
             GetOrderInfos();
         }
