@@ -259,9 +259,9 @@ namespace WELVAVEX.Client.ComposeTrade
         {
             try
             {
-                // A record with no starting quantity and no exercise movements returns -1 so
-                // callers treat it as empty, even if Current_qty is non-zero.
-                if (newPosition.Begin_qty == 0 && newPosition.Execution_release_qty == 0
+                // A record with no starting, current or exercise quantity returns -1 so callers
+                // treat it as empty.
+                if (newPosition.Begin_qty == 0 && newPosition.Current_qty == 0 && newPosition.Execution_release_qty == 0
                 && newPosition.Pre_execution_capture_qty == 0 && newPosition.Cur_execution_capture_qty == 0)
                 {
                     return -1;
