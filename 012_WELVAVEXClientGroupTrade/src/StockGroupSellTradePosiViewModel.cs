@@ -500,8 +500,9 @@ namespace WELVAVEX.Client.GroupTrade
 
         public override void UnInit()
         {
-            // Detach from the data center events so the data center no longer holds this view
+            // Detach from the quotes and the data center events so neither holds this view
             // model or pushes to a closed window.
+            QuotationDataCenter.Instance.RemoveSubQuotation(this);
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeRecevied -= InStockTradingDataCenter_OnStockGroupInComeRecevied;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeUpdate -= InStockTradingDataCenter_OnStockGroupInComeUpdate;
 

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using LDsdkDefineEx;
+using MelviZo;
 using WELVAVEX.Client.Commom;
+using WELVAVEX.Client.Commom.Extensions;
 using WELVAVEX.Client.DataCenter;
 using WELVAVEX.Client.DataCenter.Model;
+using WELVAVEX.Client.GroupTrade;
+using WELVAVEX.ClientPlugin;
 using Xunit;
 
 namespace TelreVik.Tests
@@ -11,8 +17,8 @@ namespace TelreVik.Tests
     /// <summary>
     /// What the group trading screens (012) rest on in the core: the securities desk's kept group
     /// positions, loaded by a query and replaced by pushed changes, and the copy of a received
-    /// row onto the screen's record. The screens themselves do not compile yet (see the README),
-    /// so no test goes through them.
+    /// row onto the screen's record; and a closed sell screen's position list letting go of its
+    /// quotes.
     /// </summary>
     public class GroupTradeTests
     {
@@ -49,6 +55,21 @@ namespace TelreVik.Tests
 
             Assert.Equal("blue chips", shown.CombName);
             Assert.NotSame(received, shown);
+        }
+
+        [Fact]
+        public void TheSellScreensPositionList_OnceClosed_GetsNoMoreQuotes()
+        {
+            var vm = new StockGroupSellTradePosiViewModel { Dispatcher = new UIDispatcher(null) };
+            var held = new StockGroupPositionModelForTrade { StockCode = "600998" };
+            vm.StockGroupInComeInfos.Add(new StockGroupInComeModel { StockGroupPositionInfos = new ObservableCollection<StockGroupPositionModelForTrade> { held } });
+            // As the listed position subscribes it.
+            QuotationDataCenter.Instance.SubQuotation(new List<SubQuotationCode> { new SubQuotationCode { ExchangeNo = 1, Code = "600998" } }, vm);
+
+            vm.UnInit();
+            QuotationDataCenter.Instance.OnPush(TopicType.QUOTE_REALTIME, new QuotationData { ExchangeNo = 1, Code = "600998", stockData = new StockLevelRealTimeData() });
+
+            Assert.Null((object)held.LastPrice);
         }
     }
 }
