@@ -308,14 +308,14 @@ namespace WELVAVEX.Client.Basket.ViewModel
         /// <returns></returns>
         private bool FiliterInfos(TraderInfoModel obj)
         {
-            // Accepts a trade only if it is not null, belongs to the selected batch and the
-            // logged-in operator and has record_valid_flag 1.
+            // Accepts a trade only if it is not null, a batch is chosen and the trade belongs to
+            // it and to the logged-in operator and has record_valid_flag 1.
             if (obj == null)
             {
                 return false;
             }
 
-            if (obj.Command_batch_no != selectBatch_no)
+            if (selectOperatorID == -1 || obj.Command_batch_no != selectBatch_no)
             {
                 return false;
             }
