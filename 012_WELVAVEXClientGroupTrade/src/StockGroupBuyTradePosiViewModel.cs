@@ -518,11 +518,12 @@ namespace WELVAVEX.Client.GroupTrade
 
 
         /// <summary>
-        /// Unhooks the data center events so the shared singleton no longer holds this view model.
-        /// Position-level hooks and quote subscriptions are not released here.
+        /// Cancels the quote subscription and unhooks the data center events so the shared
+        /// singletons no longer hold this view model. Position-level hooks are not released here.
         /// </summary>
         public override void UnInit()
         {        
+            QuotationDataCenter.Instance.RemoveSubQuotation(this);
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeRecevied -= InStockTradingDataCenter_OnStockGroupInComeRecevied;
             TraderDataCenterManager.Instance.InStockTradingDataCenter.OnStockGroupInComeUpdate -= InStockTradingDataCenter_OnStockGroupInComeUpdate;
 
