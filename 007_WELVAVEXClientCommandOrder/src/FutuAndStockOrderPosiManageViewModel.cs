@@ -155,10 +155,10 @@ namespace WELVAVEX.Client.CommandOrder
         /// </summary>
         private bool FiliterFutuPosi(PositionInfoModel posi)
         {
-            // A futures row whose opening, release and both capture quantities are all zero is
+            // A futures row whose opening, current, release and both capture quantities are all zero is
             // dropped even when holdings are not linked. Casting to long means fractional amounts
             // below one count as zero.
-            if ((long)posi.Begin_qty == 0 && (long)posi.Execution_release_qty == 0 && (long)posi.Pre_execution_capture_qty == 0 && (long)posi.Cur_execution_capture_qty == 0)
+            if ((long)posi.Begin_qty == 0 && (long)posi.Current_qty == 0 && (long)posi.Execution_release_qty == 0 && (long)posi.Pre_execution_capture_qty == 0 && (long)posi.Cur_execution_capture_qty == 0)
             {
                 return false;
             }

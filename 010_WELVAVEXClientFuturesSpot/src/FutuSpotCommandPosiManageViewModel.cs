@@ -141,9 +141,9 @@ namespace WELVAVEX.Client.FuturesSpot
         #region 过滤条件
         private Boolean FiliterFutuPosi(PositionInfoModel posi)
         {
-            // A futures row is kept only if at least one of these four quantities is non-zero;
+            // A futures row is kept only if at least one of these five quantities is non-zero;
             // fully flat positions are dropped whatever account they belong to.
-            if (posi.Begin_qty == 0 && posi.Execution_release_qty == 0 && posi.Pre_execution_capture_qty == 0 && posi.Cur_execution_capture_qty == 0)
+            if (posi.Begin_qty == 0 && posi.Current_qty == 0 && posi.Execution_release_qty == 0 && posi.Pre_execution_capture_qty == 0 && posi.Cur_execution_capture_qty == 0)
             {
                 return false;
             }

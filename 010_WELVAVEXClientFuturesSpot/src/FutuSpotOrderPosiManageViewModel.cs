@@ -162,13 +162,13 @@ namespace WELVAVEX.Client.FuturesSpot
         }
 
         /// <summary>
-        /// Returns false for a futures position with no begin, release or capture quantity.
+        /// Returns false for a futures position with no begin, current, release or capture quantity.
         /// Otherwise, when unlinked, every position passes; when linked, the position must match
         /// the chosen product, asset account and exchange group.
         /// </summary>
         bool FiliterFutuPosi(PositionInfoModel posi)
         {
-            if (posi.Begin_qty == 0 && posi.Execution_release_qty == 0 && posi.Pre_execution_capture_qty == 0 && posi.Cur_execution_capture_qty == 0)
+            if (posi.Begin_qty == 0 && posi.Current_qty == 0 && posi.Execution_release_qty == 0 && posi.Pre_execution_capture_qty == 0 && posi.Cur_execution_capture_qty == 0)
             {
                 return false;
             }
