@@ -1251,19 +1251,18 @@ namespace TradeBase
 
         /// <summary>
         /// Buy-side rounding. The config key "buy_zero_deal" picks the lot policy. The STAR check
-        /// looks at the sold stock (item), not the buy stock, and applies only when qty is below
-        /// KCBMin_Qty.
+        /// looks at the buy stock and applies only when qty is below its minimum quantity.
         /// </summary>
         private double RoundBuyQty(CalcChangePosiInfo item, double qty, StockCodeInfo buyStockCodeInfo)
         {
             var configType = (ConfigType)1999;
             var zeroDeal = ConfigCenter.Instance.GetConfigInt(configType, "buy_zero_deal", 0);
             // 科创板处理
-            if (ContractCodeCenter.IsSTARMarketCode(item.Exchange_no, item.StockCode))
+            if (ContractCodeCenter.IsSTARMarketCode(buyStockCodeInfo.Exchange_no, buyStockCodeInfo.StockCode))
             {
-                if (qty < item.KCBMin_Qty)
+                int minUnit = buyStockCodeInfo.MinQty != 0 ? (int)buyStockCodeInfo.MinQty : 200;
+                if (qty < minUnit)
                 {
-                    int minUnit = item.KCBMin_Qty;
                     if (zeroDeal == (int)ZeroDealEnum.Sell)
                     {
                         return qty > 0 ? minUnit : 0;
