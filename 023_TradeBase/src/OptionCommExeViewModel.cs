@@ -188,8 +188,9 @@ namespace TradeBase
                 arg.PriceType = PriceType.ParamTag;
             }
             arg.PriceDiff = PriceDiff;
-            // Both branches give RemainRatio, so QtyType is the same whatever ByRemainRatio holds.
-            arg.QtyType = ByRemainRatio? (int)QtyType.RemainRatio: (int)QtyType.RemainRatio;
+            // OptionCommExeShowViewModel.CalcQty reads 3 as the remaining quantity and 4 as the
+            // command quantity (the total ratio).
+            arg.QtyType = ByRemainRatio? 3: 4;
             arg.Volume = (double)Volume;
             EventAggregator.GetEvent<PubSubEvent<OptionCalcParamChangedEventArgs>>().Publish(arg);
 
