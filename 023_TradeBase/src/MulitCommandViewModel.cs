@@ -664,7 +664,10 @@ namespace TradeBase
             WorkDispatcher.CurrWorkDispatcher.BeginInvoke(PluginID, () =>
             {
                 IsBusy = true;
-                // The early return clears IsBusy too, so DoOK is not left refusing every order.
+                // The finally clears IsBusy when the pass throws, and the early return clears it
+                // too, so DoOK is not left refusing every order.
+                try
+                {
                 if (AccountViewModel == null || AccountViewModel.Accounts == null)
                 {
                     IsBusy = false;
@@ -706,8 +709,11 @@ namespace TradeBase
                 Model.MultiTradeCalculateParam(AccountViewModel.Accounts, _calcParam);
 
                 WELVAVEX.ClientPlugin.ViewModelBase.UpdateAggregates(gridView, PluginID, AccountViewModel);
-
-                IsBusy = false;
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             });
         }
 
