@@ -367,9 +367,8 @@ namespace TradeBase
             // offset_way true means absolute value; ByPercentage is always its opposite.
             ByAbsoluteValue = ConfigCenter.Instance.GetConfigBool(_configType, "offset_way", true);
             ByPercentage = !ByAbsoluteValue;
-            // Loaded from this ConfigType, but DoSave writes it to a paired ConfigType chosen by
-            // the branch at the end of DoSave.
-            IsBeforCancelConfirm = ConfigCenter.Instance.GetConfigBool(_configType, "is_befor_cancel_confirm", true);
+            // Loaded from the same paired ConfigType that the branch at the end of DoSave writes it to.
+            IsBeforCancelConfirm = ConfigCenter.Instance.GetConfigBool(_configType == ConfigType.CL3030 ? ConfigType.CL3034 : _configType == ConfigType.CL3031 ? ConfigType.CL3035 : _configType == ConfigType.CL3021 ? ConfigType.CL3049 : ConfigType.CL3094, "is_befor_cancel_confirm", true);
 
 
             AfterClear = ConfigCenter.Instance.GetConfigBool(_configType, "clean_code", false);
