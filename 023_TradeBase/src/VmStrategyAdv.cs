@@ -600,9 +600,10 @@ namespace TradeBase
             ConfigCenter.Instance.SetConfigBool(_configType, "offset_way", ByAbsoluteValue);
             ConfigCenter.Instance.SetConfigBool(_configType, "clean_code", AfterClear);
             ConfigCenter.Instance.SetConfigBool(_configType, "is_LinkModify", ISLinkModify);
-            // QtyTypeInfo can be null when the stored default type was not in the list, and then
-            // this line throws.
-            ConfigCenter.Instance.SetConfigInt(_configType, "DefaultQty", QtyTypeInfo.Qty_type);
+            // QtyTypeInfo is null when the stored default type was not in the list; the stored
+            // type is then kept.
+            if (QtyTypeInfo != null)
+                ConfigCenter.Instance.SetConfigInt(_configType, "DefaultQty", QtyTypeInfo.Qty_type);
             ConfigCenter.Instance.SetConfigDouble(_configType, "DefaultQtyValue", Volume);
             ConfigCenter.Instance.SetConfigBool(_configType, "IsSwitchLinkModify", IsSwitchLinkModify);
             // The main ConfigType is saved before the paired one, so it is already stored even if
