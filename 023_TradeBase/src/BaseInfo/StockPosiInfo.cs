@@ -450,13 +450,13 @@ namespace TradeBase.BaseInfo
             CommandAvailableQty = stockPosiData.CommAvailableQty;
             CommandBeginAvailableQty = stockPosiData.CommBeginAvailableQty;
             OrderBeginAvailableQty = stockPosiData.OrderBeginAvailableQty;
+            Exchange_no = stockPosiData.Code.CodeInfo.ExchangeNo;
             // Average cost is set only when the quantity is positive. For example, (9000 + 1000) /
             // 1000 gives 10. A zero or negative holding keeps the default.
             if (stockPosiData.HoldQty > 0)
             {
                 CostPrice = (stockPosiData.CostAmt + stockPosiData.TodayCostAmt) / stockPosiData.HoldQty;
             }
-            Exchange_no = stockPosiData.Code.CodeInfo.ExchangeNo;
             // RMBHoldingAmt must be set before GetNavRatio, which divides it.
             RMBHoldingAmt = stockPosiData.RMBMarketValue;
             HoldingAmt = stockPosiData.MarketValue;
