@@ -56,7 +56,7 @@ namespace TelreVik.Tests
                     RMBMarketValue = 9000,
                 };
 
-                foreach (StockPosiInfo row in new[] { new StockPosiInfo(posi) })
+                foreach (StockPosiInfo row in new[] { new StockPosiInfo(posi), new StockPosiInfo(posi, 1000000) })
                 {
                     Assert.Equal(9, row.CostPrice, 6);
                     Assert.Equal(10, row.CostPriceOriginal, 6);

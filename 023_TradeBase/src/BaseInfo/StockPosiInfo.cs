@@ -512,11 +512,11 @@ namespace TradeBase.BaseInfo
             CommandAvailableQty = stockPosiData.CommAvailableQty;
             CommandBeginAvailableQty = stockPosiData.CommBeginAvailableQty;
             OrderBeginAvailableQty = stockPosiData.OrderBeginAvailableQty;
+            Exchange_no = stockPosiData.Code.CodeInfo.ExchangeNo;
             if (stockPosiData.HoldQty > 0)
             {
                 CostPrice = (stockPosiData.CostAmt + stockPosiData.TodayCostAmt) / stockPosiData.HoldQty;
             }
-            Exchange_no = stockPosiData.Code.CodeInfo.ExchangeNo;
             RMBHoldingAmt = stockPosiData.RMBMarketValue;
             HoldingAmt = stockPosiData.MarketValue;
             if (stockPosiData.Account != null)
