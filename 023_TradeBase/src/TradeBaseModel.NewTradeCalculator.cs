@@ -298,7 +298,9 @@ namespace TradeBase
                             // whole lots. For example, 15000 split over 3 accounts gives 5000; at
                             // price 12 that is 416 shares, which becomes 400.
                             singleQty = CalculateHelper.ConvertToInt64((tempVolume / (accounts.Count() - i)) / price) / calcParam.MinUnit * calcParam.MinUnit;
-                            if (singleQty < calcParam.MinUnit && tempVolume > 0)
+                            // A share below one lot is lifted to a full lot only while a whole
+                            // lot's worth is left, so the requested amount is not exceeded.
+                            if (singleQty < calcParam.MinUnit && tempVolume >= calcParam.MinUnit * price)
                             {
                                 singleQty = calcParam.MinUnit;
                             }
