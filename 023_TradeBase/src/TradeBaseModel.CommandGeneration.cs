@@ -314,7 +314,7 @@ namespace TradeBase
                 return list;
             int commonOperatorNo = OperatorManager.Instance.GetOperatorInfo().CommonDTO.operator_no;
             // Orders are matched by exact equality of the double limit price.
-            foreach (var data in OrderDC.Secu.FindAll(p => p.LimitPrice == price))
+            foreach (var data in OrderDC.Secu.FindAll(p => p.LimitPrice == price && p.StockCode == calcParam.Stockcode.StockCode && p.ExchNo == calcParam.Stockcode.ExchangeNo && p.OperatorNo == commonOperatorNo))
             {
                 OrderInfo info = new OrderInfo(data);
                 list.Add(info);
