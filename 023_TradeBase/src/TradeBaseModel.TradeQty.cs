@@ -522,8 +522,10 @@ namespace TradeBase
                                 {
                                     holdQty3 = positions.Sum(p => p.HoldQty);
                                 }
-                                holdQty = holdQty3 + pdHoldQty + otherAccountcalcQty;
-                                pdHoldQty2 = holdQty3 + pdHoldQty;
+                                // holdQty3 already covers the product's other asset accounts, so
+                                // pdHoldQty is not added again.
+                                holdQty = holdQty3 + otherAccountcalcQty;
+                                pdHoldQty2 = holdQty3;
                             }
                             else
                             {
