@@ -391,6 +391,7 @@ namespace WELVAVEX.Client.GridViewPlugin
         public override void UnInit()
         {
             QuotationDC.Instance.RemoveSubQuotation(this);
+            LdTimer.Timer.RemoveTimeingTask(_timeingTaskId);
             base.UnInit();
         }
 
@@ -398,6 +399,8 @@ namespace WELVAVEX.Client.GridViewPlugin
         {
             PosiDC.Ins.StockPosi.QueryData();
         }
+
+        private int _timeingTaskId;
 
         public override void Init()
         {
@@ -413,7 +416,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                     ViewModelBase.UpdateAggregates(_gridView, this.PluginID, this);
                 });
             });
-            LdTimer.Timer.AddTimeingTask(task);
+            _timeingTaskId = LdTimer.Timer.AddTimeingTask(task);
 
             // Read before base.Init so the first load already uses the stored link setting.
             _linkHold = ConfigCenter.Instance.GetConfigBool(FatherConfigType, "link_hold", _linkHold);
