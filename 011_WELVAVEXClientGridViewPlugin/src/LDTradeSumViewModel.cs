@@ -279,7 +279,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                 case "账户+代码+方向+方式":
                     groupType = TradeSumGroupTypeEnum.AccountStockCodeDirectionAndType;
                     strikeDatas = DC.StrikeDC.Secu.GetSumStrike(groupType, p => OperWayList.Contains(p.OperKind));
-                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.ExchGroupNo == strike.ExchGroupNo && p.OrderDir == strike.OrderDir && p.OrderOperWay == strike.OrderOperWay);
+                    tempStrikeSum = strikeDatas.FirstOrDefault(p => p.Code.CodeInfo.CodeNo == strike.Code.CodeInfo.CodeNo && p.ExchGroupNo == strike.ExchGroupNo && p.OrderDir == strike.OrderDir && p.OperKind == strike.OperKind);
                     find = TraderInfos.FirstOrDefault(p => p.StockCodeNo == strike.Code.CodeInfo.CodeNo && p.Direction == strike.OrderDir && p.Exch_group_No == strike.ExchGroupNo && p.OperKind == strike.OperKind);
                     break;
                 case "产品+代码+方向":
