@@ -212,7 +212,7 @@ namespace WELVAVEX.Client.Basket.ViewModel
             autoEvent = new AutoResetEvent(false);
             foreach (var item in this.CommandInfos)
             {
-                record++;
+                Interlocked.Increment(ref record);
                 Operator operatorInfo = OperatorManager.Instance.GetOperatorInfo();
                 var req = new WELVAVEX.Client.Contract.ReqFunctdsecuL_3_3DTO(operatorInfo.CommonDTO);
                 req.CommonDTO.menu_no = WELVAVEX.Client.DataCenter.SystemFunctionCenter.Instance.GetMenuNoByFunction(req.CommonDTO.func_code);
@@ -237,8 +237,11 @@ namespace WELVAVEX.Client.Basket.ViewModel
                 // taken off the count.
                 if (!operatorInfo.TradeLogic.AsyncSend(req, out SendSeqNo, Instance_OnModifyReceviedCallBack, 5000))
                 {
-                    record--;
-                    modifyerr.Add("修改指令" + item.Command_id + "时发包失败");
+                    Interlocked.Decrement(ref record);
+                    lock (_lock)
+                    {
+                        modifyerr.Add("修改指令" + item.Command_id + "时发包失败");
+                    }
                     continue;
                 }
             }
@@ -279,15 +282,18 @@ namespace WELVAVEX.Client.Basket.ViewModel
         private void Instance_OnModifyReceviedCallBack(ReqBaseDTO req, LDFastMessageAdapter unpacker)
         {
             req.OnReceviedCallBack -= Instance_OnModifyReceviedCallBack;
-            if (req.IsSuccess == true)
+            lock (_lock)
             {
-                modifysuccess.Add(req.IsSuccess.ToString());
+                if (req.IsSuccess == true)
+                {
+                    modifysuccess.Add(req.IsSuccess.ToString());
+                }
+                else
+                {
+                    modifyerr.Add("修改时发生错误" + req.ErrorCode + " " + req.ErrorInfo);
+                }
             }
-            else
-            {
-                modifyerr.Add("修改时发生错误" + req.ErrorCode + " " + req.ErrorInfo);
-            }
-            record--;
+            Interlocked.Decrement(ref record);
         }
     }
 }
