@@ -327,7 +327,7 @@ namespace WELVAVEX.Client.CommandOrder
         }
 
         /// <summary>
-        /// Rebuilds the whole list from "84" summaries only, newest batch first, and swaps in a new
+        /// Rebuilds the whole list from "84" and "40" summaries, newest batch first, and swaps in a new
         /// collection, so the grid rebinds instead of receiving item changes.
         /// </summary>
         private void GetOrderInfos()
@@ -335,6 +335,8 @@ namespace WELVAVEX.Client.CommandOrder
             List<OrderInfo> _orderInfos = new List<OrderInfo>();
             List<OrderInfoModel> _orderInfoModels = TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderSumInfos(
                        TradeSumGroupTypeEnum.CommandBatchNo, "84", 0, CommandBatchNos);
+            _orderInfoModels.AddRange(TraderDataCenterManager.Instance.InStockTradingDataCenter.GetOrderSumInfos(
+                       TradeSumGroupTypeEnum.CommandBatchNo, "40", 0, CommandBatchNos));
 
             foreach (OrderInfoModel order in _orderInfoModels)
             {
