@@ -866,9 +866,10 @@ namespace WELVAVEX.Client.GridViewPlugin
 
         public override void UnInit()
         {
-            // Quote subscriptions are removed and the merge options saved before the base
-            // teardown.
+            // Quote subscriptions and the refresh task are removed and the merge options saved
+            // before the base teardown.
             QuotationDC.Instance.RemoveSubQuotation(this);
+            LdTimer.Timer.RemoveTimeingTask(_refreshTaskId);
             LocalConfig.IsCheckByCode = IsCheckByCode;
             LocalConfig.IsCheckByExch = IsCheckByExch;//hkNb个股期权要求按交易所合并
             base.UnInit();
@@ -908,6 +909,8 @@ namespace WELVAVEX.Client.GridViewPlugin
         }
         #endregion
 
+        private int _refreshTaskId;
+
         public override void Init()
         {
             // Every ten seconds the holdings are recalculated on the work dispatcher. In merged
@@ -934,7 +937,7 @@ namespace WELVAVEX.Client.GridViewPlugin
                 });
             });
 
-            LdTimer.Timer.AddTimeingTask(refreshTask);
+            _refreshTaskId = LdTimer.Timer.AddTimeingTask(refreshTask);
 
             // The linked flag is read before base.Init, which may trigger the first load.
             _linkHold = ConfigCenter.Instance.GetConfigBool(FatherConfigType, "link_hold", _linkHold);
