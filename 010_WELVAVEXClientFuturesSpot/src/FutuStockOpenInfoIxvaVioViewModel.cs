@@ -1157,6 +1157,7 @@ namespace WELVAVEX.Client.FuturesSpot
         public override void UnInit()
         {
             timer.Stop();
+            QuotationDataCenter.Instance.RemoveSubQuotation(this);
             timer.Elapsed -= Timer_Elapsed;
             base.UnInit();
         }

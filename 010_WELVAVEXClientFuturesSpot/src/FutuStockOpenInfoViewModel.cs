@@ -1024,6 +1024,7 @@ namespace WELVAVEX.Client.FuturesSpot
         public override void UnInit()
         {
             timer.Stop();
+            QuotationDataCenter.Instance.RemoveSubQuotation(this);
             timer.Elapsed -= Timer_Elapsed;
             timer.Dispose();
             base.UnInit();
