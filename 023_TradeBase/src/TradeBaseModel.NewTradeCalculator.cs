@@ -271,7 +271,9 @@ namespace TradeBase
                 {
 
 
-                    while (tempVolume > 0)
+                    // With no price, lots never use up the amount and the split would not end, so
+                    // nothing is split.
+                    while (tempVolume > 0 && CalculateHelper.ZeroJudge(calcParam.AllAMT))
                     {
                         i = 0;
                         foreach (var tempAccount in accounts)
