@@ -367,9 +367,8 @@ namespace TradeBase
             // offset_way true means absolute value; ByPercentage is always its opposite.
             ByAbsoluteValue = ConfigCenter.Instance.GetConfigBool(_configType, "offset_way", true);
             ByPercentage = !ByAbsoluteValue;
-            // Loaded from this ConfigType, but DoSave writes it to a paired ConfigType chosen by
-            // the branch at the end of DoSave.
-            IsBeforCancelConfirm = ConfigCenter.Instance.GetConfigBool(_configType, "is_befor_cancel_confirm", true);
+            // Loaded from the same paired ConfigType that the branch at the end of DoSave writes it to.
+            IsBeforCancelConfirm = ConfigCenter.Instance.GetConfigBool(_configType == ConfigType.CL3030 ? ConfigType.CL3034 : _configType == ConfigType.CL3031 ? ConfigType.CL3035 : _configType == ConfigType.CL3021 ? ConfigType.CL3049 : ConfigType.CL3094, "is_befor_cancel_confirm", true);
 
 
             AfterClear = ConfigCenter.Instance.GetConfigBool(_configType, "clean_code", false);
@@ -601,9 +600,10 @@ namespace TradeBase
             ConfigCenter.Instance.SetConfigBool(_configType, "offset_way", ByAbsoluteValue);
             ConfigCenter.Instance.SetConfigBool(_configType, "clean_code", AfterClear);
             ConfigCenter.Instance.SetConfigBool(_configType, "is_LinkModify", ISLinkModify);
-            // QtyTypeInfo can be null when the stored default type was not in the list, and then
-            // this line throws.
-            ConfigCenter.Instance.SetConfigInt(_configType, "DefaultQty", QtyTypeInfo.Qty_type);
+            // QtyTypeInfo is null when the stored default type was not in the list; the stored
+            // type is then kept.
+            if (QtyTypeInfo != null)
+                ConfigCenter.Instance.SetConfigInt(_configType, "DefaultQty", QtyTypeInfo.Qty_type);
             ConfigCenter.Instance.SetConfigDouble(_configType, "DefaultQtyValue", Volume);
             ConfigCenter.Instance.SetConfigBool(_configType, "IsSwitchLinkModify", IsSwitchLinkModify);
             // The main ConfigType is saved before the paired one, so it is already stored even if
